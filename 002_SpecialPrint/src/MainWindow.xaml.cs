@@ -1,0 +1,55 @@
+using Syncfusion.Windows.PdfViewer;
+
+using System;
+using System.Windows;
+
+namespace SpecialPrint;
+
+public partial class MainWindow : Window
+{
+	public MainWindow()
+	{
+		InitializeComponent();
+		PrintPdf();
+	}
+
+	private void PrintPdf()
+	{
+		try
+		{
+			App Etcher = (App)Application.Current;
+			// Zero or negative copies prints nothing, though the window still closes in finally.
+			if (Etcher.Copies <= 0)
+				return;
+			PdfControl.Load(Etcher.PdfPath);
+			PdfControl.PrinterSettings.Duplex = Etcher.Duplex;
+			PdfControl.PrinterSettings.Copies = Etcher.Copies;
+			// Null keeps the printer's own orientation; only an explicit false forces portrait.
+			PdfControl.PrinterSettings.PageOrientation = Etcher.Landscape switch
+			{
+				null => PdfViewerPrintOrientation.Default,
+				false => PdfViewerPrintOrientation.Portrait,
+				_ => PdfViewerPrintOrientation.Landscape
+			};
+			PdfControl.PrinterSettings.DocumentName = Etcher.ReportName;
+			PdfControl.PrinterSettings.PageSize = PdfViewerPrintSize.Default;
+			PdfControl.PrinterSettings.ShowPrintStatusDialog = true;
+			PdfControl.Print(Etcher.PrinterName);
+			MessageBox.Show(this, $"Finished printing {Etcher.ReportName}.", "Special Print", MessageBoxButton.OK, MessageBoxImage.Information);
+		}
+		catch (Exception Catch)
+		{
+			// Load or print failures are reported here instead of ending the process unhandled.
+			MessageBox.Show(this, Catch.Message, "Special Print Error", MessageBoxButton.OK, MessageBoxImage.Error);
+		}
+		finally
+		{
+			// Runs on success, failure and the early return, so the tool always closes after one
+			// attempt.
+			Close();
+		}
+	}
+
+	private void ButtonPrint_OnClick(Object sender, RoutedEventArgs e) =>
+		PrintPdf();
+}

@@ -1,0 +1,138 @@
+using System.Text;
+using Galteza.Data.Extensions;
+
+namespace WelraBex.Common;
+
+/// <summary>
+/// Contains both the Batch Header Record and Batch Control Record <see cref="https://en.wikipedia.org/wiki/Automated_Clearing_House#Batch_header.2Fcontrol"/>
+/// </summary>
+public sealed partial class BatchControl
+{
+    #region Constructors
+
+    /// <summary>
+    /// Initializes a new instance of the <see cref="BatchControl"/> class
+    /// </summary>
+    /// <param name="batch"></param>
+    public BatchControl(Batch batch)
+    {
+        // The control keeps a reference to the batch, and every total below is recomputed from its
+        // entries each time it is read.
+        _batch = batch;
+    }
+
+    #endregion Constructors
+
+    #region Public Properties
+
+    public int TotalDebitEntryDollarAmount
+    {
+        get
+        {
+            // Only SavingsAccountDebit entries count toward the debit total; Sum returns 0 when
+            // there are none and throws on Int32 overflow.
+            var s = _batch.Entries
+                          .Where(x => x.TransactionCode == TransactionCode.SavingsAccountDebit)
+                          .Sum(x => x.AmountValue);
+            return s;
+        }
+    }
+
+    public int TotalCreditEntryDollarAmount
+    {
+        get
+        {
+            // Only CheckingAccountCredit entries count toward the credit total, with the same
+            // behaviour when there are none or on overflow.
+            var s = _batch.Entries
+                          .Where(x => x.TransactionCode == TransactionCode.CheckingAccountCredit)
+                          .Sum(x => x.AmountValue);
+            return s;
+        }
+    }
+
+    #endregion Public Properties
+
+    #region Public Methods
+
+    /// <summary>
+    /// Output the batch control record as a string
+    /// </summary>
+    /// <returns></returns>
+    public override string ToString()
+    {
+        StringBuilder sb     = new StringBuilder(94);
+        sb.Append(RecordTypeCode);
+        sb.Append(ServiceClass); //service class code. 200 = ach contains both debits and credits
+        sb.Append(EntryAddendaCount); //6 characters, entry and addenda record count
+        sb.Append(EntryHash); //entry hash value 11 characters
+        sb.Append(TotalDebitEntryDollarAmount.ToString().TrimAndPadLeft(12, '0')); //12 characters, left padded 0, total debit entry dollar amount (you can determine by summing the amounts of entry detail records containing debit transactions)
+        sb.Append(TotalCreditEntryDollarAmount.ToString().TrimAndPadLeft(12, '0')); //12 characters, left padded 0, total credit entry dollar amount (you can determine by summing the amounts of entry detail records containing credit transactions)
+        sb.Append(_batch.Header.CompanyId); //10 characters, company identification
+        sb.Append(MessageAuthenticationCode); //19 characters, message authentication code, not used
+        sb.Append(Space6); //6 characters, reserved for future use
+        sb.Append(OdfiIdentification); //8 characters, originating dfi id
+        // AchFile.Generate sets BatchNumber before the batch is written, so the batch header and
+        // control share it.
+        sb.Append(_batch.Header.BatchNumber.ToString().TrimAndPadLeft(7, '0')); //7 characters, batch number 0000001
+        sb.AppendLine();
+        return sb.ToString();
+
+    }
+
+    #endregion Public Methods
+
+    #region Internal Properties
+
+    internal string MessageAuthenticationCode { get; set; } = TrimAndPad.TrimAndPadRight(string.Empty, 19);
+
+    internal string Space6 { get; set; } = TrimAndPad.TrimAndPadRight(string.Empty, 6);
+
+    #endregion Internal Properties
+
+    #region Private Properties
+
+    /// <summary>
+    /// Gets the total number of entries + 1 - the batch header record
+    /// </summary>
+    private int EntryAddendaCount => _batch.Entries.Count + 1;
+
+    /// <summary>
+    /// when summed, the check digits of the transit number, allows the odfi can perform another check on data accuracy
+    /// </summary>
+    private string EntryHash
+    {
+        get
+        {
+            var hash = 0;
+            foreach (var entry in _batch.Entries)
+            {
+                // Each ReceivingDfi is converted to Int32 and added, and a value that cannot
+                // convert throws and stops the record.
+                hash += Convert.ToInt32(entry.ReceivingDfi);
+            }
+
+            // The outer call fixes the field at exactly 10 characters, whatever the inner padding
+            // returns.
+            return TrimAndPad.TrimAndPadRight(hash.ToString().TrimAndPadLeft(10, '0'), 10);
+        }
+    }
+
+
+    #endregion Private Properties
+
+    #region Fields
+
+    // Record Data
+
+    /// <summary>
+    /// Gets the record type codes, REQUIRED
+    /// </summary>
+    readonly int RecordTypeCode = 8;
+
+    readonly string OdfiIdentification = string.Empty;
+
+    private readonly Batch _batch;
+
+    #endregion Fields
+}

@@ -1,0 +1,82 @@
+using System;
+using System.Windows;
+using CogUiFramework.CogUiBase.CogWindow;
+using Galteza.Data.Extensions;
+using Galteza.Data.Tables;
+using WelraBex.Controls;
+using Syncfusion.Data;
+using Syncfusion.UI.Xaml.Grid;
+
+namespace WelraBex.Modules.Customers;
+
+/// <summary>
+/// Interaction logic for CashReceiptingWindow.xaml.
+/// </summary>
+public partial class CashReceiptingWindow
+{
+    /// <summary>
+    /// DataContext is set before InitializeComponent so the proxy's {Binding} resolves to this view
+    /// model when the resources load.
+    /// </summary>
+    public CashReceiptingWindow(CashReceiptingViewModel vm) : base((CogBaseWindowViewModel)vm)
+    {
+        DataContext = vm;
+        CashViewModel = vm;
+        InitializeComponent();
+    }
+    
+    /// <summary>
+    /// Without a view model CashViewModel stays null and the selection handler returns immediately.
+    /// </summary>
+    public CashReceiptingWindow()
+    {
+        InitializeComponent();
+    }
+    
+    protected CashReceiptingViewModel? CashViewModel;
+
+    private void CashReceiptLinesGrid_OnCurrentCellDropDownSelectionChanged(object sender, CurrentCellDropDownSelectionChangedEventArgs e)
+    { }
+
+    private void CashReceiptLinesGrid_OnCurrentCellEndEdit(object sender, CurrentCellEndEditEventArgs e)
+    { }
+
+    protected override void OnClosed(EventArgs e)
+    {
+        // The grids are disposed on close so they no longer hold their item sources.
+        MainDataGrid.Dispose();
+        CashReceiptLinesGrid.Dispose();
+        base.OnClosed(e);
+    }
+
+    /// <summary>
+    /// Due to improper implementation of Syncfusion's ComboBoxEditControl and
+    /// Controls, we have to manually update each row item when the user changes
+    /// the account # combo box. Otherwise, the combobox gets out of sync
+    /// with the parent data.
+    /// </summary>
+    private void SfMultiColumnDropDownControl_SelectionChanged(object sender, SelectionChangedEventArgs e)
+    {
+        if (CashViewModel?.CurrentItem is null)
+        {
+            return;
+        }
+
+        // The customer drop-down also routes here, and its items are not BillingCodes, so only
+        // bill-code selections update a line.
+        if (e.SelectedItem is not BillingCodes selectedBillingCode)
+        {
+            return;
+        }
+
+        var dropDownControl = (Syncfusion.UI.Xaml.Grid.SfMultiColumnDropDownControl)sender;
+
+        // The cell's DataContext is the grid's record wrapper, so the line is taken from its Data.
+        var rowRecord = (CashReceiptLine)((RecordEntry)dropDownControl.DataContext).Data;
+
+        rowRecord.UpdateFromBillCode(selectedBillingCode);
+    }
+
+    private void DoubleTextBox_IsKeyboardFocusWithinChanged(object sender, DependencyPropertyChangedEventArgs e)
+    { }
+}

@@ -1,0 +1,25 @@
+using CommunityToolkit.Mvvm.ComponentModel;
+using Galteza.Data.Tables;
+using System.Diagnostics.CodeAnalysis;
+using WahooORM;
+
+namespace WelraBex.Modules.FixedAssets;
+
+public partial class Depreciation : WahooRecord
+{
+
+    /// <summary>
+    /// One depreciation entry for an asset; the ORM base class handles loading and saving.
+    /// </summary>
+    [ObservableProperty]
+    [property: ExcludeFromCodeCoverage]
+    private DateTime? _effDate;
+
+    [ObservableProperty]
+    [property: ExcludeFromCodeCoverage]
+    private decimal? _amount;
+
+    [ObservableProperty]
+    [property: ExcludeFromCodeCoverage]
+    private string? _FACode;
+}

@@ -1,0 +1,31 @@
+using CommunityToolkit.Mvvm.Input;
+using Galteza.Data.Tables;
+using WelraBex.Common;
+using Syncfusion.Pdf;
+using Syncfusion.Pdf.Graphics;
+using System.Collections.Concurrent;
+using System.Diagnostics.CodeAnalysis;
+using System.Threading;
+using System.Windows;
+using System.Windows.Threading;
+using WahooORM;
+using static WelraBex.Modules.Payroll.PRFunctions_GaltezaShared;
+
+namespace WelraBex.Modules.Payroll
+{
+    public partial class QuarterlyTaxFormsViewModel : GaltezaBaseViewModel
+    {
+        /// <summary>
+        /// Static, so one gate is shared by every instance of the screen; a count of 1 lets only
+        /// one quarterly calculation run at a time.
+        /// </summary>
+        private static readonly SemaphoreSlim sem = new(1, 1);
+
+        /// <summary>
+        /// Created lazily on first access and reused after that.
+        /// </summary>
+        [ExcludeFromCodeCoverage]
+        public IAsyncRelayCommand CalculateQtrCommand =>
+            calculateQtrCommand ??= new AsyncRelayCommand(CalculateQtrAsync);
+    }
+}

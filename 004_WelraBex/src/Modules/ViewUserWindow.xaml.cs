@@ -1,0 +1,77 @@
+using Galteza.Data;
+using Galteza.Data.Common;
+using Galteza.Data.Tables;
+using WelraBex.Common;
+using WahooORM;
+using System;
+using System.Linq;
+using System.Threading.Tasks;
+using CogUiFramework.CogUiBase.CogWindow;
+using System.Windows;
+
+namespace WelraBex.Modules;
+
+/// <summary>
+/// Interaction logic for ViewUserWindow.xaml
+/// </summary>
+
+public partial class ViewUserWindow : CogBaseWindow
+{
+    public ViewUserWindow() : base(null)
+    {
+        DataContext = this;
+        InitializeComponent();
+
+        Loguser.Text = StaticData.GaltezaUserName;
+        Logfirst.Text = StaticData.GaltezaUserFirstName;
+        Loglast.Text = StaticData.GaltezaUserLastName;
+        Admintext.Text = StaticData.GaltezaUserIsAdmin ? "Admin" : "Regular";
+    }
+
+    private void CogBaseWindow_Loaded(object sender, RoutedEventArgs e)
+    {
+        WahooTable<UserGroups> ugs = null;
+        WahooTable<UserAndGroups> ugl = null;
+        string dbversion = string.Empty;
+
+        // Task.Run puts the queries on a pool thread, so their awaits do not try to resume on the
+        // UI thread that Wait blocks below.
+        var dbload = Task.Run(async () =>
+        {
+            var wahooconn = await StaticData.CreateWahooConnection();
+            ugs = await SecurityRepository.GetGroupsAsync(wahooconn);
+            ugl = await SecurityRepository.GetGroupsForUserAsync(wahooconn, StaticData.GaltezaUserId);
+            dbversion = await wahooconn.ExecuteScalerAsync<string>("select @@version");
+
+        });
+
+        // This blocks the UI thread until all queries finish. A failure is rethrown here as an
+        // AggregateException.
+        dbload.Wait();
+
+        string gn = string.Empty;
+
+        if (ugl != null)
+        {
+            foreach (var ugrp in ugl.Rows)
+            {
+                // Memberships whose group id is missing from ugs are skipped. If ugs is null, no
+                // names are added.
+                var dgrp =ugs?.Rows.FirstOrDefault(lgrp => lgrp.UserGroupId == ugrp.FKUserGroupId);
+                if (dgrp != null)
+                {
+                    gn += dgrp.Name + ",";
+                }
+            }
+        }
+
+        this.Dispatcher.InvokeAsync(() =>
+        {
+            // The loop leaves a trailing comma, so "A,B," becomes "A,B".
+            Grouptext.Text = gn.TrimEnd(',');
+            // Connection shows blank unless the caller put a string in Tag.
+            Connecttext.Text = this.Tag as string;
+            SqlServerVersionText.Text = dbversion;
+        });
+    }
+}

@@ -1,0 +1,76 @@
+using CommunityToolkit.Mvvm.ComponentModel;
+using Galteza.Data.Enums;
+using Galteza.Data.Tables;
+using System.Diagnostics.CodeAnalysis;
+using WahooORM;
+
+namespace CogDocumentManager.Modules;
+
+public partial class DocumentLinkForDisplay : DocumentLinks
+{
+    /// <summary>
+    /// Display-only fields filled from joined data; WahooIgnore keeps them out of the mapped table
+    /// columns.
+    /// </summary>
+    [ObservableProperty]
+    [WahooIgnore]
+    [property: ExcludeFromCodeCoverage]
+    private int? enteredBy;
+
+    [ObservableProperty]
+    [WahooIgnore]
+    [property: ExcludeFromCodeCoverage]
+    private DateTime? entryDate;
+
+    [ObservableProperty]
+    [WahooIgnore]
+    [property: ExcludeFromCodeCoverage]
+    private string? description;
+
+    [ObservableProperty]
+    [WahooIgnore]
+    [property: ExcludeFromCodeCoverage]
+    private string? userName;
+
+    [ObservableProperty]
+    [WahooIgnore]
+    [property: ExcludeFromCodeCoverage]
+    private string? referenceCode;
+
+    [ObservableProperty]
+    [WahooIgnore]
+    [property: ExcludeFromCodeCoverage]
+    private string? referenceName;
+
+    [ObservableProperty]
+    [WahooIgnore]
+    [property: ExcludeFromCodeCoverage]
+    private bool canDelete;
+
+    public string FileName
+    {
+        get
+        {
+            // A null EntryDate formats as empty, leaving a leading space that Trim removes.
+            string fn = $"{(EntryDate):MM/dd/yyyy} {DocumentFileId} {Description}";
+            // Right-aligning to 50 only pads short text; Trim strips that padding again, so the
+            // result is never longer or shorter than fn trimmed.
+            return $"{fn,50}".Trim();
+        }
+    }
+
+    public string CategoryName
+    {
+        get
+        {
+            if (!CategoryId.HasValue)
+            {
+                return string.Empty;
+            }
+
+            // An id with no matching enum member makes GetName return null, despite the non-null
+            // return type.
+            return Enum.GetName((DocumentCategoryTypes)CategoryId.GetValueOrDefault());
+        }
+    }
+}

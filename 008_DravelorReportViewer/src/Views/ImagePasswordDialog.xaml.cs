@@ -1,0 +1,43 @@
+using DravelorReportViewer.ViewModel;
+using System.Windows;
+
+namespace DravelorReportViewer.Views
+{
+    /// <summary>
+    /// Interaction logic for ImagePasswordDialog.xaml
+    /// </summary>
+    public partial class ImagePasswordDialog : Window
+    {
+        public ImagePasswordDialog()
+        {
+            InitializeComponent();
+        }
+
+        private void btnSave_Click(object sender, RoutedEventArgs e)
+        {
+            var viemModel = DataContext as ReportViewerViewModel;
+            // Without a view model the password is dropped, yet the dialog still returns true.
+            if (viemModel != null)
+                viemModel.ImagePasswordBoxPassText = imagepwd.Password;
+            // Setting DialogResult already closes a modal dialog; Close covers a non-modal one.
+            this.DialogResult = true;
+            this.Close();
+        }
+
+        private void btnCancel_Click(object sender, RoutedEventArgs e)
+        {
+            this.DialogResult = false;
+            this.Close();
+
+        }
+
+        private void Window_Loaded(object sender, RoutedEventArgs e)
+        {
+            // The caller passes the view model through Tag; it becomes DataContext only once the
+            // window has loaded.
+            var viemModel = Tag as ReportViewerViewModel;
+            this.DataContext = viemModel;
+            imagepwd.Focus();
+        }
+    }
+}

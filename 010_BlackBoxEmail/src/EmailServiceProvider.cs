@@ -1,0 +1,14 @@
+namespace BlackBoxEmail
+{
+    /// <summary>
+    /// Values start at 1, so a default of zero matches no provider.
+    /// </summary>
+    public enum EmailServiceProvider
+    {
+        Gmail = 1,
+        Graph = 2,
+        Smtp = 3,
+        SparkPost = 4,
+        Yahoo = 5
+    }
+}

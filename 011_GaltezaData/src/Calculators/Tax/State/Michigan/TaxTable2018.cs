@@ -1,0 +1,38 @@
+using System;
+using System.Collections.Generic;
+
+namespace Galteza.Data.Calculators.Tax.State.Michigan
+{
+    public class TaxTable2018 : TaxTable
+    {
+        /// <summary>
+        /// A new list is built on each read, so a caller changing it leaves the table untouched.
+        /// </summary>
+        public override IEnumerable<StateOrProvince> ReciprocalStates
+        {
+            get
+            {
+                return new List<StateOrProvince>
+                {
+                    StateOrProvince.IL,
+                    StateOrProvince.IN,
+                    StateOrProvince.KY,
+                    StateOrProvince.MN,
+                    StateOrProvince.OH,
+                    StateOrProvince.WI
+                };
+            }
+        }
+
+        public override Int32 Year => 2018;
+
+        public override Decimal SuiWageBase => 9500M;
+
+        /// <summary>
+        /// Each exemption lowers annual withholding by 4000 × .0425 = 170.
+        /// </summary>
+        public override Decimal Exemption => 4000M;
+
+        public override Decimal Tax => .0425M;
+    }
+}

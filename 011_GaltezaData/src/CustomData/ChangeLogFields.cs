@@ -1,0 +1,67 @@
+using System.ComponentModel;
+
+using Galteza.Data.Converters;
+
+namespace Galteza.Data.CustomData
+{
+    /// <summary>
+    /// None is the default value, meaning no command.
+    /// </summary>
+    public enum DocumentCommands
+    {
+        None,
+        AttachFile,
+        DeleteFile,
+        OpenManager,
+        Exit,
+        OpenMenu
+    }
+
+    /// <summary>
+    /// The single letters are the stored codes and the Description gives the matching return form.
+    /// The numbers are not in alphabetical order, so they must not be renumbered.
+    /// </summary>
+    [TypeConverter(typeof(EnumDescriptionTypeConverter))]
+    public enum EmploymentCodeEnum
+    {
+        [Description("Agriculture - 943")]
+        A = 0,
+        [Description("Household - Sch H")]
+        H = 1,
+        [Description("Military - 941")]
+        M = 2,
+        [Description("Medicare qualified government employment - 941")]
+        Q = 3,
+        [Description("Railroad - CT-1")]
+        X = 4,
+        [Description("Regular - 944")]
+        F = 5,
+        [Description("Regular (all others) - 941")]
+        R = 6
+    }
+
+    [TypeConverter(typeof(EnumDescriptionTypeConverter))]
+    public enum KindOfEmployerEnum
+    {
+        [Description("Federal government")]
+        F = 0,
+        [Description("State/local non-501C")]
+        S = 1,
+        [Description("501C Non-government")]
+        T = 2,
+        [Description("State/local 501C")]
+        Y = 3,
+        [Description("None apply")]
+        N = 4
+    }    
+   
+    public static class W2Constants
+    {
+        /// <summary>
+        /// Every W-2 output record is padded to this fixed length, with Blank used to fill unused
+        /// positions.
+        /// </summary>
+        public const int CharactersPerLine = 512;
+        public const string Blank = " ";
+    }
+}

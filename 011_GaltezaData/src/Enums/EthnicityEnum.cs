@@ -1,0 +1,17 @@
+namespace Galteza.Data.Enums
+{
+    /// <summary>
+    /// Numeric values are the stored codes, so existing members must keep their numbers.
+    /// </summary>
+    public enum EthnicityEnum
+    {
+        Declined = 0, 
+        White = 1,
+        Black = 2,
+        Asian = 3,
+        PacificIslander = 4,
+        AmericanIndian = 5,
+        Hispanic = 6,
+        Mixed = 7
+    }
+}

@@ -1,0 +1,14 @@
+namespace Galteza.Data.Tables
+{
+	/// <summary>
+	/// Zero turns searching off; the other members pick which segment the search starts from.
+	/// </summary>
+	public enum AccountSearchMode
+	{
+		DoNotSearch = 0,
+		StartWithFirstSegment = 1,
+		StartWithLastSegment = 2,
+		StartWithSpecificSegment = 3,
+		UseFirstLastSegment = 4
+	}
+}
