@@ -13,10 +13,10 @@ public class WindowLocationState
 
     public string ToCsv()
     {
-        // Numbers are written in the current culture. FromCsv reads them with the current-culture
-        // TryParse, so text written under one culture is read back under the same one.
-        return string.Empty + Height.ToString(System.Globalization.CultureInfo.CurrentCulture) + "," + Width.ToString(System.Globalization.CultureInfo.CurrentCulture) + "," +
-            Top.ToString(System.Globalization.CultureInfo.CurrentCulture) + "," + Left.ToString(System.Globalization.CultureInfo.CurrentCulture) + "," + CogWindowState.ToString();
+        // Numbers are written in the invariant culture, and FromCsv reads them the same way. A
+        // decimal-comma culture would put extra commas in the line, and it would never be read back.
+        return string.Empty + Height.ToString(System.Globalization.CultureInfo.InvariantCulture) + "," + Width.ToString(System.Globalization.CultureInfo.InvariantCulture) + "," +
+            Top.ToString(System.Globalization.CultureInfo.InvariantCulture) + "," + Left.ToString(System.Globalization.CultureInfo.InvariantCulture) + "," + CogWindowState.ToString();
     }
 
     public void FromCsv(string csvline)
@@ -30,10 +30,10 @@ public class WindowLocationState
 
         // A field that fails to parse becomes 0, or WindowState.Normal for the state, because
         // TryParse sets its out value to default on failure.
-        _ = double.TryParse(csvvalues[0], out Height);
-        _ = double.TryParse(csvvalues[1], out Width);
-        _ = double.TryParse(csvvalues[2], out Top);
-        _ = double.TryParse(csvvalues[3], out Left);
+        _ = double.TryParse(csvvalues[0], System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out Height);
+        _ = double.TryParse(csvvalues[1], System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out Width);
+        _ = double.TryParse(csvvalues[2], System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out Top);
+        _ = double.TryParse(csvvalues[3], System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out Left);
         _ = Enum.TryParse(csvvalues[4], out CogWindowState);
     }
 }
