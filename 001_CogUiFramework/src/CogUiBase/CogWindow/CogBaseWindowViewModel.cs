@@ -9,7 +9,7 @@ namespace CogUiFramework.CogUiBase.CogWindow;
 /// Base view model for CogBaseWindow. It supplies load and close hooks, the wait token, and a
 /// cancellation source cancelled on confirmed close.
 /// </summary>
-public class CogBaseWindowViewModel : ObservableObject
+public partial class CogBaseWindowViewModel : ObservableObject
 {
     #region Public Properties
 

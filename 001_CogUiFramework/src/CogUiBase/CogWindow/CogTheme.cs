@@ -22,7 +22,7 @@ namespace CogUiFramework.CogUiBase.CogWindow
 {
     //https://help.syncfusion.com/wpf/skins-and-themes/get-started
 
-    public static class CogTheme
+    public partial class CogTheme
     {
 
         /// <summary>
