@@ -1,0 +1,73 @@
+// Stand-ins for the option enums of Syncfusion.UI.Xaml.Grid (Syncfusion.SfGrid.WPF) that the
+// callers set on a grid.
+namespace Syncfusion.UI.Xaml.Grid;
+
+public enum GridSelectionMode
+{
+    None,
+    Single,
+    Multiple,
+    Extended
+}
+
+public enum GridSelectionUnit
+{
+    Row,
+    Cell,
+    Any
+}
+
+public enum GridLengthUnitType
+{
+    None,
+    Auto,
+    AutoWithLastColumnFill,
+    AutoLastColumnFill,
+    SizeToCells,
+    SizeToHeader,
+    Star
+}
+
+[Flags]
+public enum GridCopyOption
+{
+    None = 0,
+    CopyData = 1,
+    CutData = 2,
+    IncludeHeaders = 4
+}
+
+[Flags]
+public enum GridPasteOption
+{
+    None = 0,
+    PasteData = 1,
+    ExcludeFirstLine = 2
+}
+
+public enum LiveDataUpdateMode
+{
+    Default,
+    AllowDataShaping,
+    AllowSummaryUpdate,
+    AllowChildViewUpdate
+}
+
+public enum ScrollMode
+{
+    None,
+    Async
+}
+
+public enum UpdateTrigger
+{
+    OnLostFocus,
+    OnTextChanged
+}
+
+public enum NumberPattern
+{
+    Numeric,
+    Currency,
+    Percent
+}
