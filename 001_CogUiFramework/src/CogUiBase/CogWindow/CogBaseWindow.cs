@@ -575,7 +575,7 @@ public class CogBaseWindow : ChromelessWindow
         {
             _windowLocationFile =
                 Path.Combine(CogApplication.WindowStateLocation,
-                    GetType().Name + "_" + (DataContext.GetType().Name) + ".txt");
+                    GetType().Name + "_" + (DataContext?.GetType().Name) + ".txt");
         }
         if (!SaveWindowPosition || string.IsNullOrEmpty(_windowLocationFile)) return;
         double visibleX = SystemParameters.VirtualScreenWidth;
