@@ -26,7 +26,7 @@ namespace CogUiFramework.CogUiBase.CogWindow;
 /// indicator fed by stacked wait messages, saving and restoring of position and size, and async
 /// load and close hooks delegated to the view model.
 /// </summary>
-public class CogBaseWindow : ChromelessWindow
+public partial class CogBaseWindow : ChromelessWindow
 {
     #region Public Fields
 
