@@ -15,7 +15,7 @@ namespace CogUiFramework.CogUiBase;
 /// SfDataGrid with preset defaults. F2 toggles the current row's details, Ctrl+F2 toggles every
 /// details view and group, and HasExpandedDetails reports whether anything is open.
 /// </summary>
-public class CogDataGrid : SfDataGrid
+public partial class CogDataGrid : SfDataGrid
 {
     public static readonly DependencyProperty AddNewRowCommandProperty = DependencyProperty.Register(nameof(AddNewRowCommand), typeof(ICommand), typeof(CogDataGrid), new PropertyMetadata(null));
     public ICommand AddNewRowCommand
