@@ -31,7 +31,7 @@ public abstract class BlackBoxSender : IDisposable
 		return provider switch
 		{
 			EmailServiceProvider.Gmail => new Providers.BBGmailSender(authData),
-			EmailServiceProvider.Yahoo => throw new NotImplementedException("Use SMTP to send email with Yahoo for now"),
+			EmailServiceProvider.Yahoo => new BBYahooSender(authData),
 			EmailServiceProvider.Smtp => new Providers.BBSmtpSender(authData),
 			EmailServiceProvider.Graph => new Providers.BBGraphSender(authData),
 			EmailServiceProvider.SparkPost => new Providers.BBSparkPostSender(authData),

@@ -9,6 +9,10 @@ namespace BlackBoxEmail
         Graph = 2,
         Smtp = 3,
         SparkPost = 4,
-        Yahoo = 5
+        Yahoo = 5,
+
+        // Names the settings screen uses for the same providers.
+        Outlook = Graph,
+        Sparkpost = SparkPost
     }
 }
