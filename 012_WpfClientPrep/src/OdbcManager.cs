@@ -163,7 +163,9 @@ namespace WpfClientPrep
                     var iTrustedConnection = dsnKey.GetValue("Trusted_Connection") as string;
                     trustedConnection = (iTrustedConnection == "Yes");
 
-                    using (var dataSourcekey = Registry.LocalMachine
+                    // The driver comes from the same hive's list as the DSN, so a user DSN reads
+                    // the current user's list.
+                    using (var dataSourcekey = rootKey
                         .OpenSubKey(@"SOFTWARE\ODBC\ODBC.INI\ODBC Data Sources",
                             RegistryKeyPermissionCheck.ReadSubTree))
                     {
