@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Data.SqlClient;
-using System.Data.Sql;
+using Microsoft.Data.Sql;
 using System.Linq;
 
 namespace WpfSqlPerformance
