@@ -12,6 +12,7 @@ using System.Windows.Input;
 using System.Windows.Threading;
 using WahooORM;
 using Microsoft.Data.Sql;
+using CogUiFramework.Services;
 
 namespace WpfDatabasePrep
 {
@@ -42,7 +43,8 @@ namespace WpfDatabasePrep
 
             var conString = new SqlConnectionStringBuilder
             {
-                DataSource = cbServerName.Text
+                DataSource = cbServerName.Text,
+                TrustServerCertificate = cbTrustedServer.IsChecked == true
 
             };
 
@@ -151,6 +153,7 @@ namespace WpfDatabasePrep
                                         InitialCatalog = string.Empty,
                     Authentication = SqlAuthenticationMethod.NotSpecified,
                     HostNameInCertificate = tbHostName.Text,
+                    TrustServerCertificate = cbTrustedServer.IsChecked == true,
                     DataSource = cbServerName.Text,
                 };
 
@@ -486,6 +489,7 @@ namespace WpfDatabasePrep
                 var conString = new SqlConnectionStringBuilder
                 {
                     DataSource = cbServerName.Text,
+                    TrustServerCertificate = cbTrustedServer.IsChecked == true,
                 };
 
                 // Index 0 is Windows authentication. Both -1 and 1 use SQL login credentials.
