@@ -53,7 +53,7 @@ public class CogSqlDataSet {
 		ErrorMsg = (string)(cs.ReadObject(ref ms) ?? string.Empty);
 		RowCount = (int)(cs.ReadObject(ref ms) ?? 0);
 		Finished = (bool)(cs.ReadObject(ref ms) ?? false);
-		Data = (MemoryStream)(cs.ReadObject(ref ms) ?? Stream.Null);
+		Data = (MemoryStream)(cs.ReadObject(ref ms) ?? new MemoryStream());
 		Data.Position = 0;
 	}
 

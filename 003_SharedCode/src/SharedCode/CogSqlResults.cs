@@ -31,10 +31,14 @@ public class CogSqlResults {
 	}
 
 	public MemoryStream Serialize() {
-		return new MemoryStream();
+		var ms = new MemoryStream();
+		Serialize(new CsonSerializer(), ref ms);
+		ms.Position = 0;
+		return ms;
 	}
 
 	public void DeSerialize(ref MemoryStream ms) {
+		DeSerialize(new CsonSerializer(), ref ms);
 	}
 
 	public void DeSerialize(CsonSerializer ser, ref MemoryStream ms) {

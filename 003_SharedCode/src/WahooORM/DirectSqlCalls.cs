@@ -18,7 +18,7 @@ namespace WahooORM
     /// that other data base methods can be used instead of SQL Transactions without
     /// changing the application code using this object.
     /// </summary>
-    public class DirectSqlCalls : ISqlInterfaceCalls, IDisposable
+    public partial class DirectSqlCalls : ISqlInterfaceCalls, IDisposable
     {
         private const int SqlCommandTimeout = 520;
         private string SqlConnectionString { get; }

@@ -1,3 +1,4 @@
+using System.IO;
 using SharedCode;
 
 namespace WahooORM;
@@ -26,7 +27,7 @@ public class PortalValidationException : Exception
     private static string FormatMessage(int data) => $"Token Validation Error {data}.";
 }
 
-public class PortalSqlCalls : ISqlInterfaceCalls, IDisposable
+public partial class PortalSqlCalls : ISqlInterfaceCalls, IDisposable
 {
     private int SqlPort { get; }
     private string SqlIpAddress { get;}

@@ -1,0 +1,259 @@
+using System.Collections;
+using System.Collections.ObjectModel;
+using System.Collections.Specialized;
+using System.ComponentModel;
+
+namespace WahooORM;
+
+/// <summary>
+/// The non-generic face of a SynchronizedObservableCollection, for code that holds grid sources of any row type.
+/// </summary>
+public interface ISynchronizedObservableCollection : IList, INotifyCollectionChanged, INotifyPropertyChanged, IDisposable
+{
+    /// <summary>While true no change notifications are raised; setting it back to false raises one Reset.</summary>
+    bool SuppressChangeNotifications { get; set; }
+}
+
+/// <summary>
+/// An ObservableCollection that may be filled from worker threads: changes are made under a lock and
+/// notifications are raised on the thread (synchronization context) that created the collection.
+/// Notifications can be switched off around bulk loads (SuppressChangeNotifications).
+/// </summary>
+public class SynchronizedObservableCollection<T> : ObservableCollection<T>, ISynchronizedObservableCollection
+{
+    private readonly object _sync = new();
+    private SynchronizationContext _context;
+    private bool _suppressChangeNotifications;
+
+    /// <summary>Told of every item put in or taken out, notifications suppressed or not (WahooTable follows its rows with it).</summary>
+    internal Action<T> ItemAdded;
+    internal Action<T> ItemRemoved;
+
+    public SynchronizedObservableCollection()
+    {
+        _context = SynchronizationContext.Current;
+    }
+
+    public SynchronizedObservableCollection(IEnumerable<T> collection) : base(collection ?? Array.Empty<T>())
+    {
+        _context = SynchronizationContext.Current;
+    }
+
+    public bool SuppressChangeNotifications
+    {
+        get => _suppressChangeNotifications;
+        set
+        {
+            if (_suppressChangeNotifications == value)
+            {
+                return;
+            }
+
+            _suppressChangeNotifications = value;
+            if (!value)
+            {
+                RaiseReset();
+            }
+        }
+    }
+
+    public void AddRange(IEnumerable<T> items)
+    {
+        if (items is null)
+        {
+            return;
+        }
+
+        var list = items.ToList();
+        var wasSuppressed = _suppressChangeNotifications;
+        _suppressChangeNotifications = true;
+        try
+        {
+            foreach (var item in list)
+            {
+                Add(item);
+            }
+        }
+        finally
+        {
+            _suppressChangeNotifications = wasSuppressed;
+        }
+
+        if (!wasSuppressed && list.Count > 0)
+        {
+            RaiseReset();
+        }
+    }
+
+    public void RemoveRange(IEnumerable<T> items)
+    {
+        if (items is null)
+        {
+            return;
+        }
+
+        var list = items.ToList();
+        var wasSuppressed = _suppressChangeNotifications;
+        _suppressChangeNotifications = true;
+        try
+        {
+            foreach (var item in list)
+            {
+                Remove(item);
+            }
+        }
+        finally
+        {
+            _suppressChangeNotifications = wasSuppressed;
+        }
+
+        if (!wasSuppressed && list.Count > 0)
+        {
+            RaiseReset();
+        }
+    }
+
+    /// <summary>Sorts the items in place (stable) by the key.</summary>
+    public void Sort<TKey>(Func<T, TKey> keySelector, IComparer<TKey> comparer = null)
+        => Reorder(this.OrderBy(keySelector, comparer ?? Comparer<TKey>.Default).ToList());
+
+    /// <summary>Sorts the items in place (stable), highest key first.</summary>
+    public void SortDescending<TKey>(Func<T, TKey> keySelector, IComparer<TKey> comparer = null)
+        => Reorder(this.OrderByDescending(keySelector, comparer ?? Comparer<TKey>.Default).ToList());
+
+    /// <summary>Sorts the items in place with the comparison.</summary>
+    public void Sort(Comparison<T> comparison)
+    {
+        var list = this.ToList();
+        list.Sort(comparison);
+        Reorder(list);
+    }
+
+    private void Reorder(List<T> sorted)
+    {
+        lock (_sync)
+        {
+            for (var i = 0; i < sorted.Count; i++)
+            {
+                Items[i] = sorted[i];
+            }
+        }
+
+        RaiseReset();
+    }
+
+    protected override void InsertItem(int index, T item)
+    {
+        lock (_sync)
+        {
+            base.InsertItem(Math.Min(index, Items.Count), item);
+        }
+
+        ItemAdded?.Invoke(item);
+    }
+
+    protected override void RemoveItem(int index)
+    {
+        T item;
+        lock (_sync)
+        {
+            item = Items[index];
+            base.RemoveItem(index);
+        }
+
+        ItemRemoved?.Invoke(item);
+    }
+
+    protected override void SetItem(int index, T item)
+    {
+        T old;
+        lock (_sync)
+        {
+            old = Items[index];
+            base.SetItem(index, item);
+        }
+
+        ItemRemoved?.Invoke(old);
+        ItemAdded?.Invoke(item);
+    }
+
+    protected override void MoveItem(int oldIndex, int newIndex)
+    {
+        lock (_sync)
+        {
+            base.MoveItem(oldIndex, newIndex);
+        }
+    }
+
+    protected override void ClearItems()
+    {
+        List<T> old;
+        lock (_sync)
+        {
+            old = Items.ToList();
+            base.ClearItems();
+        }
+
+        if (ItemRemoved is not null)
+        {
+            foreach (var item in old)
+            {
+                ItemRemoved(item);
+            }
+        }
+    }
+
+    protected override void OnCollectionChanged(NotifyCollectionChangedEventArgs e)
+    {
+        if (_suppressChangeNotifications)
+        {
+            return;
+        }
+
+        OnContext(() => base.OnCollectionChanged(e));
+    }
+
+    protected override void OnPropertyChanged(PropertyChangedEventArgs e)
+    {
+        if (_suppressChangeNotifications)
+        {
+            return;
+        }
+
+        OnContext(() => base.OnPropertyChanged(e));
+    }
+
+    private void RaiseReset()
+    {
+        OnPropertyChanged(new PropertyChangedEventArgs(nameof(Count)));
+        OnPropertyChanged(new PropertyChangedEventArgs("Item[]"));
+        OnCollectionChanged(new NotifyCollectionChangedEventArgs(NotifyCollectionChangedAction.Reset));
+    }
+
+    private void OnContext(Action raise)
+    {
+        var context = _context;
+        if (context is null || SynchronizationContext.Current == context)
+        {
+            raise();
+            return;
+        }
+
+        context.Send(_ => raise(), null);
+    }
+
+    public void Dispose()
+    {
+        _context = null;
+        ItemAdded = null;
+        ItemRemoved = null;
+        GC.SuppressFinalize(this);
+    }
+}
+
+public static class SynchronizedObservableCollectionExtensions
+{
+    /// <summary>Copies the sequence into a new SynchronizedObservableCollection.</summary>
+    public static SynchronizedObservableCollection<T> ToWahooObservableCollection<T>(this IEnumerable<T> source)
+        => new(source ?? Array.Empty<T>());
+}
