@@ -133,6 +133,12 @@ namespace Syncfusion.Data
         }
     }
 
+    /// <summary>A custom summary: the function that totals a column over the items.</summary>
+    public interface ISummaryAggregate
+    {
+        Action<IEnumerable, string, PropertyDescriptor> CalculateAggregateFunc();
+    }
+
     public class SortColumnDescription
     {
         public string ColumnName { get; set; }

@@ -118,9 +118,10 @@ namespace Syncfusion.UI.Xaml.Grid
         public IList<FilterPredicate> FilterPredicates { get; }
     }
 
-    public class GridSortColumnsChangedEventArgs : EventArgs
+    /// <summary>The sort columns added and removed by a sort change.</summary>
+    public class GridDataSortColumnsChangedEventArgs : EventArgs
     {
-        public GridSortColumnsChangedEventArgs(IList<SortColumnDescription> addedItems, IList<SortColumnDescription> removedItems)
+        public GridDataSortColumnsChangedEventArgs(IList<SortColumnDescription> addedItems, IList<SortColumnDescription> removedItems)
         {
             AddedItems = addedItems;
             RemovedItems = removedItems;
@@ -128,6 +129,14 @@ namespace Syncfusion.UI.Xaml.Grid
 
         public IList<SortColumnDescription> AddedItems { get; }
         public IList<SortColumnDescription> RemovedItems { get; }
+    }
+
+    public class GridSortColumnsChangedEventArgs : GridDataSortColumnsChangedEventArgs
+    {
+        public GridSortColumnsChangedEventArgs(IList<SortColumnDescription> addedItems, IList<SortColumnDescription> removedItems)
+            : base(addedItems, removedItems)
+        {
+        }
     }
 
     public class CurrentCellEndEditEventArgs : EventArgs

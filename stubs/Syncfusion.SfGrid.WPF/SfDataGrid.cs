@@ -16,6 +16,7 @@ using System.Windows.Media;
 using Syncfusion.Data;
 using Syncfusion.UI.Xaml.ScrollAxis;
 using Syncfusion.UI.Xaml.Grid.Helpers;
+using SelectionHelper = Syncfusion.UI.Xaml.Grid.Helpers.SelectionHelper;
 
 namespace Syncfusion.UI.Xaml.Grid;
 
@@ -244,6 +245,136 @@ public class SfDataGrid : SfGridBase, IDisposable
         set => ColumnHeaderHeight = value;
     }
 
+    public static new readonly DependencyProperty SelectedItemsProperty =
+        DependencyProperty.Register(nameof(SelectedItems), typeof(IList), typeof(SfDataGrid),
+            new FrameworkPropertyMetadata(null, FrameworkPropertyMetadataOptions.BindsTwoWayByDefault, OnSelectedItemsChanged));
+
+    /// <summary>
+    /// The selected items; a bound list is kept in step with the grid's selection, and the items it
+    /// holds when bound are selected.
+    /// </summary>
+    public new IList SelectedItems
+    {
+        get => (IList)GetValue(SelectedItemsProperty);
+        set => SetValue(SelectedItemsProperty, value);
+    }
+
+    private static void OnSelectedItemsChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
+    {
+        var grid = (SfDataGrid)d;
+        if (e.NewValue is not IList list || grid.SelectionMode is GridSelectionMode.Single or GridSelectionMode.None)
+            return;
+        var wanted = list.Cast<object>().ToList();
+        grid.Dispatcher.BeginInvoke(() =>
+        {
+            foreach (var item in wanted.Where(i => !((DataGrid)grid).SelectedItems.Contains(i)))
+                ((DataGrid)grid).SelectedItems.Add(item);
+        });
+    }
+
+    public static readonly DependencyProperty SortColumnDescriptionsProperty =
+        DependencyProperty.Register(nameof(SortColumnDescriptions), typeof(ObservableCollection<SortColumnDescription>), typeof(SfDataGrid),
+            new PropertyMetadata(null, OnSortColumnDescriptionsReplaced));
+
+    /// <summary>The columns the view is sorted by.</summary>
+    public ObservableCollection<SortColumnDescription> SortColumnDescriptions
+    {
+        get => (ObservableCollection<SortColumnDescription>)GetValue(SortColumnDescriptionsProperty);
+        set => SetValue(SortColumnDescriptionsProperty, value);
+    }
+
+    private static void OnSortColumnDescriptionsReplaced(DependencyObject d, DependencyPropertyChangedEventArgs e)
+    {
+        var grid = (SfDataGrid)d;
+        if (e.OldValue is ObservableCollection<SortColumnDescription> old)
+            old.CollectionChanged -= grid.OnSortColumnDescriptionsChanged;
+        if (e.NewValue is ObservableCollection<SortColumnDescription> now)
+            now.CollectionChanged += grid.OnSortColumnDescriptionsChanged;
+        grid.OnSortColumnsDescriptionsApply();
+    }
+
+    public static readonly DependencyProperty RowSelectionBrushProperty =
+        DependencyProperty.Register(nameof(RowSelectionBrush), typeof(Brush), typeof(SfDataGrid), new PropertyMetadata(null, OnRowSelectionLookChanged));
+    public Brush RowSelectionBrush
+    {
+        get => (Brush)GetValue(RowSelectionBrushProperty);
+        set => SetValue(RowSelectionBrushProperty, value);
+    }
+
+    public static readonly DependencyProperty RowSelectionBrushOpacityProperty =
+        DependencyProperty.Register(nameof(RowSelectionBrushOpacity), typeof(double), typeof(SfDataGrid), new PropertyMetadata(1d, OnRowSelectionLookChanged));
+    public double RowSelectionBrushOpacity
+    {
+        get => (double)GetValue(RowSelectionBrushOpacityProperty);
+        set => SetValue(RowSelectionBrushOpacityProperty, value);
+    }
+
+    /// <summary>A selected row is drawn with RowSelectionBrush at RowSelectionBrushOpacity.</summary>
+    private static void OnRowSelectionLookChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
+    {
+        var grid = (SfDataGrid)d;
+        if (grid.RowSelectionBrush == null)
+            return;
+        var brush = grid.RowSelectionBrush.CloneCurrentValue();
+        brush.Opacity = grid.RowSelectionBrushOpacity;
+        grid.Resources[SystemColors.HighlightBrushKey] = brush;
+        grid.Resources[SystemColors.InactiveSelectionHighlightBrushKey] = brush;
+    }
+
+    public static readonly DependencyProperty ShowBusyIndicatorProperty =
+        DependencyProperty.Register(nameof(ShowBusyIndicator), typeof(bool), typeof(SfDataGrid), new PropertyMetadata(false));
+    public bool ShowBusyIndicator
+    {
+        get => (bool)GetValue(ShowBusyIndicatorProperty);
+        set => SetValue(ShowBusyIndicatorProperty, value);
+    }
+
+    public static readonly DependencyProperty ShowGroupDropAreaProperty =
+        DependencyProperty.Register(nameof(ShowGroupDropArea), typeof(bool), typeof(SfDataGrid), new PropertyMetadata(false));
+    public bool ShowGroupDropArea
+    {
+        get => (bool)GetValue(ShowGroupDropAreaProperty);
+        set => SetValue(ShowGroupDropAreaProperty, value);
+    }
+
+    public static readonly DependencyProperty AllowDraggingRowsProperty =
+        DependencyProperty.Register(nameof(AllowDraggingRows), typeof(bool), typeof(SfDataGrid), new PropertyMetadata(false));
+    public bool AllowDraggingRows
+    {
+        get => (bool)GetValue(AllowDraggingRowsProperty);
+        set => SetValue(AllowDraggingRowsProperty, value);
+    }
+
+    public static readonly DependencyProperty AllowSwipingProperty =
+        DependencyProperty.Register(nameof(AllowSwiping), typeof(bool), typeof(SfDataGrid), new PropertyMetadata(false));
+    public bool AllowSwiping
+    {
+        get => (bool)GetValue(AllowSwipingProperty);
+        set => SetValue(AllowSwipingProperty, value);
+    }
+
+    public static readonly DependencyProperty IsAltClickSelectionEnabledProperty =
+        DependencyProperty.Register(nameof(IsAltClickSelectionEnabled), typeof(bool), typeof(SfDataGrid), new PropertyMetadata(false));
+    public bool IsAltClickSelectionEnabled
+    {
+        get => (bool)GetValue(IsAltClickSelectionEnabledProperty);
+        set => SetValue(IsAltClickSelectionEnabledProperty, value);
+    }
+
+    public static readonly DependencyProperty CurrentCellActivationProperty =
+        DependencyProperty.Register(nameof(CurrentCellActivation), typeof(CurrentCellActivation), typeof(SfDataGrid), new PropertyMetadata(CurrentCellActivation.Click));
+    public CurrentCellActivation CurrentCellActivation
+    {
+        get => (CurrentCellActivation)GetValue(CurrentCellActivationProperty);
+        set => SetValue(CurrentCellActivationProperty, value);
+    }
+
+    /// <summary>Text of the add-new row.</summary>
+    public string AddNewRowText { get; set; }
+
+    /// <summary>Shown above the groups.</summary>
+    public object GroupTopTemplate { get; set; }
+
     public static readonly DependencyProperty GroupsExpandedProperty =
         DependencyProperty.Register(nameof(GroupsExpanded), typeof(bool), typeof(SfDataGrid), new PropertyMetadata(true));
 
@@ -265,7 +396,6 @@ public class SfDataGrid : SfGridBase, IDisposable
         GroupColumnDescriptions = new ObservableCollection<GroupColumnDescription>();
         GroupColumnDescriptions.CollectionChanged += (_, _) => ApplyGrouping();
         SortColumnDescriptions = new ObservableCollection<SortColumnDescription>();
-        SortColumnDescriptions.CollectionChanged += OnSortColumnDescriptionsChanged;
         SearchHelper = new SearchHelper(this);
         SelectionController = new GridSelectionController(this);
         GroupStyle.Add(BuildGroupStyle());
@@ -284,8 +414,6 @@ public class SfDataGrid : SfGridBase, IDisposable
     public ObservableCollection<ViewDefinition> DetailsViewDefinition { get; }
 
     public ObservableCollection<GroupColumnDescription> GroupColumnDescriptions { get; }
-
-    public ObservableCollection<SortColumnDescription> SortColumnDescriptions { get; }
 
     /// <summary>The view of the items source; null while there is none.</summary>
     public ICollectionViewAdv View => _view;
@@ -309,6 +437,7 @@ public class SfDataGrid : SfGridBase, IDisposable
     public event EventHandler<GridSortColumnsChangedEventArgs> SortColumnsChanged;
     public event EventHandler<CurrentCellEndEditEventArgs> CurrentCellEndEdit;
     public event EventHandler<CurrentCellValidatedEventArgs> CurrentCellValidated;
+    public event EventHandler<CurrentCellDropDownSelectionChangedEventArgs> CurrentCellDropDownSelectionChanged;
 
     protected override void OnItemsSourceChanged(IEnumerable oldValue, IEnumerable newValue)
     {
@@ -322,8 +451,21 @@ public class SfDataGrid : SfGridBase, IDisposable
     protected override void OnSelectionChanged(System.Windows.Controls.SelectionChangedEventArgs e)
     {
         base.OnSelectionChanged(e);
-        if (ReferenceEquals(e.OriginalSource, this))
-            SelectionChanged?.Invoke(this, new GridSelectionChangedEventArgs(e.AddedItems, e.RemovedItems));
+        if (!ReferenceEquals(e.OriginalSource, this))
+            return;
+        if (SelectedItems is IList bound && !ReferenceEquals(bound, base.SelectedItems))
+        {
+            foreach (var item in e.RemovedItems)
+                bound.Remove(item);
+            foreach (var item in e.AddedItems)
+            {
+                if (!bound.Contains(item))
+                    bound.Add(item);
+            }
+        }
+        SelectionChanged?.Invoke(this, new GridSelectionChangedEventArgs(
+            e.AddedItems.Cast<object>().Select(ToRowInfo).ToList(),
+            e.RemovedItems.Cast<object>().Select(ToRowInfo).ToList()));
     }
 
     protected override void OnAutoGeneratingColumn(DataGridAutoGeneratingColumnEventArgs e)
@@ -367,12 +509,27 @@ public class SfDataGrid : SfGridBase, IDisposable
         });
     }
 
+    private GridRowInfo ToRowInfo(object item) => new(GridIndexResolver.ResolveToRowIndex(this, item), item);
+
+    /// <summary>Scrolls the row (and column) of rowColumnIndex into view.</summary>
+    public void ScrollInView(RowColumnIndex rowColumnIndex)
+    {
+        var item = SelectionHelper.GetRecordAtRowIndex(this, rowColumnIndex.RowIndex);
+        if (item == null)
+            return;
+        var column = Columns.FirstOrDefault(c => c.DisplayIndex == rowColumnIndex.ColumnIndex);
+        if (column != null)
+            ScrollIntoView(item, column);
+        else
+            ScrollIntoView(item);
+    }
+
     /// <summary>The cells of the selection: every selected cell, or each column of a selected row.</summary>
     public List<GridCellInfo> GetSelectedCells()
     {
         if (SelectedCells.Count > 0)
             return SelectedCells.Select(c => new GridCellInfo(c.Column as GridColumn, c.Item)).ToList();
-        return SelectedItems.Cast<object>().SelectMany(item => Columns.Select(c => new GridCellInfo(c as GridColumn, item))).ToList();
+        return base.SelectedItems.Cast<object>().SelectMany(item => Columns.Select(c => new GridCellInfo(c as GridColumn, item))).ToList();
     }
 
     /// <summary>Removes every filter from the view.</summary>
@@ -468,7 +625,7 @@ public class SfDataGrid : SfGridBase, IDisposable
         if (_view == null)
             return;
         _view.SortDescriptions.Clear();
-        foreach (var description in SortColumnDescriptions)
+        foreach (var description in SortColumnDescriptions ?? new ObservableCollection<SortColumnDescription>())
             _view.SortDescriptions.Add(new SortDescription(description.ColumnName, description.SortDirection));
     }
 
@@ -648,6 +805,8 @@ public class GridSelectionController
     }
 
     /// <summary>Makes the cell at rowColumnIndex current, scrolls it into view and selects its row.</summary>
+    public CurrentCellManager CurrentCellManager => new(_grid);
+
     public void MoveCurrentCell(RowColumnIndex rowColumnIndex, bool needToClearSelection = true)
     {
         var records = _grid.View?.Records;
@@ -687,4 +846,77 @@ internal static class GridCellValue
             _ => value.ToString()
         };
     }
+}
+
+/// <summary>The grid's current cell position.</summary>
+public class CurrentCellManager
+{
+    private readonly SfDataGrid _grid;
+
+    internal CurrentCellManager(SfDataGrid grid)
+    {
+        _grid = grid;
+    }
+
+    /// <summary>Row (record index plus one) and display column of the current cell, or of the selected row.</summary>
+    public RowColumnIndex CurrentRowColumnIndex
+    {
+        get
+        {
+            var item = _grid.CurrentCell.IsValid ? _grid.CurrentCell.Item : _grid.SelectedItem;
+            var row = GridIndexResolver.ResolveToRowIndex(_grid, item);
+            return row < 0 ? RowColumnIndex.Empty : new RowColumnIndex(row, _grid.CurrentCell.Column?.DisplayIndex ?? 0);
+        }
+    }
+}
+
+public enum CurrentCellActivation
+{
+    Click,
+    DoubleClick
+}
+
+/// <summary>A row of a selection change: its row index and data item.</summary>
+public class GridRowInfo
+{
+    public GridRowInfo(int rowIndex, object rowData)
+    {
+        RowIndex = rowIndex;
+        RowData = rowData;
+    }
+
+    public int RowIndex { get; }
+    public object RowData { get; }
+    public bool IsAddNewRow => false;
+}
+
+/// <summary>The rows area of a grid.</summary>
+public class VisualContainer
+{
+    private readonly SfDataGrid _grid;
+
+    internal VisualContainer(SfDataGrid grid)
+    {
+        _grid = grid;
+    }
+
+    /// <summary>The header row plus one row per record.</summary>
+    public int RowCount => (_grid.View?.Records.Count ?? 0) + 1;
+}
+
+public static class GridHelper
+{
+    public static VisualContainer GetVisualContainer(SfDataGrid dataGrid) => new(dataGrid);
+}
+
+public class CurrentCellDropDownSelectionChangedEventArgs : EventArgs
+{
+    public CurrentCellDropDownSelectionChangedEventArgs(RowColumnIndex rowColumnIndex, object selectedItem)
+    {
+        RowColumnIndex = rowColumnIndex;
+        SelectedItem = selectedItem;
+    }
+
+    public RowColumnIndex RowColumnIndex { get; }
+    public object SelectedItem { get; }
 }
