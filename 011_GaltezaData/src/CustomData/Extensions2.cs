@@ -70,7 +70,7 @@ public static class Extensions2
     /// Digit sum in which every second digit from the right is doubled, and two-digit products are
     /// reduced by adding their digits. For 1234 this is 4 + 6 + 2 + 2 = 14.
     /// </summary>
-    public static int GetCheckSum(int pinNum)
+    public static int GetCheckSum(this int pinNum)
     {
         var pinLength = Math.Abs(pinNum).ToString().Length;
         var arry = new int[pinLength];

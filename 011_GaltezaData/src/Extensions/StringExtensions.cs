@@ -2,7 +2,7 @@ namespace Galteza.Data.Extensions;
 
 public static class StringExtensions
 {
-    public static string BuildAddressForDisplay(string? address1, string? address2, string? city, string? state,
+    public static string BuildAddressForDisplay(this string? address1, string? address2, string? city, string? state,
 	string? zipCode)
     {
 	if (string.IsNullOrEmpty(address1)) {

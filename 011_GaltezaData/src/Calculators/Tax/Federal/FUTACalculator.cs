@@ -37,7 +37,7 @@ namespace Galteza.Data.Calculators.Tax.Federal
         }
     }
 
-    public static class TaxTables
+    public static partial class TaxTables
     {
         public const int MinimumYear = 2013;
 

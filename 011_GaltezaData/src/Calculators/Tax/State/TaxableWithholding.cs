@@ -1,4 +1,4 @@
-using Galteza.Data.Calculators.Tax.State.Maryland.TaxTable;
+using Galteza.Data.Calculators.Tax.State.Maryland;
 
 namespace Galteza.Data.Calculators.Tax.State
 {

@@ -1,6 +1,4 @@
 using System.Collections.Generic;
-using GaltezaM.Enumerations;
-using GaltezaM.Models;
 
 namespace Galteza.Data.Calculators.Tax.State.Georgia;
 

@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using Galteza.Data.Tax;
 
 namespace Galteza.Data.Calculators.Tax.State.Hawaii
 {

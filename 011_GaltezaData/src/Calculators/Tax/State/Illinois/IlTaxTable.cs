@@ -1,7 +1,5 @@
 using System;
 using System.Collections.Generic;
-using Galteza.Data.Payroll.Constants;
-using Galteza.Data.Tax;
 
 namespace Galteza.Data.Calculators.Tax.State.Illinois
 {

@@ -9,8 +9,8 @@ public class TaxTable2018 : TaxTable {
         get {
             // A new list is built on every read, so changes by a caller are not kept.
             return new List<StateOrProvince> {
-                StateOrProvince.Minnesota,
-                StateOrProvince.Montana
+                StateOrProvince.MN,
+                StateOrProvince.MT
             };
         }
     }

@@ -10,11 +10,11 @@ public class TaxTable2018 : TaxTable {
             // A new list is built on every read, so a caller that changes the returned list does
             // not affect later reads.
             return new List<StateOrProvince> {
-                StateOrProvince.Indiana,
-                StateOrProvince.Kentucky,
-                StateOrProvince.Michigan,
-                StateOrProvince.Pennsylvania,
-                StateOrProvince.WestVirginia
+                StateOrProvince.IN,
+                StateOrProvince.KY,
+                StateOrProvince.MI,
+                StateOrProvince.PA,
+                StateOrProvince.WV
             };
         }
     }

@@ -1,7 +1,7 @@
 namespace Galteza.Data.Calculators.Tax.State.Oklahoma;
 public abstract class TaxTable : TaxTableHeader
 {
-    public override StateOrProvince State { get; } = StateOrProvince.OK;
+    public override StateOrProvince State { get; internal set; } = StateOrProvince.OK;
 
     /// <summary>
     /// Taken off annualized wages once per allowance before the brackets apply.

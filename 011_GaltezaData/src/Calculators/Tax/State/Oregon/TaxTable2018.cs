@@ -5,8 +5,8 @@ namespace Galteza.Data.Calculators.Tax.State.Oregon;
 /// </summary>
 public class TaxTable2018 : TaxTable
 {
-    public override int Year { get; } = 2018;
-    public override decimal SuiWageBase { get; } = 39300.00M;
+    public override int Year { get; internal set; } = 2018;
+    public override decimal SuiWageBase { get; internal set; } = 39300.00M;
     /// <summary>
     /// Ordinary TaxableWithholdings rows end at this same 50000. The UpperBracket rows start below
     /// it, at 41135 and 38915, so wage alone does not pick a single row.
