@@ -1,0 +1,49 @@
+using Galteza.Data.CustomData;
+using Xunit;
+
+namespace Program.Tests.Data;
+
+public class Efw2RecordTests
+{
+    [Fact]
+    public void RaRecord_Is512Wide_WithFieldsAtTheirColumns()
+    {
+        var line = new RaRecord
+        {
+            SubmitterEmployerIdentification = 123456789,
+            UserIdentification = "AB12CD34",
+            CompanyName = "CITY",
+            ContactPhoneNumber = 5175550100,
+        }.ToString();
+
+        Assert.EndsWith(Environment.NewLine, line);
+        var body = line[..^Environment.NewLine.Length];
+        Assert.Equal(512, body.Length);
+        Assert.Equal("RA", body[..2]);
+        Assert.Equal("123456789", body.Substring(2, 9));
+        Assert.Equal("AB12CD34", body.Substring(11, 8));
+        Assert.Equal("0", body.Substring(28, 1));   // resubmission indicator
+        Assert.Equal("99", body.Substring(35, 2));  // software code
+    }
+
+    [Fact]
+    public void RwRecord_Is512Wide_MoneyInCentsZeroFilled()
+    {
+        var line = new RwRecord
+        {
+            SocialSecurityNumber = "12345678",
+            WagesTipsAndOtherCompensation = 52000.25m,
+            FederalIncomeTaxWithheld = 0m,
+            RetirementPlanIndicator = true,
+            PrimaryTreasuryTippedOccupationCode = 7,
+        }.ToString();
+
+        var body = line[..^Environment.NewLine.Length];
+        Assert.Equal(512, body.Length);
+        Assert.Equal("RW012345678", body[..11]);
+        Assert.Equal("00005200025", body.Substring(187, 11));
+        Assert.Equal("00000000000", body.Substring(198, 11));
+        // Statutory, blank, retirement, third-party sick pay, then the 3-digit code.
+        Assert.Equal("0 10007", body.Substring(485, 7));
+    }
+}

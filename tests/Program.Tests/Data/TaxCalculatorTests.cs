@@ -1,0 +1,100 @@
+using Galteza.Data.Calculators.Tax;
+using Galteza.Data.Calculators.Tax.Federal;
+using Galteza.Data.Calculators.Tax.State;
+using Xunit;
+
+namespace Program.Tests.Data;
+
+public class TaxCalculatorTests
+{
+    [Fact]
+    public void FederalWithholding_2018_WeeklySingleOneAllowance()
+    {
+        // 1000 - 79.80 (2018 weekly allowance) = 920.20, x 52 = 47,850.40 a year.
+        var annual = new AnnualizedIncomeCalculator().Calculate(2018, 1000m, PayrollFrequency.Weekly, 1, false, FilingStatus.Single);
+        Assert.Equal(47850.40m, annual);
+
+        // Single 42,400-86,200 row: 4,453.50 + 22% of 5,450.40 = 5,652.588.
+        var tax = new FederalWithholdingCalculator().Calculate(2018, annual, FilingStatus.Single);
+        Assert.Equal(5652.59m, tax);
+    }
+
+    [Fact]
+    public void FederalWithholding_2018_MarriedUsesItsOwnBrackets()
+    {
+        // MFJ 30,600-88,950 row: 1,905 + 12% of 19,400 = 4,233.
+        Assert.Equal(4233.00m, new FederalWithholdingCalculator().Calculate(2018, 50000m, FilingStatus.MarriedFilingJoint));
+    }
+
+    [Fact]
+    public void Fica_2018_CapsSocialSecurityAtWageBase()
+    {
+        var result = new FicaCalculator().Calculate(2018, 130000m);
+
+        // 128,400 x 6.2% = 7,960.80; Medicare has no cap: 130,000 x 1.45% = 1,885.
+        Assert.Equal(7960.80m, result.SocialSecurity);
+        Assert.Equal(7960.80m, result.SocialSecurityEmployer);
+        Assert.Equal(1885.00m, result.Medicare);
+    }
+
+    [Fact]
+    public void Fica_2018_AdditionalMedicareOnlyForEmployee()
+    {
+        var result = new FicaCalculator().Calculate(2018, 250000m);
+
+        // 250,000 x 1.45% = 3,625, plus 0.9% of the 50,000 over 200,000 = 450.
+        Assert.Equal(4075.00m, result.Medicare);
+        Assert.Equal(3625.00m, result.MedicareEmployer);
+    }
+
+    [Fact]
+    public void AnnualizeAndDeannualize()
+    {
+        Assert.Equal(39000m, PayrollFrequencies.CalculateAnnualized(PayrollFrequency.BiWeekly, 1500m));
+        Assert.Equal(1000m, PayrollFrequencies.CalculateDeannualized(PayrollFrequency.SemiMonthly, 24000m));
+        Assert.Equal(PayrollFrequency.BiWeekly, PayrollFrequencies.AnnualizedPayPeriods(26));
+        Assert.Throws<ArgumentOutOfRangeException>(() => PayrollFrequencies.AnnualizedPayPeriods(0));
+    }
+
+    [Fact]
+    public void Michigan_2018_ThroughGetForState()
+    {
+        var calculator = TaxTables.GetForState(StateOrProvince.MI, 2018) as IStateTaxCalculator;
+        Assert.NotNull(calculator);
+
+        // Quarterly 15,000 = 60,000 a year, less 2 x 4,000 = 52,000 x 4.25% = 2,210 / 4 = 552.50.
+        var tax = calculator.Calculate(new StateTaxCalcParams
+        {
+            GrossWages = 15000m,
+            PersonalAllowances = 2,
+            PayPeriodFrequency = PayrollFrequency.Quarterly,
+            FilingStatus = FilingStatus.Single
+        });
+        Assert.Equal(552.50m, tax);
+    }
+
+    [Fact]
+    public void Delaware_SingleOneAllowance()
+    {
+        // 33,250 - 3,250 = 30,000: 1,001 + 5,000 x 5.55% = 1,278.50, less 110 = 1,168.50.
+        var tax = new Galteza.Data.Calculators.Tax.State.Delaware.TaxTable()
+            .Calculate(33250m, PayrollFrequency.Annually, FilingStatus.Single, 1);
+        Assert.Equal(1168.50m, tax);
+    }
+
+    [Fact]
+    public void GetForState_YearlessTableKeepsItsNotConfiguredPath()
+    {
+        Assert.Equal(7000m, TaxTables.GetForState(StateOrProvince.AZ, 2017).SuiWageBase);
+        Assert.Throws<NotImplementedException>(() => TaxTables.GetForState(StateOrProvince.AZ, 2019).SuiWageBase);
+    }
+
+    [Fact]
+    public void GetForState_FallsBackToSuiList()
+    {
+        var header = TaxTables.GetForState(StateOrProvince.AL, 2014);
+
+        Assert.Equal(8000m, header.SuiWageBase);
+        Assert.IsNotType<IStateTaxCalculator>(header, exactMatch: false);
+    }
+}
