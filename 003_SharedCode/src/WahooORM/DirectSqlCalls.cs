@@ -178,7 +178,7 @@ namespace WahooORM
             return sqlResults;
         }
 
-        public async Task<object?> ExecuteScalerAsync(string sqlStatement, int transactionId, bool admin = false)
+        public async Task<object?> ExecuteScalerAsync(string sqlStatement, int transactionId = 0, bool admin = false)
         {
             CogSqlResults sqlResults = await ExecuteNonReader(sqlStatement, transactionId, true)
                 .ConfigureAwait(false);
@@ -191,7 +191,7 @@ namespace WahooORM
             return sqlResults.Data;
         }
 
-        public async Task<T?> ExecuteScalerAsync<T>(string sqlStatement, int transactionId, bool admin = false)
+        public async Task<T?> ExecuteScalerAsync<T>(string sqlStatement, int transactionId = 0, bool admin = false)
         {
             CogSqlResults sqlResults = await ExecuteNonReader(sqlStatement, transactionId, true).ConfigureAwait(false);
             if (sqlResults.Error)
@@ -221,7 +221,7 @@ namespace WahooORM
             }
         }
 
-        public async Task<int> ExecuteNonQueryAsync(string sqlStatement, int transactionId, bool admin = false)
+        public async Task<int> ExecuteNonQueryAsync(string sqlStatement, int transactionId = 0, bool admin = false)
         {
             CogSqlResults sqlResults = await ExecuteNonReader(sqlStatement, transactionId, false)
                 .ConfigureAwait(false);
@@ -247,7 +247,7 @@ namespace WahooORM
         ///    Result of the call.
         ///    Returns 1 when a transaction was started or is in progress, otherwise 0.
         /// </returns>
-        public async Task<int> TransactionMaintAsync(int transactionId, TransactionActionEnum action)
+        public async Task<int> TransactionMaintAsync(int transactionId = 0, TransactionActionEnum action = TransactionActionEnum.BeginTransaction)
         {
             var sqlResults = new CogSqlResults
             {
@@ -294,7 +294,7 @@ namespace WahooORM
         /// <param name="transactionId">The transaction id of the current transaction when executed.</param>
         /// <param name="admin">Indicates if this is an administrative procedure.</param>
         /// <returns>CogSqlResults object</returns>
-        public async Task<CogSqlResults> ExecuteReaderAsync(string sqlStatement, int transactionId,
+        public async Task<CogSqlResults> ExecuteReaderAsync(string sqlStatement, int transactionId = 0,
             bool admin = false)
         {
             sqlStatement = sqlStatement.Replace(Environment.NewLine, " ");

@@ -56,12 +56,12 @@ public partial class PortalSqlCalls : ISqlInterfaceCalls, IDisposable
         Pfatcp = new CrossTcpip();
     }
 
-    public async Task<Object> ExecuteScalerAsync(string sqlStatement, int transactionId, bool admin = false)
+    public async Task<Object> ExecuteScalerAsync(string sqlStatement, int transactionId = 0, bool admin = false)
     {
         return await ExecuteNonReaderAsync(sqlStatement, transactionId, admin);
     }
 
-    public async Task<T> ExecuteScalerAsync<T>(string sqlStatement, int transactionId, bool admin = false)
+    public async Task<T> ExecuteScalerAsync<T>(string sqlStatement, int transactionId = 0, bool admin = false)
     {
         var result = await ExecuteNonReaderAsync(sqlStatement, transactionId, admin);
         try
@@ -123,7 +123,7 @@ public partial class PortalSqlCalls : ISqlInterfaceCalls, IDisposable
         throw new WahooException(res.Message);
     }
 
-    public async Task<int> ExecuteNonQueryAsync(string sqlStatement,  int transactionId, bool admin = false)
+    public async Task<int> ExecuteNonQueryAsync(string sqlStatement,  int transactionId = 0, bool admin = false)
     {
         CogSqlResults res = new CogSqlResults();
         try
@@ -161,7 +161,7 @@ public partial class PortalSqlCalls : ISqlInterfaceCalls, IDisposable
         throw new WahooWriteException(res.Message);
     }
 
-    public async Task<int> TransactionMaintAsync(int transactionId, TransactionActionEnum action)
+    public async Task<int> TransactionMaintAsync(int transactionId = 0, TransactionActionEnum action = TransactionActionEnum.BeginTransaction)
     {
         CogSqlResults res = new CogSqlResults();
 
@@ -199,7 +199,7 @@ public partial class PortalSqlCalls : ISqlInterfaceCalls, IDisposable
         throw new WahooTransactionException(res.Message);
     }
 
-    public async Task<CogSqlResults> ExecuteReaderAsync(string sqlStatement, int transactionId, bool admin = false)
+    public async Task<CogSqlResults> ExecuteReaderAsync(string sqlStatement, int transactionId = 0, bool admin = false)
     {
         var res = new CogSqlResults();
 
