@@ -143,7 +143,7 @@ namespace DravelorReportViewer.Helpers
             return lst;
         }
 
-        public static ObservableCollection<T> CreateObservableCollectionFromTable<T>(DataTable tbl) where T : new()
+        public static ObservableCollection<T> CreateObservableCollectionFromTable<T>(this DataTable tbl) where T : new()
         {
             var lst = new ObservableCollection<T>();
             foreach (DataRow r in tbl.Rows)
