@@ -10,7 +10,6 @@ using System.Windows.Shapes;
 namespace DravelorReportViewer.ViewModel
 {
     using System.Collections.ObjectModel;
-    using System.Runtime.Remoting;
     using System.Security.Cryptography;
     using CrystalDecisions.CrystalReports.Engine;
     using System.Collections.Generic;

@@ -1029,7 +1029,7 @@ namespace DravelorReportViewer.ViewModel
 											CrystalParameter = paramF,
 											ParameterDescription = paramDescriptions[theCount - 1]
 										};
-										rvParam.LoadParameter();
+										rvParam.LoadParameter(null);
 										rvParam.LoadDatabaseValues(_gConnectionString.ConnectionString);
 										RvParamterList.Add(rvParam);
 										rvParam.CheckForPassedInParameters(CurrentReportDetail.PassedParams);
@@ -1041,7 +1041,7 @@ namespace DravelorReportViewer.ViewModel
 											CrystalParameter = paramF,
 											ParameterDescription = paramDescriptions[theCount - 1]
 										};
-										rvParam.LoadParameter();
+										rvParam.LoadParameter(null);
 										rvParam.LoadDatabaseValues(_gConnectionString.ConnectionString);
 										RvParamterList.Add(rvParam);
 										rvParam.CheckForPassedInParameters(CurrentReportDetail.PassedParams);
@@ -1056,7 +1056,7 @@ namespace DravelorReportViewer.ViewModel
 											CrystalParameter = paramF,
 											ParameterDescription = paramDescriptions[theCount - 1]
 										};
-										rvParam.LoadParameter();
+										rvParam.LoadParameter(null);
 										rvParam.LoadDatabaseValues(_gConnectionString.ConnectionString);
 										RvParamterList.Add(rvParam);
 										rvParam.CheckForPassedInParameters(CurrentReportDetail.PassedParams);
@@ -1068,7 +1068,7 @@ namespace DravelorReportViewer.ViewModel
 											CrystalParameter = paramF,
 											ParameterDescription = paramDescriptions[theCount - 1]
 										};
-										rvParam.LoadParameter();
+										rvParam.LoadParameter(null);
 										rvParam.LoadDatabaseValues(_gConnectionString.ConnectionString);
 										RvParamterList.Add(rvParam);
 										rvParam.CheckForPassedInParameters(CurrentReportDetail.PassedParams);
@@ -1086,7 +1086,7 @@ namespace DravelorReportViewer.ViewModel
 										CrystalParameter = paramF,
 										ParameterDescription = paramDescriptions[theCount - 1]
 									};
-									rvParam.LoadParameter();
+									rvParam.LoadParameter(null);
 									rvParam.LoadDatabaseValues(_gConnectionString.ConnectionString);
 									RvParamterList.Add(rvParam);
 									rvParam.CheckForPassedInParameters(CurrentReportDetail.PassedParams);
@@ -1098,7 +1098,7 @@ namespace DravelorReportViewer.ViewModel
 										CrystalParameter = paramF,
 										ParameterDescription = paramDescriptions[theCount - 1]
 									};
-									rvParam.LoadParameter();
+									rvParam.LoadParameter(null);
 									rvParam.LoadDatabaseValues(_gConnectionString.ConnectionString);
 									RvParamterList.Add(rvParam);
 									rvParam.CheckForPassedInParameters(CurrentReportDetail.PassedParams);

@@ -81,6 +81,7 @@ namespace DravelorReportViewer.Views
                 MessageBox.Show("The Dravelor Report Viewer is not designed to be used as a standalone application and will now close.", "Dravelor Report Viewer", MessageBoxButton.OK,
                         MessageBoxImage.Asterisk);
                 Application.Current.Shutdown();
+                return;
             }
             if (string.IsNullOrEmpty(_userId) && string.IsNullOrEmpty(_password))
             {
