@@ -98,7 +98,11 @@ namespace IntelliReports.Model
             DateTimeParameter,
             TimeParameter,
             IntegerParameter,
-            LongParameter
+            LongParameter,
+            // Other spellings of BooleanParameter used by the multi-value controls' checks.
+            TextParameter = BooleanParameter,
+            BoolParameter = BooleanParameter,
+            TypeParameter = BooleanParameter
         }
 
         public enum IncludeOrExclude

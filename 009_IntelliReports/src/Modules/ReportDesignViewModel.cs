@@ -270,6 +270,24 @@ namespace IntelliReports.Modules
         [RelayCommand]
         private Task SetDefaultReportSaveLocationAsync()
         {
+            // The folder picker starts at the saved setting; the folder chosen becomes the setting
+            // and the save location for new reports. Cancel leaves both as they are.
+            var savedLocation = Properties.Settings.Default.DefaultReportSaveLocation;
+            var folderDialog = new Microsoft.Win32.OpenFolderDialog
+            {
+                Title = "Default report save location",
+                ClientGuid = Galteza.Data.Common.FileDialogGuids.IntelliReports
+            };
+            if (!string.IsNullOrEmpty(savedLocation) && Directory.Exists(savedLocation))
+                folderDialog.InitialDirectory = Path.GetFullPath(savedLocation);
+
+            if (folderDialog.ShowDialog() == true)
+            {
+                Properties.Settings.Default.DefaultReportSaveLocation = folderDialog.FolderName;
+                Properties.Settings.Default.Save();
+                DefaultReportSaveLocation = folderDialog.FolderName;
+            }
+
             return Task.CompletedTask;
         }
     }
