@@ -358,6 +358,7 @@ public partial class App
             {
                 _ = MessageBox.Show("IntelliReports is not designed to be used as a standalone application and will now close.", "Startup mode not supported", MessageBoxButton.OK, MessageBoxImage.Information);
                 Current.Shutdown();
+                return null;
             }
 
             // The connection is created only after the connection strings and user id are final,

@@ -153,11 +153,12 @@ public class ReportController
             ddep.Value = Assembly.GetEntryAssembly()?.Location;
         }
 
-         // Assumes the first component on the first page is a container. If it is not, the cast
-         // throws and the empty catch leaves the report without the click script.
-         StiComponent sc = reportToParse.Dictionary.Report.Pages[0].Components[0];
+         // Assumes the first component on the first page is a container. If it is not, or the
+         // first page is empty, the cast or the index throws and the empty catch leaves the report
+         // without the click script.
          try
          {
+             StiComponent sc = reportToParse.Dictionary.Report.Pages[0].Components[0];
              var comps =((StiContainer)sc).Components;
              int AllUserParamsOffset = -1;
              for (var c=0; c<comps.Count; c++)

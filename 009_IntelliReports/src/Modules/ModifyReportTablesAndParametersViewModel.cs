@@ -85,7 +85,7 @@ public partial class ModifyReportTablesAndParametersViewModel : CogBaseWindowVie
             {
                 // The value is a list of key=value lines, each ending in a newline. For example, a
                 // required string parameter at order 2 gives "req=y", "taborder=2", "entrytype=s",
-                // "datatype=string", "exclude=i" and "paramtooperator=and".
+                // "datatype=string", "exclude=i" and "addtooperator=and".
                 var paramDefinition = string.Empty;
 
                 if (!string.IsNullOrEmpty(paraVar.TableName))
@@ -157,9 +157,9 @@ public partial class ModifyReportTablesAndParametersViewModel : CogBaseWindowVie
 
                 paramDefinition += paraVar.ParamAddToOperator switch
                 {
-                    ReportParameterDefinition.AddToOperator.AND => "paramtooperator=and" + Environment.NewLine,
-                    ReportParameterDefinition.AddToOperator.OR => "parametertooperator=or" + Environment.NewLine,
-                    _ => "paramtooperator=and" + Environment.NewLine,
+                    ReportParameterDefinition.AddToOperator.AND => "addtooperator=and" + Environment.NewLine,
+                    ReportParameterDefinition.AddToOperator.OR => "addtooperator=or" + Environment.NewLine,
+                    _ => "addtooperator=and" + Environment.NewLine,
                 };
 
                 // A value without a case here writes no compareoperator line at all.

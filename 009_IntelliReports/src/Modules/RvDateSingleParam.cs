@@ -175,8 +175,8 @@ namespace IntelliReports.Modules
                                 var spAndOrder
                                     = ReportController.GetSpAndParamOrderValues(sp);
 
-                                string spName = spAndOrder.spName;
-                                var paramOrder = spAndOrder.paramOrder;
+                                string spName = spAndOrder.spp;
+                                var paramOrder = spAndOrder.orderNbr;
 
 
                                 // The first parameter seen for a procedure creates its position
@@ -237,8 +237,8 @@ namespace IntelliReports.Modules
                                 foreach (string fn in fieldNameList)
                                 {
                                     var tableFields = ReportController.GetTableAndFieldValues(fn);
-                                    string tableName = tableFields.tableName;
-                                    string fieldName = tableFields.fieldName;
+                                    string tableName = tableFields.tbl;
+                                    string fieldName = tableFields.fld;
 
 
                                     if (!ReportParameter.ParamWhereList.ContainsKey(tableName))

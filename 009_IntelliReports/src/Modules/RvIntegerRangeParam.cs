@@ -13,7 +13,7 @@ using Stimulsoft.Report.Dictionary;
 using static IntelliReports.Model.ReportParameterDefinition;
 using static IntelliReports.Model.ReportViewerParameter;
 using Galteza.Data.Common;
-using AllariaORM;
+using WahooORM;
 using Galteza.Data.Tables;
 using static CogUiFramework.CogUiBase.WpfMessageBox.WpfMessageBox;
 
@@ -866,9 +866,9 @@ namespace IntelliReports.Modules
         /// This method is used to save the parameter data associated with this parameter
         /// into a database table.
         /// </summary>
-        /// <param name="savedParamDetailTable">The AllariaTable to save to</param>
+        /// <param name="savedParamDetailTable">The WahooTable to save to</param>
         /// <param name="parameterHeaderId">The SavedParameterHeader table ID</param>
-        public override void SaveParameter(AllariaTable<SavedParameterDetail> savedParamDetailTable, int parameterHeaderId)
+        public override void SaveParameter(WahooTable<SavedParameterDetail> savedParamDetailTable, int parameterHeaderId)
         {
             // Get the data to save
 
