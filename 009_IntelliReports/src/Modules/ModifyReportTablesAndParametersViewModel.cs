@@ -12,7 +12,6 @@ using IntelliReports.Model;
 using Microsoft.Extensions.Logging;
 
 using Galteza.Data.Common;
-using Galteza.Data.Exceptions;
 using Galteza.Data.Extensions;
 
 using Stimulsoft.Report;

@@ -14,7 +14,6 @@ using Microsoft.Extensions.Logging;
 using Galteza.Data;
 using Galteza.Data.Common;
 using Galteza.Data.Extensions;
-using Galteza.Data.Helpers;
 using Galteza.Data.Tables;
 using System.Data;
 using System.Collections.ObjectModel;

@@ -12,7 +12,6 @@ using Galteza.Data.Common;
 using Stimulsoft.Report;
 using Stimulsoft.Report.Dictionary;
 using WahooORM;
-using IntelliReports.NewCode;
 using IntelliReports.Helpers;
 using Galteza.Data.Tables;
 using CogUiFramework.CogUiBase.WpfMessageBox;

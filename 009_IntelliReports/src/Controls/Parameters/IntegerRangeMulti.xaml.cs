@@ -1,5 +1,4 @@
 using CogUiFramework.CogUiBase.WpfMessageBox;
-using IntelliReports.Common;
 using IntelliReports.Model;
 using Galteza.Data.Common;
 using System;

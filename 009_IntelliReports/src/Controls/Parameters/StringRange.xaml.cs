@@ -1,4 +1,3 @@
-using CogUi.Controls.Primitives;
 using IntelliReports.Model;
 using IntelliReports.Modules;
 using System;
