@@ -14,7 +14,39 @@ namespace Galteza.Data.CustomData
         DeleteFile,
         OpenManager,
         Exit,
-        OpenMenu
+        OpenMenu,
+
+        // Names the document manager handles; each stands for the job above with the same value.
+        Init = None,
+        LinkNewFile = AttachFile,
+        DocumentHover = OpenManager,
+        ManageLinksHover = OpenMenu,
+
+        // Names WelraBex sends.
+        // Store a generated PDF and link it to the record (LinkDescription "reference,path").
+        Add = AttachFile,
+        AddDocument = AttachFile,
+        CreateAndLinkDocument = AttachFile,
+        SaveLink = AttachFile,
+        // Delete the stored file whose id is in RefInt1.
+        Delete = DeleteFile,
+        DeleteLink = DeleteFile,
+        DeleteLinkDocument = DeleteFile,
+        // Open the attached documents of the record in RefType1/RefInt1.
+        NewDocument = OpenManager,
+        Documentmaintprop = OpenManager,
+        Filter = OpenManager,
+        Open = OpenManager,
+        OpenWithID = OpenManager,
+        OpenWindow = OpenManager,
+        OpenDocuments = OpenManager,
+        AddEdit = OpenManager,
+        ViewDocList = OpenManager,
+        Search = OpenManager,
+        LoadFiles = OpenManager,
+        FormInitialize = OpenManager,
+        // Sent when WelraBex closes: the document manager ends too.
+        ChangeProgram = Exit
     }
 
     /// <summary>

@@ -2,15 +2,9 @@ using System;
 using System.Windows;
 using System.Windows.Controls;
 
-using WahooORM;
 
-using Syncfusion.Windows.Tools.Controls;
-using Syncfusion.UI.Xaml.Grid;
-using Syncfusion.UI.Xaml.ProgressBar;
 
-using CogUiFramework;
 
-using CogDocumentManager.Domain.Repository;
 using System.Windows.Interop;
 using System.Buffers;
 using Windows.Win32.NetworkManagement.NetManagement;
