@@ -1,3 +1,4 @@
+using System.IO;
 using SharedCode;
 
 namespace WahooORM;
@@ -26,7 +27,7 @@ public class PortalValidationException : Exception
     private static string FormatMessage(int data) => $"Token Validation Error {data}.";
 }
 
-public class PortalSqlCalls : ISqlInterfaceCalls, IDisposable
+public partial class PortalSqlCalls : ISqlInterfaceCalls, IDisposable
 {
     private int SqlPort { get; }
     private string SqlIpAddress { get;}
@@ -55,12 +56,12 @@ public class PortalSqlCalls : ISqlInterfaceCalls, IDisposable
         Pfatcp = new CrossTcpip();
     }
 
-    public async Task<Object> ExecuteScalerAsync(string sqlStatement, int transactionId, bool admin = false)
+    public async Task<Object> ExecuteScalerAsync(string sqlStatement, int transactionId = 0, bool admin = false)
     {
         return await ExecuteNonReaderAsync(sqlStatement, transactionId, admin);
     }
 
-    public async Task<T> ExecuteScalerAsync<T>(string sqlStatement, int transactionId, bool admin = false)
+    public async Task<T> ExecuteScalerAsync<T>(string sqlStatement, int transactionId = 0, bool admin = false)
     {
         var result = await ExecuteNonReaderAsync(sqlStatement, transactionId, admin);
         try
@@ -122,7 +123,7 @@ public class PortalSqlCalls : ISqlInterfaceCalls, IDisposable
         throw new WahooException(res.Message);
     }
 
-    public async Task<int> ExecuteNonQueryAsync(string sqlStatement,  int transactionId, bool admin = false)
+    public async Task<int> ExecuteNonQueryAsync(string sqlStatement,  int transactionId = 0, bool admin = false)
     {
         CogSqlResults res = new CogSqlResults();
         try
@@ -160,7 +161,7 @@ public class PortalSqlCalls : ISqlInterfaceCalls, IDisposable
         throw new WahooWriteException(res.Message);
     }
 
-    public async Task<int> TransactionMaintAsync(int transactionId, TransactionActionEnum action)
+    public async Task<int> TransactionMaintAsync(int transactionId = 0, TransactionActionEnum action = TransactionActionEnum.BeginTransaction)
     {
         CogSqlResults res = new CogSqlResults();
 
@@ -198,7 +199,7 @@ public class PortalSqlCalls : ISqlInterfaceCalls, IDisposable
         throw new WahooTransactionException(res.Message);
     }
 
-    public async Task<CogSqlResults> ExecuteReaderAsync(string sqlStatement, int transactionId, bool admin = false)
+    public async Task<CogSqlResults> ExecuteReaderAsync(string sqlStatement, int transactionId = 0, bool admin = false)
     {
         var res = new CogSqlResults();
 
