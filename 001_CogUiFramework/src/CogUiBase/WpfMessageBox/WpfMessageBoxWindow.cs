@@ -74,7 +74,8 @@ internal class WpfMessageBoxWindow : Window
                 Margin = new Thickness(6, 0, 0, 0),
                 Padding = new Thickness(8, 2, 8, 2),
                 IsDefault = result == defaultButton,
-                IsCancel = result == MessageBoxResult.Cancel
+                // Escape answers Cancel, or the only button of a one-button box.
+                IsCancel = result == MessageBoxResult.Cancel || buttons.Count == 1
             };
             b.Click += (_, _) => Answer(result);
             if (b.IsDefault)
