@@ -43,16 +43,20 @@ public static class HelpProvider
     public static string GetContextId(DependencyObject d) => (string)d.GetValue(ContextIdProperty);
     public static void SetContextId(DependencyObject d, string value) => d.SetValue(ContextIdProperty, value);
 
+    private static bool HasHelp(DependencyObject d) =>
+        !string.IsNullOrEmpty(GetFilename(d)) || !string.IsNullOrEmpty(GetOnlineHelpUrl(d));
+
     private static void OnHelpCanExecute(object sender, CanExecuteRoutedEventArgs e)
     {
-        if (sender is not DependencyObject d) return;
-        e.CanExecute = !string.IsNullOrEmpty(GetFilename(d)) || !string.IsNullOrEmpty(GetOnlineHelpUrl(d));
+        // A window without help settings leaves the command to its own bindings.
+        if (sender is not DependencyObject d || !HasHelp(d)) return;
+        e.CanExecute = true;
         e.Handled = true;
     }
 
     private static void OnHelpExecuted(object sender, ExecutedRoutedEventArgs e)
     {
-        if (sender is not DependencyObject d) return;
+        if (sender is not DependencyObject d || !HasHelp(d)) return;
         e.Handled = true;
         var contextId = GetContextId(d);
         var url = GetOnlineHelpUrl(d);
