@@ -37,7 +37,28 @@ namespace Galteza.Data.CustomData
         [Description("Regular - 944")]
         F = 5,
         [Description("Regular (all others) - 941")]
-        R = 6
+        R = 6,
+
+        /// <summary>
+        /// Names the W-3 builder uses for the kind-of-payer boxes, each the code of the box it marks
+        /// (941, Military, 943, 944 on the first row; CT-1, Household, Medicare government on the second).
+        /// </summary>
+        [Description("Regular (all others) - 941")]
+        T = R,
+        [Description("Military - 941")]
+        CF = M,
+        [Description("Agriculture - 943")]
+        PENS = A,
+        [Description("Regular - 944")]
+        RCT = F,
+        [Description("Railroad - CT-1")]
+        MCR = X,
+        [Description("Household - Sch H")]
+        CT = H,
+        [Description("Medicare qualified government employment - 941")]
+        CFP = Q,
+        [Description("Regular (all others) - 941")]
+        Not_Applicable_or_Minister_With_Request_for_Exemption_From_SS_Tax = R,
     }
 
     [TypeConverter(typeof(EnumDescriptionTypeConverter))]
@@ -52,7 +73,23 @@ namespace Galteza.Data.CustomData
         [Description("State/local 501C")]
         Y = 3,
         [Description("None apply")]
-        N = 4
+        N = 4,
+
+        /// <summary>
+        /// Names the W-3 builder uses for the kind-of-employer boxes, each the code of the box it marks.
+        /// </summary>
+        [Description("None apply")]
+        NONE = N,
+        [Description("None apply")]
+        None_Applies_to_State_and_Local_Government_Employers = N,
+        [Description("501C Non-government")]
+        NONPROFIT = T,
+        [Description("State/local non-501C")]
+        STATE_EIN = S,
+        [Description("State/local 501C")]
+        STATE_TAX_ONLY = Y,
+        [Description("Federal government")]
+        EIN_ONLY = F,
     }    
    
     public static class W2Constants

@@ -21,7 +21,12 @@ namespace Galteza.Data.Enums
         Paraprofessionals = 5,
         AdministrativeSupport = 6,
         Skilledcraft = 7,
-        ServiceMaintenance = 8
+        ServiceMaintenance = 8,
+
+        /// <summary>
+        /// Names other code uses for the members above; each has the value of the member it means.
+        /// </summary>
+        Skipped = None,
     }
 
     /// <summary>
@@ -79,7 +84,31 @@ namespace Galteza.Data.Enums
         FixedAssetCodes,
         EquipmentCodes,
         EmployeeNumber,
-        PickLists
+        PickLists,
+
+        /// <summary>
+        /// Names other code uses for the members above; each has the value of the member it means.
+        /// </summary>
+        None = 0,
+        BankType = BankTypes,
+        JobTypeCode = JobTypes,
+        PayTypesCode = PayrollTypes,
+        DedTypes = DeductionTypes,
+        BillCode = BillCodes,
+        Department = PayrollDepartments,
+        Address = PayrollAddresses,
+        BankAccountInfoId = BankAccounts,
+        PayrollInfo = PayrollInformation,
+        RoadName = RoadNames,
+        CallCategories = PickListsCallCategories,
+        Equspecs = PickListsEquSpecs,
+        Garagelocations = PickListsGarageLocations,
+        Ordinancedescrs = PickListsOrdinanceDescrs,
+        Townships = PickListsTownships,
+        WorkOrderReasons = PickListsWorkOrderReason,
+        Inventory = InventoryCodes,
+        FixedAssets = FixedAssetCodes,
+        Equipment = EquipmentCodes,
     }
 
     public enum BankRecTransactionTypes
@@ -92,7 +121,21 @@ namespace Galteza.Data.Enums
         DirectDepositDeductionCheck = 5,
         VendorCheck = 6,
         Deposit = 7,
-        Other = 8
+        Other = 8,
+
+        /// <summary>
+        /// Names the bank reconciliation uses. The six payment names take the six check types,
+        /// which it totals together as payments; an undefined type is shown as Check.
+        /// </summary>
+        Check = Unknown,
+        DisbursementJournal = Paycheck,
+        PurchaseJournal = DirectDeposit,
+        CashDisbursementJournal = DeductionCheck,
+        InterOfficeDisbursementJournal = EftpsCheck,
+        PennyLine = DirectDepositDeductionCheck,
+        CreditCard = VendorCheck,
+        DepositEntry = Deposit,
+        GeneralJournal = Other,
     }
 
     /// <summary>
@@ -127,7 +170,41 @@ namespace Galteza.Data.Enums
         [Description("Journal Item")]
         Journal,
         [Description("Payroll Info Item")]
-        PayrollInfo
+        PayrollInfo,
+
+        /// <summary>
+        /// Names other code uses for the members above; each has the value of the member it means.
+        /// </summary>
+        Unknown = 0,
+        [Description("Transaction Item")]
+        GLTransactions = Transaction,
+        [Description("Vendor Item")]
+        VendorId = Vendor,
+        [Description("Payroll Item")]
+        Employee = Payroll,
+        [Description("Payroll Item")]
+        PrFile = Payroll,
+        [Description("Equipment Item")]
+        PrimaryKey = Equipment,
+        [Description("Inventory Item")]
+        DocumentRefTypeInventor = Inventory,
+        [Description("Fixed Assets Item")]
+        FixedAsset = FixedAssets,
+        [Description("Purchase Order Item")]
+        PurchaseOrder = PoHeader,
+        [Description("Customer Item")]
+        Customers = Customer,
+        [Description("Journal Item")]
+        CRJ = Journal,
+        [Description("Journal Item")]
+        Soe = Journal,
+        [Description("Journal Item")]
+        Receipts = Journal,
+
+        /// <summary>
+        /// A driver (an employee linked to equipment): a reference type of its own.
+        /// </summary>
+        Driver = 14,
     }
 
     /// <summary>
@@ -177,7 +254,81 @@ namespace Galteza.Data.Enums
         [Description("Payment")]
         VendorPayment = 19,
         [Description("Request")]
-        Request = 20
+        Request = 20,
+
+        /// <summary>
+        /// Names other code uses for the members above; each has the value of the member it means.
+        /// </summary>
+        [Description("1099")]
+        Form1099 = Irs1099,
+        [Description("1099")]
+        Application1099 = Irs1099,
+        [Description("W9")]
+        W9Form = W9,
+        [Description("Insurance")]
+        InsurancePolicy = Insurance,
+        [Description("I9")]
+        I9 = IrsI9,
+        [Description("I9")]
+        I9Form = IrsI9,
+        [Description("W4")]
+        W4 = IrsW4,
+        [Description("W4")]
+        W4Form = IrsW4,
+        [Description("Reviews")]
+        Review = Reviews,
+        [Description("Incidents")]
+        Incident = Incidents,
+        [Description("Incidents")]
+        IncidentReport = Incidents,
+        [Description("Drivers")]
+        Driver = DriverLicense,
+        [Description("Drivers")]
+        DriversLicense = DriverLicense,
+        [Description("Physical")]
+        PhysicalExam = Physical,
+        [Description("Manuals")]
+        ManualOrder = Manuals,
+        [Description("Manuals")]
+        Manual = Manuals,
+        [Description("Pur Order")]
+        PurchaseOrder = Po,
+        [Description("W2")]
+        W2 = IrsW2,
+        [Description("Statement")]
+        FinancialStatement = Statement,
+        [Description("Request")]
+        FormalRequest = Request,
+
+        /// <summary>
+        /// Categories the document links screen offers per area that the list above lacks.
+        /// </summary>
+        [Description("Carry Forward Totals")]
+        CarryForwardTotals = 21,
+        [Description("Operation")]
+        Operation = 22,
+        [Description("Ownership/Lease")]
+        OwnershipLease = 23,
+        [Description("Appraisal")]
+        Appraisal = 24,
+        [Description("Employee")]
+        Employee = 25,
+        [Description("Application")]
+        Application = 26,
+        [Description("Assessments")]
+        Assessments = 27,
+        [Description("Background Check")]
+        BackgroundCheck = 28,
+        [Description("Certification")]
+        Certification = 29,
+        [Description("Contract")]
+        Contract = 30,
+        [Description("Termination")]
+        Termination = 31,
+        [Description("Quote")]
+        Quote = 32,
+        [Description("Tax Form")]
+        TaxForm = 33,
     }
 
     /// <summary>
@@ -189,7 +340,27 @@ namespace Galteza.Data.Enums
         GaltezaMunicipal,
         GaltezaHighway,
         GaltezaStateTrunkline,
-        UtilAbility
+        UtilAbility,
+
+        /// <summary>
+        /// Names other code uses for the members above; each has the value of the member it means.
+        /// </summary>
+        Unknown = None,
+        Municipal = GaltezaMunicipal,
+        CogMunis = GaltezaMunicipal,
+        GALTEZA = GaltezaMunicipal,
+        Highway = GaltezaHighway,
+        CogHighway = GaltezaHighway,
+        POW = GaltezaHighway,
+        StateTruckline = GaltezaStateTrunkline,
+        CogState = GaltezaStateTrunkline,
+        KOTG = GaltezaStateTrunkline,
+
+        /// <summary>
+        /// Product codes other code tests for that no license here carries.
+        /// </summary>
+        CogSpare = 5,
+        VelleNorV2 = 6,
     }
 
     public enum ContactTypes

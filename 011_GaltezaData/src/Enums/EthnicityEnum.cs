@@ -12,6 +12,13 @@ namespace Galteza.Data.Enums
         PacificIslander = 4,
         AmericanIndian = 5,
         Hispanic = 6,
-        Mixed = 7
+        Mixed = 7,
+
+        /// <summary>
+        /// Names other code uses for the members above; each has the value of the member it means.
+        /// </summary>
+        IndigenousNative = AmericanIndian,
+        NativeHawaiianPacificIslander = PacificIslander,
+        TwoOrMoreRaces = Mixed,
     }
 }

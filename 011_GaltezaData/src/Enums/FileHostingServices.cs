@@ -19,5 +19,17 @@ namespace Galteza.Data.Enums
         GoogleDrive = 3,
         [Description("Dropbox")]
         Dropbox = 4,
+
+        /// <summary>
+        /// Names other code uses for the members above; each has the value of the member it means.
+        /// </summary>
+        [Description("Local Folder")]
+        Local = LocalFolder,
+        [Description("Local Folder")]
+        LocalFileSystem = LocalFolder,
+        [Description("Network Share")]
+        Network = NetworkShare,
+        [Description("Network Share")]
+        NetworkFileSystem = NetworkShare,
     }
 }

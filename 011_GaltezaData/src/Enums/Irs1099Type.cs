@@ -15,5 +15,13 @@ namespace Galteza.Data.Enums
         NEC = 1,
         [Description("OID")]
         OID = 2,
+
+        /// <summary>
+        /// Names other code uses for the members above; each has the value of the member it means.
+        /// </summary>
+        [Description("MISC")]
+        Misc = MISC,
+        [Description("NEC")]
+        Nec = NEC,
     }
 }

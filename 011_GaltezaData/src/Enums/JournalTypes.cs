@@ -8,5 +8,12 @@ namespace Galteza.Data.Enums
         Payroll = 1,
         Equipment = 2,
         Inventory = 3,
+
+        /// <summary>
+        /// Names other code uses for the members above; each has the value of the member it means.
+        /// </summary>
+        PR = Payroll,
+        INV = Inventory,
+        Invoice = Inventory,
     }
 }

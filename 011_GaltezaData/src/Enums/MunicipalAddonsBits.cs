@@ -22,6 +22,26 @@ namespace Galteza.Data.Enums
         Cemetery = 1 << 8,
         UtilityBilling = 1 << 9,
         Voters = 1 << 10,
-        NotUsed1 = 1 << 11
+        NotUsed1 = 1 << 11,
+
+        /// <summary>
+        /// Names other code uses for the members above; each has the value of the member it means.
+        /// </summary>
+        Documents = DocumentManagement,
+
+        /// <summary>
+        /// Add-ons other code tests for that no Municipal license carries: their bits lie above the
+        /// 16 add-on bits a license code holds, so they are never set.
+        /// </summary>
+        Checks = 1 << 16,
+        CodeSetup = 1 << 17,
+        Contact = 1 << 18,
+        Core = 1 << 19,
+        HR = 1 << 20,
+        JobTypes = 1 << 21,
+        PaySetup = 1 << 22,
+        Position = 1 << 23,
+        Fire = 1 << 24,
+        LawEnforcement = 1 << 25,
     }
 }

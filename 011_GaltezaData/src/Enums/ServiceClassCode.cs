@@ -8,6 +8,11 @@ namespace Galteza.Data.Enums
         MixedDebitsAndCredits = 200,
         CreditsOnly = 220,
         DebitsOnly = 225,
-        AutomatedAccountingAdvices = 280
+        AutomatedAccountingAdvices = 280,
+
+        /// <summary>
+        /// Names other code uses for the members above; each has the value of the member it means.
+        /// </summary>
+        MixedCreditsDebits = MixedDebitsAndCredits,
     }
 }

@@ -13,6 +13,12 @@ namespace Galteza.Data.Enums
         NotUsed1 = 1 << 2,
         Inventory = 1 << 3,
         Barcode = 1 << 4,
-        DocumentManagement = 1 << 5
+        DocumentManagement = 1 << 5,
+
+        /// <summary>
+        /// Names other code uses for the members above; each has the value of the member it means.
+        /// </summary>
+        BarCode = Barcode,
+        Documents = DocumentManagement,
     }
 }

@@ -21,6 +21,52 @@ namespace Galteza.Data.Enums
 		/// Display text shortens "Equipment" to "Equ".
 		/// </summary>
 		[Description("Equ Capital Outlay")]
-		EquipmentCapitalOutlay = 6
+		EquipmentCapitalOutlay = 6,
+
+        /// <summary>
+        /// Names other code uses for the members above; each has the value of the member it means.
+        /// </summary>
+        [Description("Account")]
+        Items = Account,
+        [Description("Account")]
+        Template = Account,
+        [Description("Account")]
+        Pay = Account,
+        [Description("Work Order")]
+        Work = WorkOrder,
+        [Description("Work Order")]
+        Job = WorkOrder,
+        [Description("Work Order")]
+        Expense = WorkOrder,
+        [Description("Direct Equipment")]
+        Direct = DirectEquipment,
+        [Description("Direct Equipment")]
+        Equipment = DirectEquipment,
+        [Description("Direct Equipment")]
+        PurchaseEquipment = DirectEquipment,
+        [Description("Personal")]
+        Training = Personal,
+        [Description("Personal")]
+        Reimbursement = Personal,
+        [Description("Direct Inventory")]
+        Inventory = DirectInventory,
+        [Description("Direct Inventory")]
+        OtherInventory = DirectInventory,
+        [Description("Direct Inventory")]
+        InventoryPart = DirectInventory,
+        [Description("Equ Capital Outlay")]
+        Capital = EquipmentCapitalOutlay,
+        [Description("Equ Capital Outlay")]
+        CapitalOutlay = EquipmentCapitalOutlay,
+        [Description("Equ Capital Outlay")]
+        Ecocash = EquipmentCapitalOutlay,
+        [Description("Equ Capital Outlay")]
+        MaterialEquipment = EquipmentCapitalOutlay,
+
+        /// <summary>
+        /// Mechanic time: equipment time with a type of its own.
+        /// </summary>
+        [Description("Mechanic Time")]
+        MechanicTime = 7,
 	}
 }

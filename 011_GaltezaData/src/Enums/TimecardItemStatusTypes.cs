@@ -9,6 +9,13 @@ namespace Galteza.Data.Enums
         Approved = 1, 
         Entered = 2,
         Imported = 3, 
-        Rejected = 4 
+        Rejected = 4,
+
+        /// <summary>
+        /// Names other code uses for the members above; each has the value of the member it means.
+        /// </summary>
+        None = Unknown,
+        Accepted = Approved,
+        Pending = Entered,
     }
 }

@@ -13,6 +13,21 @@ namespace Galteza.Data.Enums
         SavingCredit = 32,
         SavingDebit = 37,
         SavingCreditPrenote = 33,
-        SavingDebitPrenote = 38
+        SavingDebitPrenote = 38,
+
+        /// <summary>
+        /// Names other code uses for the members above; each has the value of the member it means.
+        /// </summary>
+        CentralSingleCheckingRegular = CheckingCredit,
+        CheckingAccountCredit = CheckingCredit,
+        CheckingCreditConsumer = CheckingCredit,
+        CheckingDebitConsumer = CheckingDebit,
+        CheckingPrenoteCredit = CheckingCreditPrenote,
+        SavingsCredit = SavingCredit,
+        SavingsCreditConsumer = SavingCredit,
+        SavingsDebit = SavingDebit,
+        SavingsDebitConsumer = SavingDebit,
+        SavingsAccountDebit = SavingDebit,
+        SavingsPrenoteCredit = SavingCreditPrenote,
     }
 }

@@ -19,6 +19,20 @@ namespace Galteza.Data.Tables
 		NotView = 1 << 4,
 		NotUpdate = 1 << 5,
 		Allow = 1 << 6,
-		NotDelete = 1 << 7
+		NotDelete = 1 << 7,
+
+		/// <summary>
+		/// Names other code uses for the members above; each has the value of the member it means.
+		/// </summary>
+		NONE = None,
+		Read = View,
+		VIEW = View,
+		Modify = Update,
+		Change = Update,
+		EDIT = Update,
+		DELETE = Delete,
+		Deny_Read = NotView,
+		Deny_Modify = NotUpdate,
+		Deny_Delete = NotDelete,
 	}
 }

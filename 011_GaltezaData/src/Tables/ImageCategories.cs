@@ -13,6 +13,17 @@ namespace Galteza.Data.Tables
         AccountsPayableCheckSignature = 7,
         CustomerReceiptLogo = 8,
         PayStubLogo = 9,
-        GaltezaInstall = 32000
+        GaltezaInstall = 32000,
+
+        /// <summary>
+        /// Names other code uses for the members above; each has the value of the member it means.
+        /// </summary>
+        Assets = Equipment,
+        Employees = Employee,
+        PayrollCheckLogo = PayrollCheckSignature,
+        AccountsPayableCheckLogo = AccountsPayableCheckSignature,
+        SaleCompanyLogo = CustomerReceiptLogo,
+        TimeClockExportLogo = PayStubLogo,
+        Company = PayStubLogo,
     }
 }

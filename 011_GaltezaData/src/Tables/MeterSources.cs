@@ -11,6 +11,15 @@ namespace Galteza.Data.Tables
         FuelImport = 3,
         WorkOrder = 4,
         MeterImport = 5,
-        Barcode = 6
+        Barcode = 6,
+
+        /// <summary>
+        /// Names other code uses for the members above; each has the value of the member it means.
+        /// </summary>
+        BarcodeGun = Barcode,
+        FuelOilChange = FuelImport,
+        Import = Samsara,
+        ImportMeterReadings = MeterImport,
+        WO = WorkOrder,
     }
 }

@@ -7,6 +7,14 @@ namespace Galteza.Data.Tables
     {
         None = 0,
         Miles = 1,
-        Hours = 2
+        Hours = 2,
+
+        /// <summary>
+        /// Names other code uses for the members above; each has the value of the member it means.
+        /// </summary>
+        Mile = Miles,
+        Mileage = Miles,
+        Hour = Hours,
+        EngineHours = Hours,
     }
 }
