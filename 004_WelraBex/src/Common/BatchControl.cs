@@ -29,10 +29,11 @@ public sealed partial class BatchControl
     {
         get
         {
-            // Only SavingsAccountDebit entries count toward the debit total; Sum returns 0 when
-            // there are none and throws on Int32 overflow.
+            // Every debit entry (checking or savings, transaction codes ending in 7 or 8) counts
+            // toward the debit total; Sum returns 0 when there are none and throws on Int32
+            // overflow.
             var s = _batch.Entries
-                          .Where(x => x.TransactionCode == TransactionCode.SavingsAccountDebit)
+                          .Where(x => x.IsDebit)
                           .Sum(x => x.AmountValue);
             return s;
         }
@@ -42,10 +43,10 @@ public sealed partial class BatchControl
     {
         get
         {
-            // Only CheckingAccountCredit entries count toward the credit total, with the same
-            // behaviour when there are none or on overflow.
+            // Every credit entry (checking or savings, transaction codes ending in 2 or 3) counts
+            // toward the credit total, with the same behaviour when there are none or on overflow.
             var s = _batch.Entries
-                          .Where(x => x.TransactionCode == TransactionCode.CheckingAccountCredit)
+                          .Where(x => !x.IsDebit)
                           .Sum(x => x.AmountValue);
             return s;
         }
@@ -63,8 +64,8 @@ public sealed partial class BatchControl
     {
         StringBuilder sb     = new StringBuilder(94);
         sb.Append(RecordTypeCode);
-        sb.Append(ServiceClass); //service class code. 200 = ach contains both debits and credits
-        sb.Append(EntryAddendaCount); //6 characters, entry and addenda record count
+        sb.Append((int)ServiceClass); //service class code. 200 = ach contains both debits and credits
+        sb.Append(EntryAddendaCount.ToString().TrimAndPadLeft(6, '0')); //6 characters, entry and addenda record count
         sb.Append(EntryHash); //entry hash value 11 characters
         sb.Append(TotalDebitEntryDollarAmount.ToString().TrimAndPadLeft(12, '0')); //12 characters, left padded 0, total debit entry dollar amount (you can determine by summing the amounts of entry detail records containing debit transactions)
         sb.Append(TotalCreditEntryDollarAmount.ToString().TrimAndPadLeft(12, '0')); //12 characters, left padded 0, total credit entry dollar amount (you can determine by summing the amounts of entry detail records containing credit transactions)
@@ -107,9 +108,9 @@ public sealed partial class BatchControl
             var hash = 0;
             foreach (var entry in _batch.Entries)
             {
-                // Each ReceivingDfi is converted to Int32 and added, and a value that cannot
-                // convert throws and stops the record.
-                hash += Convert.ToInt32(entry.ReceivingDfi);
+                // Each ReceivingDfiIdentification is converted to Int32 and added, and a value that
+                // cannot convert throws and stops the record.
+                hash += Convert.ToInt32(entry.ReceivingDfiIdentification);
             }
 
             // The outer call fixes the field at exactly 10 characters, whatever the inner padding
@@ -130,7 +131,9 @@ public sealed partial class BatchControl
     /// </summary>
     readonly int RecordTypeCode = 8;
 
-    readonly string OdfiIdentification = string.Empty;
+    // The originating bank's routing number the caller sets on the batch header, cut or
+    // space-padded to its 8 characters.
+    string OdfiIdentification => TrimAndPad.TrimAndPadRight(_batch.Header.OriginatingDfiIdentification, 8);
 
     private readonly Batch _batch;
 

@@ -77,8 +77,7 @@ public partial class BatchHeader
         // The batch control also writes CompanyId as it stands, so its length affects both
         // records.
         sb.Append(CompanyId.TrimAndPadLeft(10, ' ')); //10 characters, left padded (* must be unique or odfi rejects, wT=US, CCD =40031, "1250028450")
-        // This writes the enum member's name, not its number, so the field is as wide as that
-        // name.
+        // This writes the class's three-letter code (WEB for Internet), not a number.
         sb.Append(StandardEntryClass.ToString()); //3 characters, standard entry class code (ARC, BOC, CCD, TEL, WEB)
         sb.Append(CompanyEntryDescription.TrimAndPadRight(10)); //10 characters, right padded, company entry description
         // Both dates default to the UTC time the header object was created and are written with a

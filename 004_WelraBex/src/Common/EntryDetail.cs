@@ -4,7 +4,7 @@ using System.Text;
 
 namespace WelraBex.Common;
 
-public class EntryDetail
+public partial class EntryDetail
 {
     public readonly int RecordTypeCode = 6;
     public TransactionCode TransactionCode = TransactionCode.CentralSingleCheckingRegular;

@@ -33,16 +33,22 @@ public sealed class FileControl {
         // not filler rows, so one batch of 3 entries gives 7.
         var numberOfRecords = AchFile.GetNumberOfLines(_file).ToString().TrimAndPadLeft(6, '0'); 
         var sb              = new StringBuilder(AchFile.CharactersPerLine); 
+        // The three totals are built here from the batches, since a FileControl is made anew each
+        // time AchFile.Control is read and nothing could set them beforehand.
+        SumEntryAddendaCounter       = _file.Batches.Sum(b => b.Control.EntryAddendaCountValue).ToString().TrimAndPadLeft(8, '0');
+        TotalDebitEntryDollarAmount  = _file.Batches.Sum(b => b.Control.TotalDebitEntryDollarAmount).ToString().TrimAndPadLeft(12, '0');
+        TotalCreditEntryDollarAmount = _file.Batches.Sum(b => b.Control.TotalCreditEntryDollarAmount).ToString().TrimAndPadLeft(12, '0');
+        // The entry hash keeps its 10 low-order digits.
+        var entryHash = (_file.Batches.Sum(b => b.Control.EntryHashValue) % 10_000_000_000L).ToString().TrimAndPadLeft(10, '0');
         sb.Append(RecordTypeCode);                     // 1 character, code identifier, REQUIRED
         sb.Append(batchCount);                         // 6 characters, batch count
         sb.Append(numberOfRecords); // 6 characters, number of records
-        // These three fields are written as set, and left at their defaults they are blanks of 8,
-        // 12 and 12 spaces.
         sb.Append(SumEntryAddendaCounter);             // 8 characters, zero-filled, entry and addenda count for all batches
-        sb.Append(TotalCreditEntryDollarAmount);       // 12 characters, zero-filled, total dollar credits, (sum of entries with transaction code of 24)
-        sb.Append(TotalDebitEntryDollarAmount);        // 12 characters, zero-filled, total dollar debits, (sum of entries with transaction code of 22 or 27)
-        // Six trailing spaces close the record.
-        sb.Append(Space6);
+        sb.Append(entryHash);                          // 10 characters, zero-filled, sum of the batches' entry hashes
+        sb.Append(TotalDebitEntryDollarAmount);        // 12 characters, zero-filled, total dollar debits, (sum of entries with transaction code of 27, 28, 37 or 38)
+        sb.Append(TotalCreditEntryDollarAmount);       // 12 characters, zero-filled, total dollar credits, (sum of entries with transaction code of 22, 23, 32 or 33)
+        // 39 trailing spaces (reserved) close the 94-character record.
+        sb.Append(Reserved);
         sb.AppendLine();
         return sb.ToString();
     }
@@ -56,13 +62,13 @@ public sealed class FileControl {
         TrimAndPad.TrimAndPadRight(string.Empty, 8);
 
     /// <summary>
-    /// Gets or sets the 12 spaces byte built at the time that ToString() is called
+    /// Gets or sets the 12 characters built at the time that ToString() is called
     /// </summary>
     internal string TotalCreditEntryDollarAmount { get; set; } =
         TrimAndPad.TrimAndPadRight(string.Empty, 12);
 
     /// <summary>
-    /// Gets or sets the 12 spaces byte built at the time that ToString() is called
+    /// Gets or sets the 12 characters built at the time that ToString() is called
     /// </summary>
     internal string TotalDebitEntryDollarAmount { get; set; } =
         TrimAndPad.TrimAndPadRight(string.Empty, 12);
@@ -72,6 +78,12 @@ public sealed class FileControl {
     /// </summary>
     internal string Space6 { get; set; } =
         TrimAndPad.TrimAndPadRight(string.Empty, 6);
+
+    /// <summary>
+    /// The 39 reserved characters at the end of the record
+    /// </summary>
+    internal string Reserved { get; } =
+        TrimAndPad.TrimAndPadRight(string.Empty, 39);
 
     readonly int RecordTypeCode = 9;
     #endregion Internal Properties
