@@ -1,4 +1,3 @@
-using Galteza.Data.DBA;
 using CommunityToolkit.Mvvm.ComponentModel;
 using WahooORM;
 using System.Diagnostics.CodeAnalysis;
@@ -23,37 +22,37 @@ public int BenefitTypesId {get;set;} = -1;
 /// Each field gets a public property from the toolkit with the first letter raised, so this is
 /// exposed as BenefitTypesName and setting it raises change notifications.
 /// </summary>
-[ObservableProperty][ExcludeFromCodeCoverage] string benefitTypesName = string.Empty;
-[ObservableProperty][ExcludeFromCodeCoverage] string description;
+[ObservableProperty][property: ExcludeFromCodeCoverage] string benefitTypesName = string.Empty;
+[ObservableProperty][property: ExcludeFromCodeCoverage] string description;
 /// <summary>
 /// These numeric settings are nullable, so null means no value is set, which is not the same as
 /// zero.
 /// </summary>
-[ObservableProperty][ExcludeFromCodeCoverage] int? calcType;
-[ObservableProperty][ExcludeFromCodeCoverage] int? dedTypesId;
-[ObservableProperty][ExcludeFromCodeCoverage] int? prTypesId;
-[ObservableProperty][ExcludeFromCodeCoverage] decimal? param1;
-[ObservableProperty][ExcludeFromCodeCoverage] decimal? param2;
-[ObservableProperty][ExcludeFromCodeCoverage] decimal? param3;
-[ObservableProperty][ExcludeFromCodeCoverage] decimal? param4;
-[ObservableProperty][ExcludeFromCodeCoverage] decimal? param5;
+[ObservableProperty][property: ExcludeFromCodeCoverage] int? calcType;
+[ObservableProperty][property: ExcludeFromCodeCoverage] int? dedTypesId;
+[ObservableProperty][property: ExcludeFromCodeCoverage] int? prTypesId;
+[ObservableProperty][property: ExcludeFromCodeCoverage] decimal? param1;
+[ObservableProperty][property: ExcludeFromCodeCoverage] decimal? param2;
+[ObservableProperty][property: ExcludeFromCodeCoverage] decimal? param3;
+[ObservableProperty][property: ExcludeFromCodeCoverage] decimal? param4;
+[ObservableProperty][property: ExcludeFromCodeCoverage] decimal? param5;
 /// <summary>
 /// Generated names keep the rest of the casing, so sParam1 becomes SParam1 and pRParam1Title
 /// becomes PRParam1Title.
 /// </summary>
-[ObservableProperty][ExcludeFromCodeCoverage] string sParam1;
-[ObservableProperty][ExcludeFromCodeCoverage] string sParam2;
-[ObservableProperty][ExcludeFromCodeCoverage] string sParam3;
-[ObservableProperty][ExcludeFromCodeCoverage] string sParam4;
-[ObservableProperty][ExcludeFromCodeCoverage] string sParam5;
-[ObservableProperty][ExcludeFromCodeCoverage] string pRParam1Title;
-[ObservableProperty][ExcludeFromCodeCoverage] string pRParam2Title;
-[ObservableProperty][ExcludeFromCodeCoverage] string pRParam3Title;
-[ObservableProperty][ExcludeFromCodeCoverage] string pRParam4Title;
-[ObservableProperty][ExcludeFromCodeCoverage] string pRParam5Title;
-[ObservableProperty][ExcludeFromCodeCoverage] string pRSParam1Title;
-[ObservableProperty][ExcludeFromCodeCoverage] string pRSParam2Title;
-[ObservableProperty][ExcludeFromCodeCoverage] string pRSParam3Title;
+[ObservableProperty][property: ExcludeFromCodeCoverage] string sParam1;
+[ObservableProperty][property: ExcludeFromCodeCoverage] string sParam2;
+[ObservableProperty][property: ExcludeFromCodeCoverage] string sParam3;
+[ObservableProperty][property: ExcludeFromCodeCoverage] string sParam4;
+[ObservableProperty][property: ExcludeFromCodeCoverage] string sParam5;
+[ObservableProperty][property: ExcludeFromCodeCoverage] string pRParam1Title;
+[ObservableProperty][property: ExcludeFromCodeCoverage] string pRParam2Title;
+[ObservableProperty][property: ExcludeFromCodeCoverage] string pRParam3Title;
+[ObservableProperty][property: ExcludeFromCodeCoverage] string pRParam4Title;
+[ObservableProperty][property: ExcludeFromCodeCoverage] string pRParam5Title;
+[ObservableProperty][property: ExcludeFromCodeCoverage] string pRSParam1Title;
+[ObservableProperty][property: ExcludeFromCodeCoverage] string pRSParam2Title;
+[ObservableProperty][property: ExcludeFromCodeCoverage] string pRSParam3Title;
 
 
  }

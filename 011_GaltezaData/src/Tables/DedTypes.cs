@@ -8,7 +8,7 @@ namespace Galteza.Data.Tables
     /// RetirementPlan and W2BoxLocation and are not backed by fields, while the ObservableProperty
     /// fields raise change notices for bound views.
     /// </summary>
-    public class DedTypes : WahooRecord
+    public partial class DedTypes : WahooRecord
     {
         /// <summary>
         /// Starts at -1 so an unsaved record can be told apart from one with a generated key.

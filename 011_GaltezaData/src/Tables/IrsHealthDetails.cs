@@ -1,4 +1,5 @@
 using CommunityToolkit.Mvvm.ComponentModel;
+using WahooORM;
 
 namespace Galteza.Data.Tables;
 

@@ -1,4 +1,5 @@
 using System;
+using WahooORM;
 
 namespace Galteza.Data.Tables;
 

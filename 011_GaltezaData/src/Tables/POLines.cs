@@ -3,9 +3,7 @@ using System.Collections.Generic;
 
 using WahooORM;
 using System.ComponentModel.DataAnnotations;
-using WahooORM.Validation;
 using CommunityToolkit.Mvvm.ComponentModel;
-using WahooORM.Misc;
 
 
 namespace Galteza.Data.Tables

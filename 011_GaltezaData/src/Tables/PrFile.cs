@@ -21,7 +21,7 @@ public partial class PrFile : WahooRecord
     public int PrFileId { get; set; }
 
     [ObservableProperty]
-    [ExcludeFromCodeCoverage]
+    [property: ExcludeFromCodeCoverage]
     private string empNbr = string.Empty;
 
     /// <summary>
@@ -30,135 +30,135 @@ public partial class PrFile : WahooRecord
     /// text.
     /// </summary>
     [ObservableProperty]
-    [ExcludeFromCodeCoverage]
+    [property: ExcludeFromCodeCoverage]
     [NotifyPropertyChangedFor(nameof(FullName), nameof(FullNameWithEmpNbr), nameof(LastFirstFullName))]
     private string lastName;
 
     [ObservableProperty]
-    [ExcludeFromCodeCoverage]
+    [property: ExcludeFromCodeCoverage]
     [NotifyPropertyChangedFor(nameof(FullName), nameof(FullNameWithEmpNbr), nameof(LastFirstFullName))]
     private string firstName;
 
     [ObservableProperty]
-    [ExcludeFromCodeCoverage]
+    [property: ExcludeFromCodeCoverage]
     [NotifyPropertyChangedFor(nameof(FullName), nameof(FullNameWithEmpNbr))]
     private string mI;
 
     [ObservableProperty]
-    [ExcludeFromCodeCoverage]
+    [property: ExcludeFromCodeCoverage]
     private int? imageID = null;
 
     [ObservableProperty]
-    [ExcludeFromCodeCoverage]
+    [property: ExcludeFromCodeCoverage]
     private string overtimePRCode;
 
     [ObservableProperty]
-    [ExcludeFromCodeCoverage]
+    [property: ExcludeFromCodeCoverage]
     private string? email;
 
     [ObservableProperty]
-    [ExcludeFromCodeCoverage]
+    [property: ExcludeFromCodeCoverage]
     private string personalEmail;
 
     [ObservableProperty]
-    [ExcludeFromCodeCoverage]
+    [property: ExcludeFromCodeCoverage]
     private int? healthcarePlanId = null;
 
     [ObservableProperty]
-    [ExcludeFromCodeCoverage]
+    [property: ExcludeFromCodeCoverage]
     private decimal annualizedSalary = 0;
 
     [ObservableProperty]
-    [ExcludeFromCodeCoverage]
+    [property: ExcludeFromCodeCoverage]
     private short? deptNbr = null;
 
     [ObservableProperty]
-    [ExcludeFromCodeCoverage]
+    [property: ExcludeFromCodeCoverage]
     private string type;
 
     [ObservableProperty]
-    [ExcludeFromCodeCoverage]
+    [property: ExcludeFromCodeCoverage]
     [NotifyPropertyChangedFor(nameof(FullAddressForDisplay))]
     private string address1;
 
     [ObservableProperty]
-    [ExcludeFromCodeCoverage]
+    [property: ExcludeFromCodeCoverage]
     [NotifyPropertyChangedFor(nameof(FullAddressForDisplay))]
     private string address2;
 
     [ObservableProperty]
-    [ExcludeFromCodeCoverage]
+    [property: ExcludeFromCodeCoverage]
     [NotifyPropertyChangedFor(nameof(FullAddressForDisplay))]
     private string city;
 
     [ObservableProperty]
-    [ExcludeFromCodeCoverage]
+    [property: ExcludeFromCodeCoverage]
     [NotifyPropertyChangedFor(nameof(FullAddressForDisplay))]
     private string state;
 
     [ObservableProperty]
-    [ExcludeFromCodeCoverage]
+    [property: ExcludeFromCodeCoverage]
     [NotifyPropertyChangedFor(nameof(FullAddressForDisplay))]
     private string zipCode;
 
     [ObservableProperty]
-    [ExcludeFromCodeCoverage]
+    [property: ExcludeFromCodeCoverage]
     private string sSN;
 
     [ObservableProperty]
-    [ExcludeFromCodeCoverage]
+    [property: ExcludeFromCodeCoverage]
     private string phoneNbr;
 
     [ObservableProperty]
-    [ExcludeFromCodeCoverage]
+    [property: ExcludeFromCodeCoverage]
     private string ext;
 
     [ObservableProperty]
-    [ExcludeFromCodeCoverage]
+    [property: ExcludeFromCodeCoverage]
     private string foreignCountryCode;
 
     [ObservableProperty]
-    [ExcludeFromCodeCoverage]
+    [property: ExcludeFromCodeCoverage]
     private bool? plainTextOnlyEmails;
 
     [ObservableProperty]
-    [ExcludeFromCodeCoverage]
+    [property: ExcludeFromCodeCoverage]
     private string cellPhone;
 
     [ObservableProperty]
-    [ExcludeFromCodeCoverage]
+    [property: ExcludeFromCodeCoverage]
     private string payCode;
 
     [ObservableProperty]
-    [ExcludeFromCodeCoverage]
+    [property: ExcludeFromCodeCoverage]
     private string maritalStatus;
 
     [ObservableProperty]
-    [ExcludeFromCodeCoverage]
+    [property: ExcludeFromCodeCoverage]
     private short? annualNbrPays = null;
 
     [ObservableProperty]
-    [ExcludeFromCodeCoverage]
+    [property: ExcludeFromCodeCoverage]
     private string activeStatus;
 
     [ObservableProperty]
-    [ExcludeFromCodeCoverage]
+    [property: ExcludeFromCodeCoverage]
     private DateTime? dateOfHire = null;
 
     [ObservableProperty]
-    [ExcludeFromCodeCoverage]
+    [property: ExcludeFromCodeCoverage]
     private DateTime? dateOfLastRaise = null;
 
     [ObservableProperty]
-    [ExcludeFromCodeCoverage]
+    [property: ExcludeFromCodeCoverage]
     private DateTime? dateLastPaid = null;
 
     [ObservableProperty]
-    [ExcludeFromCodeCoverage]
+    [property: ExcludeFromCodeCoverage]
     private DateTime? dateOfBirth = null;
 
     [ObservableProperty]
-    [ExcludeFromCodeCoverage]
+    [property: ExcludeFromCodeCoverage]
     private bool? seasonalFlag;
 
     /// <summary>
@@ -179,7 +179,7 @@ public partial class PrFile : WahooRecord
     }
 
     [ObservableProperty]
-    [ExcludeFromCodeCoverage]
+    [property: ExcludeFromCodeCoverage]
     private bool? isFullTime;
 
     /// <summary>
@@ -198,348 +198,348 @@ public partial class PrFile : WahooRecord
     }
 
     [ObservableProperty]
-    [ExcludeFromCodeCoverage]
+    [property: ExcludeFromCodeCoverage]
     private bool? callLogResolver;
 
     [ObservableProperty]
-    [ExcludeFromCodeCoverage]
+    [property: ExcludeFromCodeCoverage]
     private bool? disabilityFlag;
 
     [ObservableProperty]
-    [ExcludeFromCodeCoverage]
+    [property: ExcludeFromCodeCoverage]
     private bool? deferredCompFlag;
 
     [ObservableProperty]
-    [ExcludeFromCodeCoverage]
+    [property: ExcludeFromCodeCoverage]
     private bool? deferredRetFlag;
 
     [ObservableProperty]
-    [ExcludeFromCodeCoverage]
+    [property: ExcludeFromCodeCoverage]
     private bool? electionWorkerFlag;
 
     [ObservableProperty]
-    [ExcludeFromCodeCoverage]
+    [property: ExcludeFromCodeCoverage]
     private bool? flsaNonExemptFlag;
 
     [ObservableProperty]
-    [ExcludeFromCodeCoverage]
+    [property: ExcludeFromCodeCoverage]
     private bool? healthInsFlag;
 
     [ObservableProperty]
-    [ExcludeFromCodeCoverage]
+    [property: ExcludeFromCodeCoverage]
     private bool? retirementFlag;
 
     [ObservableProperty]
-    [ExcludeFromCodeCoverage]
+    [property: ExcludeFromCodeCoverage]
     private bool? supervisorFlag;
 
     [ObservableProperty]
-    [ExcludeFromCodeCoverage]
+    [property: ExcludeFromCodeCoverage]
     private bool? voucherOnly;
 
     [ObservableProperty]
-    [ExcludeFromCodeCoverage]
+    [property: ExcludeFromCodeCoverage]
     private bool? woResolver;
 
     [ObservableProperty]
-    [ExcludeFromCodeCoverage]
+    [property: ExcludeFromCodeCoverage]
     private decimal? mersExclPay = null;
 
     [ObservableProperty]
-    [ExcludeFromCodeCoverage]
+    [property: ExcludeFromCodeCoverage]
     private decimal? extraPay = null;
 
     [ObservableProperty]
-    [ExcludeFromCodeCoverage]
+    [property: ExcludeFromCodeCoverage]
     private DateTime? weekStartDate = null;
 
     [ObservableProperty]
-    [ExcludeFromCodeCoverage]
+    [property: ExcludeFromCodeCoverage]
     private int? weekStartDay = null;
 
     [ObservableProperty]
-    [ExcludeFromCodeCoverage]
+    [property: ExcludeFromCodeCoverage]
     private DateTime? weekEndDate = null;
 
     [ObservableProperty]
-    [ExcludeFromCodeCoverage]
+    [property: ExcludeFromCodeCoverage]
     private decimal? additionalRate = null;
 
     [ObservableProperty]
-    [ExcludeFromCodeCoverage]
+    [property: ExcludeFromCodeCoverage]
     private string picturePath;
 
     [ObservableProperty]
-    [ExcludeFromCodeCoverage]
+    [property: ExcludeFromCodeCoverage]
     private string insStatus;
 
     [ObservableProperty]
-    [ExcludeFromCodeCoverage]
+    [property: ExcludeFromCodeCoverage]
     private DateTime? insEffDate = null;
 
     [ObservableProperty]
-    [ExcludeFromCodeCoverage]
+    [property: ExcludeFromCodeCoverage]
     private string insCoverage;
 
     [ObservableProperty]
-    [ExcludeFromCodeCoverage]
+    [property: ExcludeFromCodeCoverage]
     private string insSpouseName;
 
     [ObservableProperty]
-    [ExcludeFromCodeCoverage]
+    [property: ExcludeFromCodeCoverage]
     private string insSpouseSSN;
 
     [ObservableProperty]
-    [ExcludeFromCodeCoverage]
+    [property: ExcludeFromCodeCoverage]
     private DateTime? insSpouseDOB = null;
 
     [ObservableProperty]
-    [ExcludeFromCodeCoverage]
+    [property: ExcludeFromCodeCoverage]
     private string insSpouseEmployer;
 
     [ObservableProperty]
-    [ExcludeFromCodeCoverage]
+    [property: ExcludeFromCodeCoverage]
     private string laborGrade;
 
     [ObservableProperty]
-    [ExcludeFromCodeCoverage]
+    [property: ExcludeFromCodeCoverage]
     private string jobDesc;
 
     [ObservableProperty]
-    [ExcludeFromCodeCoverage]
+    [property: ExcludeFromCodeCoverage]
     private string bargUnit;
 
     [ObservableProperty]
-    [ExcludeFromCodeCoverage]
+    [property: ExcludeFromCodeCoverage]
     [NotifyPropertyChangedFor(nameof(EmployeeEthnicityEnum))]
     private string ethnicity;
 
     [ObservableProperty]
-    [ExcludeFromCodeCoverage]
+    [property: ExcludeFromCodeCoverage]
     private string sex;
 
     [ObservableProperty]
-    [ExcludeFromCodeCoverage]
+    [property: ExcludeFromCodeCoverage]
     private string emergencyContact;
 
     [ObservableProperty]
-    [ExcludeFromCodeCoverage]
+    [property: ExcludeFromCodeCoverage]
     private string comments;
 
     [ObservableProperty]
-    [ExcludeFromCodeCoverage]
+    [property: ExcludeFromCodeCoverage]
     private string emergencyPhone;
 
     [ObservableProperty]
-    [ExcludeFromCodeCoverage]
+    [property: ExcludeFromCodeCoverage]
     private string emergencyExt;
 
     [ObservableProperty]
-    [ExcludeFromCodeCoverage]
+    [property: ExcludeFromCodeCoverage]
     private string licNbr;
 
     [ObservableProperty]
-    [ExcludeFromCodeCoverage]
+    [property: ExcludeFromCodeCoverage]
     private DateTime? licExpDate = null;
 
     [ObservableProperty]
-    [ExcludeFromCodeCoverage]
+    [property: ExcludeFromCodeCoverage]
     private string licEndors;
 
     [ObservableProperty]
-    [ExcludeFromCodeCoverage]
+    [property: ExcludeFromCodeCoverage]
     private decimal? hoursPerDay = null;
 
     [ObservableProperty]
-    [ExcludeFromCodeCoverage]
+    [property: ExcludeFromCodeCoverage]
     private decimal? oTHrsDeclined = null;
 
     [ObservableProperty]
-    [ExcludeFromCodeCoverage]
+    [property: ExcludeFromCodeCoverage]
     private decimal? oTAccum = null;
 
     [ObservableProperty]
-    [ExcludeFromCodeCoverage]
+    [property: ExcludeFromCodeCoverage]
     private DateTime? oTAccumThruDate = null;
 
     [ObservableProperty]
-    [ExcludeFromCodeCoverage]
+    [property: ExcludeFromCodeCoverage]
     private decimal? oTMaxSickHrs = null;
 
     [ObservableProperty]
-    [ExcludeFromCodeCoverage]
+    [property: ExcludeFromCodeCoverage]
     private string oTDept;
 
     [ObservableProperty]
-    [ExcludeFromCodeCoverage]
+    [property: ExcludeFromCodeCoverage]
     private string oTSpeedDial;
 
     [ObservableProperty]
-    [ExcludeFromCodeCoverage]
+    [property: ExcludeFromCodeCoverage]
     private DateTime? phyExpDate = null;
 
     [ObservableProperty]
-    [ExcludeFromCodeCoverage]
+    [property: ExcludeFromCodeCoverage]
     private string hSADivisionNbr;
 
     [ObservableProperty]
-    [ExcludeFromCodeCoverage]
+    [property: ExcludeFromCodeCoverage]
     private decimal? hSAMatchPercent = null;
 
     [ObservableProperty]
-    [ExcludeFromCodeCoverage]
+    [property: ExcludeFromCodeCoverage]
     private DateTime? retiredDate = null;
 
     [ObservableProperty]
-    [ExcludeFromCodeCoverage]
+    [property: ExcludeFromCodeCoverage]
     private DateTime? seniorityDate = null;
 
     [ObservableProperty]
-    [ExcludeFromCodeCoverage]
+    [property: ExcludeFromCodeCoverage]
     private string radioCallNumber;
 
     [ObservableProperty]
-    [ExcludeFromCodeCoverage]
+    [property: ExcludeFromCodeCoverage]
     private string districeNumber;
 
     [ObservableProperty]
-    [ExcludeFromCodeCoverage]
+    [property: ExcludeFromCodeCoverage]
     private string miscField1;
 
     [ObservableProperty]
-    [ExcludeFromCodeCoverage]
+    [property: ExcludeFromCodeCoverage]
     private string miscField2;
 
     [ObservableProperty]
-    [ExcludeFromCodeCoverage]
+    [property: ExcludeFromCodeCoverage]
     private string miscField3;
 
     [ObservableProperty]
-    [ExcludeFromCodeCoverage]
+    [property: ExcludeFromCodeCoverage]
     private string miscField4;
 
     [ObservableProperty]
-    [ExcludeFromCodeCoverage]
+    [property: ExcludeFromCodeCoverage]
     private string miscField5;
 
     [ObservableProperty]
-    [ExcludeFromCodeCoverage]
+    [property: ExcludeFromCodeCoverage]
     private DateTime? miscDate1 = null;
 
     [ObservableProperty]
-    [ExcludeFromCodeCoverage]
+    [property: ExcludeFromCodeCoverage]
     private DateTime? miscDate2 = null;
 
     [ObservableProperty]
-    [ExcludeFromCodeCoverage]
+    [property: ExcludeFromCodeCoverage]
     private DateTime? miscDate3 = null;
 
     [ObservableProperty]
-    [ExcludeFromCodeCoverage]
+    [property: ExcludeFromCodeCoverage]
     private DateTime? miscDate4 = null;
 
     [ObservableProperty]
-    [ExcludeFromCodeCoverage]
+    [property: ExcludeFromCodeCoverage]
     private DateTime? miscDate5 = null;
 
     [ObservableProperty]
-    [ExcludeFromCodeCoverage]
+    [property: ExcludeFromCodeCoverage]
     private decimal? miscAmt1 = null;
 
     [ObservableProperty]
-    [ExcludeFromCodeCoverage]
+    [property: ExcludeFromCodeCoverage]
     private decimal? miscAmt2 = null;
 
     [ObservableProperty]
-    [ExcludeFromCodeCoverage]
+    [property: ExcludeFromCodeCoverage]
     private decimal? miscAmt3 = null;
 
     [ObservableProperty]
-    [ExcludeFromCodeCoverage]
+    [property: ExcludeFromCodeCoverage]
     private decimal? miscAmt4 = null;
 
     [ObservableProperty]
-    [ExcludeFromCodeCoverage]
+    [property: ExcludeFromCodeCoverage]
     private decimal? miscAmt5 = null;
 
     [ObservableProperty]
-    [ExcludeFromCodeCoverage]
+    [property: ExcludeFromCodeCoverage]
     private DateTime? eventNextRaiseDate = null;
 
     [ObservableProperty]
-    [ExcludeFromCodeCoverage]
+    [property: ExcludeFromCodeCoverage]
     private DateTime? eventInsuranceRenewalDate = null;
 
     [ObservableProperty]
-    [ExcludeFromCodeCoverage]
+    [property: ExcludeFromCodeCoverage]
     private DateTime? eventLicenseRenewalDate = null;
 
     [ObservableProperty]
-    [ExcludeFromCodeCoverage]
+    [property: ExcludeFromCodeCoverage]
     private DateTime? eventUpcomingRetirementDate = null;
 
     [ObservableProperty]
-    [ExcludeFromCodeCoverage]
+    [property: ExcludeFromCodeCoverage]
     private DateTime? eventUpcomingPhysicalDate = null;
 
     [ObservableProperty]
-    [ExcludeFromCodeCoverage]
+    [property: ExcludeFromCodeCoverage]
     private DateTime? eventPromotionEligableDate = null;
 
     [ObservableProperty]
-    [ExcludeFromCodeCoverage]
+    [property: ExcludeFromCodeCoverage]
     private DateTime? eventProbationEndingDate = null;
 
     [ObservableProperty]
-    [ExcludeFromCodeCoverage]
+    [property: ExcludeFromCodeCoverage]
     private DateTime? eventPerformanceReviewDate = null;
 
     [ObservableProperty]
-    [ExcludeFromCodeCoverage]
+    [property: ExcludeFromCodeCoverage]
     private DateTime? eventMiscNoteDate = null;
 
     [ObservableProperty]
-    [ExcludeFromCodeCoverage]
+    [property: ExcludeFromCodeCoverage]
     private string eventMiscNote;
 
     [ObservableProperty]
-    [ExcludeFromCodeCoverage]
+    [property: ExcludeFromCodeCoverage]
     private DateTime? eventMiscNote2Date = null;
 
     [ObservableProperty]
-    [ExcludeFromCodeCoverage]
+    [property: ExcludeFromCodeCoverage]
     private string eventMiscNote2;
 
     [ObservableProperty]
-    [ExcludeFromCodeCoverage]
+    [property: ExcludeFromCodeCoverage]
     private DateTime? eventMiscNote3Date = null;
 
     [ObservableProperty]
-    [ExcludeFromCodeCoverage]
+    [property: ExcludeFromCodeCoverage]
     private string eventMiscNote3;
 
     [ObservableProperty]
-    [ExcludeFromCodeCoverage]
+    [property: ExcludeFromCodeCoverage]
     private DateTime? eventMiscNote4Date = null;
 
     [ObservableProperty]
-    [ExcludeFromCodeCoverage]
+    [property: ExcludeFromCodeCoverage]
     private string eventMiscNote4;
 
     [ObservableProperty]
-    [ExcludeFromCodeCoverage]
+    [property: ExcludeFromCodeCoverage]
     private DateTime? eventMiscNote5Date = null;
 
     [ObservableProperty]
-    [ExcludeFromCodeCoverage]
+    [property: ExcludeFromCodeCoverage]
     private string eventMiscNote5;
 
     [ObservableProperty]
-    [ExcludeFromCodeCoverage]
+    [property: ExcludeFromCodeCoverage]
     private string licType;
 
     [ObservableProperty]
-    [ExcludeFromCodeCoverage]
+    [property: ExcludeFromCodeCoverage]
     private string passCode;
 
     /// <summary>
@@ -552,103 +552,103 @@ public partial class PrFile : WahooRecord
     }
 
     [ObservableProperty]
-    [ExcludeFromCodeCoverage]
+    [property: ExcludeFromCodeCoverage]
     private DateTime? passCodeSetDate = null;
 
     [ObservableProperty]
-    [ExcludeFromCodeCoverage]
+    [property: ExcludeFromCodeCoverage]
     private string empCheckMessage;
 
     [ObservableProperty]
-    [ExcludeFromCodeCoverage]
+    [property: ExcludeFromCodeCoverage]
     private string empPostMessage;
 
     /// <summary>
     /// Feeds EmployeeEthnicityEnum, so a change refreshes that property.
     /// </summary>
     [ObservableProperty]
-    [ExcludeFromCodeCoverage]
+    [property: ExcludeFromCodeCoverage]
     [NotifyPropertyChangedFor(nameof(EmployeeEthnicityEnum))]
     private int? ethnicityId = null;
 
     [ObservableProperty]
-    [ExcludeFromCodeCoverage]
+    [property: ExcludeFromCodeCoverage]
     private decimal? billRate = null;
 
     /// <summary>
     /// Feeds EeoJobCategory, so a change refreshes that property.
     /// </summary>
     [ObservableProperty]
-    [ExcludeFromCodeCoverage]
+    [property: ExcludeFromCodeCoverage]
     [NotifyPropertyChangedFor(nameof(EeoJobCategory))]
     private int? eeoJobCategoryId;
 
     [ObservableProperty]
-    [ExcludeFromCodeCoverage]
+    [property: ExcludeFromCodeCoverage]
     private int? fedW4Year = null;
 
     [ObservableProperty]
-    [ExcludeFromCodeCoverage]
+    [property: ExcludeFromCodeCoverage]
     private int? stateW4Year = null;
 
     [ObservableProperty]
-    [ExcludeFromCodeCoverage]
+    [property: ExcludeFromCodeCoverage]
     private int? localW4Year = null;
 
     [ObservableProperty]
-    [ExcludeFromCodeCoverage]
+    [property: ExcludeFromCodeCoverage]
     private bool? w42CChecked;
 
     [ObservableProperty]
-    [ExcludeFromCodeCoverage]
+    [property: ExcludeFromCodeCoverage]
     private string stateMaritalStatus;
 
     [ObservableProperty]
-    [ExcludeFromCodeCoverage]
+    [property: ExcludeFromCodeCoverage]
     private string notes;
 
     [ObservableProperty]
-    [ExcludeFromCodeCoverage]
+    [property: ExcludeFromCodeCoverage]
     private bool? fmlaExempt;
 
     [ObservableProperty]
-    [ExcludeFromCodeCoverage]
+    [property: ExcludeFromCodeCoverage]
     private int? spouseEmployeeNbr = null;
 
     [ObservableProperty]
-    [ExcludeFromCodeCoverage]
+    [property: ExcludeFromCodeCoverage]
     private DateTime? fmlaTerminationReported = null;
 
     [ObservableProperty]
-    [ExcludeFromCodeCoverage]
+    [property: ExcludeFromCodeCoverage]
     private string payrollEmail;
 
     [ObservableProperty]
-    [ExcludeFromCodeCoverage]
+    [property: ExcludeFromCodeCoverage]
     private bool? is1095B;
 
     [ObservableProperty]
-    [ExcludeFromCodeCoverage]
+    [property: ExcludeFromCodeCoverage]
     private bool? is1095C;
 
     [ObservableProperty]
-    [ExcludeFromCodeCoverage]
+    [property: ExcludeFromCodeCoverage]
     private string password;
 
     [ObservableProperty]
-    [ExcludeFromCodeCoverage]
+    [property: ExcludeFromCodeCoverage]
     private int userStatus = 0;
 
     [ObservableProperty]
-    [ExcludeFromCodeCoverage]
+    [property: ExcludeFromCodeCoverage]
     private bool? disableGeofencing;
 
     [ObservableProperty]
-    [ExcludeFromCodeCoverage]
+    [property: ExcludeFromCodeCoverage]
     private string eligibility;
 
     [ObservableProperty]
-    [ExcludeFromCodeCoverage]
+    [property: ExcludeFromCodeCoverage]
     private decimal? eeo4Salary = null;
 
     /// <summary>
@@ -666,59 +666,59 @@ public partial class PrFile : WahooRecord
     public DateTime? W2OptionChangeDate { get; set; }
 
     [ObservableProperty]
-    [ExcludeFromCodeCoverage]
+    [property: ExcludeFromCodeCoverage]
     private int? ttoc = null;
 
     [ObservableProperty]
-    [ExcludeFromCodeCoverage]
+    [property: ExcludeFromCodeCoverage]
     private int? ttoc2 = null;
 
     [ObservableProperty]
-    [ExcludeFromCodeCoverage]
+    [property: ExcludeFromCodeCoverage]
     private decimal? hsaAmount = null;
 
     [ObservableProperty]
-    [ExcludeFromCodeCoverage]
+    [property: ExcludeFromCodeCoverage]
     private string unionName;
 
     [ObservableProperty]
-    [ExcludeFromCodeCoverage]
+    [property: ExcludeFromCodeCoverage]
     private bool? hasStdPolicy;
 
     [ObservableProperty]
-    [ExcludeFromCodeCoverage]
+    [property: ExcludeFromCodeCoverage]
     private bool? hasLtdPolicy;
 
     [ObservableProperty]
-    [ExcludeFromCodeCoverage]
+    [property: ExcludeFromCodeCoverage]
     private DateTime? ltdEffectiveDate = null;
 
     [ObservableProperty]
-    [ExcludeFromCodeCoverage]
+    [property: ExcludeFromCodeCoverage]
     private DateTime? ltdTerminationDate = null;
 
     [ObservableProperty]
-    [ExcludeFromCodeCoverage]
+    [property: ExcludeFromCodeCoverage]
     private DateTime? stdEffectiveDate = null;
 
     [ObservableProperty]
-    [ExcludeFromCodeCoverage]
+    [property: ExcludeFromCodeCoverage]
     private DateTime? stdTerminationDate = null;
 
     [ObservableProperty]
-    [ExcludeFromCodeCoverage]
+    [property: ExcludeFromCodeCoverage]
     private DateTime? longevityDate = null;
 
     [ObservableProperty]
-    [ExcludeFromCodeCoverage]
+    [property: ExcludeFromCodeCoverage]
     private string deptName;
 
     [ObservableProperty]
-    [ExcludeFromCodeCoverage]
+    [property: ExcludeFromCodeCoverage]
     private decimal? rate = null;
 
     [ObservableProperty]
-    [ExcludeFromCodeCoverage]
+    [property: ExcludeFromCodeCoverage]
     private string jobClass;
 
     /// <summary>
@@ -727,7 +727,7 @@ public partial class PrFile : WahooRecord
     public string? SupervisorNbr { get; set; }
 
     [ObservableProperty]
-    [ExcludeFromCodeCoverage]
+    [property: ExcludeFromCodeCoverage]
     private DateTime? terminationDate = null;
 
     /// <summary>
@@ -735,7 +735,7 @@ public partial class PrFile : WahooRecord
     /// </summary>
     [ObservableProperty]
     [property: WahooIgnore]
-    [ExcludeFromCodeCoverage]
+    [property: ExcludeFromCodeCoverage]
     private HealthcarePlans? empHealthcarePlan = null;
 
     /// <summary>
@@ -752,7 +752,7 @@ public partial class PrFile : WahooRecord
     }
 
     [ObservableProperty]
-    [ExcludeFromCodeCoverage]
+    [property: ExcludeFromCodeCoverage]
     private WahooTable<IrsHealthDetails> empIrsHealthInfoList;
 
     /// <summary>
@@ -768,36 +768,36 @@ public partial class PrFile : WahooRecord
     /// </summary>
     [ObservableProperty]
     [property: WahooIgnore]
-    [ExcludeFromCodeCoverage]
+    [property: ExcludeFromCodeCoverage]
     private WahooTable<Depend> dependentsList;
 
     [ObservableProperty]
     [property: WahooIgnore]
-    [ExcludeFromCodeCoverage]
+    [property: ExcludeFromCodeCoverage]
     private WahooTable<EmployeeHistory> empHist;
 
     [ObservableProperty]
-    [ExcludeFromCodeCoverage]
+    [property: ExcludeFromCodeCoverage]
     [property: WahooIgnore]
     private WahooTable<PrDeds> prDedsList;
 
     [ObservableProperty]
-    [ExcludeFromCodeCoverage]
+    [property: ExcludeFromCodeCoverage]
     [property: WahooIgnore]
     private ObservableCollection<PrBanks> banksList;
 
     [ObservableProperty]
-    [ExcludeFromCodeCoverage]
+    [property: ExcludeFromCodeCoverage]
     [property: WahooIgnore]
     private ObservableCollection<PrBenefits> benefitsList;
 
     [ObservableProperty]
-    [ExcludeFromCodeCoverage]
+    [property: ExcludeFromCodeCoverage]
     [property: WahooIgnore]
     private ObservableCollection<PrDeds> dedsList;
 
     [ObservableProperty]
-    [ExcludeFromCodeCoverage]
+    [property: ExcludeFromCodeCoverage]
     [property: WahooIgnore]
     private WahooTable<PrSupervisors> supervisorTable;
 

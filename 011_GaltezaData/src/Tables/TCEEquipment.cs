@@ -3,7 +3,6 @@ using Galteza.Data.CustomData;
 using Galteza.Data.Tables;
 using Galteza.Data.Extensions;
 using WahooORM;
-using WahooORM.Extensions;
 
 using CommunityToolkit.Mvvm;
 using CommunityToolkit.Mvvm.ComponentModel;

@@ -6,9 +6,6 @@ using CommunityToolkit.Mvvm.ComponentModel;
 using WahooORM;
 using Galteza.Data.CustomData;
 using System.Windows;
-using Galteza.Data.Devices;
-using Galteza.Data.Services;
-using Galteza.Data.Common.Dal;
 using Galteza.Data.Enums;
 
 namespace Galteza.Data.Tables

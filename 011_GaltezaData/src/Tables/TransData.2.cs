@@ -1,6 +1,5 @@
 using System;
 using System.ComponentModel.DataAnnotations;
-using Galteza.Data.Core;
 using WahooORM;
 using CommunityToolkit.Mvvm.ComponentModel;
 
