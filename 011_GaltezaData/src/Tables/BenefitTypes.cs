@@ -22,37 +22,37 @@ public int BenefitTypesId {get;set;} = -1;
 /// Each field gets a public property from the toolkit with the first letter raised, so this is
 /// exposed as BenefitTypesName and setting it raises change notifications.
 /// </summary>
-[ObservableProperty][property: ExcludeFromCodeCoverage] string benefitTypesName = string.Empty;
-[ObservableProperty][property: ExcludeFromCodeCoverage] string description;
+[ObservableProperty] string benefitTypesName = string.Empty;
+[ObservableProperty] string description;
 /// <summary>
 /// These numeric settings are nullable, so null means no value is set, which is not the same as
 /// zero.
 /// </summary>
-[ObservableProperty][property: ExcludeFromCodeCoverage] int? calcType;
-[ObservableProperty][property: ExcludeFromCodeCoverage] int? dedTypesId;
-[ObservableProperty][property: ExcludeFromCodeCoverage] int? prTypesId;
-[ObservableProperty][property: ExcludeFromCodeCoverage] decimal? param1;
-[ObservableProperty][property: ExcludeFromCodeCoverage] decimal? param2;
-[ObservableProperty][property: ExcludeFromCodeCoverage] decimal? param3;
-[ObservableProperty][property: ExcludeFromCodeCoverage] decimal? param4;
-[ObservableProperty][property: ExcludeFromCodeCoverage] decimal? param5;
+[ObservableProperty] int? calcType;
+[ObservableProperty] int? dedTypesId;
+[ObservableProperty] int? prTypesId;
+[ObservableProperty] decimal? param1;
+[ObservableProperty] decimal? param2;
+[ObservableProperty] decimal? param3;
+[ObservableProperty] decimal? param4;
+[ObservableProperty] decimal? param5;
 /// <summary>
 /// Generated names keep the rest of the casing, so sParam1 becomes SParam1 and pRParam1Title
 /// becomes PRParam1Title.
 /// </summary>
-[ObservableProperty][property: ExcludeFromCodeCoverage] string sParam1;
-[ObservableProperty][property: ExcludeFromCodeCoverage] string sParam2;
-[ObservableProperty][property: ExcludeFromCodeCoverage] string sParam3;
-[ObservableProperty][property: ExcludeFromCodeCoverage] string sParam4;
-[ObservableProperty][property: ExcludeFromCodeCoverage] string sParam5;
-[ObservableProperty][property: ExcludeFromCodeCoverage] string pRParam1Title;
-[ObservableProperty][property: ExcludeFromCodeCoverage] string pRParam2Title;
-[ObservableProperty][property: ExcludeFromCodeCoverage] string pRParam3Title;
-[ObservableProperty][property: ExcludeFromCodeCoverage] string pRParam4Title;
-[ObservableProperty][property: ExcludeFromCodeCoverage] string pRParam5Title;
-[ObservableProperty][property: ExcludeFromCodeCoverage] string pRSParam1Title;
-[ObservableProperty][property: ExcludeFromCodeCoverage] string pRSParam2Title;
-[ObservableProperty][property: ExcludeFromCodeCoverage] string pRSParam3Title;
+[ObservableProperty] string sParam1;
+[ObservableProperty] string sParam2;
+[ObservableProperty] string sParam3;
+[ObservableProperty] string sParam4;
+[ObservableProperty] string sParam5;
+[ObservableProperty] string pRParam1Title;
+[ObservableProperty] string pRParam2Title;
+[ObservableProperty] string pRParam3Title;
+[ObservableProperty] string pRParam4Title;
+[ObservableProperty] string pRParam5Title;
+[ObservableProperty] string pRSParam1Title;
+[ObservableProperty] string pRSParam2Title;
+[ObservableProperty] string pRSParam3Title;
 
 
  }

@@ -21,7 +21,6 @@ public partial class PrFile : WahooRecord
     public int PrFileId { get; set; }
 
     [ObservableProperty]
-    [property: ExcludeFromCodeCoverage]
     private string empNbr = string.Empty;
 
     /// <summary>
@@ -30,135 +29,104 @@ public partial class PrFile : WahooRecord
     /// text.
     /// </summary>
     [ObservableProperty]
-    [property: ExcludeFromCodeCoverage]
     [NotifyPropertyChangedFor(nameof(FullName), nameof(FullNameWithEmpNbr), nameof(LastFirstFullName))]
     private string lastName;
 
     [ObservableProperty]
-    [property: ExcludeFromCodeCoverage]
     [NotifyPropertyChangedFor(nameof(FullName), nameof(FullNameWithEmpNbr), nameof(LastFirstFullName))]
     private string firstName;
 
     [ObservableProperty]
-    [property: ExcludeFromCodeCoverage]
     [NotifyPropertyChangedFor(nameof(FullName), nameof(FullNameWithEmpNbr))]
     private string mI;
 
     [ObservableProperty]
-    [property: ExcludeFromCodeCoverage]
     private int? imageID = null;
 
     [ObservableProperty]
-    [property: ExcludeFromCodeCoverage]
     private string overtimePRCode;
 
     [ObservableProperty]
-    [property: ExcludeFromCodeCoverage]
     private string? email;
 
     [ObservableProperty]
-    [property: ExcludeFromCodeCoverage]
     private string personalEmail;
 
     [ObservableProperty]
-    [property: ExcludeFromCodeCoverage]
     private int? healthcarePlanId = null;
 
     [ObservableProperty]
-    [property: ExcludeFromCodeCoverage]
     private decimal annualizedSalary = 0;
 
     [ObservableProperty]
-    [property: ExcludeFromCodeCoverage]
     private short? deptNbr = null;
 
     [ObservableProperty]
-    [property: ExcludeFromCodeCoverage]
     private string type;
 
     [ObservableProperty]
-    [property: ExcludeFromCodeCoverage]
     [NotifyPropertyChangedFor(nameof(FullAddressForDisplay))]
     private string address1;
 
     [ObservableProperty]
-    [property: ExcludeFromCodeCoverage]
     [NotifyPropertyChangedFor(nameof(FullAddressForDisplay))]
     private string address2;
 
     [ObservableProperty]
-    [property: ExcludeFromCodeCoverage]
     [NotifyPropertyChangedFor(nameof(FullAddressForDisplay))]
     private string city;
 
     [ObservableProperty]
-    [property: ExcludeFromCodeCoverage]
     [NotifyPropertyChangedFor(nameof(FullAddressForDisplay))]
     private string state;
 
     [ObservableProperty]
-    [property: ExcludeFromCodeCoverage]
     [NotifyPropertyChangedFor(nameof(FullAddressForDisplay))]
     private string zipCode;
 
     [ObservableProperty]
-    [property: ExcludeFromCodeCoverage]
     private string sSN;
 
     [ObservableProperty]
-    [property: ExcludeFromCodeCoverage]
     private string phoneNbr;
 
     [ObservableProperty]
-    [property: ExcludeFromCodeCoverage]
     private string ext;
 
     [ObservableProperty]
-    [property: ExcludeFromCodeCoverage]
     private string foreignCountryCode;
 
     [ObservableProperty]
-    [property: ExcludeFromCodeCoverage]
     private bool? plainTextOnlyEmails;
 
     [ObservableProperty]
-    [property: ExcludeFromCodeCoverage]
     private string cellPhone;
 
     [ObservableProperty]
-    [property: ExcludeFromCodeCoverage]
     private string payCode;
 
     [ObservableProperty]
-    [property: ExcludeFromCodeCoverage]
     private string maritalStatus;
 
     [ObservableProperty]
-    [property: ExcludeFromCodeCoverage]
     private short? annualNbrPays = null;
 
     [ObservableProperty]
-    [property: ExcludeFromCodeCoverage]
     private string activeStatus;
 
     [ObservableProperty]
-    [property: ExcludeFromCodeCoverage]
     private DateTime? dateOfHire = null;
 
     [ObservableProperty]
-    [property: ExcludeFromCodeCoverage]
     private DateTime? dateOfLastRaise = null;
 
     [ObservableProperty]
-    [property: ExcludeFromCodeCoverage]
     private DateTime? dateLastPaid = null;
 
     [ObservableProperty]
-    [property: ExcludeFromCodeCoverage]
     private DateTime? dateOfBirth = null;
 
     [ObservableProperty]
-    [property: ExcludeFromCodeCoverage]
     private bool? seasonalFlag;
 
     /// <summary>
@@ -179,7 +147,6 @@ public partial class PrFile : WahooRecord
     }
 
     [ObservableProperty]
-    [property: ExcludeFromCodeCoverage]
     private bool? isFullTime;
 
     /// <summary>
@@ -198,348 +165,262 @@ public partial class PrFile : WahooRecord
     }
 
     [ObservableProperty]
-    [property: ExcludeFromCodeCoverage]
     private bool? callLogResolver;
 
     [ObservableProperty]
-    [property: ExcludeFromCodeCoverage]
     private bool? disabilityFlag;
 
     [ObservableProperty]
-    [property: ExcludeFromCodeCoverage]
     private bool? deferredCompFlag;
 
     [ObservableProperty]
-    [property: ExcludeFromCodeCoverage]
     private bool? deferredRetFlag;
 
     [ObservableProperty]
-    [property: ExcludeFromCodeCoverage]
     private bool? electionWorkerFlag;
 
     [ObservableProperty]
-    [property: ExcludeFromCodeCoverage]
     private bool? flsaNonExemptFlag;
 
     [ObservableProperty]
-    [property: ExcludeFromCodeCoverage]
     private bool? healthInsFlag;
 
     [ObservableProperty]
-    [property: ExcludeFromCodeCoverage]
     private bool? retirementFlag;
 
     [ObservableProperty]
-    [property: ExcludeFromCodeCoverage]
     private bool? supervisorFlag;
 
     [ObservableProperty]
-    [property: ExcludeFromCodeCoverage]
     private bool? voucherOnly;
 
     [ObservableProperty]
-    [property: ExcludeFromCodeCoverage]
     private bool? woResolver;
 
     [ObservableProperty]
-    [property: ExcludeFromCodeCoverage]
     private decimal? mersExclPay = null;
 
     [ObservableProperty]
-    [property: ExcludeFromCodeCoverage]
     private decimal? extraPay = null;
 
     [ObservableProperty]
-    [property: ExcludeFromCodeCoverage]
     private DateTime? weekStartDate = null;
 
     [ObservableProperty]
-    [property: ExcludeFromCodeCoverage]
     private int? weekStartDay = null;
 
     [ObservableProperty]
-    [property: ExcludeFromCodeCoverage]
     private DateTime? weekEndDate = null;
 
     [ObservableProperty]
-    [property: ExcludeFromCodeCoverage]
     private decimal? additionalRate = null;
 
     [ObservableProperty]
-    [property: ExcludeFromCodeCoverage]
     private string picturePath;
 
     [ObservableProperty]
-    [property: ExcludeFromCodeCoverage]
     private string insStatus;
 
     [ObservableProperty]
-    [property: ExcludeFromCodeCoverage]
     private DateTime? insEffDate = null;
 
     [ObservableProperty]
-    [property: ExcludeFromCodeCoverage]
     private string insCoverage;
 
     [ObservableProperty]
-    [property: ExcludeFromCodeCoverage]
     private string insSpouseName;
 
     [ObservableProperty]
-    [property: ExcludeFromCodeCoverage]
     private string insSpouseSSN;
 
     [ObservableProperty]
-    [property: ExcludeFromCodeCoverage]
     private DateTime? insSpouseDOB = null;
 
     [ObservableProperty]
-    [property: ExcludeFromCodeCoverage]
     private string insSpouseEmployer;
 
     [ObservableProperty]
-    [property: ExcludeFromCodeCoverage]
     private string laborGrade;
 
     [ObservableProperty]
-    [property: ExcludeFromCodeCoverage]
     private string jobDesc;
 
     [ObservableProperty]
-    [property: ExcludeFromCodeCoverage]
     private string bargUnit;
 
     [ObservableProperty]
-    [property: ExcludeFromCodeCoverage]
     [NotifyPropertyChangedFor(nameof(EmployeeEthnicityEnum))]
     private string ethnicity;
 
     [ObservableProperty]
-    [property: ExcludeFromCodeCoverage]
     private string sex;
 
     [ObservableProperty]
-    [property: ExcludeFromCodeCoverage]
     private string emergencyContact;
 
     [ObservableProperty]
-    [property: ExcludeFromCodeCoverage]
     private string comments;
 
     [ObservableProperty]
-    [property: ExcludeFromCodeCoverage]
     private string emergencyPhone;
 
     [ObservableProperty]
-    [property: ExcludeFromCodeCoverage]
     private string emergencyExt;
 
     [ObservableProperty]
-    [property: ExcludeFromCodeCoverage]
     private string licNbr;
 
     [ObservableProperty]
-    [property: ExcludeFromCodeCoverage]
     private DateTime? licExpDate = null;
 
     [ObservableProperty]
-    [property: ExcludeFromCodeCoverage]
     private string licEndors;
 
     [ObservableProperty]
-    [property: ExcludeFromCodeCoverage]
     private decimal? hoursPerDay = null;
 
     [ObservableProperty]
-    [property: ExcludeFromCodeCoverage]
     private decimal? oTHrsDeclined = null;
 
     [ObservableProperty]
-    [property: ExcludeFromCodeCoverage]
     private decimal? oTAccum = null;
 
     [ObservableProperty]
-    [property: ExcludeFromCodeCoverage]
     private DateTime? oTAccumThruDate = null;
 
     [ObservableProperty]
-    [property: ExcludeFromCodeCoverage]
     private decimal? oTMaxSickHrs = null;
 
     [ObservableProperty]
-    [property: ExcludeFromCodeCoverage]
     private string oTDept;
 
     [ObservableProperty]
-    [property: ExcludeFromCodeCoverage]
     private string oTSpeedDial;
 
     [ObservableProperty]
-    [property: ExcludeFromCodeCoverage]
     private DateTime? phyExpDate = null;
 
     [ObservableProperty]
-    [property: ExcludeFromCodeCoverage]
     private string hSADivisionNbr;
 
     [ObservableProperty]
-    [property: ExcludeFromCodeCoverage]
     private decimal? hSAMatchPercent = null;
 
     [ObservableProperty]
-    [property: ExcludeFromCodeCoverage]
     private DateTime? retiredDate = null;
 
     [ObservableProperty]
-    [property: ExcludeFromCodeCoverage]
     private DateTime? seniorityDate = null;
 
     [ObservableProperty]
-    [property: ExcludeFromCodeCoverage]
     private string radioCallNumber;
 
     [ObservableProperty]
-    [property: ExcludeFromCodeCoverage]
     private string districeNumber;
 
     [ObservableProperty]
-    [property: ExcludeFromCodeCoverage]
     private string miscField1;
 
     [ObservableProperty]
-    [property: ExcludeFromCodeCoverage]
     private string miscField2;
 
     [ObservableProperty]
-    [property: ExcludeFromCodeCoverage]
     private string miscField3;
 
     [ObservableProperty]
-    [property: ExcludeFromCodeCoverage]
     private string miscField4;
 
     [ObservableProperty]
-    [property: ExcludeFromCodeCoverage]
     private string miscField5;
 
     [ObservableProperty]
-    [property: ExcludeFromCodeCoverage]
     private DateTime? miscDate1 = null;
 
     [ObservableProperty]
-    [property: ExcludeFromCodeCoverage]
     private DateTime? miscDate2 = null;
 
     [ObservableProperty]
-    [property: ExcludeFromCodeCoverage]
     private DateTime? miscDate3 = null;
 
     [ObservableProperty]
-    [property: ExcludeFromCodeCoverage]
     private DateTime? miscDate4 = null;
 
     [ObservableProperty]
-    [property: ExcludeFromCodeCoverage]
     private DateTime? miscDate5 = null;
 
     [ObservableProperty]
-    [property: ExcludeFromCodeCoverage]
     private decimal? miscAmt1 = null;
 
     [ObservableProperty]
-    [property: ExcludeFromCodeCoverage]
     private decimal? miscAmt2 = null;
 
     [ObservableProperty]
-    [property: ExcludeFromCodeCoverage]
     private decimal? miscAmt3 = null;
 
     [ObservableProperty]
-    [property: ExcludeFromCodeCoverage]
     private decimal? miscAmt4 = null;
 
     [ObservableProperty]
-    [property: ExcludeFromCodeCoverage]
     private decimal? miscAmt5 = null;
 
     [ObservableProperty]
-    [property: ExcludeFromCodeCoverage]
     private DateTime? eventNextRaiseDate = null;
 
     [ObservableProperty]
-    [property: ExcludeFromCodeCoverage]
     private DateTime? eventInsuranceRenewalDate = null;
 
     [ObservableProperty]
-    [property: ExcludeFromCodeCoverage]
     private DateTime? eventLicenseRenewalDate = null;
 
     [ObservableProperty]
-    [property: ExcludeFromCodeCoverage]
     private DateTime? eventUpcomingRetirementDate = null;
 
     [ObservableProperty]
-    [property: ExcludeFromCodeCoverage]
     private DateTime? eventUpcomingPhysicalDate = null;
 
     [ObservableProperty]
-    [property: ExcludeFromCodeCoverage]
     private DateTime? eventPromotionEligableDate = null;
 
     [ObservableProperty]
-    [property: ExcludeFromCodeCoverage]
     private DateTime? eventProbationEndingDate = null;
 
     [ObservableProperty]
-    [property: ExcludeFromCodeCoverage]
     private DateTime? eventPerformanceReviewDate = null;
 
     [ObservableProperty]
-    [property: ExcludeFromCodeCoverage]
     private DateTime? eventMiscNoteDate = null;
 
     [ObservableProperty]
-    [property: ExcludeFromCodeCoverage]
     private string eventMiscNote;
 
     [ObservableProperty]
-    [property: ExcludeFromCodeCoverage]
     private DateTime? eventMiscNote2Date = null;
 
     [ObservableProperty]
-    [property: ExcludeFromCodeCoverage]
     private string eventMiscNote2;
 
     [ObservableProperty]
-    [property: ExcludeFromCodeCoverage]
     private DateTime? eventMiscNote3Date = null;
 
     [ObservableProperty]
-    [property: ExcludeFromCodeCoverage]
     private string eventMiscNote3;
 
     [ObservableProperty]
-    [property: ExcludeFromCodeCoverage]
     private DateTime? eventMiscNote4Date = null;
 
     [ObservableProperty]
-    [property: ExcludeFromCodeCoverage]
     private string eventMiscNote4;
 
     [ObservableProperty]
-    [property: ExcludeFromCodeCoverage]
     private DateTime? eventMiscNote5Date = null;
 
     [ObservableProperty]
-    [property: ExcludeFromCodeCoverage]
     private string eventMiscNote5;
 
     [ObservableProperty]
-    [property: ExcludeFromCodeCoverage]
     private string licType;
 
     [ObservableProperty]
-    [property: ExcludeFromCodeCoverage]
     private string passCode;
 
     /// <summary>
@@ -552,103 +433,80 @@ public partial class PrFile : WahooRecord
     }
 
     [ObservableProperty]
-    [property: ExcludeFromCodeCoverage]
     private DateTime? passCodeSetDate = null;
 
     [ObservableProperty]
-    [property: ExcludeFromCodeCoverage]
     private string empCheckMessage;
 
     [ObservableProperty]
-    [property: ExcludeFromCodeCoverage]
     private string empPostMessage;
 
     /// <summary>
     /// Feeds EmployeeEthnicityEnum, so a change refreshes that property.
     /// </summary>
     [ObservableProperty]
-    [property: ExcludeFromCodeCoverage]
     [NotifyPropertyChangedFor(nameof(EmployeeEthnicityEnum))]
     private int? ethnicityId = null;
 
     [ObservableProperty]
-    [property: ExcludeFromCodeCoverage]
     private decimal? billRate = null;
 
     /// <summary>
     /// Feeds EeoJobCategory, so a change refreshes that property.
     /// </summary>
     [ObservableProperty]
-    [property: ExcludeFromCodeCoverage]
     [NotifyPropertyChangedFor(nameof(EeoJobCategory))]
     private int? eeoJobCategoryId;
 
     [ObservableProperty]
-    [property: ExcludeFromCodeCoverage]
     private int? fedW4Year = null;
 
     [ObservableProperty]
-    [property: ExcludeFromCodeCoverage]
     private int? stateW4Year = null;
 
     [ObservableProperty]
-    [property: ExcludeFromCodeCoverage]
     private int? localW4Year = null;
 
     [ObservableProperty]
-    [property: ExcludeFromCodeCoverage]
     private bool? w42CChecked;
 
     [ObservableProperty]
-    [property: ExcludeFromCodeCoverage]
     private string stateMaritalStatus;
 
     [ObservableProperty]
-    [property: ExcludeFromCodeCoverage]
     private string notes;
 
     [ObservableProperty]
-    [property: ExcludeFromCodeCoverage]
     private bool? fmlaExempt;
 
     [ObservableProperty]
-    [property: ExcludeFromCodeCoverage]
     private int? spouseEmployeeNbr = null;
 
     [ObservableProperty]
-    [property: ExcludeFromCodeCoverage]
     private DateTime? fmlaTerminationReported = null;
 
     [ObservableProperty]
-    [property: ExcludeFromCodeCoverage]
     private string payrollEmail;
 
     [ObservableProperty]
-    [property: ExcludeFromCodeCoverage]
     private bool? is1095B;
 
     [ObservableProperty]
-    [property: ExcludeFromCodeCoverage]
     private bool? is1095C;
 
     [ObservableProperty]
-    [property: ExcludeFromCodeCoverage]
     private string password;
 
     [ObservableProperty]
-    [property: ExcludeFromCodeCoverage]
     private int userStatus = 0;
 
     [ObservableProperty]
-    [property: ExcludeFromCodeCoverage]
     private bool? disableGeofencing;
 
     [ObservableProperty]
-    [property: ExcludeFromCodeCoverage]
     private string eligibility;
 
     [ObservableProperty]
-    [property: ExcludeFromCodeCoverage]
     private decimal? eeo4Salary = null;
 
     /// <summary>
@@ -666,59 +524,45 @@ public partial class PrFile : WahooRecord
     public DateTime? W2OptionChangeDate { get; set; }
 
     [ObservableProperty]
-    [property: ExcludeFromCodeCoverage]
     private int? ttoc = null;
 
     [ObservableProperty]
-    [property: ExcludeFromCodeCoverage]
     private int? ttoc2 = null;
 
     [ObservableProperty]
-    [property: ExcludeFromCodeCoverage]
     private decimal? hsaAmount = null;
 
     [ObservableProperty]
-    [property: ExcludeFromCodeCoverage]
     private string unionName;
 
     [ObservableProperty]
-    [property: ExcludeFromCodeCoverage]
     private bool? hasStdPolicy;
 
     [ObservableProperty]
-    [property: ExcludeFromCodeCoverage]
     private bool? hasLtdPolicy;
 
     [ObservableProperty]
-    [property: ExcludeFromCodeCoverage]
     private DateTime? ltdEffectiveDate = null;
 
     [ObservableProperty]
-    [property: ExcludeFromCodeCoverage]
     private DateTime? ltdTerminationDate = null;
 
     [ObservableProperty]
-    [property: ExcludeFromCodeCoverage]
     private DateTime? stdEffectiveDate = null;
 
     [ObservableProperty]
-    [property: ExcludeFromCodeCoverage]
     private DateTime? stdTerminationDate = null;
 
     [ObservableProperty]
-    [property: ExcludeFromCodeCoverage]
     private DateTime? longevityDate = null;
 
     [ObservableProperty]
-    [property: ExcludeFromCodeCoverage]
     private string deptName;
 
     [ObservableProperty]
-    [property: ExcludeFromCodeCoverage]
     private decimal? rate = null;
 
     [ObservableProperty]
-    [property: ExcludeFromCodeCoverage]
     private string jobClass;
 
     /// <summary>
@@ -727,7 +571,6 @@ public partial class PrFile : WahooRecord
     public string? SupervisorNbr { get; set; }
 
     [ObservableProperty]
-    [property: ExcludeFromCodeCoverage]
     private DateTime? terminationDate = null;
 
     /// <summary>
@@ -735,7 +578,6 @@ public partial class PrFile : WahooRecord
     /// </summary>
     [ObservableProperty]
     [property: WahooIgnore]
-    [property: ExcludeFromCodeCoverage]
     private HealthcarePlans? empHealthcarePlan = null;
 
     /// <summary>
@@ -752,7 +594,6 @@ public partial class PrFile : WahooRecord
     }
 
     [ObservableProperty]
-    [property: ExcludeFromCodeCoverage]
     private WahooTable<IrsHealthDetails> empIrsHealthInfoList;
 
     /// <summary>
@@ -768,36 +609,29 @@ public partial class PrFile : WahooRecord
     /// </summary>
     [ObservableProperty]
     [property: WahooIgnore]
-    [property: ExcludeFromCodeCoverage]
     private WahooTable<Depend> dependentsList;
 
     [ObservableProperty]
     [property: WahooIgnore]
-    [property: ExcludeFromCodeCoverage]
     private WahooTable<EmployeeHistory> empHist;
 
     [ObservableProperty]
-    [property: ExcludeFromCodeCoverage]
     [property: WahooIgnore]
     private WahooTable<PrDeds> prDedsList;
 
     [ObservableProperty]
-    [property: ExcludeFromCodeCoverage]
     [property: WahooIgnore]
     private ObservableCollection<PrBanks> banksList;
 
     [ObservableProperty]
-    [property: ExcludeFromCodeCoverage]
     [property: WahooIgnore]
     private ObservableCollection<PrBenefits> benefitsList;
 
     [ObservableProperty]
-    [property: ExcludeFromCodeCoverage]
     [property: WahooIgnore]
     private ObservableCollection<PrDeds> dedsList;
 
     [ObservableProperty]
-    [property: ExcludeFromCodeCoverage]
     [property: WahooIgnore]
     private WahooTable<PrSupervisors> supervisorTable;
 

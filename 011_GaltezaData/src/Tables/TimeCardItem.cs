@@ -147,7 +147,7 @@ namespace Galteza.Data.Tables
 
         public bool IsAccountType
         {
-            get { return EntryType == (int)TemplateTypes.AccountType; }
+            get { return EntryType == (int)TemplateTypes.Account; }
         }
         public bool IsDirectEquipmentType
         {
@@ -155,11 +155,11 @@ namespace Galteza.Data.Tables
         }
         public bool IsWorkOrderType
         {
-            get { return EntryType == (int)TemplateTypes.WorkOrderType; }
+            get { return EntryType == (int)TemplateTypes.WorkOrder; }
         }
         public bool IsPersonalType
         {
-            get { return EntryType == (int)TemplateTypes.PersonalType; }
+            get { return EntryType == (int)TemplateTypes.Personal; }
         }
         public bool IsDirectInventoryType
         {
