@@ -67,6 +67,7 @@ namespace WelraBex.Modules.Payroll
         [RelayCommand]
         private async Task ViewW4Async(string newParameter)
         {
+            await ViewW4Info(newParameter);
         }
 
         #endregion
@@ -495,7 +496,7 @@ namespace WelraBex.Modules.Payroll
 
             if (param != null)
             {
-                if (PrDedsTable.RowDoesNotExist(param => (param.EmpNbr == param.EmpNbr && param.DedCode == param.DedCode)))
+                if (PrDedsTable.RowDoesNotExist(row => (row.EmpNbr == param.EmpNbr && row.DedCode == SelectedPrDed?.DedCode)))
                 {
                     param.DedsList?.Remove(SelectedPrDed);
                 }

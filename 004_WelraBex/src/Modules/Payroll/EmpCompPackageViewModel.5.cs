@@ -96,7 +96,7 @@ public partial class EmpCompPackageViewModel : CogMaintBaseViewModel<PrFile>
 
             // Totals are recalculated last, after the pending entry has been removed and the
             // record restored.
-            await CalculateTotals(param);
+            await RefereshWindowData(param);
         }
         catch (Exception ex)
         {

@@ -221,6 +221,9 @@ namespace WelraBex.Modules.Payroll
                 
                 // This must happen after the saves and the optional confirmation, so the record
                 // leaves adding mode only once the write has succeeded.
+                // The adding state is read below to find the new row, so it is kept before it
+                // is cleared.
+                var wasAdding = IsAdding;
                 IsAdding = false;
                 
                 IsBanksEnabled = true;
@@ -234,9 +237,9 @@ namespace WelraBex.Modules.Payroll
                 // tab value keeps the previously held id.
                 _holdPreviousSelectedInt = SelectedTab switch
                 {
-                    0 => IsAdding ? CurrentItem?.DedsList?.LastOrDefault(fd => fd.IsNewRecord())?.PrDedsId : SelectedPrDed?.PrDedsId, // 0 = Deds
-                    1 => IsAdding ? CurrentItem?.BanksList?.LastOrDefault(fd => fd.IsNewRecord())?.PrBanksId : SelectedPrBank?.PrBanksId, // 1 = Banks
-                    2 => IsAdding ? CurrentItem?.BenefitsList?.LastOrDefault(fd => fd.IsNewRecord())?.PRBenefitsId : SelectedPrBenefit?.PRBenefitsId,  // 2 = Benefits
+                    0 => wasAdding ? CurrentItem?.DedsList?.LastOrDefault(fd => fd.IsNewRecord())?.PrDedsId : SelectedPrDed?.PrDedsId, // 0 = Deds
+                    1 => wasAdding ? CurrentItem?.BanksList?.LastOrDefault(fd => fd.IsNewRecord())?.PrBanksId : SelectedPrBank?.PrBanksId, // 1 = Banks
+                    2 => wasAdding ? CurrentItem?.BenefitsList?.LastOrDefault(fd => fd.IsNewRecord())?.PRBenefitsId : SelectedPrBenefit?.PRBenefitsId,  // 2 = Benefits
                     _ => _holdPreviousSelectedInt
                 };
                 

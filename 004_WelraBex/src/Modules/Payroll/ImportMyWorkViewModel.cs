@@ -44,7 +44,7 @@ public partial class ImportMyWorkViewModel : GaltezaBaseViewModel
 	public SynchronizedObservableCollection<EmployeeTimeCardList> EmpTimeCardList { get; } = new();
 	public WahooTable<OpenTimeCardDates> ImportDates { get; } = new();
 	public WahooTable<TimeCardItem> EmpTimeCards { get; private set; } = new();
-	private readonly WahooTable<GLAccts> _accruedPayrollLinks = new();
+	private readonly WahooTable<GlAccrued> _accruedPayrollLinks = new();
 	private WahooTable<Tci_Attachment> _empTciAttachments = new();
 	public WahooTable<TCTemplates> TcTemplatesTable { get; } = new();
 	public WahooTable<Equipmen> EquipmentTable { get; private set; } = new();
@@ -107,9 +107,9 @@ public partial class ImportMyWorkViewModel : GaltezaBaseViewModel
 	{
 		try
 		{
-			// With no process date, DateTime.MinValue is passed on, so ImportRecords must cope
-			// with that value.
-			await ImportRecords(ProcessDate.GetValueOrDefault(DateTime.MinValue));
+			// With no process date, DateTime.MinValue is passed on, so ProcessTransactions must
+			// cope with that value.
+			await ProcessTransactions(ProcessDate.GetValueOrDefault(DateTime.MinValue));
 		}
 		catch (Exception err)
 		{
@@ -149,7 +149,7 @@ public partial class ImportMyWorkViewModel : GaltezaBaseViewModel
 			return;
 		}
 
-		await LoadDate();
+		await LoadTimecards();
 	}
 
 	private async Task LoadDate()

@@ -28,6 +28,7 @@ using System.Threading;
 using System.Windows;
 using System.Windows.Controls;
 using Microsoft.Win32;
+using DocumentLinkTableTypes = Galteza.Data.Enums.DocumentRefTypes;
 
 namespace WelraBex.Modules.Payroll
 {

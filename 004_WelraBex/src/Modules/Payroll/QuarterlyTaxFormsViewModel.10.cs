@@ -27,12 +27,12 @@ public partial class QuarterlyTaxFormsViewModel : GaltezaBaseViewModel
 	/// Loads the quarter list, employees, their deductions and deduction types, then reads the
 	/// Michigan settings; any failure is logged and shown instead of thrown.
 	/// </summary>
-	public override async Task LoadWindow(object passed)
+	public override async Task OnLoadedAsync(object? passed)
 	{
 		try
 		{
-			await base.LoadWindow(passed);
-			// Detached again in CanCloseWindow once closing is allowed, so each load must be
+			await base.OnLoadedAsync(passed!);
+			// Detached again in OnClosingAsync once closing is allowed, so each load must be
 			// paired with that close.
 			PropertyChanged += QuarterlyTaxFormsViewModel_PropertyChanged;
 			WahooTableConfiguration(_calculatedQtrRecordsTable);
@@ -92,11 +92,11 @@ public partial class QuarterlyTaxFormsViewModel : GaltezaBaseViewModel
 		}
 	}
 
-	public override async Task<bool> CanCloseWindow()
+	public override async Task<bool> OnClosingAsync()
 	{
 		// The handler stays attached when the base refuses the close, since the window remains
 		// open.
-		bool result = await base.CanCloseWindow();
+		bool result = await base.OnClosingAsync();
 		if (result)
 			PropertyChanged -= QuarterlyTaxFormsViewModel_PropertyChanged;
 		return result;

@@ -339,6 +339,11 @@ public partial class QuarterlyTaxFormsViewModel : GaltezaBaseViewModel
                 // not this paycheck's own amount.
                 retMe.SSandMed = currentEmpCalcRecord.QTDFicaWages??0;
                 retMe.EIC = 0;
+                // The day's liability is dated by the check date and holds the federal income tax
+                // withheld plus the FICA and Medicare tax with the employer's matching share, which
+                // is what CalculateQtrAsync sums by DaAmount.
+                retMe.DaDate = retMe.ListKey;
+                retMe.DaAmount = (fedWithhold?.DedAmt ?? 0) + retMe.FicaTax * 2;
                 // Paychecks with no positive gross pay, social-security wages or Month1Amt are
                 // left out of the list.
                 if (retMe.Amount > 0 || retMe.SSandMed > 0 || retMe.Month1Amt > 0)

@@ -20,12 +20,5 @@ namespace WelraBex.Modules.Payroll
         /// one quarterly calculation run at a time.
         /// </summary>
         private static readonly SemaphoreSlim sem = new(1, 1);
-
-        /// <summary>
-        /// Created lazily on first access and reused after that.
-        /// </summary>
-        [ExcludeFromCodeCoverage]
-        public IAsyncRelayCommand CalculateQtrCommand =>
-            calculateQtrCommand ??= new AsyncRelayCommand(CalculateQtrAsync);
     }
 }

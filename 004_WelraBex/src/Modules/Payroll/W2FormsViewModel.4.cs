@@ -19,6 +19,7 @@ using Syncfusion.Pdf;
 using WahooORM;
 using static Galteza.Data.Converters.SafeConverters;
 using static WelraBex.Common.UI;
+using DocumentAttachReference = Galteza.Data.Enums.DocumentRefTypes;
 
 namespace WelraBex.Modules.Payroll;
 
