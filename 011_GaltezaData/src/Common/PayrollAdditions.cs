@@ -72,3 +72,15 @@ namespace Galteza.Data.Tables
         public decimal EIC { get; set; }
     }
 }
+
+namespace Galteza.Data.Enums
+{
+    /// <summary>
+    /// Which templates a template tree shows (TCTemplates.Status).
+    /// </summary>
+    public enum TreeFilterStatus
+    {
+        Active = 1,
+        Inactive = 0
+    }
+}

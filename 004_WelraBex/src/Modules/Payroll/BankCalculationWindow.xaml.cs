@@ -1,17 +1,10 @@
 using WelraBex.Modules.Payroll;
 
 using CogUiFramework.CogUiBase;
-using CogUiFramework.CogUiBase.Attributes;
-using CogUiFramework.CogUiBase.Buttons;
 using CogUiFramework.CogUiBase.CogWindow;
-using CogUiFramework.CogUiBase.Converters;
-using CogUiFramework.CogUiBase.Helpers;
-using CogUiFramework.CogUiBase.Models;
 using CommunityToolkit.Mvvm.ComponentModel;
 using Microsoft.Data.SqlClient;
 using Microsoft.Win32;
-using WelraBex.Helpers;
-using WelraBex.Services;
 using Galteza.Data.Tables;
 using Syncfusion.UI.Xaml.Grid;
 using Syncfusion.UI.Xaml.Grid.Converter;

@@ -5,16 +5,7 @@ using System.Reflection.Emit;
 using System.Windows;
 using Microsoft.Win32;
 using Galteza.Data;
-using Galteza.Data.Configuration;
 using Galteza.Data.Tables;
-using WelraBex.Common.Extensions;
-using WelraBex.Common.Printing;
-using WelraBex.Features.VisualizationDictionary;
-using WelraBex.Features.VisualizationDictionary.Style;
-using WelraBex.Modules.Payroll.Common;
-using WelraBex.Modules.Report;
-using Wahoo.Spreadsheets;
-using CP = WelraBex.Modules.Payroll.ClientOutput.ClientProperties;
 
 
 namespace WelraBex.Modules.Payroll

@@ -3,6 +3,7 @@ using WelraBex.Common;
 using Syncfusion.UI.Xaml.Grid;
 using System.Windows;
 using System.Windows.Controls;
+using SelectionChangedEventArgs = System.Windows.Controls.SelectionChangedEventArgs;
 
 namespace WelraBex.Modules.Payroll;
 

@@ -2,7 +2,6 @@ using CogUiFramework.CogUiBase.WpfMessageBox;
 using CogUiFramework.Services;
 using CommunityToolkit.Mvvm.Input;
 using Microsoft.Extensions.Logging;
-using Galteza.Common;
 using Galteza.Data.Common;
 using Galteza.Data.Extensions;
 using Galteza.Data.Tables;

@@ -1,4 +1,3 @@
-using CogUiFramework.CogUiBase.Helpers;
 using CogUiFramework.CogUiBase.WpfMessageBox;
 using CommunityToolkit.Mvvm.Input;
 using Microsoft.Extensions.Logging;
@@ -7,9 +6,6 @@ using Galteza.Data;
 using Galteza.Data.Tables;
 using WelraBex.Common;
 using WelraBex.Extensions;
-using WelraBex.Modules.AccPay;
-using WelraBex.Modules.AccPay.PoEntry;
-using WelraBex.Services;
 using Syncfusion.Data;
 using System;
 using System.Linq;

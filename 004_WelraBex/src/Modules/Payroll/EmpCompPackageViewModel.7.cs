@@ -1,14 +1,8 @@
 using CogUiFramework.CogUiBase.WpfMessageBox;
 using Microsoft.Extensions.DependencyInjection;
 using Microsoft.Extensions.Logging;
-using Microsoft.SqlServer.Management.Smo;
 using Galteza.Data.Tables;
-using Galteza.Data.Tables.Payroll;
 using WelraBex.Common;
-using WelraBex.Common.Attributes;
-using WelraBex.Common.Filters;
-using WelraBex.Common.Interfaces;
-using WelraBex.Common.Services;
 using System;
 using System.Linq;
 using System.Runtime.CompilerServices;

@@ -6,7 +6,6 @@ using Microsoft.Extensions.Logging;
 using Galteza.Data.Tables;
 using WelraBex.Common;
 using Syncfusion.UI.Xaml.Grid;
-using WahooORM.Dapper;
 
 namespace WelraBex.Modules.Payroll;
 

@@ -11,7 +11,6 @@ using WelraBex.Modules.HumanResources;
 using System;
 using WahooORM;
 using WelraBex.Modules.Accounting;
-using static Galteza.Data.Ext;
 
 namespace WelraBex.Modules.Payroll;
 

@@ -2,7 +2,6 @@ using System.ComponentModel.Design;
 using System.Windows;
 using System.Windows.Controls;
 using CogUiFramework.CogUiBase.CogWindow;
-using Galteza.Data.Helpers;
 using WelraBex.Common;
 using Syncfusion.UI.Xaml.Grid;
 

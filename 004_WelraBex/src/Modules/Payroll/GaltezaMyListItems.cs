@@ -4,7 +4,6 @@
 using System.Threading.Tasks;
 using System.Windows;
 using System.Windows.Media.Imaging;
-using CogUiFramework.CogUiBase.CogGrid;
 using CogUiFramework.CogUiBase.WpfMessageBox;
 using CommunityToolkit.Mvvm.ComponentModel;
 using CommunityToolkit.Mvvm.Messaging;
@@ -12,6 +11,7 @@ using Microsoft.Extensions.Logging;
 using Galteza.Data.Tables;
 using WelraBex.Common;
 using WahooORM;
+using Galteza.Data;
 
 namespace WelraBex.Modules.Payroll
 {

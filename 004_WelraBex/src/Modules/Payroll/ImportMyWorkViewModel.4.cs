@@ -1,3 +1,11 @@
+using System.Windows;
+using CogUiFramework.CogUiBase.WpfMessageBox;
+using Microsoft.Extensions.Logging;
+using Galteza.Data;
+using Galteza.Data.Tables;
+using WelraBex.Common;
+using WahooORM;
+
 namespace WelraBex.Modules.Payroll;
 
 public partial class ImportMyWorkViewModel : GaltezaBaseViewModel

@@ -7,14 +7,9 @@ using Microsoft.Extensions.Logging;
 using Galteza.Data;
 using Galteza.Data.CustomData;
 using Galteza.Data.Enums;
-using Galteza.Data.Models.Records;
 using Galteza.Data.Tables;
 using WelraBex.Common;
 using WelraBex.Modules.Accounting;
-using WelraBex.Modules.Accounting.JournalWindow;
-using WelraBex.Modules.Maintenance;
-using WelraBex.Modules.Project;
-using WelraBex.Modules.Shared;
 using Syncfusion.Data.Extensions;
 using System.Net.Http;
 using System.Text.Json;
@@ -23,7 +18,6 @@ using System.Reflection;
 using System.Windows;
 using System.Windows.Controls;
 using WahooORM;
-using WpfHelper.MVVM;
 
 namespace WelraBex.Modules.Payroll;
 

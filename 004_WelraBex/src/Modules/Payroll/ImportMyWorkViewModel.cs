@@ -16,7 +16,6 @@ using Microsoft.Extensions.Logging;
 using SharedCode;
 using WahooORM;
 using WelraBex.Common;
-using WelraBex.Common.SecurityClasses;
 
 namespace WelraBex.Modules.Payroll;
 

@@ -1,13 +1,7 @@
 using Galteza.Data;
 using Galteza.Data.CustomData;
-using Galteza.Data.SetupTables;
 using Galteza.Data.Tables;
-using WelraBex.Businesslogic;
 using WelraBex.Common;
-using WelraBex.Common.FileEncryption;
-using WelraBex.Common.Printing;
-using WelraBex.Modules.Filing;
-using WelraBex.Modules.Setup;
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -1,5 +1,4 @@
 using CogUiFramework.CogUiBase.CogWindow;
-using CogUiFramework.Controls;
 using System;
 using System.Windows;
 using System.Windows.Controls;

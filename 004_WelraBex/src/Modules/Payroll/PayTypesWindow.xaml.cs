@@ -1,8 +1,6 @@
 using System;
 using System.Windows;
 using CogUiFramework.CogUiBase.CogWindow;
-using Galteza.Data.Utilities;
-using WelraBex.Controls.Settings;
 
 namespace WelraBex.Modules.Payroll
 {

@@ -6,7 +6,6 @@ using Galteza.Data.Common;
 using Galteza.Data.Enums;
 using Galteza.Data.Tables;
 using WelraBex.Common;
-using WelraBex.Messenger;
 using SharedCode;
 using System;
 using System.Collections.Generic;
@@ -14,15 +13,11 @@ using System.Diagnostics.CodeAnalysis;
 using System.Linq;
 using System.Threading.Tasks;
 using System.Windows;
-using WelraBex.Reports.PayrollBankReports;
 using WahooORM;
 using CogUiFramework.Services;
 using System.Windows.Media;
 using CogUiFramework.CogUiBase.CogWindow;
-using WelraBex.Common.Logging;
 using Microsoft.Extensions.Logging;
-using WelraBex.Common.Tasks;
-using WelraBex.Common.ArTransactionMaps;
 
 namespace WelraBex.Modules.Payroll
 {

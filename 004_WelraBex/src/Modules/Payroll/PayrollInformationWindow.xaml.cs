@@ -1,6 +1,5 @@
 using CommunityToolkit.Mvvm.Messaging;
 using CogUiFramework.CogUiBase.CogWindow;
-using WelraBex.Messenger;
 using System;
 using System.Windows.Controls;
 

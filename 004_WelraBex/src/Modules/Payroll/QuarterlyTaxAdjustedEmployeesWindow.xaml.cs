@@ -1,7 +1,6 @@
 using System;
 using System.Windows;
 using CogUiFramework.CogUiBase.CogWindow;
-using Galteza.Data.Utilities;
 
 namespace WelraBex.Modules.Payroll
 {

@@ -1,15 +1,8 @@
 using CogUiFramework.CogUiBase;
-using CogUiFramework.CogUiBase.CogWizard;
 using CogUiFramework.CogUiBase.WpfMessageBox;
-using CogUiFramework.WpfControls;
-using dbCallbacks.Master;
 using Microsoft.Extensions.Logging;
 using Galteza.Data;
 using Galteza.Data.Common;
-using Galteza.Data.DbProcedureParams;
-using Galteza.Data.GaltezaData;
-using Galteza.Data.Programs.TaxesAndDeductionProgram;
-using Galteza.Data.RetailLogics;
 using WelraBex.Common;
 using System;
 using System.Collections.Generic;

@@ -5,8 +5,6 @@ using Galteza.Data;
 using Galteza.Data.CustomData;
 using Galteza.Data.Tables;
 using WelraBex.Common;
-using WelraBex.Models;
-using WelraBex.Services;
 using Syncfusion.XlsIO;
 using WahooORM;
 

@@ -8,8 +8,6 @@ using Galteza.Data;
 using Galteza.Data.CustomData;
 using Galteza.Data.Tables;
 using WelraBex.Common;
-using WelraBex.Services;
-using Samsara.AddressValidation.Results;
 using Syncfusion.XlsIO;
 using WahooORM;
 

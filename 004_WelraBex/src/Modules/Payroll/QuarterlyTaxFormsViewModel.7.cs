@@ -8,14 +8,12 @@ using CogUiFramework.CogUiBase.WpfMessageBox;
 using CommunityToolkit.Mvvm.ComponentModel;
 using CommunityToolkit.Mvvm.Input;
 using Galteza.Data.Extensions;
-using Galteza.Data.PdfFormBuilder;
 using Galteza.Data.Tables;
 using WelraBex.Common;
 using WelraBex.Common.Pdf;
 using WahooORM;
 using Microsoft.Extensions.Logging;
 using Syncfusion.UI.Xaml.Grid;
-using WelraBex.Modules.FilterSearch;
 
 namespace WelraBex.Modules.Payroll;
 

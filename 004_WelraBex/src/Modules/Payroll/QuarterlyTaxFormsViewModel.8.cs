@@ -9,7 +9,6 @@ using System.Threading;
 using System.Windows;
 using System.Windows.Threading;
 using WahooORM;
-using static WelraBex.Modules.Payroll.PRFunctions_GaltezaShared;
 
 namespace WelraBex.Modules.Payroll
 {

@@ -9,7 +9,6 @@ using System.Linq;
 using System.Linq.Expressions;
 using System.Threading.Tasks;
 using WahooORM;
-using WahooORM.Query;
 
 namespace WelraBex.Modules.Payroll
 {

@@ -1,5 +1,5 @@
 using CogUiFramework.CogUiBase;
-using CogUiFramework.CogUiBase.CogDataGrid;
+using CogUiFramework.CogUiBase;
 using CogUiFramework.CogUiBase.CogWindow;
 using Microsoft.Extensions.Logging;
 using WelraBex.Common;

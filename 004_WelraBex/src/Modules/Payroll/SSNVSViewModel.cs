@@ -1,5 +1,4 @@
 using WelraBex.Common;
-using WelraBex.Generated;
 using CogUiFramework.CogUiBase.WpfMessageBox;
 using CommunityToolkit.Mvvm.ComponentModel;
 using CommunityToolkit.Mvvm.Input;

@@ -15,6 +15,7 @@ using Galteza.Data.Extensions;
 using Galteza.Data.Tables;
 using WelraBex.Common;
 using WahooORM;
+using Enums = Galteza.Data.Enums;
 
 namespace WelraBex.Modules.Payroll;
 

@@ -1,5 +1,8 @@
+using CommunityToolkit.Mvvm.ComponentModel;
+using CommunityToolkit.Mvvm.Input;
+using Microsoft.Extensions.Logging;
+using WahooORM;
 using System.ComponentModel.DataAnnotations;
-using CogUiFramework.CogUtils;
 using Galteza.Data.Tables;
 using WelraBex.Common;
 using Syncfusion.UI.Xaml.Grid;

@@ -6,8 +6,6 @@ using Galteza.Data;
 using Galteza.Data.Extensions;
 using Galteza.Data.Tables;
 using WelraBex.Common;
-using WelraBex.Common.Image;
-using WelraBex.Common.ObservableCommand;
 using SharedCode;
 using System;
 using System.Collections.Generic;

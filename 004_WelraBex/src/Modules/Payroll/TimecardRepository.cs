@@ -8,6 +8,7 @@ using Galteza.Data.Extensions;
 using WelraBex.Common;
 using Galteza.Data.Tables;
 using WahooORM;
+using Galteza.Data;
 
 namespace WelraBex.Modules.Payroll;
 

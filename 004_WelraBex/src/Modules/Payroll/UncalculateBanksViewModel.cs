@@ -5,7 +5,6 @@ using WelraBex.Common;
 using WahooORM;
 using Syncfusion.UI.Xaml.Grid;
 using Syncfusion.UI.Xaml.Grid.Converter;
-using WelraBex.Utilities.Extensions;
 
 using Microsoft.Extensions.Logging;
 using CogUiFramework.CogUiBase.WpfMessageBox;

@@ -15,7 +15,6 @@ using System.Threading.Tasks;
 using System.Windows;
 using Syncfusion.UI.Xaml.Grid;
 using WahooORM;
-using Galteza.Data.ViewModels;
 
 namespace WelraBex.Modules.Payroll
 {

@@ -1,12 +1,9 @@
 using CogUiFramework.CogUiBase;
 using System.Windows;
-using Galteza.Data.FormEntry;
 using Galteza.Data;
-using Galteza.Data.FormLib;
 using Syncfusion.UI.Xaml.Grid;
 using static Galteza.Data.AppSettings;
 using CogUiFramework.CogUiBase.CogWindow;
-using Galteza.Data.ViewModels;
 
 namespace WelraBex.Modules.Payroll
 {

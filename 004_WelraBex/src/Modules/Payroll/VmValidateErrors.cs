@@ -1,3 +1,4 @@
+using CommunityToolkit.Mvvm.ComponentModel;
 using Galteza.Data.Tables;
 
 namespace WelraBex.Modules.Payroll;

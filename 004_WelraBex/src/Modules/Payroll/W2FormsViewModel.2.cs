@@ -6,14 +6,9 @@ using System.Windows;
 using CogUiFramework.CogUiBase.WpfMessageBox;
 using CommunityToolkit.Mvvm.Input;
 using Microsoft.Extensions.Logging;
-using Microsoft.SqlServer.Management.Sdk.Sfc;
 using Galteza.Data;
-using Galteza.Data.Base;
-using Galteza.Data.Base.Wahoo;
-using Galteza.Data.Base.WPF.Controls;
 using Galteza.Data.Converters;
 using Galteza.Data.CustomData;
-using Galteza.Data.Grids;
 using Galteza.Data.Tables;
 using WelraBex.Common;
 

@@ -5,9 +5,7 @@ using System.Linq;
 using System.Threading.Tasks;
 using System.Windows;
 using System.Windows.Controls;
-using CogUiFramework.CogUiBase.Core;
 using CogUiFramework.CogUiBase.WpfMessageBox;
-using CogUiFramework.CogUiBase.Wpf;
 using CommunityToolkit.Mvvm.Input;
 using Microsoft.Extensions.Logging;
 using Microsoft.Win32;
@@ -15,10 +13,8 @@ using WelraBex.Common;
 using Galteza.Data;
 using Galteza.Data.CustomData;
 using Galteza.Data.Common;
-using Galteza.Data.Reports;
 using WahooORM;
 using BlackBoxEmail;
-using WahooORM.WahooBase;
 using Galteza.Data.Tables;
 
 namespace WelraBex.Modules.Payroll

@@ -18,7 +18,6 @@ using WelraBex.Common.Pdf;
 using Syncfusion.Pdf;
 using WahooORM;
 using static Galteza.Data.Converters.SafeConverters;
-using static WelraBex.Common.UI;
 using DocumentAttachReference = Galteza.Data.Enums.DocumentRefTypes;
 
 namespace WelraBex.Modules.Payroll;

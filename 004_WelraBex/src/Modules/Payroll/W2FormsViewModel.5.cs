@@ -11,7 +11,6 @@ using Galteza.Data;
 using Galteza.Data.CustomData;
 using Galteza.Data.Tables;
 using WelraBex.Common;
-using WelraBex.Modules.W2;
 using System;
 using System.Collections.ObjectModel;
 using System.Data;
@@ -25,7 +24,6 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Threading;
 using WahooORM;
-using WahooORM.ExpressionVisitor;
 
 
 namespace WelraBex.Modules.Payroll;

@@ -8,7 +8,6 @@ using WelraBex.Common;
 using Galteza.Data;
 using Galteza.Data.CustomData;
 using Galteza.Data.Tables;
-using Galteza.Data.Queries;
 using WahooORM;
 using Syncfusion.Data.Extensions;
 using CommunityToolkit.Mvvm.ComponentModel;
@@ -19,9 +18,6 @@ using Syncfusion.XlsIO;
 using BlackBoxEmail;
 using Syncfusion.Licensing;
 using Microsoft.Extensions.Configuration;
-using Galteza.Data.Services;
-using Galteza.Data.Providers.SQL;
-using WahooORM.Core;
 using Microsoft.Extensions.DependencyInjection;
 using Syncfusion.UI.Xaml.Grid.Converter;
 

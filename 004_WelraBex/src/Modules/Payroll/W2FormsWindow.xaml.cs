@@ -7,14 +7,10 @@ using Syncfusion.UI.Xaml.Grid;
 using CogUiFramework.CogUiBase;
 using Syncfusion.SfSkinManager;
 using Galteza.Data;
-using Galteza.Data.Queries;
 using Galteza.Data.Tables;
-using Galteza.Data.Services;
-using Galteza.Data.Providers.SQL;
 using Galteza.Data.CustomData;
 using Microsoft.Extensions.DependencyInjection;
 using WahooORM;
-using WahooORM.Core;
 
 namespace WelraBex.Modules.Payroll;
 

@@ -4,7 +4,6 @@ using CommunityToolkit.Mvvm.ComponentModel;
 using CommunityToolkit.Mvvm.Input;
 using Microsoft.Extensions.Logging;
 using Galteza.Data.Common;
-using Galteza.Data.Map;
 using Galteza.Data.Tables;
 using WelraBex.Common;
 using System;
