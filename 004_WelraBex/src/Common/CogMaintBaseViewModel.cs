@@ -10,7 +10,6 @@ using Galteza.Data.Enums;
 using Syncfusion.UI.Xaml.Grid;
 using Syncfusion.UI.Xaml.Grid.Helpers;
 using Syncfusion.UI.Xaml.ScrollAxis;
-using Syncfusion.Windows.Controls.Grid;
 using System.Collections;
 using System.Windows;
 using WahooORM;

@@ -11,17 +11,7 @@ using Galteza.Data.Converters;
 using Galteza.Data.Enums;
 using Galteza.Data.Extensions;
 using Galteza.Data.Tables;
-using WelraBex.ChartOfAccounts;
-using WelraBex.Common.Interfaces;
 using WelraBex.Modules.SharedView;
-using WelraBex.Post;
-using WelraBex.VellenorMessages;
-using WelraBex.Receipts.Posting;
-using WelraBex.ReportsPreview.ViewModels;
-using WelraBex.ReportsPreview.Views;
-using WelraBex.Services;
-using WelraBex.ViewModels;
-using WelraBex.Windows;
 using SharedCode;
 using Syncfusion.UI.Xaml.Grid;
 using Syncfusion.UI.Xaml.Grid.Helpers;
@@ -29,7 +19,6 @@ using Syncfusion.UI.Xaml.ScrollAxis;
 using CogUiFramework.Services;
 using CogUiFramework.CogUiBase.WpfMessageBox;
 using WahooORM;
-using ReportsInfo = SharedCode.ReportsInfo;
 
 namespace WelraBex.Common;
 

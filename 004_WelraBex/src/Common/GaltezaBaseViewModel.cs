@@ -202,7 +202,18 @@ public partial class GaltezaBaseViewModel : CogBaseWindowViewModel
         MessageBoxButton button = MessageBoxButton.OK, MessageBoxImage image = MessageBoxImage.None,
         MessageBoxResult defaultResult = MessageBoxResult.None)
     {
-        return MessageBoxResult.OK;
+        // The user's byte for this menu entry says which prompts they chose to hide; a hidden
+        // prompt answers with its default result (Yes for the cancel and delete questions).
+        byte[] suppressed = StaticCode.UserSuppressMessages;
+        int index = (int)menuId;
+        if (flags != SuppressMessageFlags.None && index >= 0 && index < suppressed.Length &&
+            ((SuppressMessageFlags)suppressed[index] & flags) == flags)
+        {
+            return defaultResult == MessageBoxResult.None ? MessageBoxResult.OK : defaultResult;
+        }
+
+        // WpfMessageBox moves to the UI thread itself when called from another one.
+        return await Task.FromResult(WpfMessageBox.Show(ownerWindow, message, title, button, image, defaultResult));
     }
 
     public async Task SendCallIpcToDocumentWindow(DocumentDataForIpc ipcData, bool hasIpcData = true)

@@ -7,7 +7,6 @@ using System.Linq;
 using System.Reflection;
 using System.Threading.Tasks;
 using System.Windows;
-using Galteza.Data.Common.ObjectCopier;
 using static System.String;
 
 namespace WelraBex.Common

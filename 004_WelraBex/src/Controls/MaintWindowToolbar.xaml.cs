@@ -1,6 +1,6 @@
 using WelraBex.Common;
-using WelraBex.ViewModels;
 using Syncfusion.Data;
+using Syncfusion.UI.Xaml.Grid;
 using Syncfusion.Windows.Shared;
 using System.Collections.Generic;
 using System.Runtime.CompilerServices;

@@ -1,5 +1,6 @@
 using WelraBex.Common;
 using Syncfusion.Data;
+using Syncfusion.UI.Xaml.Grid;
 using System.Collections.Generic;
 using System.Windows;
 using System.Windows.Controls;

@@ -38,14 +38,14 @@ public class CogZebraController
         }
     }
 
-    public void Write(string unencodedZplCommand, int offset)
+    public void Write(string unencodedZplCommand, int offset = 0)
     {
         if (_cogNetStream is {CanWrite: true})
         {
             var bufferCommand = Encoding.UTF8.GetBytes(unencodedZplCommand);
-            // offset is the start index in the encoded bytes, but the count is always the full
-            // length, so any nonzero offset makes Write throw.
-            _cogNetStream.Write(bufferCommand, offset, bufferCommand.Length);
+            // offset is the start index in the encoded bytes; the bytes from there to the end are
+            // sent.
+            _cogNetStream.Write(bufferCommand, offset, bufferCommand.Length - offset);
             _cogNetStream.Flush();
         }
         else

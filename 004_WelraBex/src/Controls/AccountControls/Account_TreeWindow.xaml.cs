@@ -6,7 +6,6 @@ using System.Windows;
 using System.Windows.Input;
 using System.Windows.Threading;
 using CogUiFramework.CogUiBase.CogWindow;
-using CogUiFramework.CogUiFormHelpers;
 using Syncfusion.UI.Xaml.TreeView;
 using Syncfusion.UI.Xaml.TreeView.Engine;
 using Syncfusion.UI.Xaml.TreeView.Helpers;
