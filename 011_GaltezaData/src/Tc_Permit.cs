@@ -3,7 +3,7 @@ using System.ComponentModel.DataAnnotations.Schema;
 using WahooORM;
 using CommunityToolkit.Mvvm.ComponentModel;
 
-namespace Galteza.Data
+namespace Galteza.Data.Tables
 {
     public partial class Tc_Permit : WahooRecord
     {

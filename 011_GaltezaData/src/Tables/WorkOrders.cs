@@ -12,10 +12,10 @@ namespace Galteza.Data.Tables
         /// -1 marks a record that has not been given a work order number yet.
         /// </summary>
         [ObservableProperty]
-		[PrimaryKey]
-		private int woNbr = -1;
+		[property: PrimaryKey]
+		private int wONbr = -1;
         [ObservableProperty]
-		private DateTime? woDate;
+		private DateTime? wODate;
         [ObservableProperty]
 		private bool? closedFlag;
         [ObservableProperty]
