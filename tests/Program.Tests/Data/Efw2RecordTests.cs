@@ -46,4 +46,32 @@ public class Efw2RecordTests
         // Statutory, blank, retirement, third-party sick pay, then the 3-digit code.
         Assert.Equal("0 10007", body.Substring(485, 7));
     }
+
+    [Theory]
+    [InlineData(EmploymentCodeEnum.A, KindOfEmployerEnum.F)]
+    [InlineData(EmploymentCodeEnum.H, KindOfEmployerEnum.S)]
+    [InlineData(EmploymentCodeEnum.M, KindOfEmployerEnum.T)]
+    [InlineData(EmploymentCodeEnum.Q, KindOfEmployerEnum.Y)]
+    [InlineData(EmploymentCodeEnum.X, KindOfEmployerEnum.N)]
+    [InlineData(EmploymentCodeEnum.F, KindOfEmployerEnum.N)]
+    [InlineData(EmploymentCodeEnum.R, KindOfEmployerEnum.N)]
+    public void ReRecord_WritesTheCodeLetters_AtTheirColumns(EmploymentCodeEnum employmentCode, KindOfEmployerEnum kindOfEmployer)
+    {
+        // The W-3 builder's names are aliases of these members; the record must still write the
+        // letters of the codes themselves.
+        var body = new ReRecord
+        {
+            TaxYear = 2024,
+            KindOfEmployer = kindOfEmployer,
+            EmploymentCode = employmentCode,
+            EmployerPin = 1234,
+        }.ToString()[..^Environment.NewLine.Length];
+
+        Assert.Equal(512, body.Length);
+        Assert.Equal("RE2024", body[..6]);
+        Assert.Equal(new[] { "A", "H", "M", "Q", "X", "F", "R" }[(int)employmentCode], body.Substring(218, 1));
+        Assert.Equal(new[] { "F", "S", "T", "Y", "N" }[(int)kindOfEmployer], body.Substring(173, 1));
+        // PIN 1234: digit sum with every second digit doubled is 14, so the check digit is 1.
+        Assert.Equal("  S-1234-1", body.Substring(318, 10));
+    }
 }
