@@ -716,6 +716,21 @@ public static class AppSettings
     public static string? TsExcludedPrTypes { get; set; }
 
     /// <summary>
+    /// The retainage payable account (GLAccts id): a payables distribution to it is not itself
+    /// held back as retainage. Null when retainage is not used.
+    /// </summary>
+    [DefaultValue(null)]
+    [GaltezaSettingsEnumId(GaltezaSettingsId.SysRetainagePayableAccountId)]
+    public static int? SysRetainagePayableAccountId { get; set; }
+
+    /// <summary>
+    /// The account (GLAccts id) payables posting charges automatically. Null when none is set.
+    /// </summary>
+    [DefaultValue(null)]
+    [GaltezaSettingsEnumId(GaltezaSettingsId.SysAutoChargeAccount)]
+    public static int? SysAutoChargeAccount { get; set; }
+
+    /// <summary>
     /// Set a single setting to an enum value (This is NOT case sensitive)
     /// </summary>
     /// <param name="enumId">Value of GaltezaSettingsId</param>

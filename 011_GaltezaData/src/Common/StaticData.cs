@@ -41,6 +41,16 @@ public static class StaticData
 
     public static bool SysGaltezaDocumentsEnabled { get; set; } = false; // default to not known, not on
 
+    /// <summary>
+    /// Source of entry of the year-end closing entries journal.
+    /// </summary>
+    public const string SoeClosingEntries = "CE";
+
+    /// <summary>
+    /// Source of entry of the opening balances (balances forward) journal of the new year.
+    /// </summary>
+    public const string SoeOpeningBalances = "BF";
+
     public static string? GetDatabaseName()
     {
         // Null or empty report database falls back to the default catalog name.

@@ -187,5 +187,7 @@ namespace Galteza.Data.Tables
         /// Append new settings after this member so that no existing id shifts.
         /// </summary>
         SysAllowNonSequentialJournals,
+        SysRetainagePayableAccountId,
+        SysAutoChargeAccount,
     }
 }

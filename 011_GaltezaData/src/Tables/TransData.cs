@@ -12,7 +12,7 @@ public partial class Post : TransData
     [PrimaryKey, AutoGen] public int PostTransactionId { get; set; }
 }
 [WahooTable("GLTrans"),WahooIgnore]
-public class GLTrans : TransData
+public partial class GLTrans : TransData
 {
     [PrimaryKey, AutoGen]public int TransactionId { get; set; }
 }
