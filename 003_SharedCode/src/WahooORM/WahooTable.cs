@@ -23,7 +23,8 @@ public class WahooTable<T> : IEnumerable<T>, IDisposable where T : new()
         public object[] Orig;
     }
 
-    private readonly ConditionalWeakTable<object, RowState> _plainRowStates = new();
+    // state of rows that are not WahooRecords, kept with the row object (rows move between tables with AddRange)
+    private static readonly ConditionalWeakTable<object, RowState> _plainRowStates = new();
     private string _lastSql;
     private string _tableColumnsFor;
     private HashSet<string> _tableColumns;
@@ -580,6 +581,18 @@ public class WahooTable<T> : IEnumerable<T>, IDisposable where T : new()
         var status = GetStatus(row);
         if (status.HasFlag(WahooRecordStatus.UnassignedJump))
         {
+            return;
+        }
+
+        if (status.HasFlag(WahooRecordStatus.Deleted))
+        {
+            // a row flagged Deleted but still held: deleted from the database (when it was ever saved) and let go
+            if (!IsNew(row))
+            {
+                await DeleteOneAsync(row, transactionId);
+            }
+
+            Rows.Remove(row);
             return;
         }
 
