@@ -32,7 +32,8 @@ public sealed class CogPortalFixture : IAsyncLifetime
         probe.Stop();
         _dbFile = Path.Combine(Path.GetTempPath(), $"cogportal-{Guid.NewGuid():N}.db");
 
-        var start = new ProcessStartInfo("dotnet") { RedirectStandardOutput = true, RedirectStandardError = true, UseShellExecute = false };
+        var host = Environment.GetEnvironmentVariable("DOTNET_HOST_PATH") is { Length: > 0 } h && File.Exists(h) ? h : "dotnet";
+        var start = new ProcessStartInfo(host) { RedirectStandardOutput = true, RedirectStandardError = true, UseShellExecute = false };
         start.ArgumentList.Add(dll);
         start.ArgumentList.Add(Port.ToString());
         start.ArgumentList.Add(_dbFile);
