@@ -320,15 +320,34 @@ public class WahooTable<T> : IEnumerable<T>, IDisposable where T : new()
         Rows.SuppressChangeNotifications = suppressed;
     }
 
+    private sealed record SchemaMap(SqlColumn[] Schema, WahooColumn[] Columns);
+
+    private static SchemaMap _lastMap;
+
+    /// <summary>The row class's column property for each result column (null where the class has none).</summary>
+    private static WahooColumn[] MapFor(SqlColumn[] schema)
+    {
+        var last = _lastMap;
+        if (last is not null && ReferenceEquals(last.Schema, schema))
+        {
+            return last.Columns;
+        }
+
+        var map = schema.Select(c => WahooMapper.Find(typeof(T), c.Name)).ToArray();
+        _lastMap = new SchemaMap(schema, map);
+        return map;
+    }
+
     private static void Fill(T row, SqlColumn[] schema, object[] values)
     {
+        var map = MapFor(schema);
         var record = row as WahooRecord;
         record?.SuspendTracking();
         try
         {
             for (var i = 0; i < schema.Length && i < values.Length; i++)
             {
-                var col = WahooMapper.Find(typeof(T), schema[i].Name);
+                var col = map[i];
                 if (col is null)
                 {
                     continue;
