@@ -307,7 +307,12 @@ internal sealed class PortalServer : IDisposable
         }
 
         var id = Interlocked.Increment(ref _lastReaderId);
-        _readers[id] = rows;
+        if (rows.Count > 0)
+        {
+            // an empty result needs no reader: a ReadDataAsync for its id answers Finished
+            _readers[id] = rows;
+        }
+
         results.ReadPort = id;
         results.HasRows = rows.Count > 0;
         return results;

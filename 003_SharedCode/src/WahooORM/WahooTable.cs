@@ -734,10 +734,17 @@ public class WahooTable<T> : IEnumerable<T>, IDisposable where T : new()
         }
     }
 
+    /// <summary>A key of 0 (or null) in the AutoGen column marks the row for insert.</summary>
     private bool HasUnsetAutoKey(T row, WahooColumn[] columns)
     {
         var auto = columns.FirstOrDefault(c => c.IsAutoGen && c.IsKey) ?? columns.FirstOrDefault(c => c.IsAutoGen);
         if (auto is null)
+        {
+            return false;
+        }
+
+        // a loaded row whose query left the key out can't tell: it is not taken for new
+        if (GetOrig(row) is not null && SchemaIndex(auto.Name) < 0)
         {
             return false;
         }
