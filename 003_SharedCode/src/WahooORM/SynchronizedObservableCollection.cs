@@ -1,7 +1,9 @@
 using System.Collections;
 using System.Collections.ObjectModel;
 using System.Collections.Specialized;
+using System.IO;
 using System.ComponentModel;
+using System.Runtime.CompilerServices;
 
 namespace WahooORM;
 
@@ -31,12 +33,12 @@ public class SynchronizedObservableCollection<T> : ObservableCollection<T>, ISyn
 
     public SynchronizedObservableCollection()
     {
-        _context = SynchronizationContext.Current;
+        _context = UiContext.Find();
     }
 
     public SynchronizedObservableCollection(IEnumerable<T> collection) : base(collection ?? Array.Empty<T>())
     {
-        _context = SynchronizationContext.Current;
+        _context = UiContext.Find();
     }
 
     public bool SuppressChangeNotifications
@@ -248,6 +250,46 @@ public class SynchronizedObservableCollection<T> : ObservableCollection<T>, ISyn
         ItemAdded = null;
         ItemRemoved = null;
         GC.SuppressFinalize(this);
+    }
+}
+
+/// <summary>
+/// The context change notifications go to: the creating thread's, or (for a collection made on a worker
+/// thread) the WPF application's dispatcher when there is one.
+/// </summary>
+internal static class UiContext
+{
+    private static bool _noWpf;
+
+    public static SynchronizationContext Find()
+    {
+        var current = SynchronizationContext.Current;
+        if (current is not null || _noWpf)
+        {
+            return current;
+        }
+
+        try
+        {
+            return FromDispatcher();
+        }
+        catch (Exception ex) when (ex is FileNotFoundException or FileLoadException or TypeLoadException)
+        {
+            // no WPF here (tests, services)
+            _noWpf = true;
+            return null;
+        }
+        catch (InvalidOperationException)
+        {
+            return null;
+        }
+    }
+
+    [MethodImpl(MethodImplOptions.NoInlining)]
+    private static SynchronizationContext FromDispatcher()
+    {
+        var dispatcher = System.Windows.Application.Current?.Dispatcher;
+        return dispatcher is null ? null : new System.Windows.Threading.DispatcherSynchronizationContext(dispatcher);
     }
 }
 
