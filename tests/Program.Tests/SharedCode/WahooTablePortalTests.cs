@@ -151,4 +151,19 @@ public class WahooTablePortalTests : IClassFixture<CogPortalFixture>
         await conn.ExecuteNonQueryAsync("DELETE FROM TestVendor WHERE Code = 'ACME'");
         await Assert.ThrowsAsync<WahooReadIndexNotFoundException>(() => table.RefreshRow(acme, "SELECT * FROM TestVendor"));
     }
+    [Fact]
+    public async Task EditedRow_KeepsOriginalValues_AndUndoRowRestoresThem()
+    {
+        using var conn = await SeedAsync();
+        using var table = await ReadAsync(conn);
+        var acme = table.Rows[0];
+        acme.Opened = new DateTime(2030, 1, 1);
+        acme.Name = "Edited";
+
+        Assert.Equal(new DateTime(2023, 4, 1), table.GetColumnOriginalValue(acme, nameof(TestVendor.Opened)) as DateTime?);
+        Assert.Same(acme, table.UndoRow(acme));
+        Assert.Equal("Acme Supply", acme.Name);
+        Assert.Equal(new DateTime(2023, 4, 1), acme.Opened);
+        Assert.False(acme.HasPendingChanges());
+    }
 }
