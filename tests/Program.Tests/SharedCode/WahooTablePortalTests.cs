@@ -166,4 +166,17 @@ public class WahooTablePortalTests : IClassFixture<CogPortalFixture>
         Assert.Equal(new DateTime(2023, 4, 1), acme.Opened);
         Assert.False(acme.HasPendingChanges());
     }
+    [Fact]
+    public async Task LargeRead_ComesInSeveralBlocks_AllRowsArrive()
+    {
+        using var conn = await SeedAsync();
+        await conn.ExecuteNonQueryAsync(
+            "WITH RECURSIVE n(i) AS (SELECT 1 UNION ALL SELECT i + 1 FROM n WHERE i < 4000) " +
+            "INSERT INTO TestVendor (Code, Name) SELECT 'V' || i, 'Vendor number ' || i || ' of the large read' FROM n");
+
+        using var table = await ReadAsync(conn);
+
+        Assert.Equal(4002, table.Rows.Count);
+        Assert.Equal(4002, table.Rows.Select(r => r.VendorId).Distinct().Count());
+    }
 }
