@@ -19,7 +19,7 @@ public sealed class AutoGenAttribute : Attribute
 }
 
 /// <summary>Names the database table of a record class when it differs from the class name.</summary>
-[AttributeUsage(AttributeTargets.Class, Inherited = false)]
+[AttributeUsage(AttributeTargets.Class, Inherited = true)]
 public sealed class WahooTableAttribute : Attribute
 {
     public string TableName { get; }
