@@ -42,7 +42,11 @@ internal static class WahooMapper
     private static WahooColumn[] BuildColumns(Type type)
     {
         var result = new List<WahooColumn>();
-        foreach (var p in type.GetProperties(BindingFlags.Public | BindingFlags.Instance))
+        // a property hidden with 'new' (GLTrans.TransactionId over TransData's) shows up twice: keep the most derived
+        var properties = type.GetProperties(BindingFlags.Public | BindingFlags.Instance)
+            .GroupBy(p => p.Name)
+            .Select(g => g.OrderBy(p => Depth(p.DeclaringType)).Last());
+        foreach (var p in properties)
         {
             if (p.GetIndexParameters().Length > 0 || !p.CanRead || p.GetSetMethod() is null || p.GetGetMethod() is null)
             {
@@ -56,12 +60,6 @@ internal static class WahooMapper
             }
 
             if (!IsSimple(p.PropertyType))
-            {
-                continue;
-            }
-
-            // a property hidden with 'new' shows up twice: keep the most derived
-            if (result.Any(c => c.Name == p.Name))
             {
                 continue;
             }
@@ -82,6 +80,17 @@ internal static class WahooMapper
         }
 
         return result.ToArray();
+    }
+
+    private static int Depth(Type t)
+    {
+        var depth = 0;
+        for (; t is not null; t = t.BaseType)
+        {
+            depth++;
+        }
+
+        return depth;
     }
 
     private static bool Has<TAttr>(PropertyInfo p, FieldInfo f) where TAttr : Attribute =>
