@@ -1,4 +1,3 @@
-using System.Reflection;
 using Galteza.Data.Enums;
 
 namespace WelraBex.Modules.Payroll;
@@ -111,26 +110,6 @@ public enum DocumentCategories
 public static class SystemsOfAccounting
 {
     public const string PR = "PR";
-}
-
-/// <summary>
-/// Copies the values of one object's public properties onto another of the same type.
-/// </summary>
-public static class ObjectCopier
-{
-    public static void CopyObject<T>(T source, T destination) where T : class
-    {
-        ArgumentNullException.ThrowIfNull(source);
-        ArgumentNullException.ThrowIfNull(destination);
-
-        foreach (var property in source.GetType().GetProperties(BindingFlags.Public | BindingFlags.Instance))
-        {
-            if (property.CanRead && property.CanWrite && property.GetIndexParameters().Length == 0)
-            {
-                property.SetValue(destination, property.GetValue(source));
-            }
-        }
-    }
 }
 
 /// <summary>
