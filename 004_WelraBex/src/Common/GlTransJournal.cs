@@ -1,7 +1,6 @@
 using Galteza.Data;
 using Galteza.Data.Common;
 using Galteza.Data.Controllers;
-using Galteza.Data.LookUpTables;
 using Galteza.Data.Tables;
 using WahooORM;
 

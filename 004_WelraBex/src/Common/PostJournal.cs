@@ -292,7 +292,7 @@ namespace WelraBex.Common
         public async Task<bool> LockJournal(string soe, int jrnlnbr)
         {
             var result = await JournalLock.LockAsync(soe, jrnlnbr, false);
-            return result.locked;
+            return result.success;
         }
 
         public async Task LoadGlTransTableAsync(string query, int transactionId = 0)
