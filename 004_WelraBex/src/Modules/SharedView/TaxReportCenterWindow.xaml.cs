@@ -1,5 +1,4 @@
 using CogIrsFormPrintingOps;
-using CogUiFramework.Constants;
 using CogUiFramework.CogUiBase;
 using CogUiFramework.CogUiBase.CogWindow;
 using CogUiFramework.CogUiBase.WpfMessageBox;

@@ -1,4 +1,3 @@
-using CogUiFramework.Constants;
 using CogUiFramework.CogUiBase.CogWindow;
 using System.Windows;
 
