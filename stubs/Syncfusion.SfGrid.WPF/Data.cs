@@ -139,6 +139,15 @@ namespace Syncfusion.Data
         Action<IEnumerable, string, PropertyDescriptor> CalculateAggregateFunc();
     }
 
+    /// <summary>The grid's view: a collection view with the record list and filter refresh.</summary>
+    public interface ICollectionViewAdv : ICollectionView
+    {
+        /// <summary>The records in view order, each carrying its details' expanded state.</summary>
+        IList<RecordEntry> Records { get; }
+
+        void RefreshFilter();
+    }
+
     public class SortColumnDescription
     {
         public string ColumnName { get; set; }
@@ -154,15 +163,6 @@ namespace Syncfusion.Data
 namespace Syncfusion.UI.Xaml.Grid
 {
     using Syncfusion.Data;
-
-    /// <summary>The grid's view: a collection view with the record list and filter refresh.</summary>
-    public interface ICollectionViewAdv : ICollectionView
-    {
-        /// <summary>The records in view order, each carrying its details' expanded state.</summary>
-        IList<RecordEntry> Records { get; }
-
-        void RefreshFilter();
-    }
 
     /// <summary>
     /// Wraps WPF's view of the items source. Records keeps one RecordEntry per data item for as long

@@ -1,0 +1,726 @@
+// Part of the stand-in for Syncfusion.Pdf: documents, pages, page settings, templates, merging and
+// saving, handed on to PDFsharp. A page's PdfGraphics draws in the page's client area (inside the
+// margins, below a top template); templates are drawn on every page when the document is saved.
+// Pages are copied between documents through a saved copy opened for import, as PDFsharp asks.
+using System.Drawing;
+using PdfSharp.Drawing;
+using PdfSharp.Pdf.IO;
+using Syncfusion.Pdf.Graphics;
+using Syncfusion.Pdf.Parsing;
+using Syncfusion.Pdf.Security;
+using Syncfusion.Pdf.Xmp;
+using SharpDocument = PdfSharp.Pdf.PdfDocument;
+using SharpPage = PdfSharp.Pdf.PdfPage;
+
+namespace Syncfusion.Pdf
+{
+    public enum PdfPageOrientation
+    {
+        Portrait,
+        Landscape
+    }
+
+    public enum PdfConformanceLevel
+    {
+        None,
+        Pdf_A1B,
+        Pdf_A1A,
+        Pdf_A2B,
+        Pdf_A3B
+    }
+
+    /// <summary>Page sizes in points.</summary>
+    public static class PdfPageSize
+    {
+        public static readonly SizeF Letter = new(612, 792);
+        public static readonly SizeF Legal = new(612, 1008);
+        public static readonly SizeF A4 = new(595, 842);
+        public static readonly SizeF Ledger = new(1224, 792);
+    }
+
+    public class PdfMargins
+    {
+        public float Left { get; set; }
+        public float Top { get; set; }
+        public float Right { get; set; }
+        public float Bottom { get; set; }
+
+        /// <summary>Sets all four margins.</summary>
+        public float All
+        {
+            set => Left = Top = Right = Bottom = value;
+        }
+    }
+
+    public class PdfPageSettings
+    {
+        private SizeF _size = PdfPageSize.Letter;
+
+        public PdfMargins Margins { get; set; } = new() { All = 40 };
+
+        public PdfPageOrientation Orientation { get; set; }
+
+        /// <summary>The page size; a landscape page swaps width and height.</summary>
+        public SizeF Size
+        {
+            get => Orientation == PdfPageOrientation.Landscape && _size.Height > _size.Width ? new SizeF(_size.Height, _size.Width) : _size;
+            set => _size = value;
+        }
+
+        public float Width => Size.Width;
+        public float Height => Size.Height;
+
+        public void SetMargins(float all) => Margins.All = all;
+
+        public void SetMargins(float leftRight, float topBottom)
+        {
+            Margins.Left = Margins.Right = leftRight;
+            Margins.Top = Margins.Bottom = topBottom;
+        }
+
+        public void SetMargins(float left, float top, float right, float bottom)
+        {
+            Margins.Left = left;
+            Margins.Top = top;
+            Margins.Right = right;
+            Margins.Bottom = bottom;
+        }
+
+        internal PdfPageSettings Clone() => new()
+        {
+            _size = _size,
+            Orientation = Orientation,
+            Margins = new PdfMargins { Left = Margins.Left, Top = Margins.Top, Right = Margins.Right, Bottom = Margins.Bottom }
+        };
+    }
+
+    /// <summary>The section a page belongs to, with the page's own settings.</summary>
+    public class PdfSection
+    {
+        private readonly PdfPageBase _page;
+
+        internal PdfSection(PdfPageBase page, PdfPageSettings settings)
+        {
+            _page = page;
+            PageSettings = new SectionPageSettings(this, settings);
+        }
+
+        public SectionPageSettings PageSettings { get; }
+
+        internal void Apply(PdfPageSettings settings) => _page.ApplySettings(settings);
+
+        /// <summary>Settings that resize the page when changed.</summary>
+        public class SectionPageSettings
+        {
+            private readonly PdfSection _section;
+            private readonly PdfPageSettings _settings;
+
+            internal SectionPageSettings(PdfSection section, PdfPageSettings settings)
+            {
+                _section = section;
+                _settings = settings;
+            }
+
+            public SizeF Size
+            {
+                get => _settings.Size;
+                set
+                {
+                    _settings.Size = value;
+                    _section.Apply(_settings);
+                }
+            }
+
+            public PdfPageOrientation Orientation
+            {
+                get => _settings.Orientation;
+                set
+                {
+                    _settings.Orientation = value;
+                    _section.Apply(_settings);
+                }
+            }
+
+            public PdfMargins Margins => _settings.Margins;
+
+            public void SetMargins(float all)
+            {
+                _settings.SetMargins(all);
+                _section.Apply(_settings);
+            }
+        }
+    }
+
+    public abstract class PdfPageBase
+    {
+        private XGraphics _xgraphics;
+        private PdfGraphics _graphics;
+        private PdfSection _section;
+
+        internal PdfPageBase(SharpPage page, PdfDocumentBase document, PdfPageSettings settings)
+        {
+            Page = page;
+            Document = document;
+            Settings = settings;
+        }
+
+        internal SharpPage Page { get; }
+        internal PdfDocumentBase Document { get; }
+        internal PdfPageSettings Settings { get; private set; }
+
+        /// <summary>Offset of the drawing origin from the page's top-left corner.</summary>
+        internal virtual PointF Origin => PointF.Empty;
+
+        public SizeF Size => new((float)Page.Width.Point, (float)Page.Height.Point);
+
+        public PdfSection Section => _section ??= new PdfSection(this, Settings);
+
+        public PdfGraphics Graphics => _graphics ??= new PdfGraphics(() => XGraphics, GetClientSize());
+
+        internal XGraphics XGraphics
+        {
+            get
+            {
+                if (_xgraphics != null)
+                    return _xgraphics;
+                _xgraphics = XGraphics.FromPdfPage(Page, XGraphicsPdfPageOptions.Append);
+                var origin = Origin;
+                if (origin != PointF.Empty)
+                    _xgraphics.TranslateTransform(origin.X, origin.Y);
+                return _xgraphics;
+            }
+        }
+
+        public virtual SizeF GetClientSize() => Size;
+
+        internal virtual void ApplySettings(PdfPageSettings settings)
+        {
+            Settings = settings;
+            Page.Width = XUnit.FromPoint(settings.Size.Width);
+            Page.Height = XUnit.FromPoint(settings.Size.Height);
+            if (_graphics != null)
+                _graphics.ClientSize = GetClientSize();
+        }
+
+        /// <summary>Takes over settings without resizing the page.</summary>
+        internal void ApplySettingsQuiet(PdfPageSettings settings) => Settings = settings;
+
+        /// <summary>Ends drawing on the page, so it can be saved or drawn on afresh.</summary>
+        internal void Flush()
+        {
+            _xgraphics?.Dispose();
+            _xgraphics = null;
+        }
+
+        /// <summary>Replaces the page's image at index (in the order of its resources) with image.</summary>
+        public void ReplaceImage(int index, PdfImage image)
+        {
+            Flush();
+            var resources = Page.Elements.GetDictionary("/Resources");
+            var xobjects = resources?.Elements.GetDictionary("/XObject");
+            if (xobjects == null || image is not PdfBitmap)
+                return;
+            var names = xobjects.Elements.Keys.Where(k =>
+                (xobjects.Elements.GetObject(k) is PdfSharp.Pdf.PdfDictionary d || (xobjects.Elements[k] is PdfSharp.Pdf.Advanced.PdfReference r && (d = r.Value as PdfSharp.Pdf.PdfDictionary) != null))
+                && d.Elements.GetName("/Subtype") == "/Image").ToList();
+            if (index < 0 || index >= names.Count)
+                return;
+            var replacement = new PdfSharp.Pdf.Advanced.PdfImage(Page.Owner, image.XImage);
+            Page.Owner.Internals.AddObject(replacement);
+            xobjects.Elements.SetReference(names[index], replacement);
+        }
+    }
+
+    public class PdfPage : PdfPageBase
+    {
+        internal PdfPage(SharpPage page, PdfDocument document, PdfPageSettings settings) : base(page, document, settings)
+        {
+        }
+
+        internal PdfDocument Owner => (PdfDocument)Document;
+
+        internal override PointF Origin => new(Settings.Margins.Left, Settings.Margins.Top + (Owner.Template.Top?.Height ?? 0));
+
+        /// <summary>The page inside its margins and templates.</summary>
+        public override SizeF GetClientSize()
+        {
+            var template = Owner.Template;
+            return new SizeF(
+                Size.Width - Settings.Margins.Left - Settings.Margins.Right,
+                Size.Height - Settings.Margins.Top - Settings.Margins.Bottom - (template.Top?.Height ?? 0) - (template.Bottom?.Height ?? 0));
+        }
+    }
+
+    public class PdfPageCollection : IEnumerable<PdfPage>
+    {
+        private readonly PdfDocument _document;
+        private readonly List<PdfPage> _pages = new();
+
+        internal PdfPageCollection(PdfDocument document)
+        {
+            _document = document;
+        }
+
+        public int Count => _pages.Count;
+
+        public PdfPage this[int index] => _pages[index];
+
+        public PdfPage Add()
+        {
+            var settings = _document.PageSettings.Clone();
+            var page = _document.Inner.AddPage();
+            page.Width = XUnit.FromPoint(settings.Size.Width);
+            page.Height = XUnit.FromPoint(settings.Size.Height);
+            var result = new PdfPage(page, _document, settings);
+            _pages.Add(result);
+            _document.OnPageAdded(result);
+            return result;
+        }
+
+        internal PdfPage Wrap(SharpPage page)
+        {
+            var settings = _document.PageSettings.Clone();
+            settings.Size = new SizeF((float)page.Width.Point, (float)page.Height.Point);
+            settings.Orientation = PdfPageOrientation.Portrait;
+            var result = new PdfPage(page, _document, settings);
+            _pages.Add(result);
+            return result;
+        }
+
+        public int IndexOf(PdfPage page) => _pages.IndexOf(page);
+
+        public IEnumerator<PdfPage> GetEnumerator() => _pages.GetEnumerator();
+
+        System.Collections.IEnumerator System.Collections.IEnumerable.GetEnumerator() => GetEnumerator();
+
+        internal void FlushAll()
+        {
+            foreach (var page in _pages)
+                page.Flush();
+        }
+    }
+
+    /// <summary>Header, footer and side templates drawn on every page.</summary>
+    public class PdfDocumentTemplate
+    {
+        public PdfPageTemplateElement Top { get; set; }
+        public PdfPageTemplateElement Bottom { get; set; }
+        public PdfPageTemplateElement Left { get; set; }
+        public PdfPageTemplateElement Right { get; set; }
+    }
+
+    /// <summary>A template area; what is drawn on its Graphics appears on every page.</summary>
+    public class PdfPageTemplateElement
+    {
+        public PdfPageTemplateElement(RectangleF bounds)
+        {
+            Bounds = bounds;
+            Graphics = new PdfGraphics(bounds.Size);
+        }
+
+        public PdfPageTemplateElement(float width, float height) : this(new RectangleF(0, 0, width, height))
+        {
+        }
+
+        public PdfPageTemplateElement(SizeF size) : this(new RectangleF(PointF.Empty, size))
+        {
+        }
+
+        public PdfPageTemplateElement(RectangleF bounds, PdfPage page) : this(bounds)
+        {
+        }
+
+        public RectangleF Bounds { get; set; }
+        public float Width => Bounds.Width;
+        public float Height => Bounds.Height;
+        public PdfGraphics Graphics { get; }
+    }
+
+    public class PdfDocumentInformation
+    {
+        private readonly PdfDocumentBase _document;
+
+        internal PdfDocumentInformation(PdfDocumentBase document)
+        {
+            _document = document;
+        }
+
+        public string Title { get => _document.Inner.Info.Title; set => _document.Inner.Info.Title = value; }
+        public string Author { get => _document.Inner.Info.Author; set => _document.Inner.Info.Author = value; }
+        public string Subject { get => _document.Inner.Info.Subject; set => _document.Inner.Info.Subject = value; }
+        public string Keywords { get => _document.Inner.Info.Keywords; set => _document.Inner.Info.Keywords = value; }
+        public string Creator { get => _document.Inner.Info.Creator; set => _document.Inner.Info.Creator = value; }
+
+        /// <summary>The producer; PDFsharp writes its own name there when saving.</summary>
+        public string Producer { get; set; }
+
+        public DateTime CreationDate { get => _document.Inner.Info.CreationDate; set => _document.Inner.Info.CreationDate = value; }
+
+        public XmpMetadata XmpMetadata => _document.Xmp;
+    }
+
+    public class PdfMergeOptions
+    {
+        public bool OptimizeResources { get; set; }
+        public bool ExtendMargin { get; set; }
+    }
+
+    public class PdfException : Exception
+    {
+        public PdfException(string message) : base(message)
+        {
+        }
+
+        public PdfException(string message, Exception inner) : base(message, inner)
+        {
+        }
+    }
+
+    public class PdfInvalidPasswordException : PdfException
+    {
+        public PdfInvalidPasswordException(string message) : base(message)
+        {
+        }
+    }
+
+    public abstract class PdfDocumentBase : IDisposable
+    {
+        private PdfDocumentInformation _info;
+        private PdfSecurity _security;
+        private XmpMetadata _xmp;
+
+        internal SharpDocument Inner { get; set; }
+
+        public PdfDocumentInformation DocumentInformation => _info ??= new PdfDocumentInformation(this);
+
+        public PdfSecurity Security => _security ??= new PdfSecurity();
+
+        internal XmpMetadata Xmp => _xmp ??= new XmpMetadata();
+
+        public bool EnableMemoryOptimization { get; set; }
+
+        internal abstract int PageCount { get; }
+
+        /// <summary>Ends drawing on every page and writes what is pending (templates, form state).</summary>
+        internal virtual void PrepareForSave()
+        {
+            _security?.ApplyTo(Inner);
+            _xmp?.ApplyTo(Inner);
+        }
+
+        public void Save(string fileName)
+        {
+            PrepareForSave();
+            Inner.Save(fileName);
+            AfterSave();
+        }
+
+        public void Save(Stream stream)
+        {
+            PrepareForSave();
+            Inner.Save(stream, false);
+            AfterSave();
+        }
+
+        /// <summary>PDFsharp closes a document once it is saved; work goes on in a reopened copy.</summary>
+        private void AfterSave()
+        {
+            using var copy = new MemoryStream();
+            Inner.Save(copy, false);
+            copy.Position = 0;
+            Inner = PdfReader.Open(copy, PdfDocumentOpenMode.Modify);
+            Reattach();
+        }
+
+        /// <summary>Points the page wrappers at the pages of a reopened document.</summary>
+        internal abstract void Reattach();
+
+        /// <summary>A copy of this document opened for importing pages from it.</summary>
+        internal SharpDocument OpenForImport()
+        {
+            PrepareForSave();
+            var copy = new MemoryStream();
+            Inner.Save(copy, false);
+            copy.Position = 0;
+            var result = PdfReader.Open(copy, PdfDocumentOpenMode.Import);
+            AfterSaveNoPrepare();
+            return result;
+        }
+
+        private void AfterSaveNoPrepare()
+        {
+            using var copy = new MemoryStream();
+            Inner.Save(copy, false);
+            copy.Position = 0;
+            Inner = PdfReader.Open(copy, PdfDocumentOpenMode.Modify);
+            Reattach();
+        }
+
+        public void Close() => Close(false);
+
+        public virtual void Close(bool completely)
+        {
+        }
+
+        public void Dispose()
+        {
+            Close(true);
+            GC.SuppressFinalize(this);
+        }
+
+        /// <summary>
+        /// Appends to destination every page of each source: a PdfLoadedDocument, a PdfDocument, a
+        /// file path, a Stream or a byte array.
+        /// </summary>
+        public static PdfDocumentBase Merge(PdfDocumentBase destination, object[] sourceDocuments)
+            => Merge(destination, null, sourceDocuments);
+
+        public static PdfDocumentBase Merge(PdfDocumentBase destination, PdfMergeOptions options, object[] sourceDocuments)
+        {
+            foreach (var source in sourceDocuments ?? Array.Empty<object>())
+            {
+                using var import = OpenSourceForImport(source);
+                if (import == null)
+                    continue;
+                destination.AppendPages(import, 0, import.PageCount - 1);
+            }
+            return destination;
+        }
+
+        public static PdfDocumentBase Merge(PdfDocumentBase destination, PdfLoadedDocument sourceDocument)
+            => Merge(destination, new object[] { sourceDocument });
+
+        public static PdfDocumentBase Merge(PdfDocumentBase destination, params string[] sourcePaths)
+            => Merge(destination, sourcePaths.Cast<object>().ToArray());
+
+        private static SharpDocument OpenSourceForImport(object source) => source switch
+        {
+            null => null,
+            PdfDocumentBase document => document.OpenForImport(),
+            string path => PdfReader.Open(path, PdfDocumentOpenMode.Import),
+            byte[] bytes => PdfReader.Open(new MemoryStream(bytes), PdfDocumentOpenMode.Import),
+            Stream stream => PdfReader.Open(CopyOf(stream), PdfDocumentOpenMode.Import),
+            _ => throw new ArgumentException($"A {source.GetType().Name} cannot be merged.", nameof(source))
+        };
+
+        internal static MemoryStream CopyOf(Stream stream)
+        {
+            var copy = new MemoryStream();
+            if (stream.CanSeek)
+                stream.Position = 0;
+            stream.CopyTo(copy);
+            copy.Position = 0;
+            return copy;
+        }
+
+        /// <summary>Appends pages startIndex..endIndex (inclusive) of an import-mode document.</summary>
+        internal abstract void AppendPages(SharpDocument import, int startIndex, int endIndex);
+
+        /// <summary>Appends pages startIndex..endIndex (inclusive) of source.</summary>
+        public void ImportPageRange(PdfLoadedDocument source, int startIndex, int endIndex)
+        {
+            using var import = source.OpenForImport();
+            AppendPages(import, startIndex, endIndex);
+        }
+
+        public void ImportPage(PdfLoadedDocument source, int index) => ImportPageRange(source, index, index);
+    }
+
+    public class PdfDocument : PdfDocumentBase
+    {
+        public PdfDocument()
+        {
+            Inner = new SharpDocument();
+            Pages = new PdfPageCollection(this);
+        }
+
+        public PdfDocument(PdfConformanceLevel conformance) : this()
+        {
+            Conformance = conformance;
+        }
+
+        public PdfConformanceLevel Conformance { get; }
+
+        public PdfPageCollection Pages { get; private set; }
+
+        public PdfPageSettings PageSettings { get; } = new();
+
+        public PdfDocumentTemplate Template { get; set; } = new();
+
+        internal override int PageCount => Pages.Count;
+
+        internal void OnPageAdded(PdfPage page)
+        {
+        }
+
+        internal override void PrepareForSave()
+        {
+            Pages.FlushAll();
+            DrawTemplates();
+            base.PrepareForSave();
+        }
+
+        private bool _templatesDrawn;
+
+        /// <summary>Draws the templates on every page once, with page numbers.</summary>
+        private void DrawTemplates()
+        {
+            if (_templatesDrawn || (Template.Top == null && Template.Bottom == null && Template.Left == null && Template.Right == null))
+                return;
+            _templatesDrawn = true;
+            for (var i = 0; i < Pages.Count; i++)
+            {
+                var page = Pages[i];
+                using var gfx = XGraphics.FromPdfPage(page.Page, XGraphicsPdfPageOptions.Append);
+                var margins = page.Settings.Margins;
+                var size = page.Size;
+                void Draw(PdfPageTemplateElement element, float x, float y)
+                {
+                    if (element == null)
+                        return;
+                    var state = gfx.Save();
+                    gfx.TranslateTransform(x, y);
+                    var target = new PdfGraphics(() => gfx, element.Bounds.Size) { PageNumber = i + 1, PageCount = Pages.Count };
+                    element.Graphics.Replay(target);
+                    gfx.Restore(state);
+                }
+                Draw(Template.Top, margins.Left, margins.Top);
+                Draw(Template.Bottom, margins.Left, size.Height - margins.Bottom - Template.Bottom?.Height ?? 0);
+                Draw(Template.Left, margins.Left, margins.Top);
+                Draw(Template.Right, size.Width - margins.Right - (Template.Right?.Width ?? 0), margins.Top);
+            }
+        }
+
+        internal override void Reattach()
+        {
+            var old = Pages;
+            Pages = new PdfPageCollection(this);
+            for (var i = 0; i < Inner.PageCount; i++)
+            {
+                var wrapped = Pages.Wrap(Inner.Pages[i]);
+                if (i < old.Count)
+                    wrapped.ApplySettingsQuiet(old[i].Settings);
+            }
+        }
+
+        internal override void AppendPages(SharpDocument import, int startIndex, int endIndex)
+        {
+            for (var i = Math.Max(0, startIndex); i <= Math.Min(endIndex, import.PageCount - 1); i++)
+            {
+                var added = Inner.AddPage(import.Pages[i]);
+                Pages.Wrap(added);
+            }
+        }
+
+        /// <summary>A new document holding every page of the sources.</summary>
+        public static PdfDocument Merge(IEnumerable<object> sourceDocuments, PdfMergeOptions options)
+        {
+            var result = new PdfDocument();
+            Merge(result, options, sourceDocuments.ToArray());
+            return result;
+        }
+
+        public static PdfDocument Merge(string[] sourcePaths, PdfMergeOptions options)
+            => Merge(sourcePaths.Cast<object>(), options);
+
+        public static PdfDocument Merge(Stream[] sourceStreams, PdfMergeOptions options)
+            => Merge(sourceStreams.Cast<object>(), options);
+
+        public override void Close(bool completely)
+        {
+            if (completely)
+                Inner?.Dispose();
+        }
+    }
+}
+
+namespace Syncfusion.Pdf.Security
+{
+    public enum PdfEncryptionAlgorithm
+    {
+        RC4,
+        AES,
+        AESx256
+    }
+
+    public enum PdfEncryptionKeySize
+    {
+        Key40Bit,
+        Key128Bit,
+        Key256Bit
+    }
+
+    [Flags]
+    public enum PdfEncryptionOptions
+    {
+        None = 0,
+        EncryptAllContents = 0,
+        EncryptAllContentsExceptMetadata = 1,
+        EncryptOnlyAttachments = 2
+    }
+
+    [Flags]
+    public enum PdfPermissionsFlags
+    {
+        Default = 0,
+        Print = 4,
+        EditContent = 8,
+        CopyContent = 16,
+        EditAnnotations = 32,
+        FillFields = 256,
+        AccessibilityCopyContent = 512,
+        AssembleDocument = 1024,
+        FullQualityPrint = 2048
+    }
+
+    /// <summary>Passwords and permissions, written as the document's PDFsharp security settings.</summary>
+    public class PdfSecurity
+    {
+        public string UserPassword { get; set; } = string.Empty;
+        public string OwnerPassword { get; set; } = string.Empty;
+        public PdfPermissionsFlags Permissions { get; set; } = PdfPermissionsFlags.Default;
+        public PdfEncryptionAlgorithm Algorithm { get; set; } = PdfEncryptionAlgorithm.AES;
+        public PdfEncryptionKeySize KeySize { get; set; } = PdfEncryptionKeySize.Key128Bit;
+        public PdfEncryptionOptions EncryptionOptions { get; set; }
+
+        internal void ApplyTo(SharpDocument document)
+        {
+            if (string.IsNullOrEmpty(UserPassword) && string.IsNullOrEmpty(OwnerPassword))
+                return;
+            var settings = document.SecuritySettings;
+            settings.UserPassword = UserPassword;
+            settings.OwnerPassword = string.IsNullOrEmpty(OwnerPassword) ? UserPassword : OwnerPassword;
+            if (Permissions != PdfPermissionsFlags.Default)
+            {
+                settings.PermitPrint = Permissions.HasFlag(PdfPermissionsFlags.Print);
+                settings.PermitModifyDocument = Permissions.HasFlag(PdfPermissionsFlags.EditContent);
+                settings.PermitExtractContent = Permissions.HasFlag(PdfPermissionsFlags.CopyContent);
+                settings.PermitAnnotations = Permissions.HasFlag(PdfPermissionsFlags.EditAnnotations);
+                settings.PermitFormsFill = Permissions.HasFlag(PdfPermissionsFlags.FillFields);
+                settings.PermitAssembleDocument = Permissions.HasFlag(PdfPermissionsFlags.AssembleDocument);
+                settings.PermitFullQualityPrint = Permissions.HasFlag(PdfPermissionsFlags.FullQualityPrint);
+            }
+        }
+    }
+}
+
+namespace Syncfusion.Pdf.Xmp
+{
+    /// <summary>The document's XMP metadata: the Dublin Core title, creator and description.</summary>
+    public class XmpMetadata
+    {
+        public string Title { get; set; }
+        public string Creator { get; set; }
+        public string Description { get; set; }
+
+        internal void ApplyTo(SharpDocument document)
+        {
+            if (!string.IsNullOrEmpty(Title) && string.IsNullOrEmpty(document.Info.Title))
+                document.Info.Title = Title;
+            if (!string.IsNullOrEmpty(Creator) && string.IsNullOrEmpty(document.Info.Author))
+                document.Info.Author = Creator;
+            if (!string.IsNullOrEmpty(Description) && string.IsNullOrEmpty(document.Info.Subject))
+                document.Info.Subject = Description;
+        }
+    }
+}
