@@ -359,6 +359,13 @@ namespace Syncfusion.Pdf
         public XmpMetadata XmpMetadata => _document.Xmp;
     }
 
+    /// <summary>The form of a new document: its fields come with imported pages.</summary>
+    public class PdfForm
+    {
+        /// <summary>When set, saving draws the field values on the pages and removes the fields.</summary>
+        public bool Flatten { get; set; }
+    }
+
     public class PdfMergeOptions
     {
         public bool OptimizeResources { get; set; }
@@ -523,7 +530,13 @@ namespace Syncfusion.Pdf
             AppendPages(import, startIndex, endIndex);
         }
 
-        public void ImportPage(PdfLoadedDocument source, int index) => ImportPageRange(source, index, index);
+        public PdfPageBase ImportPage(PdfLoadedDocument source, int index)
+        {
+            ImportPageRange(source, index, index);
+            return LastPage;
+        }
+
+        internal abstract PdfPageBase LastPage { get; }
     }
 
     public class PdfDocument : PdfDocumentBase
@@ -543,6 +556,16 @@ namespace Syncfusion.Pdf
 
         public PdfPageCollection Pages { get; private set; }
 
+        internal override PdfPageBase LastPage => Pages.Count == 0 ? null : Pages[Pages.Count - 1];
+
+        /// <summary>Appends page index of source and returns the new page.</summary>
+        public new PdfPage ImportPage(PdfLoadedDocument source, int index) => (PdfPage)base.ImportPage(source, index);
+
+        /// <summary>The form of the pages imported into the document.</summary>
+        public PdfForm Form => _form ??= new PdfForm();
+
+        private PdfForm _form;
+
         public PdfPageSettings PageSettings { get; } = new();
 
         public PdfDocumentTemplate Template { get; set; } = new();
@@ -557,6 +580,11 @@ namespace Syncfusion.Pdf
         {
             Pages.FlushAll();
             DrawTemplates();
+            if (_form?.Flatten == true)
+            {
+                foreach (var page in Pages)
+                    Parsing.WidgetFlattener.FlattenPage(page);
+            }
             base.PrepareForSave();
         }
 
@@ -706,9 +734,25 @@ namespace Syncfusion.Pdf.Security
 
 namespace Syncfusion.Pdf.Xmp
 {
-    /// <summary>The document's XMP metadata: the Dublin Core title, creator and description.</summary>
+    public class BasicSchema
+    {
+        public DateTime CreateDate { get; set; }
+        public DateTime ModifyDate { get; set; }
+        public Uri BaseURL { get; set; }
+        public string CreatorTool { get; set; }
+    }
+
+    public class PDFSchema
+    {
+        public string Producer { get; set; }
+        public string Keywords { get; set; }
+    }
+
+    /// <summary>The document's XMP metadata, written into the document information when saved.</summary>
     public class XmpMetadata
     {
+        public BasicSchema BasicSchema { get; } = new();
+        public PDFSchema PDFSchema { get; } = new();
         public string Title { get; set; }
         public string Creator { get; set; }
         public string Description { get; set; }
@@ -721,6 +765,12 @@ namespace Syncfusion.Pdf.Xmp
                 document.Info.Author = Creator;
             if (!string.IsNullOrEmpty(Description) && string.IsNullOrEmpty(document.Info.Subject))
                 document.Info.Subject = Description;
+            if (!string.IsNullOrEmpty(BasicSchema.CreatorTool))
+                document.Info.Creator = BasicSchema.CreatorTool;
+            if (BasicSchema.CreateDate != default)
+                document.Info.CreationDate = BasicSchema.CreateDate;
+            if (!string.IsNullOrEmpty(PDFSchema.Keywords))
+                document.Info.Keywords = PDFSchema.Keywords;
         }
     }
 }

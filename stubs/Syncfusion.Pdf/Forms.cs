@@ -213,6 +213,8 @@ namespace Syncfusion.Pdf.Parsing
 
         internal override int PageCount => Pages.Count;
 
+        internal override PdfPageBase LastPage => Pages.Count == 0 ? null : Pages[Pages.Count - 1];
+
         internal override void PrepareForSave()
         {
             Pages.FlushAll();
@@ -404,6 +406,13 @@ namespace Syncfusion.Pdf.Parsing
 
         internal static int Flags(PdfDictionary field) => Inherited(field, "/Ff") is PdfInteger i ? i.Value : 0;
 
+        /// <summary>Renames the field (its partial name).</summary>
+        public void SetName(string name)
+        {
+            Dictionary.Elements.SetString("/T", name ?? string.Empty);
+            Name = name;
+        }
+
         internal int FieldFlags
         {
             get => Flags(Dictionary);
@@ -471,7 +480,7 @@ namespace Syncfusion.Pdf.Parsing
             {
                 var widget = Widgets[0];
                 var pageHeight = PageOf(widget)?.Size.Height ?? 792f;
-                widget.Elements.SetRectangle("/Rect", new PdfRectangle(new XPoint(value.Left, pageHeight - value.Bottom), new XPoint(value.Right, pageHeight - value.Top)));
+                widget.Elements.SetRectangle("/Rect", new PdfSharp.Pdf.PdfRectangle(new XPoint(value.Left, pageHeight - value.Bottom), new XPoint(value.Right, pageHeight - value.Top)));
             }
         }
 
@@ -595,6 +604,52 @@ namespace Syncfusion.Pdf.Parsing
                 if (ReferenceEquals(PdfLoadedFormFieldCollection.Resolve(siblings.Elements[i]), Dictionary))
                     siblings.Elements.RemoveAt(i);
             }
+        }
+    }
+
+    /// <summary>Flattens the field widgets found on a page of a new document (imported form pages).</summary>
+    internal static class WidgetFlattener
+    {
+        public static void FlattenPage(PdfPageBase page)
+        {
+            var annots = page.Page.Elements.GetArray("/Annots");
+            if (annots == null)
+                return;
+            page.Flush();
+            using (var gfx = XGraphics.FromPdfPage(page.Page, XGraphicsPdfPageOptions.Append))
+            {
+                var graphics = new PdfGraphics(() => gfx, page.Size);
+                for (var i = annots.Elements.Count - 1; i >= 0; i--)
+                {
+                    var widget = PdfLoadedFormFieldCollection.Resolve(annots.Elements[i]);
+                    if (widget == null || widget.Elements.GetName("/Subtype") != "/Widget")
+                        continue;
+                    if ((widget.Elements.GetInteger("/F") & 2) == 0)
+                        DrawWidget(graphics, widget, page.Size.Height);
+                    annots.Elements.RemoveAt(i);
+                }
+            }
+        }
+
+        private static void DrawWidget(PdfGraphics graphics, PdfDictionary widget, float pageHeight)
+        {
+            var rect = widget.Elements.GetRectangle("/Rect");
+            var bounds = new RectangleF((float)rect.X1, pageHeight - (float)rect.Y2, (float)rect.Width, (float)rect.Height);
+            var type = (PdfLoadedField.Inherited(widget, "/FT") as PdfName)?.Value;
+            if (type == "/Btn")
+            {
+                if (widget.Elements.GetName("/AS") is { } state && state != "/Off")
+                    graphics.DrawString("X", new PdfStandardFont(PdfFontFamily.Helvetica, Math.Max(6, bounds.Height * 0.8f)), PdfBrushes.Black, bounds,
+                        new PdfStringFormat(PdfTextAlignment.Center, PdfVerticalAlignment.Middle));
+                return;
+            }
+            var text = (PdfLoadedField.Inherited(widget, "/V") as PdfString)?.Value;
+            if (string.IsNullOrEmpty(text))
+                return;
+            var q = PdfLoadedField.Inherited(widget, "/Q") is PdfInteger qi ? qi.Value : 0;
+            var font = new PdfStandardFont(PdfFontFamily.Helvetica, Math.Max(6, Math.Min(10, bounds.Height * 0.7f)));
+            graphics.DrawString(text, font, PdfBrushes.Black, new RectangleF(bounds.X + 2, bounds.Y, Math.Max(1, bounds.Width - 4), bounds.Height),
+                new PdfStringFormat(q == 1 ? PdfTextAlignment.Center : q == 2 ? PdfTextAlignment.Right : PdfTextAlignment.Left, PdfVerticalAlignment.Middle));
         }
     }
 
@@ -750,7 +805,7 @@ namespace Syncfusion.Pdf.Parsing
             field.Elements.SetInteger("/Ff", flags);
             field.Elements.SetReference("/P", page);
             var bounds = combo.Bounds;
-            field.Elements.SetRectangle("/Rect", new PdfRectangle(new XPoint(bounds.Left, pageHeight - bounds.Bottom), new XPoint(bounds.Right, pageHeight - bounds.Top)));
+            field.Elements.SetRectangle("/Rect", new PdfSharp.Pdf.PdfRectangle(new XPoint(bounds.Left, pageHeight - bounds.Bottom), new XPoint(bounds.Right, pageHeight - bounds.Top)));
             var size = combo.Font?.Size ?? 0;
             field.Elements.SetString("/DA", $"/Helv {size.ToString(System.Globalization.CultureInfo.InvariantCulture)} Tf 0 g");
             field.Elements.SetInteger("/F", combo.Visibility is PdfFormFieldVisibility.Hidden ? 2 : 4);

@@ -106,6 +106,47 @@ namespace Syncfusion.Pdf.Graphics
         internal abstract void DrawOn(PdfGraphics graphics, RectangleF bounds);
     }
 
+    /// <summary>A rectangle drawn with a pen and/or brush.</summary>
+    public class PdfRectangle : PdfLayoutElement
+    {
+        public PdfRectangle(float width, float height) : this(null, null, new RectangleF(0, 0, width, height))
+        {
+        }
+
+        public PdfRectangle(RectangleF rectangle) : this(null, null, rectangle)
+        {
+        }
+
+        public PdfRectangle(PdfPen pen, RectangleF rectangle) : this(pen, null, rectangle)
+        {
+        }
+
+        public PdfRectangle(PdfBrush brush, RectangleF rectangle) : this(null, brush, rectangle)
+        {
+        }
+
+        public PdfRectangle(PdfPen pen, PdfBrush brush, RectangleF rectangle)
+        {
+            Pen = pen ?? (brush == null ? PdfPens.Black : null);
+            Brush = brush;
+            Bounds = rectangle;
+        }
+
+        public PdfPen Pen { get; set; }
+        public PdfBrush Brush { get; set; }
+        public RectangleF Bounds { get; set; }
+
+        /// <summary>Drawn at its bounds moved by the given location.</summary>
+        internal override void DrawOn(PdfGraphics graphics, RectangleF bounds)
+            => graphics.DrawRectangle(Pen, Brush, new RectangleF(bounds.X + Bounds.X, bounds.Y + Bounds.Y, Bounds.Width, Bounds.Height));
+
+        internal override PdfLayoutResult Layout(PdfPage page, RectangleF bounds, PdfLayoutFormat format)
+        {
+            DrawOn(page.Graphics, bounds);
+            return new PdfLayoutResult(page, new RectangleF(bounds.X + Bounds.X, bounds.Y + Bounds.Y, Bounds.Width, Bounds.Height));
+        }
+    }
+
     /// <summary>Text laid out by words in a rectangle; with Paginate it continues on new pages.</summary>
     public class PdfTextElement : PdfLayoutElement
     {

@@ -87,6 +87,44 @@ public abstract class GridColumn : DataGridBoundColumn
         set => SetValue(DisplayBindingProperty, value);
     }
 
+    /// <summary>The column's filter conditions; a change refilters the grid.</summary>
+    public System.Collections.ObjectModel.ObservableCollection<Syncfusion.Data.FilterPredicate> FilterPredicates
+    {
+        get
+        {
+            if (_filterPredicates != null)
+                return _filterPredicates;
+            _filterPredicates = new System.Collections.ObjectModel.ObservableCollection<Syncfusion.Data.FilterPredicate>();
+            _filterPredicates.CollectionChanged += (_, _) => (DataGridOwnerOf(this) as SfDataGrid)?.ApplyColumnFilters();
+            return _filterPredicates;
+        }
+    }
+
+    private System.Collections.ObjectModel.ObservableCollection<Syncfusion.Data.FilterPredicate> _filterPredicates;
+
+    private static DataGrid DataGridOwnerOf(DataGridColumn column)
+        => typeof(DataGridColumn).GetProperty("DataGridOwner", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic)?.GetValue(column) as DataGrid;
+
+    /// <summary>How the column takes its width (Star shares the rest of the grid's width).</summary>
+    public GridLengthUnitType ColumnSizer
+    {
+        get => _columnSizer;
+        set
+        {
+            _columnSizer = value;
+            Width = value switch
+            {
+                GridLengthUnitType.Star or GridLengthUnitType.AutoWithLastColumnFill or GridLengthUnitType.AutoLastColumnFill => new DataGridLength(1, DataGridLengthUnitType.Star),
+                GridLengthUnitType.SizeToCells => DataGridLength.SizeToCells,
+                GridLengthUnitType.SizeToHeader => DataGridLength.SizeToHeader,
+                GridLengthUnitType.Auto => DataGridLength.Auto,
+                _ => Width
+            };
+        }
+    }
+
+    private GridLengthUnitType _columnSizer;
+
     /// <summary>Name of the stacked header group the column sits under.</summary>
     public string ColumnGroupName { get; set; }
 
@@ -420,4 +458,23 @@ internal static class GridColumnExtensions
 {
     /// <summary>Rebuilds the binding after a format setting changed.</summary>
     public static void RefreshBindingOf(this GridColumn column) => column.RefreshBindingInternal();
+}
+
+/// <summary>Per-column cell margins used when the grid sizes its columns.</summary>
+public static class ColumnSizerBase<T> where T : SfDataGrid
+{
+    private static readonly System.Runtime.CompilerServices.ConditionalWeakTable<DataGridColumn, object> Margins = new();
+
+    public static void SetMargin(DataGridColumn column, Thickness margin)
+    {
+        Margins.AddOrUpdate(column, margin);
+        if (column is GridColumn gridColumn)
+        {
+            var style = new Style(typeof(DataGridCell), gridColumn.CellStyle);
+            style.Setters.Add(new Setter(Control.PaddingProperty, margin));
+            gridColumn.CellStyle = style;
+        }
+    }
+
+    public static Thickness GetMargin(DataGridColumn column) => Margins.TryGetValue(column, out var margin) ? (Thickness)margin : default;
 }

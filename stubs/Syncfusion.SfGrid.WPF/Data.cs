@@ -56,6 +56,19 @@ namespace Syncfusion.Data
         StringTyped
     }
 
+    public enum ColumnFilter
+    {
+        Value,
+        DisplayText
+    }
+
+    /// <summary>Batches changes to a view: refreshing waits until EndInit.</summary>
+    public interface ISupportInitialize
+    {
+        void BeginInit(bool notify);
+        void EndInit();
+    }
+
     public enum PredicateType
     {
         And,
@@ -70,6 +83,7 @@ namespace Syncfusion.Data
         public FilterBehavior FilterBehavior { get; set; }
         public PredicateType PredicateType { get; set; }
         public bool IsCaseSensitive { get; set; }
+        public ColumnFilter FilterMode { get; set; }
 
         /// <summary>Whether a cell value meets this condition.</summary>
         public bool Matches(object value)
@@ -145,6 +159,9 @@ namespace Syncfusion.Data
         /// <summary>The records in view order, each carrying its details' expanded state.</summary>
         IList<RecordEntry> Records { get; }
 
+        /// <summary>Whether an item is being edited in the grid.</summary>
+        bool IsEditingItem { get; }
+
         void RefreshFilter();
     }
 
@@ -168,8 +185,21 @@ namespace Syncfusion.UI.Xaml.Grid
     /// Wraps WPF's view of the items source. Records keeps one RecordEntry per data item for as long
     /// as the item is in the source, so the expanded state survives sorting and filtering.
     /// </summary>
-    public class GridCollectionView : ICollectionViewAdv
+    public class GridCollectionView : ICollectionViewAdv, ISupportInitialize
     {
+        private IDisposable _deferred;
+
+        public bool IsEditingItem => Inner is IEditableCollectionView editable && editable.IsEditingItem;
+
+        public void BeginInit(bool notify) => _deferred ??= Inner.DeferRefresh();
+
+        public void EndInit()
+        {
+            var deferred = _deferred;
+            _deferred = null;
+            deferred?.Dispose();
+        }
+
         private readonly Dictionary<object, RecordEntry> _entries = new(ReferenceEqualityComparer.Instance);
         private readonly ObservableCollection<object> _groups = new();
 

@@ -1,11 +1,11 @@
-// Stand-ins for Syncfusion.UI.Xaml.Grid.Helpers (GridIndexResolver, SelectionHelper) and
+// Stand-ins for Syncfusion.UI.Xaml.Grid.GridIndexResolver, Syncfusion.UI.Xaml.Grid.Helpers.SelectionHelper and
 // Syncfusion.UI.Xaml.Utility.GridUtil (Syncfusion.SfGrid.WPF). Row indexes count the header row as
 // row 0, so a record's row index is its record index plus one.
 using System.Windows;
 using System.Windows.Media;
 using Syncfusion.Data;
 
-namespace Syncfusion.UI.Xaml.Grid.Helpers
+namespace Syncfusion.UI.Xaml.Grid
 {
     public static class GridIndexResolver
     {
@@ -33,7 +33,10 @@ namespace Syncfusion.UI.Xaml.Grid.Helpers
 
         public static int ResolveToScrollColumnIndex(SfDataGrid dataGrid, int gridColumnIndex) => gridColumnIndex;
     }
+}
 
+namespace Syncfusion.UI.Xaml.Grid.Helpers
+{
     public static class SelectionHelper
     {
         public static RecordEntry GetRecordEntryAtRowIndex(SfDataGrid dataGrid, int rowIndex)

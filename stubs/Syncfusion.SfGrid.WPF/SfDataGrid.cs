@@ -444,6 +444,7 @@ public class SfDataGrid : SfGridBase, IDisposable
         base.OnItemsSourceChanged(oldValue, newValue);
         var oldView = _view;
         _view = newValue == null ? null : new GridCollectionView(Items);
+        ApplyColumnFilters();
         ApplyGrouping();
         ItemsSourceChanged?.Invoke(this, new GridItemsSourceChangedEventArgs(oldView, _view));
     }
@@ -510,6 +511,10 @@ public class SfDataGrid : SfGridBase, IDisposable
     }
 
     private GridRowInfo ToRowInfo(object item) => new(GridIndexResolver.ResolveToRowIndex(this, item), item);
+
+    /// <summary>Makes the cell at rowColumnIndex current.</summary>
+    public void MoveCurrentCell(RowColumnIndex rowColumnIndex, bool needToClearSelection = true)
+        => SelectionController.MoveCurrentCell(rowColumnIndex, needToClearSelection);
 
     /// <summary>Scrolls the row (and column) of rowColumnIndex into view.</summary>
     public void ScrollInView(RowColumnIndex rowColumnIndex)
@@ -610,6 +615,36 @@ public class SfDataGrid : SfGridBase, IDisposable
         else
             GroupCollapsed?.Invoke(this, new GroupChangedEventArgs(group));
     }
+
+    /// <summary>
+    /// Filters the view by the columns' FilterPredicates: a record stays when, for every column
+    /// with predicates, its value meets them (Or predicates: any; And predicates: all).
+    /// </summary>
+    internal void ApplyColumnFilters()
+    {
+        if (_view == null)
+            return;
+        var filtered = Columns.OfType<GridColumn>().Where(c => c.FilterPredicates.Count > 0 && !string.IsNullOrEmpty(c.MappingName)).ToList();
+        if (filtered.Count == 0)
+        {
+            if (_columnFilterSet)
+                _view.Filter = null;
+            _columnFilterSet = false;
+            return;
+        }
+        _columnFilterSet = true;
+        _view.Filter = item => filtered.All(column =>
+        {
+            var value = GridCellValue.GetRaw(item, column.MappingName);
+            var ors = column.FilterPredicates.Where(p => p.PredicateType == PredicateType.Or).ToList();
+            var ands = column.FilterPredicates.Where(p => p.PredicateType == PredicateType.And).ToList();
+            return (ors.Count == 0 || ors.Any(p => p.Matches(p.FilterMode == ColumnFilter.DisplayText ? GridCellValue.Get(item, column) : value)))
+                && ands.All(p => p.Matches(p.FilterMode == ColumnFilter.DisplayText ? GridCellValue.Get(item, column) : value));
+        });
+        FilterChanged?.Invoke(this, new GridFilterEventArgs(null, filtered.SelectMany(c => c.FilterPredicates).ToList()));
+    }
+
+    private bool _columnFilterSet;
 
     private void ApplyGrouping()
     {
@@ -827,17 +862,23 @@ public class GridSelectionController
 /// <summary>Reads a cell's value as text from the data item by the column's mapping name.</summary>
 internal static class GridCellValue
 {
-    public static string Get(object item, GridColumn column)
+    public static object GetRaw(object item, string mappingName)
     {
-        if (item == null || string.IsNullOrEmpty(column.MappingName))
-            return null;
         object value = item;
-        foreach (var part in column.MappingName.Split('.'))
+        foreach (var part in mappingName.Split('.'))
         {
             if (value == null)
                 return null;
             value = value.GetType().GetProperty(part)?.GetValue(value);
         }
+        return value;
+    }
+
+    public static string Get(object item, GridColumn column)
+    {
+        if (item == null || string.IsNullOrEmpty(column.MappingName))
+            return null;
+        var value = GetRaw(item, column.MappingName);
         return value switch
         {
             null => null,

@@ -219,6 +219,12 @@ public class CurrencyTextBox : NumberTextBoxBase
     protected override object BoxedValue { get => Value; set => Value = (decimal?)value; }
     protected override object BoxedNullValue => NullValue;
 
+    /// <summary>Decimal places shown; -1 leaves it to the minimum and maximum (or the culture).</summary>
+    public int CurrencyDecimalDigits { get; set; } = -1;
+    public int MinimumCurrencyDecimalDigits { get; set; } = -1;
+    public int MaximumCurrencyDecimalDigits { get; set; } = -1;
+    public bool GroupSeperatorEnabled { get; set; } = true;
+
     protected override bool TryParse(string text, out object value)
     {
         value = null;
@@ -228,6 +234,24 @@ public class CurrencyTextBox : NumberTextBoxBase
         return true;
     }
 
+    /// <summary>
+    /// Currency text: CurrencyDecimalDigits places when set; else at least the minimum and at most
+    /// the maximum places the value needs; without group separators when they are disabled.
+    /// </summary>
     protected override string Format(object value)
-        => ((decimal)value).ToString(NumberDecimalDigits >= 0 ? "C" + NumberDecimalDigits : "C", Culture);
+    {
+        var amount = (decimal)value;
+        var format = (NumberFormatInfo)Culture.NumberFormat.Clone();
+        if (!GroupSeperatorEnabled)
+            format.CurrencyGroupSeparator = string.Empty;
+        var digits = CurrencyDecimalDigits >= 0 ? CurrencyDecimalDigits : NumberDecimalDigits >= 0 ? NumberDecimalDigits : format.CurrencyDecimalDigits;
+        if (CurrencyDecimalDigits < 0 && (MinimumCurrencyDecimalDigits >= 0 || MaximumCurrencyDecimalDigits >= 0))
+        {
+            var needed = BitConverter.GetBytes(decimal.GetBits(amount / 1.000000000000000000000000000000000m)[3])[2];
+            digits = Math.Max(MinimumCurrencyDecimalDigits < 0 ? 0 : MinimumCurrencyDecimalDigits, needed);
+            if (MaximumCurrencyDecimalDigits >= 0)
+                digits = Math.Min(digits, MaximumCurrencyDecimalDigits);
+        }
+        return amount.ToString("C" + digits, format);
+    }
 }
