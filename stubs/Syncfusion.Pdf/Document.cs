@@ -360,7 +360,7 @@ namespace Syncfusion.Pdf
     }
 
     /// <summary>The form of a new document: its fields come with imported pages.</summary>
-    public class PdfForm
+    public class PdfDocumentForm
     {
         /// <summary>When set, saving draws the field values on the pages and removes the fields.</summary>
         public bool Flatten { get; set; }
@@ -562,9 +562,9 @@ namespace Syncfusion.Pdf
         public new PdfPage ImportPage(PdfLoadedDocument source, int index) => (PdfPage)base.ImportPage(source, index);
 
         /// <summary>The form of the pages imported into the document.</summary>
-        public PdfForm Form => _form ??= new PdfForm();
+        public PdfDocumentForm Form => _form ??= new PdfDocumentForm();
 
-        private PdfForm _form;
+        private PdfDocumentForm _form;
 
         public PdfPageSettings PageSettings { get; } = new();
 
@@ -738,6 +738,8 @@ namespace Syncfusion.Pdf.Xmp
     {
         public DateTime CreateDate { get; set; }
         public DateTime ModifyDate { get; set; }
+        public DateTime MetadataDate { get; set; }
+        public string Label { get; set; }
         public Uri BaseURL { get; set; }
         public string CreatorTool { get; set; }
     }

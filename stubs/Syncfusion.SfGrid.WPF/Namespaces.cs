@@ -42,3 +42,10 @@ namespace Syncfusion.UI.Xaml.CellGrid.Helpers
     {
     }
 }
+
+namespace Syncfusion.UI.Xaml.Grid.Converter
+{
+    internal static class NamespacePlaceholder
+    {
+    }
+}
