@@ -212,6 +212,41 @@ namespace Syncfusion.Pdf
             _xgraphics = null;
         }
 
+        /// <summary>
+        /// The text of the page's content: the strings shown by its text operators, a line per
+        /// text object. Text in fonts without a plain encoding comes out as stored.
+        /// </summary>
+        public string ExtractText()
+        {
+            Flush();
+            var content = PdfSharp.Pdf.Content.ContentReader.ReadContent(Page);
+            var text = new System.Text.StringBuilder();
+            CollectText(content, text);
+            return text.ToString().Trim();
+        }
+
+        private static void CollectText(PdfSharp.Pdf.Content.Objects.CObject item, System.Text.StringBuilder text)
+        {
+            switch (item)
+            {
+                case PdfSharp.Pdf.Content.Objects.COperator op:
+                    if (op.OpCode.Name is "ET" or "T*" or "'" or "\"")
+                        text.AppendLine();
+                    foreach (var operand in op.Operands)
+                        CollectText(operand, text);
+                    if (op.OpCode.Name is "Tj" or "'" or "\"")
+                        text.Append(' ');
+                    break;
+                case PdfSharp.Pdf.Content.Objects.CString s:
+                    text.Append(s.Value);
+                    break;
+                case PdfSharp.Pdf.Content.Objects.CSequence sequence:
+                    foreach (var child in sequence)
+                        CollectText(child, text);
+                    break;
+            }
+        }
+
         /// <summary>Replaces the page's image at index (in the order of its resources) with image.</summary>
         public void ReplaceImage(int index, PdfImage image)
         {
@@ -357,6 +392,38 @@ namespace Syncfusion.Pdf
         public DateTime CreationDate { get => _document.Inner.Info.CreationDate; set => _document.Inner.Info.CreationDate = value; }
 
         public XmpMetadata XmpMetadata => _document.Xmp;
+
+        /// <summary>Custom document-information entries, read from and written to the document's Info.</summary>
+        public CustomMetadataCollection CustomMetadata => _custom ??= new CustomMetadataCollection(_document);
+
+        private CustomMetadataCollection _custom;
+    }
+
+    /// <summary>Custom entries of the document information dictionary, by name.</summary>
+    public class CustomMetadataCollection
+    {
+        private readonly PdfDocumentBase _document;
+
+        internal CustomMetadataCollection(PdfDocumentBase document)
+        {
+            _document = document;
+        }
+
+        public string this[string key]
+        {
+            get => _document.Inner.Info.Elements.GetString("/" + key);
+            set => _document.Inner.Info.Elements.SetString("/" + key, value ?? string.Empty);
+        }
+
+        public bool ContainsKey(string key) => _document.Inner.Info.Elements.ContainsKey("/" + key);
+
+        public bool Remove(string key)
+        {
+            if (!ContainsKey(key))
+                return false;
+            _document.Inner.Info.Elements.Remove("/" + key);
+            return true;
+        }
     }
 
     /// <summary>The form of a new document: its fields come with imported pages.</summary>
