@@ -10,7 +10,7 @@ public partial class MainWindow : Window
 	public MainWindow()
 	{
 		InitializeComponent();
-		PrintPdf();
+		Loaded += (_, _) => PrintPdf();
 	}
 
 	private void PrintPdf()
