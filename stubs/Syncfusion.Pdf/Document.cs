@@ -459,6 +459,13 @@ namespace Syncfusion.Pdf
 
     public abstract class PdfDocumentBase : IDisposable
     {
+        static PdfDocumentBase()
+        {
+            // PDFsharp needs a font source before any font is made, including the ones it makes
+            // itself for form fields.
+            StandInFontResolver.EnsureInstalled();
+        }
+
         private PdfDocumentInformation _info;
         private PdfSecurity _security;
         private XmpMetadata _xmp;
@@ -478,57 +485,46 @@ namespace Syncfusion.Pdf
         /// <summary>Ends drawing on every page and writes what is pending (templates, form state).</summary>
         internal virtual void PrepareForSave()
         {
-            _security?.ApplyTo(Inner);
             _xmp?.ApplyTo(Inner);
         }
 
-        public void Save(string fileName)
+        public void Save(string fileName) => File.WriteAllBytes(fileName, SaveToBytes());
+
+        public void Save(Stream stream) => stream.Write(SaveToBytes());
+
+        /// <summary>
+        /// The document as PDF bytes. PDFsharp closes a document once it is saved, so work goes on
+        /// in a copy reopened from the (unencrypted) bytes; passwords and permissions are applied to
+        /// the output only.
+        /// </summary>
+        private byte[] SaveToBytes()
         {
-            PrepareForSave();
-            Inner.Save(fileName);
-            AfterSave();
+            var plain = SavePlain();
+            if (_security == null || !_security.IsSet)
+                return plain;
+            var secured = PdfReader.Open(new MemoryStream(plain), PdfDocumentOpenMode.Modify);
+            _security.ApplyTo(secured);
+            using var output = new MemoryStream();
+            secured.Save(output, false);
+            return output.ToArray();
         }
 
-        public void Save(Stream stream)
+        private byte[] SavePlain()
         {
             PrepareForSave();
-            Inner.Save(stream, false);
-            AfterSave();
-        }
-
-        /// <summary>PDFsharp closes a document once it is saved; work goes on in a reopened copy.</summary>
-        private void AfterSave()
-        {
-            using var copy = new MemoryStream();
-            Inner.Save(copy, false);
-            copy.Position = 0;
-            Inner = PdfReader.Open(copy, PdfDocumentOpenMode.Modify);
+            using var buffer = new MemoryStream();
+            Inner.Save(buffer, false);
+            var bytes = buffer.ToArray();
+            Inner = PdfReader.Open(new MemoryStream(bytes), PdfDocumentOpenMode.Modify);
             Reattach();
+            return bytes;
         }
 
         /// <summary>Points the page wrappers at the pages of a reopened document.</summary>
         internal abstract void Reattach();
 
         /// <summary>A copy of this document opened for importing pages from it.</summary>
-        internal SharpDocument OpenForImport()
-        {
-            PrepareForSave();
-            var copy = new MemoryStream();
-            Inner.Save(copy, false);
-            copy.Position = 0;
-            var result = PdfReader.Open(copy, PdfDocumentOpenMode.Import);
-            AfterSaveNoPrepare();
-            return result;
-        }
-
-        private void AfterSaveNoPrepare()
-        {
-            using var copy = new MemoryStream();
-            Inner.Save(copy, false);
-            copy.Position = 0;
-            Inner = PdfReader.Open(copy, PdfDocumentOpenMode.Modify);
-            Reattach();
-        }
+        internal SharpDocument OpenForImport() => PdfReader.Open(new MemoryStream(SavePlain()), PdfDocumentOpenMode.Import);
 
         public void Close() => Close(false);
 
@@ -778,9 +774,11 @@ namespace Syncfusion.Pdf.Security
         public PdfEncryptionKeySize KeySize { get; set; } = PdfEncryptionKeySize.Key128Bit;
         public PdfEncryptionOptions EncryptionOptions { get; set; }
 
+        internal bool IsSet => !string.IsNullOrEmpty(UserPassword) || !string.IsNullOrEmpty(OwnerPassword);
+
         internal void ApplyTo(SharpDocument document)
         {
-            if (string.IsNullOrEmpty(UserPassword) && string.IsNullOrEmpty(OwnerPassword))
+            if (!IsSet)
                 return;
             var settings = document.SecuritySettings;
             settings.UserPassword = UserPassword;
