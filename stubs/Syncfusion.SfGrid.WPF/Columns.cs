@@ -79,12 +79,20 @@ public abstract class GridColumn : DataGridBoundColumn
         set => SetValue(UpdateTriggerProperty, value);
     }
 
-    public static readonly DependencyProperty DisplayBindingProperty =
-        DependencyProperty.Register(nameof(DisplayBinding), typeof(BindingBase), typeof(GridColumn), new PropertyMetadata(null, OnBindingSourceChanged));
+    private BindingBase _displayBinding;
+
+    /// <summary>
+    /// The binding the cells show (instead of one built from MappingName). A plain property, as
+    /// DataGrid's own Binding, so a Binding given in XAML is kept rather than applied to it.
+    /// </summary>
     public BindingBase DisplayBinding
     {
-        get => (BindingBase)GetValue(DisplayBindingProperty);
-        set => SetValue(DisplayBindingProperty, value);
+        get => _displayBinding;
+        set
+        {
+            _displayBinding = value;
+            RefreshBinding();
+        }
     }
 
     /// <summary>The column's filter conditions; a change refilters the grid.</summary>
@@ -167,8 +175,9 @@ public abstract class GridColumn : DataGridBoundColumn
     internal GridColumn CloneForDetails()
     {
         var copy = (GridColumn)Activator.CreateInstance(GetType());
-        foreach (var property in new[] { MappingNameProperty, HeaderTextProperty, AllowEditingProperty, IsHiddenProperty, TextAlignmentProperty, DisplayBindingProperty })
+        foreach (var property in new[] { MappingNameProperty, HeaderTextProperty, AllowEditingProperty, IsHiddenProperty, TextAlignmentProperty })
             copy.SetValue(property, GetValue(property));
+        copy.DisplayBinding = DisplayBinding;
         copy.Width = Width;
         if (this is GridTemplateColumn template && copy is GridTemplateColumn t)
         {
