@@ -186,6 +186,9 @@ public abstract class PdfFont
 
     internal abstract string FamilyName { get; }
 
+    /// <summary>The text as the font's family shows it (a symbol font's codes as Unicode symbols).</summary>
+    internal virtual string MapText(string text) => text;
+
     internal XFont XFont
     {
         get
@@ -210,6 +213,7 @@ public abstract class PdfFont
 
     public SizeF MeasureString(string text, PdfStringFormat format)
     {
+        text = MapText(text);
         if (string.IsNullOrEmpty(text))
             return new SizeF(0, Height);
         var size = TextMeasure.Measure(text, XFont);
@@ -261,9 +265,20 @@ public class PdfStandardFont : PdfFont
         PdfFontFamily.Courier => "Courier New",
         PdfFontFamily.TimesRoman => "Times New Roman",
         PdfFontFamily.Symbol => "Symbol",
-        PdfFontFamily.ZapfDingbats => "Wingdings",
+        PdfFontFamily.ZapfDingbats => "Segoe UI Symbol",
         _ => "Arial"
     };
+
+    /// <summary>
+    /// ZapfDingbats codes 0x21-0x7E are the Unicode Dingbats U+2701-U+275E ("3" is the check mark
+    /// U+2713), which a Unicode symbol font shows.
+    /// </summary>
+    internal override string MapText(string text)
+    {
+        if (FontFamily != PdfFontFamily.ZapfDingbats || string.IsNullOrEmpty(text))
+            return text;
+        return new string(text.Select(c => c is >= '!' and <= '~' ? (char)(0x2700 + (c - 0x20)) : c).ToArray());
+    }
 }
 
 public class PdfTrueTypeFont : PdfFont
@@ -507,6 +522,7 @@ public class PdfGraphics
     {
         if (Record(g => g.DrawString(s, font, pen, brush, point, format)))
             return;
+        s = font.MapText(s);
         if (string.IsNullOrEmpty(s))
             return;
         // A point gives the top-left corner of the text (right/centre alignment measure from it).
@@ -533,6 +549,7 @@ public class PdfGraphics
     {
         if (Record(g => g.DrawString(s, font, pen, brush, layoutRectangle, format)))
             return;
+        s = font.MapText(s);
         if (string.IsNullOrEmpty(s))
             return;
         var lines = TextLayout.Wrap(s, font, layoutRectangle.Width, format);
