@@ -26,6 +26,19 @@ public class SfMultiColumnDropDownControl : ComboBox
     public SfMultiColumnDropDownControl()
     {
         Columns = new ObservableCollection<GridColumn>();
+        Columns.CollectionChanged += (_, e) =>
+        {
+            if (_grid == null)
+                return;
+            foreach (GridColumn column in e.OldItems ?? Array.Empty<GridColumn>())
+                _grid.Columns.Remove(column);
+            foreach (GridColumn column in e.NewItems ?? Array.Empty<GridColumn>())
+            {
+                if (!_grid.Columns.Contains(column))
+                    _grid.Columns.Add(column);
+            }
+            _grid.AutoGenerateColumns = AutoGenerateColumns && Columns.Count == 0;
+        };
         SelectedItems = new ObservableCollection<object>();
     }
 
