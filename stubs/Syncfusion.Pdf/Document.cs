@@ -648,6 +648,10 @@ namespace Syncfusion.Pdf
                 foreach (var page in Pages)
                     Parsing.WidgetFlattener.FlattenPage(page);
             }
+            else
+            {
+                Parsing.WidgetFlattener.CollectForm(this);
+            }
             base.PrepareForSave();
         }
 

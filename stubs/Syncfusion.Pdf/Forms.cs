@@ -610,6 +610,56 @@ namespace Syncfusion.Pdf.Parsing
     /// <summary>Flattens the field widgets found on a page of a new document (imported form pages).</summary>
     internal static class WidgetFlattener
     {
+        /// <summary>
+        /// Gives a new document whose imported pages carry field widgets a form listing their
+        /// top-level fields, so viewers show and edit the values (NeedAppearances).
+        /// </summary>
+        public static void CollectForm(PdfDocument document)
+        {
+            var roots = new List<PdfDictionary>();
+            foreach (var page in document.Pages)
+            {
+                var annots = page.Page.Elements.GetArray("/Annots");
+                if (annots == null)
+                    continue;
+                foreach (var item in annots.Elements)
+                {
+                    var widget = PdfLoadedFormFieldCollection.Resolve(item);
+                    if (widget == null || widget.Elements.GetName("/Subtype") != "/Widget")
+                        continue;
+                    var root = widget;
+                    for (var parent = PdfLoadedFormFieldCollection.Resolve(root.Elements["/Parent"]); parent != null; parent = PdfLoadedFormFieldCollection.Resolve(parent.Elements["/Parent"]))
+                        root = parent;
+                    if (!roots.Any(r => ReferenceEquals(r, root)))
+                        roots.Add(root);
+                }
+            }
+            if (roots.Count == 0)
+                return;
+            var inner = document.Inner;
+            var acroForm = inner.Internals.Catalog.Elements.GetDictionary("/AcroForm");
+            if (acroForm == null)
+            {
+                acroForm = new PdfDictionary(inner);
+                inner.Internals.AddObject(acroForm);
+                inner.Internals.Catalog.Elements["/AcroForm"] = acroForm.Reference;
+            }
+            var fields = acroForm.Elements.GetArray("/Fields");
+            if (fields == null)
+            {
+                fields = new PdfArray(inner);
+                acroForm.Elements["/Fields"] = fields;
+            }
+            foreach (var root in roots)
+            {
+                if (root.Reference != null && !fields.Elements.Any(f => ReferenceEquals(PdfLoadedFormFieldCollection.Resolve(f), root)))
+                    fields.Elements.Add(root.Reference);
+            }
+            acroForm.Elements.SetBoolean("/NeedAppearances", true);
+            if (!acroForm.Elements.ContainsKey("/DA"))
+                acroForm.Elements.SetString("/DA", "/Helv 0 Tf 0 g");
+        }
+
         public static void FlattenPage(PdfPageBase page)
         {
             var annots = page.Page.Elements.GetArray("/Annots");
