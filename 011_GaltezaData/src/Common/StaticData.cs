@@ -31,6 +31,17 @@ public static class StaticData
 
     public static bool GaltezaUserIsAdmin { get; set; } = false;
 
+    /// <summary>
+    /// The signed-in user's level, from GaltezaUserIsAdmin.
+    /// </summary>
+    public static GaltezaUserAccessLevel AccessLevel =>
+        GaltezaUserIsAdmin ? GaltezaUserAccessLevel.Administrator : GaltezaUserAccessLevel.User;
+
+    /// <summary>
+    /// The names the programs show for the product.
+    /// </summary>
+    public static ProductBranding Branding { get; } = new();
+
     public static int SysProductId { get; set; }
 
     public static bool SysGaltezaWorksEnabled { get; set; } = false;
