@@ -97,4 +97,39 @@ public class TaxCalculatorTests
         Assert.Equal(8000m, header.SuiWageBase);
         Assert.IsNotType<IStateTaxCalculator>(header, exactMatch: false);
     }
+
+    [Fact]
+    public void Minnesota_2018_SingleOneAllowance_AndUnlistedStatusThrows()
+    {
+        var calculator = (IStateTaxCalculator)TaxTables.GetForState(StateOrProvince.MN, 2018);
+        var wages = new StateTaxCalcParams
+        {
+            GrossWages = 30000m,
+            PersonalAllowances = 1,
+            PayPeriodFrequency = PayrollFrequency.Annually,
+            FilingStatus = FilingStatus.Single
+        };
+
+        // 30,000 - 4,150 = 25,850 in the 2,350-28,240 band: (25,850 - 2,350) x 5.35% = 1,257.25.
+        Assert.Equal(1257.25m, calculator.Calculate(wages));
+
+        wages.FilingStatus = FilingStatus.HeadOfHousehold;
+        Assert.Throws<InvalidOperationException>(() => calculator.Calculate(wages));
+    }
+
+    [Fact]
+    public void Kentucky_2018_BandsThenExemptionCredit()
+    {
+        var calculator = (IStateTaxCalculator)TaxTables.GetForState(StateOrProvince.KY, 2018);
+
+        // 40,000 - 2,530 = 37,470: 3,000 x 2% + 1,000 x 3% + 1,000 x 4% + 3,000 x 5% = 280, and the
+        // 29,470 left x 5.8% = 1,709.26; 1,989.26 less the 10 credit = 1,979.26.
+        Assert.Equal(1979.26m, calculator.Calculate(new StateTaxCalcParams
+        {
+            GrossWages = 40000m,
+            PersonalAllowances = 1,
+            PayPeriodFrequency = PayrollFrequency.Annually,
+            FilingStatus = FilingStatus.Single
+        }));
+    }
 }
