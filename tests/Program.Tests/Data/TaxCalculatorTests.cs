@@ -132,4 +132,20 @@ public class TaxCalculatorTests
             FilingStatus = FilingStatus.Single
         }));
     }
+
+    [Fact]
+    public void Hawaii_2018_SingleOneAllowance()
+    {
+        var calculator = (IStateTaxCalculator)TaxTables.GetForState(StateOrProvince.HI, 2018);
+
+        // Monthly 2,500 = 30,000 a year, less 1,144 = 28,856 in the 24,000-36,000 row:
+        // 1,354 + 4,856 x 7.6% = 1,723.056 a year, 143.588 a month.
+        Assert.Equal(143.588m, calculator.Calculate(new StateTaxCalcParams
+        {
+            GrossWages = 2500m,
+            PersonalAllowances = 1,
+            PayPeriodFrequency = PayrollFrequency.Monthly,
+            FilingStatus = FilingStatus.Single
+        }));
+    }
 }
