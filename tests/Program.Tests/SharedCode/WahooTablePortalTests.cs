@@ -151,4 +151,32 @@ public class WahooTablePortalTests : IClassFixture<CogPortalFixture>
         await conn.ExecuteNonQueryAsync("DELETE FROM TestVendor WHERE Code = 'ACME'");
         await Assert.ThrowsAsync<WahooReadIndexNotFoundException>(() => table.RefreshRow(acme, "SELECT * FROM TestVendor"));
     }
+    [Fact]
+    public async Task EditedRow_KeepsOriginalValues_AndUndoRowRestoresThem()
+    {
+        using var conn = await SeedAsync();
+        using var table = await ReadAsync(conn);
+        var acme = table.Rows[0];
+        acme.Opened = new DateTime(2030, 1, 1);
+        acme.Name = "Edited";
+
+        Assert.Equal(new DateTime(2023, 4, 1), table.GetColumnOriginalValue(acme, nameof(TestVendor.Opened)) as DateTime?);
+        Assert.Same(acme, table.UndoRow(acme));
+        Assert.Equal("Acme Supply", acme.Name);
+        Assert.Equal(new DateTime(2023, 4, 1), acme.Opened);
+        Assert.False(acme.HasPendingChanges());
+    }
+    [Fact]
+    public async Task LargeRead_ComesInSeveralBlocks_AllRowsArrive()
+    {
+        using var conn = await SeedAsync();
+        await conn.ExecuteNonQueryAsync(
+            "WITH RECURSIVE n(i) AS (SELECT 1 UNION ALL SELECT i + 1 FROM n WHERE i < 4000) " +
+            "INSERT INTO TestVendor (Code, Name) SELECT 'V' || i, 'Vendor number ' || i || ' of the large read' FROM n");
+
+        using var table = await ReadAsync(conn);
+
+        Assert.Equal(4002, table.Rows.Count);
+        Assert.Equal(4002, table.Rows.Select(r => r.VendorId).Distinct().Count());
+    }
 }
