@@ -31,6 +31,17 @@ public static class StaticData
 
     public static bool GaltezaUserIsAdmin { get; set; } = false;
 
+    /// <summary>
+    /// The signed-in user's level, from GaltezaUserIsAdmin.
+    /// </summary>
+    public static GaltezaUserAccessLevel AccessLevel =>
+        GaltezaUserIsAdmin ? GaltezaUserAccessLevel.Administrator : GaltezaUserAccessLevel.User;
+
+    /// <summary>
+    /// The names the programs show for the product.
+    /// </summary>
+    public static ProductBranding Branding { get; } = new();
+
     public static int SysProductId { get; set; }
 
     public static bool SysGaltezaWorksEnabled { get; set; } = false;
@@ -40,6 +51,16 @@ public static class StaticData
     public static DateTime? SysFiscalYearStartDate { get; set; } = null;
 
     public static bool SysGaltezaDocumentsEnabled { get; set; } = false; // default to not known, not on
+
+    /// <summary>
+    /// Source of entry of the year-end closing entries journal.
+    /// </summary>
+    public const string SoeClosingEntries = "CE";
+
+    /// <summary>
+    /// Source of entry of the opening balances (balances forward) journal of the new year.
+    /// </summary>
+    public const string SoeOpeningBalances = "BF";
 
     public static string? GetDatabaseName()
     {

@@ -21,7 +21,6 @@ public partial class PrFile : WahooRecord
     public int PrFileId { get; set; }
 
     [ObservableProperty]
-    [ExcludeFromCodeCoverage]
     private string empNbr = string.Empty;
 
     /// <summary>
@@ -30,135 +29,104 @@ public partial class PrFile : WahooRecord
     /// text.
     /// </summary>
     [ObservableProperty]
-    [ExcludeFromCodeCoverage]
     [NotifyPropertyChangedFor(nameof(FullName), nameof(FullNameWithEmpNbr), nameof(LastFirstFullName))]
     private string lastName;
 
     [ObservableProperty]
-    [ExcludeFromCodeCoverage]
     [NotifyPropertyChangedFor(nameof(FullName), nameof(FullNameWithEmpNbr), nameof(LastFirstFullName))]
     private string firstName;
 
     [ObservableProperty]
-    [ExcludeFromCodeCoverage]
     [NotifyPropertyChangedFor(nameof(FullName), nameof(FullNameWithEmpNbr))]
     private string mI;
 
     [ObservableProperty]
-    [ExcludeFromCodeCoverage]
     private int? imageID = null;
 
     [ObservableProperty]
-    [ExcludeFromCodeCoverage]
     private string overtimePRCode;
 
     [ObservableProperty]
-    [ExcludeFromCodeCoverage]
     private string? email;
 
     [ObservableProperty]
-    [ExcludeFromCodeCoverage]
     private string personalEmail;
 
     [ObservableProperty]
-    [ExcludeFromCodeCoverage]
     private int? healthcarePlanId = null;
 
     [ObservableProperty]
-    [ExcludeFromCodeCoverage]
     private decimal annualizedSalary = 0;
 
     [ObservableProperty]
-    [ExcludeFromCodeCoverage]
     private short? deptNbr = null;
 
     [ObservableProperty]
-    [ExcludeFromCodeCoverage]
     private string type;
 
     [ObservableProperty]
-    [ExcludeFromCodeCoverage]
     [NotifyPropertyChangedFor(nameof(FullAddressForDisplay))]
     private string address1;
 
     [ObservableProperty]
-    [ExcludeFromCodeCoverage]
     [NotifyPropertyChangedFor(nameof(FullAddressForDisplay))]
     private string address2;
 
     [ObservableProperty]
-    [ExcludeFromCodeCoverage]
     [NotifyPropertyChangedFor(nameof(FullAddressForDisplay))]
     private string city;
 
     [ObservableProperty]
-    [ExcludeFromCodeCoverage]
     [NotifyPropertyChangedFor(nameof(FullAddressForDisplay))]
     private string state;
 
     [ObservableProperty]
-    [ExcludeFromCodeCoverage]
     [NotifyPropertyChangedFor(nameof(FullAddressForDisplay))]
     private string zipCode;
 
     [ObservableProperty]
-    [ExcludeFromCodeCoverage]
     private string sSN;
 
     [ObservableProperty]
-    [ExcludeFromCodeCoverage]
     private string phoneNbr;
 
     [ObservableProperty]
-    [ExcludeFromCodeCoverage]
     private string ext;
 
     [ObservableProperty]
-    [ExcludeFromCodeCoverage]
     private string foreignCountryCode;
 
     [ObservableProperty]
-    [ExcludeFromCodeCoverage]
     private bool? plainTextOnlyEmails;
 
     [ObservableProperty]
-    [ExcludeFromCodeCoverage]
     private string cellPhone;
 
     [ObservableProperty]
-    [ExcludeFromCodeCoverage]
     private string payCode;
 
     [ObservableProperty]
-    [ExcludeFromCodeCoverage]
     private string maritalStatus;
 
     [ObservableProperty]
-    [ExcludeFromCodeCoverage]
     private short? annualNbrPays = null;
 
     [ObservableProperty]
-    [ExcludeFromCodeCoverage]
     private string activeStatus;
 
     [ObservableProperty]
-    [ExcludeFromCodeCoverage]
     private DateTime? dateOfHire = null;
 
     [ObservableProperty]
-    [ExcludeFromCodeCoverage]
     private DateTime? dateOfLastRaise = null;
 
     [ObservableProperty]
-    [ExcludeFromCodeCoverage]
     private DateTime? dateLastPaid = null;
 
     [ObservableProperty]
-    [ExcludeFromCodeCoverage]
     private DateTime? dateOfBirth = null;
 
     [ObservableProperty]
-    [ExcludeFromCodeCoverage]
     private bool? seasonalFlag;
 
     /// <summary>
@@ -179,7 +147,6 @@ public partial class PrFile : WahooRecord
     }
 
     [ObservableProperty]
-    [ExcludeFromCodeCoverage]
     private bool? isFullTime;
 
     /// <summary>
@@ -198,348 +165,262 @@ public partial class PrFile : WahooRecord
     }
 
     [ObservableProperty]
-    [ExcludeFromCodeCoverage]
     private bool? callLogResolver;
 
     [ObservableProperty]
-    [ExcludeFromCodeCoverage]
     private bool? disabilityFlag;
 
     [ObservableProperty]
-    [ExcludeFromCodeCoverage]
     private bool? deferredCompFlag;
 
     [ObservableProperty]
-    [ExcludeFromCodeCoverage]
     private bool? deferredRetFlag;
 
     [ObservableProperty]
-    [ExcludeFromCodeCoverage]
     private bool? electionWorkerFlag;
 
     [ObservableProperty]
-    [ExcludeFromCodeCoverage]
     private bool? flsaNonExemptFlag;
 
     [ObservableProperty]
-    [ExcludeFromCodeCoverage]
     private bool? healthInsFlag;
 
     [ObservableProperty]
-    [ExcludeFromCodeCoverage]
     private bool? retirementFlag;
 
     [ObservableProperty]
-    [ExcludeFromCodeCoverage]
     private bool? supervisorFlag;
 
     [ObservableProperty]
-    [ExcludeFromCodeCoverage]
     private bool? voucherOnly;
 
     [ObservableProperty]
-    [ExcludeFromCodeCoverage]
     private bool? woResolver;
 
     [ObservableProperty]
-    [ExcludeFromCodeCoverage]
     private decimal? mersExclPay = null;
 
     [ObservableProperty]
-    [ExcludeFromCodeCoverage]
     private decimal? extraPay = null;
 
     [ObservableProperty]
-    [ExcludeFromCodeCoverage]
     private DateTime? weekStartDate = null;
 
     [ObservableProperty]
-    [ExcludeFromCodeCoverage]
     private int? weekStartDay = null;
 
     [ObservableProperty]
-    [ExcludeFromCodeCoverage]
     private DateTime? weekEndDate = null;
 
     [ObservableProperty]
-    [ExcludeFromCodeCoverage]
     private decimal? additionalRate = null;
 
     [ObservableProperty]
-    [ExcludeFromCodeCoverage]
     private string picturePath;
 
     [ObservableProperty]
-    [ExcludeFromCodeCoverage]
     private string insStatus;
 
     [ObservableProperty]
-    [ExcludeFromCodeCoverage]
     private DateTime? insEffDate = null;
 
     [ObservableProperty]
-    [ExcludeFromCodeCoverage]
     private string insCoverage;
 
     [ObservableProperty]
-    [ExcludeFromCodeCoverage]
     private string insSpouseName;
 
     [ObservableProperty]
-    [ExcludeFromCodeCoverage]
     private string insSpouseSSN;
 
     [ObservableProperty]
-    [ExcludeFromCodeCoverage]
     private DateTime? insSpouseDOB = null;
 
     [ObservableProperty]
-    [ExcludeFromCodeCoverage]
     private string insSpouseEmployer;
 
     [ObservableProperty]
-    [ExcludeFromCodeCoverage]
     private string laborGrade;
 
     [ObservableProperty]
-    [ExcludeFromCodeCoverage]
     private string jobDesc;
 
     [ObservableProperty]
-    [ExcludeFromCodeCoverage]
     private string bargUnit;
 
     [ObservableProperty]
-    [ExcludeFromCodeCoverage]
     [NotifyPropertyChangedFor(nameof(EmployeeEthnicityEnum))]
     private string ethnicity;
 
     [ObservableProperty]
-    [ExcludeFromCodeCoverage]
     private string sex;
 
     [ObservableProperty]
-    [ExcludeFromCodeCoverage]
     private string emergencyContact;
 
     [ObservableProperty]
-    [ExcludeFromCodeCoverage]
     private string comments;
 
     [ObservableProperty]
-    [ExcludeFromCodeCoverage]
     private string emergencyPhone;
 
     [ObservableProperty]
-    [ExcludeFromCodeCoverage]
     private string emergencyExt;
 
     [ObservableProperty]
-    [ExcludeFromCodeCoverage]
     private string licNbr;
 
     [ObservableProperty]
-    [ExcludeFromCodeCoverage]
     private DateTime? licExpDate = null;
 
     [ObservableProperty]
-    [ExcludeFromCodeCoverage]
     private string licEndors;
 
     [ObservableProperty]
-    [ExcludeFromCodeCoverage]
     private decimal? hoursPerDay = null;
 
     [ObservableProperty]
-    [ExcludeFromCodeCoverage]
     private decimal? oTHrsDeclined = null;
 
     [ObservableProperty]
-    [ExcludeFromCodeCoverage]
     private decimal? oTAccum = null;
 
     [ObservableProperty]
-    [ExcludeFromCodeCoverage]
     private DateTime? oTAccumThruDate = null;
 
     [ObservableProperty]
-    [ExcludeFromCodeCoverage]
     private decimal? oTMaxSickHrs = null;
 
     [ObservableProperty]
-    [ExcludeFromCodeCoverage]
     private string oTDept;
 
     [ObservableProperty]
-    [ExcludeFromCodeCoverage]
     private string oTSpeedDial;
 
     [ObservableProperty]
-    [ExcludeFromCodeCoverage]
     private DateTime? phyExpDate = null;
 
     [ObservableProperty]
-    [ExcludeFromCodeCoverage]
     private string hSADivisionNbr;
 
     [ObservableProperty]
-    [ExcludeFromCodeCoverage]
     private decimal? hSAMatchPercent = null;
 
     [ObservableProperty]
-    [ExcludeFromCodeCoverage]
     private DateTime? retiredDate = null;
 
     [ObservableProperty]
-    [ExcludeFromCodeCoverage]
     private DateTime? seniorityDate = null;
 
     [ObservableProperty]
-    [ExcludeFromCodeCoverage]
     private string radioCallNumber;
 
     [ObservableProperty]
-    [ExcludeFromCodeCoverage]
     private string districeNumber;
 
     [ObservableProperty]
-    [ExcludeFromCodeCoverage]
     private string miscField1;
 
     [ObservableProperty]
-    [ExcludeFromCodeCoverage]
     private string miscField2;
 
     [ObservableProperty]
-    [ExcludeFromCodeCoverage]
     private string miscField3;
 
     [ObservableProperty]
-    [ExcludeFromCodeCoverage]
     private string miscField4;
 
     [ObservableProperty]
-    [ExcludeFromCodeCoverage]
     private string miscField5;
 
     [ObservableProperty]
-    [ExcludeFromCodeCoverage]
     private DateTime? miscDate1 = null;
 
     [ObservableProperty]
-    [ExcludeFromCodeCoverage]
     private DateTime? miscDate2 = null;
 
     [ObservableProperty]
-    [ExcludeFromCodeCoverage]
     private DateTime? miscDate3 = null;
 
     [ObservableProperty]
-    [ExcludeFromCodeCoverage]
     private DateTime? miscDate4 = null;
 
     [ObservableProperty]
-    [ExcludeFromCodeCoverage]
     private DateTime? miscDate5 = null;
 
     [ObservableProperty]
-    [ExcludeFromCodeCoverage]
     private decimal? miscAmt1 = null;
 
     [ObservableProperty]
-    [ExcludeFromCodeCoverage]
     private decimal? miscAmt2 = null;
 
     [ObservableProperty]
-    [ExcludeFromCodeCoverage]
     private decimal? miscAmt3 = null;
 
     [ObservableProperty]
-    [ExcludeFromCodeCoverage]
     private decimal? miscAmt4 = null;
 
     [ObservableProperty]
-    [ExcludeFromCodeCoverage]
     private decimal? miscAmt5 = null;
 
     [ObservableProperty]
-    [ExcludeFromCodeCoverage]
     private DateTime? eventNextRaiseDate = null;
 
     [ObservableProperty]
-    [ExcludeFromCodeCoverage]
     private DateTime? eventInsuranceRenewalDate = null;
 
     [ObservableProperty]
-    [ExcludeFromCodeCoverage]
     private DateTime? eventLicenseRenewalDate = null;
 
     [ObservableProperty]
-    [ExcludeFromCodeCoverage]
     private DateTime? eventUpcomingRetirementDate = null;
 
     [ObservableProperty]
-    [ExcludeFromCodeCoverage]
     private DateTime? eventUpcomingPhysicalDate = null;
 
     [ObservableProperty]
-    [ExcludeFromCodeCoverage]
     private DateTime? eventPromotionEligableDate = null;
 
     [ObservableProperty]
-    [ExcludeFromCodeCoverage]
     private DateTime? eventProbationEndingDate = null;
 
     [ObservableProperty]
-    [ExcludeFromCodeCoverage]
     private DateTime? eventPerformanceReviewDate = null;
 
     [ObservableProperty]
-    [ExcludeFromCodeCoverage]
     private DateTime? eventMiscNoteDate = null;
 
     [ObservableProperty]
-    [ExcludeFromCodeCoverage]
     private string eventMiscNote;
 
     [ObservableProperty]
-    [ExcludeFromCodeCoverage]
     private DateTime? eventMiscNote2Date = null;
 
     [ObservableProperty]
-    [ExcludeFromCodeCoverage]
     private string eventMiscNote2;
 
     [ObservableProperty]
-    [ExcludeFromCodeCoverage]
     private DateTime? eventMiscNote3Date = null;
 
     [ObservableProperty]
-    [ExcludeFromCodeCoverage]
     private string eventMiscNote3;
 
     [ObservableProperty]
-    [ExcludeFromCodeCoverage]
     private DateTime? eventMiscNote4Date = null;
 
     [ObservableProperty]
-    [ExcludeFromCodeCoverage]
     private string eventMiscNote4;
 
     [ObservableProperty]
-    [ExcludeFromCodeCoverage]
     private DateTime? eventMiscNote5Date = null;
 
     [ObservableProperty]
-    [ExcludeFromCodeCoverage]
     private string eventMiscNote5;
 
     [ObservableProperty]
-    [ExcludeFromCodeCoverage]
     private string licType;
 
     [ObservableProperty]
-    [ExcludeFromCodeCoverage]
     private string passCode;
 
     /// <summary>
@@ -552,103 +433,80 @@ public partial class PrFile : WahooRecord
     }
 
     [ObservableProperty]
-    [ExcludeFromCodeCoverage]
     private DateTime? passCodeSetDate = null;
 
     [ObservableProperty]
-    [ExcludeFromCodeCoverage]
     private string empCheckMessage;
 
     [ObservableProperty]
-    [ExcludeFromCodeCoverage]
     private string empPostMessage;
 
     /// <summary>
     /// Feeds EmployeeEthnicityEnum, so a change refreshes that property.
     /// </summary>
     [ObservableProperty]
-    [ExcludeFromCodeCoverage]
     [NotifyPropertyChangedFor(nameof(EmployeeEthnicityEnum))]
     private int? ethnicityId = null;
 
     [ObservableProperty]
-    [ExcludeFromCodeCoverage]
     private decimal? billRate = null;
 
     /// <summary>
     /// Feeds EeoJobCategory, so a change refreshes that property.
     /// </summary>
     [ObservableProperty]
-    [ExcludeFromCodeCoverage]
     [NotifyPropertyChangedFor(nameof(EeoJobCategory))]
     private int? eeoJobCategoryId;
 
     [ObservableProperty]
-    [ExcludeFromCodeCoverage]
     private int? fedW4Year = null;
 
     [ObservableProperty]
-    [ExcludeFromCodeCoverage]
     private int? stateW4Year = null;
 
     [ObservableProperty]
-    [ExcludeFromCodeCoverage]
     private int? localW4Year = null;
 
     [ObservableProperty]
-    [ExcludeFromCodeCoverage]
     private bool? w42CChecked;
 
     [ObservableProperty]
-    [ExcludeFromCodeCoverage]
     private string stateMaritalStatus;
 
     [ObservableProperty]
-    [ExcludeFromCodeCoverage]
     private string notes;
 
     [ObservableProperty]
-    [ExcludeFromCodeCoverage]
     private bool? fmlaExempt;
 
     [ObservableProperty]
-    [ExcludeFromCodeCoverage]
     private int? spouseEmployeeNbr = null;
 
     [ObservableProperty]
-    [ExcludeFromCodeCoverage]
     private DateTime? fmlaTerminationReported = null;
 
     [ObservableProperty]
-    [ExcludeFromCodeCoverage]
     private string payrollEmail;
 
     [ObservableProperty]
-    [ExcludeFromCodeCoverage]
     private bool? is1095B;
 
     [ObservableProperty]
-    [ExcludeFromCodeCoverage]
     private bool? is1095C;
 
     [ObservableProperty]
-    [ExcludeFromCodeCoverage]
     private string password;
 
     [ObservableProperty]
-    [ExcludeFromCodeCoverage]
     private int userStatus = 0;
 
     [ObservableProperty]
-    [ExcludeFromCodeCoverage]
     private bool? disableGeofencing;
 
     [ObservableProperty]
-    [ExcludeFromCodeCoverage]
     private string eligibility;
 
     [ObservableProperty]
-    [ExcludeFromCodeCoverage]
     private decimal? eeo4Salary = null;
 
     /// <summary>
@@ -666,59 +524,45 @@ public partial class PrFile : WahooRecord
     public DateTime? W2OptionChangeDate { get; set; }
 
     [ObservableProperty]
-    [ExcludeFromCodeCoverage]
     private int? ttoc = null;
 
     [ObservableProperty]
-    [ExcludeFromCodeCoverage]
     private int? ttoc2 = null;
 
     [ObservableProperty]
-    [ExcludeFromCodeCoverage]
     private decimal? hsaAmount = null;
 
     [ObservableProperty]
-    [ExcludeFromCodeCoverage]
     private string unionName;
 
     [ObservableProperty]
-    [ExcludeFromCodeCoverage]
     private bool? hasStdPolicy;
 
     [ObservableProperty]
-    [ExcludeFromCodeCoverage]
     private bool? hasLtdPolicy;
 
     [ObservableProperty]
-    [ExcludeFromCodeCoverage]
     private DateTime? ltdEffectiveDate = null;
 
     [ObservableProperty]
-    [ExcludeFromCodeCoverage]
     private DateTime? ltdTerminationDate = null;
 
     [ObservableProperty]
-    [ExcludeFromCodeCoverage]
     private DateTime? stdEffectiveDate = null;
 
     [ObservableProperty]
-    [ExcludeFromCodeCoverage]
     private DateTime? stdTerminationDate = null;
 
     [ObservableProperty]
-    [ExcludeFromCodeCoverage]
     private DateTime? longevityDate = null;
 
     [ObservableProperty]
-    [ExcludeFromCodeCoverage]
     private string deptName;
 
     [ObservableProperty]
-    [ExcludeFromCodeCoverage]
     private decimal? rate = null;
 
     [ObservableProperty]
-    [ExcludeFromCodeCoverage]
     private string jobClass;
 
     /// <summary>
@@ -727,7 +571,6 @@ public partial class PrFile : WahooRecord
     public string? SupervisorNbr { get; set; }
 
     [ObservableProperty]
-    [ExcludeFromCodeCoverage]
     private DateTime? terminationDate = null;
 
     /// <summary>
@@ -735,7 +578,6 @@ public partial class PrFile : WahooRecord
     /// </summary>
     [ObservableProperty]
     [property: WahooIgnore]
-    [ExcludeFromCodeCoverage]
     private HealthcarePlans? empHealthcarePlan = null;
 
     /// <summary>
@@ -752,7 +594,6 @@ public partial class PrFile : WahooRecord
     }
 
     [ObservableProperty]
-    [ExcludeFromCodeCoverage]
     private WahooTable<IrsHealthDetails> empIrsHealthInfoList;
 
     /// <summary>
@@ -768,36 +609,29 @@ public partial class PrFile : WahooRecord
     /// </summary>
     [ObservableProperty]
     [property: WahooIgnore]
-    [ExcludeFromCodeCoverage]
     private WahooTable<Depend> dependentsList;
 
     [ObservableProperty]
     [property: WahooIgnore]
-    [ExcludeFromCodeCoverage]
     private WahooTable<EmployeeHistory> empHist;
 
     [ObservableProperty]
-    [ExcludeFromCodeCoverage]
     [property: WahooIgnore]
     private WahooTable<PrDeds> prDedsList;
 
     [ObservableProperty]
-    [ExcludeFromCodeCoverage]
     [property: WahooIgnore]
     private ObservableCollection<PrBanks> banksList;
 
     [ObservableProperty]
-    [ExcludeFromCodeCoverage]
     [property: WahooIgnore]
     private ObservableCollection<PrBenefits> benefitsList;
 
     [ObservableProperty]
-    [ExcludeFromCodeCoverage]
     [property: WahooIgnore]
     private ObservableCollection<PrDeds> dedsList;
 
     [ObservableProperty]
-    [ExcludeFromCodeCoverage]
     [property: WahooIgnore]
     private WahooTable<PrSupervisors> supervisorTable;
 

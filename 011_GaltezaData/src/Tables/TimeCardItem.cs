@@ -6,9 +6,6 @@ using CommunityToolkit.Mvvm.ComponentModel;
 using WahooORM;
 using Galteza.Data.CustomData;
 using System.Windows;
-using Galteza.Data.Devices;
-using Galteza.Data.Services;
-using Galteza.Data.Common.Dal;
 using Galteza.Data.Enums;
 
 namespace Galteza.Data.Tables
@@ -150,7 +147,7 @@ namespace Galteza.Data.Tables
 
         public bool IsAccountType
         {
-            get { return EntryType == (int)TemplateTypes.AccountType; }
+            get { return EntryType == (int)TemplateTypes.Account; }
         }
         public bool IsDirectEquipmentType
         {
@@ -158,11 +155,11 @@ namespace Galteza.Data.Tables
         }
         public bool IsWorkOrderType
         {
-            get { return EntryType == (int)TemplateTypes.WorkOrderType; }
+            get { return EntryType == (int)TemplateTypes.WorkOrder; }
         }
         public bool IsPersonalType
         {
-            get { return EntryType == (int)TemplateTypes.PersonalType; }
+            get { return EntryType == (int)TemplateTypes.Personal; }
         }
         public bool IsDirectInventoryType
         {
