@@ -1,3 +1,4 @@
+using CogUiFramework.Services;
 using CrystalDecisions.CrystalReports.Engine;
 using CrystalDecisions.Shared;
 using System;

@@ -10,6 +10,9 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
 using DravelorReportViewer.Helpers;
+using CogUiFramework.Services;
+using Galteza.Data.Converters;
+using WpfClientPrep;
 using DravelorReportViewer.Interfaces;
 using DravelorReportViewer.Model;
 using DravelorReportViewer.Views;
@@ -618,7 +621,7 @@ namespace DravelorReportViewer.ViewModel
 		{
 			// The object name is "Image_" followed by the image category, so "Image_3" gives
 			// category 3.
-			var imagetype = repObj.Name.Substring(6).SafeConvertStringToInt();
+			var imagetype = SafeConverters.SafeConvertStringToInt(repObj.Name.Substring(6));
 			var blobFieldObject = (BlobFieldObject)repObj;
 			var tagName = blobFieldObject.DataSource.Name;
 			// The graphics table only ever has one row. Each image is stored in the column named

@@ -5,6 +5,7 @@ using System.Windows.Controls;
 using System.Windows.Input;
 using System.Windows.Threading;
 using DravelorReportViewer.Helpers;
+using CogUiFramework.Services;
 using CrystalDecisions.Shared;
 using CrystalDecisions.Windows.Forms;
 using System.Windows.Interop;
