@@ -1,0 +1,95 @@
+using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
+using System.Runtime.CompilerServices;
+using System.Threading.Tasks;
+using DravelorReportViewer.Helpers;
+using DravelorReportViewer.Model;
+using DravelorReportViewer.ViewModel;
+using Program.Tests.SharedCode;
+using WahooORM;
+using Xunit;
+
+namespace Program.Tests.ReportViewer;
+
+/// <summary>
+/// Saved parameter sets through SavedParameterHeader/Detail against the CogPortal stand-in. The
+/// viewer's own reload methods run on a view model made without its constructor, whose window
+/// parts need WPF.
+/// </summary>
+public class SavedParameterSetTests : IClassFixture<CogPortalFixture>
+{
+    private const int ReportId = 42;
+    private const int Me = 7;
+    private readonly CogPortalFixture _portal;
+
+    public SavedParameterSetTests(CogPortalFixture portal) => _portal = portal;
+
+    private static async Task Run(ReportViewerViewModel vm, string method, params object[] args) =>
+        await (Task)typeof(ReportViewerViewModel).GetMethod(method, BindingFlags.NonPublic | BindingFlags.Instance)!.Invoke(vm, args)!;
+
+    private static async Task<List<CrystalRangeParameterItem>> LoadValues(ReportViewerViewModel vm, string name, int headerId) =>
+        await (Task<List<CrystalRangeParameterItem>>)typeof(ReportViewerViewModel)
+            .GetMethod("LoadParameterValues", BindingFlags.NonPublic | BindingFlags.Instance)!.Invoke(vm, [name, headerId])!;
+
+    private ReportViewerViewModel NewViewModel(ISqlInterfaceCalls conn)
+    {
+        var vm = (ReportViewerViewModel)RuntimeHelpers.GetUninitializedObject(typeof(ReportViewerViewModel));
+        vm.WahooConnection = conn;
+        vm.CurrentReportDetail = new ReportDetail { ReportId = ReportId };
+        GlobalStorage.Instance.GlobalUser = new Users { UserId = Me };
+        return vm;
+    }
+
+    private static async Task<SavedParameterHeader> SaveSet(ReportViewerViewModel vm, int userId, string name, bool shared, params SavedParameterDetail[] details)
+    {
+        // As SaveParameterSetAsync: the header first, so its key exists for the detail rows.
+        var header = vm.SavedParameterList.NewRow();
+        header.Name = name;
+        header.ReportId = ReportId;
+        header.UserId = userId;
+        header.IsShared = shared;
+        await vm.SavedParameterList.UpdateAsync();
+        header.ParameterDetails = new WahooTable<SavedParameterDetail> { PortalInterfaceCalls = vm.WahooConnection };
+        await header.ParameterDetails.PrepareReadAsync("select * from SavedParameterDetail where ParamDetailId = -1", "SavedParameterDetail");
+        foreach (var d in details)
+        {
+            var row = header.ParameterDetails.NewRow(true);
+            (row.ParameterName, row.StartText, row.EndText, row.NoStartCheck, row.NoEndCheck, row.Count, row.SavedParamHeaderId) =
+                (d.ParameterName, d.StartText, d.EndText, d.NoStartCheck, d.NoEndCheck, d.Count, header.SavedParamHeaderId);
+        }
+        await header.ParameterDetails.UpdateAsync();
+        return header;
+    }
+
+    [Fact]
+    public async Task Saved_set_is_reloaded_with_its_values_and_other_users_private_sets_stay_hidden()
+    {
+        using var conn = _portal.Connect();
+        await conn.ExecuteNonQueryAsync("CREATE TABLE SavedParameterHeader (SavedParamHeaderId INTEGER PRIMARY KEY AUTOINCREMENT, " +
+            "UserId INT, ReportId INT, Name NVARCHAR(50), IsShared BIT)");
+        await conn.ExecuteNonQueryAsync("CREATE TABLE SavedParameterDetail (ParamDetailId INTEGER PRIMARY KEY AUTOINCREMENT, " +
+            "SavedParamHeaderId INT, ParameterName NVARCHAR(50), StartText NVARCHAR(255), EndText NVARCHAR(255), " +
+            "NoStartCheck BIT, NoEndCheck BIT, Count INT)");
+
+        var saving = NewViewModel(conn);
+        await Run(saving, "LoadSavedParametersFromDb");
+        var mine = await SaveSet(saving, Me, "Year end", false,
+            new SavedParameterDetail { ParameterName = "Vendor", StartText = "A100", EndText = "M999", NoEndCheck = true, Count = 0 });
+        await SaveSet(saving, 8, "Theirs shared", true);
+        await SaveSet(saving, 8, "Theirs private", false);
+
+        var loading = NewViewModel(conn);
+        await Run(loading, "LoadSavedParametersFromDb");
+
+        Assert.Equal(new[] { "Theirs shared", "Year end" }, loading.SavedParameterList.Rows.Select(r => r.Name).OrderBy(n => n));
+        var reloaded = loading.SavedParameterList.Rows.Single(r => r.Name == "Year end");
+        Assert.True(reloaded.CanDelete && reloaded.CanShare);
+        Assert.False(loading.SavedParameterList.Rows.Single(r => r.Name == "Theirs shared").CanDelete);
+        Assert.Single(reloaded.ParameterDetails.Rows);
+
+        var values = await LoadValues(loading, "Vendor", mine.SavedParamHeaderId);
+        var item = Assert.Single(values);
+        Assert.Equal(("A100", "M999", false, true), (item.StartText, item.EndText, item.NoStartCheck, item.NoEndCheck));
+    }
+}
