@@ -258,7 +258,7 @@ namespace DravelorReportViewer.ViewModel
 				if (res == MsgBoxResult.Yes)
 				{
 					// The detail rows are deleted and written before the header row is removed.
-					foreach (var parameterDetail in paramitem.ParameterDetails.Rows)
+					foreach (var parameterDetail in paramitem.ParameterDetails.Rows.ToList())
 						paramitem.ParameterDetails.DeleteRow(parameterDetail);
 					await paramitem.ParameterDetails.UpdateAsync();
 					SavedParameterList.DeleteRow(paramitem);

@@ -4,6 +4,7 @@ using System.Reflection;
 using System.Runtime.CompilerServices;
 using System.Threading.Tasks;
 using DravelorReportViewer.Helpers;
+using DravelorReportViewer.Interfaces;
 using DravelorReportViewer.Model;
 using DravelorReportViewer.ViewModel;
 using Program.Tests.SharedCode;
@@ -17,6 +18,11 @@ namespace Program.Tests.ReportViewer;
 /// viewer's own reload methods run on a view model made without its constructor, whose window
 /// parts need WPF.
 /// </summary>
+internal sealed class AnswerYes : IMessageBoxService
+{
+    public MsgBoxResult ShowWithResult(object ownerWindow, string message, string title, MsgBoxButton button, MsgBoxImage image) => MsgBoxResult.Yes;
+}
+
 public class SavedParameterSetTests : IClassFixture<CogPortalFixture>
 {
     private const int ReportId = 42;
@@ -62,15 +68,41 @@ public class SavedParameterSetTests : IClassFixture<CogPortalFixture>
         return header;
     }
 
+    private async Task<PortalSqlCalls> CreateTables()
+    {
+        var conn = _portal.Connect();
+        await conn.ExecuteNonQueryAsync("CREATE TABLE IF NOT EXISTS SavedParameterHeader (SavedParamHeaderId INTEGER PRIMARY KEY AUTOINCREMENT, " +
+            "UserId INT, ReportId INT, Name NVARCHAR(50), IsShared BIT)");
+        await conn.ExecuteNonQueryAsync("CREATE TABLE IF NOT EXISTS SavedParameterDetail (ParamDetailId INTEGER PRIMARY KEY AUTOINCREMENT, " +
+            "SavedParamHeaderId INT, ParameterName NVARCHAR(50), StartText NVARCHAR(255), EndText NVARCHAR(255), " +
+            "NoStartCheck BIT, NoEndCheck BIT, Count INT)");
+        await conn.ExecuteNonQueryAsync("DELETE FROM SavedParameterDetail");
+        await conn.ExecuteNonQueryAsync("DELETE FROM SavedParameterHeader");
+        return conn;
+    }
+
+    [Fact]
+    public async Task Deleting_an_own_set_removes_its_header_and_detail_rows()
+    {
+        using var conn = await CreateTables();
+        var vm = NewViewModel(conn);
+        vm.MessageBoxService = new AnswerYes();
+        await Run(vm, "LoadSavedParametersFromDb");
+        var set = await SaveSet(vm, Me, "Month end", false,
+            new SavedParameterDetail { ParameterName = "Vendor", StartText = "A", EndText = "B" },
+            new SavedParameterDetail { ParameterName = "Year", StartText = "2024", EndText = "2024" });
+
+        await Run(vm, "DeleteSavedParameterSetAsync", set);
+
+        Assert.Equal(0, await conn.ExecuteScalerAsync<int>("SELECT COUNT(*) FROM SavedParameterHeader"));
+        Assert.Equal(0, await conn.ExecuteScalerAsync<int>("SELECT COUNT(*) FROM SavedParameterDetail"));
+        Assert.False(vm.CurrentReportDetail.HasParameters);
+    }
+
     [Fact]
     public async Task Saved_set_is_reloaded_with_its_values_and_other_users_private_sets_stay_hidden()
     {
-        using var conn = _portal.Connect();
-        await conn.ExecuteNonQueryAsync("CREATE TABLE SavedParameterHeader (SavedParamHeaderId INTEGER PRIMARY KEY AUTOINCREMENT, " +
-            "UserId INT, ReportId INT, Name NVARCHAR(50), IsShared BIT)");
-        await conn.ExecuteNonQueryAsync("CREATE TABLE SavedParameterDetail (ParamDetailId INTEGER PRIMARY KEY AUTOINCREMENT, " +
-            "SavedParamHeaderId INT, ParameterName NVARCHAR(50), StartText NVARCHAR(255), EndText NVARCHAR(255), " +
-            "NoStartCheck BIT, NoEndCheck BIT, Count INT)");
+        using var conn = await CreateTables();
 
         var saving = NewViewModel(conn);
         await Run(saving, "LoadSavedParametersFromDb");
