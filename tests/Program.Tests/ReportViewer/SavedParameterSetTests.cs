@@ -85,18 +85,41 @@ public class SavedParameterSetTests : IClassFixture<CogPortalFixture>
     public async Task Deleting_an_own_set_removes_its_header_and_detail_rows()
     {
         using var conn = await CreateTables();
+        var saving = NewViewModel(conn);
+        await Run(saving, "LoadSavedParametersFromDb");
+        await SaveSet(saving, Me, "Month end", false,
+            new SavedParameterDetail { ParameterName = "Vendor", StartText = "A", EndText = "B" },
+            new SavedParameterDetail { ParameterName = "Year", StartText = "2024", EndText = "2024" });
         var vm = NewViewModel(conn);
         vm.MessageBoxService = new AnswerYes();
         await Run(vm, "LoadSavedParametersFromDb");
-        var set = await SaveSet(vm, Me, "Month end", false,
-            new SavedParameterDetail { ParameterName = "Vendor", StartText = "A", EndText = "B" },
-            new SavedParameterDetail { ParameterName = "Year", StartText = "2024", EndText = "2024" });
 
-        await Run(vm, "DeleteSavedParameterSetAsync", set);
+        await Run(vm, "DeleteSavedParameterSetAsync", vm.SavedParameterList.Rows.Single());
 
         Assert.Equal(0, await conn.ExecuteScalerAsync<int>("SELECT COUNT(*) FROM SavedParameterHeader"));
         Assert.Equal(0, await conn.ExecuteScalerAsync<int>("SELECT COUNT(*) FROM SavedParameterDetail"));
         Assert.False(vm.CurrentReportDetail.HasParameters);
+    }
+
+    [Fact]
+    public async Task Any_user_may_share_a_set_but_only_its_owner_can_unshare_it()
+    {
+        using var conn = await CreateTables();
+        var vm = NewViewModel(conn);
+        await Run(vm, "LoadSavedParametersFromDb");
+        await SaveSet(vm, 8, "Theirs", true);
+        await SaveSet(vm, Me, "Mine", false);
+        // The list re-reads itself after each write (AutoRefresh), so sets are taken from it as the window does.
+        SavedParameterHeader Row(string name) => vm.SavedParameterList.Rows.Single(r => r.Name == name);
+        Task<bool> Shared(string name) => conn.ExecuteScalerAsync<bool>($"SELECT IsShared FROM SavedParameterHeader WHERE Name = '{name}'");
+
+        await Run(vm, "ShareSavedParameterSetAsync", Row("Theirs"));
+        await Run(vm, "ShareSavedParameterSetAsync", Row("Mine"));
+        Assert.True(await Shared("Theirs"));
+        Assert.True(await Shared("Mine"));
+
+        await Run(vm, "ShareSavedParameterSetAsync", Row("Mine"));
+        Assert.False(await Shared("Mine"));
     }
 
     [Fact]
