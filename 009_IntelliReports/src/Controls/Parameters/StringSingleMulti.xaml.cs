@@ -7,7 +7,6 @@ using System.Windows.Input;
 using CogUiFramework.CogUiBase.WpfMessageBox;
 using IntelliReports.Model;
 using IntelliReports.Modules;
-using WahooORM.DbEntityTable;
 using Syncfusion.Windows.Controls.Input;
 using Syncfusion.Windows.Tools.Controls;
 using Galteza.Data.Common;
