@@ -128,7 +128,9 @@ public class StiReport
                 WriteComponents(page, p);
                 return page;
             })));
-        new XDocument(root).Save(path);
+        // Line breaks are written as character references so values read back exactly as saved.
+        using (var writer = System.Xml.XmlWriter.Create(path, new System.Xml.XmlWriterSettings { Indent = true, NewLineHandling = System.Xml.NewLineHandling.Entitize }))
+            new XDocument(root).Save(writer);
         ReportFile = path;
     }
 
