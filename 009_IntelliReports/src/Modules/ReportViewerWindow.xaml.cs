@@ -40,7 +40,11 @@ public partial class ReportViewerWindow : CogBaseWindow
         _viewModel.TabSelectionChanged();
 
         // A failed check has sent the user back to the Parameters tab.
-        if (!_viewModel.CanReportBeDisplayed || _viewModel.StimReport == null) return;
+        if (!_viewModel.CanReportBeDisplayed || _viewModel.StimReport == null)
+        {
+            _ = Dispatcher.BeginInvoke(() => reporttabs.SelectedIndex = _viewModel.TabSelection);
+            return;
+        }
 
         try
         {
