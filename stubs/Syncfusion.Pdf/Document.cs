@@ -212,6 +212,41 @@ namespace Syncfusion.Pdf
             _xgraphics = null;
         }
 
+        /// <summary>
+        /// The text of the page's content: the strings shown by its text operators, a line per
+        /// text object. Text in fonts without a plain encoding comes out as stored.
+        /// </summary>
+        public string ExtractText()
+        {
+            Flush();
+            var content = PdfSharp.Pdf.Content.ContentReader.ReadContent(Page);
+            var text = new System.Text.StringBuilder();
+            CollectText(content, text);
+            return text.ToString().Trim();
+        }
+
+        private static void CollectText(PdfSharp.Pdf.Content.Objects.CObject item, System.Text.StringBuilder text)
+        {
+            switch (item)
+            {
+                case PdfSharp.Pdf.Content.Objects.COperator op:
+                    if (op.OpCode.Name is "ET" or "T*" or "'" or "\"")
+                        text.AppendLine();
+                    foreach (var operand in op.Operands)
+                        CollectText(operand, text);
+                    if (op.OpCode.Name is "Tj" or "'" or "\"")
+                        text.Append(' ');
+                    break;
+                case PdfSharp.Pdf.Content.Objects.CString s:
+                    text.Append(s.Value);
+                    break;
+                case PdfSharp.Pdf.Content.Objects.CSequence sequence:
+                    foreach (var child in sequence)
+                        CollectText(child, text);
+                    break;
+            }
+        }
+
         /// <summary>Replaces the page's image at index (in the order of its resources) with image.</summary>
         public void ReplaceImage(int index, PdfImage image)
         {
@@ -357,6 +392,45 @@ namespace Syncfusion.Pdf
         public DateTime CreationDate { get => _document.Inner.Info.CreationDate; set => _document.Inner.Info.CreationDate = value; }
 
         public XmpMetadata XmpMetadata => _document.Xmp;
+
+        /// <summary>Custom document-information entries, read from and written to the document's Info.</summary>
+        public CustomMetadataCollection CustomMetadata => _custom ??= new CustomMetadataCollection(_document);
+
+        private CustomMetadataCollection _custom;
+    }
+
+    /// <summary>Custom entries of the document information dictionary, by name.</summary>
+    public class CustomMetadataCollection
+    {
+        private readonly PdfDocumentBase _document;
+
+        internal CustomMetadataCollection(PdfDocumentBase document)
+        {
+            _document = document;
+        }
+
+        public string this[string key]
+        {
+            get => _document.Inner.Info.Elements.GetString("/" + key);
+            set => _document.Inner.Info.Elements.SetString("/" + key, value ?? string.Empty);
+        }
+
+        public bool ContainsKey(string key) => _document.Inner.Info.Elements.ContainsKey("/" + key);
+
+        public bool Remove(string key)
+        {
+            if (!ContainsKey(key))
+                return false;
+            _document.Inner.Info.Elements.Remove("/" + key);
+            return true;
+        }
+    }
+
+    /// <summary>The form of a new document: its fields come with imported pages.</summary>
+    public class PdfDocumentForm
+    {
+        /// <summary>When set, saving draws the field values on the pages and removes the fields.</summary>
+        public bool Flatten { get; set; }
     }
 
     public class PdfMergeOptions
@@ -385,6 +459,13 @@ namespace Syncfusion.Pdf
 
     public abstract class PdfDocumentBase : IDisposable
     {
+        static PdfDocumentBase()
+        {
+            // PDFsharp needs a font source before any font is made, including the ones it makes
+            // itself for form fields.
+            StandInFontResolver.EnsureInstalled();
+        }
+
         private PdfDocumentInformation _info;
         private PdfSecurity _security;
         private XmpMetadata _xmp;
@@ -404,57 +485,46 @@ namespace Syncfusion.Pdf
         /// <summary>Ends drawing on every page and writes what is pending (templates, form state).</summary>
         internal virtual void PrepareForSave()
         {
-            _security?.ApplyTo(Inner);
             _xmp?.ApplyTo(Inner);
         }
 
-        public void Save(string fileName)
+        public void Save(string fileName) => File.WriteAllBytes(fileName, SaveToBytes());
+
+        public void Save(Stream stream) => stream.Write(SaveToBytes());
+
+        /// <summary>
+        /// The document as PDF bytes. PDFsharp closes a document once it is saved, so work goes on
+        /// in a copy reopened from the (unencrypted) bytes; passwords and permissions are applied to
+        /// the output only.
+        /// </summary>
+        private byte[] SaveToBytes()
         {
-            PrepareForSave();
-            Inner.Save(fileName);
-            AfterSave();
+            var plain = SavePlain();
+            if (_security == null || !_security.IsSet)
+                return plain;
+            var secured = PdfReader.Open(new MemoryStream(plain), PdfDocumentOpenMode.Modify);
+            _security.ApplyTo(secured);
+            using var output = new MemoryStream();
+            secured.Save(output, false);
+            return output.ToArray();
         }
 
-        public void Save(Stream stream)
+        private byte[] SavePlain()
         {
             PrepareForSave();
-            Inner.Save(stream, false);
-            AfterSave();
-        }
-
-        /// <summary>PDFsharp closes a document once it is saved; work goes on in a reopened copy.</summary>
-        private void AfterSave()
-        {
-            using var copy = new MemoryStream();
-            Inner.Save(copy, false);
-            copy.Position = 0;
-            Inner = PdfReader.Open(copy, PdfDocumentOpenMode.Modify);
+            using var buffer = new MemoryStream();
+            Inner.Save(buffer, false);
+            var bytes = buffer.ToArray();
+            Inner = PdfReader.Open(new MemoryStream(bytes), PdfDocumentOpenMode.Modify);
             Reattach();
+            return bytes;
         }
 
         /// <summary>Points the page wrappers at the pages of a reopened document.</summary>
         internal abstract void Reattach();
 
         /// <summary>A copy of this document opened for importing pages from it.</summary>
-        internal SharpDocument OpenForImport()
-        {
-            PrepareForSave();
-            var copy = new MemoryStream();
-            Inner.Save(copy, false);
-            copy.Position = 0;
-            var result = PdfReader.Open(copy, PdfDocumentOpenMode.Import);
-            AfterSaveNoPrepare();
-            return result;
-        }
-
-        private void AfterSaveNoPrepare()
-        {
-            using var copy = new MemoryStream();
-            Inner.Save(copy, false);
-            copy.Position = 0;
-            Inner = PdfReader.Open(copy, PdfDocumentOpenMode.Modify);
-            Reattach();
-        }
+        internal SharpDocument OpenForImport() => PdfReader.Open(new MemoryStream(SavePlain()), PdfDocumentOpenMode.Import);
 
         public void Close() => Close(false);
 
@@ -523,7 +593,13 @@ namespace Syncfusion.Pdf
             AppendPages(import, startIndex, endIndex);
         }
 
-        public void ImportPage(PdfLoadedDocument source, int index) => ImportPageRange(source, index, index);
+        public PdfPageBase ImportPage(PdfLoadedDocument source, int index)
+        {
+            ImportPageRange(source, index, index);
+            return LastPage;
+        }
+
+        internal abstract PdfPageBase LastPage { get; }
     }
 
     public class PdfDocument : PdfDocumentBase
@@ -543,6 +619,16 @@ namespace Syncfusion.Pdf
 
         public PdfPageCollection Pages { get; private set; }
 
+        internal override PdfPageBase LastPage => Pages.Count == 0 ? null : Pages[Pages.Count - 1];
+
+        /// <summary>Appends page index of source and returns the new page.</summary>
+        public new PdfPage ImportPage(PdfLoadedDocument source, int index) => (PdfPage)base.ImportPage(source, index);
+
+        /// <summary>The form of the pages imported into the document.</summary>
+        public PdfDocumentForm Form => _form ??= new PdfDocumentForm();
+
+        private PdfDocumentForm _form;
+
         public PdfPageSettings PageSettings { get; } = new();
 
         public PdfDocumentTemplate Template { get; set; } = new();
@@ -557,6 +643,11 @@ namespace Syncfusion.Pdf
         {
             Pages.FlushAll();
             DrawTemplates();
+            if (_form?.Flatten == true)
+            {
+                foreach (var page in Pages)
+                    Parsing.WidgetFlattener.FlattenPage(page);
+            }
             base.PrepareForSave();
         }
 
@@ -683,9 +774,11 @@ namespace Syncfusion.Pdf.Security
         public PdfEncryptionKeySize KeySize { get; set; } = PdfEncryptionKeySize.Key128Bit;
         public PdfEncryptionOptions EncryptionOptions { get; set; }
 
+        internal bool IsSet => !string.IsNullOrEmpty(UserPassword) || !string.IsNullOrEmpty(OwnerPassword);
+
         internal void ApplyTo(SharpDocument document)
         {
-            if (string.IsNullOrEmpty(UserPassword) && string.IsNullOrEmpty(OwnerPassword))
+            if (!IsSet)
                 return;
             var settings = document.SecuritySettings;
             settings.UserPassword = UserPassword;
@@ -706,9 +799,27 @@ namespace Syncfusion.Pdf.Security
 
 namespace Syncfusion.Pdf.Xmp
 {
-    /// <summary>The document's XMP metadata: the Dublin Core title, creator and description.</summary>
+    public class BasicSchema
+    {
+        public DateTime CreateDate { get; set; }
+        public DateTime ModifyDate { get; set; }
+        public DateTime MetadataDate { get; set; }
+        public string Label { get; set; }
+        public Uri BaseURL { get; set; }
+        public string CreatorTool { get; set; }
+    }
+
+    public class PDFSchema
+    {
+        public string Producer { get; set; }
+        public string Keywords { get; set; }
+    }
+
+    /// <summary>The document's XMP metadata, written into the document information when saved.</summary>
     public class XmpMetadata
     {
+        public BasicSchema BasicSchema { get; } = new();
+        public PDFSchema PDFSchema { get; } = new();
         public string Title { get; set; }
         public string Creator { get; set; }
         public string Description { get; set; }
@@ -721,6 +832,12 @@ namespace Syncfusion.Pdf.Xmp
                 document.Info.Author = Creator;
             if (!string.IsNullOrEmpty(Description) && string.IsNullOrEmpty(document.Info.Subject))
                 document.Info.Subject = Description;
+            if (!string.IsNullOrEmpty(BasicSchema.CreatorTool))
+                document.Info.Creator = BasicSchema.CreatorTool;
+            if (BasicSchema.CreateDate != default)
+                document.Info.CreationDate = BasicSchema.CreateDate;
+            if (!string.IsNullOrEmpty(PDFSchema.Keywords))
+                document.Info.Keywords = PDFSchema.Keywords;
         }
     }
 }
