@@ -12,7 +12,6 @@ using System.Windows.Media;
 using System.Windows.Threading;
 
 using CogUiFramework.CogUiBase.CogWindow;
-using CogUiFramework.CogUiComponents.CustomWindow;
 using CogUiFramework.Services;
 
 using IntelliReports.Helpers;
@@ -72,7 +71,7 @@ public partial class App
                 services.AddTransient<Modules.ImagePasswordDialog>();
                 services.AddTransient<Modules.SaveReportParameters>();
             })
-            .ConfigureLogging((_, logging) =>
+            .ConfigureLogging((hostContext, logging) =>
             {
                 // NLog replaces the default host providers, so logging goes only to NLog.
                 _ = logging.ClearProviders();
@@ -89,7 +88,7 @@ public partial class App
             // font size, then switched back on. Later windows pick up the default again.
             SfSkinManager.ApplyThemeAsDefaultStyle = false;
             CogTheme.SetThemeFontSize(SystemFonts.MessageFontSize);
-            _ = CogTheme.ChangeTheme(string.Empty);
+            CogTheme.ChangeTheme(string.Empty);
             SfSkinManager.ApplyThemeAsDefaultStyle = true;
         }
     }
@@ -422,7 +421,7 @@ public partial class App
 
             // Themes are applied before the window is resolved so that it is created with the
             // user's style.
-            _ = CogTheme.ChangeTheme(AppSettings.UsrCurrentTheme);
+            CogTheme.ChangeTheme(AppSettings.UsrCurrentTheme);
             SfSkinManager.ApplicationTheme = new Theme(AppSettings.UsrCurrentTheme);
             if (isDesignerMode)
             {

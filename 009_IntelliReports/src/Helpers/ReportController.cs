@@ -272,7 +272,7 @@ public class ReportController
                 int bestLen = 0;
                 int matchCount = 0;
                 
-                foreach (var row in dtRptDetail.EnumerateRows<ReportDetail>())
+                foreach (var row in Galteza.Data.Extensions.CollectionExtensions.EnumerateRows<ReportDetail>(dtRptDetail))
                 {
                     // An exact name match stops the search at once and overrides any prefix match
                     // found earlier.

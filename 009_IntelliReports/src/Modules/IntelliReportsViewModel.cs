@@ -731,7 +731,7 @@ namespace IntelliReports.Modules
 
                 if (globalDataTable != null)
                 {
-                    var rptDtl = globalDataTable.EnumerateRows<ReportDetail?>()
+                    var rptDtl = Galteza.Data.Extensions.CollectionExtensions.EnumerateRows<ReportDetail?>(globalDataTable)
                         .FirstOrDefault(rpt => rpt != null && rpt.ReportId == IntelliReportsParameters.ReportId);
 
                     // An id missing from the global list falls back to the custom report list. If
@@ -757,7 +757,7 @@ namespace IntelliReports.Modules
 
                         if (customDataTable != null)
                         {
-                            rptDtl = customDataTable.EnumerateRows<ReportDetail?>()
+                            rptDtl = Galteza.Data.Extensions.CollectionExtensions.EnumerateRows<ReportDetail?>(customDataTable)
                                 .FirstOrDefault(rpt => rpt != null && rpt.ReportId == IntelliReportsParameters.ReportId);
                         }
 

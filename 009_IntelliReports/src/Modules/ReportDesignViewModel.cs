@@ -245,7 +245,7 @@ namespace IntelliReports.Modules
 
                 if (customReportDetailDatatable != null)
                 {
-                    ReportDetailTable = new ObservableCollection<ReportDetail>(customReportDetailDatatable.EnumerateRows<ReportDetail>());
+                    ReportDetailTable = new ObservableCollection<ReportDetail>(Galteza.Data.Extensions.CollectionExtensions.EnumerateRows<ReportDetail>(customReportDetailDatatable));
                 }
             }
             catch (Exception ex)

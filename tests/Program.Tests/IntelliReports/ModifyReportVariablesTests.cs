@@ -1,0 +1,62 @@
+using IntelliReports.Model;
+using IntelliReports.Modules;
+using Microsoft.Extensions.Logging.Abstractions;
+using Stimulsoft.Report;
+using Xunit;
+using static IntelliReports.Model.ReportParameterDefinition;
+
+namespace Program.Tests.IntelliReports;
+
+/// <summary>The designer's table and parameter editor writes its definitions back into the report's t_/p_ variables.</summary>
+public class ModifyReportVariablesTests
+{
+    private static (ModifyReportTablesAndParametersViewModel vm, StiReport report, string file) Open()
+    {
+        var file = Path.Combine(Path.GetTempPath(), $"rep009-{Guid.NewGuid():N}.mrt");
+        var report = new StiReport();
+        report.Dictionary.Variables.Add("t_Old", "sqltable=Old\nselect=*");
+        report.Dictionary.Variables.Add("p_Old", "table=OLD\nfield=Id\nprompt=Old\nentrytype=s\ndatatype=integer");
+        report.Dictionary.Variables.Add("ReportTitle", "kept");
+        report.Save(file);
+        var vm = new ModifyReportTablesAndParametersViewModel(NullLogger<ModifyReportTablesAndParametersViewModel>.Instance) { ReportObject = report };
+        return (vm, report, file);
+    }
+
+    [Fact]
+    public void ApplyingParametersReplacesThePVariablesWithKeysTheParserReads()
+    {
+        var (vm, _, file) = Open();
+        vm.ParameterVariableList =
+        [
+            new ReportParameterDefinition
+            {
+                ParamName = "p_Vendor", TableName = "AP", FieldName = "AP_VendorId", PromptText = "Vendor", Required = true, DisplayOrder = 2,
+                ParamEntryType = EntryType.MultiRange, DataType = DataTypeKind.IntegerParameter,
+                ParamIncludeOrExclude = IncludeOrExclude.Exclude, ParamAddToOperator = AddToOperator.OR, ParamCompareOperator = CompareOperator.GreaterThan
+            }
+        ];
+
+        vm.ApplyChangesToParamVariablesCommand.Execute(null);
+
+        var saved = new StiReport();
+        saved.Load(file);
+        Assert.Equal(["t_Old", "ReportTitle", "p_Vendor"], saved.Dictionary.Variables.Select(v => v.Name));
+        var lines = saved.Dictionary.Variables["p_Vendor"]!.Value.Split(Environment.NewLine, StringSplitOptions.RemoveEmptyEntries);
+        Assert.Equal(["table=AP", "field=AP_VendorId", "prompt=Vendor", "req=y", "taborder=2", "entrytype=mr", "datatype=integer", "exclude=e",
+            "addtooperator=or", "compareoperator=>"], lines);
+    }
+
+    [Fact]
+    public void ApplyingTablesReplacesTheTVariables()
+    {
+        var (vm, _, file) = Open();
+        vm.TableVariableList = [new ReportTableDefinition { TableName = "AP", SqlTableName = "ApInvoice", SqlSelectStatement = "VendorId,Amount", SqlWhereStatement = "Posted=1" }];
+
+        vm.ApplyChangesToTableVariablesCommand.Execute(null);
+
+        var saved = new StiReport();
+        saved.Load(file);
+        Assert.Equal(["p_Old", "ReportTitle", "t_AP"], saved.Dictionary.Variables.Select(v => v.Name));
+        Assert.Equal("table=AP\nsqltable=ApInvoice\nselect=VendorId,Amount\nwhere=Posted=1\n".Replace("\n", Environment.NewLine), saved.Dictionary.Variables["t_AP"]!.Value);
+    }
+}
