@@ -23,7 +23,8 @@ public class WahooTable<T> : IEnumerable<T>, IDisposable where T : new()
         public object[] Orig;
     }
 
-    private readonly ConditionalWeakTable<object, RowState> _plainRowStates = new();
+    // state of rows that are not WahooRecords, kept with the row object (rows move between tables with AddRange)
+    private static readonly ConditionalWeakTable<object, RowState> _plainRowStates = new();
     private string _lastSql;
     private string _tableColumnsFor;
     private HashSet<string> _tableColumns;
@@ -319,15 +320,34 @@ public class WahooTable<T> : IEnumerable<T>, IDisposable where T : new()
         Rows.SuppressChangeNotifications = suppressed;
     }
 
+    private sealed record SchemaMap(SqlColumn[] Schema, WahooColumn[] Columns);
+
+    private static SchemaMap _lastMap;
+
+    /// <summary>The row class's column property for each result column (null where the class has none).</summary>
+    private static WahooColumn[] MapFor(SqlColumn[] schema)
+    {
+        var last = _lastMap;
+        if (last is not null && ReferenceEquals(last.Schema, schema))
+        {
+            return last.Columns;
+        }
+
+        var map = schema.Select(c => WahooMapper.Find(typeof(T), c.Name)).ToArray();
+        _lastMap = new SchemaMap(schema, map);
+        return map;
+    }
+
     private static void Fill(T row, SqlColumn[] schema, object[] values)
     {
+        var map = MapFor(schema);
         var record = row as WahooRecord;
         record?.SuspendTracking();
         try
         {
             for (var i = 0; i < schema.Length && i < values.Length; i++)
             {
-                var col = WahooMapper.Find(typeof(T), schema[i].Name);
+                var col = map[i];
                 if (col is null)
                 {
                     continue;
@@ -583,6 +603,18 @@ public class WahooTable<T> : IEnumerable<T>, IDisposable where T : new()
             return;
         }
 
+        if (status.HasFlag(WahooRecordStatus.Deleted))
+        {
+            // a row flagged Deleted but still held: deleted from the database (when it was ever saved) and let go
+            if (!IsNew(row))
+            {
+                await DeleteOneAsync(row, transactionId);
+            }
+
+            Rows.Remove(row);
+            return;
+        }
+
         var columns = await WriteColumnsAsync(transactionId);
         if (IsNew(row) || HasUnsetAutoKey(row, columns))
         {
@@ -702,10 +734,17 @@ public class WahooTable<T> : IEnumerable<T>, IDisposable where T : new()
         }
     }
 
+    /// <summary>A key of 0 (or null) in the AutoGen column marks the row for insert.</summary>
     private bool HasUnsetAutoKey(T row, WahooColumn[] columns)
     {
         var auto = columns.FirstOrDefault(c => c.IsAutoGen && c.IsKey) ?? columns.FirstOrDefault(c => c.IsAutoGen);
         if (auto is null)
+        {
+            return false;
+        }
+
+        // a loaded row whose query left the key out can't tell: it is not taken for new
+        if (GetOrig(row) is not null && SchemaIndex(auto.Name) < 0)
         {
             return false;
         }
