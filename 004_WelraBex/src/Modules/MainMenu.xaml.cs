@@ -12,7 +12,6 @@ using Microsoft.Extensions.Logging;
 using Galteza.Data;
 using Galteza.Data.Common;
 using WelraBex.Common;
-using WelraBex.Reports;
 
 namespace WelraBex.Modules {
     /// <summary>

@@ -1,8 +1,6 @@
-using CogUiFramework.CheckPermission;
 using CogUiFramework.CogUiBase.CogWindow;
 using CogUiFramework.CogUiBase;
 using Galteza.Data;
-using Galteza.Data.Attributecs;
 using Galteza.Data.Tables;
 using WelraBex.Common;
 using System;

@@ -1,12 +1,10 @@
 using CommunityToolkit.Mvvm.ComponentModel;
 using CommunityToolkit.Mvvm.Input;
-using CogUiFramework.CheckPermission;
 using CogUiFramework.CogUiBase.CogWindow;
 using CogUiFramework.CogUiBase;
 using CogUiFramework.CogUiBase.WpfMessageBox;
 using Microsoft.Extensions.Logging;
 using Galteza.Data;
-using Galteza.Data.Attributecs;
 using Galteza.Data.Common;
 using Galteza.Data.Tables;
 using WelraBex.Common;

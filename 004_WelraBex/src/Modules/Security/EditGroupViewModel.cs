@@ -1,7 +1,6 @@
 using CommunityToolkit.Mvvm.ComponentModel;
 using CommunityToolkit.Mvvm.Input;
 using Microsoft.Extensions.Logging;
-using Galteza.Data.DataConnection;
 using Galteza.Data.Tables;
 using WelraBex.Common;
 using System.Windows;

@@ -18,7 +18,6 @@ using Galteza.Data.Tables;
 using WelraBex.Common;
 using WelraBex.Common.Image;
 using WelraBex.Controls.ActiveDirectoryPicker;
-using Samsara.Encrypt;
 using WahooORM;
 using MenuItem = System.Windows.Controls.MenuItem;
 using MenuItemModel = Galteza.Data.Tables.MenuItem;

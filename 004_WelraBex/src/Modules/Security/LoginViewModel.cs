@@ -10,7 +10,6 @@ using System.Windows.Media;
 using System.Windows.Threading;
 using Microsoft.Extensions.Logging;
 using CogUiFramework.CogUiBase;
-using CogUiFramework.CogUiControls;
 using CommunityToolkit.Mvvm.ComponentModel;
 using CommunityToolkit.Mvvm.Input;
 using WahooORM;

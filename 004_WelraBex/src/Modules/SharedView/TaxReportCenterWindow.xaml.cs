@@ -1,8 +1,6 @@
-using CogIrsFormPrintingOps;
 using CogUiFramework.CogUiBase;
 using CogUiFramework.CogUiBase.CogWindow;
 using CogUiFramework.CogUiBase.WpfMessageBox;
-using CogUiFramework.CogUiBase.WpfWindows;
 using System;
 using System.Windows;
 using System.Windows.Controls;
