@@ -5,7 +5,6 @@ using CommunityToolkit.Mvvm.ComponentModel;
 using CommunityToolkit.Mvvm.Input;
 using Galteza.Data.Common;
 using Galteza.Data.Enums;
-using Galteza.Data.SqlHelpers.Extensions;
 using Galteza.Data.Tables;
 using System;
 using System.Collections.ObjectModel;

@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using System;
 using System.Threading.Tasks;
 using System.Windows;
-using CogDocumentManager.EnumHelpers;
 using CogUiFramework.CogUiBase.WpfMessageBox;
 using CogUiFramework.Services;
 using CommunityToolkit.Mvvm.ComponentModel;

@@ -1,4 +1,3 @@
-using CogDocumentManager.Configurations;
 using CommunityToolkit.Mvvm.ComponentModel;
 using CommunityToolkit.Mvvm.Input;
 using Microsoft.Win32;
@@ -8,11 +7,6 @@ using NAPS2.Images;
 using NAPS2.Images.Wpf;
 using Galteza.Data.Common;
 using Galteza.Data.Extensions;
-using Galteza.Data.Profile.Calls;
-using Galteza.Data.Profile.Interfaces;
-using Galteza.Data.Profile.Models;
-using Galteza.Data.Viewer;
-using Galteza.Data.Woc.Calls;
 using Galteza.Data.Enums;
 using Galteza.Data.Tables;
 using Galteza.Data;
@@ -22,6 +16,7 @@ using Syncfusion.Windows.Tools.Controls;
 using Syncfusion.UI.Xaml.ImageEditor;
 using Syncfusion.Pdf;
 using Syncfusion.Pdf.Graphics;
+using System.IO;
 using System.IO.Hashing;
 using System.Collections.ObjectModel;
 using System.Text;
@@ -29,10 +24,7 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media;
 using System.Windows.Media.Imaging;
-using Wahoo;
 using WahooORM;
-using Galteza.Data.Dts.Tables;
-using Galteza.Data.Dts.Calls;
 using System.Xml.Serialization;
 
 namespace CogDocumentManager.Modules
