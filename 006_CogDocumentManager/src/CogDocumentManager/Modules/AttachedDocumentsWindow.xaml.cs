@@ -1,4 +1,3 @@
-using CogUiFramework.CogUiBase.CogModule;
 
 namespace CogDocumentManager.Modules;
 using System.Windows;

@@ -1,6 +1,5 @@
 using CogUiFramework.CogUiBase.CogWindow;
 using Syncfusion.SfSkinManager;
-using static CogUiFramework.Splash.SplashModuleMain;
 
 namespace CogDocumentManager.Modules;
 /// <summary>

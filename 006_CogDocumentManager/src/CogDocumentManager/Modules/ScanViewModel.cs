@@ -10,7 +10,6 @@ using Galteza.Data.Extensions;
 using Galteza.Data.Enums;
 using Galteza.Data.Tables;
 using Galteza.Data;
-using Syncfusion.Shared;
 using Syncfusion.Windows.Controls.Notification;
 using Syncfusion.Windows.Tools.Controls;
 using Syncfusion.UI.Xaml.ImageEditor;
