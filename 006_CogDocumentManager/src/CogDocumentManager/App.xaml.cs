@@ -229,7 +229,7 @@ namespace CogDocumentManager
 					// Settings must be loaded before this, because the theme and accent colour
 					// come from the user's settings.
 					SfSkinManager.ApplicationTheme = new Theme(AppSettings.UsrCurrentTheme);
-					_ = CogTheme.ChangeTheme(AppSettings.UsrCurrentTheme);
+					CogTheme.ChangeTheme(AppSettings.UsrCurrentTheme);
 					Current.Resources["WindowTitleColorBrush"] = new System.Windows.Media.SolidColorBrush(CogTheme.GetColorFromHexString(AppSettings.UsrCurrentAccentColor));
 
 					CogApplication.WindowStateLocation = savedFormStatesPath;

@@ -14,8 +14,13 @@ namespace CogDocumentManager;
 /// </summary>
 public class RelatedDocumentRepository
 {
+    /// <summary>
+    /// Rows each TOP branch returns when the caller names no limit.
+    /// </summary>
+    public const int DefaultMax = 25;
+
     public static async Task<WahooTable<DisplayDocumentLink>> GetRelatedApDocsFromPost(ISqlInterfaceCalls wahooConnection
-        , int? poNbr, int? vendId, int? soeControlNum, int max)
+        , int? poNbr, int? vendId, int? soeControlNum, int max = DefaultMax)
     {
         // Missing ids become -1 so the SQL stays valid and simply matches nothing for that branch.
         poNbr ??= -1;
@@ -58,7 +63,7 @@ public class RelatedDocumentRepository
     }
 
     public static async Task<WahooTable<DisplayDocumentLink>> GetRelatedPrDocsFromPost(ISqlInterfaceCalls wahooConnection
-        , int? prFileId, int max)
+        , int? prFileId, int max = DefaultMax)
     {
         prFileId ??= -1;
 
@@ -82,7 +87,7 @@ public class RelatedDocumentRepository
     }
 
     public static async Task<WahooTable<DisplayDocumentLink>> GetRelatedArDocsFromPost(ISqlInterfaceCalls wahooConnection
-        , int? customerId, int max)
+        , int? customerId, int max = DefaultMax)
     {
         customerId ??= -1;
 
@@ -105,7 +110,7 @@ public class RelatedDocumentRepository
     }
 
     public static async Task<WahooTable<DisplayDocumentLink>> GetRelatedCrjDocsFromTrans(ISqlInterfaceCalls wahooConnection
-        , int? jrnlNbr, int max)
+        , int? jrnlNbr, int max = DefaultMax)
     {
         jrnlNbr ??= -1;
 
@@ -129,7 +134,7 @@ public class RelatedDocumentRepository
 
    
     public static async Task<WahooTable<DisplayDocumentLink>> GetRelatedInvDocsFromPost(ISqlInterfaceCalls wahooConnection
-        , int? poNbr, string invCode, int max)
+        , int? poNbr, string invCode, int max = DefaultMax)
     {
         poNbr ??= -1;
         // A null code becomes empty so Replace does not throw; an empty code then matches only
@@ -164,7 +169,7 @@ public class RelatedDocumentRepository
     }
 
     public static async Task<WahooTable<DisplayDocumentLink>> GetRelatedDocsForWorkOrder(ISqlInterfaceCalls wahooConnection
-        ,int? equId, int? woNbr, int max)
+        ,int? equId, int? woNbr, int max = DefaultMax)
     {
         equId ??= -1;
         woNbr ??= -1;
@@ -194,7 +199,7 @@ public class RelatedDocumentRepository
     }
 
     public static async Task<WahooTable<DisplayDocumentLink>> GetRelatedDocsForVendor(ISqlInterfaceCalls wahooConnection
-        , int? vendId, int max)
+        , int? vendId, int max = DefaultMax)
     {
         vendId ??= -1;
 
@@ -218,7 +223,7 @@ public class RelatedDocumentRepository
     }
 
     public static async Task<WahooTable<DisplayDocumentLink>> GetRelatedDocsForPurchaseOrder(ISqlInterfaceCalls wahooConnection
-        ,int? poNbr, int max)
+        ,int? poNbr, int max = DefaultMax)
     {
         poNbr ??= -1;
 
@@ -247,7 +252,7 @@ public class RelatedDocumentRepository
     }
 
     public static async Task<WahooTable<DisplayDocumentLink>> GetRelatedDocsForInventory(ISqlInterfaceCalls wahooConnection
-        , string invCode, int max)
+        , string invCode, int max = DefaultMax)
     {
         WahooTable<DisplayDocumentLink> linksTable = new(wahooConnection) { UserId = StaticData.GaltezaUserId };
 
@@ -283,7 +288,7 @@ public class RelatedDocumentRepository
     }
 
     public static async Task<WahooTable<DisplayDocumentLink>> GetRelatedDocsForFixedAssets(ISqlInterfaceCalls wahooConnection
-        , string? acct1, string? acct2, string? acct3, string? acct4, string? equCode, int max)
+        , string? acct1, string? acct2, string? acct3, string? acct4, string? equCode, int max = DefaultMax)
     {
         WahooTable<DisplayDocumentLink> linksTable = new(wahooConnection) { UserId = StaticData.GaltezaUserId };
 
@@ -326,7 +331,7 @@ public class RelatedDocumentRepository
     }
 
     public static async Task<WahooTable<DisplayDocumentLink>> GetRelatedDocsForEquipment(ISqlInterfaceCalls wahooConnection
-        , int? equId, int max)
+        , int? equId, int max = DefaultMax)
     {
         equId ??= -1;
 

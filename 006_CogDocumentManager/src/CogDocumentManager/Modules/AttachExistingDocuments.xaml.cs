@@ -3,6 +3,7 @@ using CogUiFramework.CogUiBase;
 using CogUiFramework.CogUiBase.CogWindow;
 using Galteza.Data.Tables;
 using Galteza.Data.Enums;
+using Syncfusion.Data;
 using Syncfusion.UI.Xaml.Grid;
 using System;
 using System.Collections;
@@ -55,7 +56,7 @@ namespace CogDocumentManager.Modules
             else
                 return;
 
-            _viewModel.SortDocuments(index, asc);
+            _viewModel.SortDocuments(index, asc, false);
             for (var i = 0; i < _viewModel.SortOptions.Count; i++)
             {
                 _viewModel.SortOptions[i] = (i == index);

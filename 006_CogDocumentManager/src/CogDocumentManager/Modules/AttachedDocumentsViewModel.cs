@@ -32,6 +32,7 @@ using Galteza.Data.Extensions;
 using Galteza.Data.Tables;
 using Syncfusion.Pdf;
 using Syncfusion.Pdf.Graphics;
+using Syncfusion.Data;
 using Syncfusion.UI.Xaml.Grid;
 using Syncfusion.Windows.Shared;
 using WahooORM;

@@ -1,5 +1,6 @@
 
 namespace CogDocumentManager.Modules;
+using System.IO;
 using System.Windows;
 
 public partial class AttachedDocumentsWindow
@@ -60,7 +61,7 @@ public partial class AttachedDocumentsWindow
         {
             // Flags are updated only after SortDocuments returns, so a failed sort leaves them as
             // they were.
-            _viewModel.SortDocuments(sortBy, isAscending);
+            _viewModel.SortDocuments(sortBy, isAscending, false);
             // Exactly one SortOptions entry ends true, the one at sortBy; with sortBy 2, entries 0
             // and 1 become false.
             for (var i = 0; i < _viewModel.SortOptions.Count; i++)

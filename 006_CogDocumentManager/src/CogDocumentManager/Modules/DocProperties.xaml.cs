@@ -11,6 +11,7 @@ using System.Collections.ObjectModel;
 using System.Threading.Tasks;
 using System.Windows;
 using WahooORM;
+using WpfMessageBox = CogUiFramework.CogUiBase.WpfMessageBox;
 
 namespace CogDocumentManager.Modules
 {

@@ -14,37 +14,30 @@ public partial class DocumentLinkForDisplay : DocumentLinks
     /// </summary>
     [ObservableProperty]
     [WahooIgnore]
-    [property: ExcludeFromCodeCoverage]
     private int? enteredBy;
 
     [ObservableProperty]
     [WahooIgnore]
-    [property: ExcludeFromCodeCoverage]
     private DateTime? entryDate;
 
     [ObservableProperty]
     [WahooIgnore]
-    [property: ExcludeFromCodeCoverage]
     private string? description;
 
     [ObservableProperty]
     [WahooIgnore]
-    [property: ExcludeFromCodeCoverage]
     private string? userName;
 
     [ObservableProperty]
     [WahooIgnore]
-    [property: ExcludeFromCodeCoverage]
     private string? referenceCode;
 
     [ObservableProperty]
     [WahooIgnore]
-    [property: ExcludeFromCodeCoverage]
     private string? referenceName;
 
     [ObservableProperty]
     [WahooIgnore]
-    [property: ExcludeFromCodeCoverage]
     private bool canDelete;
 
     public string FileName

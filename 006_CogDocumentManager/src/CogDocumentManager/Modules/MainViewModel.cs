@@ -187,7 +187,7 @@ namespace CogDocumentManager.Modules
             var description = string.Empty;
             // The file manager returns -1 in FileId when nothing was stored. The check below
             // depends on that value.
-            DocumentManagerResults results = await _localFileManager.AddDocumentManagerFileAsync(sourceFilePath, enteredBy, DescriptionString, description, soe: Soe);
+            DocumentManagerResults results = await _localFileManager.AddDocumentManagerFileAsync(sourceFilePath, enteredBy, DescriptionString, description, null, soe: Soe);
 
 
 

@@ -303,7 +303,7 @@ public partial class ManageLinksViewModel : CogBaseWindowViewModel
         finally
         {
             // Input is re-enabled whether or not the document opened.
-            HideBusy(inputEnabled: true);
+            HideBusy(true);
         }
     }
 
@@ -357,7 +357,7 @@ public partial class ManageLinksViewModel : CogBaseWindowViewModel
         }
         finally
         {
-            HideBusy(inputEnabled: true);
+            HideBusy(true);
         }
     }
 

@@ -5,6 +5,7 @@ using CommunityToolkit.Mvvm.Input;
 using Galteza.Data.Converters;
 using Galteza.Data.Enums;
 using Galteza.Data.Extensions;
+using Syncfusion.Data;
 using Syncfusion.UI.Xaml.Grid;
 using System.Collections.ObjectModel;
 using System.ComponentModel;
@@ -134,7 +135,7 @@ public partial class AttachExistingDocumentsViewModel : CogBaseWindowViewModel
 
         // Selections are copied into a new list before the dialog closes, so the caller receives
         // only this pick.
-        window.SelectedDocs = [];
+        window.SelectedDocs = new List<object>();
         foreach (object df in selectedFiles)
         {
             window.SelectedDocs.Add(df);
