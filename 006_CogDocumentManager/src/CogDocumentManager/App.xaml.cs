@@ -206,9 +206,10 @@ namespace CogDocumentManager
 						_singleappmutex.Close();
 						_singleappmutex = null;
 						_ = System.Windows.MessageBox.Show("Document Management is designed to work alongside WelraBex and not as a standalone application. Document Management will now close.", "Startup mode not supported", MessageBoxButton.OK, MessageBoxImage.Information);
-						// Shutdown is only requested here; the code below still runs until the
-						// dispatcher processes it.
+						// Shutdown is only requested here, so startup stops here rather than going on
+						// to load settings without a user or connection.
 						Current.Shutdown();
+						return null;
 					}
 
 					AppDomain.CurrentDomain.SetPrincipalPolicy(PrincipalPolicy.WindowsPrincipal);
@@ -497,7 +498,7 @@ namespace CogDocumentManager
 
 										await Task.Run(() =>
 										{
-											_ = GaltezaWindowService.CogShowWindow<AttachedDocumentsWindow>(null, dataLocal);
+											_ = GaltezaWindowService.CogShowWindow<AttachedDocumentsWindow>(null, dataLocal, allowMultipleInstances: true);
 										});
 
 										continue;
@@ -554,7 +555,7 @@ namespace CogDocumentManager
 
 										await Task.Run(() =>
 										{
-											_ = GaltezaWindowService.CogShowWindow<ManageLinksWindow>(null, dataLocal);
+											_ = GaltezaWindowService.CogShowWindow<ManageLinksWindow>(null, dataLocal, allowMultipleInstances: true);
 										});
 
 										continue;
