@@ -1,0 +1,56 @@
+using System.Reflection;
+using System.Reflection.Emit;
+using System.Runtime.CompilerServices;
+using System.Runtime.Loader;
+
+namespace Program.Tests.DocumentManager;
+
+/// <summary>
+/// The document manager's file code reports errors through WpfMessageBox, whose signatures name
+/// PresentationFramework's Window and MessageBox enums, so those methods can't be compiled where
+/// WPF isn't installed. This hands the runtime a small PresentationFramework holding only those
+/// types (and MessageBox.Show(string), as the setup tests' shim has it), so the methods run here
+/// on their paths that show nothing. It is registered when the test assembly loads, ahead of any
+/// other resolver, so every test sees the same assembly.
+/// </summary>
+static class WpfDialogShim
+{
+	[ModuleInitializer]
+	internal static void Install()
+	{
+		AssemblyLoadContext.Default.Resolving += (context, name) =>
+		{
+			if (name.Name != "PresentationFramework") return null;
+
+			var assembly = new PersistedAssemblyBuilder(new AssemblyName(name.Name) { Version = name.Version }, typeof(object).Assembly);
+			var module = assembly.DefineDynamicModule(name.Name);
+			var result = DefineEnum(module, "MessageBoxResult", ("None", 0), ("OK", 1), ("Cancel", 2), ("Yes", 6), ("No", 7));
+			DefineEnum(module, "MessageBoxButton", ("OK", 0), ("OKCancel", 1), ("YesNoCancel", 3), ("YesNo", 4));
+			DefineEnum(module, "MessageBoxImage", ("None", 0), ("Error", 16), ("Question", 32), ("Warning", 48), ("Information", 64));
+			DefineEnum(module, "MessageBoxOptions", ("None", 0));
+			module.DefineType("System.Windows.Window", TypeAttributes.Public | TypeAttributes.Class).CreateType();
+
+			var messageBox = module.DefineType("System.Windows.MessageBox", TypeAttributes.Public | TypeAttributes.Abstract | TypeAttributes.Sealed);
+			var show = messageBox.DefineMethod("Show", MethodAttributes.Public | MethodAttributes.Static, result, [typeof(string)]);
+			var il = show.GetILGenerator();
+			il.Emit(OpCodes.Ldc_I4_0);
+			il.Emit(OpCodes.Ret);
+			messageBox.CreateType();
+
+			var image = new MemoryStream();
+			assembly.Save(image);
+			image.Position = 0;
+			return context.LoadFromStream(image);
+		};
+	}
+
+	static Type DefineEnum(ModuleBuilder module, string name, params (string Name, int Value)[] members)
+	{
+		var type = module.DefineEnum("System.Windows." + name, TypeAttributes.Public, typeof(int));
+		foreach (var (memberName, value) in members)
+		{
+			type.DefineLiteral(memberName, value);
+		}
+		return type.CreateType();
+	}
+}
