@@ -7,11 +7,12 @@ namespace Program.Tests.DocumentManager;
 
 /// <summary>
 /// The document manager's file code reports errors through WpfMessageBox, whose signatures name
-/// PresentationFramework's Window and MessageBox enums, so those methods can't be compiled where
-/// WPF isn't installed. This hands the runtime a small PresentationFramework holding only those
-/// types (and MessageBox.Show(string), as the setup tests' shim has it), so the methods run here
-/// on their paths that show nothing. It is registered when the test assembly loads, ahead of any
-/// other resolver, so every test sees the same assembly.
+/// PresentationFramework's Window and MessageBox enums, and its link rows carry a DrawingImage
+/// icon, so those methods and rows can't be used where WPF isn't installed. This hands the runtime
+/// a small PresentationFramework holding only those types (and MessageBox.Show(string), as the
+/// setup tests' shim has it) and a PresentationCore holding only DrawingImage, so the code runs
+/// here on its paths that show nothing. It is registered when the test assembly loads, ahead of
+/// any other resolver, so every test sees the same assemblies.
 /// </summary>
 static class WpfDialogShim
 {
@@ -20,6 +21,12 @@ static class WpfDialogShim
 	{
 		AssemblyLoadContext.Default.Resolving += (context, name) =>
 		{
+			if (name.Name == "PresentationCore")
+			{
+				var core = new PersistedAssemblyBuilder(new AssemblyName(name.Name) { Version = name.Version }, typeof(object).Assembly);
+				core.DefineDynamicModule(name.Name).DefineType("System.Windows.Media.DrawingImage", TypeAttributes.Public | TypeAttributes.Class).CreateType();
+				return Load(context, core);
+			}
 			if (name.Name != "PresentationFramework") return null;
 
 			var assembly = new PersistedAssemblyBuilder(new AssemblyName(name.Name) { Version = name.Version }, typeof(object).Assembly);
@@ -37,11 +44,16 @@ static class WpfDialogShim
 			il.Emit(OpCodes.Ret);
 			messageBox.CreateType();
 
-			var image = new MemoryStream();
-			assembly.Save(image);
-			image.Position = 0;
-			return context.LoadFromStream(image);
+			return Load(context, assembly);
 		};
+	}
+
+	static Assembly Load(AssemblyLoadContext context, PersistedAssemblyBuilder assembly)
+	{
+		var image = new MemoryStream();
+		assembly.Save(image);
+		image.Position = 0;
+		return context.LoadFromStream(image);
 	}
 
 	static Type DefineEnum(ModuleBuilder module, string name, params (string Name, int Value)[] members)
