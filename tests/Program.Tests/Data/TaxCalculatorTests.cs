@@ -148,4 +148,14 @@ public class TaxCalculatorTests
             FilingStatus = FilingStatus.Single
         }));
     }
+
+    [Fact]
+    public void YearsWithoutOneConfiguredTable_Throw()
+    {
+        // 2011 is listed but carries no figures; 2012 has two tables (January and October), which
+        // the Single lookup refuses.
+        Assert.Throws<NotImplementedException>(() => new FicaCalculator().Calculate(2011, 1000m));
+        Assert.Throws<InvalidOperationException>(() => new FicaCalculator().Calculate(2012, 1000m));
+        Assert.Throws<NotImplementedException>(() => TaxTables.GetFicaMax(new DateTime(2011, 6, 1)));
+    }
 }
