@@ -24,6 +24,11 @@ public partial class PRTypes : WahooRecord
     [ObservableProperty] private string _acct8;
     [ObservableProperty] private int? _acctId;
 
+    /// <summary>
+    /// The ledger account of AcctId, filled by the screen; not stored.
+    /// </summary>
+    [ObservableProperty] [property: WahooIgnore] private GLAccts _payTypeAccount;
+
     [ObservableProperty] private string _bankType;
     [ObservableProperty] private bool? _taxable;
 
