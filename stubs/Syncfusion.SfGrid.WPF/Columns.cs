@@ -113,6 +113,13 @@ public abstract class GridColumn : DataGridBoundColumn
     private static DataGrid DataGridOwnerOf(DataGridColumn column)
         => typeof(DataGridColumn).GetProperty("DataGridOwner", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic)?.GetValue(column) as DataGrid;
 
+    /// <summary>Whether the user may resize the column.</summary>
+    public bool AllowResizing
+    {
+        get => CanUserResize;
+        set => CanUserResize = value;
+    }
+
     /// <summary>How the column takes its width (Star shares the rest of the grid's width).</summary>
     public GridLengthUnitType ColumnSizer
     {

@@ -387,8 +387,15 @@ public class SfDataGrid : SfGridBase, IDisposable
 
     private GridCollectionView _view;
 
+    /// <summary>The grid's columns, by position or mapping name.</summary>
+    public new Columns Columns { get; } = new();
+
+    public GridColumnSizer GridColumnSizer { get; }
+
     public SfDataGrid()
     {
+        Columns.Attach(this);
+        GridColumnSizer = new GridColumnSizer(this);
         HeadersVisibility = DataGridHeadersVisibility.Column;
         RowDetailsVisibilityMode = DataGridRowDetailsVisibilityMode.Collapsed;
         DetailsViewDefinition = new ObservableCollection<ViewDefinition>();
@@ -534,16 +541,50 @@ public class SfDataGrid : SfGridBase, IDisposable
     {
         if (SelectedCells.Count > 0)
             return SelectedCells.Select(c => new GridCellInfo(c.Column as GridColumn, c.Item)).ToList();
-        return base.SelectedItems.Cast<object>().SelectMany(item => Columns.Select(c => new GridCellInfo(c as GridColumn, item))).ToList();
+        return base.SelectedItems.Cast<object>().SelectMany(item => Columns.Select(c => new GridCellInfo(c, item))).ToList();
     }
 
-    /// <summary>Removes every filter from the view.</summary>
+    /// <summary>Removes every filter from the view, the columns' predicates included.</summary>
     public void ClearFilters()
     {
+        foreach (var column in Columns)
+            column.FilterPredicates.Clear();
         if (_view == null)
             return;
         _view.Filter = null;
+        _columnFilterSet = false;
         FilterChanged?.Invoke(this, new GridFilterEventArgs(null, new List<FilterPredicate>()));
+    }
+
+    /// <summary>Removes a column's filter predicates (the view refilters).</summary>
+    public void ClearFilter(GridColumn column) => column?.FilterPredicates.Clear();
+
+    public void ClearFilter(string mappingName) => ClearFilter(Columns[mappingName]);
+
+    /// <summary>Opens the groups holding record, scrolls it into view and selects it.</summary>
+    public void ExpandAndScrollToRecord(object record)
+    {
+        if (record == null)
+            return;
+        if (_view != null)
+        {
+            foreach (var group in _view.Groups.OfType<VirtualGroup>().Where(g => !g.IsExpanded && g.Items?.Contains(record) == true))
+            {
+                group.IsExpanded = true;
+                GroupExpanded?.Invoke(this, new GroupChangedEventArgs(group));
+            }
+        }
+        UpdateLayout();
+        ScrollIntoView(record);
+        SelectedItem = record;
+    }
+
+    /// <summary>Shows the print dialog and prints the grid as it is shown.</summary>
+    public void ShowPrintPreview()
+    {
+        var dialog = new PrintDialog();
+        if (dialog.ShowDialog() == true)
+            dialog.PrintVisual(this, "Grid");
     }
 
     public void ExpandDetailsViewAt(int recordIndex) => SetDetailsExpanded(recordIndex, true);
