@@ -143,8 +143,27 @@ public class DoubleTextBox : NumberTextBoxBase
         return true;
     }
 
+    /// <summary>Fewest and most decimal places shown when NumberDecimalDigits is not set (-1: unset).</summary>
+    public int MinimumNumberDecimalDigits { get; set; } = -1;
+    public int MaximumNumberDecimalDigits { get; set; } = -1;
+
+    /// <summary>
+    /// NumberDecimalDigits places when set; else the places the value needs, kept between the
+    /// minimum and maximum (two places when neither is set).
+    /// </summary>
     protected override string Format(object value)
-        => ((double)value).ToString(NumberDecimalDigits >= 0 ? "N" + NumberDecimalDigits : "N2", Culture);
+    {
+        var number = (double)value;
+        if (NumberDecimalDigits >= 0 || (MinimumNumberDecimalDigits < 0 && MaximumNumberDecimalDigits < 0))
+            return number.ToString(NumberDecimalDigits >= 0 ? "N" + NumberDecimalDigits : "N2", Culture);
+        var text = number.ToString("R", CultureInfo.InvariantCulture);
+        var dot = text.IndexOf('.');
+        var needed = dot < 0 || text.Contains('E') ? 0 : text.Length - dot - 1;
+        var digits = Math.Max(MinimumNumberDecimalDigits < 0 ? 0 : MinimumNumberDecimalDigits, needed);
+        if (MaximumNumberDecimalDigits >= 0)
+            digits = Math.Min(digits, MaximumNumberDecimalDigits);
+        return number.ToString("N" + digits, Culture);
+    }
 }
 
 public class IntegerTextBox : NumberTextBoxBase

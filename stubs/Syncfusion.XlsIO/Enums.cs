@@ -67,3 +67,10 @@ public enum ExcelGroupBy
     ByRows,
     ByColumns
 }
+
+/// <summary>The file kinds an export is asked for.</summary>
+public enum ExcelFileType
+{
+    Xls,
+    Xlsx
+}

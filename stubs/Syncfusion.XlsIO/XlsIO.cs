@@ -198,7 +198,12 @@ namespace Syncfusion.XlsIO.Implementation
             return Track(new WorkbookImpl(book, _application.DefaultVersion));
         }
 
-        public IWorkbook Open(string fileName) => Track(new WorkbookImpl(new XLWorkbook(fileName), _application.DefaultVersion));
+        /// <summary>Opens an Open XML workbook, whatever its file name's extension.</summary>
+        public IWorkbook Open(string fileName)
+        {
+            using var file = File.OpenRead(fileName);
+            return Track(new WorkbookImpl(new XLWorkbook(file), _application.DefaultVersion));
+        }
 
         public IWorkbook Open(Stream stream) => Track(new WorkbookImpl(new XLWorkbook(stream), _application.DefaultVersion));
 
@@ -234,7 +239,21 @@ namespace Syncfusion.XlsIO.Implementation
 
         public event Action Closed;
 
-        public void SaveAs(string fileName) => Book.SaveAs(fileName);
+        /// <summary>
+        /// Saves in the Open XML workbook format; a name with another extension (such as .xls)
+        /// gets that content under the name given.
+        /// </summary>
+        public void SaveAs(string fileName)
+        {
+            var extension = Path.GetExtension(fileName).ToLowerInvariant();
+            if (extension is ".xlsx" or ".xlsm" or ".xltx" or ".xltm")
+            {
+                Book.SaveAs(fileName);
+                return;
+            }
+            using var file = File.Create(fileName);
+            Book.SaveAs(file);
+        }
 
         public void SaveAs(Stream stream) => Book.SaveAs(stream);
 
