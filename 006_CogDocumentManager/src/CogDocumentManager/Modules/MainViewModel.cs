@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using System;
 using System.Threading.Tasks;
 using System.Windows;
-using CogDocumentManager.EnumHelpers;
 using CogUiFramework.CogUiBase.WpfMessageBox;
 using CogUiFramework.Services;
 using CommunityToolkit.Mvvm.ComponentModel;
@@ -188,7 +187,7 @@ namespace CogDocumentManager.Modules
             var description = string.Empty;
             // The file manager returns -1 in FileId when nothing was stored. The check below
             // depends on that value.
-            DocumentManagerResults results = await _localFileManager.AddDocumentManagerFileAsync(sourceFilePath, enteredBy, DescriptionString, description, soe: Soe);
+            DocumentManagerResults results = await _localFileManager.AddDocumentManagerFileAsync(sourceFilePath, enteredBy, DescriptionString, description, null, soe: Soe);
 
 
 
