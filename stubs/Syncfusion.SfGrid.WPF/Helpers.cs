@@ -10,7 +10,7 @@ namespace Syncfusion.UI.Xaml.Grid
     public static class GridIndexResolver
     {
         /// <summary>The row index of a data item in the view, or -1 when it is not shown.</summary>
-        public static int ResolveToRowIndex(SfDataGrid dataGrid, object data)
+        public static int ResolveToRowIndex(this SfDataGrid dataGrid, object data)
         {
             var records = dataGrid?.View?.Records;
             if (records == null || data == null)
@@ -24,7 +24,7 @@ namespace Syncfusion.UI.Xaml.Grid
         }
 
         /// <summary>The row index of a record index.</summary>
-        public static int ResolveToRowIndex(SfDataGrid dataGrid, int recordIndex) => recordIndex < 0 ? -1 : recordIndex + 1;
+        public static int ResolveToRowIndex(this SfDataGrid dataGrid, int recordIndex) => recordIndex < 0 ? -1 : recordIndex + 1;
 
         /// <summary>The record index of a row index; -1 for the header row.</summary>
         public static int ResolveToRecordIndex(SfDataGrid dataGrid, int rowIndex) => rowIndex - 1;
@@ -48,12 +48,15 @@ namespace Syncfusion.UI.Xaml.Grid.Helpers
 
         public static object GetRecordAtRowIndex(SfDataGrid dataGrid, int rowIndex) => GetRecordEntryAtRowIndex(dataGrid, rowIndex)?.Data;
 
-        public static int GetFirstRowIndex(SfDataGrid dataGrid) => dataGrid?.View?.Records.Count > 0 ? 1 : -1;
+        public static int GetFirstRowIndex(this SfDataGrid dataGrid) => dataGrid?.View?.Records.Count > 0 ? 1 : -1;
 
-        public static int GetLastRowIndex(SfDataGrid dataGrid) => dataGrid?.View?.Records.Count is > 0 and var count ? count : -1;
+        public static int GetLastRowIndex(this SfDataGrid dataGrid) => dataGrid?.View?.Records.Count is > 0 and var count ? count : -1;
 
         public static int GetFirstColumnIndex(SfDataGrid dataGrid)
             => dataGrid == null || dataGrid.Columns.Count == 0 ? -1 : dataGrid.Columns.Where(c => c.Visibility == Visibility.Visible).Select(c => c.DisplayIndex).DefaultIfEmpty(-1).Min();
+
+        /// <summary>The first visible column; the flow direction does not change which one that is.</summary>
+        public static int GetFirstColumnIndex(SfDataGrid dataGrid, FlowDirection flowDirection) => GetFirstColumnIndex(dataGrid);
 
         public static int GetLastColumnIndex(SfDataGrid dataGrid)
             => dataGrid == null || dataGrid.Columns.Count == 0 ? -1 : dataGrid.Columns.Where(c => c.Visibility == Visibility.Visible).Select(c => c.DisplayIndex).DefaultIfEmpty(-1).Max();

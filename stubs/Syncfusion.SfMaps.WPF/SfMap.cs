@@ -20,12 +20,13 @@ public class ZoomEventArgs : EventArgs
 {
     public ZoomEventArgs(double zoomLevel, double previousLevel)
     {
-        ZoomLevel = zoomLevel;
-        PreviousLevel = previousLevel;
+        ZoomLevel = (int)Math.Round(zoomLevel);
+        PreviousLevel = (int)Math.Round(previousLevel);
     }
 
-    public double ZoomLevel { get; }
-    public double PreviousLevel { get; }
+    // Whole zoom levels, as the callers keep them.
+    public int ZoomLevel { get; }
+    public int PreviousLevel { get; }
 }
 
 public class SelectionEventArgs : EventArgs

@@ -84,3 +84,19 @@ namespace Galteza.Data.Enums
         Inactive = 0
     }
 }
+
+namespace Galteza.Data.Tables
+{
+    public partial class BenefitTypes
+    {
+        /// <summary>
+        /// The pay type id under the name the benefits screen uses; it is PrTypesId.
+        /// </summary>
+        [WahooORM.WahooIgnore]
+        public int? PRTypesId
+        {
+            get => PrTypesId;
+            set => PrTypesId = value;
+        }
+    }
+}

@@ -149,7 +149,7 @@ public partial class AddressViewModel : CogMaintBaseViewModel<Address>
                     "WelraBex",
                     IsPayrollAddress ? MenuId.AddressPayroll : MenuId.AddressTable))
             {
-                _ = HideBusy();
+                HideBusy();
                 return;
             }
 
@@ -160,7 +160,7 @@ public partial class AddressViewModel : CogMaintBaseViewModel<Address>
                 AddressTable.DeleteRow(param);
                 await OnFirstAsync();
                 IsAdding = CurrentItem?.IsNewRecord() ?? false;
-                _ = HideBusy();
+                HideBusy();
                 return;
             }
 
@@ -168,7 +168,7 @@ public partial class AddressViewModel : CogMaintBaseViewModel<Address>
             // silently.
             if (CheckIfWahooRecordHasPendingChanges(param))
             {
-                _ = HideBusy();
+                HideBusy();
                 WpfMessageBox.Show(WpfWindow, "Unable to delete, the Address you are deleting has been modified.",
                     "Issue Deleting Address", exception: null);
                 return;
@@ -198,7 +198,7 @@ public partial class AddressViewModel : CogMaintBaseViewModel<Address>
 
                 if (exists.Rows.Any())
                 {
-                    _ = HideBusy(true);
+                    HideBusy(true);
                     WpfMessageBox.Show(WpfWindow, "The data cannot be altered because it is currently being referenced in other records.", "Data in use");
                     return;
                 }
@@ -206,7 +206,7 @@ public partial class AddressViewModel : CogMaintBaseViewModel<Address>
             else if (await CheckIfItemExistsAsync(param.AddressCode, DataTypesToVerify.Address, WahooConnection,
                          WpfWindow, false, true))
             {
-                _ = HideBusy(true);
+                HideBusy(true);
                 return;
             }
 
@@ -214,7 +214,7 @@ public partial class AddressViewModel : CogMaintBaseViewModel<Address>
             // restored after commit or rollback.
             int? holdIndex = GetDataGridIndex;
 
-            int transId = await WahooConnection.TransactionMaintAsync(transactionAction: TransactionActionEnum.Open);
+            int transId = await WahooConnection.TransactionMaintAsync(action: TransactionActionEnum.Open);
 
             try
             {
@@ -230,7 +230,7 @@ public partial class AddressViewModel : CogMaintBaseViewModel<Address>
 
                 AddressTable.PortalInterfaceCalls = oldConn;
 
-                await WahooConnection.TransactionMaintAsync(transId, transactionAction: TransactionActionEnum.Commit);
+                await WahooConnection.TransactionMaintAsync(transId, action: TransactionActionEnum.Commit);
 
                 SetDataGridIndex(holdIndex);
 
@@ -243,7 +243,7 @@ public partial class AddressViewModel : CogMaintBaseViewModel<Address>
                 // On failure the transaction is undone and the grid reloaded from the database,
                 // because the row was already removed locally. The exception is rethrown to the
                 // outer handler.
-                await WahooConnection.TransactionMaintAsync(transId, transactionAction: TransactionActionEnum.Undo);
+                await WahooConnection.TransactionMaintAsync(transId, action: TransactionActionEnum.Undo);
                 await OnRefreshAsync(false);
                 SetDataGridIndex(holdIndex);
                 throw;
@@ -251,14 +251,14 @@ public partial class AddressViewModel : CogMaintBaseViewModel<Address>
         }
         catch (Exception oErr)
         {
-            _ = HideBusy(true);
+            HideBusy(true);
             _logger?.LogError(oErr, "There was an issue deleting the selected Address.");
             WpfMessageBox.Show(WpfWindow, "There was an issue deleting the selected Address. Please try again.",
                 "Issue Deleting Payroll Address", exception: oErr);
         }
         finally
         {
-            _ = HideBusy(true);
+            HideBusy(true);
         }
     }
 
@@ -298,14 +298,14 @@ public partial class AddressViewModel : CogMaintBaseViewModel<Address>
         }
         catch (Exception oErr)
         {
-            _ = HideBusy(true);
+            HideBusy(true);
             _logger?.LogError(oErr, "There was an issue with loading the Address table.");
             WpfMessageBox.Show(WpfWindow, "There was an issue with loading the Address table. Please try again.",
                 "Load Error", exception: oErr);
         }
         finally
         {
-            _ = HideBusy(true);
+            HideBusy(true);
         }
     }
 
@@ -341,13 +341,13 @@ public partial class AddressViewModel : CogMaintBaseViewModel<Address>
             // Check required fields
             if (param == null)
             {
-                _ = HideBusy(true);
+                HideBusy(true);
                 return false;
             }
 
             if (!ValidateRecord(param))
             {
-                _ = HideBusy();
+                HideBusy();
                 WpfMessageBox.Show(WpfWindow,
                     $"The Address code was not entered.{Environment.NewLine}" +
                     "Please make sure that the Address code is entered.", "Cannot save");
@@ -359,7 +359,7 @@ public partial class AddressViewModel : CogMaintBaseViewModel<Address>
                 WpfMessageBox.Show(WpfWindow,
                     $"The Address code contains an invalid character.{Environment.NewLine}Please make sure that the Address code does not contain either an apostrophe (') or a double quote (\").",
                     "Cannot save");
-                _ = HideBusy();
+                HideBusy();
                 return false;
             }
 
@@ -370,7 +370,7 @@ public partial class AddressViewModel : CogMaintBaseViewModel<Address>
                 if (await CheckIfItemExistsAsync(param.AddressCode, DataTypesToVerify.Address, WahooConnection,
                         WpfWindow, true, false))
                 {
-                    _ = HideBusy();
+                    HideBusy();
                     WpfMessageBox.Show(WpfWindow,
                         $"There is already a Address using the same code.{Environment.NewLine}Please make sure that the Address code is unique across all categories.", "Duplicate Address code");
                     return false;
@@ -406,13 +406,13 @@ public partial class AddressViewModel : CogMaintBaseViewModel<Address>
                 {
                     WpfMessageBox.Show(WpfWindow, $"There is already a address with the code {param.AddressCode}.{Environment.NewLine}Please make sure that the code is unique across all categories.",
                         "Cannot save");
-                    _ = HideBusy();
+                    HideBusy();
                     return false;
                 }
                 // A false result aborts the save with busy hidden and no extra message shown here.
                 if (!await ChangeItemCodeAsync(param.AddressCode, origCode, param.IsNewRecord(), "code", "ChangeAddressCode", false, false))
                 {
-                    _ = HideBusy();
+                    HideBusy();
                     return false;
                 }
             }
@@ -430,7 +430,7 @@ public partial class AddressViewModel : CogMaintBaseViewModel<Address>
                         "The Bank routing number for Direct Deposit must start with " +
                         $"{Environment.NewLine}a C (for checking) or an S (for savings) account " +
                         $"{Environment.NewLine}followed by a nine digit routing number.", "Cannot save");
-                    _ = HideBusy();
+                    HideBusy();
                     return false;
                 }
 
@@ -442,7 +442,7 @@ public partial class AddressViewModel : CogMaintBaseViewModel<Address>
                         "The Bank account number for Direct Deposit was not entered. " +
                         $"{Environment.NewLine}Please make sure there is a Bank account number for Direct Deposit " +
                         $"{Environment.NewLine}entered if there is a routing number entered.", "Cannot save");
-                    _ = HideBusy();
+                    HideBusy();
                     return false;
                 }
             }
@@ -476,13 +476,13 @@ public partial class AddressViewModel : CogMaintBaseViewModel<Address>
                 await SetCurrentItem(param);
             }
 
-            _ = HideBusy();
+            HideBusy();
 
             return true;
         }
         catch (Exception oErr)
         {
-            _ = HideBusy(true);
+            HideBusy(true);
             _logger?.LogError(oErr, "There was an issue with saving the changes made to the Address.");
             WpfMessageBox.Show(WpfWindow, "There was an issue with saving the changes made to the Address.", "Save Error", exception: oErr);
             // After a failed save the row is reloaded, so the grid shows what the database holds
@@ -536,11 +536,11 @@ public partial class AddressViewModel : CogMaintBaseViewModel<Address>
 
             SearchWindowOnTop();
 
-            _ = HideBusy(true);
+            HideBusy(true);
         }
         catch (Exception oErr)
         {
-            _ = HideBusy(true);
+            HideBusy(true);
             _logger?.LogError(oErr, "Unable to load Address table.");
             WpfMessageBox.Show(WpfWindow, "Unable to load Address table.", "Load Error", exception: oErr);
         }

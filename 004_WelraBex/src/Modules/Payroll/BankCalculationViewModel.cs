@@ -22,6 +22,7 @@ using System.Xml.Serialization;
 using WahooORM;
 
 using SharedCode;
+using System.IO;
 
 #endregion
 
@@ -568,7 +569,7 @@ public partial class BankCalculationViewModel : GaltezaBaseViewModel
           await CogMsdbHelpers.GetNextJrnlNbrUpdateLocked(WahooConnection, "PRB");
         JournalLock journalstatus = new(WahooConnection, WpfWindow, MenuId.BankCalculations);
 
-        bool result = (await journalstatus.LockAsync("PRB", bankJournalNumber)).IsLocked;
+        bool result = (await journalstatus.LockAsync("PRB", bankJournalNumber)).success;
         if (!result)
         {
           WpfMessageBox.Show(WpfWindow,

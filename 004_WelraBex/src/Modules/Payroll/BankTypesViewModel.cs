@@ -418,7 +418,7 @@ public partial class BankTypesViewModel(ILogger<BankTypesViewModel> logger) : Co
                 return false;
             }
 
-            if (!param.BankCode.IsValidCode())
+            if (!Validators.IsValidCode(param.BankCode))
             {
                 WpfMessageBox.Show(WpfWindow, "The Bank Code contains an invalid character." +
                                                         Environment.NewLine + "Please make sure that the Bank Code does not contain either an apostrophe (') or a double quote (\")."

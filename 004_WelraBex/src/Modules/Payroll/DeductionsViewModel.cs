@@ -9,6 +9,7 @@ using WelraBex.Common;
 using SharedCode;
 using Syncfusion.SfSkinManager;
 using WahooORM;
+using WpfMessageBox = CogUiFramework.CogUiBase.WpfMessageBox;
 
 namespace WelraBex.Modules.Payroll;
 
@@ -145,7 +146,7 @@ public partial class DeductionsViewModel : CogMaintBaseViewModel<DedTypes> {
             
             ShowBusy("Verifying the Deduction is not being used");
             // Deletion stops when the code is still referenced elsewhere.
-            if (await CheckIfItemExistsAsync(item.DedCode, DataTypesToVerify.DedTypes, WahooConnection, WpfWindow, errorIfNotFound:  true)) {
+            if (await CheckIfItemExistsAsync(item.DedCode, DataTypesToVerify.DedTypes, WahooConnection, WpfWindow, showMessage: true)) {
                 HideBusy(false);
                 return;
             }             

@@ -316,7 +316,7 @@ namespace WelraBex.Modules.Payroll
                     return false;
                 }
 
-                if (!param.DeptNbr.ToString().IsValidCode())
+                if (!Validators.IsValidCode(param.DeptNbr.ToString()))
                 {
                     _ = WpfMessageBox.Show(WpfWindow, "The Department number contains an invalid character.\r\nPlease make sure that the Department number does not contain either an apostrophe (') or a double quote (\").", "Cannot save",
                                 MessageBoxButton.OK, MessageBoxImage.Exclamation);

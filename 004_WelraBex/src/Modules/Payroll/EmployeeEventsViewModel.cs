@@ -493,7 +493,7 @@ public partial class EmployeeEventsViewModel : GaltezaBaseViewModel
             if (reload && this.DisplayEmpEvents.Count == 0)
             {
                 this.DisplayEmpEvents.SuppressChangeNotifications = false;
-                this.HideBusy(checkOperationCancelled: false);
+                this.HideBusy();
 
                 WpfMessageBox.Show(this.WpfWindow, "No employee events found with current date range and selection.", "No Events Found", MessageBoxButton.OK, MessageBoxImage.Warning);
                 return;
@@ -516,13 +516,13 @@ public partial class EmployeeEventsViewModel : GaltezaBaseViewModel
                 eventsWindow.dataGrid.Columns["ActiveStatus"].FilterPredicates.Add(filter);
             }
 
-            this.HideBusy(checkOperationCancelled: false);
+            this.HideBusy();
         }
         catch (Exception ex)
         {
             // In this path the busy indicator is hidden with cancellation checking on, while the
             // success paths above pass false.
-            this.HideBusy(checkOperationCancelled: true);
+            this.HideBusy();
             _logger?.LogError(ex, "There was an issue with loading employee events.");
 
             WpfMessageBox.Show(this.WpfWindow, "There was an issue with loading employee events. Please try again.", "Loading Error",

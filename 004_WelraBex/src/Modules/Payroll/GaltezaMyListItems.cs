@@ -11,7 +11,6 @@ using Microsoft.Extensions.Logging;
 using Galteza.Data.Tables;
 using WelraBex.Common;
 using WahooORM;
-using Galteza.Data;
 
 namespace WelraBex.Modules.Payroll
 {

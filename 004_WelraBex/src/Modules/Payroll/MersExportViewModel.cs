@@ -629,7 +629,7 @@ public partial class MersExportViewModel : GaltezaBaseViewModel
         catch (Exception ex)
         {
             // The busy flag is passed on failure so that the error dialog can be shown afterwards.
-            HideBusy(busy: true);
+            HideBusy();
             _logger?.LogError(ex, "There was an issue with creating the MERS file.");
             WpfMessageBox.Show(WpfWindow, "There was an issue with creating the MERS file. Please try again.", "Unable to Create File", icon: MessageBoxImage.Error,
                 exception: ex);
@@ -949,7 +949,7 @@ public partial class MersExportViewModel : GaltezaBaseViewModel
         }
         catch (Exception ex)
         {
-            HideBusy(busy: true);
+            HideBusy();
             _logger?.LogError(ex, "There was an issue with calculating the MERS data.");
             WpfMessageBox.Show(WpfWindow, "There was an issue with calculating the MERS data. Please try again.", "Unable to Calculate", icon: MessageBoxImage.Error,
                 exception: ex);
@@ -1022,7 +1022,7 @@ public partial class MersExportViewModel : GaltezaBaseViewModel
         }
         catch (Exception ex)
         {
-            HideBusy(busy: true);
+            HideBusy();
             _logger?.LogError(ex, "There was an issue with loading the payroll data.");
             WpfMessageBox.Show(WpfWindow, "There was an issue with loading the payroll data. Please try again.", "Unable to Load Payroll Data", icon: MessageBoxImage.Error, exception: ex);
         }

@@ -11,6 +11,7 @@ using WelraBex.Common;
 using Syncfusion.UI.Xaml.Grid;
 using WahooORM;
 using PayrollInfo = Galteza.Data.Tables.PayrollInfo;
+using System.IO;
 
 namespace WelraBex.Modules.Payroll;
 

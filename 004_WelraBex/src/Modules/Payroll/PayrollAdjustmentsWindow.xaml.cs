@@ -23,7 +23,7 @@ public partial class PayrollAdjustmentsWindow : CogBaseWindow
             return;
 
         // Only the first added row is used. If the selection was cleared, nothing is scrolled.
-        if (e.AddedItems.FirstOrDefault() is not GridRowInfo rowInfo)
+        if (e.AddedItems.Cast<object>().FirstOrDefault() is not GridRowInfo rowInfo)
             return;
 
         // Column 0 is used because only the row position matters for bringing the selection into

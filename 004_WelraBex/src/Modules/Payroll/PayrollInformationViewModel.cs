@@ -82,7 +82,7 @@ namespace WelraBex.Modules.Payroll
             // Reset on every call, so the message shown on save lists only this run's problems,
             // joined by ", ".
             _invalidFields = string.Empty;
-            if (param is null || param.PayDate is null)
+            if (param is null)
             {
                 _invalidFields += "Payroll check date is missing";
                 ret = false;
@@ -105,7 +105,7 @@ namespace WelraBex.Modules.Payroll
 
             // BeforeFiscalYear, BeforeLastReconciliation and Error all give the same fiscal-year
             // message; other results pass.
-            if (param is not null && param.PayDate is not null)
+            if (param is not null)
             {
                 var valid = StaticCode.ValidateEffDate(param.PayDate);
                 if (valid is StaticCode.DateCheckResult.BeforeFiscalYear or

@@ -61,7 +61,7 @@ public partial class PayrollYearStartDatesViewModel : GaltezaBaseViewModel
         SelectedPrYearStartDate.PRYear = PrYearStartDatesTable.Rows.Max(x => x.PRYear) + 1;
         // The start date is taken from the latest date, not from the row that holds the highest
         // year, so rows entered out of order give a date one year after whichever date is latest.
-        SelectedPrYearStartDate.PRStartDate = PrYearStartDatesTable.Rows.Max(x => x.PRStartDate).AddYears(1);
+        SelectedPrYearStartDate.PRStartDate = PrYearStartDatesTable.Rows.Max(x => x.PRStartDate)?.AddYears(1);
         ScrollToItem(SelectedPrYearStartDate);
     }
 

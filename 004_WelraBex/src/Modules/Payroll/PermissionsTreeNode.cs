@@ -3,7 +3,7 @@ using System.Collections.ObjectModel;
 using System.Windows;
 using System.Windows.Media.Imaging;
 using CommunityToolkit.Mvvm.ComponentModel;
-using Galteza.Data;
+using Galteza.Data.Tables;
 
 namespace WelraBex.Modules.Payroll
 {

@@ -75,7 +75,7 @@ public partial class QuarterlyTaxFormsViewModel : GaltezaBaseViewModel
 		catch (Exception ex)
 		{
 			// Called here and again in finally, so the busy indicator is hidden twice on failure.
-			HideBusy(isAsync: true);
+			HideBusy();
 			_logger?.LogError(ex, "Unable to load Quartely Tax Forms.");
 			WpfMessageBox.Show(WpfWindow, "Unable to load Quartely Tax Forms.", "Load Error", ex: ex);
 		}

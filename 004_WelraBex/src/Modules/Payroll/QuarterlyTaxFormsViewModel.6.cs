@@ -338,7 +338,7 @@ public partial class QuarterlyTaxFormsViewModel : GaltezaBaseViewModel
         }
         finally
         {
-            HideBusy(isPrimary: false);
+            HideBusy();
             sem.Release();
         }
     }

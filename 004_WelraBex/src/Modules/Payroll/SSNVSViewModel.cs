@@ -62,7 +62,7 @@ namespace WelraBex.Modules.Payroll
             // get checked employees to submit
             var selEmployees = ((SSNVSWindow)WpfWindow).PrFileGrid.SelectedItems;
 
-            if (!selEmployees.Any())
+            if (selEmployees.Count == 0)
             {
                 _ = WpfMessageBox.Show(WpfWindow, "Please select one or more employees to include in the verification file.", "No Employees Selected", MessageBoxButton.OK, MessageBoxImage.Exclamation);
                 return;

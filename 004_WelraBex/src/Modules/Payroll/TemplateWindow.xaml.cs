@@ -64,9 +64,9 @@ public partial class TemplateWindow : CogBaseWindow
 
 		// Switching to Active passes 1 and to Inactive passes 0; Active is skipped when there is
 		// no previous tab, which avoids a rebuild on the first selection.
-		if (string.Equals(e.NewSelectedItem.Name, "Active") && (e.OldSelectedItem is not null))
+		if (string.Equals((e.NewSelectedItem as System.Windows.FrameworkElement)?.Name, "Active") && (e.OldSelectedItem is not null))
 			_ = TreeTab_SelectedItemInternalAsync(1);
-		else if (string.Equals(e.NewSelectedItem.Name, "Inactive"))
+		else if (string.Equals((e.NewSelectedItem as System.Windows.FrameworkElement)?.Name, "Inactive"))
 			_ = TreeTab_SelectedItemInternalAsync(0);
 	}
 

@@ -163,7 +163,7 @@ public partial class TemplatesViewModel : GaltezaBaseViewModel
         // Copy and cut share one clipboard field, so the latest command replaces the earlier one;
         // the state set on the item decides what paste does.
         _copiedTemplate = target;
-        _copiedTemplate.TemplateState = TCTemplates.TcTemplateStates.Copied;
+        _copiedTemplate.TemplateState = TCTemplates.TcTemplateStates.Copy;
     }
 
     [RelayCommand]
@@ -171,7 +171,7 @@ public partial class TemplatesViewModel : GaltezaBaseViewModel
     {
         if (passed is TCTemplates target == false) { return; }
         _copiedTemplate = target;
-        _copiedTemplate.TemplateState = TCTemplates.TcTemplateStates.Cut;
+        _copiedTemplate.TemplateState = TCTemplates.TcTemplateStates.Move;
     }
 
     [RelayCommand]
@@ -180,8 +180,8 @@ public partial class TemplatesViewModel : GaltezaBaseViewModel
         if (_copiedTemplate is null) { return; }
         if (passed is TCTemplates target == false) { return; }
 
-        if (_copiedTemplate.TemplateState == TCTemplates.TcTemplateStates.Copied) { CopyItem(_copiedTemplate, target); }
-        if (_copiedTemplate.TemplateState == TCTemplates.TcTemplateStates.Cut) { Move(_copiedTemplate, target);  }
+        if (_copiedTemplate.TemplateState == TCTemplates.TcTemplateStates.Copy) { CopyItem(_copiedTemplate, target); }
+        if (_copiedTemplate.TemplateState == TCTemplates.TcTemplateStates.Move) { Move(_copiedTemplate, target);  }
         
         // The clipboard is cleared after one paste, so each copy or cut can be pasted only once.
         _copiedTemplate = null;

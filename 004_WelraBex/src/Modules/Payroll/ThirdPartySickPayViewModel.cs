@@ -7,6 +7,7 @@ using Galteza.Data.Tables;
 using WelraBex.Common;
 using Syncfusion.UI.Xaml.Grid;
 using Syncfusion.UI.Xaml.ScrollAxis;
+using System.Windows;
 
 namespace WelraBex.Modules.Payroll;
 

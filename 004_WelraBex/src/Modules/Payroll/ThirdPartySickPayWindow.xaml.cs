@@ -1,6 +1,7 @@
 using CogUiFramework.CogUiBase.CogWindow;
 using Galteza.Data.Tables;
 using Syncfusion.UI.Xaml.Grid;
+using System.Windows;
 
 namespace WelraBex.Modules.Payroll;
 

@@ -18,6 +18,7 @@ using System.Windows.Input;
 using System.Windows.Media.Imaging;
 using WahooORM;
 using CommunityToolkit.Mvvm.ComponentModel;
+using WelraBex.Common.Image;
 
 namespace WelraBex.Modules.Payroll;
 
@@ -255,7 +256,7 @@ public partial class TimeCardPermissionsViewModel : GaltezaBaseViewModel
                     {
                         EmployeeId = this.SelectedEmployee.EmpId,
                         RefTableType = (int)ReferenceTableTypes.PayTypes,
-                        RefDataId = prtype.PRTypesId
+                        RefDataId = prtype.PRTypesId.GetValueOrDefault()
                     };
                     PermissionsTreeNode payTypeNode = new(payPerm)
                     {
@@ -426,7 +427,7 @@ public partial class TimeCardPermissionsViewModel : GaltezaBaseViewModel
                             {
                                 EmployeeId = this.SelectedEmployee.EmpId,
                                 RefTableType = (int)ReferenceTableTypes.PayTypes,
-                                RefDataId = payType.PRTypesId
+                                RefDataId = payType.PRTypesId.GetValueOrDefault()
                             };
                             PermissionsTreeNode payTypeNode = new(payPerm)
                             {

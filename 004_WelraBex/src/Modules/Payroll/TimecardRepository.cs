@@ -8,7 +8,6 @@ using Galteza.Data.Extensions;
 using WelraBex.Common;
 using Galteza.Data.Tables;
 using WahooORM;
-using Galteza.Data;
 
 namespace WelraBex.Modules.Payroll;
 

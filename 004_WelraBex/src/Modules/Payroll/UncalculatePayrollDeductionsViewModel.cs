@@ -114,7 +114,7 @@ namespace WelraBex.Modules.Payroll
                 // only after it succeeds, so an unlock always matches a lock that was actually
                 // taken.
                 var prcJournalStatus = new JournalLock(WahooConnection, WpfWindow, MenuId.UncalculatePayroll);
-                if ((await prcJournalStatus.LockAsync("PRC", prcJournalNbr)).IsLocked == false)
+                if ((await prcJournalStatus.LockAsync("PRC", prcJournalNbr)).success == false)
                 {
                     HideBusy();
                     WpfMessageBox.Show(WpfWindow, $"PRC journal {prcJournalNbr} is currently in use.{Environment.NewLine}Unable to load journal.", "Journal in Use", MessageBoxButton.OK, MessageBoxImage.Error);
@@ -127,7 +127,7 @@ namespace WelraBex.Modules.Payroll
                 var prJournalStatus = new JournalLock(WahooConnection, WpfWindow, MenuId.UncalculatePayroll);
                 // The PR journal is locked under the same number as the PRC journal, and the PR
                 // delete below uses that number too.
-                if ((await prJournalStatus.LockAsync("PR", prcJournalNbr)).IsLocked == false)
+                if ((await prJournalStatus.LockAsync("PR", prcJournalNbr)).success == false)
                 {
                     HideBusy();
                     WpfMessageBox.Show(WpfWindow, $"PR journal {prcJournalNbr} is currently in use.{Environment.NewLine}Unable to load journal.", "Journal in Use", MessageBoxButton.OK, MessageBoxImage.Error);
