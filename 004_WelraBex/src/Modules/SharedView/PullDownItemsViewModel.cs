@@ -28,18 +28,15 @@ public partial class PullDownItemsViewModel : GaltezaBaseViewModel
     private readonly ILogger<PullDownItemsViewModel>? _logger;
     [ObservableProperty]
     [NotifyPropertyChangedFor(nameof(CanSaveItem))]
-    [property: ExcludeFromCodeCoverage]
     private PickLists? _currentItem;
 
     /// <summary>   Gets or sets the hold previous record. </summary>
     private PickLists? _holdPreviousRecord;
     [ObservableProperty]
-    [property: ExcludeFromCodeCoverage]
     private bool _allowPickListSetChanges = false;
 
     [ObservableProperty]
     [NotifyPropertyChangedFor(nameof(CanAddNewPickListItem))]
-    [property: ExcludeFromCodeCoverage]
     private bool _isAdding;
 
     /// <summary>   Gets a value indicating whether this object can save item. </summary>
@@ -47,7 +44,6 @@ public partial class PullDownItemsViewModel : GaltezaBaseViewModel
 
     [ObservableProperty]
     [NotifyPropertyChangedFor(nameof(CanAddNewPickListItem))]
-    [property: ExcludeFromCodeCoverage]
     private string? _selectedPickListSet;
 
     /// <summary>   Gets or sets the identifier of the pull down item to select after loading. </summary>
@@ -59,7 +55,6 @@ public partial class PullDownItemsViewModel : GaltezaBaseViewModel
     public WahooTable<PickLists> PickListsTable { get; }
 
     [ObservableProperty]
-    [property: ExcludeFromCodeCoverage]
     private bool _textBoxEnabled;
 
     /// <summary>   Gets a value indicating whether this <see cref="PullDownItemsViewModel"/> can add new pick list item. </summary>

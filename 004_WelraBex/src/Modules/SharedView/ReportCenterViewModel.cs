@@ -209,7 +209,7 @@ public partial class ReportCenterViewModel(ILogger<ReportCenterViewModel>? logge
             };
             
             // Menus without a report section yield null, which leaves SelectedReportSection null
-            // below.
+            // below. The main menu's report entries (12, 19, 28, ...) each name their section.
             var reportSectionId = (MenuId)_menuitem.MenuIdentifier switch
             {
                 MenuId.Taxes => ReportSectionId.Taxes,
@@ -227,6 +227,18 @@ public partial class ReportCenterViewModel(ILogger<ReportCenterViewModel>? logge
                 MenuId.Reconciliation => ReportSectionId.Reconciliation,
                 MenuId.GeneralLedger => ReportSectionId.GeneralLedger,
                 MenuId.UtilityMonthly => ReportSectionId.UtilityMonthly,
+                // The report entries of the main menu, each opening its own module's section.
+                MenuId.GeneralLedgerReports => ReportSectionId.GeneralLedger,
+                MenuId.AccountsPayableReports => ReportSectionId.AccountsPayable,
+                MenuId.AccountsReceivableReports => ReportSectionId.AccountsReceivable,
+                MenuId.CallLogReports => ReportSectionId.CallLog,
+                MenuId.PayrollReports => ReportSectionId.Payroll,
+                MenuId.MyWorkReports => ReportSectionId.MyWork,
+                MenuId.InventoryReports => ReportSectionId.Inventory,
+                MenuId.EquipmentReports => ReportSectionId.Equipment,
+                MenuId.FixedAssetReports => ReportSectionId.FixedAssets,
+                MenuId.HumanResourcesReports => ReportSectionId.HumanResources,
+                MenuId.CustomReports => ReportSectionId.Custom,
                 _ => null
             };
             // The section is looked up in the shared user report list by numeric id; no match also
