@@ -964,7 +964,7 @@ public partial class CogPostBaseViewModel : GaltezaBaseViewModel
                 IsNewJournal = true;
             }
             else
-                jrnlNbr = SelectedJournalNumber.SafeConvertStringToInt();
+                jrnlNbr = SafeConverters.SafeConvertStringToInt(SelectedJournalNumber);
             
             if (!await PostingJournal.LoadJournalAsync(jrnlNbr, soeToLoad, isPending))
             {
@@ -994,7 +994,7 @@ public partial class CogPostBaseViewModel : GaltezaBaseViewModel
                 if (string.Equals(SelectedSourceJournal, "Next Journal", StringComparison.OrdinalIgnoreCase))
                     sourceJournalNbr = await CogMsdbHelpers.GetNextJrnlNbrUpdateLocked(WahooConnection, soeToLoad, 0);
                 else
-                    sourceJournalNbr = SelectedSourceJournal.SafeConvertStringToInt();
+                    sourceJournalNbr = SafeConverters.SafeConvertStringToInt(SelectedSourceJournal);
                 
                 // A false result here is reported as the source journal being locked by another
                 // user, and the half-loaded target journal is unloaded.

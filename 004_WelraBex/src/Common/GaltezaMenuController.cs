@@ -1033,7 +1033,7 @@ public static class GaltezaMenuController
             }
 
             // add custom reports
-            var customReport = new MenuItem { DisplayName = "Custom Reports", MenuCategory = 1, MenuIdentifier = 1000, OriginalMenuItemParent = 0, ShowAddFavorites = false, ShowRemoveFavorites = false, ExecuteCommandLine = string.Empty, CanChange = true, CanDelete = true, MenuParentDescription = "Favorites", HelpIndex = "26".SafeConvertStringToInt() };
+            var customReport = new MenuItem { DisplayName = "Custom Reports", MenuCategory = 1, MenuIdentifier = 1000, OriginalMenuItemParent = 0, ShowAddFavorites = false, ShowRemoveFavorites = false, ExecuteCommandLine = string.Empty, CanChange = true, CanDelete = true, MenuParentDescription = "Favorites", HelpIndex = SafeConverters.SafeConvertStringToInt("26") };
             q?.MenuItems.Add(customReport);
             SortFavoriteMenuItems(ref q);
 

@@ -671,7 +671,7 @@ public partial class GaltezaSettingsViewModel : GaltezaBaseViewModel
             await StaticCode.SaveUserSuppressMessages();
 
             // Tell the user that saving the confirmation message preferences was successful.
-            if (showMessage.SafeConvertStringToBool())
+            if (SafeConverters.SafeConvertStringToBool(showMessage))
             {
                 WpfMessageBox.WpfMessageBox.Show(this.WpfWindow, "Successfully updated confirmation message settings.", "Updated Settings", icon: MessageBoxImage.Information);
             }
