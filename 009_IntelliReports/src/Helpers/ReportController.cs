@@ -1284,7 +1284,9 @@ public class ReportController
     public static string ResolveDataType(ReportParameterDefinition.DataTypeKind dataType, string parameterValue)
     {
         string retValue = dataType switch {
-            ReportParameterDefinition.DataTypeKind.BooleanParameter => Char.ToLowerInvariant(parameterValue[0]) is '1' or 't' ? "1" : "0",
+            // An empty value is returned as is, as for the numeric kinds (its first character
+            // can't be read).
+            ReportParameterDefinition.DataTypeKind.BooleanParameter => string.IsNullOrEmpty(parameterValue) ? parameterValue : Char.ToLowerInvariant(parameterValue[0]) is '1' or 't' ? "1" : "0",
             ReportParameterDefinition.DataTypeKind.CurrencyParameter => NumericLiteral(parameterValue),
             ReportParameterDefinition.DataTypeKind.NumberParameter => NumericLiteral(parameterValue),
             ReportParameterDefinition.DataTypeKind.StringParameter => "'" + parameterValue?.Replace("'", "''") + "'",

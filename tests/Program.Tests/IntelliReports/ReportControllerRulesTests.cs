@@ -16,6 +16,8 @@ public class ReportControllerRulesTests
         // a non-number in a numeric parameter is quoted, never written into the SQL as is
         Assert.Equal("'1; drop table x'", ReportController.ResolveDataType(DataTypeKind.IntegerParameter, "1; drop table x"));
         Assert.Equal("1", ReportController.ResolveDataType(DataTypeKind.BooleanParameter, "True"));
+        // a blank optional yes/no value (a stored procedure argument left empty) must not throw
+        Assert.Equal("", ReportController.ResolveDataType(DataTypeKind.BooleanParameter, ""));
         Assert.Equal("'2024-01-31'", ReportController.ResolveDataType(DataTypeKind.DateParameter, "2024-01-31"));
     }
 
