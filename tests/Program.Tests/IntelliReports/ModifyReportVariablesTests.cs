@@ -59,4 +59,16 @@ public class ModifyReportVariablesTests
         Assert.Equal(["p_Old", "ReportTitle", "t_AP"], saved.Dictionary.Variables.Select(v => v.Name));
         Assert.Equal("table=AP\nsqltable=ApInvoice\nselect=VendorId,Amount\nwhere=Posted=1\n".Replace("\n", Environment.NewLine), saved.Dictionary.Variables["t_AP"]!.Value);
     }
+
+    [Fact]
+    public void CheckedColumnsBecomeTheTableSelect()
+    {
+        var (vm, _, _) = Open();
+        vm.SelectedReportTableVar = new ReportTableDefinition { TableName = "AP", SqlSelectStatement = "*" };
+        vm.SqlColumnNameList = [new SqlTableInfo { name = "VendorId", IsChecked = true }, new SqlTableInfo { name = "Memo" }, new SqlTableInfo { name = "Amount", IsChecked = true }];
+
+        vm.AddColumnsToTableCommand.Execute(null);
+
+        Assert.Equal("VendorId,Amount", vm.SelectedReportTableVar.SqlSelectStatement);
+    }
 }
