@@ -15,6 +15,5 @@ public class StiSolidBrush(Color color) : StiBrush
 public enum StiTextHorAlignment
 {
     Left,
-    Center,
-    Right
+    Center
 }

@@ -19,11 +19,8 @@ public static class StiUXTheme
 {
     public static StiThemeAppearance Appearance { get; private set; } = StiThemeAppearance.White;
 
-    public static StiThemeAccentColor AccentColor { get; private set; } = StiThemeAccentColor.Default;
-
     public static void ApplyNewTheme(StiThemeAppearance appearance, StiThemeAccentColor accentColor, bool applyNow)
     {
         Appearance = appearance;
-        AccentColor = accentColor;
     }
 }

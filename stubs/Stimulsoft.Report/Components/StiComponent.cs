@@ -123,15 +123,9 @@ public class StiCrossTab : StiContainer, IStiCrossTab
 
 public class StiComponentsCollection : CollectionBase
 {
-    public StiComponent this[int index]
-    {
-        get => (StiComponent)List[index]!;
-        set => List[index] = value;
-    }
+    public StiComponent this[int index] => (StiComponent)List[index]!;
 
     public void Add(StiComponent component) => List.Add(component);
-
-    public void Remove(StiComponent component) => List.Remove(component);
 }
 
 public class StiPagesCollection : System.Collections.ObjectModel.Collection<StiPage>
