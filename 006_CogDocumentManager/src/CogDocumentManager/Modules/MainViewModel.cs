@@ -127,7 +127,9 @@ namespace CogDocumentManager.Modules
         {
             if (SelectedDocument == null) return;
 
-            await Task.Delay(1);
+            // Clears the document's lock and saves it.
+            SelectedDocument.LockStatus = 0;
+            await DocumentFileTable.UpdateAsync(SelectedDocument);
         }
         [RelayCommand]
         public async Task EditAsync(object selectedItem)
@@ -346,6 +348,7 @@ namespace CogDocumentManager.Modules
             document.Save(filePath);
             // Closes the loaded PDF once it is saved so the file manager does not keep it open.
             document.Close();
+            new StartCogPdfViewer(filePath, WpfWindow, SelectedDocument.OriginalFilename).DisplayPdf();
         }
         [RelayCommand]
         public async Task OpenScanWindow()
@@ -354,9 +357,10 @@ namespace CogDocumentManager.Modules
             // and right of this window.
             int cnt = 0;
             var pdata = new DocumentDataForIpc();
-            pdata.RefType1 = (byte?)1;
-            pdata.RefInt1 = 3;
-            pdata.Soe = "AP";
+            // The record this window is showing.
+            pdata.RefType1 = (byte?)RefType;
+            pdata.RefInt1 = RefInt;
+            pdata.Soe = Soe;
             cnt %= 5;
             cnt++;
             // The window's position has to be read on the UI thread.
