@@ -7,7 +7,6 @@ using System.Linq;
 using System.Reflection;
 using System.Threading.Tasks;
 using System.Windows;
-using Galteza.Data.Common.ObjectCopier;
 using static System.String;
 
 namespace WelraBex.Common
@@ -293,7 +292,7 @@ namespace WelraBex.Common
         public async Task<bool> LockJournal(string soe, int jrnlnbr)
         {
             var result = await JournalLock.LockAsync(soe, jrnlnbr, false);
-            return result.locked;
+            return result.success;
         }
 
         public async Task LoadGlTransTableAsync(string query, int transactionId = 0)
