@@ -54,13 +54,13 @@ public class LocalFileManagerTests : IClassFixture<CogPortalFixture>, IDisposabl
         Assert.True(File.Exists(stored));
         Assert.Equal(2, PdfSharp.Pdf.IO.PdfReader.Open(stored, PdfSharp.Pdf.IO.PdfDocumentOpenMode.Import).PageCount);
 
-        var rows = new WahooTable<DocumentFile>(conn);
-        await rows.PrepareWahooQueryAndReadResults("SELECT * FROM DocumentFile");
-        var row = Assert.Single(rows.Rows);
-        Assert.Equal(added.FileId, row.DocumentFileId);
         var crc = new Crc64();
         crc.Append(await File.ReadAllBytesAsync(_source));
-        Assert.Equal((long)crc.GetCurrentHashAsUInt64(), row.Crc64bit);
+        long crcValue = (long)crc.GetCurrentHashAsUInt64();
+        var rows = new WahooTable<DocumentFile>(conn);
+        await rows.PrepareWahooQueryAndReadResults($"SELECT * FROM DocumentFile WHERE Crc64bit = {crcValue}");
+        var row = Assert.Single(rows.Rows);
+        Assert.Equal(added.FileId, row.DocumentFileId);
         Assert.Equal(Path.GetFileName(_source), row.OriginalFilename);
         Assert.Equal(2, row.PageCount);
         Assert.Equal("PR", row.Soe);
@@ -70,8 +70,24 @@ public class LocalFileManagerTests : IClassFixture<CogPortalFixture>, IDisposabl
         // The same file again is the same document: its row is reused, not doubled.
         var again = await manager.AddDocumentManagerFileAsync(_source, 6, "W-2 2025 again", null, null, "PR", true);
         Assert.Equal(added.FileId, again.FileId);
-        await rows.PrepareWahooQueryAndReadResults("SELECT * FROM DocumentFile");
+        await rows.PrepareWahooQueryAndReadResults($"SELECT * FROM DocumentFile WHERE Crc64bit = {crcValue}");
         Assert.Equal(6, Assert.Single(rows.Rows).EnteredBy);
+    }
+
+    [Fact]
+    public async Task DeleteRemovesTheStoredFileAndItsRow()
+    {
+        using var conn = await ConnectAsync();
+        var manager = new LocalFileManager(new WahooTable<DocumentFile>(conn), _root);
+        var added = await manager.AddDocumentManagerFileAsync(_source, 5, "stub", null, null, "PR", true);
+        var stored = Directory.GetFiles(_root, $"{added.FileId}.pdf", SearchOption.AllDirectories).Single();
+
+        // what the listener does for WelraBex's Delete/DeleteLink commands
+        var deleted = await manager.DeleteDocumentManagerFileAsync(added.FileId);
+
+        Assert.True(deleted.FileDeleted);
+        Assert.False(File.Exists(stored));
+        Assert.Equal(0, await conn.ExecuteScalerAsync<int>($"SELECT COUNT(*) FROM DocumentFile WHERE DocumentFileId = {added.FileId}"));
     }
 
     [Fact]
