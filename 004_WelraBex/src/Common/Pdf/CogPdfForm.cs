@@ -1,3 +1,4 @@
+using System.IO;
 using Galteza.Data.Tables;
 using Syncfusion.Pdf.Graphics;
 using Syncfusion.Pdf.Interactive;
