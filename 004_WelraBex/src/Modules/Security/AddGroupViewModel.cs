@@ -8,6 +8,7 @@ using System.ComponentModel.DataAnnotations;
 using System.Linq;
 using System.Threading.Tasks;
 using WahooORM;
+using WelraBex.Common;
 
 namespace WelraBex.Modules.Security
 {
