@@ -210,7 +210,7 @@ public partial class ReportCenterViewModel(ILogger<ReportCenterViewModel>? logge
             
             // Menus without a report section yield null, which leaves SelectedReportSection null
             // below. The main menu's report entries (12, 19, 28, ...) each name their section.
-            var reportSectionId = (MenuId)_menuitem.MenuIdentifier switch
+            ReportSectionId? reportSectionId = (MenuId)_menuitem.MenuIdentifier switch
             {
                 MenuId.Taxes => ReportSectionId.Taxes,
                 MenuId.HelpAbout => ReportSectionId.HelpAbout,
