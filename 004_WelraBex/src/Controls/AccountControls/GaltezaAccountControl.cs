@@ -21,8 +21,8 @@ namespace WelraBex.Controls.AccountControls
     /// The template is expected to define both states of the BoxModeStates group: separate segment
     /// boxes, or one combined text box.
     /// </summary>
-    [System.Windows.TemplateVisualState(GroupName = "BoxModeStates", Name = "BoxMode")]
-    [System.Windows.TemplateVisualState(GroupName = "BoxModeStates", Name = "ComboMode")]
+    [Syncfusion.Windows.TemplateVisualState(GroupName = "BoxModeStates", Name = "BoxMode")]
+    [Syncfusion.Windows.TemplateVisualState(GroupName = "BoxModeStates", Name = "ComboMode")]
     public class GaltezaAccountControl : Control, IDisposable
     {
         #region "Constants"
