@@ -2,6 +2,7 @@ using BlackBoxEmail;
 using BlackBoxEmail.Providers;
 using CogUiFramework.CogUiBase;
 using CogUiFramework.Services;
+using CogUiFramework.CogUiBase.CogWindow;
 using CommunityToolkit.Mvvm.ComponentModel;
 using CommunityToolkit.Mvvm.Input;
 using MailKit.Security;
@@ -37,6 +38,7 @@ using System.Xml.Serialization;
 using Syncfusion.Windows.Tools.Controls;
 using WahooORM;
 using Window = System.Windows.Window;
+using Employees = Galteza.Data.Tables.PrFile;
 
 namespace WelraBex.Modules;
 

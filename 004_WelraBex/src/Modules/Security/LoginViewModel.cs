@@ -10,6 +10,8 @@ using System.Windows.Media;
 using System.Windows.Threading;
 using Microsoft.Extensions.Logging;
 using CogUiFramework.CogUiBase;
+using CogUiFramework.CogUiBase.CogWindow;
+using System.IO;
 using CommunityToolkit.Mvvm.ComponentModel;
 using CommunityToolkit.Mvvm.Input;
 using WahooORM;
