@@ -37,12 +37,12 @@ namespace Syncfusion.UI.Xaml.Grid
     {
         public GridSelectionChangedEventArgs(IList addedItems, IList removedItems)
         {
-            AddedItems = addedItems;
-            RemovedItems = removedItems;
+            AddedItems = addedItems.Cast<object>().ToList();
+            RemovedItems = removedItems.Cast<object>().ToList();
         }
 
-        public IList AddedItems { get; }
-        public IList RemovedItems { get; }
+        public IList<object> AddedItems { get; }
+        public IList<object> RemovedItems { get; }
     }
 
     public delegate void GridSelectionChangedEventHandler(object sender, GridSelectionChangedEventArgs e);

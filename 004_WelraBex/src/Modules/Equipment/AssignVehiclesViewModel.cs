@@ -14,7 +14,6 @@ using Galteza.Data;
 using Galteza.Data.Extensions;
 using Syncfusion.Windows.Shared;
 using WahooORM;
-using WahooORM.Data;
 using Galteza.Data.Tables;
 using WelraBex.Modules.Equipment.Code;
 

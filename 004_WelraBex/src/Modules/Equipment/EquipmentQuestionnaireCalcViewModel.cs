@@ -1,3 +1,13 @@
+using System.IO;
+using Galteza.Data.Common;
+using System.Windows;
+using CogUiFramework.CogUiBase.WpfMessageBox;
+using CommunityToolkit.Mvvm.ComponentModel;
+using CommunityToolkit.Mvvm.Input;
+using Microsoft.Extensions.Logging;
+using WahooORM;
+using WelraBex.Common;
+
 namespace WelraBex.Modules.Equipment;
 
 /// <summary>
@@ -224,16 +234,16 @@ public partial class EquipmentQuestionnaireCalcViewModel : GaltezaBaseViewModel
             await equTable.PrepareWahooQueryAndReadResults(
                 // Set up data filters
                 "WITH " +
-                    $"DateLimitedTrans AS (SELECT Acct3, {equLevelColumn}, {acctLevelColumn}, Amount, Qty, SOE, SOEType, EquNbr FROM {nameof(WahooORM.Tables.GLTrans)} WHERE {dateLimitFilter}), " + // Date filtered transactions
+                    $"DateLimitedTrans AS (SELECT Acct3, {equLevelColumn}, {acctLevelColumn}, Amount, Qty, SOE, SOEType, EquNbr FROM {nameof(Galteza.Data.Tables.GLTrans)} WHERE {dateLimitFilter}), " + // Date filtered transactions
                     $"DEETrans AS (SELECT {equLevelColumn}, {acctLevelColumn}, Amount FROM DateLimitedTrans WHERE SOE NOT IN ('FA', 'FA1') AND Acct3 = '{deeAcct3}'), " + // DEE to equipment filtered transactions
                     $"DFETrans AS (SELECT {equLevelColumn}, Amount, SOE FROM DateLimitedTrans WHERE Acct3 = '{dfeAcct3}'), " + // DFE to equipment filtered transaction
-                    $"FADeprTrans AS (SELECT FACode, Amount, EffDate FROM {nameof(WahooORM.Tables.GLTrans)} WHERE ((SOE = 'FA' AND SOEType = 'DB') OR SOE = 'FA1')), " + // Fixed Asset Depreciation Total filtered transactions
+                    $"FADeprTrans AS (SELECT FACode, Amount, EffDate FROM {nameof(Galteza.Data.Tables.GLTrans)} WHERE ((SOE = 'FA' AND SOEType = 'DB') OR SOE = 'FA1')), " + // Fixed Asset Depreciation Total filtered transactions
                     // Get total depreciation value from FA Calc data (both yearly and total)
                     "FADeprTotals AS " +
                         "(SELECT " +
                             $"DebitAcct1, DebitAcct2, DebitAcct3, DebitAcct4, DebitAcct5, DebitAcct6, DebitAcct7, DebitAcct8, " +
                             $"(COALESCE(StartDepr, 0) + COALESCE(tdt.Amount, 0)) AS TDDepr, COALESCE(ydt.Amount, 0) AS YTDDepr " +
-                        $"FROM {nameof(WahooORM.Tables.FixedAss)} " +
+                        $"FROM {nameof(Galteza.Data.Tables.FixedAss)} " +
                         "LEFT JOIN (SELECT FACode, SUM(COALESCE(Amount, 0)) AS Amount FROM FADeprTrans GROUP BY FACode) AS tdt ON Code = tdt.FACode " +
                         $"LEFT JOIN (SELECT FACode, SUM(COALESCE(Amount, 0)) AS Amount FROM FADeprTrans WHERE {dateLimitFilter} GROUP BY FACode) AS ydt ON Code = ydt.FACode " +
                         $"WHERE DispDate IS NULL OR DispDate >= '{startDate:yyyy/MM/dd}'), " +

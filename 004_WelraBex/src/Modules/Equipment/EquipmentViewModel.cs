@@ -956,7 +956,7 @@ public partial class EquipmentViewModel : CogMaintBaseViewModel<EquipmentWMeters
                 // Document rights are separate from equipment maintenance rights and are checked
                 // every time.
                 if (!SecurityRepository.GetUserSecurityRightsForMenuItem(out var userCanEdit, out var userCanDelete,
-                        WelraBex.Common.SecurityRepository.securityIdDocManagEquipment))
+                        MenuId.EquipmentDocuments))
                 {
                     WpfMessageBox.Show(WpfWindow, "You do not have permission to open Document Management for Equipment." +
                         Environment.NewLine + "Please contact your administrator.", "Permission Denied");
@@ -1334,7 +1334,7 @@ public partial class EquipmentViewModel : CogMaintBaseViewModel<EquipmentWMeters
 
             if (showSuccessMessage)
             {
-                _ = await ShowSaveConfirmationAsync(WpfWindow, "The changes made to this equipment have been saved successfully.", "Changes saved successfully");
+                await ShowSaveConfirmationAsync(WpfWindow, "The changes made to this equipment have been saved successfully.", "Changes saved successfully");
             }
 
             if (stayOnRecord)
@@ -1364,7 +1364,7 @@ public partial class EquipmentViewModel : CogMaintBaseViewModel<EquipmentWMeters
 
             // Rights are read before any table is loaded, so the commands see the user's edit and
             // delete rights from the start.
-            RefreshUserSecurityRights(SecurityRepository.securityIdMaintEquipment);
+            RefreshUserSecurityRights(MenuId.EquipmentMaintenance);
 
             if (passed is not null)
             {
@@ -1374,7 +1374,7 @@ public partial class EquipmentViewModel : CogMaintBaseViewModel<EquipmentWMeters
             }
 
             //Refetch the SecurityRights for menu items
-            RefreshUserSecurityRights(SecurityRepository.securityIdMaintEquipment);
+            RefreshUserSecurityRights(MenuId.EquipmentMaintenance);
 
             WahooTableConfiguration(EquipmentTable);
             WahooTableConfiguration(EquSpecsTable);
@@ -1389,8 +1389,8 @@ public partial class EquipmentViewModel : CogMaintBaseViewModel<EquipmentWMeters
 
             // Read once on load; the pick-list and work-order commands check these flags and show
             // a permission message when they are false.
-            CanOpenPullDownItems = SecurityRepository.GetUserSecurityRightsForMenuItem(out _, out _, SecurityRepository.securityIdPullDownItems);
-            CanOpenWorkOrders = SecurityRepository.GetUserSecurityRightsForMenuItem(out _, out _, SecurityRepository.securityIdWorkOrderMaint);
+            CanOpenPullDownItems = SecurityRepository.GetUserSecurityRightsForMenuItem(out _, out _, MenuId.PickListConstants);
+            CanOpenWorkOrders = SecurityRepository.GetUserSecurityRightsForMenuItem(out _, out _, MenuId.WorkOrders);
 
             State = "Search";
             // Search state is set first so the refresh selects a record the way the filter code

@@ -50,7 +50,7 @@ public partial class EquipmentWheelHourCalcViewModel : GaltezaBaseViewModel
     {
         if (_glAcctData == null) return;
         
-        var dateCheck = EffDate.ValidateEffDate();
+        var dateCheck = StaticCode.ValidateEffDate(EffDate);
         if (dateCheck is StaticCode.DateCheckResult.BeforeFiscalYear
             or StaticCode.DateCheckResult.BeforeLastReconciliation
             or StaticCode.DateCheckResult.Error)

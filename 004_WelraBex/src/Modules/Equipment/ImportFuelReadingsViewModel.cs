@@ -1,11 +1,7 @@
-using CogUiFramework.CogInterfaces;
-using CogUiFramework.CogMicrosoft.CogMvvm;
 using Microsoft.Extensions.Logging;
 using Galteza.Data;
 using Galteza.Data.Common;
 using Galteza.Data.Controllers;
-using Galteza.Data.CustomTables;
-using Galteza.Data.CustomTables.CustomQuery;
 using Galteza.Data.Extensions;
 using Galteza.Data.Tables;
 using WelraBex.Common;
@@ -20,7 +16,6 @@ using System.Runtime.ExceptionServices;
 using System.Runtime.Versioning;
 using System.Threading.Tasks;
 using Microsoft.VisualBasic.FileIO;
-using Galteza.Data.CustomTables.CustomQuery.SqlCommon;
 using WahooORM;
 using Microsoft.Win32;
 using CommunityToolkit.Mvvm.ComponentModel;
@@ -85,12 +80,12 @@ namespace WelraBex.Modules.Equipment
 
             try
             {
-                if (fuelSystem.EquCode.Start < 0) throw new Exception("Fuel system has equipment code start < 0 or undefined");
-                if (fuelSystem.Qty.Start < 0) throw new Exception("Quantity start is < 0");
-                if (fuelSystem.Price?.Start < 0) throw new Exception("Price start is < 0");
-                if (fuelSystem?.InvCodeType == 1 && (fuelSystem.Site is null || fuelSystem.Site.Value.Start < 0))
+                if (fuelSystem.EquCode.StartPos < 0) throw new Exception("Fuel system has equipment code start < 0 or undefined");
+                if (fuelSystem.Qty.StartPos < 0) throw new Exception("Quantity start is < 0");
+                if (fuelSystem.Price?.StartPos < 0) throw new Exception("Price start is < 0");
+                if (fuelSystem?.InvCodeType == 1 && (fuelSystem.Site is null || fuelSystem.Site.Value.StartPos < 0))
                     throw new Exception("Inventory code type 1 requires a site position to be defined");
-                if (fuelSystem.InvCode.Start < 0 && string.IsNullOrEmpty(fuelSystem.SpecificInvCode))
+                if (fuelSystem.InvCode.StartPos < 0 && string.IsNullOrEmpty(fuelSystem.SpecificInvCode))
                     throw new Exception("Specific inventory code required if inventory code start is undefined");
 
                 if (!_glAcctData.AccountTable.Rows.Any(gla => string.Equals(gla.AcctContent, "DFE", StringComparison.OrdinalIgnoreCase)))
@@ -443,7 +438,7 @@ namespace WelraBex.Modules.Equipment
                     if (fr.IsValidPost)
                     {
                         totalEntries++;
-                        if (StaticCode.ValidateEffDate(fr.Date) == StaticCode.DateCheckResult.Good)
+                        if (StaticCode.ValidateEffDate(fr.Date) == StaticCode.DateCheckResult.InRange)
                             validEntries++;
                     }
                 }
@@ -499,7 +494,7 @@ namespace WelraBex.Modules.Equipment
                 {
                     if (allRead)
                     {
-                        await glTransJournal.LoadAsync();
+                        await glTransJournal.LoadAsync(-1, "INV");
                         glTransJournal.Description = $"Imported {(_importedFuelSystem.TotalsToIca ? "Credit Card " : null)}Fuel";
                     }
                     Dictionary<string, IcaTotal> icaGlLookup = new(StringComparer.OrdinalIgnoreCase);

@@ -1,3 +1,5 @@
+using System.IO;
+using System.Windows;
 using WelraBex.Common;
 using CogUiFramework.CogUiBase;
 using CogUiFramework.CogUiBase.WpfMessageBox;
@@ -6,8 +8,6 @@ using CommunityToolkit.Mvvm.Input;
 using Microsoft.Extensions.Logging;
 using Microsoft.VisualBasic.FileIO;
 using Microsoft.Win32;
-using WelraBex.Modules.Equipment.Meters;
-using Galteza.Data.CsvReading;
 using Galteza.Data.Common;
 using Galteza.Data.Tables;
 using System.Collections.ObjectModel;

@@ -4,7 +4,6 @@ using CommunityToolkit.Mvvm.ComponentModel;
 using CommunityToolkit.Mvvm.Input;
 using Microsoft.Extensions.Logging;
 using WelraBex.Modules.Equipment.Code;
-using WelraBex.Wpf.Window.ReportWindow;
 using Galteza.Data;
 using Galteza.Data.Common;
 using Galteza.Data.Controllers;
@@ -20,7 +19,6 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Threading;
 using WahooORM;
-using static SharedCode.WahooSqlConnectionWithLogging;
 using Application = System.Windows.Application;
 
 
@@ -336,7 +334,7 @@ public partial class PmSchedulerViewModel : GaltezaBaseViewModel
 
 			// Open a dialog window to ask about printing the schedule maintenance work orders.
 			if (CogUiFramework.Services.GaltezaWindowService.CogLoadWindow<PrintWorkOrdersWindow>(WpfWindow,
-					windowStartupLocation: WindowStartupLocation.CenterOwner) is PrintWorkOrdersWindow dlg)
+					windowPlacement: WindowStartupLocation.CenterOwner) is PrintWorkOrdersWindow dlg)
 			{
 				// Grab an employee list for possible resolvers.
 				using var empTable = new WahooTable<PrFile>();

@@ -9,6 +9,7 @@ using Microsoft.Extensions.Logging;
 using Galteza.Data;
 using Galteza.Data.Extensions;
 using Galteza.Data.Tables;
+using WahooORM;
 using WelraBex.Common;
 using Syncfusion.Data;
 using Syncfusion.Data.Extensions;

@@ -4,11 +4,9 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
 using CogUiFramework.CogUiBase.CogWindow;
-using Galteza.Data.Views;
 using Syncfusion.UI.Xaml.Grid;
 using Syncfusion.Windows.Tools.Controls;
 using CogUiFramework;
-using CogUiFramework.CogHelpers;
 using Galteza.Data.Tables;
 
 

@@ -1,10 +1,8 @@
 using System.Collections;
 using System.Windows;
 using System.Windows.Controls.Primitives;
-using CogUiFramework.CogUiBase.Behaviors;
 using CogUiFramework.CogUiBase.CogWindow;
 using Galteza.Data;
-using Galteza.Data.Views;
 
 namespace WelraBex.Modules.Equipment;
 

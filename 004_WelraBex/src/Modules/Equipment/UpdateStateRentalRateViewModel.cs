@@ -8,7 +8,6 @@ using Galteza.Data;
 using Galteza.Data.Common;
 using WelraBex.Common;
 using WahooORM;
-using WahooORM.Extensions;
 using Path = System.IO.Path;
 
 namespace WelraBex.Modules.Equipment;

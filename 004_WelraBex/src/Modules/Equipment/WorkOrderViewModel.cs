@@ -12,7 +12,6 @@ using Syncfusion.Windows.Shared;
 using Syncfusion.Windows.Tools.Controls;
 using Syncfusion.XlsIO.Implementation.PivotAnalysis;
 using WelraBex.Common;
-using WelraBex.Helpers;
 using Galteza.Data;
 using Galteza.Data.Common;
 using Galteza.Data.CustomData;
@@ -349,7 +348,7 @@ public partial class WorkOrderViewModel : CogMaintBaseViewModel<WoWSearchFields>
         {
             // Confirmation requester
             if (await ShowDeleteConfirmationAsync(WpfWindow!, "Are you sure you want to delete the selected task?"
-                , menuItemId: MenuId.WorkOrder) == false)
+                , menuId: MenuId.WorkOrder) == false)
                 return;
 
             // Unsaved tasks skip the ledger check because no transaction can reference them yet.
@@ -710,7 +709,7 @@ public partial class WorkOrderViewModel : CogMaintBaseViewModel<WoWSearchFields>
 
     public override async Task OnCancelAddAsync(WoWSearchFields item)
     {
-        if (item is null || !await ShowCancelConfirmationAsync(WpfWindow!, menuItemId: MenuId.WorkOrder)) return;
+        if (item is null || !await ShowCancelConfirmationAsync(WpfWindow!, menuId: MenuId.WorkOrder)) return;
         try
         {
             var task = item.WOLine;
@@ -752,7 +751,7 @@ public partial class WorkOrderViewModel : CogMaintBaseViewModel<WoWSearchFields>
 
     public override async Task OnDeleteAsync(WoWSearchFields item)
     {
-        if (item is null || !await ShowDeleteConfirmationAsync(WpfWindow!, menuItemId: MenuId.WorkOrder)) return;
+        if (item is null || !await ShowDeleteConfirmationAsync(WpfWindow!, menuId: MenuId.WorkOrder)) return;
         try
         {
             // An unsaved work order cannot be deleted here. Use cancel instead.
@@ -1318,7 +1317,7 @@ public partial class WorkOrderViewModel : CogMaintBaseViewModel<WoWSearchFields>
                 await SetCurrentItem(param);
 
             if (showSuccessMessage)
-                await ShowSaveConfirmationAsync(WpfWindow!, "The changes to the work order have been saved successfully.", menuItemId: MenuId.WorkOrder);
+                await ShowSaveConfirmationAsync(WpfWindow!, "The changes to the work order have been saved successfully.", menuId: MenuId.WorkOrder);
 
             return true;
         }

@@ -1,16 +1,10 @@
 using System;
 using System.Reflection;
 using System.Reflection.Emit;
-using CogUiFramework.CogUiBase.CogAppToDatabase;
-using CogUiFramework.CogUiBase.CogColumnTypes.BindingDecorators;
-using CogUiFramework.CogUiBase.CogViewModels.DialogContainer;
-using CogUiFramework.CogUiBase.Utilities;
 using CommunityToolkit.Mvvm.Input;
 using WelraBex.Common;
 using System.Threading.Tasks;
-using CogUiFramework.CogUiBase.DevelopmentAssistance;
 using Galteza.Data.Tables;
-using CogUiFramework.CogUiBase.CogViewModels;
 using Microsoft.Extensions.Logging;
 
 

@@ -18,8 +18,6 @@ using WelraBex.Modules.FixedAssets;
 using WelraBex.Modules.Inventory;
 using WelraBex.Modules.Payables;
 using WelraBex.Modules.Payroll;
-using WelraBex.Modules.Repository;
-using WelraBex.Modules.Repository.TableMaint;
 using SharedCode;
 using WahooORM;
 

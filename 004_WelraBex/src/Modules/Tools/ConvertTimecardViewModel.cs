@@ -5,8 +5,6 @@ using Microsoft.Extensions.Logging;
 using Galteza.Data.Common;
 using Galteza.Data.Tables;
 using WelraBex.Common;
-using WelraBex.Resources;
-using WelraBex.Utilities;
 using System;
 using System.Linq;
 using System.Threading.Tasks;

@@ -67,7 +67,7 @@ public partial class DevicesViewModel : CogMaintBaseViewModel<GALTEZADevices>
         {
             // Unlike activation, this goes through the base save path; a failed save leaves the
             // product unchanged.
-            if (await SaveChangesAsync())
+            if (await OnSaveChangesAsync(CurrentItem, true, true))
             {
                 var device = _galtezaDeviceTable.Rows.FirstOrDefault(dev => dev.DeviceID == param.DeviceID);
 
@@ -180,7 +180,7 @@ public partial class DevicesViewModel : CogMaintBaseViewModel<GALTEZADevices>
             }
         }
 
-        UndoTableChanges(_galtezaDeviceTable, param, reload: true);
+        UndoTableChanges(_galtezaDeviceTable, param, true);
 
         DataGridEndUpdate();
 

@@ -121,7 +121,7 @@ namespace WelraBex.Modules.Tools
 				if (HoldExcelSet != null)
 				{
 					LoadedExcelSet.WahooModified = WahooRecordStatus.New;
-					_ = ExcelSetTable.Rows.Add(LoadedExcelSet);
+					ExcelSetTable.Rows.Add(LoadedExcelSet);
 				}
 
 				XmlSerializer serializer = new(typeof(ExcelXmlRecord));

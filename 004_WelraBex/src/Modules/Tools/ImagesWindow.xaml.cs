@@ -121,7 +121,7 @@ namespace WelraBex.Modules.Tools
 
         private void lvitemslist_DragOver(object sender, DragEventArgs e)
         {
-            var scr = lvitemslist.GetVisualChild<ScrollViewer>();
+            var scr = WelraBex.Extensions.VisualTreeExtensions.GetVisualChild<ScrollViewer>(lvitemslist);
             // Pointer within 30 units of the top scrolls up; the bottom band is 20 units, so the
             // two edges differ.
             double tolerance = 30;

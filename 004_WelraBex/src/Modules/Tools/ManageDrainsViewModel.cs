@@ -123,7 +123,7 @@ public partial class ManageDrainsViewModel : CogMaintBaseViewModel<Drains>
         {
             // State is set to New before the pending-changes check, so it stays New even when that
             // check returns early.
-            State = CogDataState.New;
+            State = "New";
 
             //when you add a new record, take the old current record, and hold it to a temp variable.
             _holdPreviousRecord = CurrentItem;
@@ -258,7 +258,7 @@ public partial class ManageDrainsViewModel : CogMaintBaseViewModel<Drains>
 
                 SetDataGridIndex(holdIndex);
 
-                State = CogDataState.Search;
+                State = "Search";
                 IsAdding = false;
             }
             catch
@@ -468,12 +468,12 @@ public partial class ManageDrainsViewModel : CogMaintBaseViewModel<Drains>
             //Sets up the state of the data, you most likely just
             //want to flag it to search, so the user knows they must
             //click the find button to search for a record.
-            State = CogDataState.Search;
+            State = "Search";
 
             //Gets the security rights that are given to a user for the specified object
             //type. (When below is blank it knows it to get the menuid of the window type.
             //but you could specify the menuId if you wanted to.
-            RefreshUserSecurityRights();
+            RefreshUserSecurityRights(MenuId.ManageDrains);
 
             //Verify that the column headers passed have the valid data, if not, throw exception on the window
             //and stop loading.
