@@ -10,6 +10,7 @@ using System.Collections.Generic;
 using Galteza.Data.Tables;
 using MimeKit.Utils;
 using WelraBex.Common;
+using WelraBex.Modules.ServiceCalls;
 using System.Windows.Controls;
 using System.Diagnostics.CodeAnalysis;
 using System.Collections.ObjectModel;
