@@ -2,8 +2,13 @@ using System;
 using System.Windows;
 using System.Windows.Controls;
 
+using WahooORM;
 
+using Syncfusion.Windows.Tools.Controls;
+using Syncfusion.UI.Xaml.Grid;
+using Syncfusion.UI.Xaml.ProgressBar;
 
+using CogUiFramework;
 
 using System.Windows.Interop;
 using System.Buffers;
