@@ -10,6 +10,7 @@ using Galteza.Data.Extensions;
 using Galteza.Data.Enums;
 using Galteza.Data.Tables;
 using Galteza.Data;
+using Syncfusion.Shared;
 using Syncfusion.Windows.Controls.Notification;
 using Syncfusion.Windows.Tools.Controls;
 using Syncfusion.UI.Xaml.ImageEditor;
