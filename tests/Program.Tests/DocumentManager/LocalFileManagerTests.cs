@@ -75,6 +75,21 @@ public class LocalFileManagerTests : IClassFixture<CogPortalFixture>, IDisposabl
     }
 
     [Fact]
+    public async Task LoadOpensTheStoredCopyUnderItsOriginalName()
+    {
+        using var conn = await ConnectAsync();
+        var manager = new LocalFileManager(new WahooTable<DocumentFile>(conn), _root);
+        var added = await manager.AddDocumentManagerFileAsync(_source, 5, "stub", null, null, "PR", true);
+
+        var loaded = await manager.LoadDocumentManagerFileAsync(added.FileId);
+
+        Assert.NotNull(loaded.LoadedDocument);
+        Assert.Equal(2, loaded.LoadedDocument.Pages.Count);
+        Assert.Equal(Path.GetFileName(_source), loaded.DisplayTitle);
+        loaded.LoadedDocument.Close(true);
+    }
+
+    [Fact]
     public async Task DeleteRemovesTheStoredFileAndItsRow()
     {
         using var conn = await ConnectAsync();
