@@ -12,14 +12,11 @@ public partial class Depreciation : WahooRecord
     /// One depreciation entry for an asset; the ORM base class handles loading and saving.
     /// </summary>
     [ObservableProperty]
-    [property: ExcludeFromCodeCoverage]
     private DateTime? _effDate;
 
     [ObservableProperty]
-    [property: ExcludeFromCodeCoverage]
     private decimal? _amount;
 
     [ObservableProperty]
-    [property: ExcludeFromCodeCoverage]
     private string? _FACode;
 }

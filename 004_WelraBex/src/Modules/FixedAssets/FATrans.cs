@@ -10,7 +10,6 @@ public partial class FATrans : GLTrans
     /// Filled from the joined fixed asset row. A non-null value marks the asset as disposed.
     /// </summary>
     [ObservableProperty]
-    [property: ExcludeFromCodeCoverage]
     private DateTime? _dispDate;
 
 
@@ -20,12 +19,10 @@ public partial class FATrans : GLTrans
     /// </summary>
     [ObservableProperty]
     [WahooIgnore]
-    [property: ExcludeFromCodeCoverage]
     private bool _hasErrors;
 
     [ObservableProperty]
     [WahooIgnore]
-    [property: ExcludeFromCodeCoverage]
     private string? _errorMessage;
 
 

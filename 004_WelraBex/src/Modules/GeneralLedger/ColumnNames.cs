@@ -15,7 +15,7 @@ public partial class ColumnNames:WahooRecord
 	/// Holds one column name read through WahooORM; the generated property raises change
 	/// notifications.
 	/// </summary>
-	[ObservableProperty, ExcludeFromCodeCoverage]
+	[ObservableProperty]
 	public partial string ColumnName  { get; set; }
 	
 }

@@ -14,6 +14,6 @@ public partial class JrnlList:WahooRecord
 	/// <summary>
 	/// One distinct journal number read from gltrans.
 	/// </summary>
-	[ObservableProperty] [ExcludeFromCodeCoverage] 
+	[ObservableProperty]
 	public partial int JrnlNbr { get;  set; }
 }
