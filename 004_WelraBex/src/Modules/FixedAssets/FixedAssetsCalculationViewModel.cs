@@ -1,4 +1,3 @@
-using CogUiFramework.CogUiBase.Data;
 using CogUiFramework.CogUiBase.WpfMessageBox;
 using CommunityToolkit.Mvvm.ComponentModel;
 using CommunityToolkit.Mvvm.Input;
@@ -8,7 +7,6 @@ using Galteza.Data.Common;
 using Galteza.Data.Extensions;
 using Galteza.Data.Tables;
 using WelraBex.Common;
-using WelraBex.Modules.Funds;
 using SharedCode;
 using Syncfusion.Windows.Controls;
 using System;

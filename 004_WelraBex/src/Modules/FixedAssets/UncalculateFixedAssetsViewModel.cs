@@ -27,11 +27,9 @@ public partial class UncalculateFixedAssetsViewModel : GaltezaBaseViewModel
     }
 
     [ObservableProperty]
-    [property: ExcludeFromCodeCoverage]
     private ObservableCollection<FATrans> _displayTrans = [];
 
     [ObservableProperty]
-    [property: ExcludeFromCodeCoverage]
     private ObservableCollection<object>? _selectedTrans;
 
     public UncalculateFixedAssetsViewModel(ILogger<UncalculateFixedAssetsViewModel> logger)

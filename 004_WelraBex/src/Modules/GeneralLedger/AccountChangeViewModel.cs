@@ -1,4 +1,3 @@
-using CogUiFramework.CogUiBase.Helpers;
 using CogUiFramework.CogUiBase.WpfMessageBox;
 using CommunityToolkit.Mvvm.ComponentModel;
 using CommunityToolkit.Mvvm.Input;

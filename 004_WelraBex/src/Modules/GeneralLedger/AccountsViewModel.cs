@@ -17,13 +17,10 @@ using Galteza.Data.Enums;
 using Galteza.Data.Tables;
 using WelraBex.Common;
 using WelraBex.Controls.AccountControls;
-using WelraBex.Modules.GeneralLedger.Dialogs.Account_Windows;
-using WelraBex.Modules.KeepersOfTheGate.Dialogs.Account_Windows;
 using WelraBex.Modules.Tools;
 using SharedCode;
 using Syncfusion.Windows.Controls.Input;
 using WahooORM;
-using WahooORM.Extensions;
 using static WelraBex.Common.GaltezaBaseViewModel;
 
 namespace WelraBex.Modules.GeneralLedger;

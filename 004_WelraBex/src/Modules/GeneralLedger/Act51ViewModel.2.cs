@@ -7,21 +7,14 @@ using Galteza.Data;
 using CommunityToolkit.Mvvm.Input;
 
 
-using FileBackup;
-using CogUiFramework.CogUiBase.HelperClasses;
-using WelraBex.MailInterface;
 using CogUiFramework.CogUiBase.CogWindow;
 using System.Windows.Media.Media3D;
-using CogUiFramework.CogUiBase.CustomGrid;
-using CogUiFramework.CogUiBase.CogWindowAdv;
 using System.Security.AccessControl;
 using System.Windows.Controls;
 using Syncfusion.UI.Xaml.Spreadsheet;
 
 using Syncfusion.UI.Xaml.Grid;
 using Syncfusion.UI.Xaml.Grid.Helpers;
-using WelraBex.Data;
-using WelraBex.AccountingEngine;
 
 namespace WelraBex.Modules.GeneralLedger
 {

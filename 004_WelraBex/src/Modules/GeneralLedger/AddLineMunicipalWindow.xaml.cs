@@ -1,4 +1,3 @@
-using WelraBex.Controls.CaptionButtons;
 using CogUiFramework.CogUiBase.CogWindow;
 using Microsoft.Extensions.Logging;
 using Galteza.Data;

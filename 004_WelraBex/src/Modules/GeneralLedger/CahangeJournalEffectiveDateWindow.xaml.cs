@@ -1,6 +1,5 @@
 using WelraBex.Controls;
 using CogUiFramework.CogUiBase.CogWindow;
-using WelraBex.Windows;
 
 namespace WelraBex.Modules.GeneralLedger;
 

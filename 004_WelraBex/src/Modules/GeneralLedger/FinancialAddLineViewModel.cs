@@ -6,7 +6,6 @@ using Galteza.Data;
 using Galteza.Data.Common;
 using Galteza.Data.Tables;
 using WelraBex.Common;
-using WelraBex.Services;
 using System;
 using System.Collections.Generic;
 using System.Linq;

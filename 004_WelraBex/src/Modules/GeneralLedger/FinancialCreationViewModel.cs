@@ -1,4 +1,3 @@
-using CogUiFramework.XmlBindingList;
 using CommunityToolkit.Mvvm.ComponentModel;
 using System;
 using System.Linq;

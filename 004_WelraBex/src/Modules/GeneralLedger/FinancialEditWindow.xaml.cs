@@ -9,7 +9,7 @@ using Syncfusion.UI.Xaml.Grid;
 
 namespace WelraBex.Modules.GeneralLedger
 {
-    public partial class FinancialEditWindow : CogWindow.CogBaseWindow
+    public partial class FinancialEditWindow : CogUiFramework.CogUiBase.CogWindow.CogBaseWindow
     {
         public decimal CurrentValue { get; set; }
 

@@ -6,11 +6,8 @@ using Microsoft.Extensions.Logging;
 using Galteza.Data;
 using Galteza.Data.Common;
 using Galteza.Data.Controllers;
-using Galteza.Data.Entities;
 using Galteza.Data.Enums;
 using Galteza.Data.Tables;
-using GALTEZABaseController.Properties;
-using WelraBex.CapitalTransact;
 using WelraBex.Common;
 using SharedCode;
 using System;
@@ -22,7 +19,7 @@ using WahooORM;
 
 namespace WelraBex.Modules.GeneralLedger;
 
-public partial class FinancialInstitutionsViewModel(ILogger<FinancialInstitutionsViewModel> logger, GlAcctData pglAcctData) : CogMaintBaseViewModel<BankAccountInfoExt>
+public partial class FinancialInstitutionsViewModel(ILogger<FinancialInstitutionsViewModel> logger, GlAcctData pglAcctData) : CogMaintBaseViewModel<BankAccountInfo>
 {
     private readonly ILogger<FinancialInstitutionsViewModel> _logger = logger;
     private readonly GlAcctData _glAcctData = pglAcctData;
@@ -30,8 +27,8 @@ public partial class FinancialInstitutionsViewModel(ILogger<FinancialInstitution
 
     private WahooTable<NamedPair> _oldDirectDepositSettingsTable = [];
 
-    private readonly WahooTable<BankAccountInfoExt> _bankAccountInfoTable = [];
-    private BankAccountInfoExt? _holdPreviousRecord;
+    private readonly WahooTable<BankAccountInfo> _bankAccountInfoTable = [];
+    private BankAccountInfo? _holdPreviousRecord;
     [ObservableProperty] private bool _showImportButton = true;
     [ObservableProperty] private AccountControlSettings? _accountControlSet;
 
@@ -164,15 +161,15 @@ public partial class FinancialInstitutionsViewModel(ILogger<FinancialInstitution
     /// next table update inserts them, and their filter limits the account picker to type "A"
     /// accounts of that fund's number.
     /// </summary>
-    private void AddBankAccountMapLinks(BankAccountInfoExt bankAccount)
+    private void AddBankAccountMapLinks(BankAccountInfo bankAccount)
     {
         foreach (var fund in _fundTable.Rows!)
         {
             // A fund that already has a map row is skipped, so calling this repeatedly never
             // duplicates rows.
-            if (bankAccount?.BankToAccountMapExtTable is not null && !bankAccount.BankToAccountMapExtTable.Rows!.Any(fd => fd.FundId == fund.FundId))
+            if (bankAccount?.BankToAccountMapTable is not null && !bankAccount.BankToAccountMapTable.Rows!.Any(fd => fd.FundId == fund.FundId))
             {
-                var map = bankAccount.BankToAccountMapExtTable.Rows!.FirstOrDefault(fd => fd.FundId.Equals(fund.FundId));
+                var map = bankAccount.BankToAccountMapTable.Rows!.FirstOrDefault(fd => fd.FundId.Equals(fund.FundId));
                 if (map is not null)
                 {
                     map.FundId = fund.FundId;
@@ -180,7 +177,7 @@ public partial class FinancialInstitutionsViewModel(ILogger<FinancialInstitution
                 }
                 else
                 {
-                    var mapExt = bankAccount.BankToAccountMapExtTable.NewRow()!;
+                    var mapExt = bankAccount.BankToAccountMapTable.NewRow()!;
                     mapExt.BankAccountInfoId = bankAccount.BankAccountInfoId;
                     mapExt.FundId = fund.FundId;
                     mapExt.WahooModified = WahooRecordStatus.Add;
@@ -195,7 +192,7 @@ public partial class FinancialInstitutionsViewModel(ILogger<FinancialInstitution
     /// ACH settings are optional. If every ACH field is empty, the account has no ACH setup and
     /// passes. Once any one of them is filled, the ACH operator routing number becomes required.
     /// </summary>
-    private bool VerifyAchSettings(BankAccountInfoExt bankAccount)
+    private bool VerifyAchSettings(BankAccountInfo bankAccount)
     {
         if (string.IsNullOrEmpty(bankAccount.ImmediateDestination) &&
            string.IsNullOrEmpty(bankAccount.ImmediateDestinationName) &&
@@ -232,9 +229,9 @@ public partial class FinancialInstitutionsViewModel(ILogger<FinancialInstitution
             return true;
         }
 
-        if (record is BankAccountInfoExt { BankToAccountMapExtTable: not null } account)
+        if (record is BankAccountInfo { BankToAccountMapTable: not null } account)
         {
-            return account.BankToAccountMapExtTable.Rows!.Any(account => account.HasPendingChanges());
+            return account.BankToAccountMapTable.Rows!.Any(account => account.HasPendingChanges());
         }
 
         return false;
@@ -261,11 +258,11 @@ public partial class FinancialInstitutionsViewModel(ILogger<FinancialInstitution
                 return;
             }
 
-            CurrentItem.BankToAccountMapExtTable = [];
-            WahooTableConfiguration(CurrentItem.BankToAccountMapExtTable);
+            CurrentItem.BankToAccountMapTable = [];
+            WahooTableConfiguration(CurrentItem.BankToAccountMapTable);
             // This query is meant to return no rows. It gives the new account an empty map table,
             // and AddBankAccountMapLinks then fills it with one row per fund.
-            await CurrentItem.BankToAccountMapExtTable.PrepareWahooQueryAndReadResults("select * from BankToAccountMap where MapId=0", "BankToAccountMap");
+            await CurrentItem.BankToAccountMapTable.PrepareWahooQueryAndReadResults("select * from BankToAccountMap where MapId=0", "BankToAccountMap");
             AddBankAccountMapLinks(CurrentItem);
             IsAdding = true;
             // Marked Add after the links are built, so Save inserts the bank account before its
@@ -279,23 +276,23 @@ public partial class FinancialInstitutionsViewModel(ILogger<FinancialInstitution
         }
     }
 
-    public override async Task OnCancelAddAsync(BankAccountInfoExt? param)
+    public override async Task OnCancelAddAsync(BankAccountInfo? param)
     {
         try
         {
             // With no map table there is nothing to undo, so cancel is ignored.
-            if (param?.BankToAccountMapExtTable is null ||
+            if (param?.BankToAccountMapTable is null ||
                  !await ShowCancelConfirmationAsync(WpfWindow, "Are you sure you want to cancel?", "WelraBex", MenuId.Capital))
             {
                 return;
             }
 
             // Child map edits are undone first, then the bank account row itself.
-            foreach (var account in param.BankToAccountMapExtTable.Rows!)
+            foreach (var account in param.BankToAccountMapTable.Rows!)
             {
                 if (account.WahooModified.HasFlag(WahooRecordStatus.Modified))
                 {
-                    param.BankToAccountMapExtTable.UndoRow(account);
+                    param.BankToAccountMapTable.UndoRow(account);
                 }
             }
             // The last argument is passed as true to UndoTableChanges, applied to the bank account
@@ -315,7 +312,7 @@ public partial class FinancialInstitutionsViewModel(ILogger<FinancialInstitution
         }
     }
 
-    public override async Task OnDeleteAsync(BankAccountInfoExt? param)
+    public override async Task OnDeleteAsync(BankAccountInfo? param)
     {
         if (param is null)
         {
@@ -361,20 +358,20 @@ public partial class FinancialInstitutionsViewModel(ILogger<FinancialInstitution
         int transId = await WahooConnection.TransactionMaintAsync(action: TransactionActionEnum.Begin);
         try
         {
-            if (param.BankToAccountMapExtTable is null)
+            if (param.BankToAccountMapTable is null)
             {
                 throw new NullReferenceException();
             }
 
             // Child maps are deleted before the parent bank account row.
-            foreach (var bankAccountMap in param.BankToAccountMapExtTable.Rows!)
+            foreach (var bankAccountMap in param.BankToAccountMapTable.Rows!)
             {
-                param.BankToAccountMapExtTable.DeleteRow(bankAccountMap);
+                param.BankToAccountMapTable.DeleteRow(bankAccountMap);
             }
 
-            param.BankToAccountMapExtTable.PortalInterfaceCalls = WahooConnection;
-            await param.BankToAccountMapExtTable.UpdateAsync(transId);
-            param.BankToAccountMapExtTable.PortalInterfaceCalls = WahooConnection;
+            param.BankToAccountMapTable.PortalInterfaceCalls = WahooConnection;
+            await param.BankToAccountMapTable.UpdateAsync(transId);
+            param.BankToAccountMapTable.PortalInterfaceCalls = WahooConnection;
 
             _bankAccountInfoTable.DeleteRow(param);
 
@@ -443,20 +440,20 @@ public partial class FinancialInstitutionsViewModel(ILogger<FinancialInstitution
 
             await _bankAccountInfoTable.PrepareWahooQueryAndReadResults("select * from BankAccountInfo", "BankAccountInfo");
 
-            foreach (BankAccountInfoExt bnkAcct in _bankAccountInfoTable.Rows!)
+            foreach (BankAccountInfo bnkAcct in _bankAccountInfoTable.Rows!)
             {
-                bnkAcct.BankToAccountMapExtTable = [];
-                WahooTableConfiguration(bnkAcct.BankToAccountMapExtTable);
+                bnkAcct.BankToAccountMapTable = [];
+                WahooTableConfiguration(bnkAcct.BankToAccountMapTable);
                 // Each bank account loads its own maps, one query per account.
-                await bnkAcct.BankToAccountMapExtTable.PrepareWahooQueryAndReadResults("select * from BankToAccountMap where BankAccountInfoId = " + bnkAcct.BankAccountInfoId.ToString(), "BankToAccountMap");
+                await bnkAcct.BankToAccountMapTable.PrepareWahooQueryAndReadResults("select * from BankToAccountMap where BankAccountInfoId = " + bnkAcct.BankAccountInfoId.ToString(), "BankToAccountMap");
                 AddBankAccountMapLinks(bnkAcct);
 
-                foreach (BankToAccountMapExt map in bnkAcct.BankToAccountMapExtTable.Rows!)
+                foreach (BankToAccountMap map in bnkAcct.BankToAccountMapTable.Rows!)
                 {
                     // Map rows without a fund cannot be shown against a fund, so they are removed.
                     if (map.FundId is null)
                     {
-                        bnkAcct.BankToAccountMapExtTable.DeleteRow(map);
+                        bnkAcct.BankToAccountMapTable.DeleteRow(map);
                         continue;
                     }
                     var acct = _glAcctData.GetGlAcctsFromId(map.AccountId);
@@ -473,7 +470,7 @@ public partial class FinancialInstitutionsViewModel(ILogger<FinancialInstitution
                 }
                 // Writes out the map rows just added for funds that had none, and the deletions of
                 // fund-less rows.
-                await bnkAcct.BankToAccountMapExtTable.UpdateAsync();
+                await bnkAcct.BankToAccountMapTable.UpdateAsync();
             }
 
             RefreshUserSecurityRights(MenuId.Capital);
@@ -504,7 +501,7 @@ public partial class FinancialInstitutionsViewModel(ILogger<FinancialInstitution
     /// Rebuilds one bank account and its fund maps from the database, using the same rules as
     /// OnRefreshAsync.
     /// </summary>
-    public override async Task OnReloadRecordAsync(BankAccountInfoExt? param)
+    public override async Task OnReloadRecordAsync(BankAccountInfo? param)
     {
         try
         {
@@ -513,15 +510,15 @@ public partial class FinancialInstitutionsViewModel(ILogger<FinancialInstitution
                 return;
             }
             await _bankAccountInfoTable.RefreshRow(param, "select * from BankAccountInfo");
-            param.BankToAccountMapExtTable = [];
-            WahooTableConfiguration(param.BankToAccountMapExtTable);
-            await param.BankToAccountMapExtTable.PrepareWahooQueryAndReadResults("select * from BankToAccountMap where BankAccountInfoId = " + param.BankAccountInfoId.ToString(), "BankToAccountMap");
+            param.BankToAccountMapTable = [];
+            WahooTableConfiguration(param.BankToAccountMapTable);
+            await param.BankToAccountMapTable.PrepareWahooQueryAndReadResults("select * from BankToAccountMap where BankAccountInfoId = " + param.BankAccountInfoId.ToString(), "BankToAccountMap");
             AddBankAccountMapLinks(param);
-            foreach (BankToAccountMapExt map in param.BankToAccountMapExtTable.Rows!)
+            foreach (BankToAccountMap map in param.BankToAccountMapTable.Rows!)
             {
                 if (!map.FundId.HasValue)
                 {
-                    param.BankToAccountMapExtTable.DeleteRow(map);
+                    param.BankToAccountMapTable.DeleteRow(map);
                     continue;
                 }
                 var acct = _glAcctData?.GetGlAcctsFromId(map.AccountId);
@@ -535,16 +532,16 @@ public partial class FinancialInstitutionsViewModel(ILogger<FinancialInstitution
                 map.Filters = filters;
             }
 
-            if (param.BankToAccountMapExtTable is not null)
+            if (param.BankToAccountMapTable is not null)
             {
-                await param.BankToAccountMapExtTable.UpdateAsync();
+                await param.BankToAccountMapTable.UpdateAsync();
             }
         }
         catch (WahooReadIndexNotFoundException)
         {
-            if (param?.BankToAccountMapExtTable is not null)
+            if (param?.BankToAccountMapTable is not null)
             {
-                await param.BankToAccountMapExtTable.DeleteRecords();
+                await param.BankToAccountMapTable.DeleteRecords();
             }
             if (param is not null)
             {
@@ -560,7 +557,7 @@ public partial class FinancialInstitutionsViewModel(ILogger<FinancialInstitution
         await base.OnReloadRecordAsync(param);
     }
 
-    public override async Task<bool> OnSaveChangesAsync(BankAccountInfoExt? param, bool showSuccessMessage, bool stayOnRecord)
+    public override async Task<bool> OnSaveChangesAsync(BankAccountInfo? param, bool showSuccessMessage, bool stayOnRecord)
     {
         ShowBusy("Saving changes to Bank Account");
         try
@@ -572,14 +569,14 @@ public partial class FinancialInstitutionsViewModel(ILogger<FinancialInstitution
                 return false;
             }
 
-            if (param.BankToAccountMapExtTable is null)
+            if (param.BankToAccountMapTable is null)
             {
                 throw new NullReferenceException();
             }
 
             // An AccountId of 0 is rejected here. A null AccountId is not treated as an error;
             // such rows are dropped further down instead.
-            var invalidAccount = param.BankToAccountMapExtTable.Rows!.FirstOrDefault(fd => fd.AccountId == 0);
+            var invalidAccount = param.BankToAccountMapTable.Rows!.FirstOrDefault(fd => fd.AccountId == 0);
             if (invalidAccount is not null)
             {
                 // The fund number shown may be empty when the map has no linked fund.
@@ -600,19 +597,19 @@ public partial class FinancialInstitutionsViewModel(ILogger<FinancialInstitution
             // BankAccountInfoId when that id is copied onto the map rows below.
             await _bankAccountInfoTable.UpdateAsync();
 
-            foreach (BankToAccountMapExt map in param.BankToAccountMapExtTable!.Rows!)
+            foreach (BankToAccountMap map in param.BankToAccountMapTable!.Rows!)
             {
                 // A map row with no account chosen is deleted rather than saved.
                 if (!map.AccountId.HasValue)
                 {
-                    param.BankToAccountMapExtTable.DeleteRow(map);
+                    param.BankToAccountMapTable.DeleteRow(map);
                 }
                 else
                 {
                     map.BankAccountInfoId = param.BankAccountInfoId;
                 }
             }
-            await param.BankToAccountMapExtTable.UpdateAsync();
+            await param.BankToAccountMapTable.UpdateAsync();
             if (showSuccessMessage)
             {
                 await ShowSaveConfirmationAsync(WpfWindow, "The changes made to this Bank Account have been saved successfully.", "Changes saved successfully", MenuId.Capital);

@@ -3,7 +3,6 @@ using CogUiFramework.CogUiBase.WpfMessageBox;
 using CogUiFramework.Services;
 using Microsoft.Extensions.Logging;
 using WelraBex.Common;
-using WelraBex.Modules.GeneralLedger.FinancialExportWord;
 using Galteza.Data;
 using Galteza.Data.Common;
 using SharedCode;

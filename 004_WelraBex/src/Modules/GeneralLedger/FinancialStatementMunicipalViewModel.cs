@@ -6,14 +6,9 @@ using CommunityToolkit.Mvvm.Input;
 using Microsoft.Data.SqlClient;
 using Galteza.Data;
 using Galteza.Data.Common;
-using Galteza.Data.ModelTables;
-using Galteza.Data.Queues;
-using Galteza.Data.SpModels;
 using Galteza.Data.SqlViews;
 using Galteza.Data.Tables;
-using Galteza.Data.Views;
 using WelraBex.Common;
-using WelraBex.Modules.ReportWriter;
 using Syncfusion.Data.Extensions;
 using Syncfusion.Pdf;
 using Syncfusion.Pdf.Grid;
@@ -28,8 +23,6 @@ using System.Security.Cryptography;
 using System.Threading.Tasks;
 using System.Windows;
 using WahooORM;
-using WahooORM.WahooModels;
-using WahooORM.WpfAttachedProperties;
 
 namespace WelraBex.Modules.GeneralLedger
 {

@@ -1,6 +1,5 @@
 using CogUiFramework.CogUiBase;
 using CogUiFramework.CogUiBase.CogWindow;
-using WelraBex.Modules.Reports;
 
 namespace WelraBex.Modules.GeneralLedger;
 /// <summary>

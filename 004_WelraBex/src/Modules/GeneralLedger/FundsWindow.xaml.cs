@@ -1,11 +1,8 @@
 using System;
 using System.Windows;
 using CogUiFramework.CogUiBase.CogWindow;
-using CogUiFramework.CogUiBase.Controls.CogUiDataField;
 using CommunityToolkit.Mvvm.Messaging;
 using WelraBex.Controls;
-using WelraBex.Items;
-using WelraBex.Modules.GeneralLedger.Items;
 using Syncfusion.XlsIO;
 
 namespace WelraBex.Modules.GeneralLedger;

@@ -36,19 +36,15 @@ public partial class GeneralLedgerPostViewModel : CogPostBaseViewModel
     #region Binding Properties
 
     [ObservableProperty]
-    [property: ExcludeFromCodeCoverage]
     private AccountControlSettings? _accountControlSet;
     
     [ObservableProperty]
-    [property: ExcludeFromCodeCoverage]
     private FilterSettings? _filteredSettings;
 
     [ObservableProperty]
-    [property: ExcludeFromCodeCoverage]
     private bool _isBudgetSoe;
 
     [ObservableProperty]
-    [property: ExcludeFromCodeCoverage]
     private ObservableCollection<HeaderedContentControl> _controlList = new();
 
     #endregion

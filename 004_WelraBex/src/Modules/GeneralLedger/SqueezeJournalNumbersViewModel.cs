@@ -9,7 +9,6 @@ using Galteza.Data.Tables;
 
 using WelraBex.Common;
 
-using WelraBex.Tasks;
 
 using SharedCode;
 
