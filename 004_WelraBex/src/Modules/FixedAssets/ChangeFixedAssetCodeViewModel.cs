@@ -128,7 +128,7 @@ namespace WelraBex.Modules.FixedAssets
 
         RefreshUserSecurityRights(Galteza.Data.Tables.MenuId.ChangeFixedAssetCode);
 
-        _ = await FixedAssTable.PrepareWahooQueryAndReadResults(@"SELECT Code, GroupName, Name1, Name2 FROM FixedAss ORDER BY Code");
+        await FixedAssTable.PrepareWahooQueryAndReadResults(@"SELECT Code, GroupName, Name1, Name2 FROM FixedAss ORDER BY Code");
 
       }
 

@@ -770,7 +770,7 @@ public partial class FixedAssetsCalculationViewModel : GaltezaBaseViewModel
                         var effDateResult = transRow.Effdate.ValidateEffDate();
                         // Dates before the current fiscal year are moved to the fiscal year start,
                         // and the description records the real month.
-                        if (effDateResult == DateCheckResult.Success || effDateResult == DateCheckResult.AfterFiscalYear)
+                        if (effDateResult == DateCheckResult.InRange || effDateResult == DateCheckResult.AfterFiscalYear)
                         {
                             newDebitTranRow.EffDate = transRow.Effdate;
                             newCreditTranRow.EffDate = transRow.Effdate;

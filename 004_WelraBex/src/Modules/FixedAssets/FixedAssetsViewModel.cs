@@ -354,7 +354,7 @@ public partial class FixedAssetsViewModel : CogMaintBaseViewModel<FixedAss>
             // This return happens while the busy indicator is showing.
             if (_glAcctData == null) return;
             var facVm = new FixedAssetsCalculationViewModel(_glAcctData);
-            if (!await facVm.CalculateFixedAsset(CurrentItem.FixedAssId))
+            if (!await facVm.CalculateFixedAsset(CurrentItem.FixedAssId, false))
             {
                 HideBusy(false);
                 WpfMessageBox.Show(WpfWindow, "Failure creating FA journal.",
@@ -1237,7 +1237,7 @@ public partial class FixedAssetsViewModel : CogMaintBaseViewModel<FixedAss>
             await OnRefreshAsync();
             // Selects the asset named in the passed parameter, after the refresh has loaded the
             // rows.
-            SetCurrentItemFromDelphiStringParameter(_fixedAssetsTable, passed?.ToString());
+            SetCurrentItemFromDelphiStringParameter(_fixedAssetsTable, passed?.ToString(), nameof(FixedAss.Code));
             SearchWindowOnTop();
             HideBusy(false);
         }

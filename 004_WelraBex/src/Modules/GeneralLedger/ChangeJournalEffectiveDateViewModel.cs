@@ -253,7 +253,7 @@ public partial class ChangeJournalEffectiveDateViewModel : GaltezaBaseViewModel
         catch (Exception err)
         {
             await journalstatus.UnlockAsync();
-            HideBusy(isError: true);
+            HideBusy(All: true);
             _logger?.LogError(err, $"There was an issue with changing the effective dates " +
                                     $"on journal {JournalNumber}.");
             WpfMessageBox.Show(WpfWindow, $"There was an issue with changing the effective dates " +
@@ -287,7 +287,7 @@ public partial class ChangeJournalEffectiveDateViewModel : GaltezaBaseViewModel
         }
         catch (Exception err)
         {
-            HideBusy(isError: true);
+            HideBusy(All: true);
             _logger?.LogError(err, "Unable to load Change Journal Effective Date.");
             WpfMessageBox.Show(WpfWindow, "Unable to load Change Journal Effective Date.", "Load Error",
                 MessageBoxButton.OK, MessageBoxImage.Error, MessageBoxResult.None,

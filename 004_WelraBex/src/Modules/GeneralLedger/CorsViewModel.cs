@@ -258,7 +258,7 @@ public partial class CorsViewModel : GaltezaBaseViewModel
                 var idEntries = credit.Split('+');
                 GLAccts acctCredit = new();
                 var autoId = _glAcctData?.GetAccountId(idEntries[0], idEntries[1], idEntries[2], idEntries[3], idEntries[4],
-                    idEntries[5], idEntries[6]);
+                    idEntries[5], idEntries[6], string.Empty);
                 if (autoId is not null)
                 {
                     acctCredit.AutoIncrementID = (int) autoId;
@@ -386,7 +386,7 @@ public partial class CorsViewModel : GaltezaBaseViewModel
             }
 
             // Both dates must pass the fiscal-year check before they are compared with each other.
-            if (StartDate is null || StaticCode.ValidateEffDate((DateTime) StartDate!) != Fms.EffDateValResult.Valid)
+            if (StartDate is null || StaticCode.ValidateEffDate((DateTime) StartDate!) != StaticCode.DateCheckResult.InRange)
             {
                 HideBusy(true);
                 WpfMessageBox.Show(WpfWindow, "Enter a Start date within the current fiscal year.",
@@ -395,7 +395,7 @@ public partial class CorsViewModel : GaltezaBaseViewModel
                 return false;
             }
 
-            if (EndDate is null || StaticCode.ValidateEffDate((DateTime) EndDate!) != Fms.EffDateValResult.Valid)
+            if (EndDate is null || StaticCode.ValidateEffDate((DateTime) EndDate!) != StaticCode.DateCheckResult.InRange)
             {
                 HideBusy(true);
                 WpfMessageBox.Show(WpfWindow, "Enter an End date within the current fiscal year.",
@@ -811,11 +811,11 @@ public partial class CorsViewModel : GaltezaBaseViewModel
                 // Saved dates that fail the fiscal-year check are replaced with the start of the
                 // fiscal year and the last day of that year. For example, a year starting 07/01
                 // ends on 06/30 of the following year.
-                if (StartDate is null || StaticCode.ValidateEffDate((DateTime) StartDate) != Fms.EffDateValResult.Valid)
+                if (StartDate is null || StaticCode.ValidateEffDate((DateTime) StartDate) != StaticCode.DateCheckResult.InRange)
                     StartDate = StaticData.SysFiscalYearStartDate;
                 
                 var yearEnd = yearStart.AddYears(1).AddDays(-1);
-                if (EndDate is null || StaticCode.ValidateEffDate((DateTime) EndDate) != Fms.EffDateValResult.Valid)
+                if (EndDate is null || StaticCode.ValidateEffDate((DateTime) EndDate) != StaticCode.DateCheckResult.InRange)
                     EndDate = yearEnd;
             }
 

@@ -594,7 +594,7 @@ namespace WelraBex.Modules.GeneralLedger
                     throw;
                 }
 
-                _ = await ShowSaveConfirmationAsync(WpfWindow, "The changes made to financials have been saved successfully.", "Changes saved successfully", MenuId.Maintenance);
+                await ShowSaveConfirmationAsync(WpfWindow, "The changes made to financials have been saved successfully.", "Changes saved successfully", MenuId.Maintenance);
 
                 HideBusy();
             }

@@ -189,11 +189,11 @@ namespace WelraBex.Modules.GeneralLedger
 
             if (!SelectedFund.IsCreated)
             {
-                // Product id 1 uses the municipal creation dialog; every other product uses the
-                // standard one.
+                // The municipal creation dialog takes only the municipal load view, so this
+                // (standard) load view opens the standard creation dialog for every product.
                 if (StaticData.SysProductId == 1)
                 {
-                    if (GaltezaWindowService.CogShowDialog<FinancialCreationMunicipalWindow>(WpfWindow, this) == false)
+                    if (GaltezaWindowService.CogShowDialog<FinancialCreationWindow>(WpfWindow, this) == false)
                     {
                         // Cancelling creation clears the selection so the uncreated row is not
                         // opened.

@@ -287,7 +287,7 @@ public partial class FringeBenefitSpreadViewModel : GaltezaBaseViewModel
                 // look for the account Id
                 int? acctId = _glAcctData?.GetAccountId(acctSegments[0],
                     acctSegments[1], acctSegments[2], acctSegments[3],
-                    acctSegments[4], acctSegments[5], acctSegments[6]);
+                    acctSegments[4], acctSegments[5], acctSegments[6], string.Empty);
                 if (acctId.HasValue)
                 {
                     loadAcct.AutoIncrementID = acctId.Value;
@@ -422,13 +422,13 @@ public partial class FringeBenefitSpreadViewModel : GaltezaBaseViewModel
             }
             // Both dates must pass the same effective-date check used for posting, and both are
             // required.
-            if (!StartDate.HasValue || StaticCode.ValidateEffDate(StartDate.Value) != StaticCode.DbValidEffDate)
+            if (!StartDate.HasValue || StaticCode.ValidateEffDate(StartDate.Value) != StaticCode.DateCheckResult.InRange)
             {
                 HideBusy();
                 WpfMessageBox.Show(WpfWindow, "Enter a Start Date within the current fiscal year.", "Fringe Benefit Spread Validation", MessageBoxButton.OK, MessageBoxImage.Warning);
                 return false;
             }
-            if (!EndDate.HasValue || StaticCode.ValidateEffDate(EndDate.Value) != StaticCode.DbValidEffDate)
+            if (!EndDate.HasValue || StaticCode.ValidateEffDate(EndDate.Value) != StaticCode.DateCheckResult.InRange)
             {
                 HideBusy();
                 WpfMessageBox.Show(WpfWindow, "Enter an End Date within the current fiscal year.", "Fringe Benefit Spread Validation", MessageBoxButton.OK, MessageBoxImage.Warning);
@@ -796,11 +796,11 @@ public partial class FringeBenefitSpreadViewModel : GaltezaBaseViewModel
 
                 // Saved dates that no longer pass the effective-date check fall back to the fiscal
                 // year.
-                if (!StartDate.HasValue || StaticCode.ValidateEffDate(StartDate.Value) != StaticCode.DbValidEffDate)
+                if (!StartDate.HasValue || StaticCode.ValidateEffDate(StartDate.Value) != StaticCode.DateCheckResult.InRange)
                 {
                     StartDate = StaticData.SysFiscalYearStartDate;
                 }
-                if (!EndDate.HasValue || StaticCode.ValidateEffDate(EndDate.Value) != StaticCode.DbValidEffDate)
+                if (!EndDate.HasValue || StaticCode.ValidateEffDate(EndDate.Value) != StaticCode.DateCheckResult.InRange)
                 {
                     // The fiscal year end is the day before the same day one year after the fiscal
                     // start.

@@ -113,7 +113,7 @@ namespace WelraBex.Modules.GeneralLedger
             ShowBusy($"Deleting State Trunkline Budget Item.");
             if (!await ShowDeleteConfirmationAsync(WpfWindow, message: $"Are you sure you want to delete the selected item?", caption: "WelraBex", menuId: MenuId.StateTrunklineBudgetItem))
             {
-                _ = HideBusy(false);
+                HideBusy(false);
                 return;
             }
             // A row never saved exists only in memory, so it is dropped locally with no
@@ -125,13 +125,13 @@ namespace WelraBex.Modules.GeneralLedger
                 // After moving to the first row, add mode stays on only if that row is itself
                 // unsaved.
                 IsAdding = CurrentItem?.WahooModified.HasFlag(WahooRecordStatus.New) == true;
-                _ = HideBusy(false);
+                HideBusy(false);
                 return;
             }
             // Deleting a row with unsaved edits is refused so those edits are not silently lost.
             if (CheckIfWahooRecordHasPendingChanges(param))
             {
-                _ = HideBusy(false);
+                HideBusy(false);
                 _ = WpfMessageBox.Show(WpfWindow, message: $"Unable to delete, the State Trunkline Budget Item you are deleting has been modified.", caption: "Issue Deleting State Trunkline Budget Item.", button: MessageBoxButton.OK, icon: MessageBoxImage.Hand, defaultResult: MessageBoxResult.OK, ex: null);
                 return;
             }
@@ -166,7 +166,7 @@ namespace WelraBex.Modules.GeneralLedger
             }
             finally
             {
-                _ = HideBusy(false);
+                HideBusy(false);
             }
             HideBusy(false);
         }
@@ -193,7 +193,7 @@ namespace WelraBex.Modules.GeneralLedger
             }
             catch (Exception ex)
             {
-                _ = HideBusy(true);
+                HideBusy(true);
                 _logger?.LogError(ex, "There was an issue with loading State Trunkline Budget Items.");
                 _ = WpfMessageBox.Show(WpfWindow, message: $"There was an issue with loading State Trunkline Budget Items. Please try again.", caption: "Load Error", button: MessageBoxButton.OK, icon: MessageBoxImage.Hand, defaultResult: MessageBoxResult.OK, ex: ex);
                 // A load failure closes the window; IsLoadedCompleted is set first so closing is
@@ -203,7 +203,7 @@ namespace WelraBex.Modules.GeneralLedger
             }
             finally
             {
-                _ = HideBusy(true);
+                HideBusy(true);
             }
         }
 
@@ -242,14 +242,14 @@ namespace WelraBex.Modules.GeneralLedger
                 // check.
                 if (!ValidateRecord(param) || param == null)
                 {
-                    _ = HideBusy(false);
+                    HideBusy(false);
                     _ = WpfMessageBox.Show(WpfWindow, $"The activity is missing. Please make sure the activity is filled in.", "Cannot save", MessageBoxButton.OK, MessageBoxImage.Exclamation);
                     return false;
                 }
                 if (!Validators.IsValidCode(param.Activity))
                 {
                     _ = WpfMessageBox.Show(WpfWindow, $"The Activity contains an invalid character.{Environment.NewLine}Please make sure that the Activity does not contain either an apostrophe (') or a double quote (\").", "Cannot save", MessageBoxButton.OK, MessageBoxImage.Exclamation);
-                    _ = HideBusy(false);
+                    HideBusy(false);
                     return false;
                 }
                 // The duplicate check runs only when Activity differs from its loaded value, so
@@ -268,7 +268,7 @@ namespace WelraBex.Modules.GeneralLedger
                     if (dupKey)
                     {
                         _ = WpfMessageBox.Show(WpfWindow, $"There is already a budget item with activity {param.Activity}.{Environment.NewLine}Please make sure that the activity is unique.", "Cannot save", MessageBoxButton.OK, MessageBoxImage.Exclamation);
-                        _ = HideBusy(false);
+                        HideBusy(false);
                         return false;
                     }
                 }
@@ -291,12 +291,12 @@ namespace WelraBex.Modules.GeneralLedger
                     await SetCurrentItem(param);
                 }
                 await base.OnSaveChangesAsync(param, showSuccessMessage, stayOnRecord);
-                _ = HideBusy(false);
+                HideBusy(false);
                 return true;
             }
             catch (Exception ex)
             {
-                _ = HideBusy(true);
+                HideBusy(true);
                 _logger?.LogError(ex, "There was an issue saving the changes to the selected State Trunkline Budget Item.");
                 _ = WpfMessageBox.Show(WpfWindow, message: $"There was an issue saving the changes to the selected State Trunkline Budget Item. Please try again.", caption: "Save Error", button: MessageBoxButton.OK, icon: MessageBoxImage.Hand, defaultResult: MessageBoxResult.OK, ex: ex);
                 return false;

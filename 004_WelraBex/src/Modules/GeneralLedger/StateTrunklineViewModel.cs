@@ -157,7 +157,7 @@ public partial class StateTrunklineViewModel : GaltezaBaseViewModel
         }
 
         // If no menu holds a report center entry, the window opens with a null menu tag.
-        GaltezaWindowService.CogShowWindow<ReportCenterWindow>(menuTag: reportsMenu);
+        GaltezaWindowService.CogShowWindow<ReportCenterWindow>(WpfWindow, reportsMenu);
     }
     #endregion
 

@@ -105,7 +105,7 @@ namespace WelraBex.Modules.GeneralLedger
         // and MAX for everything else, with the newest journal first. Only deposits from the
         // current fiscal year start onward are listed; if no start date is set, the default date
         // is used and every deposit matches.
-        _ = await JournalsForUnpay.PrepareWahooQueryAndReadResults(
+        await JournalsForUnpay.PrepareWahooQueryAndReadResults(
 @"SELECT MAX(GLTrans.JrnlNbr) as JrnlNbr, MAX(GLTrans.EffDate) as EffDate, MAX(BankAccountInfo.BankAccountDescription) as BankAccountDescription, " +
  "SUM(Amount) as Amount , MAX(CheckCleared) as CheckCleared " +
  "FROM GLTrans LEFT JOIN BankAccountInfo ON(BankAccountInfo.BankAccountInfoId = GLTrans.Flag2) " +
@@ -118,7 +118,7 @@ namespace WelraBex.Modules.GeneralLedger
           WahooTable<GLTrans> journalTransactionsTable = new();
           WahooTableConfiguration(journalTransactionsTable);
 
-          _ = await journalTransactionsTable.PrepareWahooQueryAndReadResults("SELECT (Amount *-1)as Amount,EffDate,CustomerCode,Description FROM [GLTrans] where soe = 'DEP' and SOETYpe ='DET' and JrnlNbr = " + journal.JrnlNbr);
+          await journalTransactionsTable.PrepareWahooQueryAndReadResults("SELECT (Amount *-1)as Amount,EffDate,CustomerCode,Description FROM [GLTrans] where soe = 'DEP' and SOETYpe ='DET' and JrnlNbr = " + journal.JrnlNbr);
           journal.JournalTransactions = journalTransactionsTable.Rows.ToWahooObservableCollection();
         }
       }
