@@ -5,13 +5,13 @@ using CommunityToolkit.Mvvm.ComponentModel;
 using CommunityToolkit.Mvvm.Input;
 using Galteza.Data.Common;
 using Galteza.Data.Enums;
-using Galteza.Data.SqlHelpers.Extensions;
 using Galteza.Data.Tables;
 using System;
 using System.Collections.ObjectModel;
 using System.Threading.Tasks;
 using System.Windows;
 using WahooORM;
+using WpfMessageBox = CogUiFramework.CogUiBase.WpfMessageBox;
 
 namespace CogDocumentManager.Modules
 {
