@@ -691,7 +691,7 @@ public partial class FixedAssetsCalculationViewModel : GaltezaBaseViewModel
             // The journal number is locked before any rows are written, and the lock is released
             // after commit or rollback.
             var journalResult = await journalStatus.LockAsync("FA", faJournalNumber);
-            if (!journalResult.IsLocked)
+            if (!journalResult.success)
             {
                 WpfMessageBox.Show(WpfWindow,
                     $"Journal {faJournalNumber} is currently in use" + NewLine +

@@ -652,7 +652,7 @@ public partial class FixedAssetsViewModel : CogMaintBaseViewModel<FixedAss>
             ShowBusy("Verifying the fixed asset item is not being used");
             // Deletion stops here when the asset is used elsewhere. The helper shows the reason.
             var doesExist = await CheckIfItemExistsAsync(item.Code,
-                DataTypesToVerify.FixedAssets, WahooConnection, WpfWindow, showErrorOnNoItemUsage: false);
+                DataTypesToVerify.FixedAssets, WahooConnection, WpfWindow, showMessage: true);
             if (doesExist)
             {
                 HideBusy(false);

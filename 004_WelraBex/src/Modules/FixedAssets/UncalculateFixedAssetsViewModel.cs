@@ -4,6 +4,7 @@ using CommunityToolkit.Mvvm.Input;
 using Microsoft.Extensions.DependencyInjection;
 using Microsoft.Extensions.Logging;
 using Galteza.Data.Common;
+using Galteza.Data.Extensions;
 using Galteza.Data.Tables;
 using WelraBex.Common;
 using Syncfusion.Linq;

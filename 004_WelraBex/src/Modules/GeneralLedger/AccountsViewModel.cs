@@ -7,6 +7,7 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media;
 using CogUiFramework.CogUiBase;
+using WpfMessageBox = CogUiFramework.CogUiBase.WpfMessageBox;
 using CogUiFramework.Services;
 using CommunityToolkit.Mvvm.ComponentModel;
 using CommunityToolkit.Mvvm.Input;

@@ -1,6 +1,7 @@
 using CommunityToolkit.Mvvm.ComponentModel;
 using CommunityToolkit.Mvvm.Input;
 using CogUiFramework.CogUiBase.WpfMessageBox;
+using CogUiBase = CogUiFramework.CogUiBase;
 using Microsoft.Extensions.Logging;
 using Galteza.Data;
 using Galteza.Data.Common;

@@ -133,10 +133,10 @@ namespace WelraBex.Modules.GeneralLedger
                         // FinancialId is an int, so formatting it into the SQL text cannot add
                         // other SQL.
                         var sql = $"delete from budget where FinancialId={SelectedFund.FinancialId}";
-                        await FinancialTable.PortalInterfaceCalls.ExecuteNonQueryAsync(sql,timeout: 0);
+                        await FinancialTable.PortalInterfaceCalls.ExecuteNonQueryAsync(sql);
 
                         sql = $"delete from BalanceSheetLines where FinancialId={SelectedFund.FinancialId}";
-                        await FinancialTable.PortalInterfaceCalls.ExecuteNonQueryAsync(sql, timeout: 0);
+                        await FinancialTable.PortalInterfaceCalls.ExecuteNonQueryAsync(sql);
 
                         await FinancialTable.UpdateAsync(timeout:0);
 

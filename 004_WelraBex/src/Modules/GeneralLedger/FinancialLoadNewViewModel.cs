@@ -577,8 +577,8 @@ namespace WelraBex.Modules.GeneralLedger
                     // the same transaction as the row deletes.
                     if (!string.IsNullOrEmpty(deletedIdsStr))
                     {
-                        await FinancialTable.PortalInterfaceCalls.ExecuteNonQueryAsync($"DELETE FROM {nameof(Budget)} WHERE FinancialId IN ({deletedIdsStr})", transId: transId);
-                        await FinancialTable.PortalInterfaceCalls.ExecuteNonQueryAsync($"DELETE FROM {nameof(BalanceSheetLines)} WHERE FinancialId IN ({deletedIdsStr})", transId: transId);
+                        await FinancialTable.PortalInterfaceCalls.ExecuteNonQueryAsync($"DELETE FROM {nameof(Budget)} WHERE FinancialId IN ({deletedIdsStr})", transactionId: transId);
+                        await FinancialTable.PortalInterfaceCalls.ExecuteNonQueryAsync($"DELETE FROM {nameof(BalanceSheetLines)} WHERE FinancialId IN ({deletedIdsStr})", transactionId: transId);
                     }
 
                     await WahooConnection.TransactionMaintAsync(transId, TransactionActionEnum.Commit);

@@ -8,6 +8,7 @@ using Microsoft.Extensions.Logging;
 using Galteza.Data.Tables;
 
 using WelraBex.Common;
+using System.Windows;
 
 
 using SharedCode;

@@ -83,7 +83,7 @@ namespace WelraBex.Modules.GeneralLedger
 
         public override async Task OnCancelAddAsync(TLMBgt param)
         {
-            if (param == null || !await ShowCancelConfirmationAsync(WpfWindow, message: $"Are you sure you want to cancel?", caption: "WelraBex", menuId: MenuId.StateTrunklineBudgetItem))
+            if (param == null || !await ShowCancelConfirmationAsync(WpfWindow, message: $"Are you sure you want to cancel?", title: "WelraBex", menuId: MenuId.StateTrunklineBudgetItem))
             {
                 return;
             }
@@ -111,7 +111,7 @@ namespace WelraBex.Modules.GeneralLedger
                 return;
             }
             ShowBusy($"Deleting State Trunkline Budget Item.");
-            if (!await ShowDeleteConfirmationAsync(WpfWindow, message: $"Are you sure you want to delete the selected item?", caption: "WelraBex", menuId: MenuId.StateTrunklineBudgetItem))
+            if (!await ShowDeleteConfirmationAsync(WpfWindow, message: $"Are you sure you want to delete the selected item?", title: "WelraBex", menuId: MenuId.StateTrunklineBudgetItem))
             {
                 HideBusy(false);
                 return;
@@ -276,7 +276,7 @@ namespace WelraBex.Modules.GeneralLedger
                 await _trunklineBudgetTable.UpdateAsync(param, 0);
                 if (showSuccessMessage)
                 {
-                    _ = await ShowSaveConfirmationAsync(WpfWindow, message: $"The changes made to this state trunkline budget item have been saved successfully.", caption: "Changes saved successfully", menuId: MenuId.StateTrunklineBudgetItem);
+                    await ShowSaveConfirmationAsync(WpfWindow, message: $"The changes made to this state trunkline budget item have been saved successfully.", title: "Changes saved successfully", menuId: MenuId.StateTrunklineBudgetItem);
                 }
                 IsAdding = false;
                 _holdPreviousRecord = null;

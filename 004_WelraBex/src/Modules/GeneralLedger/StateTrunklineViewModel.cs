@@ -1,5 +1,6 @@
 using System.Windows;
 using CogUiFramework.CogUiBase;
+using WpfMessageBox = CogUiFramework.CogUiBase.WpfMessageBox;
 using CogUiFramework.Services;
 using CommunityToolkit.Mvvm.ComponentModel;
 using CommunityToolkit.Mvvm.Input;
@@ -157,7 +158,7 @@ public partial class StateTrunklineViewModel : GaltezaBaseViewModel
         }
 
         // If no menu holds a report center entry, the window opens with a null menu tag.
-        GaltezaWindowService.CogShowWindow<ReportCenterWindow>(WpfWindow, reportsMenu);
+        GaltezaWindowService.CogShowWindow<ReportCenterWindow>(null, reportsMenu);
     }
     #endregion
 
