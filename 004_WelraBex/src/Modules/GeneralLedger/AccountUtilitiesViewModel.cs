@@ -6,6 +6,7 @@ using Galteza.Data;
 using Galteza.Data.Common;
 using Galteza.Data.Tables;
 using WelraBex.Common;
+using CogUiFramework.Services;
 using Syncfusion.Windows.Controls.Input;
 using System.Collections.ObjectModel;
 using System.Diagnostics.CodeAnalysis;
@@ -49,15 +50,37 @@ namespace WelraBex.Modules.GeneralLedger
 
         }
 
+        /// <summary>
+        /// The account picker needs the chart of accounts and its segment settings.
+        /// </summary>
+        public override async Task OnLoadedAsync(object passed)
+        {
+            await base.OnLoadedAsync(passed);
+            if (glAcctData != null)
+            {
+                await glAcctData.LoadDataAsync(WahooConnection);
+                AccountControlSet = glAcctData.AccountCtrlSettings;
+            }
+        }
+
+        /// <summary>
+        /// Opens the account dialog in mode 1: the chosen account (and a branch's children) is
+        /// duplicated under a new number.
+        /// </summary>
         [RelayCommand]
         private void OpenDuplicateAccountWindow()
         {
+            GaltezaWindowService.CogShowDialog<AccountDuplicateWindow>(WpfWindow, (OriginalAccountId, 1));
         }
 
+        /// <summary>
+        /// Opens the account dialog in mode 2: the chosen account's number is changed everywhere
+        /// it is referenced.
+        /// </summary>
         [RelayCommand]
         private void OpenUpdateAccountWindow()
         {
-
+            GaltezaWindowService.CogShowDialog<AccountDuplicateWindow>(WpfWindow, (OriginalAccountId, 2));
         }
 
 
