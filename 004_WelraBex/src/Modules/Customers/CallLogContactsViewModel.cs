@@ -1,6 +1,5 @@
 using CommunityToolkit.Mvvm.ComponentModel;
 using CommunityToolkit.Mvvm.Input;
-using CogUiFramework.CogUiBase.DataGrid;
 using CogUiFramework.CogUiBase.WpfMessageBox;
 using CogUiFramework.Services;
 using Microsoft.Extensions.Logging;
@@ -13,7 +12,6 @@ using System.Linq;
 using System.Threading.Tasks;
 using System.Windows;
 using WahooORM;
-using WahooORM.Exceptions;
 
 namespace WelraBex.Modules.Customers;
 

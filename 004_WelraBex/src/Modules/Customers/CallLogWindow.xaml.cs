@@ -3,18 +3,12 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Data;
 using CogUiFramework.CogUiBase;
-using CogUiFramework.CogUiBase.CogControls;
 using CogUiFramework.CogUiBase.CogWindow;
-using Galteza.Data.FormCaptions;
 using Syncfusion.Windows.Tools.Controls;
-using Galteza.Data.Objects;
 using WelraBex.Controls;
 using Syncfusion.UI.Xaml.Grid;
 using Galteza.Data;
 using Galteza.Data.Tables;
-using WelraBex.Documents.Forms.SuiteDocs;
-using WelraBex.Modules.Inventories;
-using WahooORM.DataSets;
 
 
 namespace WelraBex.Modules.Customers

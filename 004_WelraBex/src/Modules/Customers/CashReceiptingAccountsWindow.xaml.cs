@@ -1,7 +1,6 @@
 using System.Windows;
 using CogUiFramework.CogUiBase;
 using CogUiFramework.CogUiBase.CogWindow;
-using Galteza.Data.Objects;
 using WelraBex.Controls.AccountControls;
 using Galteza.Data.Tables;
 

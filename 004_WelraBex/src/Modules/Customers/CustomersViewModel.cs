@@ -20,23 +20,18 @@ namespace WelraBex.Modules.Customers;
 public partial class CustomersViewModel : CogMaintBaseViewModel<Galteza.Data.Tables.Customers>
 {
     #region Fields and Properties
-    [property: ExcludeFromCodeCoverage]
     [ObservableProperty]
     private Galteza.Data.Common.AccountControlSettings _accountControlSet;
 
-    [property: ExcludeFromCodeCoverage]
     [ObservableProperty]
     private FilterSettings _filteredSettings;
 
-    [property: ExcludeFromCodeCoverage]
     [ObservableProperty]
     private int _selectedTabIndex;
 
-    [property: ExcludeFromCodeCoverage]
     [ObservableProperty]
     private DateTime? _historyBeginDate;
 
-    [property: ExcludeFromCodeCoverage]
     [ObservableProperty]
     private DateTime? _historyEndDate;
 

@@ -5,7 +5,6 @@ using Galteza.Data.Common;
 using Galteza.Data.Tables;
 using WelraBex.Common;
 using CommunityToolkit.Mvvm.ComponentModel;
-using WelraBex.Common.DocumentManager;
 using Syncfusion.UI.Xaml.Grid;
 using SharedCode;
 using WahooORM;
@@ -14,7 +13,6 @@ using Microsoft.Extensions.Logging;
 using Galteza.Data;
 using Galteza.Data.Converters;
 using Galteza.Data.Extensions;
-using WelraBex.Common.Beacon;
 using CogUiFramework.Services;
 
 namespace WelraBex.Modules.Customers

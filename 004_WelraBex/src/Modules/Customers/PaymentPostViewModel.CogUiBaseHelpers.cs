@@ -1,6 +1,5 @@
 using System.Windows;
 using System.Windows.Input;
-using CogUiFramework.CogDialogs.SimpleDialog;
 using CogUiFramework.CogUiBase.WpfMessageBox;
 using CogUiFramework.Services;
 using CommunityToolkit.Mvvm.Input;

@@ -1,7 +1,6 @@
 using System.Collections.ObjectModel;
 using System.Windows;
 using System.Windows.Media;
-using CogUiFramework.CogDialogs.SimpleDialog;
 using CogUiFramework.CogUiBase.WpfMessageBox;
 using CogUiFramework.Services;
 using CommunityToolkit.Mvvm.ComponentModel;

@@ -9,6 +9,7 @@ using Galteza.Data.Extensions;
 using Galteza.Data.Tables;
 using WelraBex.Common;
 using WahooORM;
+using Cog = CogUiFramework.CogUiBase.WpfMessageBox;
 
 namespace WelraBex.Modules.Customers;
 
@@ -269,7 +270,7 @@ public partial class RoadNamesViewModel : CogMaintBaseViewModel<RoadNames>
                         }
 
                         //If we are here, that means there are no call log entries that are using a segment for this road. We can delete the segment.
-                        DeleteAsync(item.RoadSegmentsTable, segments, WpfWindow);
+                        DeleteAsync(item.RoadSegmentsTable, segments, WpfWindow, true);
                     }
                 }
 
@@ -279,7 +280,7 @@ public partial class RoadNamesViewModel : CogMaintBaseViewModel<RoadNames>
 
             //Proceed with deleting the current road record.
             ShowBusy("Deleting road name");
-            DeleteAsync(_roadNamesTable, item, WpfWindow);
+            DeleteAsync(_roadNamesTable, item, WpfWindow, true);
 
             await _roadNamesTable.UpdateAsync();
 

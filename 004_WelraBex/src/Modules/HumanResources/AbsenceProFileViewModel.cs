@@ -95,7 +95,7 @@ public partial class AbsenceProFileViewModel : GaltezaBaseViewModel
       }
       catch (Exception ex)
       {
-         HideBusy(showMessage: true);
+         HideBusy(true);
          _logger?.LogError(exception: ex, message: "There was an issue with the AbsencePro export.");
          _ = CogUiFramework.CogUiBase.WpfMessageBox.WpfMessageBox.Show(WpfWindow, messageBoxText: $"There was an issue with the AbsencePro export. Please try again.",
             caption: "Export Error", icon: MessageBoxImage.Error, ex: ex);
@@ -227,7 +227,7 @@ public partial class AbsenceProFileViewModel : GaltezaBaseViewModel
    private async Task<string?> GetSpouseEmpNumber(int? spouseEmpId)
    {
       return spouseEmpId is not null
-         ? await WahooConnection.ExecuteScalerAsync<string>(tableSql: $"SELECT EmpNbr FROM PrFile WHERE PrFileId = {spouseEmpId}")
+         ? await WahooConnection.ExecuteScalerAsync<string>($"SELECT EmpNbr FROM PrFile WHERE PrFileId = {spouseEmpId}")
          : null;
    }
 
@@ -355,7 +355,7 @@ public partial class AbsenceProFileViewModel : GaltezaBaseViewModel
       try
       {
          await base.OnLoadedAsync(passed);
-         ShowBusy(showText: "Loading Absence Pro");
+         ShowBusy("Loading Absence Pro");
 
          CompanyData = new AbsenceProCompanyData();
          // Account fields are copied once at load so the user can edit them without changing
@@ -367,7 +367,7 @@ public partial class AbsenceProFileViewModel : GaltezaBaseViewModel
       }
       catch (Exception ex)
       {
-         HideBusy(showMessage: true);
+         HideBusy(true);
          _logger?.LogError(exception: ex, message: "Unable to load Absence Pro.");
          _ = CogUiFramework.CogUiBase.WpfMessageBox.WpfMessageBox.Show(WpfWindow, messageBoxText: $"Unable to load Absence Pro.", caption: "Load Error", icon: MessageBoxImage.Error, ex: ex);
       }

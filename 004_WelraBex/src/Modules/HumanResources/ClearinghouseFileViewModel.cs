@@ -1,4 +1,5 @@
 using CogUiFramework.CogUiBase.CogWindow;
+using WpfMessageBox = CogUiFramework.CogUiBase.WpfMessageBox;
 using CommunityToolkit.Mvvm.Input;
 using Microsoft.Extensions.Logging;
 using Microsoft.Win32;

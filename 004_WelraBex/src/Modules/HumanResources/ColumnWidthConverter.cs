@@ -1,4 +1,5 @@
 using System;
+using System.Windows;
 using System.Windows.Data;
 using System.Windows.Media;
 using CogUiFramework.CogUiBase;

@@ -1,8 +1,6 @@
 using CogUiFramework.Services;
 using Microsoft.Extensions.Logging;
 using WelraBex.Common;
-using WelraBex.Modules.PayrollServices;
-using WelraBex.Validations;
 using CommunityToolkit.Mvvm.Input;
 using System.Diagnostics.CodeAnalysis;
 
@@ -47,7 +45,7 @@ public partial class FmlaReportingViewModel : GaltezaBaseViewModel
     {
         // The insurer window is opened before this menu closes, so the menu works only as a
         // launcher and is gone once a choice is made.
-        GaltezaWindowService.CogShowWindow<AbsenceProFileWindow>();
+        GaltezaWindowService.CogShowWindow<AbsenceProFileWindow>(null);
         WpfWindow.Close();
     }
 
@@ -59,7 +57,7 @@ public partial class FmlaReportingViewModel : GaltezaBaseViewModel
     {
         // Same order as the other commands: the export window is shown first, then the menu is
         // closed.
-        GaltezaWindowService.CogShowWindow<TheStandardExportWindow>();
+        GaltezaWindowService.CogShowWindow<TheStandardExportWindow>(null);
         WpfWindow.Close();
     }
 
@@ -71,7 +69,7 @@ public partial class FmlaReportingViewModel : GaltezaBaseViewModel
     {
         // Same order as the other commands: the export window is shown first, then the menu is
         // closed.
-        GaltezaWindowService.CogShowWindow<MetLifeFileWindow>();
+        GaltezaWindowService.CogShowWindow<MetLifeFileWindow>(null);
         WpfWindow.Close();
     }
     #endregion Commands

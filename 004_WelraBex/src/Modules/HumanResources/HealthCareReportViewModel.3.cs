@@ -1,10 +1,6 @@
 using MimeKit;
 using Galteza.Data;
-using Galteza.Data.EmpDefinitionSubModels.Deductions;
-using Galteza.Data.EmpDefinitionSubModels.Health;
-using Galteza.Data.PrepareChecksModels;
 using Galteza.Data.Tables;
-using Galteza.Data.TableSupportModels;
 using WelraBex;
 using WelraBex.Common;
 using System;
@@ -16,7 +12,6 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Documents;
 using WahooORM;
-using WahooORM.TableSupportModels;
 using CommunityToolkit.Mvvm.ComponentModel;
 using CommunityToolkit.Mvvm.Input;
 

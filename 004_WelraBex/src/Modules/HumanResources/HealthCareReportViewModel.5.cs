@@ -1,12 +1,9 @@
 using Microsoft.Extensions.Hosting;
 using Galteza.Data;
-using Galteza.Data.Core;
 using Galteza.Data.CustomData;
-using Galteza.Data.CustomData.OldSchema;
 using Galteza.Data.Extensions;
 using Galteza.Data.Tables;
 using WelraBex.Common;
-using WelraBex.Services;
 using Syncfusion.XlsIO;
 using System.Xml.Schema;
 

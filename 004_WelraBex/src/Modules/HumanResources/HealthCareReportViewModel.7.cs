@@ -9,7 +9,6 @@ using Galteza.Data;
 using Galteza.Data.Tables;
 using WelraBex.Common;
 using WelraBex.Common.Pdf;
-using WelraBex.Modules.Protax;
 using WahooORM;
 
 namespace WelraBex.Modules.HumanResources

@@ -3,19 +3,11 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
 using System.Windows;
-using WelraBex.Common.Factories;
 using Galteza.Data;
 using Galteza.Data.Extensions;
 using Galteza.Data.Tables;
-using WelraBex.ExtensionMethods;
 using WelraBex.Common;
-using WelraBex.Common.DialogFactories;
-using WelraBex.Common.Enums;
-using WelraBex.Common.Interfaces;
 using WelraBex.Extensions;
-using WelraBex.Helpers;
-using WelraBex.PDF;
-using WelraBex.Common.Attributes;
 using WahooORM;
 
 namespace WelraBex.Modules.HumanResources

@@ -11,14 +11,7 @@ using CommunityToolkit.Mvvm.ComponentModel;
 using Microsoft.Extensions.Logging;
 using MimeKit.Cryptography;
 using WelraBex.Common;
-using WelraBex.Json;
-using WelraBex.Modules.Depositing.DepositRegister;
-using WelraBex.Modules.HumanResources.Employees;
-using WelraBex.Modules.ManagerTools.QuickPRBankcheck;
-using WelraBex.Modules.Shared;
 using Galteza.Data.Tables;
-using Samsara.Net.Models;
-using SmartyStreets;
 using WahooORM;
 using TextBlock = System.Windows.Controls.TextBlock;
 

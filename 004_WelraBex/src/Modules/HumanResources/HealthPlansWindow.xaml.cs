@@ -1,5 +1,6 @@
 using CogUiFramework.CogUiBase;
 using CogUiFramework.CogUiBase.CogWindow;
+using System.Windows;
 using SfDataGrid = Syncfusion.UI.Xaml.Grid.SfDataGrid;
 
 namespace WelraBex.Modules.HumanResources;

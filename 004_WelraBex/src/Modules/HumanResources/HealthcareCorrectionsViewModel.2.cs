@@ -1,4 +1,3 @@
-using ArrayCommunication;
 using CogUiFramework.CogUiBase;
 using CogUiFramework.CogUiBase.CogWindow;
 using CommunityToolkit.Mvvm.ComponentModel;
@@ -10,17 +9,10 @@ using Syncfusion.UI.Xaml.Grid;
 using System;
 using System.Dynamic;
 using System.Windows;
-using BBS.TracerDotNet;
 using Syncfusion.Windows.Shared;
-using WelraBex.Data.Classes;
-using Syncfundation.Maui.Core.Extensions;
-using WelraBex.Modules.Edocuments;
 using Galteza.Data;
-using WelraBex.Data.Interfaces;
-using static WelraBex.Modules.CollegiateAccounting.CoursesViewModel;
 using System.Windows.Controls;
 using static System.Net.Mime.MediaTypeNames;
-using WelraBex.VendorEngine;
 
 
 namespace WelraBex.Modules.HumanResources 

@@ -21,7 +21,6 @@ using Galteza.Data.CustomData;
 using Galteza.Data.Converters;
 using Galteza.Data.Tables;
 using WahooORM;
-using WahooORM.Behaviors;
 
 namespace WelraBex.Modules.HumanResources
 {

@@ -1,4 +1,3 @@
-using ArrayCommunication;
 using CogUiFramework.CogUiBase;
 using CogUiFramework.CogUiBase.CogWindow;
 using CommunityToolkit.Mvvm.ComponentModel;
@@ -10,11 +9,7 @@ using Syncfusion.UI.Xaml.Grid;
 using System;
 using System.Dynamic;
 using System.Windows;
-using BBS.TracerDotNet;
 using Syncfusion.Windows.Shared;
-using WelraBex.Data.Classes;
-using Syncfundation.Maui.Core.Extensions;
-using WelraBex.Modules.Edocuments;
 using Galteza.Data;
 using Syncfusion.UI.Xaml.Grid.Grouping;
 

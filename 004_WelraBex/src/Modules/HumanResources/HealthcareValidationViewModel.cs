@@ -1,5 +1,4 @@
 using System.Reflection;
-using CogUiFramework.CogUiBase.CogWindow.CogAttributes;
 using CogUiFramework.CogUiBase.WpfMessageBox;
 using WelraBex.Modules.HumanResources;
 using Syncfusion.ExcelChartToImageConverter;

@@ -9,6 +9,7 @@ using Galteza.Data.Tables;
 using WelraBex.Common;
 using System.Collections.ObjectModel;
 using System.Text.RegularExpressions;
+using System.IO;
 using System.Windows;
 using WahooORM;
 

@@ -1,4 +1,5 @@
 using System.Text;
+using System.IO;
 using System.Windows;
 using CogUiFramework.CogUiBase.WpfMessageBox;
 using CommunityToolkit.Mvvm.ComponentModel;
@@ -9,7 +10,6 @@ using Galteza.Data;
 using Galteza.Data.Common;
 using Galteza.Data.Controllers;
 using Galteza.Data.Converters;
-using Galteza.Data.Helpers;
 using Galteza.Data.Tables;
 using WelraBex.Common;
 using WahooORM;
@@ -411,7 +411,7 @@ public partial class TheStandardExportViewModel : GaltezaBaseViewModel
     {
         try
         {
-            await base.OnLoadedAsync(passed);
+            await base.OnLoadedAsync((object?)passed);
 
             ShowBusy("Please wait data is being loaded");
 
