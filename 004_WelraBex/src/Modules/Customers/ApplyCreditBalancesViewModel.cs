@@ -346,9 +346,10 @@ public partial class ApplyCreditBalancesViewModel : GaltezaBaseViewModel
 			}
 			catch
 			{
-				// Rolls back and rethrows to the outer handler, which logs the error and shows it
-				// to the user.
+				// Rolls back, unlocks the journal (the rethrow skips the unlock below) and rethrows
+				// to the outer handler, which logs the error and shows it to the user.
 				await WahooConnection.TransactionMaintAsync(transId, TransactionActionEnum.Rollback);
+				await journalStatus.UnlockAsync();
 				throw;
 			}
 

@@ -1,0 +1,16 @@
+using Galteza.Data.Enums;
+using Galteza.Data.Tables;
+using WelraBex.Modules.HumanResources;
+
+namespace WelraBex.Common;
+
+/// <summary>Human resources' entries of the main-menu map (MENU MAP, HR 137).</summary>
+public static partial class MenuDispatchMap
+{
+    static partial void AddHumanResources(Dictionary<MenuId, MenuTarget> map)
+    {
+        map[MenuId.FmlaReporting] = Window(nameof(FmlaReportingWindow));
+        map[MenuId.CreateEe04File] = Window(nameof(Eeo4FileWindow));
+        map[MenuId.CreateClearinghouseFile] = Window(nameof(ClearinghouseFileWindow));
+    }
+}
