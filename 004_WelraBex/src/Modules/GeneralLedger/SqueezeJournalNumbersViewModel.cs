@@ -8,8 +8,8 @@ using Microsoft.Extensions.Logging;
 using Galteza.Data.Tables;
 
 using WelraBex.Common;
+using System.Windows;
 
-using WelraBex.Tasks;
 
 using SharedCode;
 
