@@ -162,6 +162,14 @@ namespace Syncfusion.Pdf.Parsing
             Pages = new PdfLoadedPageCollection(this);
         }
 
+        /// <summary>
+        /// Opens the file; a read-only document is never written back to the file, which holds for
+        /// every loaded document here because saving always names its target.
+        /// </summary>
+        public PdfLoadedDocument(string filePath, bool openReadOnly) : this(filePath)
+        {
+        }
+
         public PdfLoadedDocument(string filePath, string password)
         {
             Inner = OpenWithPassword(() => PdfReader.Open(filePath, password, PdfDocumentOpenMode.Modify));

@@ -100,3 +100,15 @@ namespace Galteza.Data.Tables
         }
     }
 }
+
+namespace Galteza.Data.Tables
+{
+    public partial class PRTypes
+    {
+        /// <summary>
+        /// The pay type's short name, printed on the pay stub's earnings lines.
+        /// </summary>
+        [CommunityToolkit.Mvvm.ComponentModel.ObservableProperty]
+        private string _shortName1;
+    }
+}

@@ -376,7 +376,7 @@ public partial class UnimportTimecardViewModel : GaltezaBaseViewModel
                                 decimal? prTotal = date.Sum(sm => sm.Amount);
                                 GLAccts? fundDest = await CogMsdbHelpers.ResolveAccountLink(glFund.AccruedPayrollLink ?? 0, WahooConnection);
                                 fundTrans = prJournal.NewTransaction();
-                                fundTrans.SetAccount(fundDest);
+                                CogMsdbHelpers.SetAccount(fundTrans, fundDest);
                                 fundTrans.EffDate = date.Key;
                                 fundTrans.SOEType = "PCR";
                                 fundTrans.Description = "Credit";
@@ -402,7 +402,7 @@ public partial class UnimportTimecardViewModel : GaltezaBaseViewModel
                             decimal? prTotal = date.Sum(sm => sm.Amount);
                             GLAccts? fundDest = await CogMsdbHelpers.ResolveAccountLink(glFund.EquipmentRentalLink ?? 0, WahooConnection);
                             var equTrans = equJournal.NewTransaction();
-                            equTrans.SetAccount(fundDest);
+                            CogMsdbHelpers.SetAccount(equTrans, fundDest);
                             equTrans.EffDate = date.Key;
                             equTrans.SOEType = "ECR";
                             equTrans.Description = "Credit";
@@ -598,7 +598,7 @@ public partial class UnimportTimecardViewModel : GaltezaBaseViewModel
 
             _glAccounts.Rows.SuppressChangeNotifications = false;
             
-            _allPrTypes = await WahooConnection.GetPrTypeList(true);
+            _allPrTypes = await CogMsdbHelpers.GetPrTypeList(WahooConnection, true);
 
             //Bank Codes to get the Associated bank, used for creating additional bank records
             await _bankTypesTable.PrepareWahooQueryAndReadResults($"select BankCode, AssociatedBank from BnkTypes");

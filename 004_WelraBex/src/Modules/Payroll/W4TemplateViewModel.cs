@@ -120,7 +120,7 @@ public partial class W4TemplateViewModel : GaltezaBaseViewModel
             }
             if (pdfMemoryStream == null)
                 return;
-            var viewPdf = new StartCogPdfViewer(pdfMemoryStream, viewerDisplayName: viewerDisplayName);
+            var viewPdf = new StartCogPdfViewer(pdfMemoryStream, reportName: viewerDisplayName);
             viewPdf.DisplayPdf();
         }
     }
@@ -195,7 +195,7 @@ public partial class W4TemplateViewModel : GaltezaBaseViewModel
             var pdfMemoryStream = await formbuilder.CreateFederalW4Form(_prFileTableW4.Rows[0].FedW4Year ?? 2020, _prFileTableW4.Rows[0], _prDeductionTableW4.Rows[0], isNew).ConfigureAwait(true);
             if (pdfMemoryStream != null)
             {
-                var viewPdf = new StartCogPdfViewer(pdfMemoryStream, viewerDisplayName: "W4Federal.pdf");
+                var viewPdf = new StartCogPdfViewer(pdfMemoryStream, reportName: "W4Federal.pdf");
                 viewPdf.DisplayPdf();
             }
         }
@@ -208,7 +208,7 @@ public partial class W4TemplateViewModel : GaltezaBaseViewModel
             var pdfMemoryStream = await formbuilder.CreateLocalW4Form(_prFileTableW4.Rows[0].LocalW4Year ?? 2020, _prFileTableW4.Rows[0], _prDeductionTableW4.Rows[0], isNew).ConfigureAwait(true);
             if (pdfMemoryStream != null)
             {
-                var viewPdf = new StartCogPdfViewer(pdfMemoryStream, viewerDisplayName: "W4Local.pdf");
+                var viewPdf = new StartCogPdfViewer(pdfMemoryStream, reportName: "W4Local.pdf");
                 viewPdf.DisplayPdf();
             }
         }
@@ -222,7 +222,7 @@ public partial class W4TemplateViewModel : GaltezaBaseViewModel
             var pdfMemoryStream = await formbuilder.CreateStateW4Form(_prFileTableW4.Rows[0].StateW4Year ?? 2020, _prFileTableW4.Rows[0], _prDeductionTableW4.Rows[0], isNew).ConfigureAwait(true);
             if (pdfMemoryStream != null)
             {
-                var viewPdf = new StartCogPdfViewer(pdfMemoryStream, viewerDisplayName: "W4State.pdf");
+                var viewPdf = new StartCogPdfViewer(pdfMemoryStream, reportName: "W4State.pdf");
                 viewPdf.DisplayPdf();
             }
         }
