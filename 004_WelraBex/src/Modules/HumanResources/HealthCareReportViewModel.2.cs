@@ -783,8 +783,8 @@ namespace WelraBex.Modules.HumanResources
             // Dependents are sorted by FullName so the form rows come out in a fixed order.
             var dependList = healthcaresummary.HealthcareReportSummaryDependentsList.OrderBy(or => or.FullName).ToList();
 
-            // The two -1 arguments are passed unchanged to Write1095CtoPdf.
-            result = Write1095CtoPdf(emPrFile, healthcaresummary, plandata, dependList, formType, -1, -1);
+            // The 1095-C mapper (GeneratePdfFile) reads the employee's summary itself.
+            result = await GeneratePdfFile(reportYear, emPrFile, wahooConnection, formType);
 
             return result;
         }

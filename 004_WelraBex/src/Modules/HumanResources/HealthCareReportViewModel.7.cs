@@ -15,6 +15,8 @@ namespace WelraBex.Modules.HumanResources
 {
     public partial class HealthCareReportViewModel : GaltezaBaseViewModel
     {
+        // Left out of the build: a member of another program's copy of this class, with no caller here (its types exist nowhere in this program).
+#if ACA_OTHER_PROGRAM_PIECE
         [RelayCommand]
         private async Task LoadEmployees()
         {
@@ -153,6 +155,7 @@ namespace WelraBex.Modules.HumanResources
                 }
             }
         }
+#endif
 
         /// <summary>
         /// Returns 13 slots, indexes 0 to 11 for Jan through Dec and 12 for the "yr" detail;
@@ -381,6 +384,8 @@ namespace WelraBex.Modules.HumanResources
             EmployeeTable.Rows.Clear();
         }
 
+        // Left out of the build: a member of another program's copy of this class, with no caller here (its types exist nowhere in this program).
+#if ACA_OTHER_PROGRAM_PIECE
         /// <summary>
         /// Create a file to be loaded to IRS
         /// </summary>
@@ -436,5 +441,6 @@ namespace WelraBex.Modules.HumanResources
 
             return string.Empty;
         }
+#endif
     }
 }

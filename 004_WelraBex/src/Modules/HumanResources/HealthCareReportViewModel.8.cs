@@ -21,7 +21,7 @@ namespace WelraBex.Modules.HumanResources
         /// Dictionary.Add, so a field name added twice throws ArgumentException. Any new row or
         /// column must not overlap a number already used.
         /// </summary>
-        public async Task<string> GeneratePdfFile(int reportYear, EmPrFile emPrFile, WahooConnection wahooConnection, AcaPdfFormBuilder.AcaReportType formType = AcaPdfFormBuilder.AcaReportType.F1095C)
+        public async Task<string> GeneratePdfFile(int reportYear, PrFile emPrFile, ISqlInterfaceCalls wahooConnection, PdfFormType formType = PdfFormType.F1095C)
         {
             // In the 2025+ form, the age field is f1_16 and plan start month is f1_17. Before 2025
             // these two are the other way round. The monthly columns also begin one field later

@@ -31,7 +31,7 @@ namespace WelraBex.Modules.HumanResources
             if (SelectedForm == ReportingFormType.NotSelected)
             {
                 WpfMessageBox.Show(WpfWindow, "Please select which form you wish to create before loading employees.", "No Form Selected", MessageBoxButton.OK, MessageBoxImage.Warning, MessageBoxResult.None);
-                HideBusy(hideBusyImmediately: false);
+                HideBusy(false);
                 return;
             }
 
@@ -70,8 +70,8 @@ namespace WelraBex.Modules.HumanResources
                     WahooTableConfiguration(irsHealthInfo);
                     await irsHealthInfo.PrepareWahooQueryAndReadResults("select * from IrsHealthDetails where EmpNbr = '" + empNbr + "'");
                     element.EmpIrsHealthInfoList = irsHealthInfo;
-                    // The plan is null when MainViewModel is not set yet or no plan code matches.
-                    element.EmpHealthcarePlan = MainViewModel?.HealthcarePlanList.Rows.FirstOrDefault((HealthcarePlans x) => x.PlanCode == element.EmpHealthCarePlanCd);
+                    // The plan is null when MainViewModel is not set yet or no plan id matches.
+                    element.EmpHealthcarePlan = MainViewModel?.HealthcarePlanList.Rows.FirstOrDefault((HealthcarePlans x) => x.PlanId == element.HealthcarePlanId);
                     // Twelve placeholder months are added only when the employee has no stored
                     // rows. A partial set of months is left as it is.
                     if (element.EmpIrsHealthInfoList.Rows.Count == 0)
@@ -92,7 +92,7 @@ namespace WelraBex.Modules.HumanResources
             catch (Exception value)
             {
                 // Busy is hidden right away here, while the no-form branch hides it with delay.
-                HideBusy(hideBusyImmediately: true);
+                HideBusy(true);
                 _logger?.LogError(value, "There was an issue loading employee information.");
                 WpfMessageBox.Show(WpfWindow, "There was an issue loading employee information.", "Error", MessageBoxButton.OK, MessageBoxImage.Hand, MessageBoxResult.None, MessageBoxOptions.None, 0, value);
             }

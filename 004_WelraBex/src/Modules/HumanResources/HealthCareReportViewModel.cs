@@ -23,7 +23,7 @@ public partial class HealthCareReportViewModel : GaltezaBaseViewModel
 {
     public WahooTable<PrFile> EmployeeTable { get; } = new WahooTable<PrFile>();
 
-    private readonly WahooTable<HealthcareReportSummary> _healthcareReportSummaryList = new();
+    private WahooTable<HealthcareReportSummary> _healthcareReportSummaryList = new();
 
     [ObservableProperty] private HealthcareTaxReportingViewModel _mainViewModel;
 

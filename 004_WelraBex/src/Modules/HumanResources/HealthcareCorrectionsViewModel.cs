@@ -2029,7 +2029,7 @@ namespace WelraBex.Modules.HumanResources
             {
                 return;
             }
-            foreach (ACATransmitterSubmissionDetailType detail in _originalErrorFile.ACATransmitterSubmissionDetail)
+            foreach (TransmitterErrorDetailGrpType detail in _originalErrorFile.ACATransmitterSubmissionDetail)
             {
                 // Detail 0 is compared by reference and skipped, so only per-record details add
                 // errors.

@@ -1,4 +1,10 @@
 using System.Reflection;
+using System.Windows;
+using Microsoft.Win32;
+using CommunityToolkit.Mvvm.ComponentModel;
+using CommunityToolkit.Mvvm.Input;
+using Microsoft.Extensions.Logging;
+using WelraBex.Common;
 using CogUiFramework.CogUiBase.WpfMessageBox;
 using WelraBex.Modules.HumanResources;
 using Syncfusion.ExcelChartToImageConverter;
