@@ -15,13 +15,9 @@ using Microsoft.VisualBasic;
 using Microsoft.Win32;
 using Galteza.Data.Common;
 using Galteza.Data.Extensions;
-using Galteza.Data.Objects;
 using Galteza.Data.Tables;
 using WelraBex.Common;
 using WelraBex.Extensions;
-using WelraBex.MessageChannels;
-using WelraBex.Reports;
-using WelraBex.Reports.Healthcare__1095C_;
 using Syncfusion.SfSpreadsheet.Parser.Literals;
 using Syncfusion.XlsIO;
 using WahooORM;
@@ -787,8 +783,8 @@ namespace WelraBex.Modules.HumanResources
             // Dependents are sorted by FullName so the form rows come out in a fixed order.
             var dependList = healthcaresummary.HealthcareReportSummaryDependentsList.OrderBy(or => or.FullName).ToList();
 
-            // The two -1 arguments are passed unchanged to Write1095CtoPdf.
-            result = Write1095CtoPdf(emPrFile, healthcaresummary, plandata, dependList, formType, -1, -1);
+            // The 1095-C mapper (GeneratePdfFile) reads the employee's summary itself.
+            result = await GeneratePdfFile(reportYear, emPrFile, wahooConnection, formType);
 
             return result;
         }
