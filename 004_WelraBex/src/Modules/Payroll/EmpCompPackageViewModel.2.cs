@@ -2,7 +2,6 @@ using CogUiFramework.CogUiBase.WpfMessageBox;
 using CogUiFramework.Services;
 using CommunityToolkit.Mvvm.Input;
 using Microsoft.Extensions.Logging;
-using Galteza.Common;
 using Galteza.Data.Common;
 using Galteza.Data.Extensions;
 using Galteza.Data.Tables;
@@ -67,6 +66,7 @@ namespace WelraBex.Modules.Payroll
         [RelayCommand]
         private async Task ViewW4Async(string newParameter)
         {
+            await ViewW4Info(newParameter);
         }
 
         #endregion
@@ -495,7 +495,7 @@ namespace WelraBex.Modules.Payroll
 
             if (param != null)
             {
-                if (PrDedsTable.RowDoesNotExist(param => (param.EmpNbr == param.EmpNbr && param.DedCode == param.DedCode)))
+                if (PrDedsTable.RowDoesNotExist(row => (row.EmpNbr == param.EmpNbr && row.DedCode == SelectedPrDed?.DedCode)))
                 {
                     param.DedsList?.Remove(SelectedPrDed);
                 }
