@@ -27,7 +27,7 @@ namespace WelraBex.Modules.GeneralLedger
         [ObservableProperty] private decimal _depositTotal;
         private readonly WahooTable<GLTrans> _transToDepositTable = new();
         public WahooTable<BankAccountInfo> BankAccountsTable { get; } = new();
-        private readonly WahooTable<Customers> _customerTable = new();
+        private readonly WahooTable<Galteza.Data.Tables.Customers> _customerTable = new();
         [ObservableProperty]
         [NotifyPropertyChangedFor(nameof(CanMakeDeposit))]
         private SynchronizedObservableCollection<GLTrans>? _displayTransToDepositTable = new();
