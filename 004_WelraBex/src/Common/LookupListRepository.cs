@@ -104,6 +104,6 @@ public static class LookupListRepository
 
         DataTable occupationTable = ds.Tables["Occupation"];
 
-        return occupationTable?.EnumerateRows<TtocOccupation>().ToList();
+        return occupationTable == null ? null : Galteza.Data.Extensions.CollectionExtensions.EnumerateRows<TtocOccupation>(occupationTable).ToList();
     }
 }

@@ -60,7 +60,7 @@ public partial class EditGroupViewModel : GaltezaBaseViewModel
     private async Task CancelAsync()
     {
         //ask user if they are sure they want to cancel
-        if (await ShowCancelConfirmationAsync(WpfWindow, menuid: MenuId.EditSecurityGroup))
+        if (await ShowCancelConfirmationAsync(WpfWindow, menuId: MenuId.EditSecurityGroup))
         {
             WpfWindow.Close();
         }
@@ -83,7 +83,7 @@ public partial class EditGroupViewModel : GaltezaBaseViewModel
             return;
         }
 
-        if (await ShowDeleteConfirmationAsync(WpfWindow, menuid: MenuId.EditSecurityGroup))
+        if (await ShowDeleteConfirmationAsync(WpfWindow, menuId: MenuId.EditSecurityGroup))
         {
             // Delete the group is there not used.
             if (await SecurityRepository.CheckIfGroupIsUsedAsync(WahooConnection, group.UserGroupId))

@@ -86,7 +86,7 @@ public partial class EditUserViewModel : GaltezaValidationViewModelBase
         {
             var usertable = new WahooTable<Users>();
             WahooTableConfiguration(usertable);
-            _ = await usertable.PrepareWahooQueryAndReadResults($"select * from users where userid={user.UserId}");
+            await usertable.PrepareWahooQueryAndReadResults($"select * from users where userid={user.UserId}");
 
             var u = usertable.Rows.FirstOrDefault();
             // Passing null to ChangeUserPassword is how the password is cleared. If the user row
@@ -437,14 +437,14 @@ public partial class EditUserViewModel : GaltezaValidationViewModelBase
             WahooTableConfiguration(_wahooUsersTable);
             // A null passed value becomes userid 0. If no row comes back, SelectedUser is null and
             // the later steps skip their user-specific work.
-            _ = await _wahooUsersTable.PrepareWahooQueryAndReadResults(
+            await _wahooUsersTable.PrepareWahooQueryAndReadResults(
                 "select * from users where userid=" + ((int?)passed).GetValueOrDefault());
 
             SelectedUser = _wahooUsersTable.Rows.FirstOrDefault();
 
             WahooTableConfiguration(_wahooGraphicsTable);
             _wahooGraphicsTable.AutoRefresh = true;
-            _ = await _wahooGraphicsTable.PrepareWahooQueryAndReadResults(
+            await _wahooGraphicsTable.PrepareWahooQueryAndReadResults(
                 "select * from Graphics where GraphicID=" + (SelectedUser?.ImageId).GetValueOrDefault());
 
             UserImage = ImageManagement.ConvertFromByteArray(_wahooGraphicsTable.Rows.FirstOrDefault()?.Graphic);

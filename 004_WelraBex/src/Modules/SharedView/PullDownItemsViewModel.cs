@@ -60,6 +60,11 @@ public partial class PullDownItemsViewModel : GaltezaBaseViewModel
     /// <summary>   Gets a value indicating whether this <see cref="PullDownItemsViewModel"/> can add new pick list item. </summary>
     public bool CanAddNewPickListItem => !string.IsNullOrEmpty(SelectedPickListSet) && !IsAdding;
 
+    /// <summary>   The constructor the one below chains to. </summary>
+    public PullDownItemsViewModel()
+    {
+    }
+
     /// <summary>   Initializes a new instance of the <see cref="PullDownItemsViewModel"/> class. </summary>
     public PullDownItemsViewModel(ILogger<PullDownItemsViewModel>? logger) : this()
     {
