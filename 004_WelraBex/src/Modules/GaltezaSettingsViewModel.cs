@@ -3,6 +3,7 @@ using BlackBoxEmail.Providers;
 using CogUiFramework.CogUiBase;
 using CogUiFramework.Services;
 using CogUiFramework.CogUiBase.CogWindow;
+using CogUiFramework.CogUiBase.WpfMessageBox;
 using CommunityToolkit.Mvvm.ComponentModel;
 using CommunityToolkit.Mvvm.Input;
 using MailKit.Security;
@@ -296,7 +297,7 @@ public partial class GaltezaSettingsViewModel : GaltezaBaseViewModel
             // before anything is written.
             if (BindAppSettings is { UsrAccountSearchMode: AccountSearchMode.CustomSegment, UsrAccountSearchSpecificSegment: null or < 1 or > 8 })
             {
-                WpfMessageBox.WpfMessageBox.Show(WpfWindow, "Select a specific account segment to start account searches with.", "Cannot Save", icon: MessageBoxImage.Error);
+                WpfMessageBox.Show(WpfWindow, "Select a specific account segment to start account searches with.", "Cannot Save", icon: MessageBoxImage.Error);
 
                 return;
             }
@@ -422,7 +423,7 @@ public partial class GaltezaSettingsViewModel : GaltezaBaseViewModel
 
             _logger?.LogError(ex, "There was an error when saving your preferences.");
 
-            WpfMessageBox.WpfMessageBox.Show(WpfWindow, "There was an error when saving your preferences. Please try again.", "Save Error", ex: ex);
+            WpfMessageBox.Show(WpfWindow, "There was an error when saving your preferences. Please try again.", "Save Error", ex: ex);
         }
     }
 
@@ -451,7 +452,7 @@ public partial class GaltezaSettingsViewModel : GaltezaBaseViewModel
         {
             _logger?.LogError("There was an error opening the help video.");
 
-            WpfMessageBox.WpfMessageBox.Show(WpfWindow, "There was an error opening the help video. Please try again.", "Help Video Error", ex: ex);
+            WpfMessageBox.Show(WpfWindow, "There was an error opening the help video. Please try again.", "Help Video Error", ex: ex);
         }
     }
 
@@ -606,7 +607,7 @@ public partial class GaltezaSettingsViewModel : GaltezaBaseViewModel
 
             _logger?.LogError(ex, "Unable to load Settings.");
 
-            WpfMessageBox.WpfMessageBox.Show(WpfWindow, "Unable to load Settings.", "Load Error", ex: ex);
+            WpfMessageBox.Show(WpfWindow, "Unable to load Settings.", "Load Error", ex: ex);
         }
     }
 
@@ -675,12 +676,12 @@ public partial class GaltezaSettingsViewModel : GaltezaBaseViewModel
             // Tell the user that saving the confirmation message preferences was successful.
             if (SafeConverters.SafeConvertStringToBool(showMessage))
             {
-                WpfMessageBox.WpfMessageBox.Show(this.WpfWindow, "Successfully updated confirmation message settings.", "Updated Settings", icon: MessageBoxImage.Information);
+                WpfMessageBox.Show(this.WpfWindow, "Successfully updated confirmation message settings.", "Updated Settings", icon: MessageBoxImage.Information);
             }
         }
         catch (Exception ex)
         {
-            WpfMessageBox.WpfMessageBox.Show(this.WpfWindow, "Unable to update confirmation message settings.", "Unable to Update Settings", ex: ex);
+            WpfMessageBox.Show(this.WpfWindow, "Unable to update confirmation message settings.", "Unable to Update Settings", ex: ex);
         }
     }
 
@@ -724,7 +725,7 @@ public partial class GaltezaSettingsViewModel : GaltezaBaseViewModel
         {
             _logger?.LogError(ex, "There was an error authenticating the selected email profile.");
 
-            WpfMessageBox.WpfMessageBox.Show(WpfWindow, "There was an error authenticating the selected email profile. Please try again.", "Authentication Error", ex: ex);
+            WpfMessageBox.Show(WpfWindow, "There was an error authenticating the selected email profile. Please try again.", "Authentication Error", ex: ex);
         }
         finally
         {
@@ -790,7 +791,7 @@ public partial class GaltezaSettingsViewModel : GaltezaBaseViewModel
         {
             _logger?.LogError(ex, "There was an error deleting the selected email profile.");
 
-            WpfMessageBox.WpfMessageBox.Show(WpfWindow, "There was an error deleting the selected email profile. Please try again.", "Delete Error", ex: ex);
+            WpfMessageBox.Show(WpfWindow, "There was an error deleting the selected email profile. Please try again.", "Delete Error", ex: ex);
         }
     }
 
@@ -899,7 +900,7 @@ public partial class GaltezaSettingsViewModel : GaltezaBaseViewModel
             // With no recipient there is nothing to send to, so the test stops here.
             if (string.IsNullOrEmpty(oldSenderAddress))
             {
-                WpfMessageBox.WpfMessageBox.Show(WpfWindow, "Please enter a recipient email address to send the test email to.", "Test Email Settings", icon: MessageBoxImage.Warning);
+                WpfMessageBox.Show(WpfWindow, "Please enter a recipient email address to send the test email to.", "Test Email Settings", icon: MessageBoxImage.Warning);
                 return;
             }
 
@@ -921,7 +922,7 @@ public partial class GaltezaSettingsViewModel : GaltezaBaseViewModel
                 ? "Test email was sent successfully. Please check your inbox for the test email."
                 : "There was an issue with sending the test email. Please try again later.";
 
-            WpfMessageBox.WpfMessageBox.Show(WpfWindow, sysMessage, "WelraBex", icon: sent ? MessageBoxImage.Information : MessageBoxImage.Warning);
+            WpfMessageBox.Show(WpfWindow, sysMessage, "WelraBex", icon: sent ? MessageBoxImage.Information : MessageBoxImage.Warning);
             HideBusy(isError: false);
         }
         catch (OperationCanceledException ex)
@@ -941,7 +942,7 @@ public partial class GaltezaSettingsViewModel : GaltezaBaseViewModel
 
             _logger?.LogError(ex, "An error occurred while sending the test email.");
 
-            WpfMessageBox.WpfMessageBox.Show(WpfWindow, "An error occurred while sending the test email. Please try again.", "Email Send Error", ex: ex);
+            WpfMessageBox.Show(WpfWindow, "An error occurred while sending the test email. Please try again.", "Email Send Error", ex: ex);
         }
         finally
         {
@@ -958,7 +959,7 @@ public partial class GaltezaSettingsViewModel : GaltezaBaseViewModel
 
             if (!File.Exists(filePath))
             {
-                WpfMessageBox.WpfMessageBox.Show(WpfWindow, "There is no purchase order layouts file available.", "Missing Purchase Order Layouts File", icon: MessageBoxImage.Error);
+                WpfMessageBox.Show(WpfWindow, "There is no purchase order layouts file available.", "Missing Purchase Order Layouts File", icon: MessageBoxImage.Error);
                 return;
             }
 
@@ -969,7 +970,7 @@ public partial class GaltezaSettingsViewModel : GaltezaBaseViewModel
         {
             _logger?.LogError(ex, "There was an issue viewing the purchase order layouts file.");
 
-            WpfMessageBox.WpfMessageBox.Show(WpfWindow, "There was an issue viewing the purchase order layouts file. Please try again.", "Error", ex: ex);
+            WpfMessageBox.Show(WpfWindow, "There was an issue viewing the purchase order layouts file. Please try again.", "Error", ex: ex);
         }
     }
 
@@ -982,7 +983,7 @@ public partial class GaltezaSettingsViewModel : GaltezaBaseViewModel
 
             if (!File.Exists(filePath))
             {
-                WpfMessageBox.WpfMessageBox.Show(WpfWindow, "There is no grid styles file available.", "Missing Grid Styles File", icon: MessageBoxImage.Error);
+                WpfMessageBox.Show(WpfWindow, "There is no grid styles file available.", "Missing Grid Styles File", icon: MessageBoxImage.Error);
                 return;
             }
 
@@ -993,7 +994,7 @@ public partial class GaltezaSettingsViewModel : GaltezaBaseViewModel
         {
             _logger?.LogError(ex, "There was an issue viewing the grid styles file.");
 
-            WpfMessageBox.WpfMessageBox.Show(WpfWindow, "There was an issue viewing the grid styles file. Please try again.", "Error", ex: ex);
+            WpfMessageBox.Show(WpfWindow, "There was an issue viewing the grid styles file. Please try again.", "Error", ex: ex);
         }
     }
 
@@ -1062,7 +1063,7 @@ public partial class GaltezaSettingsViewModel : GaltezaBaseViewModel
         }
         catch (Exception ex)
         {
-            WpfMessageBox.WpfMessageBox.Show(ex.Message);
+            WpfMessageBox.Show(ex.Message);
         }
     }
 
@@ -1220,7 +1221,7 @@ public partial class GaltezaSettingsViewModel : GaltezaBaseViewModel
             // Gmail and Outlook profiles need non-empty auth data, which means they have been
             // signed in.
             case EmailServiceProvider.Gmail or EmailServiceProvider.Outlook when profile.AuthData is not { Length: > 0 }:
-                WpfMessageBox.WpfMessageBox.Show(WpfWindow, "The profile is not authenticated. Please click the Sign In button and log in with " +
+                WpfMessageBox.Show(WpfWindow, "The profile is not authenticated. Please click the Sign In button and log in with " +
                                                             "the service provider before saving.", "Email profile not authenticated", icon: MessageBoxImage.Warning);
 
                 return false;
@@ -1229,7 +1230,7 @@ public partial class GaltezaSettingsViewModel : GaltezaBaseViewModel
             {
                 if (string.IsNullOrEmpty(profile.SmtpOptions.Host))
                 {
-                    WpfMessageBox.WpfMessageBox.Show(WpfWindow, "The SMTP server name for '" + profile.FromAddress + "' is missing. Please fill in " +
+                    WpfMessageBox.Show(WpfWindow, "The SMTP server name for '" + profile.FromAddress + "' is missing. Please fill in " +
                                                                 "the server name before saving.", "Server name missing", icon: MessageBoxImage.Warning);
 
                     return false;
@@ -1238,7 +1239,7 @@ public partial class GaltezaSettingsViewModel : GaltezaBaseViewModel
                 // The encryption number has to be a defined SecureSocketOptions member.
                 if (!Enum.IsDefined<SecureSocketOptions>((SecureSocketOptions)profile.SmtpOptions.Encryption))
                 {
-                    WpfMessageBox.WpfMessageBox.Show(WpfWindow, "The SMTP encryption option for '" + profile.FromAddress + "' is invalid. Please choose a new " +
+                    WpfMessageBox.Show(WpfWindow, "The SMTP encryption option for '" + profile.FromAddress + "' is invalid. Please choose a new " +
                                                                 "encryption option.", "Invalid SMTP encryption choice", icon: MessageBoxImage.Warning);
 
                     return false;
@@ -1246,7 +1247,7 @@ public partial class GaltezaSettingsViewModel : GaltezaBaseViewModel
 
                 if (string.IsNullOrEmpty(profile.SmtpOptions.Username))
                 {
-                    WpfMessageBox.WpfMessageBox.Show(WpfWindow, "The SMTP username for '" + profile.FromAddress + "' is missing. Please " +
+                    WpfMessageBox.Show(WpfWindow, "The SMTP username for '" + profile.FromAddress + "' is missing. Please " +
                                                                 "fill in the username before saving.", "Username missing", icon: MessageBoxImage.Warning);
 
                     return false;
@@ -1254,7 +1255,7 @@ public partial class GaltezaSettingsViewModel : GaltezaBaseViewModel
 
                 if (string.IsNullOrEmpty(profile.SmtpOptions.Password))
                 {
-                    WpfMessageBox.WpfMessageBox.Show(WpfWindow, "The SMTP password for '" + profile.FromAddress + "' is missing. Please " +
+                    WpfMessageBox.Show(WpfWindow, "The SMTP password for '" + profile.FromAddress + "' is missing. Please " +
                                                                 "fill in the password before saving.", "Password missing", icon: MessageBoxImage.Warning);
 
                     return false;
@@ -1265,7 +1266,7 @@ public partial class GaltezaSettingsViewModel : GaltezaBaseViewModel
 
             // SparkPost profiles need their API key in AuthDataString.
             case EmailServiceProvider.Sparkpost when string.IsNullOrEmpty(profile.AuthDataString):
-                WpfMessageBox.WpfMessageBox.Show(WpfWindow, "The SparkPost API key for " + profile.FromAddress + " is missing. Please make sure the SparkPost " +
+                WpfMessageBox.Show(WpfWindow, "The SparkPost API key for " + profile.FromAddress + " is missing. Please make sure the SparkPost " +
                                                             "API key is filled in.", "SparkPost API key needed", icon: MessageBoxImage.Warning);
 
                 return false;
