@@ -72,6 +72,9 @@ public partial class App : Application
         // dispatcher exceptions thrown during startup.
         DispatcherUnhandledException += Current_DispatcherUnhandledException;
 
+        // The theme follows later changes of the system message font.
+        SystemParameters.StaticPropertyChanged += SystemParameters_StaticPropertyChanged;
+
         CogUiFramework.Services.CogApplication.ApplySyncfusionLicense();
 
         // The theme font size follows the system message font.

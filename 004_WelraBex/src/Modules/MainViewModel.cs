@@ -659,7 +659,9 @@ public partial class MainViewModel : GaltezaBaseViewModel
 										await ShowFromDelphiAsync(() => GaltezaWindowService.CogShowDialog<PullDownItemsWindow>(null, s2));
 										break;
 
-									case MenuId.PurchaseOrders:
+									// The menu's purchase order, inventory and equipment maintenance entries
+									// (51, 52, 57), not their module headings (131, 49, 56).
+									case MenuId.PurchaseOrderPost:
 										await ShowFromDelphiAsync(() => GaltezaWindowService.CogShowDialog<PurchaseOrdersWindow>(Application.Current.MainWindow, s1));
 										break;
 
@@ -667,11 +669,11 @@ public partial class MainViewModel : GaltezaBaseViewModel
 										await ShowFromDelphiAsync(() => GaltezaWindowService.CogShowDialog<SoeWindow>(Application.Current.MainWindow, s1));
 										break;
 
-									case MenuId.Inventory:
+									case MenuId.InventoryMaintenance:
 										await ShowFromDelphiAsync(() => GaltezaWindowService.CogShowDialog<InventoryWindow>(Application.Current.MainWindow, s1));
 										break;
 
-									case MenuId.Equipment:
+									case MenuId.EquipmentMaintenance:
 										await ShowFromDelphiAsync(() => GaltezaWindowService.CogShowDialog<EquipmentWindow>(Application.Current.MainWindow, s1));
 										break;
 

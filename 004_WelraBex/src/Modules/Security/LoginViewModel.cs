@@ -340,7 +340,7 @@ namespace WelraBex.Modules.Security
 						SfSkinManager.ApplicationTheme = new Theme(AppSettings.UsrCurrentTheme);
 						CogTheme.ChangeTheme(AppSettings.UsrCurrentTheme);
 						
-						Application.Current.MainWindow = GaltezaWindowService.CogShowWindow<MainMenu>();
+						Application.Current.MainWindow = GaltezaWindowService.CogShowWindow<MainMenu>(null);
 
 						WpfWindow.Close();
 						break;
@@ -422,7 +422,7 @@ namespace WelraBex.Modules.Security
 						WpfMessageBox.Show(WpfWindow, "Activation key not found. Please activate this product and try again.", "WelraBex", MessageBoxButton.OK,
 							MessageBoxImage.Warning);
 
-						GaltezaWindowService.CogShowDialog<ApplyLicenseWindow>();
+						GaltezaWindowService.CogShowDialog<ApplyLicenseWindow>(WpfWindow);
 
 						IsLoadedCompleted = true;
 						WpfWindow.Close();
