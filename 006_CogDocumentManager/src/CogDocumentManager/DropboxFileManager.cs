@@ -1,4 +1,5 @@
 using Galteza.Data.Tables;
+using WahooORM;
 
 namespace CogDocumentManager
 {
@@ -7,10 +8,15 @@ namespace CogDocumentManager
     /// </summary>
     public class DropboxFileManager : IDocumentManager
     {
-        /// <summary>
-        /// Every member is a placeholder that completes at once. It returns an empty
-        /// DocumentManagerResults with no file id, no document and no deletion flag.
-        /// </summary>
+        // The PDFs are kept in the account's Dropbox as RootPath/yyyyQ/id.pdf.
+        private readonly RemoteDocumentFiles _files;
+
+        public DropboxFileManager(WahooTable<DocumentFile> documentFileTable, string rootPath)
+        {
+            _files = new RemoteDocumentFiles(new DropboxFileStore(DocManagerData.NetworkFileDirectoryPassword ?? string.Empty),
+                documentFileTable, rootPath);
+        }
+
         public async Task<DocumentManagerResults> AddDocumentManagerFileAsync(
             string sourceFilePath,
             int enteredBy,
@@ -20,9 +26,7 @@ namespace CogDocumentManager
             string soe,
             bool quietmode = false)
         {
-            await Task.CompletedTask;
-
-            return new DocumentManagerResults();
+            return await _files.AddAsync(sourceFilePath, enteredBy, fileDescription, documentPassword, soe, quietmode);
         }
 
         public async Task<DocumentManagerResults> CopyDocumentManagerFileAsync()
@@ -34,31 +38,22 @@ namespace CogDocumentManager
 
         public async Task<DocumentManagerResults> DeleteDocumentManagerFileAsync(int fileId)
         {
-            await Task.CompletedTask;
-
-            return new DocumentManagerResults();
+            return await _files.DeleteAsync(fileId);
         }
 
-        /// <summary>
-        /// Completes without showing anything, because there is no stored document to display.
-        /// </summary>
         public async Task DisplayPdfAsync(int fileId)
         {
-            await Task.CompletedTask;
+            await _files.DisplayAsync(fileId);
         }
 
         public async Task<DocumentManagerResults> LoadDocumentManagerFileAsync(int fileId)
         {
-            await Task.CompletedTask;
-
-            return new DocumentManagerResults();
+            return await _files.LoadAsync(fileId);
         }
 
         public async Task<DocumentManagerResults> LoadPreviewImageAsync(int fileId)
         {
-            await Task.CompletedTask;
-
-            return new DocumentManagerResults();
+            return await _files.LoadPreviewImageAsync(fileId);
         }
     }
 }

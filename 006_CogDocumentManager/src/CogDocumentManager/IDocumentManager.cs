@@ -78,15 +78,15 @@ namespace CogDocumentManager
             if (string.IsNullOrEmpty(DocManagerData.DocManagementRootPath)) return null;
 
             // Local and network storage share one implementation and differ only in the network
-            // flag. The cloud options return managers whose methods all return empty results, and
+            // flag. The cloud options keep the files in the service under the same root path, and
             // an unlisted hosting type returns null.
             return DocManagerData.DocManagementFileHostingType switch
             {
                 FileHostingServices.LocalFileSystem => new LocalFileManager(documentFileTable, DocManagerData.DocManagementRootPath),
                 FileHostingServices.NetworkFileSystem => new LocalFileManager(documentFileTable, DocManagerData.DocManagementRootPath, true),
-                FileHostingServices.OneDrive => new OneDriveFileManager(),
-                FileHostingServices.GoogleDrive => new GoogleDriveFileManager(),
-                FileHostingServices.Dropbox => new DropboxFileManager(),
+                FileHostingServices.OneDrive => new OneDriveFileManager(documentFileTable, DocManagerData.DocManagementRootPath),
+                FileHostingServices.GoogleDrive => new GoogleDriveFileManager(documentFileTable, DocManagerData.DocManagementRootPath),
+                FileHostingServices.Dropbox => new DropboxFileManager(documentFileTable, DocManagerData.DocManagementRootPath),
                 _ => null,
             };
         }

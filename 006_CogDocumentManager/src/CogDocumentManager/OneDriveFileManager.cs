@@ -1,4 +1,6 @@
 using CogDocumentManager.Modules;
+using Galteza.Data.Tables;
+using WahooORM;
 
 using System.Threading.Tasks;
 
@@ -7,6 +9,15 @@ namespace CogDocumentManager;
 /// <seealso cref="IDocumentManager"/>
 public class OneDriveFileManager : IDocumentManager
 {
+    // The PDFs are kept in the account's OneDrive as RootPath/yyyyQ/id.pdf.
+    private readonly RemoteDocumentFiles _files;
+
+    public OneDriveFileManager(WahooTable<DocumentFile> documentFileTable, string rootPath)
+    {
+        _files = new RemoteDocumentFiles(new OneDriveFileStore(DocManagerData.NetworkFileDirectoryPassword ?? string.Empty),
+            documentFileTable, rootPath);
+    }
+
     //-------------------------------------------------------------------------------
     /// <param name="sourceFilePath">Path to the PDF file to upload.</param>
     /// <param name="enteredBy">User id performing the upload.</param>
@@ -19,10 +30,7 @@ public class OneDriveFileManager : IDocumentManager
     public async Task<DocumentManagerResults> AddDocumentManagerFileAsync(string sourceFilePath, int enteredBy,
         string fileDescription, string documentPassword, int? existingParentDocId, string soe, bool quietmode = false)
     {
-        // Every operation is a no-op that completes at once and returns a fresh result, so callers
-        // always see FileId -1 and no document, image or flags set.
-        await Task.CompletedTask;
-        return new DocumentManagerResults();
+        return await _files.AddAsync(sourceFilePath, enteredBy, fileDescription, documentPassword, soe, quietmode);
     }
     //-------------------------------------------------------------------------------
     public async Task<DocumentManagerResults> CopyDocumentManagerFileAsync()
@@ -34,29 +42,21 @@ public class OneDriveFileManager : IDocumentManager
 
     public async Task<DocumentManagerResults> DeleteDocumentManagerFileAsync(int fileId)
     {
-        // The fileId is ignored and FileDeleted stays false, so callers cannot tell a deleted file
-        // from a missing one.
-        await Task.CompletedTask;
-        return new DocumentManagerResults();
+        return await _files.DeleteAsync(fileId);
     }
     //-------------------------------------------------------------------------------
     public async Task DisplayPdfAsync(int fileId)
     {
-        // Completes without showing anything, whatever the fileId.
-        await Task.CompletedTask;
+        await _files.DisplayAsync(fileId);
     }
 
     public async Task<DocumentManagerResults> LoadDocumentManagerFileAsync(int fileId)
     {
-        // LoadedDocument stays null, so callers must handle a null document even on a valid id.
-        await Task.CompletedTask;
-        return new DocumentManagerResults();
+        return await _files.LoadAsync(fileId);
     }
 
     public async Task<DocumentManagerResults> LoadPreviewImageAsync(int fileId)
     {
-        // PreviewImage stays null, so callers must handle a missing preview.
-        await Task.CompletedTask;
-        return new DocumentManagerResults();
+        return await _files.LoadPreviewImageAsync(fileId);
     }
 }
