@@ -1,0 +1,53 @@
+using CogDocumentManager;
+using Galteza.Data.Tables;
+using Program.Tests.SharedCode;
+using WahooORM;
+using Xunit;
+
+namespace Program.Tests.DocumentManager;
+
+/// <summary>DropboxFileManager keeps the PDF in the (stand-in) Dropbox with its DocumentFile row, through CogPortal.</summary>
+public class DropboxFileManagerTests : IClassFixture<CogPortalFixture>, IDisposable
+{
+    private readonly CogPortalFixture _portal;
+    private readonly string _root = "Documents-" + Guid.NewGuid().ToString("N");
+    private readonly string _source = Path.Combine(Path.GetTempPath(), "check-" + Guid.NewGuid().ToString("N") + ".pdf");
+
+    public DropboxFileManagerTests(CogPortalFixture portal)
+    {
+        _portal = portal;
+        using var document = new PdfSharp.Pdf.PdfDocument();
+        document.AddPage();
+        document.Save(_source);
+    }
+
+    public void Dispose()
+    {
+        File.Delete(_source);
+        var standIn = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "Dropbox stand-in", _root);
+        if (Directory.Exists(standIn)) Directory.Delete(standIn, true);
+    }
+
+    [Fact]
+    public async Task StoredPdfLoadsBackAndDeleteRemovesIt()
+    {
+        using var conn = _portal.Connect();
+        await conn.ExecuteNonQueryAsync(
+            "CREATE TABLE IF NOT EXISTS DocumentFile (DocumentFileId INTEGER PRIMARY KEY AUTOINCREMENT, EnteredBy INT, " +
+            "EntryDate DATETIME, FileDate DATETIME, FileSize BIGINT, PageCount INT, Description NVARCHAR(255), " +
+            "OcrResults NVARCHAR(4000), ParentDocId INT, LockStatus TINYINT, Soe NVARCHAR(10), Crc64bit BIGINT, " +
+            "OriginalFilename NVARCHAR(255))");
+        var manager = new DropboxFileManager(new WahooTable<DocumentFile>(conn), _root);
+
+        var added = await manager.AddDocumentManagerFileAsync(_source, 3, "check", null, null, "AP", true);
+        Assert.True(added.FileId > 0);
+
+        var loaded = await manager.LoadDocumentManagerFileAsync(added.FileId);
+        Assert.Equal(1, loaded.LoadedDocument.Pages.Count);
+        Assert.Equal(Path.GetFileName(_source), loaded.DisplayTitle);
+        loaded.LoadedDocument.Close(true);
+
+        Assert.True((await manager.DeleteDocumentManagerFileAsync(added.FileId)).FileDeleted);
+        Assert.Equal(0, await conn.ExecuteScalerAsync<int>($"SELECT COUNT(*) FROM DocumentFile WHERE DocumentFileId = {added.FileId}"));
+    }
+}
