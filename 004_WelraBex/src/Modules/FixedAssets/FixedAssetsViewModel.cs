@@ -2,10 +2,6 @@ using System;
 using System.Linq;
 using System.Windows;
 using WelraBex.Common;
-using WelraBex.Common.BusyIndicator;
-using WelraBex.Common.DocumentManagement;
-using WelraBex.Views;
-using WelraBex.Views.Windows;
 using CommunityToolkit.Mvvm.ComponentModel;
 using CommunityToolkit.Mvvm.Input;
 using CogUiFramework.CogUiBase.WpfMessageBox;
@@ -358,7 +354,7 @@ public partial class FixedAssetsViewModel : CogMaintBaseViewModel<FixedAss>
             // This return happens while the busy indicator is showing.
             if (_glAcctData == null) return;
             var facVm = new FixedAssetsCalculationViewModel(_glAcctData);
-            if (!await facVm.CalculateFixedAsset(CurrentItem.FixedAssId))
+            if (!await facVm.CalculateFixedAsset(CurrentItem.FixedAssId, false))
             {
                 HideBusy(false);
                 WpfMessageBox.Show(WpfWindow, "Failure creating FA journal.",
@@ -656,7 +652,7 @@ public partial class FixedAssetsViewModel : CogMaintBaseViewModel<FixedAss>
             ShowBusy("Verifying the fixed asset item is not being used");
             // Deletion stops here when the asset is used elsewhere. The helper shows the reason.
             var doesExist = await CheckIfItemExistsAsync(item.Code,
-                DataTypesToVerify.FixedAssets, WahooConnection, WpfWindow, showErrorOnNoItemUsage: false);
+                DataTypesToVerify.FixedAssets, WahooConnection, WpfWindow, showMessage: true);
             if (doesExist)
             {
                 HideBusy(false);
@@ -1241,7 +1237,7 @@ public partial class FixedAssetsViewModel : CogMaintBaseViewModel<FixedAss>
             await OnRefreshAsync();
             // Selects the asset named in the passed parameter, after the refresh has loaded the
             // rows.
-            SetCurrentItemFromDelphiStringParameter(_fixedAssetsTable, passed?.ToString());
+            SetCurrentItemFromDelphiStringParameter(_fixedAssetsTable, passed?.ToString(), nameof(FixedAss.Code));
             SearchWindowOnTop();
             HideBusy(false);
         }

@@ -1,9 +1,13 @@
+using CommunityToolkit.Mvvm.ComponentModel;
+using CommunityToolkit.Mvvm.Input;
+using Microsoft.Extensions.Logging;
+using WahooORM;
 using System.ComponentModel.DataAnnotations;
-using CogUiFramework.CogUtils;
 using Galteza.Data.Tables;
 using WelraBex.Common;
 using Syncfusion.UI.Xaml.Grid;
 using Syncfusion.UI.Xaml.ScrollAxis;
+using System.Windows;
 
 namespace WelraBex.Modules.Payroll;
 
