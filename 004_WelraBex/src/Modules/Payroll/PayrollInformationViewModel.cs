@@ -6,7 +6,6 @@ using Galteza.Data.Common;
 using Galteza.Data.Enums;
 using Galteza.Data.Tables;
 using WelraBex.Common;
-using WelraBex.Messenger;
 using SharedCode;
 using System;
 using System.Collections.Generic;
@@ -14,15 +13,11 @@ using System.Diagnostics.CodeAnalysis;
 using System.Linq;
 using System.Threading.Tasks;
 using System.Windows;
-using WelraBex.Reports.PayrollBankReports;
 using WahooORM;
 using CogUiFramework.Services;
 using System.Windows.Media;
 using CogUiFramework.CogUiBase.CogWindow;
-using WelraBex.Common.Logging;
 using Microsoft.Extensions.Logging;
-using WelraBex.Common.Tasks;
-using WelraBex.Common.ArTransactionMaps;
 
 namespace WelraBex.Modules.Payroll
 {
@@ -87,7 +82,7 @@ namespace WelraBex.Modules.Payroll
             // Reset on every call, so the message shown on save lists only this run's problems,
             // joined by ", ".
             _invalidFields = string.Empty;
-            if (param is null || param.PayDate is null)
+            if (param is null)
             {
                 _invalidFields += "Payroll check date is missing";
                 ret = false;
@@ -110,7 +105,7 @@ namespace WelraBex.Modules.Payroll
 
             // BeforeFiscalYear, BeforeLastReconciliation and Error all give the same fiscal-year
             // message; other results pass.
-            if (param is not null && param.PayDate is not null)
+            if (param is not null)
             {
                 var valid = StaticCode.ValidateEffDate(param.PayDate);
                 if (valid is StaticCode.DateCheckResult.BeforeFiscalYear or

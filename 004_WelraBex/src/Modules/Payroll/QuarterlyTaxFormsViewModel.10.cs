@@ -1,15 +1,8 @@
 using CogUiFramework.CogUiBase;
-using CogUiFramework.CogUiBase.CogWizard;
 using CogUiFramework.CogUiBase.WpfMessageBox;
-using CogUiFramework.WpfControls;
-using dbCallbacks.Master;
 using Microsoft.Extensions.Logging;
 using Galteza.Data;
 using Galteza.Data.Common;
-using Galteza.Data.DbProcedureParams;
-using Galteza.Data.GaltezaData;
-using Galteza.Data.Programs.TaxesAndDeductionProgram;
-using Galteza.Data.RetailLogics;
 using WelraBex.Common;
 using System;
 using System.Collections.Generic;
@@ -27,12 +20,12 @@ public partial class QuarterlyTaxFormsViewModel : GaltezaBaseViewModel
 	/// Loads the quarter list, employees, their deductions and deduction types, then reads the
 	/// Michigan settings; any failure is logged and shown instead of thrown.
 	/// </summary>
-	public override async Task LoadWindow(object passed)
+	public override async Task OnLoadedAsync(object? passed)
 	{
 		try
 		{
-			await base.LoadWindow(passed);
-			// Detached again in CanCloseWindow once closing is allowed, so each load must be
+			await base.OnLoadedAsync(passed!);
+			// Detached again in OnClosingAsync once closing is allowed, so each load must be
 			// paired with that close.
 			PropertyChanged += QuarterlyTaxFormsViewModel_PropertyChanged;
 			WahooTableConfiguration(_calculatedQtrRecordsTable);
@@ -82,7 +75,7 @@ public partial class QuarterlyTaxFormsViewModel : GaltezaBaseViewModel
 		catch (Exception ex)
 		{
 			// Called here and again in finally, so the busy indicator is hidden twice on failure.
-			HideBusy(isAsync: true);
+			HideBusy();
 			_logger?.LogError(ex, "Unable to load Quartely Tax Forms.");
 			WpfMessageBox.Show(WpfWindow, "Unable to load Quartely Tax Forms.", "Load Error", ex: ex);
 		}
@@ -92,11 +85,11 @@ public partial class QuarterlyTaxFormsViewModel : GaltezaBaseViewModel
 		}
 	}
 
-	public override async Task<bool> CanCloseWindow()
+	public override async Task<bool> OnClosingAsync()
 	{
 		// The handler stays attached when the base refuses the close, since the window remains
 		// open.
-		bool result = await base.CanCloseWindow();
+		bool result = await base.OnClosingAsync();
 		if (result)
 			PropertyChanged -= QuarterlyTaxFormsViewModel_PropertyChanged;
 		return result;
