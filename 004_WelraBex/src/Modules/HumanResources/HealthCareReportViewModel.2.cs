@@ -625,16 +625,16 @@ namespace WelraBex.Modules.HumanResources
 
             else if (SelectedForm == 4)
             {
-                GenerateAcaEfile("YOUR_TCC", guiForm109495BTrnsmtUpstreamType1095BTransmit, null);
+                GenerateAcaEfile(customerTcc, guiForm109495BTrnsmtUpstreamType1095BTransmit, null);
             }
 
             else if (SelectedForm == 5)
             {
-               GenerateAcaEfile("YOUR_TCC", null, guiForm109495CTransmittalUpstreamType1095CTransmit);
+               GenerateAcaEfile(customerTcc, null, guiForm109495CTransmittalUpstreamType1095CTransmit);
                // The one second pause separates the two consecutive file generations for form 5,
                // so the second file is written a full second after the first.
                await Task.Delay(1000);
-               GenerateAcaEfile("YOUR_TCC", null, guiForm109495CTransmittalUpstreamType1095CTransmitTestCase3);
+               GenerateAcaEfile(customerTcc, null, guiForm109495CTransmittalUpstreamType1095CTransmitTestCase3);
             }
         }
 

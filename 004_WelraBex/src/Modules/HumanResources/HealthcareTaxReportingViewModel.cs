@@ -221,9 +221,8 @@ public partial class HealthcareTaxReportingViewModel : GaltezaBaseViewModel
 
         HealthcarePlanList.DeleteRow(SelectedPlan);
 
-        // When the deleted plan was the only row, the list is now empty and this indexer has no
-        // row at index 0.
-        SelectedPlan = HealthcarePlanList.Rows[intIndex - 1];
+        // When the deleted plan was the only row, the list is now empty and no plan stays selected.
+        SelectedPlan = HealthcarePlanList.Rows.Count > 0 ? HealthcarePlanList.Rows[intIndex - 1] : null;
     }
 
     [RelayCommand]
