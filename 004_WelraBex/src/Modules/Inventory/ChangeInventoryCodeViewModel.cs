@@ -60,7 +60,7 @@ namespace WelraBex.Modules.Inventory
                 WpfMessageBox.Show(WpfWindow, "The new inventory code is blank. Please enter a new inventory code.", "Inventory Code Is Blank", MessageBoxButton.OK, MessageBoxImage.Exclamation);
                 return;
             }
-            if (!newInvCode.IsValidCode())
+            if (!Validators.IsValidCode(newInvCode))
             {
                 WpfMessageBox.Show(WpfWindow, "The new inventory code contains an invalid character." + Environment.NewLine + "Please make sure that the new inventory code does not contain either an apostrophe (') or a double quote (\").", "Cannot save", MessageBoxButton.OK, MessageBoxImage.Exclamation);
                 return;

@@ -8,8 +8,6 @@ using Galteza.Data.CustomData;
 using Galteza.Data.Enums;
 using Galteza.Data.Tables;
 using WelraBex.Common;
-using WelraBex.Modules.ChecksEntry;
-using WelraBex.Modules.HighwayPermits;
 using SharedCode;
 using WahooORM;
 using CogUiFramework.CogUiBase.WpfMessageBox;
@@ -202,7 +200,7 @@ public partial class InventoryViewModel : CogMaintBaseViewModel<Galteza.Data.Tab
             BarcodePrinterList is not null && BarcodePrinterList.Count > 0)
         {
             Tuple<string, int, DateTime, long> args = new(CurrentItem?.Code ?? string.Empty, 1, DateTime.Now, 0);
-            _ = WpfWindow.CogShowDialog<PrintBarcodesWindow>(args);
+            _ = CogUiFramework.Services.GaltezaWindowService.CogShowDialog<PrintBarcodesWindow>(WpfWindow, args);
         }
         else { ReportLoader.LoadReportAutomatically(201, null, $"InvCode={CurrentItem?.Code}"); }
     }
@@ -456,7 +454,7 @@ public partial class InventoryViewModel : CogMaintBaseViewModel<Galteza.Data.Tab
                 _documentDataForIpc.UserCanEdit = bUserCanEdit;
                 _documentDataForIpc.UserCanDelete = bUserCanDelete;
                 _documentDataForIpc.Command = DocumentCommands.FormInitialize;
-                await SendCallIpcToDocumentWindow(_documentDataForIpc, showDocWindow: true);
+                await SendCallIpcToDocumentWindow(_documentDataForIpc, hasIpcData: true);
                 await base.OnDocManagementAsync();
                 HideBusy(false);
             }

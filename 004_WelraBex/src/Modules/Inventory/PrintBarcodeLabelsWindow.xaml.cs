@@ -1,4 +1,4 @@
-using CogUiFramework.CogUiBase.CogDataGrid;
+using CogUiFramework.CogUiBase;
 using CogUiFramework.CogUiBase.CogWindow;
 using System;
 using System.Windows;

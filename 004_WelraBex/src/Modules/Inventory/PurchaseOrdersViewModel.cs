@@ -30,7 +30,6 @@ using Galteza.Data.CustomData;
 using Galteza.Data.DataModels;
 using Galteza.Data.Enums;
 using Galteza.Data.Extensions;
-using Galteza.Data.Interfaces;
 using Galteza.Data.Tables;
 using WelraBex.Common;
 using WelraBex.Modules.Ipc;

@@ -12,6 +12,7 @@ using System.Globalization;
 using System.IO;
 using System.Windows;
 using WahooORM;
+using WpfMsgBox = CogUiFramework.CogUiBase.WpfMessageBox.WpfMessageBox;
 
 #nullable disable
 namespace WelraBex.Modules.Payables;

@@ -25,6 +25,7 @@ using Syncfusion.Pdf;
 using Syncfusion.Pdf.Grid;
 using Syncfusion.Pdf.Graphics;
 using WahooORM;
+using SoeRefType = Galteza.Data.Enums.DocumentRefTypes;
 
 namespace WelraBex.Modules.Payables;
 
@@ -503,7 +504,7 @@ public partial class ExportVendorPaymentsViewModel : GaltezaBaseViewModel
         try
         {
             ShowBusy("Adding payment to Document Management");
-            await using var docLinksTable = new WahooTable<DocumentLinks>();
+            using var docLinksTable = new WahooTable<DocumentLinks>();
             this.WahooTableConfiguration(docLinksTable);
 
             ct.ThrowIfCancellationRequested();

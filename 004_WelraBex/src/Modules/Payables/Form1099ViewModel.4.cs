@@ -5,21 +5,17 @@ using WelraBex.Common.Pdf;
 using Galteza.Data.CustomData;
 using CogUiFramework.CogUiBase;
 using CogUiFramework.CogUiBase.WpfMessageBox;
-using CogApp;
 using Microsoft.Extensions.Logging;
 using Syncfusion.Pdf;
 using Syncfusion.Pdf.Graphics;
 using Galteza.Data.Extensions;
-using Galteza.Data.Helpers;
 using WelraBex.Common;
-using WelraBex.Core;
 using System;
 using System.Drawing;
 using System.Linq;
 using System.Runtime.CompilerServices;
 using System.Windows;
 using Microsoft.Extensions.DependencyInjection;
-using Galteza.Data.IrsFirelyDotComWebSite;
 
 namespace WelraBex.Modules.Payables;
 

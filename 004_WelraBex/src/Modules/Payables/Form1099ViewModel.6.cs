@@ -4,7 +4,6 @@ using Microsoft.Extensions.Logging;
 using Galteza.Data;
 using Galteza.Data.CustomData;
 using Galteza.Data.Extensions;
-using Galteza.Data.Interfaces;
 using Galteza.Data.Tables;
 using WelraBex.Common;
 using WelraBex.Common.Pdf;

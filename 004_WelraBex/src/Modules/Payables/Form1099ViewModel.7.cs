@@ -10,14 +10,12 @@ using Microsoft.Extensions.Logging;
 using Microsoft.Win32;
 using Galteza.Data;
 using Galteza.Data.Common;
-using Galteza.Data.DataConversions;
 using Galteza.Data.SQL.StoredProcedures;
 using Galteza.Data.Tables;
 using WelraBex.Common;
 using Syncfusion.Pdf;
 using Syncfusion.Pdf.Grid;
 using Syncfusion.Pdf.Parsing;
-using WahooORM.DataSQLConvertFramework;
 
 namespace WelraBex.Modules.Payables
 {

@@ -2,7 +2,6 @@ using System.Collections.ObjectModel;
 using System.Windows;
 using CommunityToolkit.Mvvm.ComponentModel;
 using CommunityToolkit.Mvvm.Input;
-using CogUiFramework.CogUiBase.BaseForms;
 using CogUiFramework.CogUiBase.WpfMessageBox;
 using CogUiFramework.Services;
 using Microsoft.Extensions.Logging;

@@ -2,7 +2,6 @@ using System.Diagnostics;
 using System.Windows;
 using Syncfusion.Windows.Tools.Controls;
 using CogUiFramework.CogUiBase.CogWindow;
-using CogUiFramework.CogUiBase.BaseForms;
 
 namespace WelraBex.Modules.Payables;
 

@@ -7,7 +7,6 @@ using CogUiFramework.CogUiBase.WpfMessageBox;
 using Microsoft.Extensions.Logging;
 using Galteza.Data;
 using Galteza.Data.Common;
-using Galteza.Data.Shared;
 using Galteza.Data.Tables;
 using System;
 using System.Collections.Generic;
@@ -23,10 +22,10 @@ namespace WelraBex.Modules.Payables
     {
         private readonly ILogger<ITINMatchingViewModel>? _logger;
 
-        [ObservableProperty] [property: ExcludeFromCodeCoverage]
+        [ObservableProperty]
         private SynchronizedObservableCollection<VendExtended> _vendResults;
 
-        [ObservableProperty] [property: ExcludeFromCodeCoverage]
+        [ObservableProperty]
         private string _outputPath;
 
         public ITINMatchingViewModel(ILogger<ITINMatchingViewModel> logger) : this()
@@ -446,22 +445,22 @@ namespace WelraBex.Modules.Payables
 
     public partial class VendExtended : VendFile
     {
-        [ObservableProperty] [property: ExcludeFromCodeCoverage]
+        [ObservableProperty]
         private bool _hasError;
 
-        [ObservableProperty] [property: ExcludeFromCodeCoverage]
+        [ObservableProperty]
         private decimal? _yearTotal;
 
-        [ObservableProperty] [property: ExcludeFromCodeCoverage]
+        [ObservableProperty]
         private string _errorMessage = string.Empty;
 
-        [ObservableProperty] [property: ExcludeFromCodeCoverage]
+        [ObservableProperty]
         private string _use1099Name = string.Empty;
 
-        [ObservableProperty] [property: ExcludeFromCodeCoverage]
+        [ObservableProperty]
         private string _tinType = string.Empty;
 
-        [ObservableProperty] [property: ExcludeFromCodeCoverage]
+        [ObservableProperty]
         private string _buisnessType = string.Empty;
 
         public string Result { get; set; }

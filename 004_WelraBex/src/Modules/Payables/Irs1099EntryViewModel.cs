@@ -7,10 +7,8 @@ using CommunityToolkit.Mvvm.Input;
 using Galteza.Data;
 using Galteza.Data.Tables;
 using WelraBex.Common;
-using WahooORM.CustomData;
 using CommunityToolkit.Mvvm.ComponentModel;
 using CogUiFramework.CogUiBase.WpfMessageBox;
-using Galteza.Data.CustomData.Converters;
 using System.Linq;
 using System.Threading.Tasks;
 

@@ -11,6 +11,7 @@ using Galteza.Data.Tables;
 using WelraBex.Common;
 using SharedCode;
 using WahooORM;
+using ObjectCopier = WelraBex.Common.ObjectCopier;
 
 namespace WelraBex.Modules.Payables;
 

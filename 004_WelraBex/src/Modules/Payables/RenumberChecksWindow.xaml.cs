@@ -4,7 +4,6 @@ using System.Windows;
 using CogUiFramework.CogUiBase;
 using CogUiFramework.CogUiBase.CogWindow;
 
-using Microsoft.Xaml.Behaviors;
 
 using WelraBex.Common;
 

@@ -6,7 +6,6 @@ using System.Windows.Controls;
 using CogUiFramework.CogUiBase;
 using CogUiFramework.CogUiBase.CogWindow;
 
-using Microsoft.Xaml.Behaviors;
 
 using WelraBex.Common;
 

@@ -7,7 +7,6 @@ using Galteza.Data;
 using Galteza.Data.CustomData;
 using Galteza.Data.Enums;
 using Galteza.Data.Extensions;
-using Galteza.Data.Reports.ReportSettings;
 using Galteza.Data.Tables;
 using WelraBex.Common;
 using SharedCode;
@@ -114,7 +113,7 @@ namespace WelraBex.Modules.Payables
             if (CurrentItem != null)
             {
                 // The report receives the vendor code as a name=value parameter.
-                ReportLoader.LoadReportAutomatically((long)MenuId.VendorHistoryReport, null, $"VendorCode={CurrentItem.VndCode}");
+                ReportLoader.LoadReportAutomatically((int)MenuId.VendorHistoryReport, null, $"VendorCode={CurrentItem.VndCode}");
             }
         }
         [RelayCommand]
@@ -180,7 +179,7 @@ namespace WelraBex.Modules.Payables
         {
             // Only an explicit false cancels, so a null result from the dialog still deletes the
             // contact.
-            if (CurrentItem?.VendorContacts == null || await ShowDeleteConfirmationAsync(WpfWindow, "Are you sure you want to delete the selected contact?", appName: MenuId.Vendor) is bool deletemsg && !deletemsg)
+            if (CurrentItem?.VendorContacts == null || await ShowDeleteConfirmationAsync(WpfWindow, "Are you sure you want to delete the selected contact?", menuId: MenuId.Vendor) is bool deletemsg && !deletemsg)
             {
                 return;
             }
@@ -291,7 +290,7 @@ namespace WelraBex.Modules.Payables
         public override async Task OnCancelAddAsync(VendFile? item)
         {
             // Only an explicit false from the dialog keeps the new record.
-            if (item is null || await ShowCancelConfirmationAsync(WpfWindow, "Are you sure you want to cancel?", appName: MenuId.Vendor) is bool cancelmsg && !cancelmsg)
+            if (item is null || await ShowCancelConfirmationAsync(WpfWindow, "Are you sure you want to cancel?", menuId: MenuId.Vendor) is bool cancelmsg && !cancelmsg)
             {
                 return;
             }
@@ -328,7 +327,7 @@ namespace WelraBex.Modules.Payables
             ShowBusy("Deleting vendor");
             try
             {
-                if (await ShowDeleteConfirmationAsync(WpfWindow, "Are you sure you want to delete the selected item?", appName: MenuId.Vendor) is bool deletemsg && !deletemsg)
+                if (await ShowDeleteConfirmationAsync(WpfWindow, "Are you sure you want to delete the selected item?", menuId: MenuId.Vendor) is bool deletemsg && !deletemsg)
                 {
                     HideBusy();
                     return;
@@ -747,7 +746,7 @@ namespace WelraBex.Modules.Payables
                 if (showSuccessMessage)
                 {
                     await ShowSaveConfirmationAsync(WpfWindow, "The changes made to this vendor have been saved successfully.",
-                        appName: MenuId.Vendor);
+                        menuId: MenuId.Vendor);
                 }
                 // Reselects the saved vendor, since the filtering above may have moved the
                 // selection.

@@ -1,7 +1,6 @@
 using CogUiFramework.CogUiBase;
 using CogUiFramework.CogUiBase.CogWindow;
 using WelraBex.Controls.AccountControls;
-using WelraBex.Modules.Payables.Types;
 using System;
 using System.Windows.Controls;
 

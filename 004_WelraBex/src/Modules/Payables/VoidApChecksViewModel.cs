@@ -11,6 +11,7 @@ using Galteza.Data.Common;
 using Galteza.Data.Tables;
 using WelraBex.Common;
 using WahooORM;
+using ObjectCopier = WelraBex.Common.ObjectCopier;
 
 namespace WelraBex.Modules.Payables;
 public partial class VoidApChecksViewModel : GaltezaBaseViewModel
