@@ -1,4 +1,3 @@
-using CogUiFramework.CogUiBase.Data;
 using CogUiFramework.CogUiBase.WpfMessageBox;
 using CommunityToolkit.Mvvm.ComponentModel;
 using CommunityToolkit.Mvvm.Input;
@@ -8,7 +7,6 @@ using Galteza.Data.Common;
 using Galteza.Data.Extensions;
 using Galteza.Data.Tables;
 using WelraBex.Common;
-using WelraBex.Modules.Funds;
 using SharedCode;
 using Syncfusion.Windows.Controls;
 using System;
@@ -693,7 +691,7 @@ public partial class FixedAssetsCalculationViewModel : GaltezaBaseViewModel
             // The journal number is locked before any rows are written, and the lock is released
             // after commit or rollback.
             var journalResult = await journalStatus.LockAsync("FA", faJournalNumber);
-            if (!journalResult.IsLocked)
+            if (!journalResult.success)
             {
                 WpfMessageBox.Show(WpfWindow,
                     $"Journal {faJournalNumber} is currently in use" + NewLine +
@@ -772,7 +770,7 @@ public partial class FixedAssetsCalculationViewModel : GaltezaBaseViewModel
                         var effDateResult = transRow.Effdate.ValidateEffDate();
                         // Dates before the current fiscal year are moved to the fiscal year start,
                         // and the description records the real month.
-                        if (effDateResult == DateCheckResult.Success || effDateResult == DateCheckResult.AfterFiscalYear)
+                        if (effDateResult == DateCheckResult.InRange || effDateResult == DateCheckResult.AfterFiscalYear)
                         {
                             newDebitTranRow.EffDate = transRow.Effdate;
                             newCreditTranRow.EffDate = transRow.Effdate;

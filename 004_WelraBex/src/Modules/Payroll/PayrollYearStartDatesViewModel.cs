@@ -5,18 +5,15 @@ using Microsoft.Extensions.Logging;
 using WelraBex.Common;
 using Galteza.Data.Tables;
 using System.Windows;
-using CogUiFramework.CogUiBase.CogDataTemplates;
 using CommunityToolkit.Mvvm.ComponentModel;
 using CommunityToolkit.Mvvm.Input;
 using CogUiFramework.CogUiBase;
-using CogUiFramework.CogUiBase.Comboboxes;
 using CogUiFramework.CogUiBase.WpfMessageBox;
 using Microsoft.Data.SqlClient;
 using Microsoft.Extensions.Logging;
 using Microsoft.VisualBasic.FileIO;
 using Galteza.Data;
 using Galteza.Data.Extensions;
-using Galteza.Data.Managers;
 using Galteza.Data.Tables;
 using Syncfusion.UI.Xaml.Grid.Helpers;
 using WahooORM;
@@ -64,7 +61,7 @@ public partial class PayrollYearStartDatesViewModel : GaltezaBaseViewModel
         SelectedPrYearStartDate.PRYear = PrYearStartDatesTable.Rows.Max(x => x.PRYear) + 1;
         // The start date is taken from the latest date, not from the row that holds the highest
         // year, so rows entered out of order give a date one year after whichever date is latest.
-        SelectedPrYearStartDate.PRStartDate = PrYearStartDatesTable.Rows.Max(x => x.PRStartDate).AddYears(1);
+        SelectedPrYearStartDate.PRStartDate = PrYearStartDatesTable.Rows.Max(x => x.PRStartDate)?.AddYears(1);
         ScrollToItem(SelectedPrYearStartDate);
     }
 
