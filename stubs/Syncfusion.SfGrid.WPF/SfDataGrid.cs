@@ -422,8 +422,19 @@ public class SfDataGrid : SfGridBase, IDisposable
 
     public ObservableCollection<GroupColumnDescription> GroupColumnDescriptions { get; }
 
-    /// <summary>The view of the items source; null while there is none.</summary>
-    public ICollectionViewAdv View => _view;
+    /// <summary>
+    /// The view of the items source, also as a property a binding can carry to a view model
+    /// (Mode=OneWayToSource); null while there is none.
+    /// </summary>
+    public static readonly DependencyProperty ViewProperty =
+        DependencyProperty.Register(nameof(View), typeof(ICollectionViewAdv), typeof(SfDataGrid), new FrameworkPropertyMetadata(null));
+
+    /// <summary>The view of the items source; null while there is none. It follows the items source, so a set is ignored.</summary>
+    public ICollectionViewAdv View
+    {
+        get => _view;
+        set { }
+    }
 
     public SearchHelper SearchHelper { get; }
 
@@ -451,6 +462,7 @@ public class SfDataGrid : SfGridBase, IDisposable
         base.OnItemsSourceChanged(oldValue, newValue);
         var oldView = _view;
         _view = newValue == null ? null : new GridCollectionView(Items);
+        SetCurrentValue(ViewProperty, _view);
         ApplyColumnFilters();
         ApplyGrouping();
         ItemsSourceChanged?.Invoke(this, new GridItemsSourceChangedEventArgs(oldView, _view));

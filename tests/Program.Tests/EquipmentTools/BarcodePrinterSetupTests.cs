@@ -1,0 +1,39 @@
+using System.IO;
+using WelraBex.Common;
+using WelraBex.Modules.Tools;
+using Xunit;
+
+namespace Program.Tests.EquipmentTools;
+
+/// <summary>
+/// The barcode printer setup saves the list the label windows read back, with one default
+/// printer listed first.
+/// </summary>
+public class BarcodePrinterSetupTests
+{
+    [Fact]
+    public void SavedPrintersReadBackWithOneDefaultFirst()
+    {
+        var path = Path.Combine(Path.GetTempPath(), $"BarcodePrinters{Guid.NewGuid():N}.xml");
+        try
+        {
+            BarcodePrinterViewModel.SavePrinters(
+            [
+                new CogBarcodePrinterInfo { PrinterName = "Shop", LabelSize = "Small", ConnectionString = "10.0.0.5:9100" },
+                new CogBarcodePrinterInfo { PrinterName = "Yard", LabelSize = "Large", DefaultPrinter = true, ConnectionString = "10.0.0.6:9100" },
+                new CogBarcodePrinterInfo { PrinterName = "Office", DefaultPrinter = true, ConnectionType = BarcodePrinterConnectionTypes.WindowsPrinter, ConnectionString = "Zebra" },
+            ], path);
+
+            var printers = BarcodePrinterViewModel.LoadPrinters(path);
+
+            Assert.Equal(["Yard", "Shop", "Office"], printers.Select(p => p.PrinterName));
+            Assert.Single(printers, p => p.DefaultPrinter);
+            Assert.Equal("Large", printers[0].LabelSize);
+            Assert.Equal(BarcodePrinterConnectionTypes.WindowsPrinter, printers[2].ConnectionType);
+        }
+        finally
+        {
+            File.Delete(path);
+        }
+    }
+}
