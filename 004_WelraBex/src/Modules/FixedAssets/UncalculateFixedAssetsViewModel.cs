@@ -4,6 +4,7 @@ using CommunityToolkit.Mvvm.Input;
 using Microsoft.Extensions.DependencyInjection;
 using Microsoft.Extensions.Logging;
 using Galteza.Data.Common;
+using Galteza.Data.Extensions;
 using Galteza.Data.Tables;
 using WelraBex.Common;
 using Syncfusion.Linq;
@@ -27,11 +28,9 @@ public partial class UncalculateFixedAssetsViewModel : GaltezaBaseViewModel
     }
 
     [ObservableProperty]
-    [property: ExcludeFromCodeCoverage]
     private ObservableCollection<FATrans> _displayTrans = [];
 
     [ObservableProperty]
-    [property: ExcludeFromCodeCoverage]
     private ObservableCollection<object>? _selectedTrans;
 
     public UncalculateFixedAssetsViewModel(ILogger<UncalculateFixedAssetsViewModel> logger)

@@ -3,7 +3,6 @@ using CogUiFramework.CogUiBase.WpfMessageBox;
 using CogUiFramework.Services;
 using Microsoft.Extensions.Logging;
 using WelraBex.Common;
-using WelraBex.Modules.GeneralLedger.FinancialExportWord;
 using Galteza.Data;
 using Galteza.Data.Common;
 using SharedCode;
@@ -578,8 +577,8 @@ namespace WelraBex.Modules.GeneralLedger
                     // the same transaction as the row deletes.
                     if (!string.IsNullOrEmpty(deletedIdsStr))
                     {
-                        await FinancialTable.PortalInterfaceCalls.ExecuteNonQueryAsync($"DELETE FROM {nameof(Budget)} WHERE FinancialId IN ({deletedIdsStr})", transId: transId);
-                        await FinancialTable.PortalInterfaceCalls.ExecuteNonQueryAsync($"DELETE FROM {nameof(BalanceSheetLines)} WHERE FinancialId IN ({deletedIdsStr})", transId: transId);
+                        await FinancialTable.PortalInterfaceCalls.ExecuteNonQueryAsync($"DELETE FROM {nameof(Budget)} WHERE FinancialId IN ({deletedIdsStr})", transactionId: transId);
+                        await FinancialTable.PortalInterfaceCalls.ExecuteNonQueryAsync($"DELETE FROM {nameof(BalanceSheetLines)} WHERE FinancialId IN ({deletedIdsStr})", transactionId: transId);
                     }
 
                     await WahooConnection.TransactionMaintAsync(transId, TransactionActionEnum.Commit);
@@ -595,7 +594,7 @@ namespace WelraBex.Modules.GeneralLedger
                     throw;
                 }
 
-                _ = await ShowSaveConfirmationAsync(WpfWindow, "The changes made to financials have been saved successfully.", "Changes saved successfully", MenuId.Maintenance);
+                await ShowSaveConfirmationAsync(WpfWindow, "The changes made to financials have been saved successfully.", "Changes saved successfully", MenuId.Maintenance);
 
                 HideBusy();
             }
