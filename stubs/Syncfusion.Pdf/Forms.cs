@@ -326,8 +326,13 @@ namespace Syncfusion.Pdf.Parsing
 
         public PdfLoadedField this[int index] => _fields[index];
 
+        /// <summary>
+        /// By partial name, then full name, then partial name without its "[0]" index: the tax form
+        /// builders name "f1_1" for the field "topmostSubform[0].Page1[0].f1_1[0]" (the first one).
+        /// </summary>
         public PdfLoadedField this[string name]
-            => _fields.FirstOrDefault(f => f.Name == name) ?? _fields.FirstOrDefault(f => f.FullName == name);
+            => _fields.FirstOrDefault(f => f.Name == name) ?? _fields.FirstOrDefault(f => f.FullName == name)
+               ?? _fields.FirstOrDefault(f => f.Name != null && f.Name.EndsWith("[0]") && f.Name[..^3] == name);
 
         public bool TryGetField(string name, out PdfLoadedField field)
         {
