@@ -8,6 +8,7 @@ public static partial class MenuDispatchMap
     /// <summary>The general ledger windows of the main menu (MENU MAP, GL).</summary>
     static partial void AddGeneralLedger(Dictionary<MenuId, MenuTarget> map)
     {
+        map[MenuId.AccountMaintenance] = Window(nameof(AccountsWindow));
         map[MenuId.SourceOfEntryMaintenance] = Window(nameof(SoeWindow));
         map[MenuId.StateTrunklineBudgetMaintenance] = Window(nameof(StateTrunklineBudgetItemsWindow));
         map[MenuId.JobTypesMaintenance] = Window(nameof(JobTypesWindow));
@@ -29,5 +30,7 @@ public static partial class MenuDispatchMap
         map[MenuId.AccountUtilities] = Window(nameof(AccountUtilitiesWindow));
         map[MenuId.FinancialStatementsMunicipal] = Window(nameof(FinancialStatementMunicipalWindow));
         map[MenuId.FinancialLoadMunicipal] = Window(nameof(FinancialLoadMunicipalWindow));
+        map[MenuId.NewStateTrunkline] = Window(nameof(StateTrunklineWindow));
+        map[MenuId.NewStateTrunklineAdjustment] = Window(nameof(StateTrunklineAdjustmentWindow));
     }
 }
