@@ -87,7 +87,7 @@ public partial class CashReceiptingViewModel : CogMaintBaseViewModel<JournalForC
                 StaticCode.DateCheckResult result = StaticCode.ValidateEffDate(CurrentItem.EffDate);
                 // A void is allowed for dates inside the current fiscal year or after it. Earlier
                 // periods and reconciled periods are closed.
-                if (result is StaticCode.DateCheckResult.Ok or StaticCode.DateCheckResult.AfterFiscalYear)
+                if (result is StaticCode.DateCheckResult.InRange or StaticCode.DateCheckResult.AfterFiscalYear)
                 {
                     // Ensure at least one non-zero amount exists
                     if (CurrentItem.ReceiptTransTable.Rows.Any(x => x.Amount.GetValueOrDefault() != 0))
@@ -406,7 +406,7 @@ public partial class CashReceiptingViewModel : CogMaintBaseViewModel<JournalForC
         // the grid update open, and a cancel or a save closes it.
         _holdPreviousRecord = CurrentItem;
         await base.OnAddAsync();
-        DataGridBeginUpdate(true);
+        DataGridBeginUpdate();
     }
 
     public static string GetInitials(string fullName)

@@ -35,11 +35,35 @@ public partial class CashReceiptingWindow
     
     protected CashReceiptingViewModel? CashViewModel;
 
+    /// <summary>
+    /// A bill code picked in the lines grid's drop-down column fills the current line from it,
+    /// as the bill-code drop-down in the cell template does.
+    /// </summary>
     private void CashReceiptLinesGrid_OnCurrentCellDropDownSelectionChanged(object sender, CurrentCellDropDownSelectionChangedEventArgs e)
-    { }
+    {
+        if (e.SelectedItem is BillingCodes selectedBillingCode && CurrentLine(CashReceiptLinesGrid) is { } line)
+            line.UpdateFromBillCode(selectedBillingCode);
+    }
 
+    /// <summary>
+    /// After a cell of a line is edited, the line's amount follows its quantity and rate.
+    /// </summary>
     private void CashReceiptLinesGrid_OnCurrentCellEndEdit(object sender, CurrentCellEndEditEventArgs e)
-    { }
+    {
+        CurrentLine(CashReceiptLinesGrid)?.UpdateTotal();
+    }
+
+    /// <summary>The line of the grid's current cell (or its selected line).</summary>
+    private static CashReceiptLine? CurrentLine(Syncfusion.UI.Xaml.Grid.SfDataGrid grid) =>
+        (grid.CurrentItem ?? grid.SelectedItem) as CashReceiptLine;
+
+    /// <summary>The line a cell editor belongs to: its DataContext, or the record it wraps.</summary>
+    private static CashReceiptLine? LineOf(object sender) => (sender as FrameworkElement)?.DataContext switch
+    {
+        CashReceiptLine line => line,
+        RecordEntry { Data: CashReceiptLine line } => line,
+        _ => null
+    };
 
     protected override void OnClosed(EventArgs e)
     {
@@ -77,6 +101,12 @@ public partial class CashReceiptingWindow
         rowRecord.UpdateFromBillCode(selectedBillingCode);
     }
 
+    /// <summary>
+    /// When the quantity or rate box loses the keyboard focus, its line's amount is recalculated.
+    /// </summary>
     private void DoubleTextBox_IsKeyboardFocusWithinChanged(object sender, DependencyPropertyChangedEventArgs e)
-    { }
+    {
+        if (e.NewValue is false)
+            LineOf(sender)?.UpdateTotal();
+    }
 }

@@ -187,10 +187,46 @@ namespace WelraBex.Modules.Customers
             }
         }
 
+        /// <summary>
+        /// Edits the debit and credit accounts of the selected invoice line in the accounts
+        /// window (shared with cash receipting, whose OK button validates the pair through
+        /// ValidateAccountsById); the line takes the accounts only when the window is confirmed.
+        /// </summary>
         [RelayCommand]
         public void EditAccounts()
         {
-            MessageBox.Show("This feature is coming soon.", "Coming Soon", MessageBoxButton.OK, MessageBoxImage.Information);
+            if (SelectedLineItem == null || _glAcctData == null)
+                return;
+
+            try
+            {
+                if (App.GetIoC().GetService(typeof(CashReceiptingAccountsWindow)) is CashReceiptingAccountsWindow window)
+                {
+                    window.DataContext = this;
+                    window.DebitAcctControl.DataRecord = new GLAccts { AutoIncrementID = SelectedLineItem.DrAcct?.AutoIncrementID ?? -1 };
+                    window.CreditAcctControl.DataRecord = new GLAccts { AutoIncrementID = SelectedLineItem.CrAcct?.AutoIncrementID ?? -1 };
+                    window.DebitAcctControl.Settings = _glAcctData.AccountCtrlSettings;
+                    window.CreditAcctControl.Settings = _glAcctData.AccountCtrlSettings;
+                    window.DebitAcctControl.Filters = FilteredSettings;
+                    window.CreditAcctControl.Filters = FilteredSettings;
+                    window.ShowMainWindowButton = Visibility.Collapsed;
+                    window.Owner = WpfWindow;
+                    window.WindowStartupLocation = WindowStartupLocation.CenterOwner;
+                    window.SaveWindowPosition = false;
+                    window.ShowMinimizeButton = false;
+                    if (window.ShowDialog() == true)
+                    {
+                        SelectedLineItem.DrAcct = _glAcctData.GetGlAcctsFromId((window.DebitAcctControl.DataRecord as GLAccts)?.AutoIncrementID);
+                        SelectedLineItem.CrAcct = _glAcctData.GetGlAcctsFromId((window.CreditAcctControl.DataRecord as GLAccts)?.AutoIncrementID);
+                    }
+                }
+            }
+            catch (Exception ex)
+            {
+                _logger?.LogError(ex, "There was an issue loading the accounts window.");
+                WpfMessageBox.Show(WpfWindow, "There was an issue loading the accounts window.", "Load Error",
+                    MessageBoxButton.OK, MessageBoxImage.Error, ex: ex);
+            }
         }
 
         /// <summary>
@@ -800,7 +836,7 @@ namespace WelraBex.Modules.Customers
             if (PostingJournal?.IsLocked == true && !await PostingJournal.CanAccessLockedJournal())
             {
                 IsJournalLoaded = false;
-                await ReloadJournalCommand();
+                await ReloadJournalCommand.ExecuteAsync(null);
                 HideBusy(false);
                 return;
             }

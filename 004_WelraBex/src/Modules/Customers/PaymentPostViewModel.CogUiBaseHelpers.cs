@@ -14,6 +14,7 @@ using Syncfusion.UI.Xaml.Grid;
 using WahooORM;
 using System;
 using Galteza.Data.Converters;
+using Microsoft.Extensions.Logging;
 
 namespace WelraBex.Modules.Customers;
 
@@ -640,13 +641,14 @@ Where DueAmt <> 0 and EffDate <= '{EffDate:MM/dd/yyyy}'";
     {
         foreach (var r in Receipts)
         {
-            if (r.IsDelete)
+            // A receipt whose lines are all deleted is skipped.
+            if (r.ReceiptLines.Count > 0 && r.ReceiptLines.All(all => all.IsDelete))
                 continue;
             // This block runs for a receipt that has no lines marked for deletion.
             if (r.ReceiptLines.All(all => !all.IsDelete))
             {
                 var receiptForValidation =
-                    Receipts.FirstOrDefault(fd => fd.VoucherNbr == CurrentItem?.VoucherNbr && !fd.IsWriteOff);
+                    Receipts.FirstOrDefault(fd => fd.VoucherNbr == CurrentItem?.VoucherNbr && fd.ReceiptLines.Any(line => !line.IsWriteOff));
                 if (receiptForValidation is null)
                 {
                     WpfMessageBox.Show(WpfWindow,
@@ -663,15 +665,23 @@ Where DueAmt <> 0 and EffDate <= '{EffDate:MM/dd/yyyy}'";
                     : null;
                 if (invoice is not null && pp0 is not null)
                 {
-                    r.IsDelete = true;
                     r.Wahoo_LastModified = DateTime.Now;
                     r.WahooModified = WahooRecordStatus.Deleted;
-                    r.ArTransaction.IsDelete = true;
-                    r.ArTransaction.Wahoo_LastModified = DateTime.Now;
-                    r.ArTransaction.WahooModified = WahooRecordStatus.Deleted;
-                    r.BnkTransaction.IsDelete = true;
-                    r.BnkTransaction.Wahoo_LastModified = DateTime.Now;
-                    r.BnkTransaction.WahooModified = WahooRecordStatus.Deleted;
+                    // The delete flag and the AR/BNK rows belong to the receipt's lines.
+                    foreach (var line in r.ReceiptLines)
+                    {
+                        line.IsDelete = true;
+                        if (line.ArTransaction is not null)
+                        {
+                            line.ArTransaction.Wahoo_LastModified = DateTime.Now;
+                            line.ArTransaction.WahooModified = WahooRecordStatus.Deleted;
+                        }
+                        if (line.BnkTransaction is not null)
+                        {
+                            line.BnkTransaction.Wahoo_LastModified = DateTime.Now;
+                            line.BnkTransaction.WahooModified = WahooRecordStatus.Deleted;
+                        }
+                    }
 
                     var receipt = Receipts.FirstOrDefault(fd => string.Equals(fd.VoucherNbr, pp0.VoucherNbr));
                     if (receipt is not null)
@@ -682,7 +692,7 @@ Where DueAmt <> 0 and EffDate <= '{EffDate:MM/dd/yyyy}'";
 
             // A receipt with no cash and no live non-prepayment lines is marked voided before it
             // is saved.
-            if (r.Amount == decimal.Zero && r.ReceiptLines.Count(c => c is { IsDelete: false, IsPrepay: false }) == 0)
+            if (r.Amount == decimal.Zero && r.ReceiptLines.Count(c => c is { IsDelete: false, InvoiceNbr: not -1 }) == 0)
             {
                 r.IsVoided = true;
             }

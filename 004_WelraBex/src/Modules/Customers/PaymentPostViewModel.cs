@@ -59,7 +59,7 @@ public partial class PaymentPostViewModel : CogPostBaseViewModel
     /// test stops a voided receipt from being voided twice.
     /// </summary>
     public bool CanVoidItem =>
-        CanDeleteItem && StaticCode.ValidateEffDate(CurrentItem.EffDate) is StaticCode.DateCheckResult.Success
+        CanDeleteItem && StaticCode.ValidateEffDate(CurrentItem.EffDate) is StaticCode.DateCheckResult.InRange
             or StaticCode.DateCheckResult.AfterFiscalYear && CurrentItem is PaymentPostReceipt receipt &&
                  receipt.ReceiptLines.Any(line => line.BnkTransaction?.Amount != 0);
 
@@ -310,7 +310,7 @@ public partial class PaymentPostViewModel : CogPostBaseViewModel
             if (CanVoidItem &&
                 await ShowDeleteConfirmationAsync(WpfWindow,
                     "Are you sure you want to void this receipt and all of its line items?",
-                    MenuId: MenuId.Receipts))
+                    menuId: MenuId.Receipts))
             {
                 if (CurrentItem is PaymentPostReceipt receipt)
                 {
