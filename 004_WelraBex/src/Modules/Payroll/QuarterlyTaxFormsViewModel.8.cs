@@ -9,7 +9,6 @@ using System.Threading;
 using System.Windows;
 using System.Windows.Threading;
 using WahooORM;
-using static WelraBex.Modules.Payroll.PRFunctions_GaltezaShared;
 
 namespace WelraBex.Modules.Payroll
 {
@@ -20,12 +19,5 @@ namespace WelraBex.Modules.Payroll
         /// one quarterly calculation run at a time.
         /// </summary>
         private static readonly SemaphoreSlim sem = new(1, 1);
-
-        /// <summary>
-        /// Created lazily on first access and reused after that.
-        /// </summary>
-        [ExcludeFromCodeCoverage]
-        public IAsyncRelayCommand CalculateQtrCommand =>
-            calculateQtrCommand ??= new AsyncRelayCommand(CalculateQtrAsync);
     }
 }
