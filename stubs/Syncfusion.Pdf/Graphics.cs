@@ -229,6 +229,9 @@ public abstract class PdfFont
         return new SizeF(lines.Count == 0 ? 0 : Math.Min(width, lines.Max(l => (float)TextMeasure.Measure(l, XFont).Width)), lines.Count * Height);
     }
 
+    /// <summary>The size of text wrapped to the layout area's width (its height does not cut it).</summary>
+    public SizeF MeasureString(string text, SizeF layoutArea, PdfStringFormat format) => MeasureString(text, layoutArea.Width, format);
+
     public SizeF MeasureString(string text, SizeF layoutArea, PdfStringFormat format, out int charactersFitted, out int linesFilled)
     {
         var lines = TextLayout.Wrap(text, this, layoutArea.Width, format);

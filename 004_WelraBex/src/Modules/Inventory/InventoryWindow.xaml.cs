@@ -1,8 +1,6 @@
 using CogUiFramework.CogUiBase;
 using CogUiFramework.CogUiBase.CogWindow;
 using Galteza.Data.Tables;
-using WelraBex.Modules.Assets.AssetTransaction;
-using WelraBex.Modules.Assets.ComponentItem;
 using System;
 using System.Windows;
 

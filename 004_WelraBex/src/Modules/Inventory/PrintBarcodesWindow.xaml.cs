@@ -1,6 +1,5 @@
 using System.Windows;
 using CogUiFramework.CogUiBase.CogWindow;
-using CogUiFramework.CogUiBase.CogWindowPlugin;
 using WelraBex.Common;
 
 namespace WelraBex.Modules.Inventory

@@ -1,3 +1,15 @@
+using System.Collections.ObjectModel;
+using System.IO;
+using System.Windows;
+using CogUiFramework.CogUiBase.WpfMessageBox;
+using CommunityToolkit.Mvvm.ComponentModel;
+using CommunityToolkit.Mvvm.Input;
+using Galteza.Data.Common;
+using Galteza.Data.Tables;
+using Microsoft.Extensions.Logging;
+using WahooORM;
+using WelraBex.Common;
+
 namespace WelraBex.Modules.Inventory;
 
 public partial class PrintPurchaseOrdersViewModel : GaltezaBaseViewModel

@@ -13,7 +13,6 @@ using System.Drawing;
 using System.IO;
 using System.Windows;
 
-using Helper = WelraBex.Common.Helper2;
 
 namespace WelraBex.Modules.Payables;
 

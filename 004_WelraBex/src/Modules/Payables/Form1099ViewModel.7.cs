@@ -10,7 +10,6 @@ using Microsoft.Extensions.Logging;
 using Microsoft.Win32;
 using Galteza.Data;
 using Galteza.Data.Common;
-using Galteza.Data.SQL.StoredProcedures;
 using Galteza.Data.Tables;
 using WelraBex.Common;
 using Syncfusion.Pdf;
