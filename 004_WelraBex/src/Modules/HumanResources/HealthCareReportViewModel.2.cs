@@ -625,16 +625,16 @@ namespace WelraBex.Modules.HumanResources
 
             else if (SelectedForm == 4)
             {
-                GenerateAcaEfile("YOUR_TCC", guiForm109495BTrnsmtUpstreamType1095BTransmit, null);
+                GenerateAcaEfile(customerTcc, guiForm109495BTrnsmtUpstreamType1095BTransmit, null);
             }
 
             else if (SelectedForm == 5)
             {
-               GenerateAcaEfile("YOUR_TCC", null, guiForm109495CTransmittalUpstreamType1095CTransmit);
+               GenerateAcaEfile(customerTcc, null, guiForm109495CTransmittalUpstreamType1095CTransmit);
                // The one second pause separates the two consecutive file generations for form 5,
                // so the second file is written a full second after the first.
                await Task.Delay(1000);
-               GenerateAcaEfile("YOUR_TCC", null, guiForm109495CTransmittalUpstreamType1095CTransmitTestCase3);
+               GenerateAcaEfile(customerTcc, null, guiForm109495CTransmittalUpstreamType1095CTransmitTestCase3);
             }
         }
 
@@ -783,8 +783,8 @@ namespace WelraBex.Modules.HumanResources
             // Dependents are sorted by FullName so the form rows come out in a fixed order.
             var dependList = healthcaresummary.HealthcareReportSummaryDependentsList.OrderBy(or => or.FullName).ToList();
 
-            // The two -1 arguments are passed unchanged to Write1095CtoPdf.
-            result = Write1095CtoPdf(emPrFile, healthcaresummary, plandata, dependList, formType, -1, -1);
+            // The 1095-C mapper (GeneratePdfFile) reads the employee's summary itself.
+            result = await GeneratePdfFile(reportYear, emPrFile, wahooConnection, formType);
 
             return result;
         }
