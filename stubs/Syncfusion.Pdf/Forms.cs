@@ -162,6 +162,11 @@ namespace Syncfusion.Pdf.Parsing
             Pages = new PdfLoadedPageCollection(this);
         }
 
+        /// <summary>Opens the file; the repair flag changes nothing here (the file is read as it is).</summary>
+        public PdfLoadedDocument(string filePath, bool openAndRepair) : this(filePath)
+        {
+        }
+
         public PdfLoadedDocument(string filePath, string password)
         {
             Inner = OpenWithPassword(() => PdfReader.Open(filePath, password, PdfDocumentOpenMode.Modify));

@@ -13,6 +13,7 @@ using System.Linq;
 using System.Net;
 using System.Threading.Tasks;
 using WahooORM;
+using WelraBex.Scanner;
 
 namespace WelraBex.Modules.Inventory
 {

@@ -13,6 +13,8 @@ using Syncfusion.UI.Xaml.Grid;
 using WahooORM;
 using Galteza.Data.Tables;
 using Microsoft.Extensions.Logging;
+using WelraBex.Scanner;
+using System.IO;
 
 namespace WelraBex.Modules.Inventory;
 
@@ -144,16 +146,16 @@ public partial class PrintBarcodesForJournalViewModel : GaltezaBaseViewModel
                 };
 
                 var labelData = BarcodeLabelHelpers.CreateLabel(
-                    labelSize: labelSize,
-                    code: invData.Code,
-                    description: invData.Description,
-                    bin: string.IsNullOrEmpty(invData.MainLocation) ? invData.Bin : $"{invData.Bin} / {invData.MainLocation}",
-                    dateCode: invTrans.EffDate.ToShortDateString(),
-                    mop: invData.ManufactureNbr,
-                    units: invData.Units,
-                    category: invData.Category,
-                    abcType: itemType,
-                    quantity: invTrans.Qty);
+                    lblsize: labelSize,
+                    invCode: invData.Code,
+                    invDesc: invData.Description,
+                    invBinLoc: string.IsNullOrEmpty(invData.MainLocation) ? invData.Bin : $"{invData.Bin} / {invData.MainLocation}",
+                    invDate: invTrans.EffDate.ToShortDateString(),
+                    invMfg: invData.ManufactureNbr,
+                    invUnits: invData.Units,
+                    invCategory: invData.Category,
+                    invType: itemType,
+                    lblcount: invTrans.Qty);
 
                 // A new connection is opened and closed for every label, so one item's label is
                 // fully sent before the next begins.
@@ -268,7 +270,7 @@ public partial class PrintBarcodesForJournalViewModel : GaltezaBaseViewModel
                 }
 
                 query.Append("(((SOE = 'AP' and SOEType = 'DST') OR (SOE = 'INV' AND SOEType = 'RCV')) AND InvCode IS NOT NULL AND InvCode <> '' AND PONbr IN ('");
-                query.AppendJoin("','", SelectedPurchaseOrders.Select(s => (((POHeader)s).PONumber ?? string.Empty).Replace("'", "''")));
+                query.AppendJoin("','", SelectedPurchaseOrders.Select(s => ((POHeader)s).PONumber.ToString().Replace("'", "''")));
                 query.Append("'))");
             }
 

@@ -11,6 +11,7 @@ using WelraBex.Common;
 using WelraBex.Modules.Tools;
 using WahooORM;
 using Galteza.Data.Tables;
+using WelraBex.Scanner;
 
 namespace WelraBex.Modules.Inventory
 {
@@ -104,7 +105,7 @@ namespace WelraBex.Modules.Inventory
 					var category = inventory.Category;
 					var numberOfLabels = NumberOfLabels;
 
-					var zplLabel = BarcodeLabelHelpers.CreateLabel(labelSize, 
+					var zplLabel = BarcodeLabelHelpers.CreateLabel((int)labelSize, 
 						code, description, 
 						binLocation, 
 						date, 

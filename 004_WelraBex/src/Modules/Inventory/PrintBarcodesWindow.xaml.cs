@@ -7,7 +7,7 @@ namespace WelraBex.Modules.Inventory
     public partial class PrintBarcodesWindow : CogBaseWindow
     {
         public PrintBarcodesWindow(PrintBarcodesViewModel vm)
-             :base(viewModel: vm)
+             :base(vm)
         {
             // DataContext is set before InitializeComponent, so bindings see the view model as
             // soon as the XAML loads.

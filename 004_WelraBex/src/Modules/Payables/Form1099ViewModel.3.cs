@@ -19,6 +19,7 @@ using Syncfusion.Pdf.Grid;
 using Syncfusion.Pdf.Interactive;
 using Syncfusion.Pdf.Parsing;
 using WahooORM;
+using DocRefType = Galteza.Data.Enums.DocumentRefTypes;
 
 namespace WelraBex.Modules.Payables;
 
@@ -464,11 +465,11 @@ public partial class Form1099ViewModel : GaltezaBaseViewModel
                                 // already sent stay filed, and the current vendor's PDF is never
                                 // saved.
                                 if (upperFormType == "MISC" &&
-                                    !Generate1099Misc(pdfPage, vendor))
+                                    !Generate1099Misc(pdfPage, vendor, 0f, 0f))
                                     return;
                                 
                                 if (upperFormType == "NEC" &&
-                                    !Generate1099Nec(pdfPage, vendor))
+                                    !Generate1099Nec(pdfPage, vendor, 0f, 0f))
                                     return;
                             }
 

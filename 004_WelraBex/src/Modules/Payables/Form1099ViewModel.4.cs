@@ -45,7 +45,7 @@ public partial class Form1099ViewModel : GaltezaBaseViewModel
 
             //Filer's name and TIN area
             txtOverlay.PrintText(page, " ", new RectangleF(5, 5, 114, 17), PdfTextAlignment.Center);
-            string[] addr = AppSettings.OrgAddressLine1.BuildAddressLines(AppSettings.OrgAddressLine2, AppSettings.OrgCity, AppSettings.OrgState, AppSettings.OrgZip);
+            string[] addr = StringExtensions.BuildAddressLines(AppSettings.OrgAddressLine1, AppSettings.OrgAddressLine2, AppSettings.OrgCity, AppSettings.OrgState, AppSettings.OrgZip);
             string add1 = addr.FirstOrDefault(string.Empty);
             // With fewer than two address lines addr[1] throws and the catch below reports a
             // generic failure.

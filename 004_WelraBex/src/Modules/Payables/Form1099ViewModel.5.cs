@@ -183,7 +183,7 @@ namespace WelraBex.Modules.Payables
                     // Payer
 
                     payer.PrintText(page, AppSettings.OrgLegalName, new SysDrawing::RectangleF(baseX + 53, baseY + 51, 240, 14), PdfTextAlignment.Left);
-                    var addrLines = AppSettings.OrgAddressLine1.BuildAddressLines(AppSettings.OrgAddressLine2, AppSettings.OrgCity, AppSettings.OrgState, AppSettings.OrgZip);
+                    var addrLines = StringExtensions.BuildAddressLines(AppSettings.OrgAddressLine1, AppSettings.OrgAddressLine2, AppSettings.OrgCity, AppSettings.OrgState, AppSettings.OrgZip);
                     if (addrLines.Length > 0) payer.PrintText(page, addrLines[0], new SysDrawing::RectangleF(baseX + 53, baseY + 62, 240, 14), PdfTextAlignment.Left);
                     if (addrLines.Length > 1) payer.PrintText(page, addrLines[1], new SysDrawing::RectangleF(baseX + 53, baseY + 73, 240, 14), PdfTextAlignment.Left);
                     if (addrLines.Length > 2)
@@ -203,8 +203,8 @@ namespace WelraBex.Modules.Payables
                     // Only an explicit true selects the 1099 address; null or false falls back to
                     // the main vendor address.
                     var recipAddrLines = vendor.UseVnd1099AddrFlag == true
-                      ? vendor.Vnd1099Addr1.BuildAddressLines(vendor.Vnd1099Addr2, vendor.Vnd1099City, vendor.Vnd1099State, vendor.Vnd1099Zip)
-                      : vendor.VndAddr1.BuildAddressLines(vendor.VndAddr2, vendor.VndCity, vendor.VndState, vendor.VndZip);
+                      ? StringExtensions.BuildAddressLines(vendor.Vnd1099Addr1, vendor.Vnd1099Addr2, vendor.Vnd1099City, vendor.Vnd1099State, vendor.Vnd1099Zip)
+                      : StringExtensions.BuildAddressLines(vendor.VndAddr1, vendor.VndAddr2, vendor.VndCity, vendor.VndState, vendor.VndZip);
                     string? recipLine2;
                     string recipLine1 = recipAddrLines.FirstOrDefault(string.Empty);
                     if (recipAddrLines.Length > 2)

@@ -183,7 +183,7 @@ public partial class Form1099ViewModel : GaltezaBaseViewModel
                 // Up to three address lines are drawn 14 units apart, and the phone goes on the
                 // line after the last one: baseY + 113 when a third line exists, otherwise baseY +
                 // 99.
-                var addrValues = AppSettings.OrgAddressLine1.BuildAddressLines(AppSettings.OrgAddressLine2, AppSettings.OrgCity, AppSettings.OrgState, AppSettings.OrgZip);
+                var addrValues = StringExtensions.BuildAddressLines(AppSettings.OrgAddressLine1, AppSettings.OrgAddressLine2, AppSettings.OrgCity, AppSettings.OrgState, AppSettings.OrgZip);
                 if (addrValues.Length > 0)
                 {
                     pdfElement.PrintText(page, addrValues[0], new RectangleF(baseX + 54, baseY + 71, 238, 14));
@@ -210,7 +210,7 @@ public partial class Form1099ViewModel : GaltezaBaseViewModel
                 // 1099 Address
                 if (vendor.UseVnd1099AddrFlag == true)
                 {
-                    var addrVals = vendor.Vnd1099Addr1.BuildAddressLines(vendor.Vnd1099Addr2, vendor.Vnd1099City, vendor.Vnd1099State, vendor.Vnd1099Zip);
+                    var addrVals = StringExtensions.BuildAddressLines(vendor.Vnd1099Addr1, vendor.Vnd1099Addr2, vendor.Vnd1099City, vendor.Vnd1099State, vendor.Vnd1099Zip);
 
                     // With exactly two lines only the first is printed, and with more than two the
                     // first two are joined by a comma; city, state and zip are always printed
@@ -230,7 +230,7 @@ public partial class Form1099ViewModel : GaltezaBaseViewModel
                 }
                 else
                 {
-                    var addrVals = vendor.VndAddr1.BuildAddressLines(vendor.VndAddr2, vendor.VndCity, vendor.VndState, vendor.VndZip);
+                    var addrVals = StringExtensions.BuildAddressLines(vendor.VndAddr1, vendor.VndAddr2, vendor.VndCity, vendor.VndState, vendor.VndZip);
                     switch (addrVals.Length)
                     {
                         case 2:

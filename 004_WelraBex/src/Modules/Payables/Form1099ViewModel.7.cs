@@ -15,6 +15,7 @@ using WelraBex.Common;
 using Syncfusion.Pdf;
 using Syncfusion.Pdf.Grid;
 using Syncfusion.Pdf.Parsing;
+using TaxIdType = Galteza.Data.Enums.TaxIdTypes;
 
 namespace WelraBex.Modules.Payables
 {

@@ -4,6 +4,7 @@ using System.Linq;
 using System.Threading.Tasks;
 using System.Windows;
 using CogUiFramework.CogUiBase.WpfMessageBox;
+using CommunityToolkit.Mvvm.Input;
 using Microsoft.Extensions.Logging;
 using Galteza.Data;
 using Galteza.Data.CustomData;
@@ -14,6 +15,7 @@ namespace WelraBex.Modules.Payables;
 
 public partial class Form1099ViewModel : GaltezaBaseViewModel
 {
+	[RelayCommand]
 	private async Task GenerateIrsFile(string formType)
 	{
 		try

@@ -17,7 +17,7 @@ public partial class Form1099ViewModel : GaltezaBaseViewModel
     /// <summary>
         /// Creates a list of vendors with yearly totals above the minimum required amount
         /// </summary>
-        public async Task LoadVendors()
+        public async Task LoadVendorsAsync()
         {
             try
             {
