@@ -10,6 +10,7 @@ public static partial class MenuDispatchMap
 {
     static partial void AddEquipment(Dictionary<MenuId, MenuTarget> map)
     {
+        map[MenuId.EquipmentMaintenance] = Window(nameof(EquipmentWindow));
         map[MenuId.EquipmentRentalUpdate] = Window(nameof(UpdateStateRentalRateWindow));
         map[MenuId.EquipmentQuestionnaireCalc] = Window(nameof(EquipmentQuestionnaireCalcWindow));
         map[MenuId.ImportFuelReadings] = Window(nameof(ImportFuelReadingsWindow));
@@ -17,6 +18,8 @@ public static partial class MenuDispatchMap
         map[MenuId.ChangeEquipmentCode] = Window(nameof(ChangeEquipmentCodeWindow));
         map[MenuId.MeterReadings] = Window(nameof(MetersWindow));
         map[MenuId.PreventativeMaintenance] = Window(nameof(PreventiveMaintenanceWindow));
+        map[MenuId.WorkOrders] = Window(nameof(WorkOrderWindow));
+        map[MenuId.PMScheduler] = Window(nameof(PmSchedulerWindow));
         map[MenuId.AssignVehicles] = Window(nameof(AssignVehiclesWindow));
     }
 }
