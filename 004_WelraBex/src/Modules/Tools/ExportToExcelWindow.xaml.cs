@@ -81,7 +81,7 @@ namespace WelraBex.Modules.Tools
         {
             if (Vm == null) return;
 
-            MainRibbon = ((FrameworkElement?)sender)?.GetVisualChild<Ribbon>();
+            MainRibbon = WelraBex.Extensions.VisualTreeExtensions.GetVisualChild<Ribbon>((FrameworkElement?)sender);
             if (MainRibbon == null) return;
 
             foreach (RibbonTab tab in MainRibbon.Items)
