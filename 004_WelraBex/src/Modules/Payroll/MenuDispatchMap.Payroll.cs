@@ -13,6 +13,7 @@ public static partial class MenuDispatchMap
         map[MenuId.PayrollInformation] = Window(nameof(PayrollInformationWindow));
         map[MenuId.SetupBankTypes] = Window(nameof(BankTypesWindow));
         map[MenuId.SetupPayrollTypes] = Window(nameof(PayTypesWindow));
+        map[MenuId.SetupDeductionTypes] = Window(nameof(DeductionsWindow));
         map[MenuId.SetupPayrollYearDates] = Window(nameof(PayrollYearStartDatesWindow));
         map[MenuId.PayrollFundBreakdown] = Window(nameof(FundBreakdownWindow));
         map[MenuId.RenumberPayrollChecks] = Window(nameof(RenumberPrChecksWindow));
