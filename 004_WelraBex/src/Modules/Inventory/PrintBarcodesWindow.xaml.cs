@@ -1,6 +1,5 @@
 using System.Windows;
 using CogUiFramework.CogUiBase.CogWindow;
-using CogUiFramework.CogUiBase.CogWindowPlugin;
 using WelraBex.Common;
 
 namespace WelraBex.Modules.Inventory
@@ -8,7 +7,7 @@ namespace WelraBex.Modules.Inventory
     public partial class PrintBarcodesWindow : CogBaseWindow
     {
         public PrintBarcodesWindow(PrintBarcodesViewModel vm)
-             :base(viewModel: vm)
+             :base(vm)
         {
             // DataContext is set before InitializeComponent, so bindings see the view model as
             // soon as the XAML loads.
