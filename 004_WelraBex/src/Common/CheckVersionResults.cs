@@ -7,7 +7,7 @@ namespace WelraBex.Common;
 /// <summary>
 /// Passed between update checks; RemoteTable holds the manifest rows that differ.
 /// </summary>
-public class CheckVersionResults
+public partial class CheckVersionResults
 {
 	public List<ProgVersion> GaltezaVersions { get; set; } = new();
 	public DataTable RemoteTable { get; set; } = new("FILEINFO");

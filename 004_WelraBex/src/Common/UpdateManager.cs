@@ -24,7 +24,7 @@ namespace WelraBex.Common;
 /// Compares local files with the update site's manifest, offers server upgrades and loads release
 /// notes.
 /// </summary>
-public static class UpdateManager
+public static partial class UpdateManager
 {
 	public const string CheckForUpdatesUrl = "https://updates.vendor.example/pfaupdates";
 	/// <summary>

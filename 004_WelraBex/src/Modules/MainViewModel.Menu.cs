@@ -3,6 +3,7 @@ using System.Windows;
 using CogUiFramework.CogUiBase.WpfMessageBox;
 using CogUiFramework.Services;
 using CommunityToolkit.Mvvm.Input;
+using Microsoft.Extensions.Logging;
 using Galteza.Data.Common;
 using Galteza.Data.CustomData;
 using Galteza.Data.Enums;

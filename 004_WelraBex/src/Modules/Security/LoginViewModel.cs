@@ -11,6 +11,7 @@ using System.Windows.Threading;
 using Microsoft.Extensions.Logging;
 using CogUiFramework.CogUiBase;
 using CogUiFramework.CogUiBase.CogWindow;
+using CogUiFramework.CogUiBase.WpfMessageBox;
 using System.IO;
 using CommunityToolkit.Mvvm.ComponentModel;
 using CommunityToolkit.Mvvm.Input;
