@@ -3,7 +3,6 @@ using System.IO;
 using System.Linq;
 using System.Net;
 using System.Threading.Tasks;
-using CogUiFramework.CogUiBase.CogViewModel;
 using CogUiFramework.CogUiBase.CogWindow;
 using CommunityToolkit.Mvvm.ComponentModel;
 using CommunityToolkit.Mvvm.Input;
@@ -12,6 +11,7 @@ using WelraBex.Common;
 using WelraBex.Modules.Tools;
 using WahooORM;
 using Galteza.Data.Tables;
+using WelraBex.Scanner;
 
 namespace WelraBex.Modules.Inventory
 {
@@ -105,7 +105,7 @@ namespace WelraBex.Modules.Inventory
 					var category = inventory.Category;
 					var numberOfLabels = NumberOfLabels;
 
-					var zplLabel = BarcodeLabelHelpers.CreateLabel(labelSize, 
+					var zplLabel = BarcodeLabelHelpers.CreateLabel((int)labelSize, 
 						code, description, 
 						binLocation, 
 						date, 

@@ -4,7 +4,6 @@ using System.Reflection;
 using System.Runtime.InteropServices;
 using System.Text.Json;
 using System.Windows;
-using CogUiFramework.CogControls.CogDialog;
 using CogUiFramework.CogUiBase.WpfMessageBox;
 using CommunityToolkit.Mvvm.Input;
 using Microsoft.Extensions.Logging;
@@ -14,16 +13,13 @@ using Galteza.Data.CustomData;
 using Galteza.Data.Enums;
 using Galteza.Data.Tables;
 using WelraBex.Common;
-using WelraBex.Modules.Banking;
-using WelraBex.Modules.General;
-using WelraBex.Modules.TimeEntries;
-using WelraBex.Modules.Utility;
 using Syncfusion.Pdf;
 using Syncfusion.Pdf.Graphics;
 using Syncfusion.Pdf.Grid;
 using Syncfusion.Pdf.Interactive;
 using Syncfusion.Pdf.Parsing;
 using WahooORM;
+using DocRefType = Galteza.Data.Enums.DocumentRefTypes;
 
 namespace WelraBex.Modules.Payables;
 
@@ -469,11 +465,11 @@ public partial class Form1099ViewModel : GaltezaBaseViewModel
                                 // already sent stay filed, and the current vendor's PDF is never
                                 // saved.
                                 if (upperFormType == "MISC" &&
-                                    !Generate1099Misc(pdfPage, vendor))
+                                    !Generate1099Misc(pdfPage, vendor, 0f, 0f))
                                     return;
                                 
                                 if (upperFormType == "NEC" &&
-                                    !Generate1099Nec(pdfPage, vendor))
+                                    !Generate1099Nec(pdfPage, vendor, 0f, 0f))
                                     return;
                             }
 
