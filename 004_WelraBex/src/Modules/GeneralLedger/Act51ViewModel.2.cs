@@ -32,7 +32,7 @@ namespace WelraBex.Modules.GeneralLedger
         [ObservableProperty] private int _year;
     }
 
-    public class Act51Data : WahooRecord
+    public partial class Act51Data : WahooRecord
     {
 
         public string Acct1 { get; set; } = string.Empty;

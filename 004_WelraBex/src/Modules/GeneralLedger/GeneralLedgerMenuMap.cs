@@ -27,6 +27,7 @@ public static partial class MenuDispatchMap
         map[MenuId.ManageBankAccounts] = Window(nameof(FinancialInstitutionsWindow));
         map[MenuId.UndoDeposits] = Window(nameof(UndoDepositsWindow));
         map[MenuId.FinancialsLoad] = Window(nameof(FinancialLoadWindow));
+        map[MenuId.Act51] = Window(nameof(Act51Window));
         map[MenuId.AccountUtilities] = Window(nameof(AccountUtilitiesWindow));
         map[MenuId.FinancialStatementsMunicipal] = Window(nameof(FinancialStatementMunicipalWindow));
         map[MenuId.FinancialLoadMunicipal] = Window(nameof(FinancialLoadMunicipalWindow));
