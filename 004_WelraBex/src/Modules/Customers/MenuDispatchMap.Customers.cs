@@ -14,5 +14,7 @@ public static partial class MenuDispatchMap
         map[MenuId.ApplyCreditBalances] = Window(nameof(ApplyCreditBalancesWindow));
         map[MenuId.ManageRoadNames] = Window(nameof(RoadNamesWindow));
         map[MenuId.CallLogContacts] = Window(nameof(CallLogContactsWindow));
+        map[MenuId.PaymentPost] = Window(nameof(PaymentPostWindow));
+        map[MenuId.CallLogMaintenance] = Window(nameof(CallLogWindow));
     }
 }

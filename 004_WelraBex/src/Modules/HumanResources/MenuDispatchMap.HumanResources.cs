@@ -12,5 +12,7 @@ public static partial class MenuDispatchMap
         map[MenuId.FmlaReporting] = Window(nameof(FmlaReportingWindow));
         map[MenuId.CreateEe04File] = Window(nameof(Eeo4FileWindow));
         map[MenuId.CreateClearinghouseFile] = Window(nameof(ClearinghouseFileWindow));
+        map[MenuId.AcaTaxReporting] = Window(nameof(HealthcareTaxReportingWindow));
+        map[MenuId.AcaCorrections] = Window(nameof(HealthcareCorrectionsWindow));
     }
 }
