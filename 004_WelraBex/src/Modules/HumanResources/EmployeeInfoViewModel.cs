@@ -20,10 +20,7 @@ using WelraBex.Common;
 using WelraBex.Modules.Payroll;
 using Syncfusion.Data.Extensions;
 using WahooORM;
-using static Galteza.Data.Common.Macros;
-using static SharedCode.DelphiWrappersAndHelpers;
 using static SharedCode.TransactionActionEnum;
-using static WahooORM.WahooExtensions;
 
 namespace WelraBex.Modules.HumanResources
 {
@@ -492,7 +489,7 @@ namespace WelraBex.Modules.HumanResources
                     // itself is written. A false result stops the save, and nothing is written in
                     // the transaction below.
                     if (!await ChangeItemCodeAsync(param.EmpNbr, origCode, param.IsNewRecord(),
-                            changeProcedureName: "ChangeEmployeeNumber"))
+                            "employee number", "ChangeEmployeeNumber"))
                     {
                         HideBusy();
                         return false;
