@@ -396,7 +396,7 @@ public partial class ImportBarcodeViewModel : GaltezaBaseViewModel
                         inv.WahooModified |= WahooRecordStatus.Modified;
                     }
 
-                    _barcodeTable.InitializeDelete(physical);
+                    _barcodeTable.DeleteRow(physical);
                     PhysicalList.Remove(physical);
                     recordcount++;
                 }
@@ -540,7 +540,7 @@ public partial class ImportBarcodeViewModel : GaltezaBaseViewModel
                 WpfWindow,
                 MenuId.frmImportBarcodeGun);
 
-            if (!(await journalLock.LockAsync("INV", (int)journalnbr)).result)
+            if (!(await journalLock.LockAsync("INV", (int)journalnbr)).success)
             {
                 HideBusy(false);
                 WpfMessageBox.Show(WpfWindow,
@@ -1444,7 +1444,7 @@ public partial class ImportBarcodeViewModel : GaltezaBaseViewModel
                                 {
                                     bctrans.DisplayAccount = result.DisplayAccount;
                                     bctrans.Transaction.EquNbr = bctrans.EquipmentRecord.Code;
-                                    bctrans.Transaction.SetAccount(result);
+                                    CogMsdbHelpers.SetAccount(bctrans.Transaction, result);
                                 }
                                 else
                                 {
@@ -1470,7 +1470,7 @@ public partial class ImportBarcodeViewModel : GaltezaBaseViewModel
                             }
 
                             bctrans.DisplayAccount = bctrans.GlAcctsRecord.DisplayAccount;
-                            bctrans.Transaction.SetAccount(bctrans.GlAcctsRecord);
+                            CogMsdbHelpers.SetAccount(bctrans.Transaction, bctrans.GlAcctsRecord);
                             break;
                         }
                     case 2:
@@ -1550,7 +1550,7 @@ public partial class ImportBarcodeViewModel : GaltezaBaseViewModel
                             if (result != null)
                             {
                                 bctrans.DisplayAccount = result.DisplayAccount;
-                                bctrans.Transaction!.SetAccount(result);
+                                CogMsdbHelpers.SetAccount(bctrans.Transaction!, result);
                                 if (bctrans.WOLinesRecord == null)
                                 {
                                     bctrans.ErrorMessage += " WO task # not found";
@@ -1715,7 +1715,7 @@ public partial class ImportBarcodeViewModel : GaltezaBaseViewModel
 
                 if (bctrans.Transaction != null)
                 {
-                    bctrans.Transaction.SetAccount(bctrans.GlAcctsRecord);
+                    CogMsdbHelpers.SetAccount(bctrans.Transaction, bctrans.GlAcctsRecord);
                     // The physical adjustment quantity is Rate minus the scanned Quantity. For
                     // example, Rate 5 and Quantity 3 give an adjustment of 2, and Rate 3 with
                     // Quantity 3 gives 0. A zero adjustment is what ClearUnchangedPhysical treats

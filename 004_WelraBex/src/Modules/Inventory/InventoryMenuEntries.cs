@@ -17,5 +17,6 @@ public static partial class MenuDispatchMap
         map[MenuId.PrintBarcodesForJournal] = Window(nameof(PrintBarcodesForJournalWindow));
         map[MenuId.PrintBarcodeLabels] = Window(nameof(PrintBarcodeLabelsWindow));
         map[MenuId.PrintPurchaseOrder] = Window(nameof(PrintPurchaseOrdersWindow));
+        map[MenuId.ImportBarCode] = Window(nameof(ImportBarcodeWindow));
     }
 }
