@@ -1,6 +1,5 @@
 using CommunityToolkit.Mvvm.ComponentModel;
 using CommunityToolkit.Mvvm.Input;
-using CogUiFramework.CogUiBase.Mvvm;
 using CogUiFramework.CogUiBase.WpfMessageBox;
 using Microsoft.Extensions.Logging;
 using Microsoft.VisualBasic;

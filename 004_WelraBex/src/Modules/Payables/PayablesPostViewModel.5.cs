@@ -1,6 +1,5 @@
 #pragma warning disable CA2007
 
-using CogUiFramework.CogUiBase.Messages;
 using CogUiFramework.CogUiBase.WpfMessageBox;
 using CommunityToolkit.Mvvm.Input;
 using Microsoft.Extensions.Logging;
@@ -8,8 +7,6 @@ using Galteza.Data;
 using Galteza.Data.Converters;
 using Galteza.Data.Tables;
 using WelraBex.Common;
-using WelraBex.Layout;
-using WelraBex.Modules.Shared;
 using System;
 using System.Collections.Generic;
 using System.Linq;

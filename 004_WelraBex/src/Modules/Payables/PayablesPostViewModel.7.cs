@@ -1,7 +1,5 @@
 using CogUiFramework.CogUiBase;
-using CogUiFramework.Models;
 using CogUiFramework.Services;
-using CogUiFramework.Themes;
 using CogUiFramework.CogUiBase.WpfMessageBox;
 using CommunityToolkit.Mvvm.ComponentModel;
 using CommunityToolkit.Mvvm.Input;

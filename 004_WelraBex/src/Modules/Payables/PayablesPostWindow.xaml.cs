@@ -2,7 +2,6 @@ using System;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
-using CogUiFramework.CogUiBase.CogControls.CogControls.CogMaskedControls;
 using CogUiFramework.CogUiBase.CogWindow;
 using WelraBex.Controls.AccountControls;
 using Syncfusion.UI.Xaml.Grid;
