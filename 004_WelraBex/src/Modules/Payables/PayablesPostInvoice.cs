@@ -66,7 +66,7 @@ namespace WelraBex.Modules.Payables
             UpdateTermDates();
         }
 
-        partial void OnSelectedVendorChanged(VendFile? value)
+        partial void OnSelectedVendorChanged(VendFile? oldValue, VendFile? value)
         {
             VendorCode = value?.VndCode;
             VendorId = value?.VendFileId;
@@ -85,7 +85,7 @@ namespace WelraBex.Modules.Payables
             // becomes null.
             SelectedPurchaseOrder = FilteredPurchaseOrders.FirstOrDefault(fd => fd.POHeaderId == SelectedPurchaseOrder?.POHeaderId);
 
-            if (SelectedVendor?.VendFileId != value?.VendFileId)
+            if (oldValue?.VendFileId != value?.VendFileId)
             {
                 UpdateTermDates();
                 UpdateDiscountAmount();
