@@ -117,7 +117,7 @@ namespace WelraBex.Modules.Tools
                 // Only the menu ids listed here get an open-window check; any other id falls
                 // through to false, so its lock is deleted without checking whether its screen is
                 // still open.
-                bool checkWindowOpen = lockRow.MenuId switch
+                bool checkWindowOpen = (MenuId)lockRow.MenuId switch
                 {
                     MenuId.WorkOrderMaintenance => CheckMenuItemInUse<WorkOrderWindow>(lockRow.DisplayName),
                     MenuId.PreventMaintenanceOrders => CheckMenuItemInUse<PreventiveMaintenanceWindow>(lockRow.DisplayName),
@@ -225,7 +225,7 @@ namespace WelraBex.Modules.Tools
 
                 // Deletes only the single monitor row for the selected lock, matched by its
                 // MonitorId.
-                string sqlDeleteLock = $"DELETE FROM {WahooTableSchema.GetTableNameFor<MenuLockMonitorTable>()} " +
+                string sqlDeleteLock = $"DELETE FROM {WahooTableSchema.GetTableNameFor<MenuLockMonitor>()} " +
                                        $"WHERE {nameof(MenuLockDisplay.MonitorId)} = {lockRow.MonitorId}";
                 _ = await WahooConnection.ExecuteNonQueryAsync(sqlDeleteLock);
             }
@@ -293,7 +293,7 @@ namespace WelraBex.Modules.Tools
                 {
                     HideBusy(true);
                     _ = CogUiFramework.CogUiBase.WpfMessageBox.WpfMessageBox.Show(WpfWindow,
-                        $"The selected journal was successfully unlocked. {Environment.NewLine}Exiting {GaltezaConstants.MsgBoxProductName}.", "Unlock Successful",
+                        $"The selected journal was successfully unlocked. {Environment.NewLine}Exiting {GaltezaConstants.GaltezaProductFamily}.", "Unlock Successful",
                         MessageBoxButton.OK, MessageBoxImage.Warning);
 
                     WpfWindow.Close();
@@ -423,7 +423,7 @@ namespace WelraBex.Modules.Tools
 
             HideBusy(true);
             _ = CogUiFramework.CogUiBase.WpfMessageBox.WpfMessageBox.Show(WpfWindow, $"Successfully unlocked Journal {journalLock.JrnlNbr}. {Environment.NewLine}" +
-                                                                                     $"Exiting {GaltezaConstants.MsgBoxProductName}.", "Unlock Successful",
+                                                                                     $"Exiting {GaltezaConstants.GaltezaProductFamily}.", "Unlock Successful",
                 MessageBoxButton.OK, MessageBoxImage.Information);
             WpfWindow.Close();
             ShutdownProgram(WpfWindow);
@@ -445,7 +445,7 @@ namespace WelraBex.Modules.Tools
             // removal. The LEFT JOIN keeps locks whose UserId has no matching user; UserName is
             // then null.
             await MenuLockMonitorTable.PrepareWahooQueryAndReadResults("SELECT m.*, u.UserName " +
-                                                                       $"FROM {WahooTableSchema.GetTableNameFor<MenuLockMonitorTable>()} AS m LEFT JOIN {WahooTableSchema.GetTableNameFor<UsersTable>()} AS u ON m.{nameof(Users.UserId)} = u.{nameof(Users.UserId)} " +
+                                                                       $"FROM {WahooTableSchema.GetTableNameFor<MenuLockMonitor>()} AS m LEFT JOIN {WahooTableSchema.GetTableNameFor<Users>()} AS u ON m.{nameof(Users.UserId)} = u.{nameof(Users.UserId)} " +
                                                                        $"WHERE MenuId <> {(int)MenuId.ClearControlLocks}");
 
             foreach (MenuLockDisplay lockRow in MenuLockMonitorTable.Rows)
