@@ -2,7 +2,6 @@ using System.Collections.ObjectModel;
 using System.Windows;
 using CommunityToolkit.Mvvm.ComponentModel;
 using CommunityToolkit.Mvvm.Input;
-using CogUiFramework.CogUiBase.BaseForms;
 using CogUiFramework.CogUiBase.WpfMessageBox;
 using CogUiFramework.Services;
 using Microsoft.Extensions.Logging;
@@ -18,7 +17,7 @@ public partial class Form1099ViewModel : GaltezaBaseViewModel
     /// <summary>
         /// Creates a list of vendors with yearly totals above the minimum required amount
         /// </summary>
-        public async Task LoadVendors()
+        public async Task LoadVendorsAsync()
         {
             try
             {
