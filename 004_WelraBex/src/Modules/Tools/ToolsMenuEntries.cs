@@ -15,6 +15,7 @@ public static partial class MenuDispatchMap
         map[MenuId.ManageDrains] = Window(nameof(ManageDrainsWindow));
         map[MenuId.SpreadDrainInterest] = Window(nameof(SpreadDrainInterestWindow));
         map[MenuId.SetupBarcodePrinters] = Window(nameof(BarcodePrinterWindow));
+        map[MenuId.ExportToExcel] = Window(nameof(ExportToExcelWindow));
         map[MenuId.ConvertTimecard] = Window(nameof(ConvertTimecardWindow));
         map[MenuId.LockJourna] = Window(nameof(LockJournalWindow));
         map[MenuId.Act51Reset] = Window(nameof(Act51ResetWindow));

@@ -1,0 +1,26 @@
+using System.Reflection;
+using WelraBex.Modules.Tools;
+using Xunit;
+
+namespace Program.Tests.EquipmentTools;
+
+/// <summary>
+/// The Excel export runs saved queries only when they read: a query that would change the
+/// database is refused before it reaches the server.
+/// </summary>
+public class ExcelExportQueryTests
+{
+    private static bool Refused(string sql) => (bool)typeof(ExportToExcelViewModel)
+        .GetMethod("DetectModifyCommands", BindingFlags.NonPublic | BindingFlags.Static)!
+        .Invoke(null, [sql])!;
+
+    [Theory]
+    [InlineData("SELECT Code, Name FROM Equipmen WHERE DisposalDate IS NULL", false)]
+    [InlineData("select * from prfile; DELETE FROM PrFile", true)]
+    [InlineData("UPDATE GLAccts SET Act51LineId = NULL", true)]
+    [InlineData("SELECT name FROM sysobjects", true)]
+    public void ModifyingQueriesAreRefused(string sql, bool refused)
+    {
+        Assert.Equal(refused, Refused(sql));
+    }
+}
