@@ -495,7 +495,7 @@ namespace WelraBex.Modules.Payroll
 
             if (param != null)
             {
-                if (PrDedsTable.RowDoesNotExist(row => (row.EmpNbr == param.EmpNbr && row.DedCode == SelectedPrDed?.DedCode)))
+                if (_prDedsTable.RowDoesNotExist(row => (row.EmpNbr == param.EmpNbr && row.DedCode == SelectedPrDed?.DedCode)))
                 {
                     param.DedsList?.Remove(SelectedPrDed);
                 }
@@ -565,15 +565,15 @@ namespace WelraBex.Modules.Payroll
             // reloads; a null list is skipped.
             if (param.DedsList != null && param.DedsList.Count == 0)
             {
-                await PrDedsTable.UpdateAllAsync();
+                await _prDedsTable.UpdateAllAsync();
             }
             if (param.BanksList != null && param.BanksList.Count == 0)
             {
-                await PrBanksTable.UpdateAllAsync();
+                await _prBanksTable.UpdateAllAsync();
             }
             if (param.BenefitsList != null && param.BenefitsList.Count == 0)
             {
-                await PrBenefitsTable.UpdateAllAsync();
+                await _prBenefitsTable.UpdateAllAsync();
             }
             await base.OnReloadRecordAsync(param);
         }

@@ -133,3 +133,14 @@ public static class AntiSqlInjection
         return value!;
     }
 }
+
+/// <summary>
+/// Deduction calculation types (DedTypes.CalcType) of the federal 941 taxes: federal income tax,
+/// social security and Medicare withholding.
+/// </summary>
+public static class DeductionTypes
+{
+    public const int Fit = 1;
+    public const int Ss = 2;
+    public const int Med = 18;
+}
