@@ -35,6 +35,28 @@ public class MessageInfo
         JobTypeIsRetired = 1100,
         TimecardNotApproved = 1200,
         TimecardRejected = 1300,
+        // Names the MyWork import uses for the codes above (same values), and its own codes.
+        MessageCode102 = TimecardHoursWarning,
+        MessageCode601 = EmployeeNotFoundError,
+        EquipmentCodeNotFound = EquipmentCodeNotFoundError,
+        DFEAccountNotFound = EquipmentExpenseAccountNotFoundError,
+        NoDFEFound = EquipmentExpenseAccountNotFoundError,
+        NoCapitalOutlayAccountFound = EquipmentCapitalOutlayExpenseAccountNotFoundError,
+        FuelNotAllowed = 206,
+        InventoryNotFound = InventoryCodeNotFoundError,
+        InventoryCodeNotFound = InventoryCodeNotFoundError,
+        InventoryPriceZeroOrNegative = 404,
+        TimeCardTemplateNoAccount = AccountNotFoundError,
+        TimeCardTemplateNoAccountNumber = AccountNumberNotSetError,
+        ExtraRateAmountNotFound = ExtraRateNotSpecifiedError,
+        TCTemplateNotFound = TimeCardTemplateMissingError,
+        PersonalPayCodeAccountNotSet = PersonalAccountNumberNotFoundError,
+        PersonalPayCodeNotFound = PersonalCodeNotFoundError,
+        PayrollTypeNotFound = AccountPayCodeNotFoundError,
+        WORefNotFound = WorkOrderNumberNotFoundError,
+        WOLineMatchNotFound = WorkOrderLineNumberNotFoundError,
+        JobCodeRetired = JobTypeIsRetired,
+        TimecardIsRejected = TimecardRejected,
     }
     /// <summary>
     /// Message can be changed after construction, while the entry id and code are fixed.

@@ -6,6 +6,7 @@ using System;
 using System.Linq;
 using System.Threading.Tasks;
 using WahooORM;
+using ObjectCopier = Galteza.Data.Common.ObjectCopier;
 
 namespace WelraBex.Modules.Payroll;
 
@@ -118,7 +119,7 @@ public partial class ImportMyWorkViewModel : GaltezaBaseViewModel
                 var dfeAcct = _glAcctsData?.GetAccountFromContent("DFE", equNbr, 6);
                 if (dfeAcct != null)
                 {
-                    iGlt.SetAccount(dfeAcct);
+                    CogMsdbHelpers.SetAccount(iGlt, dfeAcct);
                 }
                 else
                 {

@@ -90,7 +90,7 @@ public partial class ImportMyWorkViewModel : GaltezaBaseViewModel
                     if (journalImportWindow.ShowDialog() != true) return;
                 }
 
-                ShowBusy();
+                ShowBusy("Importing Timecards");
 
                 // A journal number of 0 means a new journal was chosen. The null checks on the
                 // inner conditions are needed because this outer test is also true when either
@@ -667,7 +667,7 @@ public partial class ImportMyWorkViewModel : GaltezaBaseViewModel
                             // The equipment rental credit account comes from the fund whose
                             // account link matches this link's Acct1 fund. With no rental link
                             // set, the whole import stops here.
-                            var fundId = _glAcctsData?.GetAccountId(glAccrued.Acct1);
+                            var fundId = _glAcctsData?.GetAccountId(glAccrued.Acct1, null, null, null, null, null, null, null);
                             var fund = FundTable.Rows.FirstOrDefault(fd => fd.AccountLink == fundId);
                             var accountToAssemble = _glAcctsData?.GetGlAcctsFromId(fund?.EquipmentRentalLink);
                           

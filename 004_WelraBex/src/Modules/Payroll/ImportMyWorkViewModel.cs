@@ -159,7 +159,7 @@ public partial class ImportMyWorkViewModel : GaltezaBaseViewModel
 			// reset even if loading stops early.
 			BuildMergeJournalList(WahooConnection.SeekAll<JrnlDscr, object>("Jrnl_dscr_by_type", JournalTypes.Payroll), JournalTypes.Payroll);
 			BuildMergeJournalList(WahooConnection.SeekAll<JrnlDscr, object>("Jrnl_dscr_by_type", JournalTypes.Invoice), JournalTypes.Invoice);
-			await _tcRepoData.LoadPrTypes();
+			await TimecardRepository.InitializeState(WahooConnection, _tcRepoData);
 			FiscalTable.ReloadTable();
 			// An empty fiscal table stops the load before any transaction is started.
 			if (FiscalTable.Rows.Count == 0)
@@ -172,7 +172,7 @@ public partial class ImportMyWorkViewModel : GaltezaBaseViewModel
 
 			PRtypesTable.ReloadTable();
 
-			GlAccounts.ReloadTable();
+			GlAccounts.Clear(); GlAccounts.AddRange(_glAcctsData.AccountTable.Rows);
 			// An empty chart of accounts is treated as a load failure, and the outer catch reports
 			// it.
 			if (GlAccounts.Count == 0)
@@ -189,7 +189,7 @@ public partial class ImportMyWorkViewModel : GaltezaBaseViewModel
 					// exception.
 					WahooTrans = await WahooConnection.TransactionMaintAsync(0, TransactionActionEnum.Begin);
 					_accruedPayrollLinks.ReloadTable(0, "accrued_payroll_links");
-					await _compTimePrType.FillAsync(0, PayType.CompTime);
+					_compTimePrType = (await CogMsdbHelpers.GetPrTypeList(WahooConnection, true)).FirstOrDefault(fd => fd.CompTimeFlag.GetValueOrDefault());
 					ImportDates.ReloadTable(connection, "AllOpenTimeCardDates");
 					if (ImportDates.Rows.Count == 0)
 					{
@@ -210,7 +210,7 @@ public partial class ImportMyWorkViewModel : GaltezaBaseViewModel
 					EmpTimeCardList.Clear();
 					foreach (IGrouping<int, TimeCardItem> empGrp in empTimecardGp)
 					{
-						EmployeeTimeCardList employeeTimeCardList = new() {EmpNbr = empGrp.Key,};
+						EmployeeTimeCardList employeeTimeCardList = new() {EmpNbr = empGrp.Key.ToString(),};
 						EmpTimeCardList.Add(employeeTimeCardList);
 						EmpTcInfo? empTc = await EmpTcInfo.CreateOrSeekRecord(empGrp.Key, 0);
 						// An employee with no timecard info record stays in EmpTimeCardList, but
