@@ -1,6 +1,6 @@
 // One distribution line of an AP invoice on the payables post screen (PayablesPostInvoice.
 // Distributions); no first-commit file defines it. Its transaction loading and writing back
-// (LoadFromTransaction/UpdateTransaction) come with the payables post view model.
+// (LoadFromTransaction/UpdateTransaction) copy the line to and from its DST Post row.
 using CommunityToolkit.Mvvm.ComponentModel;
 using Galteza.Data.Tables;
 using WahooORM;
@@ -62,4 +62,67 @@ public partial class PayablesPostDistribution : WahooRecord
     [WahooIgnore] public decimal? AmountAtLoad { get; set; }
     [WahooIgnore] public decimal? QuantityAtLoad { get; set; }
     [WahooIgnore] public Inventor? InventoryAtLoad { get; set; }
+
+    /// <summary>The job type the line is charged to (Post.JobId/JobTypeCode).</summary>
+    [property: WahooIgnore][ObservableProperty] private JobTypes? _selectedJobType;
+
+    /// <summary>
+    /// Fills the line from its transaction (DistTrans): date, description, account, amount,
+    /// quantity, inventory item and job type.
+    /// </summary>
+    public void LoadFromTransaction(WahooTable<JobTypes>? jobTypes)
+    {
+        if (DistTrans is not { } trans)
+            return;
+
+        EffDate = trans.EffDate;
+        Description = trans.Description;
+        AcctId = trans.AcctId;
+        Acct1 = trans.Acct1;
+        Acct2 = trans.Acct2;
+        Acct3 = trans.Acct3;
+        Acct4 = trans.Acct4;
+        Acct5 = trans.Acct5;
+        Acct6 = trans.Acct6;
+        Acct7 = trans.Acct7;
+        Acct8 = trans.Acct8;
+        Amount = trans.Amount;
+        Quantity = trans.Qty;
+        SelectedInventory = trans.InvId is { } invId ? InventoryItems?.Rows.FirstOrDefault(x => x.InventorId == invId) : null;
+        SelectedJobType = trans.JobId is { } jobId ? jobTypes?.Rows.FirstOrDefault(x => x.JobTypesId == jobId) : null;
+    }
+
+    /// <summary>
+    /// Writes the line into a transaction: the new row given (which becomes DistTrans), or the
+    /// line's own DistTrans when null. The vendor and invoice fields come from the invoice.
+    /// </summary>
+    public void UpdateTransaction(Post? newTrans, PayablesPostInvoice invoice)
+    {
+        if (newTrans is not null)
+            DistTrans = newTrans;
+        if (DistTrans is not { } trans)
+            return;
+
+        trans.EffDate = invoice.EffDate;
+        trans.Description = Description;
+        trans.AcctId = AcctId;
+        trans.Acct1 = Acct1;
+        trans.Acct2 = Acct2;
+        trans.Acct3 = Acct3;
+        trans.Acct4 = Acct4;
+        trans.Acct5 = Acct5;
+        trans.Acct6 = Acct6;
+        trans.Acct7 = Acct7;
+        trans.Acct8 = Acct8;
+        trans.Amount = Amount;
+        trans.Qty = Quantity;
+        trans.InvId = SelectedInventory?.InventorId;
+        trans.InvCode = SelectedInventory?.Code;
+        trans.JobId = SelectedJobType?.JobTypesId;
+        trans.JobTypeCode = SelectedJobType?.JobTypeCode;
+        trans.VendorCode = invoice.VendorCode;
+        trans.VendorId = invoice.VendorId;
+        trans.InvoiceNbr = invoice.InvoiceNbr;
+        trans.InvoiceDate = invoice.InvoiceDate;
+    }
 }

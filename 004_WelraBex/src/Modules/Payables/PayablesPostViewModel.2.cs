@@ -153,33 +153,6 @@ public partial class PayablesPostViewModel : CogPostBaseViewModel
         await base.OnPrintReportAsync();
     }
 
-    //starting = v0.4.9
-    [RelayCommand]
-    public async Task AutoCalcDistributionsAsync()
-    {
-        if (CurrentItem is not PayablesPostInvoice invoice)
-            return;
-
-        // New records and records marked deleted skip the pending-changes check. Only existing,
-        // live invoices must be saved before distributions are regenerated.
-        if ((invoice.WahooModified != WahooRecordStatus.Deleted) && !invoice.IsNewRecord)
-        {
-            if (await DoCheckIfWahooRecordHasPendingChanges(invoice))
-                return;
-        }
-
-        // Confirmation is asked only when there are lines that would be replaced. Answering
-        // anything but Yes leaves the distributions as they are.
-        if (invoice.Distributions.Count > 0)
-        {
-            if (WpfMessageBox.Show(WpfWindow, "Existing Distribution lines will be cleared. Are you sure you wish to continue?",
-                "Clear Distribution Lines",
-                MessageBoxButton.YesNo, MessageBoxImage.Error, MessageBoxResult.No) != MessageBoxResult.Yes)
-                return;
-        }
-
-        await invoice.GenerateInvoiceDistributions(false, false);
-    }
 
     [RelayCommand]
     public async Task GetLastInvoiceNbrAsync()
@@ -479,13 +452,16 @@ public partial class PayablesPostViewModel : CogPostBaseViewModel
             if (CurrentItem is PayablesPostInvoice invoice)
                 invoice.UpdateNetAmount();
 
-            var result = await base.OnSaveChangesAsync(item, showSuccessMessage, false, isLoad);
+            // CustomSave (.6) empties the queue before its base save, so the queued lines are
+            // taken first.
+            var queuedDeletes = _distributionsToDelete.ToList();
+            var result = await CustomSave(item, showSuccessMessage, false, isLoad);
 
             // Distribution rows queued for deletion are removed from the database only after the
             // base save succeeds. Otherwise they are left untouched.
             if (result)
             {
-                foreach (var child in _distributionsToDelete)
+                foreach (var child in queuedDeletes)
                 {
                     string? sql = $@"DELETE FROM PostingDistribution WHERE RecordID = '{child.RecordID}'";
 

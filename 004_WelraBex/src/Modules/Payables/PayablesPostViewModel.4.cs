@@ -20,6 +20,7 @@ namespace WelraBex.Modules.Payables
 {
     public partial class PayablesPostViewModel : CogPostBaseViewModel
     {
+        [RelayCommand]
         public async Task AutoCalcDistributionsAsync()
         {
             var currentItem = CurrentItem;
@@ -132,7 +133,7 @@ namespace WelraBex.Modules.Payables
             }
         }
 
-        protected override async Task<bool> OnCancelAddAsync(Post? item)
+        public override async Task<bool> OnCancelAddAsync(Post? item)
         {
             if (PostingJournal is null)
                 return false;

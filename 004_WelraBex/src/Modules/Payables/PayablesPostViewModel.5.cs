@@ -106,9 +106,9 @@ namespace WelraBex.Modules.Payables
                                 return false;
 
                             default:
-                            // Failed sits with default, so it lets the duplicate go ahead just
-                            // like a passing date.
-                            case StaticCode.DateCheckResult.Failed:
+                            // A date in range sits with default and lets the duplicate go ahead
+                            // (DateCheckResult has no Failed; its failure value, Error, is refused above).
+                            case StaticCode.DateCheckResult.InRange:
                                 break;
                         }
                     }
@@ -128,7 +128,7 @@ namespace WelraBex.Modules.Payables
                     }
                 }
 
-                if (!await LoadJournalSettings(isDuplicate, isPending, soeToLoad)) { return false; }
+                if (!await base.OnLoadJournalAsync(isDuplicate, isPending, soeToLoad)) { return false; }
 
                 // SOEControlNbr packs an invoice base and a fund suffix: 1203 groups under base 12
                 // with fund 3. Rows with no control number fall into one group keyed null.

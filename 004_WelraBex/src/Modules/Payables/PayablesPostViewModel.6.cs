@@ -20,7 +20,7 @@ namespace WelraBex.Modules.Payables
         /// validation is skipped and no success message is shown, but the journal lines are still
         /// rebuilt. Every early return calls HideBusy first, so any new exit path must do the same.
         /// </summary>
-        public override async Task<bool> CustomSave(Post item, bool showSuccessMessage, bool stayOnRecord, bool isLoad)
+        public async Task<bool> CustomSave(Post item, bool showSuccessMessage, bool stayOnRecord, bool isLoad)
         {
             if (PostingJournal == null)
             {
@@ -52,8 +52,8 @@ namespace WelraBex.Modules.Payables
                         // any prepay row matches. This flag both locks the fields below and stops
                         // the discount from being spread again further down.
                         transactionsExist = PaymentTransactions.Rows.Any(x =>
-                            !string.IsNullOrWhiteSpace(x.SoeType) &&
-                            !string.Equals(x.SoeType, "APR", StringComparison.OrdinalIgnoreCase) &&
+                            !string.IsNullOrWhiteSpace(x.SOEType) &&
+                            !string.Equals(x.SOEType, "APR", StringComparison.OrdinalIgnoreCase) &&
                             x.VendorCode == invoiceForValidate.VendorCode &&
                             x.InvoiceNbr == invoiceForValidate.InvoiceNbr &&
                             x.TransactionId != invoiceForValidate.TransactionId) || ApPrepayTable.Rows.Any(x =>
@@ -547,7 +547,7 @@ namespace WelraBex.Modules.Payables
                         var fundApTrans = invoice.ApTransByFund.FirstOrDefault(x => x.Fund == fundGroup.Key);
                         if (fundApTrans is null)
                         {
-                            var fund = FundsTable.Rows.FirstOrDefault(x => x.Fund == fundGroup.Key);
+                            var fund = FundsTable.Rows.FirstOrDefault(x => x.FundNumber == fundGroup.Key);
                             var accountsPayableLink = _glAcctData?.GetGlAcctsFromId(fund?.AccountsPayableLink);
                             if (accountsPayableLink == null)
                             {
@@ -672,7 +672,7 @@ namespace WelraBex.Modules.Payables
                 // applied again even if that save fails.
                 _distributionsToDelete.Clear();
 
-                if (!await base.CustomSave(item, showSuccessMessage, stayOnRecord, isLoad))
+                if (!await base.OnSaveChangesAsync(item, showSuccessMessage, stayOnRecord, isLoad))
                 {
                     HideBusy();
                     return false;

@@ -201,16 +201,15 @@ namespace WelraBex.Modules.Payables
             {
                 if (CanOpenVendors)
                 {
-                    var results = GaltezaWindowService.CogShowDialog<VendorMaintWindow>(WpfWindow, vendor?.Code);
+                    var results = GaltezaWindowService.CogShowDialog<VendorWindow>(WpfWindow, vendor?.VndCode);
 
                     if (results == true)
                     {
                         if(WpfWindow.DataContext is PayablesPostViewModel viewModel)
                         {
-                            // Reassigning VendorFilter to itself raises its change notification so
-                            // the vendor list reloads after maintenance saved changes; removing it
-                            // leaves edited vendors stale.
-                            viewModel.VendorFilter = viewModel.VendorFilter;
+                            // The vendor list is reloaded after maintenance saved changes; without
+                            // it edited vendors stay stale.
+                            await viewModel.VendorsTable.RefreshTable();
                         }
                     }
                 }
@@ -243,7 +242,7 @@ namespace WelraBex.Modules.Payables
                 {
                     // Inventory is refreshed after the dialog closes whatever its result, since
                     // the dialog's result is not checked.
-                    GaltezaWindowService.CogShowDialog<InventoryWindow>(WpfWindow, inventory?.Code, (int)CurrentMenuId);
+                    GaltezaWindowService.CogShowDialog<InventoryWindow>(WpfWindow, inventory?.Code, (int)MenuId.InventoryMaintenance);
                     await InventoryTable.RefreshTable();
                 }
                 else
