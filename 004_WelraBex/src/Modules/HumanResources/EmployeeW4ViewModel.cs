@@ -83,12 +83,12 @@ namespace WelraBex.Modules.HumanResources
                 UserId = StaticData.GaltezaUserId
             };
             var dueTaskList = new Task[] { 
-                Task.CompletedTask };
+                LoadPrDedsAsync(SelectedEmp) };
+            await Task.WhenAll(dueTaskList);
+
             var w4Ded = SelectedEmp.PrDedsList?.Rows.FirstOrDefault(fd => string.Equals(fd.DedCode, "W", StringComparison.CurrentCulture));
             if (w4Ded is not null)
                 W4Ded = w4Ded;
-
-            await Task.WhenAll(dueTaskList);
         }
 
         [RelayCommand]
