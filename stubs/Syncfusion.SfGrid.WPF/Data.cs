@@ -153,8 +153,8 @@ namespace Syncfusion.Data
         Action<IEnumerable, string, PropertyDescriptor> CalculateAggregateFunc();
     }
 
-    /// <summary>The grid's view: a collection view with the record list and filter refresh.</summary>
-    public interface ICollectionViewAdv : ICollectionView
+    /// <summary>The grid's view: a collection view with the record list and filter refresh, batched by BeginInit/EndInit.</summary>
+    public interface ICollectionViewAdv : ICollectionView, ISupportInitialize
     {
         /// <summary>The records in view order, each carrying its details' expanded state.</summary>
         IList<RecordEntry> Records { get; }
