@@ -23,6 +23,7 @@ namespace Galteza.Data.CustomData
         {
             InHouseProgram = 98,
             OffTheShelfSoftware = 99,
+            SoftwareWasDevelopedInHouse_Used3rdPartySoftwarePackage = OffTheShelfSoftware,
         }
         public int SoftwareVendorCode { get; set; }
         /// <summary>

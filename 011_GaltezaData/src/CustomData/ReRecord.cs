@@ -48,6 +48,7 @@ namespace Galteza.Data.CustomData
             S = 3,
             N = 4,
             P = 5,
+            NotApplicable = Blank,
         }
 
         // Let empty represent none apply

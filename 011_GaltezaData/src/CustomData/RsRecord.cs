@@ -113,6 +113,7 @@ public class RsRecord
     /// </summary>
     public enum TaxTypeCodeEnum
     {
-        None = ' ', C, D, E, F
+        None = ' ', C, D, E, F,
+        State = None
     }
 }

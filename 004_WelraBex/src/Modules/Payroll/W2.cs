@@ -199,7 +199,7 @@ public class W2CalcRecord : PRW2
 /// One employee's total for one deduction code, with the flags that decide which wage boxes it
 /// affects.
 /// </summary>
-public class W2EmployeeDeductionTotals
+public partial class W2EmployeeDeductionTotals
 {
     public decimal? TotAmount { get; set; }
 

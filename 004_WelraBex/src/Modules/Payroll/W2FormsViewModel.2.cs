@@ -35,11 +35,11 @@ public partial class W2FormsViewModel : GaltezaBaseViewModel
             _qotcmpW2Line = _iniFile?.IniReadValue("GLOBAL", "QOTCMP W2 Line");
             // Only the FICA maximum is required. The two election worker bases may be null or zero
             // without stopping the run.
-            var ficaMax = (_iniFile?.IniReadValue("GLOBAL", "OASDI FICA Max")).SafeConvertStringToDecimal();
+            var ficaMax = SafeConverters.SafeConvertStringToDecimal(_iniFile?.IniReadValue("GLOBAL", "OASDI FICA Max"));
             // If this value is null, the comparison below (TotEarnings < null) is always false, so
             // no election worker is skipped for low wages.
-            var electionworkerfedwagebase = (_iniFile?.IniReadValue("GLOBAL", "Election Worker Federal Min")).SafeConvertStringToDecimal();
-            var electionworkerficawagebase = (_iniFile?.IniReadValue("GLOBAL", "Election Worker Fica Min")).SafeConvertStringToDecimal() ?? 0;
+            var electionworkerfedwagebase = SafeConverters.SafeConvertStringToDecimal(_iniFile?.IniReadValue("GLOBAL", "Election Worker Federal Min"));
+            var electionworkerficawagebase = SafeConverters.SafeConvertStringToDecimal(_iniFile?.IniReadValue("GLOBAL", "Election Worker Fica Min")) ?? 0;
 
             // The social security cap further down cannot be applied without a maximum, so the run
             // stops here before any existing statements are touched.
@@ -133,7 +133,7 @@ public partial class W2FormsViewModel : GaltezaBaseViewModel
                 }
                 else
                 {
-                    await CreateEmployeeW2(w2Wage, w2Employee, w2EndDate, listedDeductions);
+                    await EmployeeWageCalc(w2Wage, listedDeductions, w2Employee, w2EndDate);
                 }
 
                 if (token.IsCancellationRequested)

@@ -116,7 +116,7 @@ namespace WelraBex.Modules.Payroll
                         ContactEmailInternet = w3Data.EmployersEmailAddress,
                         ContactFax = (string.IsNullOrEmpty(w3Data.EmployersFaxNumber.FixPhone()))?1: Convert.ToInt64(w3Data.EmployersFaxNumber.FixPhone()),
                         ContactPhoneNumber = Convert.ToInt64(w3Data.EmployersTelephoneNumber.FixPhone()),
-                        PreparerCode = RaRecord.PreparerCodeEnum.SelfPreparedLargeFirm,                        
+                        PreparerCode = RaRecord.PreparerCodeEnum.L,                        
                         SubmitterStateAbbreviation = w3Data.StateCode?.ToUpper(),
                         SubmitterLocationAddress = w3Data.EmployerAddr2,
                         SubmitterDeliveryAddress = w3Data.EmployerAddr1,

@@ -123,7 +123,7 @@ public partial class W2FormsViewModel : GaltezaBaseViewModel
         }
         else
         {
-            rs.TaxTypeCode = RsRecord.TaxTypeCodeEnum.Local;
+            rs.TaxTypeCode = RsRecord.TaxTypeCodeEnum.C;
             // For local records the raw code passed in is kept as the taxing entity code, and the
             // numeric state code is still set from the same switch.
             rs.TaxingEntityCode = code;

@@ -262,13 +262,13 @@ public partial class W2FormsViewModel : GaltezaBaseViewModel
         List<W2EmployeeDeductionTotals> listedDeductions)
     {
         // If we have tax data and have amounts then populate the information into the table.
-        var deductionTotals = _taxData?.DeductionTotals.FirstOrDefault(d => d.DedCode == 1);
+        var deductionTotals = _taxData?.DeductionTotals.FirstOrDefault(d => d.EmpNbr == w2Wage.EmpNbr);
         var w2Rec = W2Records.NewRow(true);
 
         w2Rec.EmpNbr = w2Wage.EmpNbr;
         w2Rec.PRYear = 1;
         w2Rec.WagesTipsOther = w2Wage.TotEarnings;
-        // A missing DedCode 1 totals row leaves the full earnings and zero withholding.
+        // A missing totals row for the employee leaves the full earnings and zero withholding.
         w2Rec.WagesTipsOther -= deductionTotals?.Exempt ?? 0;
         w2Rec.WagesTipsOther -= deductionTotals?.DependentCare ?? 0;
         w2Rec.WagesTipsOther -= deductionTotals?.Deferred ?? 0;
