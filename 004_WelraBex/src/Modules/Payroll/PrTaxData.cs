@@ -11,7 +11,7 @@ namespace WelraBex.Modules.Payroll
     /// <summary>
     /// Holds tax data for W-2 generation, 1099 generation, Forms 941
     /// </summary>
-    public class PrTaxData
+    public partial class PrTaxData
     {
         /// <summary>
         /// Gets or sets all employee taxable earnings in the tax period
@@ -73,6 +73,7 @@ namespace WelraBex.Modules.Payroll
             await this.GetToDateEarnings(wahooConnection, beginDate, endDate, false);
             await this.GetToDateThirdPartySickPay(wahooConnection, beginDate, endDate);
             await this.GetToDateDeductions(wahooConnection, beginDate, endDate);
+            this.FillPayrollCheckTaxData();
         }
 
         /// <summary>
@@ -362,7 +363,7 @@ namespace WelraBex.Modules.Payroll
     /// <summary>
     /// Holds total earnings for an employee per payroll
     /// </summary>
-    public class TaxEmpPayrollEarnings
+    public partial class TaxEmpPayrollEarnings
     {
         /// <summary>
         /// Gets or sets employee number
