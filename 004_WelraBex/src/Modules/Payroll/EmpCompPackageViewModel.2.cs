@@ -495,7 +495,7 @@ namespace WelraBex.Modules.Payroll
 
             if (param != null)
             {
-                if (_prDedsTable.RowDoesNotExist(row => (row.EmpNbr == param.EmpNbr && row.DedCode == SelectedPrDed?.DedCode)))
+                if (!_prDedsTable.Any(row => (row.EmpNbr == param.EmpNbr && row.DedCode == SelectedPrDed?.DedCode)))
                 {
                     param.DedsList?.Remove(SelectedPrDed);
                 }
@@ -565,15 +565,15 @@ namespace WelraBex.Modules.Payroll
             // reloads; a null list is skipped.
             if (param.DedsList != null && param.DedsList.Count == 0)
             {
-                await _prDedsTable.UpdateAllAsync();
+                await _prDedsTable.UpdateAsync();
             }
             if (param.BanksList != null && param.BanksList.Count == 0)
             {
-                await _prBanksTable.UpdateAllAsync();
+                await _prBanksTable.UpdateAsync();
             }
             if (param.BenefitsList != null && param.BenefitsList.Count == 0)
             {
-                await _prBenefitsTable.UpdateAllAsync();
+                await _prBenefitsTable.UpdateAsync();
             }
             await base.OnReloadRecordAsync(param);
         }

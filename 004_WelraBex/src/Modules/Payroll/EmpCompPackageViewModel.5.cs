@@ -38,7 +38,7 @@ public partial class EmpCompPackageViewModel : CogMaintBaseViewModel<PrFile>
                     {
                         return;
                     }
-                    CancelAsync(_prDedsTable, SelectedPrDed, WpfWindow);
+                    CancelAsync(_prDedsTable, SelectedPrDed, WpfWindow, true);
                     CurrentItem?.DedsList?.Remove(SelectedPrDed);
                     break;
                 case 1:
@@ -46,7 +46,7 @@ public partial class EmpCompPackageViewModel : CogMaintBaseViewModel<PrFile>
                     {
                         return;
                     }
-                    CancelAsync(_prBanksTable, SelectedPrBank, WpfWindow);
+                    CancelAsync(_prBanksTable, SelectedPrBank, WpfWindow, true);
                     CurrentItem?.BanksList?.Remove(SelectedPrBank);
                     break;
                 case 2:
@@ -54,7 +54,7 @@ public partial class EmpCompPackageViewModel : CogMaintBaseViewModel<PrFile>
                     {
                         return;
                     }
-                    CancelAsync(_prBenefitsTable, SelectedPrBenefit, WpfWindow);
+                    CancelAsync(_prBenefitsTable, SelectedPrBenefit, WpfWindow, true);
                     CurrentItem?.BenefitsList?.Remove(SelectedPrBenefit);
                     break;
             }
