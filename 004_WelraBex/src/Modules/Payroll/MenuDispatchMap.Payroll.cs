@@ -42,6 +42,7 @@ public static partial class MenuDispatchMap
         map[MenuId.SSNVS] = Window(nameof(SSNVSWindow));
         map[MenuId.Supervisors] = Window(nameof(SupervisorsWindow));
         map[MenuId.PayrollAdjustments] = Window(nameof(PayrollAdjustmentsWindow));
+        map[MenuId.EmployeePayInfo] = Window(nameof(EmpCompPackageWindow));
         map[MenuId.AddressMaintenance] = Window(nameof(AddressWindow), _ => new Tuple<int, int>(0, -1));
         map[MenuId.InventoryAddress] = Window(nameof(AddressWindow), _ => new Tuple<int, int>(1, -1));
     }
