@@ -42,5 +42,6 @@ public static partial class MenuDispatchMap
         map[MenuId.SSNVS] = Window(nameof(SSNVSWindow));
         map[MenuId.Supervisors] = Window(nameof(SupervisorsWindow));
         map[MenuId.PayrollAdjustments] = Window(nameof(PayrollAdjustmentsWindow));
+        map[MenuId.W2TaxCalcWizard] = Window(nameof(W2FormsWindow));
     }
 }
