@@ -14,6 +14,7 @@ public static partial class MenuDispatchMap
         map[MenuId.CreateClearinghouseFile] = Window(nameof(ClearinghouseFileWindow));
         map[MenuId.AcaTaxReporting] = Window(nameof(HealthcareTaxReportingWindow));
         map[MenuId.AcaCorrections] = Window(nameof(HealthcareCorrectionsWindow));
+        map[MenuId.EmployeeMaintenance] = Window(nameof(EmployeeInfoWindow));
         map[MenuId.EmployeeW4] = Window(nameof(EmployeeW4Window));
     }
 }
