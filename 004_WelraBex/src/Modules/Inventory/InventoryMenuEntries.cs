@@ -11,6 +11,7 @@ public static partial class MenuDispatchMap
     static partial void AddInventory(Dictionary<MenuId, MenuTarget> map)
     {
         map[MenuId.InventoryMaintenance] = Window(nameof(InventoryWindow));
+        map[MenuId.PurchaseOrderPost] = Window(nameof(PurchaseOrdersWindow));
         map[MenuId.PurchaseOrderCalc] = Window(nameof(RestockInventoryCalcWindow));
         map[MenuId.ChangeInventoryCode] = Window(nameof(ChangeInventoryCodeWindow));
         map[MenuId.SetInventoryStartInformation] = Window(nameof(SetInventoryStartInformationWindow));
