@@ -16,5 +16,7 @@ public static partial class MenuDispatchMap
         map[MenuId.CallLogContacts] = Window(nameof(CallLogContactsWindow));
         map[MenuId.PaymentPost] = Window(nameof(PaymentPostWindow));
         map[MenuId.CallLogMaintenance] = Window(nameof(CallLogWindow));
+        map[MenuId.InvoicePost] = Window(nameof(InvoicePostWindow));
+        map[MenuId.CashReceipting] = Window(nameof(CashReceiptingWindow));
     }
 }

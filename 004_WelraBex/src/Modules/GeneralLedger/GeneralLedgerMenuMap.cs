@@ -8,6 +8,7 @@ public static partial class MenuDispatchMap
     /// <summary>The general ledger windows of the main menu (MENU MAP, GL).</summary>
     static partial void AddGeneralLedger(Dictionary<MenuId, MenuTarget> map)
     {
+        map[MenuId.GeneralLedgerPost] = Window(nameof(GeneralLedgerPostWindow));
         map[MenuId.AccountMaintenance] = Window(nameof(AccountsWindow));
         map[MenuId.SourceOfEntryMaintenance] = Window(nameof(SoeWindow));
         map[MenuId.StateTrunklineBudgetMaintenance] = Window(nameof(StateTrunklineBudgetItemsWindow));
