@@ -11,6 +11,7 @@ public static partial class MenuDispatchMap
     static partial void AddPayables(Dictionary<MenuId, MenuTarget> map)
     {
         map[MenuId.VendorMaintenance] = Window(nameof(VendorWindow));
+        map[MenuId.AccountsPayablePost] = Window(nameof(PayablesPostWindow));
         map[MenuId.PayInvoices] = Window(nameof(PayInvoicesWindow));
         map[MenuId.RenumberChecks] = Window(nameof(RenumberChecksWindow));
         map[MenuId.VoidChecks] = Window(nameof(VoidApChecksWindow));

@@ -10,6 +10,7 @@ public static partial class MenuDispatchMap
 {
     static partial void AddTools(Dictionary<MenuId, MenuTarget> map)
     {
+        map[MenuId.ClearControlLocks] = Window(nameof(ClearControlLocksWindow));
         map[MenuId.DeviceManager] = Window(nameof(DevicesWindow));
         map[MenuId.ImageManager] = Window(nameof(ImagesWindow));
         map[MenuId.ManageDrains] = Window(nameof(ManageDrainsWindow));
