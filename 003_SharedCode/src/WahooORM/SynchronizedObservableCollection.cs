@@ -31,6 +31,19 @@ public class SynchronizedObservableCollection<T> : ObservableCollection<T>, ISyn
     internal Action<T> ItemAdded;
     internal Action<T> ItemRemoved;
 
+    /// <summary>
+    /// Enumerates a copy taken under the lock, so a loop over the rows may delete or add rows as it
+    /// goes (callers delete rows inside foreach) and a worker thread filling the collection can't
+    /// break a loop on the UI thread.
+    /// </summary>
+    public new IEnumerator<T> GetEnumerator()
+    {
+        lock (_sync)
+        {
+            return Items.ToList().GetEnumerator();
+        }
+    }
+
     public SynchronizedObservableCollection()
     {
         _context = UiContext.Find();

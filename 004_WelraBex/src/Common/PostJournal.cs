@@ -77,7 +77,7 @@ namespace WelraBex.Common
         {
             // the gltrans journal is being created or updated with data from the postjournal
             // so first delete any gltrans rows that no longer exist in postjournal
-            foreach (var glRow in GlTransJournalTable.Rows.ToList())
+            foreach (var glRow in GlTransJournalTable.Rows)
             {
                 // find the post row
                 if (!PostJournalTable.Rows.All(po => po.TransactionId != glRow.TransactionId))
@@ -227,7 +227,7 @@ namespace WelraBex.Common
                 await JournalLock.UnlockAsync();
             }
 
-            foreach (var row in PostJournalTable.Rows.ToList())
+            foreach (var row in PostJournalTable.Rows)
             {
                 PostJournalTable.DeleteRow(row);
             }

@@ -21,6 +21,17 @@ static class WpfDialogShim
 	{
 		AssemblyLoadContext.Default.Resolving += (context, name) =>
 		{
+			// Tests run in parallel: build each shim once, and hand back the one already loaded.
+			lock (typeof(WpfDialogShim))
+			{
+				return context.Assemblies.FirstOrDefault(loaded => loaded.GetName().Name == name.Name) ?? Build(context, name);
+			}
+		};
+	}
+
+	static Assembly Build(AssemblyLoadContext context, AssemblyName name)
+	{
+		{
 			if (name.Name == "PresentationCore")
 			{
 				var core = new PersistedAssemblyBuilder(new AssemblyName(name.Name) { Version = name.Version }, typeof(object).Assembly);
@@ -45,7 +56,7 @@ static class WpfDialogShim
 			messageBox.CreateType();
 
 			return Load(context, assembly);
-		};
+		}
 	}
 
 	static Assembly Load(AssemblyLoadContext context, PersistedAssemblyBuilder assembly)
