@@ -7,13 +7,6 @@ namespace Galteza.Data.Tables;
 // Members the MyWork timecard import (004 Modules/Payroll/ImportMyWorkViewModel*) reads on the
 // tables; none of them is a column of its table.
 
-public partial class GLTrans
-{
-    /// <summary>The fund's accrued payroll account the line is credited against at import.</summary>
-    [WahooIgnore]
-    public int? AccrudePayrollLink { get; set; }
-}
-
 public partial class BnkTypes
 {
     /// <summary>The bank's code, as the payroll types name it in BankType.</summary>

@@ -634,11 +634,10 @@ public partial class ImportMyWorkViewModel : GaltezaBaseViewModel
                 {
                     // One credit line is created per accrued payroll link and effective date,
                     // equal to the negated sum of that group's amounts. Example: two lines of
-                    // 100.00 and 50.25 dated the same day produce one PCR credit of -150.25. Lines
-                    // whose link matches no row in _accruedPayrollLinks get no credit, and the
-                    // balance check then fails.
-                    var sortedItems = prJournal._journalTable.Rows.Where(x => x.AccrudePayrollLink == glAccrued.AccrudePayrollLink).GroupBy(gb => gb.EffDate).ToObservableCollection();
-                    var equAccrued = equJournal._journalTable.Rows.Where(x => x.AccrudePayrollLink == glAccrued.AccrudePayrollLink).GroupBy(gb => gb.EffDate).ToObservableCollection();
+                    // 100.00 and 50.25 dated the same day produce one PCR credit of -150.25. A line
+                    // belongs to the link of its fund (the link row's Acct1).
+                    var sortedItems = prJournal._journalTable.Rows.Where(x => x.Acct1 == glAccrued.Acct1).GroupBy(gb => gb.EffDate).ToObservableCollection();
+                    var equAccrued = equJournal._journalTable.Rows.Where(x => x.Acct1 == glAccrued.Acct1).GroupBy(gb => gb.EffDate).ToObservableCollection();
                     if (sortedItems.Count != 0)
                     {
                         foreach (var effDateGrp in sortedItems)
