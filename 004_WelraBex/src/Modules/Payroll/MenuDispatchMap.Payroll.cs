@@ -43,5 +43,6 @@ public static partial class MenuDispatchMap
         map[MenuId.Supervisors] = Window(nameof(SupervisorsWindow));
         map[MenuId.PayrollAdjustments] = Window(nameof(PayrollAdjustmentsWindow));
         map[MenuId.PayrollTaxReportWizard] = Window(nameof(QuarterlyTaxFormsWindow));
+        map[MenuId.ImportMyWork] = Window(nameof(ImportMyWorkWindow));
     }
 }
