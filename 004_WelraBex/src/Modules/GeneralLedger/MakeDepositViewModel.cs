@@ -12,7 +12,7 @@ using Galteza.Data;
 using Galteza.Data.Common;
 using Galteza.Data.Tables;
 using WelraBex.Common;
-using ObjectCopier = WelraBex.Common.ObjectCopier;
+using ObjectCopier = Galteza.Data.Common.ObjectCopier;
 using WahooORM;
 
 namespace WelraBex.Modules.GeneralLedger

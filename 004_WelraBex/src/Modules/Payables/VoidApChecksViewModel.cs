@@ -11,7 +11,7 @@ using Galteza.Data.Common;
 using Galteza.Data.Tables;
 using WelraBex.Common;
 using WahooORM;
-using ObjectCopier = WelraBex.Common.ObjectCopier;
+using ObjectCopier = Galteza.Data.Common.ObjectCopier;
 
 namespace WelraBex.Modules.Payables;
 public partial class VoidApChecksViewModel : GaltezaBaseViewModel
