@@ -14,7 +14,8 @@ public class BarcodePrinterSetupTests
     [Fact]
     public void SavedPrintersReadBackWithOneDefaultFirst()
     {
-        var path = Path.Combine(Path.GetTempPath(), $"BarcodePrinters{Guid.NewGuid():N}.xml");
+        // The setup writes the file the label windows read through LookupListRepository.
+        var path = BarcodePrinterViewModel.BarcodePrintersPath;
         try
         {
             BarcodePrinterViewModel.SavePrinters(
@@ -24,7 +25,7 @@ public class BarcodePrinterSetupTests
                 new CogBarcodePrinterInfo { PrinterName = "Office", DefaultPrinter = true, ConnectionType = BarcodePrinterConnectionTypes.WindowsPrinter, ConnectionString = "Zebra" },
             ], path);
 
-            var printers = BarcodePrinterViewModel.LoadPrinters(path);
+            var printers = LookupListRepository.LoadBarcodePrinterInfo();
 
             Assert.Equal(["Yard", "Shop", "Office"], printers.Select(p => p.PrinterName));
             Assert.Single(printers, p => p.DefaultPrinter);

@@ -55,7 +55,7 @@ public partial class BarcodePrinterViewModel : GaltezaBaseViewModel
     public override async Task OnLoadedAsync(object passed)
     {
         await base.OnLoadedAsync(passed);
-        PrinterList = LoadPrinters(BarcodePrintersPath);
+        PrinterList = LookupListRepository.LoadBarcodePrinterInfo();
         SelectedPrinter = PrinterList.FirstOrDefault();
     }
 
@@ -114,34 +114,6 @@ public partial class BarcodePrinterViewModel : GaltezaBaseViewModel
 
     [RelayCommand]
     private void Cancel() => WpfWindow.Close();
-
-    /// <summary>
-    /// Reads the printers saved by <see cref="SavePrinters"/>, default printer first; a missing or
-    /// unreadable file gives an empty list.
-    /// </summary>
-    public static SynchronizedObservableCollection<CogBarcodePrinterInfo> LoadPrinters(string path)
-    {
-        var list = new SynchronizedObservableCollection<CogBarcodePrinterInfo>();
-        try
-        {
-            if (!File.Exists(path))
-                return list;
-
-            var serializer = new XmlSerializer(typeof(SynchronizedObservableCollection<CogBarcodePrinterInfo>));
-            using var reader = new StreamReader(path);
-            if (serializer.Deserialize(reader) is SynchronizedObservableCollection<CogBarcodePrinterInfo> saved)
-            {
-                foreach (var printer in saved.OrderByDescending(p => p.DefaultPrinter))
-                    list.Add(printer);
-            }
-        }
-        catch (Exception)
-        {
-            list.Clear();
-        }
-
-        return list;
-    }
 
     /// <summary>
     /// Writes the printers in the form LookupListRepository.LoadBarcodePrinterInfo reads. Only one
