@@ -55,7 +55,7 @@ public class AccountChangeTests : IClassFixture<CogPortalFixture>
 
     // What GlAcctData.LoadDataAsync does (read, then build the tree); that method's error path names WPF's
     // Application, which this WPF-free project lacks, so the JIT can't compile it here.
-    private static async Task<GlAcctData> LoadChartAsync(PortalSqlCalls conn)
+    internal static async Task<GlAcctData> LoadChartAsync(PortalSqlCalls conn)
     {
         var chart = new GlAcctData(NullLogger<GlAcctData>.Instance);
         chart.AccountTable.PortalInterfaceCalls = conn;
