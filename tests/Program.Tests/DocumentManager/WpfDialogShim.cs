@@ -35,9 +35,12 @@ static class WpfDialogShim
 			if (name.Name == "PresentationCore")
 			{
 				var core = new PersistedAssemblyBuilder(new AssemblyName(name.Name) { Version = name.Version }, typeof(object).Assembly);
-				core.DefineDynamicModule(name.Name).DefineType("System.Windows.Media.DrawingImage", TypeAttributes.Public | TypeAttributes.Class).CreateType();
+				var coreModule = core.DefineDynamicModule(name.Name);
+				coreModule.DefineType("System.Windows.Media.DrawingImage", TypeAttributes.Public | TypeAttributes.Class).CreateType();
+				DefineCursors(coreModule);
 				return Load(context, core);
 			}
+			if (name.Name == "WindowsBase") return dispatcherAssembly ??= BuildDispatcher(name);
 			if (name.Name != "PresentationFramework") return null;
 
 			var assembly = new PersistedAssemblyBuilder(new AssemblyName(name.Name) { Version = name.Version }, typeof(object).Assembly);
@@ -54,6 +57,7 @@ static class WpfDialogShim
 			il.Emit(OpCodes.Ldc_I4_0);
 			il.Emit(OpCodes.Ret);
 			messageBox.CreateType();
+			DefineApplication(context, module, name.Version);
 
 			return Load(context, assembly);
 		}
@@ -75,5 +79,54 @@ static class WpfDialogShim
 			type.DefineLiteral(memberName, value);
 		}
 		return type.CreateType();
+	}
+
+	// IntelliReports' report loader holds a wait cursor (CogUiFramework OverrideCursor) while it
+	// loads the report's tables: Cursors.Wait (null here), Application.Current and its Dispatcher,
+	// whose Invoke runs nothing, so no cursor is set.
+	static void DefineCursors(ModuleBuilder module)
+	{
+		var cursor = module.DefineType("System.Windows.Input.Cursor", TypeAttributes.Public | TypeAttributes.Class).CreateType();
+		var cursors = module.DefineType("System.Windows.Input.Cursors", TypeAttributes.Public | TypeAttributes.Abstract | TypeAttributes.Sealed);
+		Getter(cursors, "Wait", cursor, MethodAttributes.Static, il => il.Emit(OpCodes.Ldnull));
+		cursors.CreateType();
+	}
+
+	// The runtime lists a WindowsBase of its own (an older version), so the default context takes
+	// no other: this one lives in a context of its own.
+	static Assembly dispatcherAssembly;
+
+	static Assembly BuildDispatcher(AssemblyName name)
+	{
+		var assembly = new PersistedAssemblyBuilder(new AssemblyName(name.Name) { Version = name.Version }, typeof(object).Assembly);
+		var module = assembly.DefineDynamicModule(name.Name);
+		var dispatcher = module.DefineType("System.Windows.Threading.Dispatcher", TypeAttributes.Public | TypeAttributes.Class);
+		dispatcher.DefineDefaultConstructor(MethodAttributes.Public);
+		dispatcher.DefineMethod("Invoke", MethodAttributes.Public, typeof(void), [typeof(Action)]).GetILGenerator().Emit(OpCodes.Ret);
+		var dispatcherType = dispatcher.CreateType();
+		var dispatcherObject = module.DefineType("System.Windows.Threading.DispatcherObject", TypeAttributes.Public | TypeAttributes.Class);
+		dispatcherObject.DefineDefaultConstructor(MethodAttributes.Public);
+		Getter(dispatcherObject, "Dispatcher", dispatcherType, 0, il => il.Emit(OpCodes.Newobj, dispatcherType.GetConstructor(Type.EmptyTypes)!));
+		dispatcherObject.CreateType();
+		return Load(new AssemblyLoadContext("WindowsBase shim"), assembly);
+	}
+
+	static void DefineApplication(AssemblyLoadContext context, ModuleBuilder module, Version version)
+	{
+		var windowsBase = context.LoadFromAssemblyName(new AssemblyName("WindowsBase") { Version = version });
+		var application = module.DefineType("System.Windows.Application", TypeAttributes.Public | TypeAttributes.Class,
+			windowsBase.GetType("System.Windows.Threading.DispatcherObject", true));
+		var ctor = application.DefineDefaultConstructor(MethodAttributes.Public);
+		Getter(application, "Current", application, MethodAttributes.Static, il => il.Emit(OpCodes.Newobj, ctor));
+		application.CreateType();
+	}
+
+	static void Getter(TypeBuilder type, string name, Type returns, MethodAttributes kind, Action<ILGenerator> value)
+	{
+		var get = type.DefineMethod("get_" + name, MethodAttributes.Public | MethodAttributes.SpecialName | MethodAttributes.HideBySig | kind, returns, Type.EmptyTypes);
+		var il = get.GetILGenerator();
+		value(il);
+		il.Emit(OpCodes.Ret);
+		type.DefineProperty(name, PropertyAttributes.None, returns, null).SetGetMethod(get);
 	}
 }
