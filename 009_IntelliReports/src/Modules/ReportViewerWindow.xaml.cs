@@ -50,6 +50,10 @@ public partial class ReportViewerWindow : CogBaseWindow
         {
             await ReportController.LoadTablesData(_viewModel.TableDefList, _viewModel.ParamDefList, _viewModel.StimReport);
 
+            // The report's images (and their passwords) are read once, on the first run.
+            if (!_viewModel.ReportLoaded)
+                await _viewModel.LoadGraphicsDataAsync();
+
             stiwpfviewer.ShowBookmarks = _viewModel.StimReport.Bookmark != null && _viewModel.IsShowGroupTreeChecked;
             stiwpfviewer.Report = null;
             stiwpfviewer.Report = _viewModel.StimReport;
