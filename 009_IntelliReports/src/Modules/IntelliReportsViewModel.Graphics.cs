@@ -14,8 +14,9 @@ public partial class IntelliReportsViewModel
     /// <summary>
     /// Fills the report's GRAPHICDATA table, which LoadTablesData leaves out, as 008 fills its
     /// graphicdata table: one row whose column ImageN holds the graphic of image category N (the
-    /// columns the definition's select names, "*" for all seven). A password-protected graphic is
-    /// used only when its password is entered; of several in one category the last read wins.
+    /// columns the definition's select names; "*" or none for all seven). A password-protected
+    /// graphic is used only when its password is entered; of several in one category the last
+    /// read wins.
     /// </summary>
     public async Task LoadGraphicsDataAsync()
     {
@@ -35,7 +36,7 @@ public partial class IntelliReportsViewModel
         foreach (var graphic in graphics.Rows)
         {
             var column = "Image" + graphic.ImageCategory;
-            if (!select.Contains('*') && !select.Contains(column, System.StringComparison.OrdinalIgnoreCase)) continue;
+            if (select.Length > 0 && !select.Contains('*') && !select.Contains(column, System.StringComparison.OrdinalIgnoreCase)) continue;
 
             if (string.IsNullOrEmpty(graphic.Password) || HandlePasswordDialog(graphic.Password))
                 row[column] = graphic.Graphic;
