@@ -1,7 +1,7 @@
 // Stand-in for Syncfusion.UI.Xaml.TreeView.SfTreeView, its node engine (TreeViewNode) and helpers
 // (Syncfusion.SfTreeView.WPF): a WPF TreeView whose items are TreeViewNodes built from
-// ItemsSource. A node's children are loaded on demand through LoadOnDemandCommand (run with the
-// node when it is expanded and has none yet). ItemTemplate shows a node's Content; an
+// ItemsSource. A node's children come from the item's ChildPropertyName collection, or are loaded
+// on demand through LoadOnDemandCommand (run with the node when it is expanded and has none yet). ItemTemplate shows a node's Content; an
 // ItemTemplateSelector is given the node itself. SelectedItem is the selected node's Content.
 using System.Collections;
 using System.Collections.ObjectModel;
@@ -174,6 +174,17 @@ namespace Syncfusion.UI.Xaml.TreeView
             set => SetValue(LoadOnDemandCommandProperty, value);
         }
 
+        public static readonly DependencyProperty ChildPropertyNameProperty =
+            DependencyProperty.Register(nameof(ChildPropertyName), typeof(string), typeof(SfTreeView), new PropertyMetadata(null, (d, _) => ((SfTreeView)d).RebuildNodes()));
+        /// <summary>Bound mode: the item property holding its children; the child nodes follow that collection.</summary>
+        public string ChildPropertyName
+        {
+            get => (string)GetValue(ChildPropertyNameProperty);
+            set => SetValue(ChildPropertyNameProperty, value);
+        }
+
+        private readonly List<(System.Collections.Specialized.INotifyCollectionChanged Source, System.Collections.Specialized.NotifyCollectionChangedEventHandler Handler)> _childWatches = new();
+
         public CheckBoxMode CheckBoxMode { get; set; }
 
         public event EventHandler<ItemSelectionChangedEventArgs> SelectionChanged;
@@ -192,6 +203,9 @@ namespace Syncfusion.UI.Xaml.TreeView
 
         private void RebuildNodes()
         {
+            foreach (var (source, handler) in _childWatches)
+                source.CollectionChanged -= handler;
+            _childWatches.Clear();
             _nodes.Clear();
             if (ItemsSource == null)
                 return;
@@ -202,8 +216,29 @@ namespace Syncfusion.UI.Xaml.TreeView
         private TreeViewNode NewNode(object content, TreeViewNode parent)
         {
             var node = new TreeViewNode { Content = content, ParentNode = parent };
+            AddBoundChildren(node);
             AddPlaceholderIfLoadable(node);
             return node;
+        }
+
+        /// <summary>In bound mode, adds a node for each child item and rebuilds them when the child collection changes.</summary>
+        private void AddBoundChildren(TreeViewNode node)
+        {
+            if (string.IsNullOrEmpty(ChildPropertyName) || node.Content?.GetType().GetProperty(ChildPropertyName)?.GetValue(node.Content) is not IEnumerable children)
+                return;
+            foreach (var child in children)
+                node.ChildNodes.Add(NewNode(child, node));
+            if (children is System.Collections.Specialized.INotifyCollectionChanged notify)
+            {
+                System.Collections.Specialized.NotifyCollectionChangedEventHandler handler = (_, _) =>
+                {
+                    node.ChildNodes.Clear();
+                    foreach (var child in children)
+                        node.ChildNodes.Add(NewNode(child, node));
+                };
+                notify.CollectionChanged += handler;
+                _childWatches.Add((notify, handler));
+            }
         }
 
         /// <summary>A node the load-on-demand command can fill gets a placeholder child, so it shows an expander.</summary>
