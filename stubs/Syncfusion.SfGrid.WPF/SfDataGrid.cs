@@ -251,7 +251,7 @@ public class SfDataGrid : SfGridBase, IDisposable
 
     /// <summary>
     /// The selected items; a bound list is kept in step with the grid's selection, and the items it
-    /// holds when bound are selected.
+    /// holds when bound are selected (those this grid shows; grids may share one list).
     /// </summary>
     public new IList SelectedItems
     {
@@ -267,7 +267,7 @@ public class SfDataGrid : SfGridBase, IDisposable
         var wanted = list.Cast<object>().ToList();
         grid.Dispatcher.BeginInvoke(() =>
         {
-            foreach (var item in wanted.Where(i => !((DataGrid)grid).SelectedItems.Contains(i)))
+            foreach (var item in wanted.Where(i => grid.Items.Contains(i) && !((DataGrid)grid).SelectedItems.Contains(i)))
                 ((DataGrid)grid).SelectedItems.Add(item);
         });
     }
