@@ -1,5 +1,6 @@
 using Galteza.Data.Tables;
 using WelraBex.Modules.Equipment;
+using WelraBex.Modules.SharedView;
 
 namespace WelraBex.Common;
 
@@ -11,6 +12,7 @@ public static partial class MenuDispatchMap
     static partial void AddEquipment(Dictionary<MenuId, MenuTarget> map)
     {
         map[MenuId.EquipmentMaintenance] = Window(nameof(EquipmentWindow));
+        map[MenuId.PickListConstants] = Window(nameof(PullDownItemsWindow));
         map[MenuId.EquipmentRentalUpdate] = Window(nameof(UpdateStateRentalRateWindow));
         map[MenuId.EquipmentQuestionnaireCalc] = Window(nameof(EquipmentQuestionnaireCalcWindow));
         map[MenuId.ImportFuelReadings] = Window(nameof(ImportFuelReadingsWindow));
