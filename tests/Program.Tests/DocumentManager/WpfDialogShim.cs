@@ -46,7 +46,10 @@ static class WpfDialogShim
 			DefineEnum(module, "MessageBoxButton", ("OK", 0), ("OKCancel", 1), ("YesNoCancel", 3), ("YesNo", 4));
 			DefineEnum(module, "MessageBoxImage", ("None", 0), ("Error", 16), ("Question", 32), ("Warning", 48), ("Information", 64));
 			DefineEnum(module, "MessageBoxOptions", ("None", 0));
-			module.DefineType("System.Windows.Window", TypeAttributes.Public | TypeAttributes.Class).CreateType();
+			// Window.Close() too, as a view model's command that closes its window after its work names it.
+			var window = module.DefineType("System.Windows.Window", TypeAttributes.Public | TypeAttributes.Class);
+			window.DefineMethod("Close", MethodAttributes.Public, typeof(void), Type.EmptyTypes).GetILGenerator().Emit(OpCodes.Ret);
+			window.CreateType();
 
 			var messageBox = module.DefineType("System.Windows.MessageBox", TypeAttributes.Public | TypeAttributes.Abstract | TypeAttributes.Sealed);
 			var show = messageBox.DefineMethod("Show", MethodAttributes.Public | MethodAttributes.Static, result, [typeof(string)]);
