@@ -4,8 +4,8 @@
 // user stages posted AP invoices that have no payment yet into APPrepay, or takes them out again,
 // and pays the staged ones: the AP payment journal that UnpayInvoices deletes, VoidApChecks
 // reverses, RenumberChecks renumbers and the ACH file and payment export read (PAY/DSC rows per
-// invoice fund line with check, stub, bank and vendor history; CA/DSE rows per fund). Checks
-// themselves are printed elsewhere.
+// invoice fund line with check, stub, bank and vendor history; CA/DSE rows per fund). No check
+// printing: nothing in this tree prints AP checks.
 using System.Windows;
 
 using CogUiFramework.CogUiBase.WpfMessageBox;
