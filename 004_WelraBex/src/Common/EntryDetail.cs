@@ -20,7 +20,7 @@ public partial class EntryDetail
     public decimal Amount;
 
     /// <summary>
-    /// Builds one fixed-width entry line: 1+2+9+17+10+15+2+22+1+8+7 = 94 characters when the
+    /// Builds one fixed-width entry line: 1+2+9+17+10+15+22+2+1+8+7 = 94 characters when the
     /// transaction code prints as two digits.
     /// </summary>
     public override string ToString()
@@ -33,8 +33,8 @@ public partial class EntryDetail
         // Amount becomes whole cents, zero-padded: 12.34 gives "0000001234".
         b.Append((Amount * 100).ToString("0").TrimAndPadLeft(10, '0'));
         b.Append(TrimAndPad.TrimAndPadRight(IndividualIdentificationNumber, 15));
-        b.Append(TrimAndPad.TrimAndPadRight(DiscretionaryData, 2));
         b.Append(TrimAndPad.TrimAndPadRight(IndividualName, 22));
+        b.Append(TrimAndPad.TrimAndPadRight(DiscretionaryData, 2));
         b.Append(AddendaRecordIndicator.ToString().TrimAndPadLeft(1, '0'));
         b.Append(TraceNumber.SafeSubstring(0, 8));
         // TraceNumber must be at least 8 characters long, or this slice throws.
