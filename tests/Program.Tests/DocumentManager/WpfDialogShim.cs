@@ -11,7 +11,9 @@ namespace Program.Tests.DocumentManager;
 /// icon, so those methods and rows can't be used where WPF isn't installed. This hands the runtime
 /// a small PresentationFramework holding only those types (and MessageBox.Show(string), as the
 /// setup tests' shim has it) and a PresentationCore holding only DrawingImage, so the code runs
-/// here on its paths that show nothing. It is registered when the test assembly loads, ahead of
+/// here on its paths that show nothing. View models that cast their window or call ShowBusy/HideBusy also get
+/// DataGrid, IComponentConnector (System.Xaml) and an Application whose WindowsBase Dispatcher runs calls at once.
+/// It is registered when the test assembly loads, ahead of
 /// any other resolver, so every test sees the same assemblies.
 /// </summary>
 static class WpfDialogShim
@@ -29,6 +31,8 @@ static class WpfDialogShim
 		};
 	}
 
+	static Assembly windowsBaseShim;
+
 	static Assembly Build(AssemblyLoadContext context, AssemblyName name)
 	{
 		{
@@ -37,6 +41,42 @@ static class WpfDialogShim
 				var core = new PersistedAssemblyBuilder(new AssemblyName(name.Name) { Version = name.Version }, typeof(object).Assembly);
 				core.DefineDynamicModule(name.Name).DefineType("System.Windows.Media.DrawingImage", TypeAttributes.Public | TypeAttributes.Class).CreateType();
 				return Load(context, core);
+			}
+			if (name.Name == "System.Xaml")
+			{
+				// A window's generated part implements IComponentConnector; casting to a window type loads it.
+				var xaml = new PersistedAssemblyBuilder(new AssemblyName(name.Name) { Version = name.Version }, typeof(object).Assembly);
+				var connector = xaml.DefineDynamicModule(name.Name).DefineType("System.Windows.Markup.IComponentConnector", TypeAttributes.Public | TypeAttributes.Interface | TypeAttributes.Abstract);
+				const MethodAttributes member = MethodAttributes.Public | MethodAttributes.Abstract | MethodAttributes.Virtual | MethodAttributes.NewSlot | MethodAttributes.HideBySig;
+				connector.DefineMethod("Connect", member, typeof(void), [typeof(int), typeof(object)]);
+				connector.DefineMethod("InitializeComponent", member, typeof(void), Type.EmptyTypes);
+				connector.CreateType();
+				return Load(context, xaml);
+			}
+			if (name.Name == "WindowsBase")
+			{
+				if (windowsBaseShim is not null) return windowsBaseShim;
+				// Dispatcher.Invoke runs the action at once, as WPF does on its own thread; DispatcherObject hands one out.
+				var windowsBase = new PersistedAssemblyBuilder(new AssemblyName(name.Name) { Version = name.Version }, typeof(object).Assembly);
+				var baseModule = windowsBase.DefineDynamicModule(name.Name);
+				var dispatcher = baseModule.DefineType("System.Windows.Threading.Dispatcher", TypeAttributes.Public | TypeAttributes.Class);
+				var dispatcherCtor = dispatcher.DefineDefaultConstructor(MethodAttributes.Public);
+				var invoke = dispatcher.DefineMethod("Invoke", MethodAttributes.Public, typeof(void), [typeof(Action)]).GetILGenerator();
+				invoke.Emit(OpCodes.Ldarg_1);
+				invoke.Emit(OpCodes.Callvirt, typeof(Action).GetMethod("Invoke")!);
+				invoke.Emit(OpCodes.Ret);
+				var dispatcherObject = baseModule.DefineType("System.Windows.Threading.DispatcherObject", TypeAttributes.Public | TypeAttributes.Class);
+				dispatcherObject.DefineDefaultConstructor(MethodAttributes.Public);
+				var getDispatcher = dispatcherObject.DefineMethod("get_Dispatcher", MethodAttributes.Public | MethodAttributes.SpecialName, dispatcher, Type.EmptyTypes);
+				var get = getDispatcher.GetILGenerator();
+				get.Emit(OpCodes.Newobj, dispatcherCtor);
+				get.Emit(OpCodes.Ret);
+				dispatcherObject.DefineProperty("Dispatcher", PropertyAttributes.None, dispatcher, Type.EmptyTypes).SetGetMethod(getDispatcher);
+				dispatcher.CreateType();
+				dispatcherObject.CreateType();
+				baseModule.DefineType("System.Windows.DependencyObject", TypeAttributes.Public | TypeAttributes.Class, dispatcherObject).CreateType();
+				// The runtime's own WindowsBase facade holds the name in this context, so the shim gets one of its own.
+				return windowsBaseShim ??= Load(new AssemblyLoadContext("WindowsBase shim"), windowsBase);
 			}
 			if (name.Name != "PresentationFramework") return null;
 
@@ -47,6 +87,22 @@ static class WpfDialogShim
 			DefineEnum(module, "MessageBoxImage", ("None", 0), ("Error", 16), ("Question", 32), ("Warning", 48), ("Information", 64));
 			DefineEnum(module, "MessageBoxOptions", ("None", 0));
 			module.DefineType("System.Windows.Window", TypeAttributes.Public | TypeAttributes.Class).CreateType();
+			module.DefineType("System.Windows.Controls.DataGrid", TypeAttributes.Public | TypeAttributes.Class).CreateType();
+
+			// Application.Current is a fresh application whose Dispatcher runs calls at once (ShowBusy/HideBusy).
+			var dispatcherBase = Build(context, new AssemblyName("WindowsBase") { Version = name.Version }).GetType("System.Windows.Threading.DispatcherObject")!;
+			var application = module.DefineType("System.Windows.Application", TypeAttributes.Public | TypeAttributes.Class, dispatcherBase);
+			var applicationCtor = application.DefineConstructor(MethodAttributes.Public, CallingConventions.Standard, Type.EmptyTypes);
+			var ctor = applicationCtor.GetILGenerator();
+			ctor.Emit(OpCodes.Ldarg_0);
+			ctor.Emit(OpCodes.Call, dispatcherBase.GetConstructor(Type.EmptyTypes)!);
+			ctor.Emit(OpCodes.Ret);
+			var getCurrent = application.DefineMethod("get_Current", MethodAttributes.Public | MethodAttributes.Static | MethodAttributes.SpecialName, application, Type.EmptyTypes);
+			var current = getCurrent.GetILGenerator();
+			current.Emit(OpCodes.Newobj, applicationCtor);
+			current.Emit(OpCodes.Ret);
+			application.DefineProperty("Current", PropertyAttributes.None, application, Type.EmptyTypes).SetGetMethod(getCurrent);
+			application.CreateType();
 
 			var messageBox = module.DefineType("System.Windows.MessageBox", TypeAttributes.Public | TypeAttributes.Abstract | TypeAttributes.Sealed);
 			var show = messageBox.DefineMethod("Show", MethodAttributes.Public | MethodAttributes.Static, result, [typeof(string)]);
