@@ -11,7 +11,9 @@ namespace Program.Tests.DocumentManager;
 /// icon, so those methods and rows can't be used where WPF isn't installed. This hands the runtime
 /// a small PresentationFramework holding only those types (and MessageBox.Show(string), as the
 /// setup tests' shim has it) and a PresentationCore holding only DrawingImage, so the code runs
-/// here on its paths that show nothing. It is registered when the test assembly loads, ahead of
+/// here on its paths that show nothing. View models that cast their window or call ShowBusy/HideBusy also get
+/// DataGrid, IComponentConnector (System.Xaml) and an Application whose WindowsBase Dispatcher runs calls at once.
+/// It is registered when the test assembly loads, ahead of
 /// any other resolver, so every test sees the same assemblies.
 /// </summary>
 static class WpfDialogShim
@@ -29,6 +31,8 @@ static class WpfDialogShim
 		};
 	}
 
+	static Assembly windowsBaseShim;
+
 	static Assembly Build(AssemblyLoadContext context, AssemblyName name)
 	{
 		{
@@ -40,7 +44,42 @@ static class WpfDialogShim
 				DefineCursors(coreModule);
 				return Load(context, core);
 			}
-			if (name.Name == "WindowsBase") return dispatcherAssembly ??= BuildDispatcher(name);
+			if (name.Name == "System.Xaml")
+			{
+				// A window's generated part implements IComponentConnector; casting to a window type loads it.
+				var xaml = new PersistedAssemblyBuilder(new AssemblyName(name.Name) { Version = name.Version }, typeof(object).Assembly);
+				var connector = xaml.DefineDynamicModule(name.Name).DefineType("System.Windows.Markup.IComponentConnector", TypeAttributes.Public | TypeAttributes.Interface | TypeAttributes.Abstract);
+				const MethodAttributes member = MethodAttributes.Public | MethodAttributes.Abstract | MethodAttributes.Virtual | MethodAttributes.NewSlot | MethodAttributes.HideBySig;
+				connector.DefineMethod("Connect", member, typeof(void), [typeof(int), typeof(object)]);
+				connector.DefineMethod("InitializeComponent", member, typeof(void), Type.EmptyTypes);
+				connector.CreateType();
+				return Load(context, xaml);
+			}
+			if (name.Name == "WindowsBase")
+			{
+				if (windowsBaseShim is not null) return windowsBaseShim;
+				// Dispatcher.Invoke runs the action at once, as WPF does on its own thread; DispatcherObject hands one out.
+				var windowsBase = new PersistedAssemblyBuilder(new AssemblyName(name.Name) { Version = name.Version }, typeof(object).Assembly);
+				var baseModule = windowsBase.DefineDynamicModule(name.Name);
+				var dispatcher = baseModule.DefineType("System.Windows.Threading.Dispatcher", TypeAttributes.Public | TypeAttributes.Class);
+				var dispatcherCtor = dispatcher.DefineDefaultConstructor(MethodAttributes.Public);
+				var invoke = dispatcher.DefineMethod("Invoke", MethodAttributes.Public, typeof(void), [typeof(Action)]).GetILGenerator();
+				invoke.Emit(OpCodes.Ldarg_1);
+				invoke.Emit(OpCodes.Callvirt, typeof(Action).GetMethod("Invoke")!);
+				invoke.Emit(OpCodes.Ret);
+				var dispatcherObject = baseModule.DefineType("System.Windows.Threading.DispatcherObject", TypeAttributes.Public | TypeAttributes.Class);
+				dispatcherObject.DefineDefaultConstructor(MethodAttributes.Public);
+				var getDispatcher = dispatcherObject.DefineMethod("get_Dispatcher", MethodAttributes.Public | MethodAttributes.SpecialName, dispatcher, Type.EmptyTypes);
+				var get = getDispatcher.GetILGenerator();
+				get.Emit(OpCodes.Newobj, dispatcherCtor);
+				get.Emit(OpCodes.Ret);
+				dispatcherObject.DefineProperty("Dispatcher", PropertyAttributes.None, dispatcher, Type.EmptyTypes).SetGetMethod(getDispatcher);
+				dispatcher.CreateType();
+				dispatcherObject.CreateType();
+				baseModule.DefineType("System.Windows.DependencyObject", TypeAttributes.Public | TypeAttributes.Class, dispatcherObject).CreateType();
+				// The runtime's own WindowsBase facade holds the name in this context, so the shim gets one of its own.
+				return windowsBaseShim ??= Load(new AssemblyLoadContext("WindowsBase shim"), windowsBase);
+			}
 			if (name.Name != "PresentationFramework") return null;
 
 			var assembly = new PersistedAssemblyBuilder(new AssemblyName(name.Name) { Version = name.Version }, typeof(object).Assembly);
@@ -53,6 +92,22 @@ static class WpfDialogShim
 			var window = module.DefineType("System.Windows.Window", TypeAttributes.Public | TypeAttributes.Class);
 			window.DefineMethod("Close", MethodAttributes.Public, typeof(void), Type.EmptyTypes).GetILGenerator().Emit(OpCodes.Ret);
 			window.CreateType();
+			module.DefineType("System.Windows.Controls.DataGrid", TypeAttributes.Public | TypeAttributes.Class).CreateType();
+
+			// Application.Current is a fresh application whose Dispatcher runs calls at once (ShowBusy/HideBusy).
+			var dispatcherBase = Build(context, new AssemblyName("WindowsBase") { Version = name.Version }).GetType("System.Windows.Threading.DispatcherObject")!;
+			var application = module.DefineType("System.Windows.Application", TypeAttributes.Public | TypeAttributes.Class, dispatcherBase);
+			var applicationCtor = application.DefineConstructor(MethodAttributes.Public, CallingConventions.Standard, Type.EmptyTypes);
+			var ctor = applicationCtor.GetILGenerator();
+			ctor.Emit(OpCodes.Ldarg_0);
+			ctor.Emit(OpCodes.Call, dispatcherBase.GetConstructor(Type.EmptyTypes)!);
+			ctor.Emit(OpCodes.Ret);
+			var getCurrent = application.DefineMethod("get_Current", MethodAttributes.Public | MethodAttributes.Static | MethodAttributes.SpecialName, application, Type.EmptyTypes);
+			var current = getCurrent.GetILGenerator();
+			current.Emit(OpCodes.Newobj, applicationCtor);
+			current.Emit(OpCodes.Ret);
+			application.DefineProperty("Current", PropertyAttributes.None, application, Type.EmptyTypes).SetGetMethod(getCurrent);
+			application.CreateType();
 
 			var messageBox = module.DefineType("System.Windows.MessageBox", TypeAttributes.Public | TypeAttributes.Abstract | TypeAttributes.Sealed);
 			var show = messageBox.DefineMethod("Show", MethodAttributes.Public | MethodAttributes.Static, result, [typeof(string)]);
@@ -60,7 +115,6 @@ static class WpfDialogShim
 			il.Emit(OpCodes.Ldc_I4_0);
 			il.Emit(OpCodes.Ret);
 			messageBox.CreateType();
-			DefineApplication(context, module, name.Version);
 
 			return Load(context, assembly);
 		}
@@ -85,51 +139,30 @@ static class WpfDialogShim
 	}
 
 	// IntelliReports' report loader holds a wait cursor (CogUiFramework OverrideCursor) while it
-	// loads the report's tables: Cursors.Wait (null here), Application.Current and its Dispatcher,
-	// whose Invoke runs nothing, so no cursor is set.
+	// loads the report's tables: Cursors.Wait is null here and Mouse.OverrideCursor stays null,
+	// so no cursor is ever set.
 	static void DefineCursors(ModuleBuilder module)
 	{
 		var cursor = module.DefineType("System.Windows.Input.Cursor", TypeAttributes.Public | TypeAttributes.Class).CreateType();
 		var cursors = module.DefineType("System.Windows.Input.Cursors", TypeAttributes.Public | TypeAttributes.Abstract | TypeAttributes.Sealed);
-		Getter(cursors, "Wait", cursor, MethodAttributes.Static, il => il.Emit(OpCodes.Ldnull));
+		Getter(cursors, "Wait", cursor, il => il.Emit(OpCodes.Ldnull));
 		cursors.CreateType();
+		var mouse = module.DefineType("System.Windows.Input.Mouse", TypeAttributes.Public | TypeAttributes.Abstract | TypeAttributes.Sealed);
+		var property = Getter(mouse, "OverrideCursor", cursor, il => il.Emit(OpCodes.Ldnull));
+		var set = mouse.DefineMethod("set_OverrideCursor", MethodAttributes.Public | MethodAttributes.Static | MethodAttributes.SpecialName | MethodAttributes.HideBySig, typeof(void), [cursor]);
+		set.GetILGenerator().Emit(OpCodes.Ret);
+		property.SetSetMethod(set);
+		mouse.CreateType();
 	}
 
-	// The runtime lists a WindowsBase of its own (an older version), so the default context takes
-	// no other: this one lives in a context of its own.
-	static Assembly dispatcherAssembly;
-
-	static Assembly BuildDispatcher(AssemblyName name)
+	static PropertyBuilder Getter(TypeBuilder type, string name, Type returns, Action<ILGenerator> value)
 	{
-		var assembly = new PersistedAssemblyBuilder(new AssemblyName(name.Name) { Version = name.Version }, typeof(object).Assembly);
-		var module = assembly.DefineDynamicModule(name.Name);
-		var dispatcher = module.DefineType("System.Windows.Threading.Dispatcher", TypeAttributes.Public | TypeAttributes.Class);
-		dispatcher.DefineDefaultConstructor(MethodAttributes.Public);
-		dispatcher.DefineMethod("Invoke", MethodAttributes.Public, typeof(void), [typeof(Action)]).GetILGenerator().Emit(OpCodes.Ret);
-		var dispatcherType = dispatcher.CreateType();
-		var dispatcherObject = module.DefineType("System.Windows.Threading.DispatcherObject", TypeAttributes.Public | TypeAttributes.Class);
-		dispatcherObject.DefineDefaultConstructor(MethodAttributes.Public);
-		Getter(dispatcherObject, "Dispatcher", dispatcherType, 0, il => il.Emit(OpCodes.Newobj, dispatcherType.GetConstructor(Type.EmptyTypes)!));
-		dispatcherObject.CreateType();
-		return Load(new AssemblyLoadContext("WindowsBase shim"), assembly);
-	}
-
-	static void DefineApplication(AssemblyLoadContext context, ModuleBuilder module, Version version)
-	{
-		var windowsBase = context.LoadFromAssemblyName(new AssemblyName("WindowsBase") { Version = version });
-		var application = module.DefineType("System.Windows.Application", TypeAttributes.Public | TypeAttributes.Class,
-			windowsBase.GetType("System.Windows.Threading.DispatcherObject", true));
-		var ctor = application.DefineDefaultConstructor(MethodAttributes.Public);
-		Getter(application, "Current", application, MethodAttributes.Static, il => il.Emit(OpCodes.Newobj, ctor));
-		application.CreateType();
-	}
-
-	static void Getter(TypeBuilder type, string name, Type returns, MethodAttributes kind, Action<ILGenerator> value)
-	{
-		var get = type.DefineMethod("get_" + name, MethodAttributes.Public | MethodAttributes.SpecialName | MethodAttributes.HideBySig | kind, returns, Type.EmptyTypes);
+		var get = type.DefineMethod("get_" + name, MethodAttributes.Public | MethodAttributes.SpecialName | MethodAttributes.HideBySig | MethodAttributes.Static, returns, Type.EmptyTypes);
 		var il = get.GetILGenerator();
 		value(il);
 		il.Emit(OpCodes.Ret);
-		type.DefineProperty(name, PropertyAttributes.None, returns, null).SetGetMethod(get);
+		var property = type.DefineProperty(name, PropertyAttributes.None, returns, null);
+		property.SetGetMethod(get);
+		return property;
 	}
 }
