@@ -1,6 +1,7 @@
 using Galteza.Data.Enums;
 using Galteza.Data.Tables;
 using WelraBex.Modules.Customers;
+using WelraBex.Modules.SharedView;
 
 namespace WelraBex.Common;
 
@@ -18,5 +19,6 @@ public static partial class MenuDispatchMap
         map[MenuId.CallLogMaintenance] = Window(nameof(CallLogWindow));
         map[MenuId.InvoicePost] = Window(nameof(InvoicePostWindow));
         map[MenuId.CashReceipting] = Window(nameof(CashReceiptingWindow));
+        map[MenuId.ArPickListConstants] = Window(nameof(PullDownItemsWindow));
     }
 }
