@@ -50,9 +50,10 @@ public partial class PullDownItemsViewModel : GaltezaBaseViewModel
     public int PassedDropDownId { get; set; }
 
     /// <summary>   Gets the pick list constants list. </summary>
-    public List<string> PickListConstantsList { get; }
+    public List<string> PickListConstantsList { get; } =
+        ["Call Categories", "EquSpecs", "Garage Locations", "Ordinance Descrs", "Townships", "Work Order Reason"];
     /// <summary>   Gets the pick lists table. </summary>
-    public WahooTable<PickLists> PickListsTable { get; }
+    public WahooTable<PickLists> PickListsTable { get; } = new();
 
     [ObservableProperty]
     private bool _textBoxEnabled;
