@@ -59,7 +59,7 @@ namespace IntelliReports.Modules
         /// Gets and sets the folder where new reports are saved.
         /// </summary>
         [ObservableProperty]
-        private string _defaultReportSaveLocation = string.Empty;
+        private string _defaultReportSaveLocation = Properties.Settings.Default.DefaultReportSaveLocation ?? string.Empty;
 
         /// <summary>
         /// Gets and sets the report selected in the window.
