@@ -1,6 +1,11 @@
 // Stand-in for SQL Server's T-SQL in the Cog portal: rewrites the few T-SQL forms that WahooTable itself
 // emits (SCOPE_IDENTITY) and the common ones the tests use (TOP n, GETDATE(), ISNULL, N'..', [dbo].) into SQLite.
 // Anything else is passed on unchanged. Also knows the licence tables the stand-in refuses.
+// The database's numbering procedures (not in the tree) are replaced by SQLite statements on GLSOE, which holds each
+// subledger's LastJrnlNbrUsed and SOEControlNbr: GetNextJrnlNbrUpdateLocked 'S' / GetNextSOEControlUpdateLocked 'S'
+// add one to S's counter and return it (adding a GLSOE row for S when there is none); SetGLSOELastJrnlNbrUsedUpdateLocked
+// @strMainSOE = 'S' raises LastJrnlNbrUsed to the highest JrnlNbr S has in GLTrans; SetNextSOEControlUpdateLocked 'S', n
+// raises SOEControlNbr to n and returns 0.
 using System.Text.RegularExpressions;
 
 namespace CogPortal;
@@ -28,6 +33,9 @@ internal static partial class SqlTranslator
     [GeneratedRegex(@"^\s*SELECT\s+TOP\s*\(?\s*(\d+)\s*\)?\s+", RegexOptions.IgnoreCase)]
     private static partial Regex Top();
 
+    [GeneratedRegex(@"^\s*(?:DECLARE\s+@\w+\s+int\s+)?(?:EXEC(?:UTE)?\s+(?:@\w+\s*=\s*)?)?\[?(GetNextJrnlNbr|GetNextSOEControl|SetGLSOELastJrnlNbrUsed|SetNextSOEControl)UpdateLocked\]?\s+(?:@strMainSOE\s*=\s*)?('(?:[^']|'')*')(?:\s*,\s*(?:@\w+\s*=\s*)?(-?\d+))?", RegexOptions.IgnoreCase)]
+    private static partial Regex NumberingProcedure();
+
     /// <summary>True when the statement names a licence table (CustomerLicenses, Activation, ...).</summary>
     public static bool NamesLicenceTable(string sql) => sql is not null && LicenceNames().IsMatch(sql);
 
@@ -44,6 +52,12 @@ internal static partial class SqlTranslator
         sql = NationalString().Replace(sql, "'");
         sql = Dbo().Replace(sql, string.Empty);
 
+        var proc = NumberingProcedure().Match(sql);
+        if (proc.Success)
+        {
+            return Numbering(proc.Groups[1].Value.ToUpperInvariant(), proc.Groups[2].Value, proc.Groups[3].Success ? proc.Groups[3].Value : "0");
+        }
+
         var top = Top().Match(sql);
         if (top.Success)
         {
@@ -52,5 +66,18 @@ internal static partial class SqlTranslator
         }
 
         return sql;
+    }
+
+    private static string Numbering(string procedure, string soe, string value)
+    {
+        var ensureRow = $"INSERT INTO GLSOE (SOE) SELECT {soe} WHERE NOT EXISTS (SELECT 1 FROM GLSOE WHERE SOE = {soe}); ";
+        return procedure switch
+        {
+            "GETNEXTJRNLNBR" => ensureRow + $"UPDATE GLSOE SET LastJrnlNbrUsed = IFNULL(LastJrnlNbrUsed, 0) + 1 WHERE SOE = {soe} RETURNING LastJrnlNbrUsed",
+            "GETNEXTSOECONTROL" => ensureRow + $"UPDATE GLSOE SET SOEControlNbr = IFNULL(SOEControlNbr, 0) + 1 WHERE SOE = {soe} RETURNING SOEControlNbr",
+            "SETGLSOELASTJRNLNBRUSED" => $"UPDATE GLSOE SET LastJrnlNbrUsed = MAX(IFNULL(LastJrnlNbrUsed, 0), " +
+                                         $"IFNULL((SELECT MAX(JrnlNbr) FROM GLTrans WHERE SOE = {soe}), 0)) WHERE SOE = {soe}",
+            _ => ensureRow + $"UPDATE GLSOE SET SOEControlNbr = MAX(IFNULL(SOEControlNbr, 0), {value}) WHERE SOE = {soe}; SELECT 0",
+        };
     }
 }
