@@ -6,6 +6,9 @@
 // add one to S's counter and return it (adding a GLSOE row for S when there is none); SetGLSOELastJrnlNbrUsedUpdateLocked
 // @strMainSOE = 'S' raises LastJrnlNbrUsed to the highest JrnlNbr S has in GLTrans; SetNextSOEControlUpdateLocked 'S', n
 // raises SOEControlNbr to n and returns 0.
+// GaltezaJournalLocking @Action=a, @UserId=.., @Soe=.., @JournalNbr=.. (JournalLock.cs) keeps its locks in JournalLocks:
+// Lock (1) takes a free journal (Success 1, or 0 when another user holds it), MakePending (0) marks this user's lock
+// pending (JrnlStatus 1), Unlock (2) drops it, ListLocks (3) lists the locks matching the arguments given.
 using System.Text.RegularExpressions;
 
 namespace CogPortal;
@@ -36,6 +39,12 @@ internal static partial class SqlTranslator
     [GeneratedRegex(@"^\s*(?:DECLARE\s+@\w+\s+int\s+)?(?:EXEC(?:UTE)?\s+(?:@\w+\s*=\s*)?)?\[?(GetNextJrnlNbr|GetNextSOEControl|SetGLSOELastJrnlNbrUsed|SetNextSOEControl)UpdateLocked\]?\s+(?:@strMainSOE\s*=\s*)?('(?:[^']|'')*')(?:\s*,\s*(?:@\w+\s*=\s*)?(-?\d+))?", RegexOptions.IgnoreCase)]
     private static partial Regex NumberingProcedure();
 
+    [GeneratedRegex(@"^\s*EXEC(?:UTE)?\s+GaltezaJournalLocking\b", RegexOptions.IgnoreCase)]
+    private static partial Regex JournalLocking();
+
+    [GeneratedRegex(@"@(\w+)\s*=\s*('(?:[^']|'')*'|-?\d+)")]
+    private static partial Regex NamedArgument();
+
     /// <summary>True when the statement names a licence table (CustomerLicenses, Activation, ...).</summary>
     public static bool NamesLicenceTable(string sql) => sql is not null && LicenceNames().IsMatch(sql);
 
@@ -58,6 +67,11 @@ internal static partial class SqlTranslator
             return Numbering(proc.Groups[1].Value.ToUpperInvariant(), proc.Groups[2].Value, proc.Groups[3].Success ? proc.Groups[3].Value : "0");
         }
 
+        if (JournalLocking().IsMatch(sql))
+        {
+            return Locking(NamedArgument().Matches(sql).ToDictionary(m => m.Groups[1].Value, m => m.Groups[2].Value, StringComparer.OrdinalIgnoreCase));
+        }
+
         var top = Top().Match(sql);
         if (top.Success)
         {
@@ -78,6 +92,27 @@ internal static partial class SqlTranslator
             "SETGLSOELASTJRNLNBRUSED" => $"UPDATE GLSOE SET LastJrnlNbrUsed = MAX(IFNULL(LastJrnlNbrUsed, 0), " +
                                          $"IFNULL((SELECT MAX(JrnlNbr) FROM GLTrans WHERE SOE = {soe}), 0)) WHERE SOE = {soe}",
             _ => ensureRow + $"UPDATE GLSOE SET SOEControlNbr = MAX(IFNULL(SOEControlNbr, 0), {value}) WHERE SOE = {soe}; SELECT 0",
+        };
+    }
+
+    private static string Locking(Dictionary<string, string> args)
+    {
+        string Arg(string name) => args.GetValueOrDefault(name, "NULL");
+        var (user, soe, nbr) = (Arg("UserId"), Arg("Soe"), Arg("JournalNbr"));
+        var sql = "CREATE TABLE IF NOT EXISTS JournalLocks (LockId INTEGER PRIMARY KEY AUTOINCREMENT, JrnlNbr INT, JrnlStatus INT, MenuId INT, " +
+                  "UserId INT, LockDate DATETIME, Soe NVARCHAR(10), MachineName NVARCHAR(50)); ";
+        var mine = $"Soe = {soe} AND JrnlNbr = {nbr} AND UserId = {user}";
+        return sql + Arg("Action") switch
+        {
+            "1" => "INSERT INTO JournalLocks (JrnlNbr, JrnlStatus, MenuId, UserId, LockDate, Soe, MachineName) " +
+                   $"SELECT {nbr}, 0, {Arg("MenuId")}, {user}, datetime('now','localtime'), {soe}, {Arg("MachineName")} " +
+                   $"WHERE NOT EXISTS (SELECT 1 FROM JournalLocks WHERE Soe = {soe} AND JrnlNbr = {nbr}); " +
+                   $"SELECT CASE WHEN UserId = {user} THEN 1 ELSE 0 END AS Success, JrnlNbr, JrnlStatus, LockDate, MenuId, UserId, " +
+                   $"CASE WHEN UserId = {user} THEN '' ELSE 'The journal is locked by another user.' END AS ErrorMessage FROM JournalLocks WHERE Soe = {soe} AND JrnlNbr = {nbr}",
+            "0" => $"UPDATE JournalLocks SET JrnlStatus = 1 WHERE {mine}; SELECT changes() AS Success, {nbr} AS JrnlNbr",
+            "2" => $"DELETE FROM JournalLocks WHERE {mine}; SELECT 1 AS Success",
+            _ => "SELECT * FROM JournalLocks WHERE 1 = 1" + string.Concat(new[] { "MachineName", "UserId", "JrnlNbr" }
+                     .Where(c => args.ContainsKey(c == "JrnlNbr" ? "JournalNbr" : c)).Select(c => $" AND {c} = {Arg(c == "JrnlNbr" ? "JournalNbr" : c)}")),
         };
     }
 }

@@ -1,6 +1,7 @@
 // Members of the payables post screen that no first-commit file defines, written from their
-// callers in PayablesPostViewModel.2.cs.
+// callers in PayablesPostViewModel.2.cs and .5.cs.
 using Galteza.Data.Common;
+using WahooORM;
 
 namespace WelraBex.Modules.Payables;
 
@@ -16,4 +17,25 @@ public partial class PayablesPostViewModel
 {
     /// <summary>The signed-in user's key in SysSecurity.</summary>
     private static int GlobalUserKeyNbr => StaticData.GaltezaUserId;
+
+    /// <summary>
+    /// Add on this screen starts a new invoice (CreateNewJournal starts an empty journal with one). An invoice is no
+    /// row of the post table: CustomSave writes its distribution (DST) and per-fund payable (INV) rows and treats it
+    /// as new while it is Untracked. The checks before it are the base add's.
+    /// </summary>
+    private async Task AddInvoiceAsync()
+    {
+        if (LoadedJournalNumber is not { } jrnlNbr || PostingJournal is null || LoadedJournalSoe is null) return;
+        if (await DoCheckIfWahooRecordHasPendingChanges(CurrentItem)) return;
+
+        _holdPreviousTransaction = CurrentItem;
+        var invoice = new PayablesPostInvoice(PurchaseOrderTable)
+        {
+            SOE = LoadedJournalSoe, JrnlNbr = jrnlNbr, EffDate = EffDate ?? DateTime.Today, PostBy = StaticData.GaltezaUserName,
+            PostDate = DateTime.Today, WahooModified = WahooRecordStatus.Untracked
+        };
+        Invoices.Add(invoice);
+        CurrentItem = invoice;
+        IsAdding = true;
+    }
 }

@@ -90,7 +90,15 @@ public partial class PayablesPostDistribution : WahooRecord
         Quantity = trans.Qty;
         SelectedInventory = trans.InvId is { } invId ? InventoryItems?.Rows.FirstOrDefault(x => x.InventorId == invId) : null;
         SelectedJobType = trans.JobId is { } jobId ? jobTypes?.Rows.FirstOrDefault(x => x.JobTypesId == jobId) : null;
+        // The line now holds what its transaction holds: nothing of it is pending.
+        WahooModified = WahooRecordStatus.Unchanged;
     }
+
+    /// <summary>
+    /// The line is no table row of its own: it is new while its transaction is (none yet, or not saved), which is
+    /// what the pending-changes check of the post screen asks.
+    /// </summary>
+    public new bool IsNewRecord() => DistTrans?.IsNewRecord() ?? true;
 
     /// <summary>
     /// Writes the line into a transaction: the new row given (which becomes DistTrans), or the

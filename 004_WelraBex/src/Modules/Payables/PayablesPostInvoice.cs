@@ -63,6 +63,8 @@ namespace WelraBex.Modules.Payables
 
         partial void OnSelectedInvoiceDateChanged(DateTime? value)
         {
+            // The date picked is the invoice's date, so the term dates are figured from it.
+            InvoiceDate = value;
             UpdateTermDates();
         }
 

@@ -335,7 +335,7 @@ public partial class PayablesPostViewModel : CogPostBaseViewModel
         {
             // The permission flags are read only after the base load reports success. A failed
             // load leaves the previous flag values in place.
-            var result = await base.OnLoadJournalAsync(isDuplicate, isPending, soeToLoad);
+            var result = await CreateNewJournal(soeToLoad!, isDuplicate, isPending);
 
             if (result)
             {
@@ -410,7 +410,7 @@ public partial class PayablesPostViewModel : CogPostBaseViewModel
     {
         try
         {
-            await base.OnAddAsync();
+            await AddInvoiceAsync();
         }
         catch (Exception e)
         {

@@ -1,0 +1,118 @@
+using System;
+using System.Linq;
+using System.Threading.Tasks;
+using Galteza.Data.Common;
+using Galteza.Data.Tables;
+using Microsoft.Extensions.Logging.Abstractions;
+using Program.Tests.GeneralLedger;
+using Program.Tests.SharedCode;
+using WahooORM;
+using WelraBex.Common;
+using WelraBex.Modules.Payables;
+using Xunit;
+
+namespace Program.Tests.PayablesInventory;
+
+/// <summary>
+/// Payables posting (PayablesPostViewModel over CogPostBaseViewModel): loading "Next Journal" takes the AP journal
+/// number and starts a new invoice; saving the invoice writes a DST row per distribution and an INV payable row per
+/// fund (control number base*100+fund extension, the discount split by fund); committing moves the balanced journal
+/// to GLTrans and records the last journal number used.
+/// </summary>
+public class PayablesPostTests : IClassFixture<CogPortalFixture>
+{
+    private readonly CogPortalFixture _portal;
+
+    public PayablesPostTests(CogPortalFixture portal) => _portal = portal;
+
+    private static string Segments() => string.Join(", ", Enumerable.Range(1, 8).Select(i => $"Acct{i} NVARCHAR(10)"));
+
+    private static readonly string Trans = $"SOE NVARCHAR(5), SOEType NVARCHAR(5), SOEControlNbr INT, JrnlNbr INT, JrnlLine INT, {Segments()}, AcctId INT, " +
+        "Amount DECIMAL(18,2), DiscAmount DECIMAL(18,2), Qty DECIMAL(18,2), EffDate DATETIME, PostDate DATETIME, PostBy NVARCHAR(20), " +
+        "Description NVARCHAR(50), VendorCode NVARCHAR(10), VendorId INT, InvoiceNbr NVARCHAR(20), InvoiceDate DATETIME, DiscountDate DATETIME, NetDate DATETIME";
+
+    private async Task<PortalSqlCalls> ConnectAsync()
+    {
+        var conn = _portal.Connect();
+        foreach (var sql in new[]
+        {
+            $"CREATE TABLE GLAccts (AutoIncrementID INTEGER PRIMARY KEY AUTOINCREMENT, {Segments()}, AcctName NVARCHAR(40), AcctType NVARCHAR(1), AcctContent NVARCHAR(3))",
+            $"CREATE TABLE Post (PostTransactionId INTEGER PRIMARY KEY AUTOINCREMENT, TransactionId INT, {Trans})",
+            $"CREATE TABLE GLTrans (TransactionId INTEGER PRIMARY KEY AUTOINCREMENT, {Trans})",
+            "CREATE TABLE JrnlDscr (JrnlDscrId INTEGER PRIMARY KEY AUTOINCREMENT, JrnlNbr INT, SOE NVARCHAR(5), JrnlDescription NVARCHAR(50), PayrollID INT)",
+            "CREATE TABLE GLSOE (GLSOEId INTEGER PRIMARY KEY AUTOINCREMENT, SOE NVARCHAR(5), LastJrnlNbrUsed INT, SOEControlNbr INT)",
+            "CREATE TABLE SysSecurity (KeyNbr INT, Amount DECIMAL(18,2))",
+            "CREATE TABLE APPrepay (APPrepayId INTEGER PRIMARY KEY AUTOINCREMENT, SOEControlNbr INT, VendorCode NVARCHAR(10), InvoiceNbr NVARCHAR(20), Amount DECIMAL(18,2))",
+            "CREATE TABLE Funds (FundsId INTEGER PRIMARY KEY AUTOINCREMENT, AccountLink INT, AccountsPayableLink INT)",
+            $"CREATE TABLE VendFile (VendFileId INTEGER PRIMARY KEY AUTOINCREMENT, VndCode NVARCHAR(10), VndName NVARCHAR(40), VndNetDays INT, VndDiscDays INT, " +
+            $"VndDiscPct DECIMAL(9,4), VndStatus NVARCHAR(1), AccountId INT, {Segments()})",
+            // Funds 101 and 202: fund account, accounts payable and an expense account each (ids 1-6).
+            "INSERT INTO GLAccts (Acct1, Acct2, AcctType) VALUES ('101', NULL, NULL), ('101', '202', 'L'), ('101', '750', 'E'), ('202', NULL, NULL), ('202', '202', 'L'), ('202', '750', 'E')",
+            "INSERT INTO Funds (AccountLink, AccountsPayableLink) VALUES (1, 2), (4, 5)",
+            "INSERT INTO VendFile (VndCode, VndName, VndNetDays, VndDiscDays, VndDiscPct) VALUES ('ACME', 'Acme Supply', 30, 10, 2)",
+            "INSERT INTO GLSOE (SOE, LastJrnlNbrUsed, SOEControlNbr) VALUES ('AP', 40, 11)",
+        })
+        {
+            await conn.ExecuteNonQueryAsync(sql);
+        }
+
+        return conn;
+    }
+
+    [Fact]
+    public async Task Posting_an_invoice_writes_balanced_distribution_and_payable_rows_and_commits_them()
+    {
+        using var conn = await ConnectAsync();
+        StaticData.SysFiscalYearStartDate = new DateTime(2026, 1, 1);
+        var chart = await AccountChangeTests.LoadChartAsync(conn);
+        var vm = new PayablesPostViewModel(NullLogger<PayablesPostViewModel>.Instance, chart) { WahooConnection = conn };
+        // What the window's OnLoadedAsync (which needs the window) sets up: the journal, vendors and funds with their numbers.
+        vm.PostingJournal = (PostJournal)Activator.CreateInstance(typeof(PostJournal), 1, conn, null, MenuId.Payables)!;
+        vm.WahooTableConfiguration(vm.VendorsTable);
+        vm.WahooTableConfiguration(vm.FundsTable);
+        vm.WahooTableConfiguration(vm.PaymentTransactions);
+        vm.WahooTableConfiguration(vm.ApPrepayTable);
+        await vm.VendorsTable.PrepareWahooQueryAndReadResults("SELECT * FROM VendFile");
+        await vm.FundsTable.PrepareWahooQueryAndReadResults("SELECT AccountLink, AccountsPayableLink FROM Funds");
+        foreach (var fund in vm.FundsTable.Rows)
+            fund.FundNumber = chart.GetGlAcctsFromId(fund.AccountLink)?.Acct1;
+
+        vm.SelectedJournalNumber = "Next Journal";
+        vm.EffDate = new DateTime(2026, 3, 2);
+        Assert.True(await vm.OnLoadJournalAsync(false, false, "AP"));
+        Assert.Equal(41, vm.LoadedJournalNumber);
+        var invoice = Assert.IsType<PayablesPostInvoice>(vm.CurrentItem);
+
+        invoice.SelectedVendor = vm.VendorsTable.Rows.Single();
+        invoice.SelectedInvoiceDate = new DateTime(2026, 3, 1);
+        invoice.InvoiceNbr = "A-1";
+        invoice.Description = "Gravel";
+        invoice.Amount = 500m;
+        invoice.UpdateDiscountAmount();
+        foreach (var (id, amount) in new[] { (3, 300m), (6, 150m), (3, 50m) })
+        {
+            var acct = chart.GetGlAcctsFromId(id)!;
+            invoice.Distributions.Add(new PayablesPostDistribution(chart, false, vm.WorkOrderLinesTable, vm.InventoryTable)
+                { AcctId = id, Acct1 = acct.Acct1, Acct2 = acct.Acct2, Amount = amount, Description = "Gravel" });
+        }
+
+        // Everything up to the closing "saved successfully" box runs; that box needs WPF.
+        await Assert.ThrowsAnyAsync<Exception>(() => vm.OnSaveChangesAsync(invoice, true, true));
+        Assert.Equal(0m, vm.JournalBalance);
+        Assert.True(await vm.OnCommitAsync(false, false));
+
+        using var gl = new WahooTable<GLTrans>(conn);
+        await gl.PrepareWahooQueryAndReadResults("SELECT * FROM GLTrans WHERE SOE = 'AP' AND JrnlNbr = 41 ORDER BY JrnlLine");
+        Assert.Equal(
+            [("DST", 1201, "101", "750", 300m), ("DST", 1202, "202", "750", 150m), ("DST", 1201, "101", "750", 50m),
+             ("INV", 1201, "101", "202", -350m), ("INV", 1202, "202", "202", -150m)],
+            gl.Rows.Select(r => (r.SOEType!, r.SOEControlNbr!.Value, r.Acct1!, r.Acct2!, r.Amount!.Value)));
+        var payables = gl.Rows.Where(r => r.SOEType == "INV").ToList();
+        Assert.Equal([7m, 3m], payables.Select(r => r.DiscAmount!.Value));
+        Assert.All(payables, r => Assert.Equal(("ACME", "A-1", new DateTime(2026, 3, 11), new DateTime(2026, 3, 31)),
+            (r.VendorCode, r.InvoiceNbr, r.DiscountDate, r.NetDate)));
+        Assert.Equal(0, Convert.ToInt32(await conn.ExecuteScalerAsync("SELECT COUNT(*) FROM Post")));
+        Assert.Equal($"AP {new DateTime(2026, 3, 2):d}", Convert.ToString(await conn.ExecuteScalerAsync("SELECT JrnlDescription FROM JrnlDscr WHERE SOE = 'AP' AND JrnlNbr = 41")));
+        Assert.Equal(41, Convert.ToInt32(await conn.ExecuteScalerAsync("SELECT LastJrnlNbrUsed FROM GLSOE WHERE SOE = 'AP'")));
+    }
+}
