@@ -111,8 +111,8 @@ internal static partial class SqlTranslator
                    $"CASE WHEN UserId = {user} THEN '' ELSE 'The journal is locked by another user.' END AS ErrorMessage FROM JournalLocks WHERE Soe = {soe} AND JrnlNbr = {nbr}",
             "0" => $"UPDATE JournalLocks SET JrnlStatus = 1 WHERE {mine}; SELECT changes() AS Success, {nbr} AS JrnlNbr",
             "2" => $"DELETE FROM JournalLocks WHERE {mine}; SELECT 1 AS Success",
-            _ => "SELECT * FROM JournalLocks WHERE 1 = 1" + string.Concat(new[] { "MachineName", "UserId", "JrnlNbr" }
-                     .Where(c => args.ContainsKey(c == "JrnlNbr" ? "JournalNbr" : c)).Select(c => $" AND {c} = {Arg(c == "JrnlNbr" ? "JournalNbr" : c)}")),
+            _ => "SELECT * FROM JournalLocks WHERE 1 = 1" + string.Concat(new[] { ("MachineName", "MachineName"), ("UserId", "UserId"), ("JrnlNbr", "JournalNbr") }
+                     .Where(c => args.ContainsKey(c.Item2)).Select(c => $" AND {c.Item1} = {Arg(c.Item2)}")),
         };
     }
 }
