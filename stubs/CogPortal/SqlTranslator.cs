@@ -1,6 +1,14 @@
 // Stand-in for SQL Server's T-SQL in the Cog portal: rewrites the few T-SQL forms that WahooTable itself
 // emits (SCOPE_IDENTITY) and the common ones the tests use (TOP n, GETDATE(), ISNULL, N'..', [dbo].) into SQLite.
 // Anything else is passed on unchanged. Also knows the licence tables the stand-in refuses.
+// The database's numbering procedures (not in the tree) are replaced by SQLite statements on GLSOE, which holds each
+// subledger's LastJrnlNbrUsed and SOEControlNbr: GetNextJrnlNbrUpdateLocked 'S' / GetNextSOEControlUpdateLocked 'S'
+// add one to S's counter and return it (adding a GLSOE row for S when there is none); SetGLSOELastJrnlNbrUsedUpdateLocked
+// @strMainSOE = 'S' raises LastJrnlNbrUsed to the highest JrnlNbr S has in GLTrans; SetNextSOEControlUpdateLocked 'S', n
+// raises SOEControlNbr to n and returns 0.
+// GaltezaJournalLocking @Action=a, @UserId=.., @Soe=.., @JournalNbr=.. (JournalLock.cs) keeps its locks in JournalLocks:
+// Lock (1) takes a free journal (Success 1, or 0 when another user holds it), MakePending (0) marks this user's lock
+// pending (JrnlStatus 1), Unlock (2) drops it, ListLocks (3) lists the locks matching the arguments given.
 using System.Text.RegularExpressions;
 
 namespace CogPortal;
@@ -28,6 +36,15 @@ internal static partial class SqlTranslator
     [GeneratedRegex(@"^\s*SELECT\s+TOP\s*\(?\s*(\d+)\s*\)?\s+", RegexOptions.IgnoreCase)]
     private static partial Regex Top();
 
+    [GeneratedRegex(@"^\s*(?:DECLARE\s+@\w+\s+int\s+)?(?:EXEC(?:UTE)?\s+(?:@\w+\s*=\s*)?)?\[?(GetNextJrnlNbr|GetNextSOEControl|SetGLSOELastJrnlNbrUsed|SetNextSOEControl)UpdateLocked\]?\s+(?:@strMainSOE\s*=\s*)?('(?:[^']|'')*')(?:\s*,\s*(?:@\w+\s*=\s*)?(-?\d+))?", RegexOptions.IgnoreCase)]
+    private static partial Regex NumberingProcedure();
+
+    [GeneratedRegex(@"^\s*EXEC(?:UTE)?\s+GaltezaJournalLocking\b", RegexOptions.IgnoreCase)]
+    private static partial Regex JournalLocking();
+
+    [GeneratedRegex(@"@(\w+)\s*=\s*('(?:[^']|'')*'|-?\d+)")]
+    private static partial Regex NamedArgument();
+
     /// <summary>True when the statement names a licence table (CustomerLicenses, Activation, ...).</summary>
     public static bool NamesLicenceTable(string sql) => sql is not null && LicenceNames().IsMatch(sql);
 
@@ -44,6 +61,17 @@ internal static partial class SqlTranslator
         sql = NationalString().Replace(sql, "'");
         sql = Dbo().Replace(sql, string.Empty);
 
+        var proc = NumberingProcedure().Match(sql);
+        if (proc.Success)
+        {
+            return Numbering(proc.Groups[1].Value.ToUpperInvariant(), proc.Groups[2].Value, proc.Groups[3].Success ? proc.Groups[3].Value : "0");
+        }
+
+        if (JournalLocking().IsMatch(sql))
+        {
+            return Locking(NamedArgument().Matches(sql).ToDictionary(m => m.Groups[1].Value, m => m.Groups[2].Value, StringComparer.OrdinalIgnoreCase));
+        }
+
         var top = Top().Match(sql);
         if (top.Success)
         {
@@ -52,5 +80,39 @@ internal static partial class SqlTranslator
         }
 
         return sql;
+    }
+
+    private static string Numbering(string procedure, string soe, string value)
+    {
+        var ensureRow = $"INSERT INTO GLSOE (SOE) SELECT {soe} WHERE NOT EXISTS (SELECT 1 FROM GLSOE WHERE SOE = {soe}); ";
+        return procedure switch
+        {
+            "GETNEXTJRNLNBR" => ensureRow + $"UPDATE GLSOE SET LastJrnlNbrUsed = IFNULL(LastJrnlNbrUsed, 0) + 1 WHERE SOE = {soe} RETURNING LastJrnlNbrUsed",
+            "GETNEXTSOECONTROL" => ensureRow + $"UPDATE GLSOE SET SOEControlNbr = IFNULL(SOEControlNbr, 0) + 1 WHERE SOE = {soe} RETURNING SOEControlNbr",
+            "SETGLSOELASTJRNLNBRUSED" => $"UPDATE GLSOE SET LastJrnlNbrUsed = MAX(IFNULL(LastJrnlNbrUsed, 0), " +
+                                         $"IFNULL((SELECT MAX(JrnlNbr) FROM GLTrans WHERE SOE = {soe}), 0)) WHERE SOE = {soe}",
+            _ => ensureRow + $"UPDATE GLSOE SET SOEControlNbr = MAX(IFNULL(SOEControlNbr, 0), {value}) WHERE SOE = {soe}; SELECT 0",
+        };
+    }
+
+    private static string Locking(Dictionary<string, string> args)
+    {
+        string Arg(string name) => args.GetValueOrDefault(name, "NULL");
+        var (user, soe, nbr) = (Arg("UserId"), Arg("Soe"), Arg("JournalNbr"));
+        var sql = "CREATE TABLE IF NOT EXISTS JournalLocks (LockId INTEGER PRIMARY KEY AUTOINCREMENT, JrnlNbr INT, JrnlStatus INT, MenuId INT, " +
+                  "UserId INT, LockDate DATETIME, Soe NVARCHAR(10), MachineName NVARCHAR(50)); ";
+        var mine = $"Soe = {soe} AND JrnlNbr = {nbr} AND UserId = {user}";
+        return sql + Arg("Action") switch
+        {
+            "1" => "INSERT INTO JournalLocks (JrnlNbr, JrnlStatus, MenuId, UserId, LockDate, Soe, MachineName) " +
+                   $"SELECT {nbr}, 0, {Arg("MenuId")}, {user}, datetime('now','localtime'), {soe}, {Arg("MachineName")} " +
+                   $"WHERE NOT EXISTS (SELECT 1 FROM JournalLocks WHERE Soe = {soe} AND JrnlNbr = {nbr}); " +
+                   $"SELECT CASE WHEN UserId = {user} THEN 1 ELSE 0 END AS Success, JrnlNbr, JrnlStatus, LockDate, MenuId, UserId, " +
+                   $"CASE WHEN UserId = {user} THEN '' ELSE 'The journal is locked by another user.' END AS ErrorMessage FROM JournalLocks WHERE Soe = {soe} AND JrnlNbr = {nbr}",
+            "0" => $"UPDATE JournalLocks SET JrnlStatus = 1 WHERE {mine}; SELECT changes() AS Success, {nbr} AS JrnlNbr",
+            "2" => $"DELETE FROM JournalLocks WHERE {mine}; SELECT 1 AS Success",
+            _ => "SELECT * FROM JournalLocks WHERE 1 = 1" + string.Concat(new[] { ("MachineName", "MachineName"), ("UserId", "UserId"), ("JrnlNbr", "JournalNbr") }
+                     .Where(c => args.ContainsKey(c.Item2)).Select(c => $" AND {c.Item1} = {Arg(c.Item2)}")),
+        };
     }
 }
