@@ -52,6 +52,7 @@ public partial class App
 
         CogTheme.SetThemeFontSize(SystemFonts.MessageFontSize);
         SfSkinManager.ApplyThemeAsDefaultStyle = true;
+        SystemParameters.StaticPropertyChanged += SystemParameters_StaticPropertyChanged;
 
         // Set the license for Stimulsoft
         StiLicense.Key = "YOUR_STIMULSOFT_LICENSE_KEY";
