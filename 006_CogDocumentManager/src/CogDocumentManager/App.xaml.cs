@@ -56,6 +56,7 @@ namespace CogDocumentManager
 
 			//Causes Syncfusion controls to inherit the user's Windows theme rather than their own
 			SfSkinManager.ApplyThemeAsDefaultStyle = true;
+			SystemParameters.StaticPropertyChanged += SystemParameters_StaticPropertyChanged;
 
 			// The host is built here but only started from Application_Startup, so services can be
 			// resolved before StartAsync runs.
