@@ -269,7 +269,9 @@ namespace WelraBex.Modules.GeneralLedger
             HideBusy(true);
             CogUiBase.WpfMessageBox.WpfMessageBox.Show(WpfWindow, " Successfully added the selected account to the list. ", "Account Added", System.Windows.MessageBoxButton.OK, MessageBoxImage.Information);
             ReleasePropertyNotify();
-            WpfWindow.Close();
+            // A true result lets the financial editor take its success path (scroll to the line,
+            // rebuild the adjustments).
+            WpfWindow.DialogResult = true;
         }
 
         /// <summary>

@@ -284,7 +284,9 @@ namespace WelraBex.Modules.GeneralLedger
             WpfMessageBox.Show(WpfWindow, " Successfully added the selected account to the list. ", "Account Added", MessageBoxButton.OK, MessageBoxImage.Information);
 
             ReleasePropertyNotify();
-            WpfWindow.Close();
+            // A true result lets the financial editor take its success path (scroll to the line,
+            // rebuild the adjustments).
+            WpfWindow.DialogResult = true;
         }
 
         /// <summary>

@@ -56,5 +56,7 @@ public partial class ReportCenterWindow
     {
         mtTouch.Reset();
         ImageSlider.Value = 0.1;
+        // The view model loads the newly selected report's preview image.
+        ReportViewModel?.ReportDetailSelectionChangedCommand.Execute(null);
     }
 }
