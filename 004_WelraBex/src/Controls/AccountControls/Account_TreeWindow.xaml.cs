@@ -15,7 +15,7 @@ using WelraBex.Common;
 
 namespace WelraBex.Controls.AccountControls;
 
-public partial class AccountTreeWindow : CogBaseWindow
+public partial class AccountTreeWindow : CogBaseWindow, INotifyPropertyChanged
 {
     #region properties
 

@@ -229,6 +229,7 @@ public partial class EditUserViewModel : GaltezaValidationViewModelBase
     private Task RemoveUserImageAsync()
     {
         UserImage = null;
+        if (SelectedUser is not null) SelectedUser.ImageId = null;
         return Task.CompletedTask;
     }
 
