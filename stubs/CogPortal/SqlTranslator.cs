@@ -9,6 +9,9 @@
 // GaltezaJournalLocking @Action=a, @UserId=.., @Soe=.., @JournalNbr=.. (JournalLock.cs) keeps its locks in JournalLocks:
 // Lock (1) takes a free journal (Success 1, or 0 when another user holds it), MakePending (0) marks this user's lock
 // pending (JrnlStatus 1), Unlock (2) drops it, ListLocks (3) lists the locks matching the arguments given.
+// ExistingCheckNbrs @startCheckNbr, @endCheckNbr, @pBankAccountId (the check renumbering screens) returns 2 when no bank
+// account is given or the range runs backwards, 1 when a payroll check of the account's payrolls (DedHist CheckNbr or
+// DedCheckNbr) already has a number in the range, else 0.
 using System.Text.RegularExpressions;
 
 namespace CogPortal;
@@ -42,6 +45,9 @@ internal static partial class SqlTranslator
     [GeneratedRegex(@"^\s*EXEC(?:UTE)?\s+GaltezaJournalLocking\b", RegexOptions.IgnoreCase)]
     private static partial Regex JournalLocking();
 
+    [GeneratedRegex(@"^\s*(?:DECLARE\s+@\w+\s+int\s+)?EXEC(?:UTE)?\s+(?:@\w+\s*=\s*)?\[?ExistingCheckNbrs\b", RegexOptions.IgnoreCase)]
+    private static partial Regex ExistingCheckNumbers();
+
     [GeneratedRegex(@"@(\w+)\s*=\s*('(?:[^']|'')*'|-?\d+)")]
     private static partial Regex NamedArgument();
 
@@ -70,6 +76,15 @@ internal static partial class SqlTranslator
         if (JournalLocking().IsMatch(sql))
         {
             return Locking(NamedArgument().Matches(sql).ToDictionary(m => m.Groups[1].Value, m => m.Groups[2].Value, StringComparer.OrdinalIgnoreCase));
+        }
+
+        if (ExistingCheckNumbers().IsMatch(sql))
+        {
+            var args = NamedArgument().Matches(sql).ToDictionary(m => m.Groups[1].Value, m => m.Groups[2].Value, StringComparer.OrdinalIgnoreCase);
+            var (start, end, bank) = ($"CAST({args.GetValueOrDefault("startCheckNbr", "NULL")} AS INTEGER)",
+                $"CAST({args.GetValueOrDefault("endCheckNbr", "NULL")} AS INTEGER)", args.GetValueOrDefault("pBankAccountId", "NULL"));
+            return $"SELECT CASE WHEN {bank} IS NULL OR {end} < {start} THEN 2 WHEN EXISTS (SELECT 1 FROM DedHist D JOIN PayrollInfo P ON P.PayrollID = D.PayrollID " +
+                   $"WHERE P.BankAccountId = {bank} AND (CAST(D.CheckNbr AS INTEGER) BETWEEN {start} AND {end} OR CAST(D.DedCheckNbr AS INTEGER) BETWEEN {start} AND {end})) THEN 1 ELSE 0 END";
         }
 
         var top = Top().Match(sql);

@@ -92,7 +92,7 @@ namespace WelraBex.Modules.Payroll
                     var suffix = "";
 
                     // Record layout: SSN 9, "TPV" 3, "214" 3, last name 13, first name 10, middle
-                    // 7, DOB 8 as MMddyyyy, blank 36, id 14, blank 20, "OEVS" 4, "000" 3, for 130
+                    // 7, DOB 8 as MMddyyyy, blank 30, id 14, blank 26, "OEVS" 4, "000" 3, for 130
                     // characters before the line break.
                     sb.Append($"{item.SSN.FixSsn().TrimAndPadLeft(9)}");
 
@@ -131,7 +131,7 @@ namespace WelraBex.Modules.Payroll
                     // A missing date of birth becomes DateTime.MinValue, written as 01010001.
                     sb.Append($"{item.DateOfBirth.GetValueOrDefault().ToString("MM")}{item.DateOfBirth.GetValueOrDefault().ToString("dd")}{item.DateOfBirth.GetValueOrDefault().ToString("yyyy")}");
 
-                    sb.Append(suffix.TrimAndPadLeft(36));//separator
+                    sb.Append(suffix.TrimAndPadLeft(30));//separator
 
                     // The id field ends up at offset 83 through 96, which is where the results
                     // reader splits it on ':'; for example PrFileId 42 becomes "42:E" padded left
@@ -140,7 +140,7 @@ namespace WelraBex.Modules.Payroll
 
                     sb.Append(test.TrimAndPadLeft(14));
 
-                    sb.Append(suffix.TrimAndPadLeft(20));
+                    sb.Append(suffix.TrimAndPadLeft(26));
 
                     sb.Append("OEVS");
 
@@ -196,7 +196,7 @@ namespace WelraBex.Modules.Payroll
 
                             suffix = "";
 
-                            sb.Append(suffix.TrimAndPadLeft(36));//separator
+                            sb.Append(suffix.TrimAndPadLeft(30));//separator
 
                             // Dependents are keyed by SequenceNbr with ":D", and the reader looks
                             // them up in DependentsTable by that number.
@@ -204,7 +204,7 @@ namespace WelraBex.Modules.Payroll
 
                             sb.Append(test.TrimAndPadLeft(14));
 
-                            sb.Append(suffix.TrimAndPadLeft(20));
+                            sb.Append(suffix.TrimAndPadLeft(26));
 
                             sb.Append("OEVS");
 
