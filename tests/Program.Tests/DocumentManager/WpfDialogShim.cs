@@ -123,6 +123,10 @@ static class WpfDialogShim
 			window.DefineMethod("Close", MethodAttributes.Public, typeof(void), Type.EmptyTypes).GetILGenerator().Emit(OpCodes.Ret);
 			window.CreateType();
 			module.DefineType("System.Windows.Controls.DataGrid", TypeAttributes.Public | TypeAttributes.Class).CreateType();
+			// A window whose templates attach handlers implements IStyleConnector as well.
+			var styleConnector = module.DefineType("System.Windows.Markup.IStyleConnector", TypeAttributes.Public | TypeAttributes.Interface | TypeAttributes.Abstract);
+			styleConnector.DefineMethod("Connect", MethodAttributes.Public | MethodAttributes.Abstract | MethodAttributes.Virtual | MethodAttributes.NewSlot | MethodAttributes.HideBySig, typeof(void), [typeof(int), typeof(object)]);
+			styleConnector.CreateType();
 
 			// Application.Current is a fresh application whose Dispatcher runs calls at once (ShowBusy/HideBusy).
 			var dispatcherBase = Build(context, new AssemblyName("WindowsBase") { Version = name.Version }).GetType("System.Windows.Threading.DispatcherObject")!;
