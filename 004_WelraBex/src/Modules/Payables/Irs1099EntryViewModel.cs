@@ -39,6 +39,8 @@ namespace WelraBex.Modules.Payables
         public partial int SelectedForm { get; set; } = -1;
         [ObservableProperty]
         public partial bool IsMisc { get; set; } = true;
+        /// <summary>The years the year pickers offer, as the 1099 forms window lists them: one year ahead down to twelve back.</summary>
+        public IEnumerable<int> SystemYears { get; } = Enumerable.Range(DateTime.Now.Year - 12, 14).Reverse().ToList();
 
         #endregion Public Properties
         
