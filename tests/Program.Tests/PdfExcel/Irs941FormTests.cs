@@ -23,6 +23,7 @@ namespace Program.Tests.PdfExcel;
 /// three-page template in the forms folder with the field tree an IRS form has
 /// (topmostSubform[0].PageN[0].f1_1[0] ...); the flattened result is read back with PDFsharp.
 /// </summary>
+[Collection("AppSettings")]
 public class Irs941FormTests : IClassFixture<CogPortalFixture>
 {
     private readonly CogPortalFixture _portal;
