@@ -52,6 +52,11 @@ public partial class ImportBarcodeViewModel : GaltezaBaseViewModel
 
     private WahooTable<Inventor>? _invTable;
 
+    /// <summary>
+    /// The items the scan map's item drop-down picks from.
+    /// </summary>
+    public WahooTable<Inventor>? InvTable => _invTable;
+
     private readonly WahooTable<GLTrans> _glTransTable = new();
 
     private readonly WahooTable<Funds> _fundTable = new();
