@@ -34,7 +34,6 @@ public class PrintLayoutSettings
 	}
 
 	public bool FitHorizontalPages { get; set; } = true;
-	public bool FitVerticalPages { get; set; } = true;
 	public bool Centered { get; set; } = true;
 	public PrintScaling Scaling { get; set; } = PrintScaling.DoNotScale;
 }

@@ -72,7 +72,6 @@ namespace Dropbox.Api.Files
     /// <summary>Download and delete name a path that holds no file.</summary>
     public class LookupError
     {
-        public bool IsNotFound => true;
     }
 
     public class FilesUserRoutes

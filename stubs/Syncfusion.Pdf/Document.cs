@@ -436,7 +436,6 @@ namespace Syncfusion.Pdf
     public class PdfMergeOptions
     {
         public bool OptimizeResources { get; set; }
-        public bool ExtendMargin { get; set; }
     }
 
     public class PdfException : Exception

@@ -348,11 +348,9 @@ public class PdfStringFormat
     public PdfVerticalAlignment LineAlignment { get; set; }
     public PdfWordWrapType WordWrap { get; set; } = PdfWordWrapType.Word;
     public float CharacterSpacing { get; set; }
-    public float WordSpacing { get; set; }
     public float LineSpacing { get; set; }
     public bool LineLimit { get; set; } = true;
     public float ParagraphIndent { get; set; }
-    public bool ClipPath { get; set; }
 }
 
 /// <summary>Measures text with PDFsharp outside any page.</summary>

@@ -81,12 +81,10 @@ public class PdfGridRowStyle
 public class PdfGridStyle
 {
     public PdfPaddings CellPadding { get; set; } = new(2, 2, 1, 1);
-    public float CellSpacing { get; set; }
     public PdfFont Font { get; set; }
     public PdfBrush BackgroundBrush { get; set; }
     public PdfBrush TextBrush { get; set; }
     public PdfPen TextPen { get; set; }
-    public bool AllowHorizontalOverflow { get; set; }
 }
 
 public class PdfGridCell
@@ -144,8 +142,6 @@ public class PdfGridRow
         get => _height >= 0 ? _height : Grid.MeasureRow(this);
         set => _height = value;
     }
-
-    internal bool HeightSet => _height >= 0;
 
     /// <summary>Adds cells up to the column count.</summary>
     internal void Fill()

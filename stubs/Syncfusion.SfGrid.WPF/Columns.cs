@@ -479,11 +479,8 @@ internal static class GridColumnExtensions
 /// <summary>Per-column cell margins used when the grid sizes its columns.</summary>
 public static class ColumnSizerBase<T> where T : SfDataGrid
 {
-    private static readonly System.Runtime.CompilerServices.ConditionalWeakTable<DataGridColumn, object> Margins = new();
-
     public static void SetMargin(DataGridColumn column, Thickness margin)
     {
-        Margins.AddOrUpdate(column, margin);
         if (column is GridColumn gridColumn)
         {
             var style = new Style(typeof(DataGridCell), gridColumn.CellStyle);
@@ -491,6 +488,4 @@ public static class ColumnSizerBase<T> where T : SfDataGrid
             gridColumn.CellStyle = style;
         }
     }
-
-    public static Thickness GetMargin(DataGridColumn column) => Margins.TryGetValue(column, out var margin) ? (Thickness)margin : default;
 }

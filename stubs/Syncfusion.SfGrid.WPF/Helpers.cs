@@ -28,10 +28,6 @@ namespace Syncfusion.UI.Xaml.Grid
 
         /// <summary>The record index of a row index; -1 for the header row.</summary>
         public static int ResolveToRecordIndex(SfDataGrid dataGrid, int rowIndex) => rowIndex - 1;
-
-        public static int ResolveToGridVisibleColumnIndex(SfDataGrid dataGrid, int columnIndex) => columnIndex;
-
-        public static int ResolveToScrollColumnIndex(SfDataGrid dataGrid, int gridColumnIndex) => gridColumnIndex;
     }
 }
 
@@ -57,9 +53,6 @@ namespace Syncfusion.UI.Xaml.Grid.Helpers
 
         /// <summary>The first visible column; the flow direction does not change which one that is.</summary>
         public static int GetFirstColumnIndex(SfDataGrid dataGrid, FlowDirection flowDirection) => GetFirstColumnIndex(dataGrid);
-
-        public static int GetLastColumnIndex(SfDataGrid dataGrid)
-            => dataGrid == null || dataGrid.Columns.Count == 0 ? -1 : dataGrid.Columns.Where(c => c.Visibility == Visibility.Visible).Select(c => c.DisplayIndex).DefaultIfEmpty(-1).Max();
     }
 }
 

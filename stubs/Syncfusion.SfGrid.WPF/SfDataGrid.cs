@@ -369,12 +369,6 @@ public class SfDataGrid : SfGridBase, IDisposable
         set => SetValue(CurrentCellActivationProperty, value);
     }
 
-    /// <summary>Text of the add-new row.</summary>
-    public string AddNewRowText { get; set; }
-
-    /// <summary>Shown above the groups.</summary>
-    public object GroupTopTemplate { get; set; }
-
     public static readonly DependencyProperty GroupsExpandedProperty =
         DependencyProperty.Register(nameof(GroupsExpanded), typeof(bool), typeof(SfDataGrid), new PropertyMetadata(true));
 
@@ -981,7 +975,6 @@ public class GridRowInfo
 
     public int RowIndex { get; }
     public object RowData { get; }
-    public bool IsAddNewRow => false;
 }
 
 /// <summary>The rows area of a grid.</summary>

@@ -32,11 +32,8 @@ public class SfEditable : ComboBox
         IsTextSearchEnabled = true;
     }
 
-    public bool AllowAutoComplete { get; set; } = true;
     public AutoCompleteMode AutoCompleteMode { get; set; }
     public bool ShowClearButton { get; set; }
-    public System.Windows.Controls.Primitives.PlacementMode DropDownPlacement { get; set; }
-    public UIElement DropDownPlacementTarget { get; set; }
 
     /// <summary>Path of the item property shown and searched.</summary>
     public string TextMemberPath
@@ -47,11 +44,5 @@ public class SfEditable : ComboBox
             DisplayMemberPath = value;
             TextSearch.SetTextPath(this, value);
         }
-    }
-
-    public DataTemplate SuggestionItemTemplate
-    {
-        get => ItemTemplate;
-        set => ItemTemplate = value;
     }
 }

@@ -147,8 +147,6 @@ namespace Syncfusion.UI.Xaml.TreeView
             SelectedItemChanged += OnBaseSelectedItemChanged;
         }
 
-        public ObservableCollection<TreeViewNode> Nodes => _nodes;
-
         public static new readonly DependencyProperty ItemsSourceProperty =
             DependencyProperty.Register(nameof(ItemsSource), typeof(IEnumerable), typeof(SfTreeView), new PropertyMetadata(null, OnItemsSourceChanged));
         public new IEnumerable ItemsSource
@@ -362,12 +360,6 @@ namespace Syncfusion.UI.Xaml.TreeView
                 return;
             LoadChildren(node);
             node.IsExpanded = true;
-        }
-
-        public void CollapseNode(TreeViewNode node)
-        {
-            if (node != null)
-                node.IsExpanded = false;
         }
 
         /// <summary>Expands the ancestors of the item's node and scrolls it into view.</summary>

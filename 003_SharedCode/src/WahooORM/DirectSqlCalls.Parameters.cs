@@ -1,4 +1,3 @@
-using System.Data;
 using System.Diagnostics;
 using Microsoft.Data.SqlClient;
 using SharedCode;
@@ -86,34 +85,7 @@ namespace WahooORM
             {
                 await OpenForCallAsync(transactionId).ConfigureAwait(false);
                 SqlCmd = ParameterizedCommand(sqlStatement, parameters);
-                await using (SqlCmd)
-                {
-                    SqlDataReader = await SqlCmd.ExecuteReaderAsync(CommandBehavior.Default).ConfigureAwait(false);
-                    var schemaTable = SqlDataReader.GetSchemaTable();
-                    if (schemaTable is not null)
-                    {
-                        foreach (DataRow schemaRow in schemaTable.Rows)
-                        {
-                            sqlResults.Schema.Add(new SqlColumn
-                            {
-                                Name = (string)schemaRow["ColumnName"],
-                                DataType = ((Type)schemaRow["DataType"]).Name,
-                                Ordinal = (int)schemaRow["ColumnOrdinal"],
-                                DataSize = (int)schemaRow["ColumnSize"],
-                                AllowNulls = (bool)schemaRow["AllowDBNull"]
-                            });
-                        }
-                    }
-
-                    if (SqlDataReader.HasRows)
-                    {
-                        sqlResults.HasRows = true;
-                    }
-                    else if (transactionId == 0)
-                    {
-                        CloseConnections();
-                    }
-                }
+                await ReadResultsAsync(sqlResults, transactionId).ConfigureAwait(false);
             }
             catch (Exception ex)
             {

@@ -309,36 +309,7 @@ namespace WahooORM
 
                 sqlResults.HasRows = false;
                 SqlCmd = new SqlCommand(sqlStatement, SqlConnect, Sqltransaction) { CommandTimeout = SqlCommandTimeout };
-                await using (SqlCmd)
-                {
-                    SqlDataReader = await SqlCmd.ExecuteReaderAsync(CommandBehavior.Default).ConfigureAwait(false);
-                    DataTable? schemaTable = SqlDataReader.GetSchemaTable();
-                    if (schemaTable is not null)
-                    {
-                        foreach (DataRow schemaRow in schemaTable.Rows)
-                        {
-                            var dataType = (Type)schemaRow["DataType"];
-                            var schema = new SqlColumn
-                            {
-                                Name = (string)schemaRow["ColumnName"],
-                                DataType = dataType.Name,
-                                Ordinal = (int)schemaRow["ColumnOrdinal"],
-                                DataSize = (int)schemaRow["ColumnSize"],
-                                AllowNulls = (bool)schemaRow["AllowDBNull"]
-                            };
-                            sqlResults.Schema.Add(schema);
-                        }
-                    }
-
-                    if (SqlDataReader.HasRows)
-                    {
-                        sqlResults.HasRows = true;
-                    }
-                    else if (transactionId == 0)
-                    {
-                        CloseConnections();
-                    }
-                }
+                await ReadResultsAsync(sqlResults, transactionId).ConfigureAwait(false);
             }
             catch (Exception ex)
             {
@@ -352,6 +323,44 @@ namespace WahooORM
             }
 
             return sqlResults;
+        }
+
+        /// <summary>
+        /// Runs SqlCmd as a reader: the results get the column schema and HasRows; a call outside a
+        /// transaction that finds no rows closes its connection.
+        /// </summary>
+        private async Task ReadResultsAsync(CogSqlResults sqlResults, int transactionId)
+        {
+            await using (SqlCmd)
+            {
+                SqlDataReader = await SqlCmd.ExecuteReaderAsync(CommandBehavior.Default).ConfigureAwait(false);
+                DataTable? schemaTable = SqlDataReader.GetSchemaTable();
+                if (schemaTable is not null)
+                {
+                    foreach (DataRow schemaRow in schemaTable.Rows)
+                    {
+                        var dataType = (Type)schemaRow["DataType"];
+                        var schema = new SqlColumn
+                        {
+                            Name = (string)schemaRow["ColumnName"],
+                            DataType = dataType.Name,
+                            Ordinal = (int)schemaRow["ColumnOrdinal"],
+                            DataSize = (int)schemaRow["ColumnSize"],
+                            AllowNulls = (bool)schemaRow["AllowDBNull"]
+                        };
+                        sqlResults.Schema.Add(schema);
+                    }
+                }
+
+                if (SqlDataReader.HasRows)
+                {
+                    sqlResults.HasRows = true;
+                }
+                else if (transactionId == 0)
+                {
+                    CloseConnections();
+                }
+            }
         }
 
         public async Task<CogSqlDataSet> ReadAsync(int readerId, int buffersize = 90000)

@@ -72,7 +72,15 @@ public class SynchronizedObservableCollection<T> : ObservableCollection<T>, ISyn
         }
     }
 
-    public void AddRange(IEnumerable<T> items)
+    public void AddRange(IEnumerable<T> items) => ApplyQuietly(items, Add);
+
+    public void RemoveRange(IEnumerable<T> items) => ApplyQuietly(items, item => Remove(item));
+
+    /// <summary>
+    /// Applies the change to each item with notifications held back, then raises one reset
+    /// (unless notifications were already suppressed or there was nothing to change).
+    /// </summary>
+    private void ApplyQuietly(IEnumerable<T> items, Action<T> change)
     {
         if (items is null)
         {
@@ -86,35 +94,7 @@ public class SynchronizedObservableCollection<T> : ObservableCollection<T>, ISyn
         {
             foreach (var item in list)
             {
-                Add(item);
-            }
-        }
-        finally
-        {
-            _suppressChangeNotifications = wasSuppressed;
-        }
-
-        if (!wasSuppressed && list.Count > 0)
-        {
-            RaiseReset();
-        }
-    }
-
-    public void RemoveRange(IEnumerable<T> items)
-    {
-        if (items is null)
-        {
-            return;
-        }
-
-        var list = items.ToList();
-        var wasSuppressed = _suppressChangeNotifications;
-        _suppressChangeNotifications = true;
-        try
-        {
-            foreach (var item in list)
-            {
-                Remove(item);
+                change(item);
             }
         }
         finally

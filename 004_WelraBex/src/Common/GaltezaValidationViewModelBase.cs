@@ -28,18 +28,6 @@ public partial class GaltezaValidationViewModelBase : GaltezaBaseViewModel, INot
         return _errors.TryGetValue(propertyName, out var list) ? list : Array.Empty<string>();
     }
 
-    /// <summary>
-    /// Checks every property that has rules, as a save does before it writes.
-    /// </summary>
-    public void ValidateAllProperties()
-    {
-        foreach (var property in GetType().GetProperties(BindingFlags.Public | BindingFlags.Instance))
-        {
-            if (RulesFor(property.Name).Count > 0)
-                ValidateProperty(property.Name);
-        }
-    }
-
     protected override void OnPropertyChanged(PropertyChangedEventArgs e)
     {
         base.OnPropertyChanged(e);

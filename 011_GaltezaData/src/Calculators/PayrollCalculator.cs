@@ -304,7 +304,7 @@ public class PayrollCalculator
         public String DeductionCode { get; set; }
     }
 
-    private FilingStatus GetEmployeeTaxStatus(String taxStatus)
+    internal static FilingStatus GetEmployeeTaxStatus(String taxStatus)
     {
         switch (taxStatus)
         {

@@ -3,6 +3,8 @@
 // defines it.
 using System.Linq;
 using Galteza.Data.CustomData;
+// Its columns are cleaned and formatted as the NEC row's are (FormatField, FormatDecimal).
+using static WelraBex.Modules.Payables.Form1099NECEFile;
 
 namespace WelraBex.Modules.Payables;
 
@@ -197,38 +199,5 @@ public class Form1099MISCEFile
                     SpecialData2
                 ])
             .Trim();
-    }
-
-    /// <summary>
-    /// Two decimals, at most 18 characters; a null or zero amount gives an empty column.
-    /// </summary>
-    private static string FormatDecimal(decimal? dec)
-    {
-        var str = dec.GetValueOrDefault().ToString("F2");
-        if (str.Length > 18) str = str[..18];
-
-        return str != "0.00" ? str : string.Empty;
-    }
-
-    /// <summary>
-    /// Keeps letters, digits when allowNum is set and the given symbols; runs of spaces collapse
-    /// and the result is cut at maxLength kept characters.
-    /// </summary>
-    private static string FormatField(string str, string allowedSymbols, int maxLength, bool allowNum = true)
-    {
-        if (string.IsNullOrEmpty(str)) return string.Empty;
-
-        str = str.Trim();
-
-        var sb = string.Empty;
-        foreach (var x in str)
-        {
-            if ((char.IsLetter(x) || (allowNum && char.IsDigit(x)) || allowedSymbols.Contains(x)) &&
-                (!char.IsWhiteSpace(x) || (sb.Length > 0 && !char.IsWhiteSpace(sb[^1])))) sb += x;
-
-            if (sb.Length == maxLength) break;
-        }
-
-        return sb.Trim();
     }
 }

@@ -149,7 +149,7 @@ public class Form1099NECEFile
     /// <summary>
     /// A null amount and a zero amount both produce an empty column rather than "0.00".
     /// </summary>
-    private static string FormatDecimal(decimal? dec)
+    internal static string FormatDecimal(decimal? dec)
     {
         // F2 uses the current culture's decimal separator, so output under a culture with a comma
         // separator would add a column break.
@@ -167,7 +167,7 @@ public class Form1099NECEFile
     /// A whitespace character is kept only after a kept non-whitespace character, so leading spaces
     /// and runs of spaces collapse. Null or empty input gives an empty string.
     /// </summary>
-    private static string FormatField(string str, string allowedSymbols, int maxLength, bool allowNum = true)
+    internal static string FormatField(string str, string allowedSymbols, int maxLength, bool allowNum = true)
     {
         if (string.IsNullOrEmpty(str)) return string.Empty;
 

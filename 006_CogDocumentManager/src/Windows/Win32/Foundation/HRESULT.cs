@@ -29,11 +29,5 @@ internal readonly struct HRESULT : IEquatable<HRESULT>
 
     internal bool Failed => Value < 0;
 
-    internal HRESULT ThrowOnFailure()
-    {
-        Marshal.ThrowExceptionForHR(Value);
-        return this;
-    }
-
     public override string ToString() => string.Format("0x{0:X8}", Value);
 }

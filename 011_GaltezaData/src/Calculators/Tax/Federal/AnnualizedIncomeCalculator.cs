@@ -33,24 +33,8 @@ public class AnnualizedIncomeCalculator : IAnnualizedIncomeCalculator
         return PayrollFrequencies.CalculateAnnualized(frequency, periodIncome);
     }
 
-    /// <summary>
-    /// "S" Single, "M" married filing jointly, "H" head of household; anything else, null
-    /// included, is treated as Single.
-    /// </summary>
-    public FilingStatus GetEmployeeTaxStatus(string taxStatus)
-    {
-        switch (taxStatus)
-        {
-            case "S":
-                return FilingStatus.Single;
-            case "M":
-                return FilingStatus.MarriedFilingJoint;
-            case "H":
-                return FilingStatus.HeadOfHousehold;
-            default:
-                return FilingStatus.Single;
-        }
-    }
+    /// <summary>The filing status of a stored marital status, as the payroll calculation reads it.</summary>
+    public FilingStatus GetEmployeeTaxStatus(string taxStatus) => PayrollCalculator.GetEmployeeTaxStatus(taxStatus);
 
     /// <summary>
     /// The row for the frequency and filing status; tables whose rows carry no status (or lack

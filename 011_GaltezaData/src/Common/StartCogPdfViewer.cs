@@ -2,11 +2,11 @@ using System.Diagnostics;
 using System.IO;
 using System.Windows;
 
-namespace WelraBex.Common;
+namespace Galteza.Data.Common;
 
 /// <summary>
-/// Shows a PDF the program made (tax forms, reports, exports) to the user: the file is handed to
-/// the viewer Windows has registered for PDF files.
+/// Shows a PDF (tax forms, reports, exports, stored documents) to the user: the file is handed to
+/// the viewer Windows has registered for PDF files. WelraBex and the document manager both use it.
 /// </summary>
 public class StartCogPdfViewer
 {

@@ -4,12 +4,12 @@ using System.Collections.Generic;
 namespace Galteza.Data.Calculators.Tax.Federal;
 
 /// <summary>
-/// Listed in TaxTables.Values for 2011, but the year's figures are not configured: every figure
+/// A year listed in TaxTables.Values whose figures are not configured (2011, 2012): every figure
 /// throws, as the state tables do for a year they do not carry.
 /// </summary>
-public sealed class TaxTable2011 : ITaxTable
+public abstract class NotConfiguredTaxTable(int year) : ITaxTable
 {
-    public DateTime EffectiveDate => new(2011, 1, 1);
+    public DateTime EffectiveDate => new(year, 1, 1);
     public int Year => EffectiveDate.Year;
 
     public IEnumerable<TaxTableEntry> Brackets => throw NotConfigured(nameof(Brackets));
@@ -29,3 +29,7 @@ public sealed class TaxTable2011 : ITaxTable
     private NotImplementedException NotConfigured(string figure) =>
         new($"{figure} is not configured in the federal tax table for {Year}");
 }
+
+public sealed class TaxTable2011() : NotConfiguredTaxTable(2011);
+
+public sealed class TaxTable2012() : NotConfiguredTaxTable(2012);
