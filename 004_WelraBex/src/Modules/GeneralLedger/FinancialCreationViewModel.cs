@@ -714,9 +714,6 @@ namespace WelraBex.Modules.GeneralLedger
                 var temp = Fsvm?.FinancialList.FirstOrDefault(fd => fd.IsCreated 
                                                                     && string.Equals(fd?.Fund?.FundNumber, lookupfinancials?.Fund?.FundNumber, StringComparison.InvariantCultureIgnoreCase) && fd?.FiscalYear.Year == lookupfinancials?.FiscalYear.Year);
                 ShowLastYear = true;
-                // The window opens with the blank budget selected. Through the setter, this clears
-                // the actual-postings default set on the field.
-                CreateEmpty = true;
                 if (temp == null)
                     ShowLastYear = false;
                 else

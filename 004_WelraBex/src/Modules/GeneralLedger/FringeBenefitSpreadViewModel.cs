@@ -722,7 +722,7 @@ public partial class FringeBenefitSpreadViewModel : GaltezaBaseViewModel
             }
             
             // close the transaction and release resources
-            await WahooConnection.TransactionMaintAsync(transId);
+            await WahooConnection.TransactionMaintAsync(transId, TransactionActionEnum.Commit);
             // The lock is released only after the commit, so no other user can open the journal
             // while it is half written.
             await journalStatus.UnlockAsync();

@@ -136,7 +136,7 @@ public partial class SqueezeJournalNumbersViewModel:GaltezaBaseViewModel
 
 			}
 			//Commit transactions
-			await WahooConnection.TransactionMaintAsync(transid);
+			await WahooConnection.TransactionMaintAsync(transid,TransactionActionEnum.Commit);
 		}
 		catch(Exception err)
 		{

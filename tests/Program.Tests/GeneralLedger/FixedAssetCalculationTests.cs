@@ -1,0 +1,106 @@
+using System;
+using System.Collections.ObjectModel;
+using System.Linq;
+using System.Reflection;
+using System.Threading.Tasks;
+using Galteza.Data.Common;
+using Galteza.Data.Extensions;
+using Galteza.Data.Tables;
+using Microsoft.Extensions.Logging.Abstractions;
+using Program.Tests.SharedCode;
+using WahooORM;
+using WelraBex.Common;
+using WelraBex.Modules.FixedAssets;
+using Xunit;
+
+namespace Program.Tests.GeneralLedger;
+
+/// <summary>
+/// Fixed asset calculation (menu 69, FixedAssetsCalculationViewModel): the funds picked in the fund grid load their
+/// assets, and the assets picked in the asset grid are depreciated and posted as one FA journal (a debit and a credit
+/// line per asset) in one committed transaction. The window's load (OnLoadedAsync, which needs the window) and the
+/// Calculate command's Yes/No prompt can't run here, so the load is what OnRefreshAsync reads, and the step behind the
+/// prompt is the command's own: each picked asset's straight-line run up to the effective date, then SaveFaJournal.
+/// </summary>
+public class FixedAssetCalculationTests : IClassFixture<CogPortalFixture>
+{
+    private readonly CogPortalFixture _portal;
+
+    public FixedAssetCalculationTests(CogPortalFixture portal) => _portal = portal;
+
+    private static string Segments() => string.Join(", ", Enumerable.Range(1, 8).Select(i => $"Acct{i} NVARCHAR(10)"));
+
+    private static T Call<T>(string name, object? target, params object[] args) =>
+        (T)typeof(FixedAssetsCalculationViewModel).GetMethod(name, BindingFlags.NonPublic | BindingFlags.Instance | BindingFlags.Static)!.Invoke(target, args)!;
+
+    [Fact]
+    public async Task Two_picked_assets_post_their_depreciation_as_one_committed_FA_journal()
+    {
+        using var conn = _portal.Connect();
+        foreach (var sql in new[]
+        {
+            $"CREATE TABLE GLAccts (AutoIncrementID INTEGER PRIMARY KEY AUTOINCREMENT, {Segments()}, AcctName NVARCHAR(40), AcctType NVARCHAR(1), AcctContent NVARCHAR(3))",
+            $"CREATE TABLE GLTrans (TransactionId INTEGER PRIMARY KEY AUTOINCREMENT, SOE NVARCHAR(5), SOEType NVARCHAR(5), SOEControlNbr INT, JrnlNbr INT, JrnlLine INT, {Segments()}, " +
+            "Amount DECIMAL(18,2), EffDate DATETIME, FACode NVARCHAR(20), Flag5 INT, Description NVARCHAR(50), PostDate DATETIME, PostBy NVARCHAR(20))",
+            "CREATE TABLE JrnlDscr (JrnlDscrId INTEGER PRIMARY KEY AUTOINCREMENT, JrnlNbr INT, SOE NVARCHAR(5), JrnlDescription NVARCHAR(50), PayrollID INT)",
+            "CREATE TABLE GLSOE (GLSOEId INTEGER PRIMARY KEY AUTOINCREMENT, SOE NVARCHAR(5), LastJrnlNbrUsed INT, SOEControlNbr INT)",
+            "CREATE TABLE Funds (FundId INTEGER PRIMARY KEY AUTOINCREMENT, AccountLink INT, Description NVARCHAR(40), IsActive BIT)",
+            "CREATE TABLE FixedAss (FixedAssId INTEGER PRIMARY KEY AUTOINCREMENT, Code NVARCHAR(20), Name1 NVARCHAR(40), CapitalAmount DECIMAL(18,2), SalvValue DECIMAL(18,2), " +
+            "PurchaseDate DATETIME, ServiceDate DATETIME, DispDate DATETIME, LifeYears INT, DeprCounter INT, DeprType INT, DownTo DECIMAL(18,2), StartDepr DECIMAL(18,2), " +
+            "CreditAccountId INT, DebitAccountId INT)",
+            // Fund 101 (account 1) with a depreciation expense (2) and an accumulated depreciation account (3).
+            "INSERT INTO GLAccts (Acct1, Acct2) VALUES ('101', NULL), ('101', '950'), ('101', '160')",
+            "INSERT INTO Funds (AccountLink, Description, IsActive) VALUES (1, 'General', 1)",
+            "INSERT INTO GLSOE (SOE, LastJrnlNbrUsed, SOEControlNbr) VALUES ('FA', 7, 0)",
+            // Three straight-line assets in service from 1 January; the mower is not picked.
+            "INSERT INTO FixedAss (Code, Name1, CapitalAmount, SalvValue, ServiceDate, LifeYears, DeprType, StartDepr, CreditAccountId, DebitAccountId) VALUES " +
+            "('TRUCK', 'Truck', 12000, 0, '2026-01-01', 5, 1, 0, 3, 2), ('PLOW', 'Plow', 6000, 0, '2026-01-01', 5, 1, 0, 3, 2), " +
+            "('MOWER', 'Mower', 2400, 0, '2026-01-01', 2, 1, 0, 3, 2)",
+        })
+        {
+            await conn.ExecuteNonQueryAsync(sql);
+        }
+
+        StaticData.SysFiscalYearStartDate = new DateTime(2026, 1, 1);
+        var vm = new FixedAssetsCalculationViewModel(NullLogger<FixedAssetsCalculationViewModel>.Instance, await AccountChangeTests.LoadChartAsync(conn))
+        {
+            WahooConnection = conn, EffectiveDate = new DateTime(2026, 3, 31),
+        };
+        // What OnLoadedAsync/OnRefreshAsync read: the tables on the window's connection and the active funds with
+        // their fund numbers.
+        vm.WahooTableConfiguration(vm.JrnlDscrTable);
+        vm.WahooTableConfiguration(vm.GlTransTable);
+        vm.WahooTableConfiguration(vm.GlTransLoadTable);
+        vm.WahooTableConfiguration(vm.FundsTable);
+        vm.WahooTableConfiguration(vm.FixedAssTable);
+        await vm.JrnlDscrTable.PrepareWahooQueryOnly("select * from JrnlDscr where JrnlDscrId=-1");
+        await vm.GlTransTable.PrepareWahooQueryOnly("select * from GLTrans where TransactionId=-1");
+        await vm.FundsTable.PrepareWahooQueryAndReadResults("select * from Funds where IsActive=1");
+        vm.FundsTable.Rows[0].FundNumber = "101";
+
+        // The fund grid hands its selected list to SelectedFunds; Load shows the fund's assets.
+        vm.SelectedFunds = new ObservableCollection<object>(vm.FundsTable.Rows);
+        await vm.LoadDataCommand.ExecuteAsync(null);
+        Assert.Equal(["TRUCK", "PLOW", "MOWER"], vm.DisplayFixedAssets.Select(a => a.Code));
+
+        // The asset grid hands its selected list to SelectedFixedAssets: the truck and the plow.
+        vm.SelectedFixedAssets = new ObservableCollection<object>(vm.DisplayFixedAssets.Where(a => a.Code != "MOWER"));
+        foreach (var asset in vm.SelectedFixedAssets.Cast<FixedAssWDeprSum>())
+        {
+            var start = Call<DateTime>("GetStartOfDepreciationPeriod", null, asset.ServiceDate!.Value.AddMonths(asset.MonthsAlreadyDepr ?? 0));
+            Call<decimal>("StraightLineCalc", vm, asset, asset.CumulativeDepreciation, start, vm.EffectiveDate.LastDayOfMonth(), false);
+        }
+        var journal = await vm.SaveFaJournal(vm.PostSingleEntry);
+
+        // Read on a fresh statement, outside the save's transaction: only committed rows are seen. January to March at
+        // 200 and 100 a month, one line per asset on 31 March.
+        Assert.Equal(8, journal);
+        using var posted = new WahooTable<GLTrans>(conn);
+        await posted.PrepareWahooQueryAndReadResults("SELECT * FROM GLTrans ORDER BY JrnlLine", "GLTrans");
+        Assert.Equal(["TRUCK DB 101-950 600.00", "TRUCK CR 101-160 -600.00", "PLOW DB 101-950 300.00", "PLOW CR 101-160 -300.00"],
+            posted.Rows.Select(t => $"{t.FACode} {t.SOEType} {t.Acct1}-{t.Acct2} {t.Amount:0.00}"));
+        Assert.All(posted.Rows, t => Assert.Equal((8, "FA", new DateTime(2026, 3, 31)), (t.JrnlNbr, t.SOE, t.EffDate)));
+        Assert.Equal("F/A Calculation thru 03/31/2026",
+            await conn.ExecuteScalerAsync<string>("SELECT JrnlDescription FROM JrnlDscr WHERE SOE='FA' AND JrnlNbr=8"));
+    }
+}
