@@ -913,7 +913,7 @@ public partial class InventoryViewModel : CogMaintBaseViewModel<Galteza.Data.Tab
             // By default the history covers the year up to today.
             HistDateBegin = HistDateEnd.AddYears(-1);
 
-            RefreshUserSecurityRights(MenuId.Inventory);
+            RefreshUserSecurityRights(MenuId.InventoryMaintenance);
             WahooTableConfiguration(_inventoryTable);
             WahooTableConfiguration(HistoryTable);
             WahooTableConfiguration(VendFileTable);

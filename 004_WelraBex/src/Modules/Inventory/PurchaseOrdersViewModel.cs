@@ -1303,7 +1303,7 @@ public partial class PurchaseOrdersViewModel : CogMaintBaseViewModel<POHeader>
 				int.TryParse(passed.ToString(), out _poNumber);
 			}
 
-			RefreshUserSecurityRights(MenuId.PurchaseOrders);
+			RefreshUserSecurityRights(MenuId.PurchaseOrderPost);
 			CanOpenAddressMaint = SecurityRepository.GetUserSecurityRightsForMenuItem(out _, out _, MenuId.Utility_Addresses);
 			WahooTableConfiguration(PoHeaderTable);
 			WahooTableConfiguration(VendTable);

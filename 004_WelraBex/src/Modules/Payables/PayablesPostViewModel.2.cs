@@ -153,6 +153,36 @@ public partial class PayablesPostViewModel : CogPostBaseViewModel
         await base.OnPrintReportAsync();
     }
 
+    // Left out of the build: the first commit's repeat of AutoCalcDistributionsAsync; the built copy is .4's, and this one calls GenerateInvoiceDistributions, which exists nowhere in the program.
+#if FIRST_COMMIT_REPEAT
+    //starting = v0.4.9
+    [RelayCommand]
+    public async Task AutoCalcDistributionsAsync()
+    {
+        if (CurrentItem is not PayablesPostInvoice invoice)
+            return;
+
+        // New records and records marked deleted skip the pending-changes check. Only existing,
+        // live invoices must be saved before distributions are regenerated.
+        if ((invoice.WahooModified != WahooRecordStatus.Deleted) && !invoice.IsNewRecord)
+        {
+            if (await DoCheckIfWahooRecordHasPendingChanges(invoice))
+                return;
+        }
+
+        // Confirmation is asked only when there are lines that would be replaced. Answering
+        // anything but Yes leaves the distributions as they are.
+        if (invoice.Distributions.Count > 0)
+        {
+            if (WpfMessageBox.Show(WpfWindow, "Existing Distribution lines will be cleared. Are you sure you wish to continue?",
+                "Clear Distribution Lines",
+                MessageBoxButton.YesNo, MessageBoxImage.Error, MessageBoxResult.No) != MessageBoxResult.Yes)
+                return;
+        }
+
+        await invoice.GenerateInvoiceDistributions(false, false);
+    }
+#endif
 
     [RelayCommand]
     public async Task GetLastInvoiceNbrAsync()

@@ -10,12 +10,22 @@ using Galteza.Data.CustomData;
 using Galteza.Data.Extensions;
 using Galteza.Data.Tables;
 using WelraBex.Common;
+// Left out of the build: the first commit's usings for the repeated commands below; these namespaces and types exist nowhere in the program.
+#if FIRST_COMMIT_REPEAT
+using WelraBex.Modules.Post;
+#endif
 using Application = System.Windows.Application;
 using Clipboard = System.Windows.Clipboard;
 using static WelraBex.Common.StaticCode;
+#if FIRST_COMMIT_REPEAT
+using static Galteza.Data.Common.CommonCodeLogic;
+#endif
 using MenuId = Galteza.Data.Tables.MenuId;
 using System.Windows;
 using WahooORM;
+#if FIRST_COMMIT_REPEAT
+using Wahoo = WahooORM.Wahoo;
+#endif
 
 namespace WelraBex.Modules.Payables;
 
@@ -278,6 +288,390 @@ public partial class PayablesPostViewModel : CogPostBaseViewModel
         await base.OnDeleteAllAsync();
     }
 
+    // Left out of the build: the first commit's repeat of these 12 commands; the built copies are in .cs, .2 and .4, and these name members that exist nowhere in the program.
+#if FIRST_COMMIT_REPEAT
+    [RelayCommand]
+    private void AddInvoiceLine()
+    {
+        if (CurrentItem is PayablesPostInvoice item)
+            item.AddLine();
+    }
+
+    [RelayCommand]
+    private async Task DeleteDistributionAsync(PayablesPostDistribution? dist)
+    {
+        if (PostingJournal is null)
+            return;
+        
+        if (CurrentItem is PayablesPostInvoice item)
+        {
+            // With no argument, the last line is deleted. This throws when the invoice has no
+            // distributions.
+            if (dist is null)
+                dist = item.Distributions.Last();
+            
+            // Only saved lines are handled here, and their row delete is committed right away. An
+            // unsaved line with no transaction is left as it is.
+            if (dist.DistTrans is not null)
+            {
+                PostingJournal.PostJournalTable.DeleteRow(dist.DistTrans);
+                await PostingJournal.PostJournalTable.UpdateAsync();
+                // The line is kept in the pending-delete list so a reload can put it back on the
+                // invoice.
+                _distributionsToDelete.Add(dist);
+                item.DeleteDistribution(dist);
+                
+                UpdateJournalBalance();
+                UpdateFundTotals();
+            }
+        }
+    }
+
+    [RelayCommand]
+    private async Task OpenVendorMaint(VendFile? selectedVendor)
+    {
+        if (SecurityRepository.GetUserSecurityRightsForMenuItem(out var userEdit, out var userDelete, MenuId.VendMant))
+            if (ServiceProvider?.GetRequiredService<VendorManagement.VendorManagementWindow>() is { } window)
+            {
+                if (window.ViewModel is { } vm)
+                {
+                    window.DataContext = vm;
+                    window.Owner = WpfWindow;
+                    window.Top = WpfWindow!.Top + 25;
+                    window.Left = WpfWindow.Left + 25;
+                    
+                    window.ViewModel.WpfWindow = window;
+                    await window.ViewModel.OnLoadedAsync(StaticData.GaltezaUserId, selectedVendor);
+                    window.ViewModel.RefreshUserSecurityRights(MenuId.VendMant);
+
+                    if (userEdit)
+                        window.ViewModel.OnEditAsync(selectedVendor);
+
+                    window.Show();
+                }
+            }
+            
+        // After the vendor window opens, the invoice is linked to the chosen vendor by matching
+        // its code, ignoring case. This runs even when the user cannot open the vendor screen.
+        if (CurrentItem is PayablesPostInvoice invoice && 
+            VendorsTable.Rows.FirstOrDefault(fd => string.Equals(selectedVendor?.VndCode, fd.VndCode, StringComparison.OrdinalIgnoreCase)) is { VendFileId: {}} vf)
+            invoice.VendorId = vf.VendFileId;
+    }
+
+    [RelayCommand]
+    private async Task OpenInventoryMaintAsync(Inventor? selectedInventory)
+    {
+        if (SecurityRepository.GetUserSecurityRightsForMenuItem(out var userEdit, out var userDelete, MenuId.Inventory))
+            if (ServiceProvider?.GetService<Inventory.InventoryManagementWindow>() is { } window)
+            {
+                if (window.ViewModel is { } vm)
+                {
+                    window.DataContext = vm;
+                    window.Owner = WpfWindow;
+                    await window.ViewModel.OnLoadedAsync(StaticData.GaltezaUserId);
+                    if (window.ViewModel.ActiveInventory.FirstOrDefault(fd => fd.Code == selectedInventory?.Code) is { } inv)
+                        window.ViewModel.CurrentInventory = inv;
+
+                    window.ViewModel.RefreshUserSecurityRights(MenuId.Inventory);
+
+                    if (userEdit)
+                        await window.ViewModel.OnEditAsync(window);
+
+                    window.Show();
+                }
+            }
+    }
+    
+    [RelayCommand]
+    private async Task OpenWorkOrdersAsync(WoLinesForPayablesPost? selectedWorkOrder)
+    {
+        if (SecurityRepository.GetUserSecurityRightsForMenuItem(out var userEdit, out var userDelete, MenuId.Payables))
+            if (ServiceProvider?.GetService<WorkOrders.WorkOrderManagementWindow>() is { } window)
+            {
+                if (window.ViewModel is { } vm)
+                {
+                    window.DataContext = vm;
+                    window.Owner = WpfWindow;
+                    await window.ViewModel.OnLoadedAsync(StaticData.GaltezaUserId);
+                    if (window.ViewModel.ActiveWorkOrders.FirstOrDefault(fd => fd.WONbr == selectedWorkOrder?.WONbr && fd.WOLineNbr == selectedWorkOrder.WOLineNbr) is { } wol)
+                        window.ViewModel.SelectedLine = wol;
+
+                    window.ViewModel.RefreshUserSecurityRights(MenuId.Payables);
+
+                    if (userEdit)
+                        await window.ViewModel.OnEditAsync(window);
+
+                    window.Show();
+                }
+            }
+    }
+
+    [RelayCommand]
+    private async Task OpenJobTypesMaintAsync(JobTypes? selectedJobTypes)
+    {
+        if (SecurityRepository.GetUserSecurityRightsForMenuItem(out var userEdit, out var userDelete, MenuId.JobTypes))
+            if (ServiceProvider?.GetService<JobTypesMaint.JobTypesManagementWindow>() is { } window)
+            {
+                if (window.ViewModel is { } vm)
+                {
+                    window.DataContext = vm;
+                    window.Owner = WpfWindow;
+                    await window.ViewModel.OnLoadedAsync(StaticData.GaltezaUserId);
+                    if (window.ViewModel.ActiveJobTypes.FirstOrDefault(fd => fd.Code == selectedJobTypes?.Code) is { } jtp)
+                        window.ViewModel.CurrentJobType = jtp;
+
+                    window.ViewModel.RefreshUserSecurityRights(MenuId.JobTypes);
+
+                    if (userEdit)
+                        window.ViewModel.OnEdit();
+
+                    window.Show();
+                }
+            }
+    }
+    
+    [RelayCommand]
+    private async Task OpenPurchaseOrdersAsync(POHeader? selectedPurchaseOrders)
+    {
+        if (SecurityRepository.GetUserSecurityRightsForMenuItem(out var userEdit, out var userDelete, MenuId.PurchaseOrders))
+            if (ServiceProvider?.GetService<PurchaseOrders.PurchaseOrderManagementWindow>() is { } window)
+            {
+                if (window.ViewModel is { } vm)
+                {
+                    window.DataContext = vm;
+                    window.Owner = WpfWindow;
+                    await window.ViewModel.OnLoadedAsync(StaticData.GaltezaUserId);
+                    if (window.ViewModel.ActivePurchaseOrders.FirstOrDefault(fd => fd.PONumber == selectedPurchaseOrders?.PONumber) is { } po)
+                        window.ViewModel.CurrentPurchaseOrder = po;
+
+                    window.ViewModel.RefreshUserSecurityRights(MenuId.PurchaseOrders);
+
+                    if (userEdit)
+                        window.ViewModel.OnEdit();
+
+                    window.Show();
+                }
+            }
+    }
+
+    [RelayCommand]
+    private async Task PrintVendorHistoryAsync()
+    {
+        try
+        {
+            var vendorIds = new List<int>();
+            if (CurrentItem is PayablesPostInvoice item && item.VendorId != null)
+            {
+                vendorIds.Add(item.VendorId.Value);
+            }
+            else
+            {
+                WpfMessageBox.Show(WpfWindow,
+                    "Selected invoice has no linked vendor.", "Vendor Required", MessageBoxButton.OK, MessageBoxImage.Error);
+
+                HideBusy();
+                return;
+            }
+
+            ShowBusy("Printing Vendor History Report");
+
+            const int reportIndex = 5;
+            var parameters = new Dictionary<string, object>
+            {
+                { "fmpsUserID", StaticData.GaltezaUserId },
+                { "RunType", reportIndex },
+                { "DateType", 2 },
+                { "paramMonthPeriod", 3 },
+                { "paramStarttDt", null! }, 
+                { "paramEndDt", null! }, 
+                { "VndKeyId", JsonUtils.ConvertListToJson(vendorIds) },
+                { "paramShowInvoiceBalances", true }
+            };
+
+            await ShowReportPreviewWindow("Vendor History", "Payables", parameters);
+
+            HideBusy();
+        }
+        catch (Exception ex)
+        {
+            _logger?.LogError(ex, "There was an issue with printing a ledger report.");
+            HideBusy();
+            WpfMessageBox.Show(WpfWindow,
+                "There was an issue with printing a vendor report.", "Preview Error", MessageBoxButton.OK, MessageBoxImage.Error, ex:ex);
+        }
+    }
+
+    [RelayCommand]
+    private async Task AutoCalcDistributionsAsync()
+    {
+        if (PostingJournal is null)
+            return;
+        
+        if (CurrentItem is PayablesPostInvoice item)
+        {
+            var distList = item.Distributions.ToList();
+            foreach (var dist in distList)
+            {
+                // The last AP-by-fund row decides the fund, and Acct1 holds that row's fund. This
+                // throws when the invoice has no AP rows.
+                var glIndex = item.ApTransByFund.Count - 1;
+                var glFund = item.ApTransByFund[glIndex].Acct1;
+                var glAcct = StaticData.GlAcctData!.GetGlAcctsFromId(dist.SelectedGlAccountId);
+                
+                // A line counts as retainage-payable when its retention percent is zero or it
+                // posts to the system retainage payable account.
+                var retainage = dist.DistRetentionPercent == 0 || AppSettings.SysRetainagePayableAccountId == dist.SelectedGlAccountId;
+
+                // A retainage line carrying an account outside the invoice fund gets a separate
+                // retainage distribution added ahead of the auto-calculation. The loop walks a
+                // copy of the list, so lines added here are not walked again.
+                if (dist.HasRetainage && glAcct?.Acct2 != glFund && retainage)
+                {
+                    var retainageDistribution = new PayablesPostDistribution();
+                    retainageDistribution.LoadFromRetainage(item, AccountControlSet);
+                    retainageDistribution.DistributionsParent = item.Distributions;
+                    item.Distributions.Add(retainageDistribution);
+                    continue;
+                }
+            }
+            
+            await item.AutoCalcDistributions();
+            UpdateAmountToDistribute(item, Array.Empty<byte>());
+        }
+    }
+    
+    [RelayCommand]
+    private async Task GetLastInvoiceNbrAsync()
+    {
+        if (PostingJournal is null)
+            return;
+        
+        if (CurrentItem is PayablesPostInvoice invoice)
+        {
+            // The query reads the 50 newest AP rows whose invoice number differs from the current
+            // one, then picks the first whose index column matches the vendor code, ignoring case.
+            // A vendor whose last invoice is older than those 50 rows is reported as not found.
+            var returnList = await Wahoo.Query(nameof(ApTrans))
+                .Where("InvoiceNbr", "<>", invoice.InvoiceNbr)
+                .OrderByDesc("EntryDate")
+                .PagingTake(50)
+                .FillListAsync<ApTrans>(WahooConnection);
+
+            var returnInvoice = returnList.FirstOrDefault(
+                fd => fd.IdxCol!.Equals(invoice.VendorCode, StringComparison.OrdinalIgnoreCase));
+
+            if (returnInvoice is not null && !string.IsNullOrEmpty(returnInvoice.InvoiceNbr) && invoice.InvoiceNbr != returnInvoice.InvoiceNbr)
+            {
+                invoice.InvoiceNbr = returnInvoice.InvoiceNbr;
+                OnPropertyChanged("CurrentItem");
+            }
+            else
+            {
+                WpfMessageBox.Show(WpfWindow, "No matching invoice was found.", "Last Invoice Not Found", MessageBoxButton.OK, MessageBoxImage.Error);
+            }
+        }
+    }
+
+    [RelayCommand]
+    private void GetBalance(PayablesPostDistribution? dist)
+    {
+        if (PostingJournal is null)
+            return;
+        
+        if (dist is not null && CurrentItem is PayablesPostInvoice invoice)
+        {
+            AddMissingApTrans();
+
+            // The journal imbalance has its sign flipped, so the line receives what it takes to
+            // balance the journal. For example, debits of 100 and credits of 150 give -50, which
+            // becomes 50.
+            var difference = PostingJournal.PostJournalTable.Rows.Sum(an => an.DebitAmount) - PostingJournal.PostJournalTable.Rows.Sum(an => an.CreditAmount);
+            difference = difference * -1;
+            var retAmt = 0.0m;
+            if (dist.HasRetainage)
+            {
+                retAmt = dist.DistRetentionPercent == 0 || AppSettings.SysRetainagePayableAccountId == dist.SelectedGlAccountId ? 
+                    Math.Abs(dist.RetainageAmt ?? 0 * -1) : dist.RetainageAmt ?? 0;
+                difference += retAmt;
+            }
+
+            if (dist.SelectedItem is VendFile vFile)
+            {
+                // When the line's account has the same fund as the selected vendor, the balancing
+                // amount is set to zero.
+                if (new ChargeAccounts(StaticData.GlAcctData!.GetGlAcctsFromId(dist.SelectedGlAccountId))!.Acct1 == vFile.Acct1)
+                    difference = 0;
+            }
+            
+            var transDistribution = new PayablesPostDistribution();
+            transDistribution.LoadFromApTransDefault(Invoices, difference, invoice.SelectedApAlloc.SoeControlNbr, 
+                PostingJournal.PostJournalTable.Rows.First(), retAmt, AccountControlSet);
+            
+            dist.SelectedGlAccountId = transDistribution.SelectedGlAccountId;
+            dist.DistAmountString = transDistribution.DistAmountString;
+            dist.DistAmount = transDistribution.DistAmount;
+            // The retention percent is forced to 100 or 0 from the computed default, and any
+            // percent the user entered is dropped.
+            dist.DistRetentionPercent = transDistribution.HasRetainage ? 100 : 0;
+            dist.HasRetainage = transDistribution.HasRetainage;
+            dist.RetainageAmt = transDistribution.RetainageAmt;
+            dist.RetainageAmtString = transDistribution.RetainageAmtString;
+
+            UpdateJournalBalance();
+            UpdateFundTotals();
+            
+            dist.DistCommentList = transDistribution.DistCommentList;
+            dist.SelectedItem = transDistribution.SelectedItem;
+            dist.DistBarCodeResult = transDistribution.DistBarCodeResult;
+            dist.HasSelectedItem = transDistribution.HasSelectedItem;
+            dist.BarCodeStatus = transDistribution.BarCodeStatus;
+            dist.RetentionString = transDistribution.RetentionString;
+            dist.ShowJobTypes = !transDistribution.HidePoBarCode && ShowJobTypes;
+            dist.DistRetentionDetailDescription = transDistribution.DistRetentionDetailDescription;
+            return;
+        }
+
+        // This message is reached only when no line or invoice is selected. It always reports the
+        // auto-charge account setting.
+        var badChargeAcct = StaticData.GlAcctData!.GetGlAcctsFromId(AppSettings.SysAutoChargeAccount);
+        var stringError = badChargeAcct is null ? "an undefined account" : $"account {badChargeAcct.Acct1.FormatToGlString(AccountControlSet)}";
+        stringError += StaticData.AccessLevel >= GaltezaUserAccessLevel.Administrator ? " that is specified in System Settings" : " that has been configured for this journal";
+        
+        WpfMessageBox.Show(WpfWindow, $"System settings is configured to add an invoice distribution line with {stringError}.  " +
+                                      "Please have your system administrator check this configuration.", "Invalid GL Account Selected", MessageBoxButton.OK, MessageBoxImage.Error);
+
+    }
+    
+    [RelayCommand]
+    private async void KeyboardShortcut(string cmd)
+    {
+        switch (cmd)
+        {
+            case StaticCode.PostShortcutNew:
+                await OnNewAsync();
+                break;
+            case StaticCode.PostShortcutSave:
+                await OnSaveAsync();
+                break;
+            case StaticCode.PostShortcutDelete:
+                await OnDeleteAsync(CurrentItem);
+                break;
+            case StaticCode.PostShortcutRefresh:
+                await OnRefreshAsync();
+                break;
+            case StaticCode.PostShortcutDocs:
+                await OnDocManagementAsync();
+                break;
+            case StaticCode.PostShortcutAddLine:
+                AddInvoiceLine();
+                break;
+            case StaticCode.PostShortcutAutoCalcDist:
+                await AutoCalcDistributionsAsync();
+                break;
+        }
+    }
+#endif
+
     public override async Task LoadJournalNumbersForSoe(string? soe)
     {
         try
@@ -331,16 +725,16 @@ public partial class PayablesPostViewModel : CogPostBaseViewModel
                 AccountControlSet = _glAcctData.AccountCtrlSettings;
             }
                 
-            RefreshUserSecurityRights(MenuId.Payables);
+            RefreshUserSecurityRights(MenuId.AccountsPayablePost);
             OnPropertyChanged("CanDeleteAllItems");
 
             CanOpenVendors = SecurityRepository.GetUserSecurityRightsForMenuItem(out var accEdit, out var accDelete, MenuId.VendMant); //Vendor
             // The out arguments are swapped on some calls. Only the returned access flag is used,
             // so the order does not matter here.
-            CanOpenInventory = SecurityRepository.GetUserSecurityRightsForMenuItem(out accDelete, out accEdit, MenuId.Inventory); //Inventory
-            CanOpenEquipment = SecurityRepository.GetUserSecurityRightsForMenuItem(out accEdit, out accDelete, MenuId.Equipment); //Equipment
+            CanOpenInventory = SecurityRepository.GetUserSecurityRightsForMenuItem(out accDelete, out accEdit, MenuId.InventoryMaintenance); //Inventory
+            CanOpenEquipment = SecurityRepository.GetUserSecurityRightsForMenuItem(out accEdit, out accDelete, MenuId.EquipmentMaintenance); //Equipment
             CanOpenJobTypes = SecurityRepository.GetUserSecurityRightsForMenuItem(out accDelete, out accEdit, MenuId.JobTypes); //JobTypes
-            CanOpenPurchaseOrders = SecurityRepository.GetUserSecurityRightsForMenuItem(out accEdit, out accDelete, MenuId.PurchaseOrders); //Purchase Order
+            CanOpenPurchaseOrders = SecurityRepository.GetUserSecurityRightsForMenuItem(out accEdit, out accDelete, MenuId.PurchaseOrderPost); //Purchase Order
 
             this.WahooTableConfiguration(VendorsTable);
             this.WahooTableConfiguration(JobTypesTable);
