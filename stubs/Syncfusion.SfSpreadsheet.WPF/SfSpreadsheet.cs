@@ -129,13 +129,13 @@ namespace Syncfusion.UI.Xaml.Spreadsheet
         }
     }
 
-    /// <summary>The spreadsheet's ribbon: Home, Insert, Data and View tabs and a backstage.</summary>
+    /// <summary>The spreadsheet's ribbon: Home, Data and View tabs (the order the export window's RibbonTabs counts on) and a backstage.</summary>
     public class SfSpreadsheetRibbon : ContentControl
     {
         public SfSpreadsheetRibbon()
         {
             var ribbon = new Ribbon();
-            foreach (var caption in new[] { "HOME", "INSERT", "DATA", "VIEW" })
+            foreach (var caption in new[] { "HOME", "DATA", "VIEW" })
                 ribbon.Items.Add(new RibbonTab { Caption = caption });
             foreach (var item in new[] { "New", "Open", "Save As" })
                 ribbon.BackStage.Items.Add(new Button { Content = item });

@@ -14,7 +14,7 @@ namespace Program.Tests.PayablesInventory;
 /// <summary>
 /// Paying staged AP invoices (PayInvoicesViewModel.Pay): one AP journal numbered from GLSOE, a PAY row (and a DSC row
 /// when the discount is still open) per invoice fund line, CA/DSE rows per fund on its links, one check per vendor
-/// numbered from the starting check (ACH vendors take "ACH"), and the staged APPrepay rows removed.
+/// numbered from the starting check (ACH vendors take "ACH"), and the staged APPay rows removed.
 /// </summary>
 public class PayInvoicesTests : IClassFixture<CogPortalFixture>
 {
@@ -38,7 +38,7 @@ public class PayInvoicesTests : IClassFixture<CogPortalFixture>
             "VendorId INT, CheckNbr NVARCHAR(20), VoucherNbr NVARCHAR(20), Flag4 INT, TicketNbr NVARCHAR(20), Description NVARCHAR(50), PostDate DATETIME, PostBy NVARCHAR(20))",
             "CREATE TABLE JrnlDscr (JrnlDscrId INTEGER PRIMARY KEY AUTOINCREMENT, JrnlNbr INT, SOE NVARCHAR(5), JrnlDescription NVARCHAR(50), PayrollID INT)",
             "CREATE TABLE GLSOE (GLSOEId INTEGER PRIMARY KEY AUTOINCREMENT, SOE NVARCHAR(5), LastJrnlNbrUsed INT, SOEControlNbr INT)",
-            "CREATE TABLE APPrepay (APPrepayId INTEGER PRIMARY KEY AUTOINCREMENT, SOEControlNbr INT, VendorCode NVARCHAR(10), InvoiceNbr NVARCHAR(20), Amount DECIMAL(18,2))",
+            "CREATE TABLE APPay (APPayId INTEGER PRIMARY KEY AUTOINCREMENT, SOEControlNbr INT, VendorCode NVARCHAR(10), InvoiceNbr NVARCHAR(20), Amount DECIMAL(18,2))",
             "CREATE TABLE Funds (FundsId INTEGER PRIMARY KEY AUTOINCREMENT, AccountLink INT, AccountsPayableCashLink INT, DiscountEarnedLink INT)",
             $"CREATE TABLE VendFile (VendFileId INTEGER PRIMARY KEY AUTOINCREMENT, {Vendor}, PaymentSource INT, VndEFTPFlag BIT)",
             $"CREATE TABLE VendFileHistory (VendFileHistoryId INTEGER PRIMARY KEY AUTOINCREMENT, VendFileId INT, {Vendor})",
@@ -92,7 +92,7 @@ public class PayInvoicesTests : IClassFixture<CogPortalFixture>
             gl.Rows.Where(r => r.SOEControlNbr is null).OrderBy(r => r.Acct1).ThenBy(r => r.SOEType)
                 .Select(r => (r.Acct1!, r.SOEType!, r.Amount!.Value)));
         Assert.Null(gl.Rows.Single(r => r.CheckNbr == "ACH").VoucherNbr);
-        Assert.Equal(0, Convert.ToInt32(await conn.ExecuteScalerAsync("SELECT COUNT(*) FROM APPrepay")));
+        Assert.Equal(0, Convert.ToInt32(await conn.ExecuteScalerAsync("SELECT COUNT(*) FROM APPay")));
         Assert.Empty(vm.OpenInvoices.Rows);
     }
 }

@@ -65,7 +65,8 @@ public class PayablesPostTests : IClassFixture<CogPortalFixture>
         using var conn = await ConnectAsync();
         StaticData.SysFiscalYearStartDate = new DateTime(2026, 1, 1);
         var chart = await AccountChangeTests.LoadChartAsync(conn);
-        var vm = new PayablesPostViewModel(NullLogger<PayablesPostViewModel>.Instance, chart) { WahooConnection = conn };
+        var logger = new FirstErrorLogger<PayablesPostViewModel>();
+        var vm = new PayablesPostViewModel(logger, chart) { WahooConnection = conn };
         // What the window's OnLoadedAsync (which needs the window) sets up: the journal, vendors and funds with their numbers.
         vm.PostingJournal = (PostJournal)Activator.CreateInstance(typeof(PostJournal), 1, conn, null, MenuId.Payables)!;
         vm.WahooTableConfiguration(vm.VendorsTable);
@@ -77,6 +78,20 @@ public class PayablesPostTests : IClassFixture<CogPortalFixture>
         foreach (var fund in vm.FundsTable.Rows)
             fund.FundNumber = chart.GetGlAcctsFromId(fund.AccountLink)?.Acct1;
 
+        // The user holds the payables post entry's rights (14, under the payables heading 13) as the login's menu list
+        // holds them; the window's OnLoadedAsync reads the rights for that entry.
+        var menus = StaticCode.UserMenuList;
+        StaticCode.UserMenuList = [new MenuItem { MenuIdentifier = (int)MenuId.AccountsPayable, MenuItems = [new MenuItem { MenuIdentifier = (int)MenuId.AccountsPayablePost, CanChange = true }] }];
+        try
+        {
+            vm.RefreshUserSecurityRights(MenuId.AccountsPayablePost);
+        }
+        finally
+        {
+            StaticCode.UserMenuList = menus;
+        }
+
+        Assert.True(vm.CanAddItem);
         vm.SelectedJournalNumber = "Next Journal";
         vm.EffDate = new DateTime(2026, 3, 2);
         Assert.True(await vm.OnLoadJournalAsync(false, false, "AP"));
@@ -96,8 +111,14 @@ public class PayablesPostTests : IClassFixture<CogPortalFixture>
                 { AcctId = id, Acct1 = acct.Acct1, Acct2 = acct.Acct2, Amount = amount, Description = "Gravel" });
         }
 
-        // Everything up to the closing "saved successfully" box runs; that box needs WPF.
-        await Assert.ThrowsAnyAsync<Exception>(() => vm.OnSaveChangesAsync(invoice, true, true));
+        Assert.True(vm.CanChangeItem);
+        // Everything up to the closing "saved successfully" box runs; that box needs WPF (ShowDialog), and so does the error box that follows.
+        var boxNeedsWpf = await Assert.ThrowsAsync<MissingMethodException>(() => vm.OnSaveChangesAsync(invoice, true, true));
+        Assert.Contains("System.Windows.Window.ShowDialog()", boxNeedsWpf.Message);
+        // The first failure is the save's own "saved successfully" box at the end of CustomSave, not the save.
+        var first = Assert.IsType<MissingMethodException>(logger.Error);
+        Assert.Contains("System.Windows.Window.ShowDialog()", first.Message);
+        Assert.Contains(nameof(PayablesPostViewModel.CustomSave), first.StackTrace);
         Assert.Equal(0m, vm.JournalBalance);
         Assert.True(await vm.OnCommitAsync(false, false));
 

@@ -52,7 +52,8 @@ public class VoidApChecksTests : IClassFixture<CogPortalFixture>
         }
 
         StaticData.SysFiscalYearStartDate = new DateTime(2026, 1, 1);
-        var vm = new VoidApChecksViewModel { WahooConnection = conn };
+        var logger = new FirstErrorLogger<VoidApChecksViewModel>();
+        var vm = new VoidApChecksViewModel(logger) { WahooConnection = conn };
         vm.SelectedPayments = new ObservableCollection<object>
         {
             new VoidApChecksViewModel.VapcGlTrans { JrnlNbr = 40, CheckNbr = "1001", VendorCode = "ACME", Amount = 100m,
@@ -60,7 +61,11 @@ public class VoidApChecksTests : IClassFixture<CogPortalFixture>
         };
 
         // Everything up to the closing "successfully voided" box runs; that box needs WPF.
-        await Assert.ThrowsAnyAsync<Exception>(() => vm.VoidChecksCommand.ExecuteAsync(null));
+        var boxNeedsWpf = await Assert.ThrowsAsync<MissingMethodException>(() => vm.VoidChecksCommand.ExecuteAsync(null));
+        Assert.Contains("System.Windows.Window.ShowDialog()", boxNeedsWpf.Message);
+        // The first failure is that box (it needs WPF's ShowDialog), after the journals below were saved.
+        var first = Assert.IsType<MissingMethodException>(logger.Error);
+        Assert.Contains("System.Windows.Window.ShowDialog()", first.Message);
 
         using var gl = new WahooTable<GLTrans>(conn);
         await gl.PrepareWahooQueryAndReadResults("SELECT * FROM GLTrans WHERE JrnlNbr = 40 ORDER BY JrnlLine");

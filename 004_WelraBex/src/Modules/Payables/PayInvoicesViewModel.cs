@@ -1,7 +1,7 @@
 // Pay Invoices (menu 16): no first-commit file defines this view model; it is written from its
-// callers. Payables post reads the APPrepay rows (SOEControlNbr, VendorCode, InvoiceNbr) to lock
-// an invoice that is staged for payment, and ClearControlLocks checks the window is open. Here the
-// user stages posted AP invoices that have no payment yet into APPrepay, or takes them out again,
+// callers. ClearControlLocks names APPay as Pay Invoices' table ("Delete From APPay" unlocks Pay
+// Invoices) and checks the window is open; payables post reads APPrepay as prepayments. Here the
+// user stages posted AP invoices that have no payment yet into APPay, or takes them out again,
 // and pays the staged ones: the AP payment journal that UnpayInvoices deletes, VoidApChecks
 // reverses, RenumberChecks renumbers and the ACH file and payment export read (PAY/DSC rows per
 // invoice fund line with check, stub, bank and vendor history; CA/DSE rows per fund). No check
@@ -28,7 +28,7 @@ namespace WelraBex.Modules.Payables;
 
 public partial class PayInvoicesViewModel : GaltezaBaseViewModel
 {
-    /// <summary>An AP invoice staged for payment (one APPrepay row).</summary>
+    /// <summary>An AP invoice staged for payment (one APPay row).</summary>
     public class ApPrepay : WahooRecord
     {
         public int? SOEControlNbr { get; set; }
@@ -97,18 +97,18 @@ public partial class PayInvoicesViewModel : GaltezaBaseViewModel
 
     /// <summary>
     /// Reads the staged invoices and the posted AP invoices (SOEType INV) whose base control number
-    /// has neither a payment (SOEType PAY) nor an APPrepay row.
+    /// has neither a payment (SOEType PAY) nor an APPay row.
     /// </summary>
     private async Task LoadAsync()
     {
-        await ApPrepayTable.PrepareWahooQueryAndReadResults("SELECT SOEControlNbr, VendorCode, InvoiceNbr, Amount FROM APPrepay ORDER BY VendorCode, InvoiceNbr");
+        await ApPrepayTable.PrepareWahooQueryAndReadResults("SELECT SOEControlNbr, VendorCode, InvoiceNbr, Amount FROM APPay ORDER BY VendorCode, InvoiceNbr");
         // One row per invoice: its fund lines (control numbers base*100+n) summed, the payable
         // lines' credit turned positive.
         await OpenInvoices.PrepareWahooQueryAndReadResults(
             "SELECT MIN(inv.SOEControlNbr) AS SOEControlNbr, inv.VendorCode, inv.InvoiceNbr, MAX(inv.EffDate) AS EffDate, 0 - SUM(inv.Amount) AS Amount FROM GLTrans inv " +
             "WHERE inv.SOE = 'AP' AND inv.SOEType = 'INV' " +
             "AND NOT EXISTS (SELECT 1 FROM GLTrans pay WHERE pay.SOE = 'AP' AND pay.SOEType = 'PAY' AND pay.SOEControlNbr/100 = inv.SOEControlNbr/100) " +
-            "AND NOT EXISTS (SELECT 1 FROM APPrepay pre WHERE pre.SOEControlNbr/100 = inv.SOEControlNbr/100) " +
+            "AND NOT EXISTS (SELECT 1 FROM APPay pre WHERE pre.SOEControlNbr/100 = inv.SOEControlNbr/100) " +
             "GROUP BY inv.SOEControlNbr/100, inv.VendorCode, inv.InvoiceNbr ORDER BY inv.VendorCode, inv.InvoiceNbr");
     }
 
@@ -123,7 +123,7 @@ public partial class PayInvoicesViewModel : GaltezaBaseViewModel
         }
 
         await WahooConnection.ExecuteParameterizedNonQueryAsync(
-            "INSERT INTO APPrepay (SOEControlNbr, VendorCode, InvoiceNbr, Amount) VALUES (@p0, @p1, @p2, @p3)",
+            "INSERT INTO APPay (SOEControlNbr, VendorCode, InvoiceNbr, Amount) VALUES (@p0, @p1, @p2, @p3)",
             [invoice.SOEControlNbr, invoice.VendorCode, invoice.InvoiceNbr, invoice.Amount]);
         await LoadAsync();
     }
@@ -138,7 +138,7 @@ public partial class PayInvoicesViewModel : GaltezaBaseViewModel
             return;
         }
 
-        await WahooConnection.ExecuteParameterizedNonQueryAsync("DELETE FROM APPrepay WHERE SOEControlNbr = @p0", [prepay.SOEControlNbr]);
+        await WahooConnection.ExecuteParameterizedNonQueryAsync("DELETE FROM APPay WHERE SOEControlNbr = @p0", [prepay.SOEControlNbr]);
         await LoadAsync();
     }
 
@@ -161,7 +161,7 @@ public partial class PayInvoicesViewModel : GaltezaBaseViewModel
         var invoiceLines = new WahooTable<GLTrans>();
         WahooTableConfiguration(invoiceLines);
         await invoiceLines.PrepareWahooQueryAndReadResults("SELECT * FROM GLTrans WHERE SOE = 'AP' AND SOEType = 'INV' " +
-            "AND SOEControlNbr/100 IN (SELECT SOEControlNbr/100 FROM APPrepay) ORDER BY VendorCode, SOEControlNbr");
+            "AND SOEControlNbr/100 IN (SELECT SOEControlNbr/100 FROM APPay) ORDER BY VendorCode, SOEControlNbr");
         if (invoiceLines.Rows.Count == 0)
         {
             WpfMessageBox.Show(WpfWindow, "There are no invoices to pay.", "Pay Invoices", MessageBoxButton.OK, MessageBoxImage.Warning);
@@ -170,7 +170,7 @@ public partial class PayInvoicesViewModel : GaltezaBaseViewModel
 
         var vendors = new WahooTable<VendFile>();
         WahooTableConfiguration(vendors);
-        await vendors.PrepareWahooQueryAndReadResults("SELECT * FROM VendFile WHERE VndCode IN (SELECT VendorCode FROM APPrepay)");
+        await vendors.PrepareWahooQueryAndReadResults("SELECT * FROM VendFile WHERE VndCode IN (SELECT VendorCode FROM APPay)");
         string? PaidBy(string? vendorCode) => vendors.Rows.FirstOrDefault(v => v.VndCode == vendorCode) switch
         {
             { PaymentSource: (int)PaymentSourceTypes.ACH } => "ACH",
@@ -223,7 +223,7 @@ public partial class PayInvoicesViewModel : GaltezaBaseViewModel
             }
 
             await journal.Save(transId);
-            await WahooConnection.ExecuteParameterizedNonQueryAsync("DELETE FROM APPrepay WHERE SOEControlNbr/100 IN (SELECT SOEControlNbr/100 FROM GLTrans WHERE SOE = 'AP' AND SOEType = 'PAY' AND JrnlNbr = @p0)",
+            await WahooConnection.ExecuteParameterizedNonQueryAsync("DELETE FROM APPay WHERE SOEControlNbr/100 IN (SELECT SOEControlNbr/100 FROM GLTrans WHERE SOE = 'AP' AND SOEType = 'PAY' AND JrnlNbr = @p0)",
                 [journal._jrnlnbr], transId);
             await WahooConnection.TransactionMaintAsync(transId, TransactionActionEnum.Commit);
         }

@@ -117,7 +117,8 @@ public partial class BarcodePrinterViewModel : GaltezaBaseViewModel
 
     /// <summary>
     /// Writes the printers in the form LookupListRepository.LoadBarcodePrinterInfo reads. Only one
-    /// printer stays the default (the first marked one, or the first printer when none is).
+    /// printer stays the default (the first marked one, or the first printer when none is); a
+    /// network printer entered as address:port is written as TCP:address:port.
     /// </summary>
     public static void SavePrinters(IEnumerable<CogBarcodePrinterInfo> printers, string path)
     {
@@ -127,7 +128,12 @@ public partial class BarcodePrinterViewModel : GaltezaBaseViewModel
 
         var defaultPrinter = list.FirstOrDefault(p => p.DefaultPrinter) ?? list.FirstOrDefault();
         foreach (var printer in list)
+        {
             printer.DefaultPrinter = ReferenceEquals(printer, defaultPrinter);
+            // The label windows read a network connection as "TCP:address:port" (address second, port third).
+            if (printer.ConnectionType == BarcodePrinterConnectionTypes.Network && printer.ConnectionString?.Split(':').Length == 2)
+                printer.ConnectionString = "TCP:" + printer.ConnectionString;
+        }
 
         Directory.CreateDirectory(Path.GetDirectoryName(path)!);
         var serializer = new XmlSerializer(typeof(SynchronizedObservableCollection<CogBarcodePrinterInfo>));
