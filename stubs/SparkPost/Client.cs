@@ -1,6 +1,12 @@
 // Stand-in for the SparkPost client (Client and its Transmissions), with only the members
-// BlackBoxEmail's BBSparkPostSender calls. SparkPost can't be reached from this build: a send
-// reports that no mail left by throwing.
+// BlackBoxEmail's BBSparkPostSender calls. SparkPost can't be reached from this build: each
+// transmission is kept as a message file (JSON: from, reply-to, subject, text, html, attachments,
+// recipients with their type) in the outbox under the user's local application data folder
+// ("SparkPost stand-in\Outbox"), and the answer counts the recipients with an email address as
+// accepted.
+using System.Text.Json;
+using System.Text.Json.Serialization;
+
 namespace SparkPost;
 
 public class Client
@@ -18,6 +24,8 @@ public class Client
 
 public class Transmissions
 {
+	private static readonly JsonSerializerOptions FileOptions = new() { WriteIndented = true, Converters = { new JsonStringEnumConverter() } };
+
 	private readonly Client _client;
 
 	public Transmissions(Client client)
@@ -25,9 +33,27 @@ public class Transmissions
 		_client = client;
 	}
 
-	public Task Send(Transmission transmission)
+	private static string OutboxPath => Path.Combine(
+		Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "SparkPost stand-in", "Outbox");
+
+	public async Task<SendTransmissionResponse> Send(Transmission transmission)
 	{
 		ArgumentNullException.ThrowIfNull(transmission);
-		throw new InvalidOperationException("The SparkPost API is not available in this build (stand-in); no mail was sent.");
+		var response = new SendTransmissionResponse
+		{
+			Id = $"{DateTime.Now:yyyyMMdd-HHmmss-fff}-{Guid.NewGuid():N}",
+			TotalAcceptedRecipients = transmission.Recipients.Count(r => !string.IsNullOrWhiteSpace(r.Address?.Email)),
+		};
+
+		Directory.CreateDirectory(OutboxPath);
+		await System.IO.File.WriteAllTextAsync(Path.Combine(OutboxPath, response.Id + ".json"), JsonSerializer.Serialize(transmission, FileOptions));
+		return response;
 	}
+}
+
+public class SendTransmissionResponse
+{
+	public string Id { get; set; }
+
+	public int TotalAcceptedRecipients { get; set; }
 }

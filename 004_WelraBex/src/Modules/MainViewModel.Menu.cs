@@ -133,19 +133,41 @@ public partial class MainViewModel
 
 	private async Task OpenDocumentsAsync(MenuItem menuItem, MenuTarget target)
 	{
+		// The Documents add-on gates these entries as it hides every window's Documents button.
+		if (!StaticData.SysGaltezaDocumentsEnabled)
+		{
+			WpfMessageBox.Show(WpfWindow, $"{menuItem.DisplayName} is not available.", SystemText.CaptionAppName, MessageBoxButton.OK, MessageBoxImage.Information);
+			return;
+		}
+
 		if (!SecurityRepository.GetUserSecurityRightsForMenuItem(out bool userCanEdit, out bool userCanDelete, (MenuId)menuItem.MenuIdentifier))
 		{
 			WpfMessageBox.Show(WpfWindow, $"You do not have permission to open {menuItem.DisplayName}.{Environment.NewLine}Please contact your administrator.", "Permission Denied", MessageBoxButton.OK, MessageBoxImage.Stop);
 			return;
 		}
 
+		// The document links window picks its module by the module's menu id in RefInt1.
+		MenuId module = (MenuId)menuItem.MenuIdentifier switch
+		{
+			MenuId.CustomersDocuments => MenuId.Customers,
+			MenuId.EquipmentDocuments => MenuId.Equipment,
+			MenuId.FixedAssetsDocuments => MenuId.FixedAssets,
+			MenuId.GeneralLedgerDocuments => MenuId.GeneralLedger,
+			MenuId.HumanResourcesDocuments => MenuId.HumanResources,
+			MenuId.InventoryDocuments => MenuId.Inventory,
+			MenuId.PayablesDocuments => MenuId.Payables,
+			MenuId.PayrollDocuments => MenuId.Payroll,
+			_ => (MenuId)menuItem.MenuIdentifier
+		};
+
 		var documentData = new DocumentDataForIpc
 		{
 			RefType1 = (byte?)target.DocumentRefType,
+			RefInt1 = (int)module,
 			Soe = target.DocumentSoe,
 			UserCanEdit = userCanEdit,
 			UserCanDelete = userCanDelete,
-			Command = DocumentCommands.OpenManager
+			Command = DocumentCommands.ManageLinksHover
 		};
 
 		await SendCallIpcToDocumentWindow(documentData, true);

@@ -114,8 +114,8 @@ public class RemoteDocumentFiles
             }
             var ocrText = HelperFunctions.RemoveExtraWhitespaces(loadedDocument.Pages[0].ExtractText());
 
-            await _documentFileTable.PrepareWahooQueryAndReadResults<DocumentFile>($"select * from DocumentFile where Crc64bit={crc}");
-            var existingFile = _documentFileTable.Rows.FirstOrDefault();
+            var existingId = await _documentFileTable.PortalInterfaceCalls.ExecuteParameterizedScalerAsync("select DocumentFileId from DocumentFile where Crc64bit=@p0", [crc]);
+            var existingFile = existingId is null or DBNull ? null : await ReadRowAsync(Convert.ToInt32(existingId));
             if (existingFile != null)
             {
                 if (!quietMode && WpfMessageBox.Show(
@@ -170,8 +170,20 @@ public class RemoteDocumentFiles
 
     private async Task<DocumentFile?> ReadRowAsync(int fileId)
     {
-        await _documentFileTable.PrepareWahooQueryAndReadResults<DocumentFile>($"select * from DocumentFile where DocumentFileId={fileId}");
-        return _documentFileTable.Rows.FirstOrDefault();
+        // The row is read by its key, given as a parameter, and is then the table's only row.
+        var file = new DocumentFile { DocumentFileId = fileId };
+        try
+        {
+            await _documentFileTable.RefreshRow(file, "select * from DocumentFile");
+        }
+        catch (WahooReadIndexNotFoundException)
+        {
+            return null;
+        }
+
+        _documentFileTable.Rows.Clear();
+        _documentFileTable.Rows.Add(file);
+        return file;
     }
 
     public async Task<DocumentManagerResults> DeleteAsync(int fileId)

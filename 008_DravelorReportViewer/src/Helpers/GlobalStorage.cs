@@ -1,4 +1,6 @@
 using System.Threading.Tasks;
+using CogUiFramework.Services;
+using Microsoft.Data.SqlClient;
 using DravelorReportViewer.Model;
 using Galteza.Data;
 using Galteza.Data.Common;
@@ -35,6 +37,40 @@ namespace DravelorReportViewer.Helpers
         }
 
         public static string GetConnectionString() => StaticData.GetConnectionString();
+
+        /// <summary>
+        /// The user connection from the start arguments (UI=, PW=, SN=, as the report centre passes
+        /// them), then GALTEZA.ini's server, base connection and optional parameters, read as
+        /// IntelliReports' designer reads them; the catalog is DB= (PassedDatabaseName).
+        /// </summary>
+        public static void SetConnection(string userId, string password, string serverName, IniFile globalSettings)
+        {
+            var connection = new SqlConnectionStringBuilder { Encrypt = false, UserID = userId ?? string.Empty, Password = password ?? string.Empty };
+            if (!string.IsNullOrWhiteSpace(serverName))
+            {
+                connection.DataSource = serverName;
+            }
+
+            foreach (var (key, prefix) in new[] { ("SQLServerName", "Data Source="), ("BaseConnectionString", ""), ("OptionalParameters", "") })
+            {
+                string value = globalSettings.IniReadValue("PROGRAMSETTINGS", key);
+                if (string.IsNullOrWhiteSpace(value))
+                {
+                    continue;
+                }
+
+                var part = new SqlConnectionStringBuilder(prefix + value);
+                foreach (string name in part.Keys)
+                {
+                    if (part.ShouldSerialize(name))
+                    {
+                        connection[name] = part[name];
+                    }
+                }
+            }
+
+            StaticData.UserConnectionString = connection.ConnectionString;
+        }
 
         public static Task<ISqlInterfaceCalls> CreateWahooConnection() => StaticData.CreateWahooConnection();
 

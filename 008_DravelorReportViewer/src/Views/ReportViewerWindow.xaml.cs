@@ -6,6 +6,7 @@ using System.Windows.Input;
 using System.Windows.Threading;
 using DravelorReportViewer.Helpers;
 using CogUiFramework.Services;
+using Galteza.Data.Common;
 using CrystalDecisions.Shared;
 using CrystalDecisions.Windows.Forms;
 using System.Windows.Interop;
@@ -28,6 +29,7 @@ namespace DravelorReportViewer.Views
         private readonly string _databaseName;
         private readonly string _userId;
         private readonly string _password;
+        private readonly string _serverName;
         private readonly bool _printOnly;
         private readonly string _passedParameters;
         private readonly bool _immediatelyRunReport;
@@ -70,6 +72,7 @@ namespace DravelorReportViewer.Views
                 if (sub.StartsWith("RPTID=", StringComparison.CurrentCultureIgnoreCase)) _reportId = Convert.ToInt32(sub.Substring(sub.IndexOf('=') + 1));
                 if (sub.StartsWith("UI=", StringComparison.CurrentCultureIgnoreCase)) _userId = sub.Substring(sub.IndexOf('=') + 1);
                 if (sub.StartsWith("PW=", StringComparison.CurrentCultureIgnoreCase)) _password = sub.Substring(sub.IndexOf('=') + 1);
+                if (sub.StartsWith("SN=", StringComparison.CurrentCultureIgnoreCase)) _serverName = sub.Substring(sub.IndexOf('=') + 1);
                 if (sub.StartsWith("PRN", StringComparison.CurrentCultureIgnoreCase)) _printOnly = true;
                 if (sub.StartsWith("Param=", StringComparison.CurrentCultureIgnoreCase)) _passedParameters = sub.Substring(sub.IndexOf('=') + 1);
                 if (sub.StartsWith("ExecNow", StringComparison.CurrentCultureIgnoreCase)) _immediatelyRunReport = true;
@@ -90,6 +93,7 @@ namespace DravelorReportViewer.Views
                 _userId = "ReportUser";
                 _password = "<password>";
             }
+            GlobalStorage.SetConnection(_userId, _password, _serverName, new IniFile(GaltezaLocalFilePaths.GlobalSettingsIniFilePath));
             // The wait cursor stays up for view-model construction and InitializeComponent, and is
             // restored when the using block ends.
             using (new OverrideCursor(Cursors.Wait))

@@ -198,8 +198,8 @@ namespace Galteza.Data.Enums
         CRJ = Journal,
         [Description("Journal Item")]
         Soe = Journal,
-        [Description("Journal Item")]
-        Receipts = Journal,
+        [Description("Transaction Item")]
+        Receipts = Transaction,
 
         /// <summary>
         /// A driver (an employee linked to equipment): a reference type of its own.

@@ -41,6 +41,8 @@ public class DropboxFileManagerTests : IClassFixture<CogPortalFixture>, IDisposa
 
         var added = await manager.AddDocumentManagerFileAsync(_source, 3, "check", null, null, "AP", true);
         Assert.True(added.FileId > 0);
+        // The same PDF again is found by its CRC and stored over its own row.
+        Assert.Equal(added.FileId, (await manager.AddDocumentManagerFileAsync(_source, 3, "check", null, null, "AP", true)).FileId);
 
         var loaded = await manager.LoadDocumentManagerFileAsync(added.FileId);
         Assert.Equal(1, loaded.LoadedDocument.Pages.Count);

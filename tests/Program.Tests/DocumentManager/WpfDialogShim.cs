@@ -67,6 +67,20 @@ static class WpfDialogShim
 				invoke.Emit(OpCodes.Ldarg_1);
 				invoke.Emit(OpCodes.Callvirt, typeof(Action).GetMethod("Invoke")!);
 				invoke.Emit(OpCodes.Ret);
+				// A message box (WpfMessageBox) is asked of its dispatcher from "another thread" here:
+				// CheckAccess says so, and Invoke(func) hands the box to ShownMessages, which records
+				// its text and answers with the default (MessageBoxResult.None), showing nothing.
+				var checkAccess = dispatcher.DefineMethod("CheckAccess", MethodAttributes.Public, typeof(bool), Type.EmptyTypes).GetILGenerator();
+				checkAccess.Emit(OpCodes.Ldc_I4_0);
+				checkAccess.Emit(OpCodes.Ret);
+				var invokeOf = dispatcher.DefineMethod("Invoke", MethodAttributes.Public);
+				var invokeResult = invokeOf.DefineGenericParameters("TResult")[0];
+				invokeOf.SetReturnType(invokeResult);
+				invokeOf.SetParameters(typeof(Func<>).MakeGenericType(invokeResult));
+				var record = invokeOf.GetILGenerator();
+				record.Emit(OpCodes.Ldarg_1);
+				record.Emit(OpCodes.Call, typeof(ShownMessages).GetMethod(nameof(ShownMessages.Record))!.MakeGenericMethod(invokeResult));
+				record.Emit(OpCodes.Ret);
 				// InvokeAsync(func) runs it at once too; awaiting its DispatcherOperation<T> gives the result (a post screen's CurrentItem hooks).
 				var operation = baseModule.DefineType("System.Windows.Threading.DispatcherOperation`1", TypeAttributes.Public | TypeAttributes.Class);
 				var operationOf = operation.MakeGenericType(operation.DefineGenericParameters("TResult"));
@@ -121,8 +135,14 @@ static class WpfDialogShim
 			// Window.Close() too, as a view model's command that closes its window after its work names it.
 			var window = module.DefineType("System.Windows.Window", TypeAttributes.Public | TypeAttributes.Class);
 			window.DefineMethod("Close", MethodAttributes.Public, typeof(void), Type.EmptyTypes).GetILGenerator().Emit(OpCodes.Ret);
+			// ShowDialog is named (never reached) by WpfMessageBox, whose boxes go to ShownMessages.
+			var showDialog = window.DefineMethod("ShowDialog", MethodAttributes.Public, typeof(bool?), Type.EmptyTypes).GetILGenerator();
+			showDialog.Emit(OpCodes.Newobj, typeof(NotSupportedException).GetConstructor(Type.EmptyTypes)!);
+			showDialog.Emit(OpCodes.Throw);
 			window.CreateType();
 			module.DefineType("System.Windows.Controls.DataGrid", TypeAttributes.Public | TypeAttributes.Class).CreateType();
+			// The report viewer's view model keeps its parameter controls in a list of UserControl.
+			module.DefineType("System.Windows.Controls.UserControl", TypeAttributes.Public | TypeAttributes.Class).CreateType();
 			// A window whose templates attach handlers implements IStyleConnector as well.
 			var styleConnector = module.DefineType("System.Windows.Markup.IStyleConnector", TypeAttributes.Public | TypeAttributes.Interface | TypeAttributes.Abstract);
 			styleConnector.DefineMethod("Connect", MethodAttributes.Public | MethodAttributes.Abstract | MethodAttributes.Virtual | MethodAttributes.NewSlot | MethodAttributes.HideBySig, typeof(void), [typeof(int), typeof(object)]);
@@ -136,8 +156,17 @@ static class WpfDialogShim
 			ctor.Emit(OpCodes.Ldarg_0);
 			ctor.Emit(OpCodes.Call, dispatcherBase.GetConstructor(Type.EmptyTypes)!);
 			ctor.Emit(OpCodes.Ret);
+			// A test may set the static field "current" to a program's own App (its GetIoC casts Current).
+			var currentField = application.DefineField("current", application, FieldAttributes.Public | FieldAttributes.Static);
 			var getCurrent = application.DefineMethod("get_Current", MethodAttributes.Public | MethodAttributes.Static | MethodAttributes.SpecialName, application, Type.EmptyTypes);
 			var current = getCurrent.GetILGenerator();
+			var fresh = current.DefineLabel();
+			current.Emit(OpCodes.Ldsfld, currentField);
+			current.Emit(OpCodes.Dup);
+			current.Emit(OpCodes.Brfalse_S, fresh);
+			current.Emit(OpCodes.Ret);
+			current.MarkLabel(fresh);
+			current.Emit(OpCodes.Pop);
 			current.Emit(OpCodes.Newobj, applicationCtor);
 			current.Emit(OpCodes.Ret);
 			application.DefineProperty("Current", PropertyAttributes.None, application, Type.EmptyTypes).SetGetMethod(getCurrent);
@@ -198,5 +227,27 @@ static class WpfDialogShim
 		var property = type.DefineProperty(name, PropertyAttributes.None, returns, null);
 		property.SetGetMethod(get);
 		return property;
+	}
+}
+
+/// <summary>
+/// The message boxes WpfMessageBox asked for in this test's flow (the shim's Dispatcher.Invoke hands
+/// each here): their text, in order. A test starts capturing by setting Capture.
+/// </summary>
+public static class ShownMessages
+{
+	static readonly AsyncLocal<List<string>> capture = new();
+
+	public static List<string> Capture
+	{
+		get => capture.Value;
+		set => capture.Value = value;
+	}
+
+	public static TResult Record<TResult>(Func<TResult> show)
+	{
+		// ShowCore's lambda keeps its parameters as fields of its closure; "text" is the message.
+		capture.Value?.Add(show.Target?.GetType().GetField("text")?.GetValue(show.Target) as string);
+		return default;
 	}
 }

@@ -541,12 +541,12 @@ public partial class ExportVendorPaymentsViewModel : GaltezaBaseViewModel
                 if (docLink is not null)
                 {
                     ct.ThrowIfCancellationRequested();
-                    // When a document is already linked, its window is opened before the new one
-                    // is added.
+                    // When a document is already linked, its file is deleted before the new one
+                    // is added, and the add moves the vendor's link onto the new file.
                     await SendCallIpcToDocumentWindow(
                         new DocumentDataForIpc
                         {
-                            Command = DocumentCommands.OpenWindow,
+                            Command = DocumentCommands.Delete,
                             RefInt1 = docLink.DocumentFileId,
                         });
                 }
@@ -565,7 +565,7 @@ public partial class ExportVendorPaymentsViewModel : GaltezaBaseViewModel
                         RefInt1 = vndId,
                         CategoryId = (int)BuildInDocumentCategoryIds.GlBatch,
                         EffDate = checkDate,
-                        UserCanDelete = docLink is null,
+                        UserCanDelete = docLink is not null,
                     });
 
                 await Task.Delay(3000, ct);

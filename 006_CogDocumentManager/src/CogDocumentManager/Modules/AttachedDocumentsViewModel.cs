@@ -1013,6 +1013,8 @@ namespace CogDocumentManager.Modules
                             (int)DocumentCategoryTypes.Statement => "DocumentStatementIcon",
                             (int)DocumentCategoryTypes.VendorPayment => "DocumentVendorPaymentIcon",
                             (int)DocumentCategoryTypes.FormalRequest => "DocumentRequestIcon",
+                            // The document links screen's categories have no icon of their own.
+                            >= (int)DocumentCategoryTypes.CarryForwardTotals and <= (int)DocumentCategoryTypes.TaxForm => "DocumentOtherIcon",
                             _ => throw new ArgumentOutOfRangeException()
                         }];
                     }
