@@ -232,7 +232,8 @@ static class WpfDialogShim
 
 /// <summary>
 /// The message boxes WpfMessageBox asked for in this test's flow (the shim's Dispatcher.Invoke hands
-/// each here): their text, in order. A test starts capturing by setting Capture.
+/// each here): their text, in order. A test starts capturing by setting Capture; then a box shows
+/// nothing and answers None. Without Capture a box throws, as WPF's absence makes it do.
 /// </summary>
 public static class ShownMessages
 {
@@ -246,8 +247,13 @@ public static class ShownMessages
 
 	public static TResult Record<TResult>(Func<TResult> show)
 	{
+		if (capture.Value is null)
+		{
+			throw new NotSupportedException("A message box needs WPF.");
+		}
+
 		// ShowCore's lambda keeps its parameters as fields of its closure; "text" is the message.
-		capture.Value?.Add(show.Target?.GetType().GetField("text")?.GetValue(show.Target) as string);
+		capture.Value.Add(show.Target?.GetType().GetField("text")?.GetValue(show.Target) as string);
 		return default;
 	}
 }
