@@ -12,7 +12,8 @@ namespace Program.Tests.DocumentManager;
 /// WelraBex as its windows reach the document manager (GaltezaBaseViewModel.SendCallIpcToDocumentWindow):
 /// the document manager runs (its mutex is held), and WelraBex's App, as App.GetIoC finds it, hands out
 /// an IPC block of the test's own, which Received reads as the document manager's listener does.
-/// Tests that use it share one collection: Application.Current is one for the process.
+/// Tests that use it share the collection "Application and connection statics": Application.Current
+/// and StaticData's connection are one for the process.
 /// </summary>
 sealed class DocumentManagerRunning : IDisposable
 {

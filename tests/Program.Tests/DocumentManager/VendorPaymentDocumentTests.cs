@@ -10,7 +10,7 @@ namespace Program.Tests.DocumentManager;
 /// Export Vendor Payments' "Document Management" action against the CogPortal stand-in, with the
 /// document manager running: what it sends for each vendor's payment PDF.
 /// </summary>
-[Collection("Document manager running")]
+[Collection("Application and connection statics")]
 public class VendorPaymentDocumentTests : IClassFixture<CogPortalFixture>, IDisposable
 {
 	readonly CogPortalFixture _portal;

@@ -12,7 +12,7 @@ namespace Program.Tests.ReportViewer;
 /// The Crystal report viewer's database connection, from the arguments the report centre starts it
 /// with (ReportLoader: DB=, UI=, PW=, SN=) and GALTEZA.ini's server, as its window hands them on.
 /// </summary>
-[Collection("Document manager running")]
+[Collection("Application and connection statics")]
 public class ReportViewerConnectionTests : IDisposable
 {
 	readonly string _ini = Path.Combine(Path.GetTempPath(), $"GALTEZA-{Guid.NewGuid():N}.ini");

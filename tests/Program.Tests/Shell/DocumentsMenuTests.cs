@@ -15,7 +15,7 @@ namespace Program.Tests.Shell;
 /// The module Documents entries (181-188) through the menu's command, as the main menu runs them,
 /// with the document manager running.
 /// </summary>
-[Collection("Document manager running")]
+[Collection("Application and connection statics")]
 public class DocumentsMenuTests : IDisposable
 {
 	readonly DocumentManagerRunning _documentManager = new();
