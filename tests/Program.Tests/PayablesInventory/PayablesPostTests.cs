@@ -4,6 +4,7 @@ using System.Threading.Tasks;
 using Galteza.Data.Common;
 using Galteza.Data.Tables;
 using Microsoft.Extensions.Logging.Abstractions;
+using Program.Tests.DocumentManager;
 using Program.Tests.GeneralLedger;
 using Program.Tests.SharedCode;
 using WahooORM;
@@ -112,13 +113,10 @@ public class PayablesPostTests : IClassFixture<CogPortalFixture>
         }
 
         Assert.True(vm.CanChangeItem);
-        // Everything up to the closing "saved successfully" box runs; that box needs WPF (ShowDialog), and so does the error box that follows.
-        var boxNeedsWpf = await Assert.ThrowsAsync<MissingMethodException>(() => vm.OnSaveChangesAsync(invoice, true, true));
-        Assert.Contains("System.Windows.Window.ShowDialog()", boxNeedsWpf.Message);
-        // The first failure is the save's own "saved successfully" box at the end of CustomSave, not the save.
-        var first = Assert.IsType<MissingMethodException>(logger.Error);
-        Assert.Contains("System.Windows.Window.ShowDialog()", first.Message);
-        Assert.Contains(nameof(PayablesPostViewModel.CustomSave), first.StackTrace);
+        ShownMessages.Capture = [];
+        await vm.OnSaveChangesAsync(invoice, true, true);
+        Assert.Null(logger.Error);
+        Assert.Equal(["The transaction has saved successfully."], ShownMessages.Capture);
         Assert.Equal(0m, vm.JournalBalance);
         Assert.True(await vm.OnCommitAsync(false, false));
 

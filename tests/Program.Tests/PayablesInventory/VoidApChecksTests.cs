@@ -4,6 +4,7 @@ using System.Linq;
 using System.Threading.Tasks;
 using Galteza.Data.Common;
 using Galteza.Data.Tables;
+using Program.Tests.DocumentManager;
 using Program.Tests.SharedCode;
 using WahooORM;
 using WelraBex.Modules.Payables;
@@ -60,12 +61,9 @@ public class VoidApChecksTests : IClassFixture<CogPortalFixture>
                 EffDate = new DateTime(2026, 2, 10), VoidDate = new DateTime(2026, 3, 5) },
         };
 
-        // Everything up to the closing "successfully voided" box runs; that box needs WPF.
-        var boxNeedsWpf = await Assert.ThrowsAsync<MissingMethodException>(() => vm.VoidChecksCommand.ExecuteAsync(null));
-        Assert.Contains("System.Windows.Window.ShowDialog()", boxNeedsWpf.Message);
-        // The first failure is that box (it needs WPF's ShowDialog), after the journals below were saved.
-        var first = Assert.IsType<MissingMethodException>(logger.Error);
-        Assert.Contains("System.Windows.Window.ShowDialog()", first.Message);
+        ShownMessages.Capture = [];
+        await vm.VoidChecksCommand.ExecuteAsync(null);
+        Assert.Equal("The selected payments were successfully voided.", ShownMessages.Capture[0]);
 
         using var gl = new WahooTable<GLTrans>(conn);
         await gl.PrepareWahooQueryAndReadResults("SELECT * FROM GLTrans WHERE JrnlNbr = 40 ORDER BY JrnlLine");
