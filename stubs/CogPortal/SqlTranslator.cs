@@ -18,7 +18,9 @@ namespace CogPortal;
 
 internal static partial class SqlTranslator
 {
-    [GeneratedRegex(@"Licen[cs]e|\bActivation\b", RegexOptions.IgnoreCase)]
+    // A table whose name holds Licence/License, named after FROM, JOIN, INTO, UPDATE, TABLE or DELETE (or later in
+    // a FROM list), and the Activation value; columns that merely contain the word pass.
+    [GeneratedRegex(@"\b(?:FROM|JOIN|INTO|UPDATE|TABLE|DELETE)\s+(?:[\w\[\]\.]+(?:\s+(?:AS\s+)?\w+)?\s*,\s*)*(?:[\w\[\]]+\.)*\[?\w*Licen[cs]e|\bActivation\b", RegexOptions.IgnoreCase)]
     private static partial Regex LicenceNames();
 
     [GeneratedRegex(@"\bSCOPE_IDENTITY\s*\(\s*\)", RegexOptions.IgnoreCase)]

@@ -35,7 +35,6 @@ public class PdfCode39Barcode
     public float NarrowBarWidth { get; set; } = 1;
     public TextLocation TextDisplayLocation { get; set; } = TextLocation.Bottom;
     public PdfFont Font { get; set; }
-    public PdfColor BarColor { get; set; } = new(0, 0, 0);
 
     /// <summary>The characters drawn: the text (upper case, unknown characters dropped) between start and stop.</summary>
     private string Encoded => "*" + new string((Text ?? string.Empty).ToUpperInvariant().Where(c => c != '*' && Patterns.ContainsKey(c)).ToArray()) + "*";
@@ -67,7 +66,7 @@ public class PdfCode39Barcode
         var narrow = NarrowBarWidth * scale;
         var barHeight = bounds.Height > 0 ? Math.Max(1, bounds.Height - TextHeight) : BarHeight;
         var barTop = TextDisplayLocation == TextLocation.Top ? bounds.Y + TextHeight : bounds.Y;
-        var brush = new PdfSolidBrush(BarColor);
+        var brush = new PdfSolidBrush(new PdfColor(0, 0, 0));
         var x = bounds.X;
         foreach (var c in Encoded)
         {

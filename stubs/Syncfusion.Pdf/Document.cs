@@ -381,15 +381,12 @@ namespace Syncfusion.Pdf
         }
 
         public string Title { get => _document.Inner.Info.Title; set => _document.Inner.Info.Title = value; }
-        public string Author { get => _document.Inner.Info.Author; set => _document.Inner.Info.Author = value; }
         public string Subject { get => _document.Inner.Info.Subject; set => _document.Inner.Info.Subject = value; }
         public string Keywords { get => _document.Inner.Info.Keywords; set => _document.Inner.Info.Keywords = value; }
         public string Creator { get => _document.Inner.Info.Creator; set => _document.Inner.Info.Creator = value; }
 
         /// <summary>The producer; PDFsharp writes its own name there when saving.</summary>
         public string Producer { get; set; }
-
-        public DateTime CreationDate { get => _document.Inner.Info.CreationDate; set => _document.Inner.Info.CreationDate = value; }
 
         public XmpMetadata XmpMetadata => _document.Xmp;
 
@@ -487,27 +484,14 @@ namespace Syncfusion.Pdf
             _xmp?.ApplyTo(Inner);
         }
 
-        public void Save(string fileName) => File.WriteAllBytes(fileName, SaveToBytes());
+        public void Save(string fileName) => File.WriteAllBytes(fileName, SavePlain());
 
-        public void Save(Stream stream) => stream.Write(SaveToBytes());
+        public void Save(Stream stream) => stream.Write(SavePlain());
 
         /// <summary>
         /// The document as PDF bytes. PDFsharp closes a document once it is saved, so work goes on
-        /// in a copy reopened from the (unencrypted) bytes; passwords and permissions are applied to
-        /// the output only.
+        /// in a copy reopened from the bytes.
         /// </summary>
-        private byte[] SaveToBytes()
-        {
-            var plain = SavePlain();
-            if (_security == null || !_security.IsSet)
-                return plain;
-            var secured = PdfReader.Open(new MemoryStream(plain), PdfDocumentOpenMode.Modify);
-            _security.ApplyTo(secured);
-            using var output = new MemoryStream();
-            secured.Save(output, false);
-            return output.ToArray();
-        }
-
         private byte[] SavePlain()
         {
             PrepareForSave();
@@ -611,10 +595,7 @@ namespace Syncfusion.Pdf
 
         public PdfDocument(PdfConformanceLevel conformance) : this()
         {
-            Conformance = conformance;
         }
-
-        public PdfConformanceLevel Conformance { get; }
 
         public PdfPageCollection Pages { get; private set; }
 
@@ -753,50 +734,12 @@ namespace Syncfusion.Pdf.Security
         EncryptOnlyAttachments = 2
     }
 
-    [Flags]
-    public enum PdfPermissionsFlags
-    {
-        Default = 0,
-        Print = 4,
-        EditContent = 8,
-        CopyContent = 16,
-        EditAnnotations = 32,
-        FillFields = 256,
-        AccessibilityCopyContent = 512,
-        AssembleDocument = 1024,
-        FullQualityPrint = 2048
-    }
-
-    /// <summary>Passwords and permissions, written as the document's PDFsharp security settings.</summary>
+    /// <summary>Encryption settings; with no password to encrypt with, the document is saved as it is.</summary>
     public class PdfSecurity
     {
-        public string UserPassword { get; set; } = string.Empty;
-        public string OwnerPassword { get; set; } = string.Empty;
-        public PdfPermissionsFlags Permissions { get; set; } = PdfPermissionsFlags.Default;
         public PdfEncryptionAlgorithm Algorithm { get; set; } = PdfEncryptionAlgorithm.AES;
         public PdfEncryptionKeySize KeySize { get; set; } = PdfEncryptionKeySize.Key128Bit;
         public PdfEncryptionOptions EncryptionOptions { get; set; }
-
-        internal bool IsSet => !string.IsNullOrEmpty(UserPassword) || !string.IsNullOrEmpty(OwnerPassword);
-
-        internal void ApplyTo(SharpDocument document)
-        {
-            if (!IsSet)
-                return;
-            var settings = document.SecuritySettings;
-            settings.UserPassword = UserPassword;
-            settings.OwnerPassword = string.IsNullOrEmpty(OwnerPassword) ? UserPassword : OwnerPassword;
-            if (Permissions != PdfPermissionsFlags.Default)
-            {
-                settings.PermitPrint = Permissions.HasFlag(PdfPermissionsFlags.Print);
-                settings.PermitModifyDocument = Permissions.HasFlag(PdfPermissionsFlags.EditContent);
-                settings.PermitExtractContent = Permissions.HasFlag(PdfPermissionsFlags.CopyContent);
-                settings.PermitAnnotations = Permissions.HasFlag(PdfPermissionsFlags.EditAnnotations);
-                settings.PermitFormsFill = Permissions.HasFlag(PdfPermissionsFlags.FillFields);
-                settings.PermitAssembleDocument = Permissions.HasFlag(PdfPermissionsFlags.AssembleDocument);
-                settings.PermitFullQualityPrint = Permissions.HasFlag(PdfPermissionsFlags.FullQualityPrint);
-            }
-        }
     }
 }
 

@@ -60,21 +60,10 @@ public static class PdfBrushes
     public static PdfBrush Black => new PdfSolidBrush(System.Drawing.Color.Black);
     public static PdfBrush White => new PdfSolidBrush(System.Drawing.Color.White);
     public static PdfBrush Gray => new PdfSolidBrush(System.Drawing.Color.Gray);
-    public static PdfBrush LightGray => new PdfSolidBrush(System.Drawing.Color.LightGray);
     public static PdfBrush DarkGray => new PdfSolidBrush(System.Drawing.Color.DarkGray);
     public static PdfBrush Red => new PdfSolidBrush(System.Drawing.Color.Red);
     public static PdfBrush Blue => new PdfSolidBrush(System.Drawing.Color.Blue);
     public static PdfBrush Transparent => new PdfSolidBrush(System.Drawing.Color.Transparent);
-}
-
-public enum PdfDashStyle
-{
-    Solid,
-    Dash,
-    Dot,
-    DashDot,
-    DashDotDot,
-    Custom
 }
 
 public class PdfPen
@@ -99,28 +88,14 @@ public class PdfPen
 
     public PdfColor Color { get; set; }
     public float Width { get; set; }
-    public PdfDashStyle DashStyle { get; set; }
 
-    internal XPen ToXPen(double alpha)
-    {
-        var pen = new XPen(Color.ToXColor(alpha), Width);
-        pen.DashStyle = DashStyle switch
-        {
-            PdfDashStyle.Dash => XDashStyle.Dash,
-            PdfDashStyle.Dot => XDashStyle.Dot,
-            PdfDashStyle.DashDot => XDashStyle.DashDot,
-            PdfDashStyle.DashDotDot => XDashStyle.DashDotDot,
-            _ => XDashStyle.Solid
-        };
-        return pen;
-    }
+    internal XPen ToXPen(double alpha) => new(Color.ToXColor(alpha), Width);
 }
 
 public static class PdfPens
 {
     public static PdfPen Black => new(System.Drawing.Color.Black);
     public static PdfPen Gray => new(System.Drawing.Color.Gray);
-    public static PdfPen LightGray => new(System.Drawing.Color.LightGray);
     public static PdfPen White => new(System.Drawing.Color.White);
     public static PdfPen Red => new(System.Drawing.Color.Red);
     public static PdfPen Transparent => new(System.Drawing.Color.Transparent);
@@ -348,7 +323,6 @@ public class PdfStringFormat
     public PdfVerticalAlignment LineAlignment { get; set; }
     public PdfWordWrapType WordWrap { get; set; } = PdfWordWrapType.Word;
     public float CharacterSpacing { get; set; }
-    public float LineSpacing { get; set; }
     public bool LineLimit { get; set; } = true;
     public float ParagraphIndent { get; set; }
 }
@@ -554,7 +528,7 @@ public class PdfGraphics
         if (string.IsNullOrEmpty(s))
             return;
         var lines = TextLayout.Wrap(s, font, layoutRectangle.Width, format);
-        var lineHeight = font.Height + (format?.LineSpacing ?? 0);
+        var lineHeight = font.Height;
         if (layoutRectangle.Height > 0 && format?.LineLimit != false)
         {
             var maxLines = Math.Max(1, (int)((layoutRectangle.Height + 0.5f) / lineHeight));
@@ -619,13 +593,6 @@ public class PdfGraphics
         if (Record(g => g.DrawLine(pen, x1, y1, x2, y2)))
             return;
         G.DrawLine(pen.ToXPen(_alpha), x1, y1, x2, y2);
-    }
-
-    public void DrawEllipse(PdfPen pen, PdfBrush brush, RectangleF rectangle)
-    {
-        if (Record(g => g.DrawEllipse(pen, brush, rectangle)))
-            return;
-        G.DrawEllipse(pen?.ToXPen(_alpha), brush?.ToXBrush(_alpha), rectangle.X, rectangle.Y, rectangle.Width, rectangle.Height);
     }
 
     public void DrawImage(PdfImage image, PointF point) => DrawImage(image, point.X, point.Y, image.Width, image.Height);

@@ -50,18 +50,6 @@ namespace Syncfusion.Pdf.Graphics
         public RectangleF Bounds { get; }
     }
 
-    public class PdfTextLayoutResult : PdfLayoutResult
-    {
-        public PdfTextLayoutResult(PdfPage page, RectangleF bounds, string remainder, RectangleF lastLineBounds) : base(page, bounds)
-        {
-            Remainder = remainder;
-            LastLineBounds = lastLineBounds;
-        }
-
-        public string Remainder { get; }
-        public RectangleF LastLineBounds { get; }
-    }
-
     public abstract class PdfLayoutElement
     {
         public PdfLayoutResult Draw(PdfPage page, PointF location) => Draw(page, location, null);
@@ -214,7 +202,7 @@ namespace Syncfusion.Pdf.Graphics
             var client = page.GetClientSize();
             var width = bounds.Width > 0 ? bounds.Width : client.Width - bounds.X;
             var lines = TextLayout.Wrap(Text ?? string.Empty, font, width, StringFormat);
-            var lineHeight = font.Height + (StringFormat?.LineSpacing ?? 0);
+            var lineHeight = font.Height;
             var area = new RectangleF(bounds.X, bounds.Y, width, bounds.Height > 0 ? bounds.Height : client.Height - bounds.Y);
             var current = page;
             var index = 0;
@@ -231,10 +219,7 @@ namespace Syncfusion.Pdf.Graphics
                 index += take;
                 var used = new RectangleF(area.X, area.Y, area.Width, bounds.Height > 0 && format.Layout == PdfLayoutType.OnePage ? area.Height : Math.Max(lineHeight, take * lineHeight));
                 if (index >= lines.Count || format.Layout == PdfLayoutType.OnePage)
-                {
-                    var remainder = index >= lines.Count ? null : string.Join(" ", lines.Skip(index));
-                    return new PdfTextLayoutResult(current, used, remainder, new RectangleF(used.X, used.Bottom - lineHeight, used.Width, lineHeight));
-                }
+                    return new PdfLayoutResult(current, used);
                 current = NextPage(current);
                 var next = format.PaginateBounds;
                 area = next.IsEmpty ? new RectangleF(bounds.X, 0, width, current.GetClientSize().Height) : next;
@@ -250,7 +235,6 @@ namespace Syncfusion.Pdf.Graphics
             {
                 WordWrap = StringFormat.WordWrap,
                 CharacterSpacing = StringFormat.CharacterSpacing,
-                LineSpacing = StringFormat.LineSpacing,
                 ParagraphIndent = StringFormat.ParagraphIndent
             };
         }

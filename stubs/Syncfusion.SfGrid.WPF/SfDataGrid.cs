@@ -251,7 +251,9 @@ public class SfDataGrid : SfGridBase, IDisposable
 
     /// <summary>
     /// The selected items; a bound list is kept in step with the grid's selection, and the items it
-    /// holds when bound are selected (those this grid shows; grids may share one list).
+    /// holds when bound or is given later are selected (those this grid shows; grids may share one
+    /// list). The grid owns a list of its own: while the bound value is null, the grid's own list is
+    /// handed to the binding.
     /// </summary>
     public new IList SelectedItems
     {
@@ -259,17 +261,46 @@ public class SfDataGrid : SfGridBase, IDisposable
         set => SetValue(SelectedItemsProperty, value);
     }
 
+    private readonly ObservableCollection<object> _ownSelectedItems = new();
+
     private static void OnSelectedItemsChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
     {
         var grid = (SfDataGrid)d;
+        if (e.OldValue is INotifyCollectionChanged oldList)
+            oldList.CollectionChanged -= grid.OnSelectedItemsListChanged;
+        if (e.NewValue == null)
+        {
+            grid.Dispatcher.BeginInvoke(() =>
+            {
+                if (grid.SelectedItems == null)
+                    grid.SetCurrentValue(SelectedItemsProperty, grid._ownSelectedItems);
+            });
+            return;
+        }
+        if (e.NewValue is INotifyCollectionChanged newList)
+            newList.CollectionChanged += grid.OnSelectedItemsListChanged;
         if (e.NewValue is not IList list || grid.SelectionMode is GridSelectionMode.Single or GridSelectionMode.None)
             return;
         var wanted = list.Cast<object>().ToList();
-        grid.Dispatcher.BeginInvoke(() =>
-        {
-            foreach (var item in wanted.Where(i => grid.Items.Contains(i) && !((DataGrid)grid).SelectedItems.Contains(i)))
-                ((DataGrid)grid).SelectedItems.Add(item);
-        });
+        grid.Dispatcher.BeginInvoke(() => grid.SelectShown(wanted));
+    }
+
+    private void SelectShown(IEnumerable<object> wanted)
+    {
+        foreach (var item in wanted.Where(i => Items.Contains(i) && !base.SelectedItems.Contains(i)))
+            base.SelectedItems.Add(item);
+    }
+
+    /// <summary>Items added to or removed from the selection list by its owner are selected or unselected.</summary>
+    private void OnSelectedItemsListChanged(object sender, NotifyCollectionChangedEventArgs e)
+    {
+        if (SelectionMode is GridSelectionMode.Single or GridSelectionMode.None)
+            return;
+        if (e.Action == NotifyCollectionChangedAction.Reset)
+            UnselectAll();
+        foreach (var item in e.OldItems ?? Array.Empty<object>())
+            base.SelectedItems.Remove(item);
+        SelectShown(e.NewItems?.Cast<object>() ?? []);
     }
 
     public static readonly DependencyProperty SortColumnDescriptionsProperty =
@@ -389,6 +420,7 @@ public class SfDataGrid : SfGridBase, IDisposable
     public SfDataGrid()
     {
         Columns.Attach(this);
+        SetCurrentValue(SelectedItemsProperty, _ownSelectedItems);
         GridColumnSizer = new GridColumnSizer(this);
         HeadersVisibility = DataGridHeadersVisibility.Column;
         RowDetailsVisibilityMode = DataGridRowDetailsVisibilityMode.Collapsed;
@@ -830,8 +862,6 @@ public class SearchHelper
     /// <summary>The cell found by the last FindNext.</summary>
     public RowColumnIndex CurrentRowColumnIndex { get; private set; } = RowColumnIndex.Empty;
 
-    public bool AllowCaseSensitiveSearch { get; set; }
-
     public void ClearSearch()
     {
         SearchText = string.Empty;
@@ -855,7 +885,6 @@ public class SearchHelper
         var columns = _grid.Columns.OfType<GridColumn>().Where(c => c.Visibility == Visibility.Visible).OrderBy(c => c.DisplayIndex).ToList();
         if (records.Count == 0 || columns.Count == 0)
             return false;
-        var comparison = AllowCaseSensitiveSearch ? StringComparison.CurrentCulture : StringComparison.CurrentCultureIgnoreCase;
         var startRecord = CurrentRowColumnIndex.IsEmpty ? 0 : CurrentRowColumnIndex.RowIndex - 1;
         var startColumn = CurrentRowColumnIndex.IsEmpty ? 0 : columns.FindIndex(c => c.DisplayIndex == CurrentRowColumnIndex.ColumnIndex) + 1;
         var total = records.Count * columns.Count;
@@ -866,7 +895,7 @@ public class SearchHelper
             var record = records[p / columns.Count];
             var column = columns[p % columns.Count];
             var value = GridCellValue.Get(record.Data, column);
-            if (value != null && value.Contains(text, comparison))
+            if (value != null && value.Contains(text, StringComparison.CurrentCultureIgnoreCase))
             {
                 CurrentRowColumnIndex = new RowColumnIndex(p / columns.Count + 1, column.DisplayIndex);
                 return true;

@@ -18,15 +18,13 @@ namespace Syncfusion.UI.Xaml.Maps;
 
 public class ZoomEventArgs : EventArgs
 {
-    public ZoomEventArgs(double zoomLevel, double previousLevel)
+    public ZoomEventArgs(double zoomLevel)
     {
         ZoomLevel = (int)Math.Round(zoomLevel);
-        PreviousLevel = (int)Math.Round(previousLevel);
     }
 
-    // Whole zoom levels, as the callers keep them.
+    // A whole zoom level, as the callers keep it.
     public int ZoomLevel { get; }
-    public int PreviousLevel { get; }
 }
 
 public class SelectionEventArgs : EventArgs
@@ -40,7 +38,6 @@ public abstract class MapElement : DependencyObject
 {
     public Brush Fill { get; set; }
     public Brush Stroke { get; set; }
-    public double StrokeThickness { get; set; } = 1;
 }
 
 /// <summary>A polygon of (latitude, longitude) points: X is the latitude, Y the longitude.</summary>
@@ -78,22 +75,19 @@ public class SfMap : Grid
 
     public ObservableCollection<ShapeFileLayer> Layers { get; }
 
-    public double MinZoom { get; set; } = 1;
-    public double MaxZoom { get; set; } = 20;
-
     public double ZoomLevel
     {
         get => _zoomLevel;
         set
         {
             var old = _zoomLevel;
-            _zoomLevel = Math.Min(Math.Max(value, MinZoom), MaxZoom);
+            _zoomLevel = Math.Min(Math.Max(value, 1), 20);
             foreach (var layer in Layers)
                 layer.Redraw();
             if (_zoomLevel > old)
-                ZoomedIn?.Invoke(this, new ZoomEventArgs(_zoomLevel, old));
+                ZoomedIn?.Invoke(this, new ZoomEventArgs(_zoomLevel));
             else if (_zoomLevel < old)
-                ZoomedOut?.Invoke(this, new ZoomEventArgs(_zoomLevel, old));
+                ZoomedOut?.Invoke(this, new ZoomEventArgs(_zoomLevel));
         }
     }
 
@@ -148,8 +142,8 @@ public class ShapeFileLayer : Canvas
             SelectedMapShapes.Add(shape);
         foreach (var s in _shapes)
         {
-            if (s.Content is Polygon polygon && s.DataContext is MapElement element)
-                polygon.StrokeThickness = ReferenceEquals(s, shape) ? element.StrokeThickness * 3 : element.StrokeThickness;
+            if (s.Content is Polygon polygon)
+                polygon.StrokeThickness = ReferenceEquals(s, shape) ? 3 : 1;
         }
         ShapesSelected?.Invoke(this, new SelectionEventArgs(SelectedMapShapes.ToList()));
     }
@@ -170,7 +164,7 @@ public class ShapeFileLayer : Canvas
             {
                 Fill = element.Fill ?? Brushes.Transparent,
                 Stroke = element.Stroke ?? Brushes.Black,
-                StrokeThickness = element.StrokeThickness,
+                StrokeThickness = 1,
                 Points = new PointCollection(mapPolygon.Points.Select(projection.GetPointFromLatLon))
             };
             var shape = new MapShape { Content = polygon, DataContext = element };
@@ -240,7 +234,7 @@ public class ImageryLayer : ShapeFileLayer
     private double Scale => 2 * Math.Pow(2, Map?.ZoomLevel ?? 1);
 
     /// <summary>Layer position of a (latitude, longitude) point.</summary>
-    public Point GetPointFromLatLon(Point latLon)
+    internal Point GetPointFromLatLon(Point latLon)
         => new(ActualWidth / 2 + (latLon.Y - Center.Y) * Scale, ActualHeight / 2 - (latLon.X - Center.X) * Scale);
 
     /// <summary>(latitude, longitude) of a layer position.</summary>

@@ -81,12 +81,4 @@ public static class SfSkinManager
 
     public static void RegisterThemeSettings(string themeName, IThemeSetting themeSetting)
         => _themeSettings[themeName] = themeSetting;
-
-    public static IThemeSetting GetThemeSettings(string themeName)
-        => _themeSettings.TryGetValue(themeName, out var settings) ? settings : null;
-
-    public static readonly DependencyProperty ThemeProperty =
-        DependencyProperty.RegisterAttached("Theme", typeof(Theme), typeof(SfSkinManager), new PropertyMetadata(null));
-    public static Theme GetTheme(DependencyObject obj) => (Theme)obj.GetValue(ThemeProperty);
-    public static void SetTheme(DependencyObject obj, Theme value) => obj.SetValue(ThemeProperty, value);
 }

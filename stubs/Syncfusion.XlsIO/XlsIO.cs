@@ -43,12 +43,10 @@ namespace Syncfusion.XlsIO
         IWorksheets Worksheets { get; }
         IStyles Styles { get; }
         ExcelVersion Version { get; set; }
-        IWorksheet ActiveSheet { get; }
         void SaveAs(string fileName);
         void SaveAs(Stream stream);
         void Close();
         void Protect(bool isProtectWindow, bool isProtectContent);
-        void Protect(bool isProtectWindow, bool isProtectContent, string password);
     }
 
     public interface IWorksheets : IEnumerable<IWorksheet>
@@ -72,14 +70,10 @@ namespace Syncfusion.XlsIO
         IRange[] Columns { get; }
         void Clear();
         void EnableSheetCalculations();
-        void DisableSheetCalculations();
         int ImportData(IEnumerable arrObject, int firstRow, int firstColumn, bool includeHeader);
-        int ImportDataTable(DataTable dataTable, bool isFieldNameShown, int firstRow, int firstColumn);
         int ImportDataTable(DataTable dataTable, bool isFieldNameShown, int firstRow, int firstColumn, bool preserveTypes);
         void SetDefaultColumnStyle(int iColumnIndex, IStyle defaultStyle);
         void SetDefaultColumnStyle(int iStartColumnIndex, int iEndColumnIndex, IStyle defaultStyle);
-        void SetColumnWidth(int iColumnIndex, double value);
-        void AutofitColumn(int columnIndex);
     }
 
     public interface IRange : IEnumerable<IRange>
@@ -99,13 +93,10 @@ namespace Syncfusion.XlsIO
         int Column { get; }
         int LastRow { get; }
         int LastColumn { get; }
-        string AddressLocal { get; }
         void Merge();
-        void UnMerge();
         void Group(ExcelGroupBy groupBy);
         void CollapseGroup(ExcelGroupBy groupBy);
         void AutofitColumns();
-        void AutofitRows();
         void Clear();
     }
 
@@ -113,9 +104,7 @@ namespace Syncfusion.XlsIO
     {
         bool Bold { get; set; }
         bool Italic { get; set; }
-        bool Underline { get; set; }
         double Size { get; set; }
-        string FontName { get; set; }
     }
 
     public interface IBorder
@@ -136,7 +125,6 @@ namespace Syncfusion.XlsIO
         ExcelHAlign HorizontalAlignment { get; set; }
         ExcelVAlign VerticalAlignment { get; set; }
         string NumberFormat { get; set; }
-        bool WrapText { get; set; }
     }
 
     public interface IStyle : IExtendedFormat
@@ -235,7 +223,6 @@ namespace Syncfusion.XlsIO.Implementation
         public IWorksheets Worksheets { get; }
         public IStyles Styles { get; }
         public ExcelVersion Version { get; set; }
-        public IWorksheet ActiveSheet => Worksheets.Count == 0 ? null : Worksheets[0];
 
         public event Action Closed;
 
@@ -267,16 +254,14 @@ namespace Syncfusion.XlsIO.Implementation
         /// Protects the workbook: the first flag locks the window layout, the second the structure
         /// (sheets cannot be added, removed or renamed).
         /// </summary>
-        public void Protect(bool isProtectWindow, bool isProtectContent) => Protect(isProtectWindow, isProtectContent, null);
-
-        public void Protect(bool isProtectWindow, bool isProtectContent, string password)
+        public void Protect(bool isProtectWindow, bool isProtectContent)
         {
             var allowed = XLWorkbookProtectionElements.Everything;
             if (isProtectWindow)
                 allowed &= ~XLWorkbookProtectionElements.Windows;
             if (isProtectContent)
                 allowed &= ~XLWorkbookProtectionElements.Structure;
-            Book.Protect(password, XLProtectionAlgorithm.DefaultProtectionAlgorithm, allowed);
+            Book.Protect(null, XLProtectionAlgorithm.DefaultProtectionAlgorithm, allowed);
         }
     }
 
@@ -362,10 +347,6 @@ namespace Syncfusion.XlsIO.Implementation
         {
         }
 
-        public void DisableSheetCalculations()
-        {
-        }
-
         /// <summary>
         /// Writes one row per object, one column per public property (in declaration order), with
         /// the property names as a header row when includeHeader. Returns the rows written.
@@ -410,9 +391,6 @@ namespace Syncfusion.XlsIO.Implementation
             return row - firstRow;
         }
 
-        public int ImportDataTable(DataTable dataTable, bool isFieldNameShown, int firstRow, int firstColumn)
-            => ImportDataTable(dataTable, isFieldNameShown, firstRow, firstColumn, false);
-
         /// <summary>Writes the table's rows (and its column names first when isFieldNameShown).</summary>
         public int ImportDataTable(DataTable dataTable, bool isFieldNameShown, int firstRow, int firstColumn, bool preserveTypes)
         {
@@ -444,10 +422,6 @@ namespace Syncfusion.XlsIO.Implementation
             for (var c = iStartColumnIndex; c <= iEndColumnIndex; c++)
                 named.ApplyTo(Sheet.Column(c).Style);
         }
-
-        public void SetColumnWidth(int iColumnIndex, double value) => Sheet.Column(iColumnIndex).Width = value;
-
-        public void AutofitColumn(int columnIndex) => Sheet.Column(columnIndex).AdjustToContents();
     }
 
     /// <summary>Turns .NET values into cell values (numbers, dates, booleans, text).</summary>
@@ -565,11 +539,8 @@ namespace Syncfusion.XlsIO.Implementation
         public int Column => XRange.RangeAddress.FirstAddress.ColumnNumber;
         public int LastRow => XRange.RangeAddress.LastAddress.RowNumber;
         public int LastColumn => XRange.RangeAddress.LastAddress.ColumnNumber;
-        public string AddressLocal => XRange.RangeAddress.ToString();
 
         public void Merge() => XRange.Merge();
-
-        public void UnMerge() => XRange.Unmerge();
 
         /// <summary>Groups (outlines) the range's rows or columns.</summary>
         public void Group(ExcelGroupBy groupBy)
@@ -589,8 +560,6 @@ namespace Syncfusion.XlsIO.Implementation
         }
 
         public void AutofitColumns() => XRange.Worksheet.Columns(Column, LastColumn).AdjustToContents(Row, LastRow);
-
-        public void AutofitRows() => XRange.Worksheet.Rows(Row, LastRow).AdjustToContents();
 
         public void Clear() => XRange.Clear();
 
@@ -693,12 +662,6 @@ namespace Syncfusion.XlsIO.Implementation
             get => _range.FirstCell().Style.NumberFormat.Format;
             set => _range.Style.NumberFormat.Format = value;
         }
-
-        public bool WrapText
-        {
-            get => _range.FirstCell().Style.Alignment.WrapText;
-            set => _range.Style.Alignment.WrapText = value;
-        }
     }
 
     internal sealed class RangeFont : IFont
@@ -714,9 +677,7 @@ namespace Syncfusion.XlsIO.Implementation
 
         public bool Bold { get => FirstFont.Bold; set => _range.Style.Font.Bold = value; }
         public bool Italic { get => FirstFont.Italic; set => _range.Style.Font.Italic = value; }
-        public bool Underline { get => FirstFont.Underline != XLFontUnderlineValues.None; set => _range.Style.Font.Underline = value ? XLFontUnderlineValues.Single : XLFontUnderlineValues.None; }
         public double Size { get => FirstFont.FontSize; set => _range.Style.Font.FontSize = value; }
-        public string FontName { get => FirstFont.FontName; set => _range.Style.Font.FontName = value; }
     }
 
     /// <summary>Borders of a range: the edges are the range's outer edges, the insides its inner lines.</summary>
@@ -814,7 +775,6 @@ namespace Syncfusion.XlsIO.Implementation
         public ExcelHAlign HorizontalAlignment { get => Horizontal ?? ExcelHAlign.HAlignGeneral; set => Horizontal = value; }
         public ExcelVAlign VerticalAlignment { get => Vertical ?? ExcelVAlign.VAlignBottom; set => Vertical = value; }
         public string NumberFormat { get; set; }
-        public bool WrapText { get; set; }
 
         public void ApplyTo(IXLStyle style)
         {
@@ -824,8 +784,6 @@ namespace Syncfusion.XlsIO.Implementation
                 style.Alignment.Horizontal = Mapping.ToX(Horizontal.Value);
             if (Vertical.HasValue)
                 style.Alignment.Vertical = Mapping.ToX(Vertical.Value);
-            if (WrapText)
-                style.Alignment.WrapText = true;
             _font.ApplyTo(style.Font);
             if (((NamedBorders)Borders).Style is { } line)
                 style.Border.OutsideBorder = Mapping.ToX(line);
@@ -835,9 +793,7 @@ namespace Syncfusion.XlsIO.Implementation
         {
             public bool Bold { get; set; }
             public bool Italic { get; set; }
-            public bool Underline { get; set; }
             public double Size { get; set; }
-            public string FontName { get; set; }
 
             public void ApplyTo(IXLFont font)
             {
@@ -845,12 +801,8 @@ namespace Syncfusion.XlsIO.Implementation
                     font.Bold = true;
                 if (Italic)
                     font.Italic = true;
-                if (Underline)
-                    font.Underline = XLFontUnderlineValues.Single;
                 if (Size > 0)
                     font.FontSize = Size;
-                if (!string.IsNullOrEmpty(FontName))
-                    font.FontName = FontName;
             }
         }
 

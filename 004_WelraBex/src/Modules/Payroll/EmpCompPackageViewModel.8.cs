@@ -6,6 +6,10 @@ using Microsoft.Extensions.Logging;
 using Galteza.Data.Tables;
 using WelraBex.Common;
 using Syncfusion.UI.Xaml.Grid;
+// Left out of the build with LoadDataForAllTabsAsync below: the namespace exists nowhere.
+#if FIRST_COMMIT_REPEAT
+using WahooORM.Dapper;
+#endif
 
 namespace WelraBex.Modules.Payroll;
 
@@ -15,6 +19,78 @@ namespace WelraBex.Modules.Payroll;
 /// </summary>
 public partial class EmpCompPackageViewModel : CogMaintBaseViewModel<PrFile>
 {
+    // Left out of the build: overrides a LoadDataForAllTabsAsync the base lacks, with a query and list setters that exist nowhere (RefereshWindowData reloads).
+#if FIRST_COMMIT_REPEAT
+    /// <summary>
+    /// Reloads the employee record and every subtable in one query; returns false on any failure so
+    /// the caller can treat the load as unsuccessful.
+    /// </summary>
+    protected override async Task<bool> LoadDataForAllTabsAsync()
+    {
+        try
+        {
+            ShowBusy("Refreshing all data tables...");
+
+            int empNum = MaintRecord!.EmployeeNum;
+
+            EmployeePackageQuery query = new EmployeePackageQuery();
+            EmployeePackageQueryResults queryResults = await query.RunQueryAsync(new { EmployeeNum = empNum, });
+
+            PrFile = queryResults.EmployeeRecord!;
+
+            // A missing list is replaced with an empty one, so each grid is cleared rather than
+            // keeping rows from the previous employee.
+            List<PrDeds> dedsList = queryResults.PaycheckDeductionsList??[];
+            SetPrDedsObservableList(dedsList);
+
+            List<PrDedsHist> dedsHistList = queryResults.DeductionHistoryList??[];
+            SetPrDedsHistObservableList(dedsHistList);
+
+            List<PrBanks> banksList = queryResults.BanksList??[];
+            SetPrBanksObservableList(banksList);
+
+            List<PrBanksHist> banksHistList = queryResults.BanksHistList??[];
+            SetPrBanksHistObservableList(banksHistList);
+
+            List<PrPayItems> benefitsList = queryResults.BenefitsList??[];
+            SetPrPayItemsObservableList(benefitsList);
+
+            // The observable lists now hold new objects, so each selection is re-matched by id; if
+            // the row no longer exists the selection becomes null.
+            if (SelectedPrDed is not null)
+            {
+                SelectedPrDed = PrDedsList.FirstOrDefault(prd => prd.PrDedsId == SelectedPrDed.PrDedsId);
+            }
+
+            if (SelectedPrBank is not null)
+            {
+                SelectedPrBank = PrBanksList.FirstOrDefault(prb => prb.PrBanksId == SelectedPrBank.PrBanksId);
+            }
+
+            if (SelectedPayItem is not null)
+            {
+                SelectedPayItem = PrPayItemList.FirstOrDefault(pay => pay.PayItemsId == SelectedPayItem.PayItemsId);
+            }
+
+            ShowLength = queryResults.ShowHistory;
+            EmpItemTotals = queryResults.EmployeeItemTotals!;
+
+            HideBusy(true);
+        }
+        catch (Exception ex)
+        {
+            // Busy state is cleared before the message box so the indicator does not stay up
+            // behind the modal dialog.
+            HideBusy(true);
+            WpfMessageBox.Show($"There was an issue while trying to {ActionMethod} data! {ex.Message}", "Load Data Error!", MessageBoxButton.OK, MessageBoxImage.Error);
+            _logger?.LogError(ex, $"There was an issue while trying to load subtable data before the Record loaded from the query {ex.Message}");
+            return false;
+        }
+
+        return true;
+    }
+#endif
+
     public async Task ViewW4Info(string newParameter)
     {
         // Does nothing unless a record is current and the selected deduction has a calculation
