@@ -1,5 +1,5 @@
-// Stand-in for the Samsara.Net maintenance client (DVIRs, defects, defect types). The service
-// cannot be reached from this build: each call answers with an empty last page.
+// Stand-in for the Samsara.Net maintenance client (DVIRs, defects, defect types), answered from the
+// fleet file (FleetFile.cs): DVIRs and defects in the request's time window, paged by the After cursor.
 using Samsara.Net;
 
 namespace Samsara.Net.Maintenance
@@ -7,13 +7,30 @@ namespace Samsara.Net.Maintenance
     public class MaintenanceClient
     {
         public Task<DvirGetDvirsResponseBody> GetDvirsAsync(GetDvirsRequest request)
-            => Task.FromResult(new DvirGetDvirsResponseBody());
+        {
+            var fleet = FleetFile.Load();
+            var response = new DvirGetDvirsResponseBody();
+            var dvirs = fleet.Dvirs.Where(d => FleetFile.Within(d.Time, request.StartTime, request.EndTime)).ToList<DvirStreamResponseDataResponseBody>();
+            response.Data = fleet.Page(dvirs, request.After, response.Pagination);
+            return Task.FromResult(response);
+        }
 
         public Task<DvirDefectStreamDefectsResponseBody> StreamDefectsAsync(StreamDefectsRequest request)
-            => Task.FromResult(new DvirDefectStreamDefectsResponseBody());
+        {
+            var fleet = FleetFile.Load();
+            var response = new DvirDefectStreamDefectsResponseBody();
+            var defects = fleet.Defects.Where(d => FleetFile.Within(d.UpdatedAtTime ?? d.CreatedAtTime, request.StartTime, request.EndTime)).ToList();
+            response.Data = fleet.Page(defects, request.After, response.Pagination);
+            return Task.FromResult(response);
+        }
 
         public Task<DvirDefectTypeGetDefectTypesResponseBody> GetDefectTypesAsync(GetDefectTypesRequest request)
-            => Task.FromResult(new DvirDefectTypeGetDefectTypesResponseBody());
+        {
+            var fleet = FleetFile.Load();
+            var response = new DvirDefectTypeGetDefectTypesResponseBody();
+            response.Data = fleet.Page(fleet.DefectTypes, request.After, response.Pagination);
+            return Task.FromResult(response);
+        }
     }
 
     public class GetDvirsRequest

@@ -1,6 +1,7 @@
 // Stand-in for the Samsara.Net client (SamsaraClient and its Maintenance, VehicleStats and
-// Vehicles clients). The fleet telematics service cannot be reached from this build, so every
-// call answers with an empty, last page: the program's loaders run, find nothing new, and go on.
+// Vehicles clients). The fleet telematics service cannot be reached from this build, so the clients
+// answer from a local fleet file (FleetFile.cs); with no file every call answers with an empty, last
+// page: the program's loaders run, find nothing new, and go on.
 using Samsara.Net.Maintenance;
 using Samsara.Net.Vehicles;
 using Samsara.Net.VehicleStats;
@@ -11,11 +12,7 @@ namespace Samsara.Net
     {
         public SamsaraClient(string? token)
         {
-            Token = token;
         }
-
-        /// <summary>The API token the client was made with.</summary>
-        public string? Token { get; }
 
         public MaintenanceClient Maintenance { get; } = new();
 

@@ -1,6 +1,6 @@
 // Stand-in for the Samsara.Net vehicle statistics client (fault codes history, odometer and
-// engine seconds). The service cannot be reached from this build: each call answers with an
-// empty last page.
+// engine seconds), answered from the fleet file (FleetFile.cs): fault-code readings in the request's
+// time window, and each vehicle's latest readings of the types asked for, paged by the After cursor.
 using Samsara.Net;
 
 namespace Samsara.Net.VehicleStats
@@ -8,10 +8,33 @@ namespace Samsara.Net.VehicleStats
     public class VehicleStatsClient
     {
         public Task<VehicleStatsListResponse> GetVehicleStatsHistoryAsync(GetVehicleStatsHistoryRequest request)
-            => Task.FromResult(new VehicleStatsListResponse());
+        {
+            var fleet = FleetFile.Load();
+            var response = new VehicleStatsListResponse();
+            var wanted = request.Types?.Contains(GetVehicleStatsHistoryRequestTypesItem.FaultCodes) ?? false;
+            var history = fleet.FaultCodes.Select(v => new VehicleStatsListResponseData
+            {
+                Id = v.Id,
+                FaultCodes = wanted ? v.FaultCodes?.Where(f => FleetFile.Within(f.Time, request.StartTime, request.EndTime)).ToList() : null
+            }).ToList();
+            response.Data = fleet.Page(history, request.After, response.Pagination);
+            return Task.FromResult(response);
+        }
 
         public Task<VehicleStatsResponse> GetVehicleStatsAsync(GetVehicleStatsRequest request)
-            => Task.FromResult(new VehicleStatsResponse());
+        {
+            var fleet = FleetFile.Load();
+            var response = new VehicleStatsResponse();
+            var types = request.Types?.ToList() ?? [];
+            var stats = fleet.VehicleStats.Select(v => new VehicleStatsResponseData
+            {
+                Id = v.Id,
+                ObdOdometerMeters = types.Contains(GetVehicleStatsRequestTypesItem.ObdOdometerMeters) ? v.ObdOdometerMeters : null,
+                ObdEngineSeconds = types.Contains(GetVehicleStatsRequestTypesItem.ObdEngineSeconds) ? v.ObdEngineSeconds : null
+            }).ToList();
+            response.Data = fleet.Page(stats, request.After, response.Pagination);
+            return Task.FromResult(response);
+        }
     }
 
     public enum GetVehicleStatsHistoryRequestTypesItem
