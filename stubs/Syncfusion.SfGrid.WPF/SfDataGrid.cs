@@ -291,9 +291,17 @@ public class SfDataGrid : SfGridBase, IDisposable
             base.SelectedItems.Add(item);
     }
 
-    /// <summary>Items added to or removed from the selection list by its owner are selected or unselected.</summary>
+    /// <summary>
+    /// Items added to or removed from the selection list by its owner are selected or unselected (on
+    /// the grid's thread).
+    /// </summary>
     private void OnSelectedItemsListChanged(object sender, NotifyCollectionChangedEventArgs e)
     {
+        if (!Dispatcher.CheckAccess())
+        {
+            Dispatcher.BeginInvoke(() => OnSelectedItemsListChanged(sender, e));
+            return;
+        }
         if (SelectionMode is GridSelectionMode.Single or GridSelectionMode.None)
             return;
         if (e.Action == NotifyCollectionChangedAction.Reset)
