@@ -13,6 +13,7 @@ namespace Program.Tests.DocumentManager;
 /// setup tests' shim has it) and a PresentationCore holding only DrawingImage, so the code runs
 /// here on its paths that show nothing. View models that cast their window or call ShowBusy/HideBusy also get
 /// DataGrid, IComponentConnector (System.Xaml) and an Application whose WindowsBase Dispatcher runs calls at once.
+/// A folder dialog (OpenFolderDialog) picks the folder a test names under ChosenFolderKey.
 /// It is registered when the test assembly loads, ahead of
 /// any other resolver, so every test sees the same assemblies.
 /// </summary>
@@ -149,6 +150,7 @@ static class WpfDialogShim
 			il.Emit(OpCodes.Ldc_I4_0);
 			il.Emit(OpCodes.Ret);
 			messageBox.CreateType();
+			DefineOpenFolderDialog(module);
 
 			return Load(context, assembly);
 		}
@@ -170,6 +172,57 @@ static class WpfDialogShim
 			type.DefineLiteral(memberName, value);
 		}
 		return type.CreateType();
+	}
+
+	/// <summary>The AppContext key a test sets to the folder OpenFolderDialog "chooses".</summary>
+	internal const string ChosenFolderKey = "WpfDialogShim.OpenFolderDialog.FolderName";
+
+	// A folder dialog (Microsoft.Win32.OpenFolderDialog over CommonItemDialog and CommonDialog, where its
+	// members are declared): Title and ClientGuid are taken and dropped; FolderName is the folder a test
+	// put under ChosenFolderKey, and ShowDialog is true when there is one (chosen) and false when not
+	// (cancelled).
+	static void DefineOpenFolderDialog(ModuleBuilder module)
+	{
+		const MethodAttributes property = MethodAttributes.Public | MethodAttributes.SpecialName | MethodAttributes.HideBySig;
+		var commonDialog = module.DefineType("Microsoft.Win32.CommonDialog", TypeAttributes.Public | TypeAttributes.Class | TypeAttributes.Abstract);
+		var baseCtor = commonDialog.DefineDefaultConstructor(MethodAttributes.Family);
+		var chosen = typeof(AppContext).GetMethod(nameof(AppContext.GetData), [typeof(string)])!;
+		var show = commonDialog.DefineMethod("ShowDialog", MethodAttributes.Public | MethodAttributes.Virtual | MethodAttributes.HideBySig, typeof(bool?), Type.EmptyTypes).GetILGenerator();
+		show.Emit(OpCodes.Ldstr, ChosenFolderKey);
+		show.Emit(OpCodes.Call, chosen);
+		show.Emit(OpCodes.Ldnull);
+		show.Emit(OpCodes.Cgt_Un);
+		show.Emit(OpCodes.Newobj, typeof(bool?).GetConstructor([typeof(bool)])!);
+		show.Emit(OpCodes.Ret);
+		commonDialog.CreateType();
+
+		var itemDialog = module.DefineType("Microsoft.Win32.CommonItemDialog", TypeAttributes.Public | TypeAttributes.Class | TypeAttributes.Abstract, commonDialog);
+		var itemCtor = itemDialog.DefineConstructor(MethodAttributes.Family, CallingConventions.Standard, Type.EmptyTypes);
+		var init = itemCtor.GetILGenerator();
+		init.Emit(OpCodes.Ldarg_0);
+		init.Emit(OpCodes.Call, baseCtor);
+		init.Emit(OpCodes.Ret);
+		foreach (var (name, type) in new[] { ("Title", typeof(string)), ("ClientGuid", typeof(Guid?)) })
+		{
+			var set = itemDialog.DefineMethod("set_" + name, property, typeof(void), [type]);
+			set.GetILGenerator().Emit(OpCodes.Ret);
+			itemDialog.DefineProperty(name, PropertyAttributes.None, type, null).SetSetMethod(set);
+		}
+		itemDialog.CreateType();
+
+		var folderDialog = module.DefineType("Microsoft.Win32.OpenFolderDialog", TypeAttributes.Public | TypeAttributes.Class | TypeAttributes.Sealed, itemDialog);
+		var ctor = folderDialog.DefineConstructor(MethodAttributes.Public, CallingConventions.Standard, Type.EmptyTypes).GetILGenerator();
+		ctor.Emit(OpCodes.Ldarg_0);
+		ctor.Emit(OpCodes.Call, itemCtor);
+		ctor.Emit(OpCodes.Ret);
+		var get = folderDialog.DefineMethod("get_FolderName", property, typeof(string), Type.EmptyTypes);
+		var folder = get.GetILGenerator();
+		folder.Emit(OpCodes.Ldstr, ChosenFolderKey);
+		folder.Emit(OpCodes.Call, chosen);
+		folder.Emit(OpCodes.Isinst, typeof(string));
+		folder.Emit(OpCodes.Ret);
+		folderDialog.DefineProperty("FolderName", PropertyAttributes.None, typeof(string), null).SetGetMethod(get);
+		folderDialog.CreateType();
 	}
 
 	// IntelliReports' report loader holds a wait cursor (CogUiFramework OverrideCursor) while it

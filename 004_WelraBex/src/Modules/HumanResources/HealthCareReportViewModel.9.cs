@@ -37,8 +37,9 @@ namespace WelraBex.Modules.HumanResources
 
             try
             {
-                // Both 1094-C choices here filter on Is1095B; every other form filters on Is1095C.
-                string text = SelectedForm is ReportingFormType.Form1094C_FormatEcoveredIndividuals or ReportingFormType.Report1094C ? "and Is1095B = 1" : "and Is1095C = 1";
+                // Each form loads its own employees: the 1095-B print and e-file those flagged Is1095B;
+                // the 1095-C and 1094-C ones those flagged Is1095C.
+                string text = SelectedForm is ReportingFormType.Report1095B or ReportingFormType.Form1095B ? "and Is1095B = 1" : "and Is1095C = 1";
                 WahooTableConfiguration(EmployeeTable);
                 // Stops each employee's added dependents and months from raising a notification
                 // while the loop runs. On the error path this stays true, because line 81 is

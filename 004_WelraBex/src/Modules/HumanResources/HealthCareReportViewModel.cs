@@ -235,7 +235,7 @@ public partial class HealthCareReportViewModel : GaltezaBaseViewModel
 
             if (IsTest)
             {
-                await GenerateAcaTestEfiles("");
+                await GenerateAcaTestEfiles(TccNumber);
             }
             else
             {

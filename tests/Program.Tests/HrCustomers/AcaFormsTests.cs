@@ -1,0 +1,111 @@
+using System.Collections.ObjectModel;
+using System.Security.Cryptography;
+using System.Xml.Linq;
+using Galteza.Data;
+using Galteza.Data.Tables;
+using Microsoft.Extensions.Logging.Abstractions;
+using Program.Tests.DocumentManager;
+using Program.Tests.SharedCode;
+using WelraBex.Modules.HumanResources;
+using Xunit;
+
+namespace Program.Tests.HrCustomers;
+
+/// <summary>
+/// ACA forms (HealthCareReportViewModel), opened from ACA tax reporting (its plans reach the forms window through
+/// MainViewModel): Load Employees lists the employees of the chosen form, the grid's pick arrives in
+/// SelectedEmployees, and Create builds the year's summaries and writes the 1094-C/1095-C e-file and its manifest
+/// into the folder the user picks.
+/// </summary>
+[Collection("AppSettings")]
+public class AcaFormsTests : IClassFixture<CogPortalFixture>
+{
+    private readonly CogPortalFixture _portal;
+
+    public AcaFormsTests(CogPortalFixture portal) => _portal = portal;
+
+    private static readonly string[] Tables =
+    [
+        "PrFile (PrFileId INTEGER PRIMARY KEY, EmpNbr NVARCHAR(10), FirstName NVARCHAR(20), LastName NVARCHAR(20), Address1 NVARCHAR(40), " +
+        "Address2 NVARCHAR(40), City NVARCHAR(30), State NVARCHAR(2), ZipCode NVARCHAR(10), SSN NVARCHAR(11), Type NVARCHAR(1), " +
+        "Is1095B BIT, Is1095C BIT, HealthcarePlanId INT)",
+        "Depend (SequenceNbr INTEGER PRIMARY KEY, FirstName NVARCHAR(25), LastName NVARCHAR(30), SSN NVARCHAR(11), DOB DATETIME, EmpNbr NVARCHAR(10), CoveredMonths NVARCHAR(60))",
+        "IrsHealthDetails (HealthDetailsId INTEGER PRIMARY KEY, EmpNbr NVARCHAR(10), OfferCode NVARCHAR(2), MonthlyShareAmt DECIMAL(18,2), SafeHarborCode NVARCHAR(2), MonthCode NVARCHAR(3))",
+        "HealthcarePlans (PlanId INTEGER PRIMARY KEY, PlanName NVARCHAR(40), PlanStartMonth NVARCHAR(2), IrsOfferCode NVARCHAR(2), SelfInsured BIT, HealthCoverageOrigin NVARCHAR(1))",
+        "HealthcareReportSummary (SummaryId INTEGER PRIMARY KEY AUTOINCREMENT, EmpNbr NVARCHAR(10), RptYear INT, SelfInsured BIT, MonthlyShareAmt DECIMAL(18,2), PlanStartMonth NVARCHAR(2))",
+        "HealthcareReportSummaryDepend (DependentId INTEGER PRIMARY KEY AUTOINCREMENT, HealthcareSummaryId INT, FullName NVARCHAR(60), DOB DATETIME, SSN NVARCHAR(11), CoveredMonths NVARCHAR(60), RptYear INT)",
+        "HealthcareReportSummaryMonthlyDetail (Id INTEGER PRIMARY KEY AUTOINCREMENT, HRSSummaryId INT, Code NVARCHAR(2), MonthCode NVARCHAR(3), SHCode NVARCHAR(2), MonthlyShareAmt DECIMAL(18,2))",
+        "Healthcare1094CData (Year INT PRIMARY KEY, NumFormsFiled INT)",
+    ];
+
+    [Fact]
+    public async Task Efile_1094C_for_the_picked_1095C_employee_writes_her_form_and_its_manifest()
+    {
+        using var conn = _portal.Connect();
+        foreach (var table in Tables)
+            await conn.ExecuteNonQueryAsync("CREATE TABLE " + table);
+        // Ann is reported on a 1095-C, Bob only on a 1095-B; both are on the county plan.
+        await conn.ExecuteNonQueryAsync("INSERT INTO PrFile VALUES " +
+            "(1, '100', 'Ann', 'Lee', '1 Main St', NULL, 'Elm', 'MI', '48000-1234', '123-45-6789', 'H', 0, 1, 1), " +
+            "(2, '200', 'Bob', 'Ray', '2 Oak St', NULL, 'Elm', 'MI', '48000', '987-65-4321', 'H', 1, 0, 1)");
+        await conn.ExecuteNonQueryAsync("INSERT INTO HealthcarePlans VALUES (1, 'County plan', '01', '1E', 0, 'A')");
+        for (var month = 0; month < 12; month++)
+            await conn.ExecuteParameterizedNonQueryAsync(
+                "INSERT INTO IrsHealthDetails (EmpNbr, OfferCode, MonthlyShareAmt, SafeHarborCode, MonthCode) VALUES (@p0, @p1, @p2, @p3, @p4)",
+                ["100", "1E", 95m, "2C", HealthcareTaxReportingViewModel.GetMonthCodeFromIndex(month)]);
+
+        var settings = (AppSettings.OrgLegalName, AppSettings.OrgEmployerIdNumber, AppSettings.OrgAddressLine1, AppSettings.OrgAddressLine2,
+            AppSettings.OrgCity, AppSettings.OrgState, AppSettings.OrgZip, AppSettings.OrgContactName, AppSettings.OrgMainPhone);
+        (AppSettings.OrgLegalName, AppSettings.OrgEmployerIdNumber, AppSettings.OrgAddressLine1, AppSettings.OrgAddressLine2, AppSettings.OrgCity,
+            AppSettings.OrgState, AppSettings.OrgZip, AppSettings.OrgContactName, AppSettings.OrgMainPhone) =
+            ("Village of Elm", "38-1234567", "10 Hall St", null, "Elm", "MI", "48000", "Pat Clerk", "555-555-0100");
+        var folder = Directory.CreateTempSubdirectory("aca-efile-").FullName;
+        AppContext.SetData(WpfDialogShim.ChosenFolderKey, folder);
+        try
+        {
+            // The tax reporting screen the forms window is opened from, with the plans its OnLoadedAsync reads.
+            var reporting = new HealthcareTaxReportingViewModel(null) { WahooConnection = conn };
+            reporting.WahooTableConfiguration(reporting.HealthcarePlanList);
+            await reporting.HealthcarePlanList.PrepareWahooQueryAndReadResults("select * from HealthcarePlans");
+
+            var vm = new HealthCareReportViewModel(NullLogger<HealthCareReportViewModel>.Instance)
+            {
+                WahooConnection = conn, MainViewModel = reporting, SelectedForm = 5, SelectedReportYear = 2025, TccNumber = "ab12c",
+            };
+            await vm.LoadEmployeesCommand.ExecuteAsync(null);
+
+            var ann = Assert.Single(vm.EmployeeTable.Rows);
+            Assert.Equal("100", ann.EmpNbr);
+            // The grid hands the view model its own selection list holding the picked row.
+            vm.SelectedEmployees = new ObservableCollection<object> { ann };
+
+            // Everything runs up to the closing "Efile creation complete" box, which needs WPF.
+            await Assert.ThrowsAsync<MissingMethodException>(() => vm.CreateFileCommand.ExecuteAsync(null));
+
+            var request = Assert.Single(Directory.GetFiles(folder, "1094C_Request_AB12C_*Z.xml"));
+            var manifest = Assert.Single(Directory.GetFiles(folder, "manifest_1094C_Request_AB12C_*Z.xml"));
+            var form = XDocument.Load(request);
+            var record = Assert.Single(form.Descendants().Where(e => e.Name.LocalName == "Form1095CUpstreamDetail"));
+            string Field(XContainer element, string name) => element.Descendants().First(e => e.Name.LocalName == name).Value;
+            Assert.Equal(("Ann", "Lee", "123456789", "01", "2025"),
+                (Field(record, "PersonFirstNm"), Field(record, "PersonLastNm"), Field(record, "SSN"), Field(record, "StartMonthNumberCd"), Field(record, "TaxYr")));
+            Assert.Contains("1E", Field(record, "EmployeeOfferAndCoverageGrp"));
+
+            var header = XDocument.Load(manifest);
+            Assert.Equal(("1", "2025", "381234567"), (Field(header, "TotalPayeeRecordCnt"), Field(header, "PaymentYr"), Field(header, "EIN")));
+            Assert.EndsWith(":SYS12:AB12C::T", Field(header, "UniqueTransmissionId"));
+            Assert.Equal(Convert.ToHexString(SHA256.HashData(File.ReadAllBytes(request))), Field(header, "ChecksumAugmentationNum"));
+
+            // The year's summary the e-file was built from.
+            Assert.Equal("100", Convert.ToString(await conn.ExecuteScalerAsync("SELECT EmpNbr FROM HealthcareReportSummary WHERE RptYear = 2025")));
+            Assert.Equal(12, Convert.ToInt32(await conn.ExecuteScalerAsync("SELECT COUNT(*) FROM HealthcareReportSummaryMonthlyDetail WHERE Code = '1E'")));
+        }
+        finally
+        {
+            AppContext.SetData(WpfDialogShim.ChosenFolderKey, null);
+            Directory.Delete(folder, true);
+            (AppSettings.OrgLegalName, AppSettings.OrgEmployerIdNumber, AppSettings.OrgAddressLine1, AppSettings.OrgAddressLine2, AppSettings.OrgCity,
+                AppSettings.OrgState, AppSettings.OrgZip, AppSettings.OrgContactName, AppSettings.OrgMainPhone) = settings;
+        }
+    }
+}
