@@ -85,7 +85,7 @@ public class AcaFormsTests : IClassFixture<CogPortalFixture>
             var request = Assert.Single(Directory.GetFiles(folder, "1094C_Request_AB12C_*Z.xml"));
             var manifest = Assert.Single(Directory.GetFiles(folder, "manifest_1094C_Request_AB12C_*Z.xml"));
             var form = XDocument.Load(request);
-            var record = Assert.Single(form.Descendants().Where(e => e.Name.LocalName == "Form1095CUpstreamDetail"));
+            var record = Assert.Single(form.Descendants(), e => e.Name.LocalName == "Form1095CUpstreamDetail");
             string Field(XContainer element, string name) => element.Descendants().First(e => e.Name.LocalName == name).Value;
             Assert.Equal(("Ann", "Lee", "123456789", "01", "2025"),
                 (Field(record, "PersonFirstNm"), Field(record, "PersonLastNm"), Field(record, "SSN"), Field(record, "StartMonthNumberCd"), Field(record, "TaxYr")));
@@ -106,6 +106,31 @@ public class AcaFormsTests : IClassFixture<CogPortalFixture>
             Directory.Delete(folder, true);
             (AppSettings.OrgLegalName, AppSettings.OrgEmployerIdNumber, AppSettings.OrgAddressLine1, AppSettings.OrgAddressLine2, AppSettings.OrgCity,
                 AppSettings.OrgState, AppSettings.OrgZip, AppSettings.OrgContactName, AppSettings.OrgMainPhone) = settings;
+        }
+    }
+
+    [Fact]
+    public async Task Test_efile_is_sent_under_the_entered_TCC()
+    {
+        var folder = Directory.CreateTempSubdirectory("aca-test-efile-").FullName;
+        AppContext.SetData(WpfDialogShim.ChosenFolderKey, folder);
+        try
+        {
+            // The IRS sample cases need no employees; the file goes out under the TCC typed in the window.
+            var vm = new HealthCareReportViewModel(NullLogger<HealthCareReportViewModel>.Instance)
+                { SelectedForm = 4, SelectedReportYear = 2025, IsTest = true, TccNumber = "ZZ9AB" };
+
+            await Assert.ThrowsAsync<MissingMethodException>(() => vm.CreateFileCommand.ExecuteAsync(null));
+
+            Assert.Single(Directory.GetFiles(folder, "1094B_Request_ZZ9AB_*Z.xml"));
+            var header = XDocument.Load(Assert.Single(Directory.GetFiles(folder, "manifest_1094B_Request_ZZ9AB_*Z.xml")));
+            Assert.EndsWith(":SYS12:ZZ9AB::T", header.Descendants().First(e => e.Name.LocalName == "UniqueTransmissionId").Value);
+            Assert.Equal("T", header.Descendants().First(e => e.Name.LocalName == "TestFileCd").Value);
+        }
+        finally
+        {
+            AppContext.SetData(WpfDialogShim.ChosenFolderKey, null);
+            Directory.Delete(folder, true);
         }
     }
 }
