@@ -203,8 +203,9 @@ public partial class GaltezaBaseViewModel : CogBaseWindowViewModel
         MessageBoxResult defaultResult = MessageBoxResult.None)
     {
         // The user's byte for this menu entry says which prompts they chose to hide; a hidden
-        // prompt answers with its default result (Yes for the cancel and delete questions).
-        byte[] suppressed = StaticCode.UserSuppressMessages;
+        // prompt answers with its default result (Yes for the cancel and delete questions). A user
+        // with no saved preferences (a NULL column) has none hidden.
+        byte[] suppressed = StaticCode.UserSuppressMessages ?? [];
         int index = (int)menuId;
         if (flags != SuppressMessageFlags.None && index >= 0 && index < suppressed.Length &&
             ((SuppressMessageFlags)suppressed[index] & flags) == flags)

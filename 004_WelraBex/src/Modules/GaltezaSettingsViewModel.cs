@@ -1299,9 +1299,9 @@ public partial class GaltezaSettingsViewModel : GaltezaBaseViewModel
 
     private void LoadSuppressMessageSettings()
     {
-        // With an empty stored array the list is not cleared or filled, so nothing is offered to
-        // edit.
-        if (StaticCode.UserSuppressMessages.Length == 0)
+        // With an empty or absent (NULL) stored array the list is not cleared or filled, so nothing
+        // is offered to edit.
+        if ((StaticCode.UserSuppressMessages?.Length ?? 0) == 0)
         {
             return;
         }

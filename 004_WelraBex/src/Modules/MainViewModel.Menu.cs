@@ -41,7 +41,7 @@ public partial class MainViewModel
 					break;
 
 				case MenuTargetKind.Native:
-					OpenNativeForm(menuItem);
+					await OpenNativeFormAsync(menuItem);
 					break;
 
 				case MenuTargetKind.Report:
@@ -105,9 +105,10 @@ public partial class MainViewModel
 
 	/// <summary>
 	/// A form of the native module, shown modally on its own thread with the user's rights on the
-	/// entry (1 = allowed; null counts as allowed, as in the native callback).
+	/// entry (1 = allowed; null counts as allowed, as in the native callback). It is awaited, so the
+	/// menu stays responsive and the module's callbacks can reach the UI thread while the form is open.
 	/// </summary>
-	private void OpenNativeForm(MenuItem menuItem)
+	private async Task OpenNativeFormAsync(MenuItem menuItem)
 	{
 		if (_delphiDispatcher == null)
 		{
@@ -123,7 +124,7 @@ public partial class MainViewModel
 		IsDelphi = true;
 		try
 		{
-			_delphiDispatcher.Invoke(() => DelphiInterop.GALTEZAFormModal(menuItem.MenuIdentifier, 0, commandLine, string.Empty, today, today, 0, 0, 0, 0, bChange, bDelete));
+			await _delphiDispatcher.InvokeAsync(() => DelphiInterop.GALTEZAFormModal(menuItem.MenuIdentifier, 0, commandLine, string.Empty, today, today, 0, 0, 0, 0, bChange, bDelete));
 		}
 		finally
 		{
