@@ -247,6 +247,8 @@ public partial class GaltezaSettingsViewModel : GaltezaBaseViewModel
 
         SfSkinManager.ApplicationTheme = new Theme(themeName);
         CogUiFramework.CogUiBase.CogWindow.CogTheme.ChangeTheme(themeName);
+        // Done saves it, and the next login applies it.
+        BindAppSettings.UsrCurrentTheme = themeName;
         // Reapplies the accent colour to the title brush after the theme switch.
         Application.Current.Resources["WindowTitleColorBrush"] = new SolidColorBrush(Utils.GetColorFromHexString(SelectedColor.ToString()!));
     }
