@@ -391,6 +391,8 @@ namespace Galteza.Data.Tables
         /// Names from other product lines' menus (license add-ons, report-center sections, the
         /// suppress-message list) with no menu here. Each has its own id from 5000 up, clear of the
         /// real ids, so the switches that test them compile and match no menu of this program.
+        /// The few a caller uses for an entry of this program's menu (the suppress-message list,
+        /// customers' documents) or for a report hold that entry's or report's id instead.
         /// </summary>
         HelpAbout = 5000,
         ARVendTaxland = 5001,
@@ -423,10 +425,10 @@ namespace Galteza.Data.Tables
         UnitsOfMeasure = 5028,
         TermsOfPayment = 5029,
         CashFlowSourceMgmt = 5030,
-        GeneralLedgerEntryPosting = 5031,
-        ApPvInvoiceEntryPosting = 5032,
-        ArInvoiceEntryPosting = 5033,
-        SecMgmtUserMgmt = 5034,
+        GeneralLedgerEntryPosting = GeneralLedgerPost,
+        ApPvInvoiceEntryPosting = AccountsPayablePost,
+        ArInvoiceEntryPosting = InvoicePost,
+        SecMgmtUserMgmt = Security,
         PayrollCheckBatchInput = 5035,
         CreditCardEntrFromBankImport = 5036,
         InterimInBalanceReportCalc = 5037,
@@ -436,11 +438,11 @@ namespace Galteza.Data.Tables
         CCInitialInputVouchers = 5041,
         CCChargeInputVouchers = 5042,
         JournalEntriesSubmitForApproval = 5043,
-        VendorMgmt = 5044,
-        Jobs = 5045,
-        Fund = 5046,
+        VendorMgmt = VendorMaintenance,
+        Jobs = JobTypesMaintenance,
+        Fund = ManageFunds,
         PRJobs = 5047,
-        Employees = 5048,
+        Employees = EmployeeMaintenance,
         PaydayPayrollPeriodCalcs = 5049,
         EmailSetup = 5050,
         OcrSettings = 5051,
@@ -454,8 +456,8 @@ namespace Galteza.Data.Tables
         QbMapPoAccounts = 5059,
         QuickBooksReports = 5060,
         DailyValuation = 5061,
-        VendorHistoryReport = 5062,
-        ListOfTaxExemptCertificateNoSecurity = 5063,
+        VendorHistoryReport = 22, // report 22 of the report list (the vendor history report), not a menu entry
+        ListOfTaxExemptCertificateNoSecurity = CustomersDocuments,
         stateLign = 5064,
         stateRate = 5065,
         stateBond = 5066,

@@ -484,7 +484,7 @@ public partial class CashReceiptingViewModel : CogMaintBaseViewModel<JournalForC
         {
             try
             {
-                // The document permission is read from the tax-exempt certificate menu entry, and
+                // The document permission is read from the customers' documents menu entry, and
                 // its edit and delete rights are passed on to the document window.
                 if (!SecurityRepository.GetUserSecurityRightsForMenuItem(out bool userCanEdit, out bool userCanDelete, MenuId.ListOfTaxExemptCertificateNoSecurity))
                 {
