@@ -247,6 +247,8 @@ public partial class GaltezaSettingsViewModel : GaltezaBaseViewModel
 
         SfSkinManager.ApplicationTheme = new Theme(themeName);
         CogUiFramework.CogUiBase.CogWindow.CogTheme.ChangeTheme(themeName);
+        // Done saves it, and the next login applies it.
+        BindAppSettings.UsrCurrentTheme = themeName;
         // Reapplies the accent colour to the title brush after the theme switch.
         Application.Current.Resources["WindowTitleColorBrush"] = new SolidColorBrush(Utils.GetColorFromHexString(SelectedColor.ToString()!));
     }
@@ -1299,9 +1301,9 @@ public partial class GaltezaSettingsViewModel : GaltezaBaseViewModel
 
     private void LoadSuppressMessageSettings()
     {
-        // With an empty stored array the list is not cleared or filled, so nothing is offered to
-        // edit.
-        if (StaticCode.UserSuppressMessages.Length == 0)
+        // With an empty or absent (NULL) stored array the list is not cleared or filled, so nothing
+        // is offered to edit.
+        if ((StaticCode.UserSuppressMessages?.Length ?? 0) == 0)
         {
             return;
         }
