@@ -79,8 +79,9 @@ public class AcaFormsTests : IClassFixture<CogPortalFixture>
             // The grid hands the view model its own selection list holding the picked row.
             vm.SelectedEmployees = new ObservableCollection<object> { ann };
 
-            // Everything runs up to the closing "Efile creation complete" box, which needs WPF.
-            await Assert.ThrowsAsync<MissingMethodException>(() => vm.CreateFileCommand.ExecuteAsync(null));
+            ShownMessages.Capture = [];
+            await vm.CreateFileCommand.ExecuteAsync(null);
+            Assert.Equal(["Efile creation complete"], ShownMessages.Capture);
 
             var request = Assert.Single(Directory.GetFiles(folder, "1094C_Request_AB12C_*Z.xml"));
             var manifest = Assert.Single(Directory.GetFiles(folder, "manifest_1094C_Request_AB12C_*Z.xml"));
@@ -120,7 +121,9 @@ public class AcaFormsTests : IClassFixture<CogPortalFixture>
             var vm = new HealthCareReportViewModel(NullLogger<HealthCareReportViewModel>.Instance)
                 { SelectedForm = 4, SelectedReportYear = 2025, IsTest = true, TccNumber = "ZZ9AB" };
 
-            await Assert.ThrowsAsync<MissingMethodException>(() => vm.CreateFileCommand.ExecuteAsync(null));
+            ShownMessages.Capture = [];
+            await vm.CreateFileCommand.ExecuteAsync(null);
+            Assert.Equal(["Efile creation complete"], ShownMessages.Capture);
 
             Assert.Single(Directory.GetFiles(folder, "1094B_Request_ZZ9AB_*Z.xml"));
             var header = XDocument.Load(Assert.Single(Directory.GetFiles(folder, "manifest_1094B_Request_ZZ9AB_*Z.xml")));
