@@ -1,4 +1,5 @@
 using Galteza.Data.Enums;
+using Galteza.Data.Extensions;
 
 namespace WelraBex.Common;
 
@@ -111,7 +112,7 @@ public sealed partial class BatchControl
     /// <summary>
     /// The batch's entry hash as a number, for the file control's total.
     /// </summary>
-    internal long EntryHashValue => _batch.Entries.Sum(e => (long)Convert.ToInt32(e.ReceivingDfiIdentification));
+    internal long EntryHashValue => _batch.Entries.Sum(e => Convert.ToInt64(e.ReceivingDfiIdentification.SafeSubstring(0, 8)));
 
     internal int EntryAddendaCountValue => EntryAddendaCount;
 

@@ -66,7 +66,7 @@ public sealed partial class BatchControl
         sb.Append(RecordTypeCode);
         sb.Append((int)ServiceClass); //service class code. 200 = ach contains both debits and credits
         sb.Append(EntryAddendaCount.ToString().TrimAndPadLeft(6, '0')); //6 characters, entry and addenda record count
-        sb.Append(EntryHash); //entry hash value 11 characters
+        sb.Append(EntryHash); //entry hash value 10 characters
         sb.Append(TotalDebitEntryDollarAmount.ToString().TrimAndPadLeft(12, '0')); //12 characters, left padded 0, total debit entry dollar amount (you can determine by summing the amounts of entry detail records containing debit transactions)
         sb.Append(TotalCreditEntryDollarAmount.ToString().TrimAndPadLeft(12, '0')); //12 characters, left padded 0, total credit entry dollar amount (you can determine by summing the amounts of entry detail records containing credit transactions)
         sb.Append(_batch.Header.CompanyId); //10 characters, company identification
@@ -94,28 +94,27 @@ public sealed partial class BatchControl
     #region Private Properties
 
     /// <summary>
-    /// Gets the total number of entries + 1 - the batch header record
+    /// Gets the number of entry and addenda records (this builder writes no addenda)
     /// </summary>
-    private int EntryAddendaCount => _batch.Entries.Count + 1;
+    private int EntryAddendaCount => _batch.Entries.Count;
 
     /// <summary>
-    /// when summed, the check digits of the transit number, allows the odfi can perform another check on data accuracy
+    /// the sum of the 8-digit receiving DFI identifications (the routing numbers without their check digit), allows the odfi can perform another check on data accuracy
     /// </summary>
     private string EntryHash
     {
         get
         {
-            var hash = 0;
+            var hash = 0L;
             foreach (var entry in _batch.Entries)
             {
-                // Each ReceivingDfiIdentification is converted to Int32 and added, and a value that
-                // cannot convert throws and stops the record.
-                hash += Convert.ToInt32(entry.ReceivingDfiIdentification);
+                // The first 8 digits of each routing number are added, and a value that cannot
+                // convert throws and stops the record.
+                hash += Convert.ToInt64(entry.ReceivingDfiIdentification.SafeSubstring(0, 8));
             }
 
-            // The outer call fixes the field at exactly 10 characters, whatever the inner padding
-            // returns.
-            return TrimAndPad.TrimAndPadRight(hash.ToString().TrimAndPadLeft(10, '0'), 10);
+            // Only the 10 low-order digits are kept, zero-filled.
+            return (hash % 10_000_000_000L).ToString().TrimAndPadLeft(10, '0');
         }
     }
 

@@ -29,9 +29,9 @@ public sealed class FileControl {
     public override string ToString() {
         // The batch count is the collection's size, matching the numbers Generate assigns from 1.
         var batchCount = _file.Batches.Count.ToString().TrimAndPadLeft(6, '0');                // The number of batches
-        // This counts the file header, batch headers, entries, batch controls and this record, but
-        // not filler rows, so one batch of 3 entries gives 7.
-        var numberOfRecords = AchFile.GetNumberOfLines(_file).ToString().TrimAndPadLeft(6, '0'); 
+        // The block count: the file's records (file header, batch headers, entries, batch controls
+        // and this record) in blocks of 10, so one batch of 3 entries (7 records) gives 1.
+        var numberOfRecords = ((AchFile.GetNumberOfLines(_file) + 9) / 10).ToString().TrimAndPadLeft(6, '0'); 
         var sb              = new StringBuilder(AchFile.CharactersPerLine); 
         // The three totals are built here from the batches, since a FileControl is made anew each
         // time AchFile.Control is read and nothing could set them beforehand.
@@ -42,7 +42,7 @@ public sealed class FileControl {
         var entryHash = (_file.Batches.Sum(b => b.Control.EntryHashValue) % 10_000_000_000L).ToString().TrimAndPadLeft(10, '0');
         sb.Append(RecordTypeCode);                     // 1 character, code identifier, REQUIRED
         sb.Append(batchCount);                         // 6 characters, batch count
-        sb.Append(numberOfRecords); // 6 characters, number of records
+        sb.Append(numberOfRecords); // 6 characters, block count
         sb.Append(SumEntryAddendaCounter);             // 8 characters, zero-filled, entry and addenda count for all batches
         sb.Append(entryHash);                          // 10 characters, zero-filled, sum of the batches' entry hashes
         sb.Append(TotalDebitEntryDollarAmount);        // 12 characters, zero-filled, total dollar debits, (sum of entries with transaction code of 27, 28, 37 or 38)

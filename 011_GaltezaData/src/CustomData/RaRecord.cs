@@ -76,52 +76,52 @@ namespace Galteza.Data.CustomData
             wage_file_record.Append(RecordIdentifier);
             // Numbers are written as plain digits, so an identifier with leading zeros loses them
             // and is padded with spaces instead.
-            wage_file_record.Append(SubmitterEmployerIdentification.ToString().TrimAndPadLeft(9, ' '));
-            wage_file_record.Append(UserIdentification.TrimAndPadLeft(8, ' '));
+            wage_file_record.Append(SubmitterEmployerIdentification.ToString().TrimAndPadRight(9, ' '));
+            wage_file_record.Append(UserIdentification.TrimAndPadRight(8, ' '));
             // A vendor code of 0 is written as four spaces rather than "0".
-            wage_file_record.Append((SoftwareVendorCode == 0 ? string.Empty : SoftwareVendorCode.ToString()).TrimAndPadLeft(4, ' '));
+            wage_file_record.Append((SoftwareVendorCode == 0 ? string.Empty : SoftwareVendorCode.ToString()).TrimAndPadRight(4, ' '));
             wage_file_record.Append(" ".PadLeft(5));
             wage_file_record.Append(ResubIndicator ? "1" : "0");
-            wage_file_record.Append(ResubWageFileIdentifier.TrimAndPadLeft(6, ' '));
+            wage_file_record.Append(ResubWageFileIdentifier.TrimAndPadRight(6, ' '));
             // The enum is written as its number, so SoftwareCode must stay a two-digit value (98
             // or 99) to keep the line aligned.
             wage_file_record.Append((int)SoftwareCode);
-            wage_file_record.Append(CompanyName.TrimAndPadLeft(57, ' '));
-            wage_file_record.Append(LocationAddress.TrimAndPadLeft(22, ' '));
-            wage_file_record.Append(DeliveryAddress.TrimAndPadLeft(22, ' '));
-            wage_file_record.Append(City.TrimAndPadLeft(22, ' '));
-            wage_file_record.Append(StateAbbreviation.TrimAndPadLeft(2, ' '));
+            wage_file_record.Append(CompanyName.TrimAndPadRight(57, ' '));
+            wage_file_record.Append(LocationAddress.TrimAndPadRight(22, ' '));
+            wage_file_record.Append(DeliveryAddress.TrimAndPadRight(22, ' '));
+            wage_file_record.Append(City.TrimAndPadRight(22, ' '));
+            wage_file_record.Append(StateAbbreviation.TrimAndPadRight(2, ' '));
             // The ZIP is split into base and extension before padding, so a full ZIP+4 can be
             // stored in either property.
-            wage_file_record.Append(Extensions2.ZipBase(ZipCode).TrimAndPadLeft(5, ' '));
-            wage_file_record.Append(Extensions2.ZipExtension(ZipCodeExtension).TrimAndPadLeft(4, ' '));
+            wage_file_record.Append(Extensions2.ZipBase(ZipCode).TrimAndPadRight(5, ' '));
+            wage_file_record.Append(Extensions2.ZipExtension(ZipCodeExtension).TrimAndPadRight(4, ' '));
             wage_file_record.Append(" ".PadLeft(5));
-            wage_file_record.Append(ForeignStateProvince.TrimAndPadLeft(23, ' '));
-            wage_file_record.Append(ForeignPostalCode.TrimAndPadLeft(15, ' '));
-            wage_file_record.Append(CountryCode.TrimAndPadLeft(2, ' '));
-            wage_file_record.Append(SubmitterName.TrimAndPadLeft(57, ' '));
-            wage_file_record.Append(SubmitterLocationAddress.TrimAndPadLeft(22, ' '));
-            wage_file_record.Append(SubmitterDeliveryAddress.TrimAndPadLeft(22, ' '));
-            wage_file_record.Append(SubmitterCity.TrimAndPadLeft(22, ' '));
-            wage_file_record.Append(SubmitterStateAbbreviation.TrimAndPadLeft(2, ' '));
-            wage_file_record.Append(Extensions2.ZipBase(SubmitterZipCode).TrimAndPadLeft(5, ' '));
-            wage_file_record.Append(Extensions2.ZipExtension(SubmitterZipCodeExtension).TrimAndPadLeft(4, ' '));
+            wage_file_record.Append(ForeignStateProvince.TrimAndPadRight(23, ' '));
+            wage_file_record.Append(ForeignPostalCode.TrimAndPadRight(15, ' '));
+            wage_file_record.Append(CountryCode.TrimAndPadRight(2, ' '));
+            wage_file_record.Append(SubmitterName.TrimAndPadRight(57, ' '));
+            wage_file_record.Append(SubmitterLocationAddress.TrimAndPadRight(22, ' '));
+            wage_file_record.Append(SubmitterDeliveryAddress.TrimAndPadRight(22, ' '));
+            wage_file_record.Append(SubmitterCity.TrimAndPadRight(22, ' '));
+            wage_file_record.Append(SubmitterStateAbbreviation.TrimAndPadRight(2, ' '));
+            wage_file_record.Append(Extensions2.ZipBase(SubmitterZipCode).TrimAndPadRight(5, ' '));
+            wage_file_record.Append(Extensions2.ZipExtension(SubmitterZipCodeExtension).TrimAndPadRight(4, ' '));
             wage_file_record.Append(" ".PadLeft(5));
-            wage_file_record.Append(SubmitterForeignStateProvince.TrimAndPadLeft(23, ' '));
-            wage_file_record.Append(SubmitterForeignPostalCode.TrimAndPadLeft(15, ' '));
-            wage_file_record.Append(SubmitterCountryCode.TrimAndPadLeft(2, ' '));
-            wage_file_record.Append(ContactName.TrimAndPadLeft(27, ' '));
+            wage_file_record.Append(SubmitterForeignStateProvince.TrimAndPadRight(23, ' '));
+            wage_file_record.Append(SubmitterForeignPostalCode.TrimAndPadRight(15, ' '));
+            wage_file_record.Append(SubmitterCountryCode.TrimAndPadRight(2, ' '));
+            wage_file_record.Append(ContactName.TrimAndPadRight(27, ' '));
             // A phone number or fax of 0 is written as the digit 0, not as blanks.
-            wage_file_record.Append(ContactPhoneNumber.ToString().TrimAndPadLeft(15, ' '));
-            wage_file_record.Append(ContactPhoneExtension.ToString().TrimAndPadLeft(5, ' '));
+            wage_file_record.Append(ContactPhoneNumber.ToString().TrimAndPadRight(15, ' '));
+            wage_file_record.Append(ContactPhoneExtension.ToString().TrimAndPadRight(5, ' '));
             wage_file_record.Append(" ".PadLeft(3));
-            wage_file_record.Append(ContactEmailInternet.TrimAndPadLeft(40, ' '));
+            wage_file_record.Append(ContactEmailInternet.TrimAndPadRight(40, ' '));
             wage_file_record.Append(" ".PadLeft(3));
-            wage_file_record.Append(ContactFax.ToString().TrimAndPadLeft(10, ' '));
+            wage_file_record.Append(ContactFax.ToString().TrimAndPadRight(10, ' '));
             wage_file_record.Append(" ".PadLeft(1));
             // The enum member's name is written, so names of the preparer-code values must stay
             // one letter.
-            wage_file_record.Append(PreparerCode.ToString().TrimAndPadLeft(1, ' '));
+            wage_file_record.Append(PreparerCode.ToString().TrimAndPadRight(1, ' '));
             wage_file_record.Append(" ".PadLeft(12));
             // AppendLine adds the platform's line terminator after the fixed-width body.
             wage_file_record.AppendLine();

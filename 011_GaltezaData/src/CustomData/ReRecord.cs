@@ -100,43 +100,43 @@ namespace Galteza.Data.CustomData
         {
             var la_record = new StringBuilder(512);
             la_record.Append(RecordIdentifier);
-            la_record.Append(TaxYear.ToString().TrimAndPadLeft(4, ' '));
+            la_record.Append(TaxYear.ToString().TrimAndPadRight(4, ' '));
             // An agent indicator of 0, meaning no enum member, is written as a blank.
-            la_record.Append((AgentIndicatorCode == 0 ? string.Empty : ((int)AgentIndicatorCode).ToString()).TrimAndPadLeft(1, ' '));
-            la_record.Append(EmployerAgentIdentificationNumber.ToString().TrimAndPadLeft(9, ' '));
-            la_record.Append(AgentForEin.TrimAndPadLeft(9, ' '));
+            la_record.Append((AgentIndicatorCode == 0 ? string.Empty : ((int)AgentIndicatorCode).ToString()).TrimAndPadRight(1, ' '));
+            la_record.Append(EmployerAgentIdentificationNumber.ToString().TrimAndPadRight(9, ' '));
+            la_record.Append(AgentForEin.TrimAndPadRight(9, ' '));
             la_record.Append(TerminatingBusinessIndicator ? "1" : "0");
-            la_record.Append(EstablishmentNumber.TrimAndPadLeft(4, ' '));
+            la_record.Append(EstablishmentNumber.TrimAndPadRight(4, ' '));
             // An OtherEin of 0 is written as nine blanks instead of digits.
-            la_record.Append((OtherEin == 0 ? string.Empty : OtherEin.ToString()).TrimAndPadLeft(9, ' '));
-            la_record.Append(EmployerName.TrimAndPadLeft(57, ' '));
-            la_record.Append(LocationAddress.TrimAndPadLeft(22, ' '));
-            la_record.Append(DeliveryAddress.TrimAndPadLeft(22, ' '));
-            la_record.Append(City.TrimAndPadLeft(22, ' '));
-            la_record.Append(StateAbbreviation.TrimAndPadLeft(2, ' '));
-            la_record.Append(Extensions2.ZipBase(ZipCode).TrimAndPadLeft(5, ' '));
-            la_record.Append(Extensions2.ZipExtension(ZipCodeExtension).TrimAndPadLeft(4, ' '));
+            la_record.Append((OtherEin == 0 ? string.Empty : OtherEin.ToString()).TrimAndPadRight(9, ' '));
+            la_record.Append(EmployerName.TrimAndPadRight(57, ' '));
+            la_record.Append(LocationAddress.TrimAndPadRight(22, ' '));
+            la_record.Append(DeliveryAddress.TrimAndPadRight(22, ' '));
+            la_record.Append(City.TrimAndPadRight(22, ' '));
+            la_record.Append(StateAbbreviation.TrimAndPadRight(2, ' '));
+            la_record.Append(Extensions2.ZipBase(ZipCode).TrimAndPadRight(5, ' '));
+            la_record.Append(Extensions2.ZipExtension(ZipCodeExtension).TrimAndPadRight(4, ' '));
             // Kind of employer is left blank when the jurisdiction code is P. The field is one
             // character wide, so a longer member name is cut.
-            la_record.Append((TaxJurisdictionCode == TaxJurisdictionCodeEnum.P ? string.Empty : KindOfEmployer.ToString()).TrimAndPadLeft(1, ' '));
+            la_record.Append((TaxJurisdictionCode == TaxJurisdictionCodeEnum.P ? string.Empty : KindOfEmployer.ToString()).TrimAndPadRight(1, ' '));
             la_record.Append(" ".PadLeft(4));
-            la_record.Append(ForeignStateProvince.TrimAndPadLeft(23, ' '));
-            la_record.Append(ForeignPostalCode.TrimAndPadLeft(15, ' '));
-            la_record.Append(CountryCode.TrimAndPadLeft(2, ' '));
+            la_record.Append(ForeignStateProvince.TrimAndPadRight(23, ' '));
+            la_record.Append(ForeignPostalCode.TrimAndPadRight(15, ' '));
+            la_record.Append(CountryCode.TrimAndPadRight(2, ' '));
             // The EmploymentCode member name is written here and cut to one character.
-            la_record.Append(EmploymentCode.ToString().TrimAndPadLeft(1, ' '));
+            la_record.Append(EmploymentCode.ToString().TrimAndPadRight(1, ' '));
             // A jurisdiction of Blank (0) is written as a space; otherwise the one-letter member
             // name is written.
-            la_record.Append((TaxJurisdictionCode == 0 ? string.Empty : TaxJurisdictionCode.ToString()).TrimAndPadLeft(1, ' '));
+            la_record.Append((TaxJurisdictionCode == 0 ? string.Empty : TaxJurisdictionCode.ToString()).TrimAndPadRight(1, ' '));
             la_record.Append(ThirdPartySickPayIndicator ? "1" : "0");
-            la_record.Append(EmployerContactName.TrimAndPadLeft(27, ' '));
-            la_record.Append(EmployerContactPhoneNumber.TrimAndPadLeft(15, ' '));
-            la_record.Append(EmployerContactPhoneExtension.ToString().TrimAndPadLeft(5, ' '));
-            la_record.Append(EmployerContactFaxNumber.TrimAndPadLeft(10, ' '));
-            la_record.Append(EmployerContactEmailInternetAddress.TrimAndPadLeft(40, ' '));
+            la_record.Append(EmployerContactName.TrimAndPadRight(27, ' '));
+            la_record.Append(EmployerContactPhoneNumber.TrimAndPadRight(15, ' '));
+            la_record.Append(EmployerContactPhoneExtension.ToString().TrimAndPadRight(5, ' '));
+            la_record.Append(EmployerContactFaxNumber.TrimAndPadRight(10, ' '));
+            la_record.Append(EmployerContactEmailInternetAddress.TrimAndPadRight(40, ' '));
             // The PIN is written as "S-", the PIN, "-" and the checksum divided by 10, then cut or
             // padded to ten characters; with no PIN the field is ten blanks.
-            la_record.Append(EmployerPin.HasValue ? $"S-{EmployerPin}-{EmployerPin.Value.GetCheckSum() / 10}".TrimAndPadLeft(10, ' ') : " ".PadLeft(10));
+            la_record.Append(EmployerPin.HasValue ? $"S-{EmployerPin}-{EmployerPin.Value.GetCheckSum() / 10}".TrimAndPadRight(10, ' ') : " ".PadLeft(10));
             // The rest of the record is filled with spaces.
             la_record.Append(" ".PadLeft(184));
             la_record.AppendLine();

@@ -57,26 +57,26 @@ public class RsRecord
         StringBuilder sb = new(512);
 
         sb.Append(RecordIdentifier);
-        sb.Append(StateCode.TrimAndPadLeft(2, ' '));
-        sb.Append(TaxingEntityCode.TrimAndPadLeft(5, ' '));
+        sb.Append(StateCode.TrimAndPadRight(2, ' '));
+        sb.Append(TaxingEntityCode.TrimAndPadRight(5, ' '));
         // This number is padded with spaces, not '0' as on the RW line.
-        sb.Append(SocialSecurityNumber.TrimAndPadLeft(9, ' '));
-        sb.Append(EmployeeFirstName.TrimAndPadLeft(15, ' '));
-        sb.Append(EmployeeMiddleNameOrInitial.TrimAndPadLeft(15, ' '));
-        sb.Append(EmployeeLastName.TrimAndPadLeft(20, ' '));
-        sb.Append(Suffix.TrimAndPadLeft(4, ' '));
-        sb.Append(LocationAddress.TrimAndPadLeft(22, ' '));
-        sb.Append(DeliveryAddress.TrimAndPadLeft(22, ' '));
-        sb.Append(City.TrimAndPadLeft(22, ' '));
-        sb.Append(StateAbbreviation.TrimAndPadLeft(2, ' '));
-        sb.Append(ZipCode.ZipBase().TrimAndPadLeft(5, ' '));
-        sb.Append(ZipCodeExtension.ZipExtension().TrimAndPadLeft(4, ' '));
+        sb.Append(SocialSecurityNumber.TrimAndPadRight(9, ' '));
+        sb.Append(EmployeeFirstName.TrimAndPadRight(15, ' '));
+        sb.Append(EmployeeMiddleNameOrInitial.TrimAndPadRight(15, ' '));
+        sb.Append(EmployeeLastName.TrimAndPadRight(20, ' '));
+        sb.Append(Suffix.TrimAndPadRight(4, ' '));
+        sb.Append(LocationAddress.TrimAndPadRight(22, ' '));
+        sb.Append(DeliveryAddress.TrimAndPadRight(22, ' '));
+        sb.Append(City.TrimAndPadRight(22, ' '));
+        sb.Append(StateAbbreviation.TrimAndPadRight(2, ' '));
+        sb.Append(ZipCode.ZipBase().TrimAndPadRight(5, ' '));
+        sb.Append(ZipCodeExtension.ZipExtension().TrimAndPadRight(4, ' '));
         sb.Append(" ".PadLeft(5));
-        sb.Append(ForeignStateProvince.TrimAndPadLeft(23, ' '));
-        sb.Append(ForeignPostalCode.TrimAndPadLeft(15, ' '));
-        sb.Append(CountryCode.TrimAndPadLeft(2, ' '));
-        sb.Append(OptionalCode.TrimAndPadLeft(2, ' '));
-        sb.Append(ReportingPeriod.TrimAndPadLeft(6, ' '));
+        sb.Append(ForeignStateProvince.TrimAndPadRight(23, ' '));
+        sb.Append(ForeignPostalCode.TrimAndPadRight(15, ' '));
+        sb.Append(CountryCode.TrimAndPadRight(2, ' '));
+        sb.Append(OptionalCode.TrimAndPadRight(2, ' '));
+        sb.Append(ReportingPeriod.TrimAndPadRight(6, ' '));
         sb.Append(StateQuarterlyUnemploymentInsuranceTotalWages.ToElectronicFormat().TrimAndPadLeft(11, '0'));
         sb.Append(StateQuarterlyUnemploymentInsuranceTotalTaxableWages.ToElectronicFormat().TrimAndPadLeft(11, '0'));
         // Weeks are padded with '0' to two digits: 5 becomes "05". A count of 100 or more produces
@@ -84,23 +84,23 @@ public class RsRecord
         sb.Append(NumberOfWeeksWorked.ToString().TrimAndPadLeft(2, '0'));
         // A date is written as month, day and four-digit year, so 3 July of a year becomes "07"
         // "03" followed by the year. A null date becomes eight spaces.
-        sb.Append(DateFirstEmployed != null ? DateFirstEmployed.GetValueOrDefault().ToString("MMddyyyy").TrimAndPadLeft(8, ' ') : " ".PadLeft(8));
-        sb.Append(DateOfSeparation != null ? DateOfSeparation.GetValueOrDefault().ToString("MMddyyyy").TrimAndPadLeft(8, ' ') : " ".PadLeft(8));
+        sb.Append(DateFirstEmployed != null ? DateFirstEmployed.GetValueOrDefault().ToString("MMddyyyy").TrimAndPadRight(8, ' ') : " ".PadLeft(8));
+        sb.Append(DateOfSeparation != null ? DateOfSeparation.GetValueOrDefault().ToString("MMddyyyy").TrimAndPadRight(8, ' ') : " ".PadLeft(8));
         sb.Append(" ".PadLeft(5));
-        sb.Append(StateEmployerAccountNumber.TrimAndPadLeft(20, ' '));
+        sb.Append(StateEmployerAccountNumber.TrimAndPadRight(20, ' '));
         sb.Append(" ".PadLeft(6));
-        sb.Append(StateCode1.TrimAndPadLeft(2, ' '));
+        sb.Append(StateCode1.TrimAndPadRight(2, ' '));
         sb.Append(StateTaxableWages.ToElectronicFormat().TrimAndPadLeft(11, '0'));
         sb.Append(StateIncomeTaxWithheld.ToElectronicFormat().TrimAndPadLeft(11, '0'));
-        sb.Append(OtherStateData.TrimAndPadLeft(10, ' '));
+        sb.Append(OtherStateData.TrimAndPadRight(10, ' '));
         // The enum member names are single letters, so a set code writes one character. None
         // writes one space, which keeps the column width the same either way.
         sb.Append(TaxTypeCode != TaxTypeCodeEnum.None ? TaxTypeCode.ToString() : " ");
         sb.Append(LocalTaxableWages.ToElectronicFormat().TrimAndPadLeft(11, '0'));
         sb.Append(LocalIncomeTaxWithheld.ToElectronicFormat().TrimAndPadLeft(11, '0'));
-        sb.Append(StateControlNumber.TrimAndPadLeft(7, ' '));
-        sb.Append(SupplementalData1.TrimAndPadLeft(75, ' '));
-        sb.Append(SupplementalData2.TrimAndPadLeft(75, ' '));
+        sb.Append(StateControlNumber.TrimAndPadRight(7, ' '));
+        sb.Append(SupplementalData1.TrimAndPadRight(75, ' '));
+        sb.Append(SupplementalData2.TrimAndPadRight(75, ' '));
         sb.Append(" ".PadLeft(25));
         sb.AppendLine();
 

@@ -81,25 +81,25 @@ public class RwRecord
         sb.Append(RecordIdentifier);
         // The number is padded with '0', whereas the RS line pads the same field with spaces.
         sb.Append(SocialSecurityNumber.TrimAndPadLeft(9, '0'));
-        sb.Append(EmployeeFirstName.TrimAndPadLeft(15, ' '));
-        sb.Append(EmployeeMiddleNameOrInitial.TrimAndPadLeft(15, ' '));
-        sb.Append(EmployeeLastName.TrimAndPadLeft(20, ' '));
-        sb.Append(Suffix.TrimAndPadLeft(4, ' '));
-        sb.Append(LocationAddress.TrimAndPadLeft(22, ' '));
-        sb.Append(DeliveryAddress.TrimAndPadLeft(22, ' '));
-        sb.Append(City.TrimAndPadLeft(22, ' '));
-        sb.Append(StateAbbreviation.TrimAndPadLeft(2, ' '));
+        sb.Append(EmployeeFirstName.TrimAndPadRight(15, ' '));
+        sb.Append(EmployeeMiddleNameOrInitial.TrimAndPadRight(15, ' '));
+        sb.Append(EmployeeLastName.TrimAndPadRight(20, ' '));
+        sb.Append(Suffix.TrimAndPadRight(4, ' '));
+        sb.Append(LocationAddress.TrimAndPadRight(22, ' '));
+        sb.Append(DeliveryAddress.TrimAndPadRight(22, ' '));
+        sb.Append(City.TrimAndPadRight(22, ' '));
+        sb.Append(StateAbbreviation.TrimAndPadRight(2, ' '));
         // Only the part ZipBase returns goes into the 5-character ZIP slot, and only the part
         // ZipExtension returns goes into the 4-character extension slot. Both calls run on
         // separate properties, so ZipCode and ZipCodeExtension are handled independently.
-        sb.Append(ZipCode.ZipBase().TrimAndPadLeft(5, ' '));
-        sb.Append(ZipCodeExtension.ZipExtension().TrimAndPadLeft(4, ' '));
+        sb.Append(ZipCode.ZipBase().TrimAndPadRight(5, ' '));
+        sb.Append(ZipCodeExtension.ZipExtension().TrimAndPadRight(4, ' '));
         // Five blanks keep the foreign-address fields at their fixed offsets; dropping them shifts
         // every later column.
         sb.Append(" ".PadLeft(5));
-        sb.Append(ForeignStateProvince.TrimAndPadLeft(23, ' '));
-        sb.Append(ForeignPostalCode.TrimAndPadLeft(15, ' '));
-        sb.Append(CountryCode.TrimAndPadLeft(2, ' '));
+        sb.Append(ForeignStateProvince.TrimAndPadRight(23, ' '));
+        sb.Append(ForeignPostalCode.TrimAndPadRight(15, ' '));
+        sb.Append(CountryCode.TrimAndPadRight(2, ' '));
         // Each money field is ToElectronicFormat output left-padded with '0' to 11 characters. A
         // zero amount therefore fills its slot with zeros, not blanks.
         sb.Append(WagesTipsAndOtherCompensation.ToElectronicFormat().TrimAndPadLeft(11, '0'));

@@ -86,6 +86,10 @@ public static class StringExtensions
     
     public static string TrimAndPadLeft(this string? input, int length, char paddingChar = ' ') =>
 	  (input ?? string.Empty).PadLeft(length, paddingChar)[..length];
+
+    /// <summary>EFW2 alphanumeric fields: left-justified and blank-filled, cut to length.</summary>
+    public static string TrimAndPadRight(this string? input, int length, char paddingChar = ' ') =>
+	  (input ?? string.Empty).PadRight(length, paddingChar)[..length];
 	  
     /// <summary>
     /// Whitespace-only text also becomes empty.

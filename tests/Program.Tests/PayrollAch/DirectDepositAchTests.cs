@@ -4,6 +4,7 @@ using Galteza.Data.Tables;
 using WelraBex.Common;
 using WelraBex.Modules.Payroll;
 using Xunit;
+using Program.Tests.Payroll;
 using DepositInfo = WelraBex.Modules.Payroll.DirectDepositViewModel.DirectDepositInfo;
 
 namespace Program.Tests.PayrollAch;
@@ -66,6 +67,41 @@ public class DirectDepositAchTests
 		// The offset entry is taken back out of the grid and the selection once it is written.
 		Assert.Equal(["101", "102"], vm.DirectDepositInfoList!.Select(d => d.EmployeeNumber));
 		Assert.Equal(2, vm.SelectedEmpsForDirectDeposit.Count);
+	}
+
+	[Fact]
+	public void ThreeDepositsGiveControlCountsOfTheEntriesTheHashOfTheirDfiIdsAndOneBlock()
+	{
+		var vm = NewViewModel(false,
+			Deposit("101", "Ann", "Lee", 100m, "072403004", "1", TransactionCode.CheckingCredit),
+			Deposit("102", "Bob", "Ray", 200m, "272471548", "2", TransactionCode.CheckingCredit),
+			Deposit("103", "Cy", "Orr", 300m, "071000013", "3", TransactionCode.CheckingCredit));
+
+		var lines = Build(vm, false).Item1.Generate().Split(Environment.NewLine, StringSplitOptions.RemoveEmptyEntries);
+
+		var batchHeader = lines.Single(l => l[0] == '5');
+		Assert.Equal("PPD", batchHeader.Substring(50, 3));
+		Assert.Equal("PAYROLL   ", batchHeader.Substring(53, 10));
+		// 07240300 + 27247154 + 07100001, the receiving DFI identifications without their check digits.
+		var batchControl = lines.Single(l => l[0] == '8');
+		Assert.Equal("000003", batchControl.Substring(4, 6));
+		Assert.Equal("0041587455", batchControl.Substring(10, 10));
+		// File header, batch header, 3 entries, batch control and file control: 7 records, one block of 10.
+		var fileControl = lines.Single(l => l[0] == '9' && !l.All(c => c == '9'));
+		Assert.Equal("000001", fileControl.Substring(7, 6));
+		Assert.Equal("00000003", fileControl.Substring(13, 8));
+		Assert.Equal("0041587455", fileControl.Substring(21, 10));
+	}
+
+	[Fact]
+	public void DirectDepositWithNoEffectiveDateIsRefused()
+	{
+		var vm = NewViewModel(false, Deposit("101", "Ann", "Lee", 100m, "072403004", "1", TransactionCode.CheckingCredit));
+		vm.DirectDepositEffDate = null;
+
+		var refusal = Assert.ThrowsAny<Exception>(() => Build(vm, false));
+
+		Assert.Contains("\"Invalid effective date\"", MessageBoxCall.SourceLine(refusal));
 	}
 
 	[Fact]

@@ -48,36 +48,56 @@ public class Irs941FormTests : IClassFixture<CogPortalFixture>
             "(@p0, @p1, @p2, @p3, @p4, @p5, @p6, @p7, @p8, @p9, @p10, @p11, @p12, @p13, @p14, @p15, @p16, @p17, @p18, @p19, @p20, @p21)",
             [2024, 2, "381234567", "Village of Elm", "1 Main St", "", "Elm", "MI", "48000", 12, 30000m, 3000m, 10000m, 0m, 10000m, 0m, 0m, 0m, 0m, true, 250m, false]);
 
-        AppSettings.OrgContactName = "Pat Clerk";
-        AppSettings.OrgContactTitle = "Clerk";
-        AppSettings.OrgMainPhone = "555-0100";
-        Directory.CreateDirectory(GaltezaLocalFilePaths.FormsPath);
-        Directory.CreateDirectory(GaltezaLocalFilePaths.LocalAppDataTempPath);
+        // The builder reads its blank form from the machine's forms folder (FormsPath, not configurable): a form
+        // already there is kept and put back afterwards, as are the settings the test sets.
+        var (contactName, contactTitle, mainPhone) = (AppSettings.OrgContactName, AppSettings.OrgContactTitle, AppSettings.OrgMainPhone);
+        var formsFolderExisted = Directory.Exists(GaltezaLocalFilePaths.FormsPath);
         var template = Path.Combine(GaltezaLocalFilePaths.FormsPath, "F941-2024.pdf");
-        WriteTemplate(template);
+        var userForm = File.Exists(template) ? await File.ReadAllBytesAsync(template) : null;
         string output = null;
         try
         {
+            AppSettings.OrgContactName = "Pat Clerk";
+            AppSettings.OrgContactTitle = "Clerk";
+            AppSettings.OrgMainPhone = "555-0100";
+            Directory.CreateDirectory(GaltezaLocalFilePaths.FormsPath);
+            Directory.CreateDirectory(GaltezaLocalFilePaths.LocalAppDataTempPath);
+            WriteTemplate(template);
             output = await new Irs941FormBuilder().Generate941Form(new DateTime(2024, 4, 1), 12, false, conn, false);
 
             using var pdf = PdfReader.Open(output, PdfDocumentOpenMode.Import);
             // A balance is due, so every page (voucher included) is kept; the fields are drawn and gone.
             Assert.Equal(3, pdf.PageCount);
             Assert.Null(pdf.Internals.Catalog.Elements.GetDictionary("/AcroForm"));
-            var page1 = PageText(pdf.Pages[0]);
-            // line 5a: 10,000.00 x (6.2% + 6.2%) = 1,240.00; line 13 and the voucher: 250.00
-            Assert.Contains("Village of Elm", page1);
-            Assert.Contains("38", page1);
-            Assert.Contains("1234567", page1);
-            Assert.Contains("1240", page1);
-            Assert.Contains("250", page1);
-            Assert.Contains("X", page1); // quarter 2 box
-            Assert.Contains("Pat Clerk", PageText(pdf.Pages[1]));
-            Assert.Contains("250", PageText(pdf.Pages[2]));
+            // Each text drawn on a page, under the template field it was drawn in.
+            var page1 = FieldTexts(pdf.Pages[0], TemplateFields[1]);
+            Assert.Equal("38", page1["f1_1[0]"]);          // EIN, first two digits
+            Assert.Equal("1234567", page1["f1_2[0]"]);     // EIN, the rest
+            Assert.Equal("Village of Elm", page1["f1_3[0]"]);
+            // line 5a: 10,000.00 x (6.2% + 6.2%) = 1,240.00; line 14 and the voucher: 250.00
+            Assert.Equal(("1240", "00"), (page1["f1_19[0]"], page1["f1_20[0]"]));
+            Assert.Equal(("250", "00"), (page1["f1_53[0]"], page1["f1_54[0]"]));
+            Assert.Equal(["", "X", "", ""], new[] { "c1_1[0]", "c1_1[1]", "c1_1[2]", "c1_1[3]" }.Select(box => page1[box])); // quarter 2
+            Assert.Equal("Pat Clerk", FieldTexts(pdf.Pages[1], TemplateFields[2])["f2_13[0]"]);
+            var voucher = FieldTexts(pdf.Pages[2], TemplateFields[3]);
+            Assert.Equal(("250", "00"), (voucher["f3_1[0]"], voucher["f3_2[0]"]));
         }
         finally
         {
-            File.Delete(template);
+            (AppSettings.OrgContactName, AppSettings.OrgContactTitle, AppSettings.OrgMainPhone) = (contactName, contactTitle, mainPhone);
+            if (userForm is null)
+            {
+                File.Delete(template);
+                if (!formsFolderExisted && !Directory.EnumerateFileSystemEntries(GaltezaLocalFilePaths.FormsPath).Any())
+                {
+                    Directory.Delete(GaltezaLocalFilePaths.FormsPath);
+                }
+            }
+            else
+            {
+                await File.WriteAllBytesAsync(template, userForm);
+            }
+
             if (output is { Length: > 0 })
             {
                 File.Delete(output);
@@ -97,13 +117,7 @@ public class Irs941FormTests : IClassFixture<CogPortalFixture>
         root.Elements["/Kids"] = rootKids;
         var fields = new PdfArray(doc);
         fields.Elements.Add(root.Reference);
-        var pages = new Dictionary<int, string[]>
-        {
-            [1] = ["f1_1[0]", "f1_2[0]", "f1_3[0]", "f1_19[0]", "f1_20[0]", "f1_53[0]", "f1_54[0]", "c1_1[0]", "c1_1[1]", "c1_1[2]", "c1_1[3]"],
-            [2] = ["f2_13[0]"],
-            [3] = ["f3_1[0]", "f3_2[0]"],
-        };
-        foreach (var (number, names) in pages)
+        foreach (var (number, names) in TemplateFields)
         {
             var page = doc.AddPage();
             using (var gfx = XGraphics.FromPdfPage(page))
@@ -158,16 +172,33 @@ public class Irs941FormTests : IClassFixture<CogPortalFixture>
         doc.Save(path);
     }
 
-    private static PdfDictionary NewDict(PdfDocument doc, string partialName)
+    /// <summary>The template's fields by page, top to bottom: each field's box is 16 high, its top 24 below the one before, from 750.</summary>
+    private static readonly Dictionary<int, string[]> TemplateFields = new()
     {
-        var dict = new PdfDictionary(doc);
-        doc.Internals.AddObject(dict);
-        dict.Elements.SetString("/T", partialName);
-        return dict;
+        [1] = ["f1_1[0]", "f1_2[0]", "f1_3[0]", "f1_19[0]", "f1_20[0]", "f1_53[0]", "f1_54[0]", "c1_1[0]", "c1_1[1]", "c1_1[2]", "c1_1[3]"],
+        [2] = ["f2_13[0]"],
+        [3] = ["f3_1[0]", "f3_2[0]"],
+    };
+
+    /// <summary>
+    /// The text drawn on a flattened page, by the template field whose box holds the text's baseline (the nearest
+    /// box's middle); a field with nothing drawn in it gives "".
+    /// </summary>
+    private static Dictionary<string, string> FieldTexts(PdfPage page, string[] fields)
+    {
+        var found = fields.ToDictionary(name => name, _ => string.Empty);
+        foreach (var (y, text) in PositionedText(page))
+        {
+            var nearest = Enumerable.Range(0, fields.Length).MinBy(i => Math.Abs(y - (750 - 24 * i - 8)));
+            Assert.True(Math.Abs(y - (750 - 24 * nearest - 8)) <= 12, $"\"{text}\" at {y} is in no field's box");
+            found[fields[nearest]] += text;
+        }
+
+        return found;
     }
 
-    /// <summary>The text shown on a page: the strings of its text operators, each glyph id mapped back through the font's ToUnicode map.</summary>
-    private static string PageText(PdfPage page)
+    /// <summary>Each string a page draws with the baseline height it is drawn at (text line moves Td/TD/Tm; the page sets no cm).</summary>
+    private static List<(double Y, string Text)> PositionedText(PdfPage page)
     {
         var maps = new Dictionary<string, Dictionary<int, char>>();
         var fonts = page.Resources?.Elements.GetDictionary("/Font");
@@ -176,25 +207,41 @@ public class Irs941FormTests : IClassFixture<CogPortalFixture>
             maps[key] = ToUnicode(fonts.Elements.GetDictionary(key));
         }
 
-        var text = new System.Text.StringBuilder();
+        var drawn = new List<(double, string)>();
         var font = string.Empty;
+        var y = 0.0;
         Walk(ContentReader.ReadContent(page), op =>
         {
-            if (op.OpCode.Name == "Tf" && op.Operands.Count > 0 && op.Operands[0] is CName name)
+            switch (op.OpCode.Name)
             {
-                font = name.Name;
-            }
-            else if (op.OpCode.Name is "Tj" or "TJ" or "'" or "\"")
-            {
-                foreach (var s in Strings(op.Operands))
-                {
-                    text.Append(Decode(s, maps.GetValueOrDefault(font)));
-                }
-
-                text.Append(' ');
+                case "Tf" when op.Operands.Count > 0 && op.Operands[0] is CName name:
+                    font = name.Name;
+                    break;
+                case "BT":
+                    y = 0;
+                    break;
+                case "Td" or "TD":
+                    y += Number(op.Operands[1]);
+                    break;
+                case "Tm":
+                    y = Number(op.Operands[5]);
+                    break;
+                case "Tj" or "TJ" or "'" or "\"":
+                    drawn.Add((y, string.Concat(Strings(op.Operands).Select(s => Decode(s, maps.GetValueOrDefault(font))))));
+                    break;
             }
         });
-        return text.ToString();
+        return drawn;
+    }
+
+    private static double Number(CObject operand) => operand is CInteger integer ? integer.Value : ((CReal)operand).Value;
+
+    private static PdfDictionary NewDict(PdfDocument doc, string partialName)
+    {
+        var dict = new PdfDictionary(doc);
+        doc.Internals.AddObject(dict);
+        dict.Elements.SetString("/T", partialName);
+        return dict;
     }
 
     private static void Walk(CSequence sequence, Action<COperator> visit)

@@ -67,14 +67,16 @@ public class AchFileTests
         var fileControl = lines[5];
 
         Assert.Equal("200", batchControl.Substring(1, 3));           // debits and credits
-        Assert.Equal("1111111110", batchControl.Substring(10, 10));  // entry hash
+        Assert.Equal("000002", batchControl.Substring(4, 6));         // entries
+        Assert.Equal("0111111110", batchControl.Substring(10, 10));  // entry hash: 12345678 + 98765432
         Assert.Equal("000000015025", batchControl.Substring(20, 12)); // debits
         Assert.Equal("000000015025", batchControl.Substring(32, 12)); // credits
         Assert.Equal("12345678", batchControl.Substring(79, 8));
 
         Assert.Equal("000001", fileControl.Substring(1, 6));          // batches
-        Assert.Equal("000006", fileControl.Substring(7, 6));          // records
-        Assert.Equal("1111111110", fileControl.Substring(21, 10));
+        Assert.Equal("000001", fileControl.Substring(7, 6));          // blocks
+        Assert.Equal("00000002", fileControl.Substring(13, 8));       // entries
+        Assert.Equal("0111111110", fileControl.Substring(21, 10));
         Assert.Equal("000000015025", fileControl.Substring(31, 12));
         Assert.Equal("000000015025", fileControl.Substring(43, 12));
     }

@@ -26,6 +26,11 @@ public static class DefaultParameterTitles
     }
 
     /// <summary>
+    /// The calculation types that have default captions, as the deduction window's calculation type list offers them.
+    /// </summary>
+    public static IEnumerable<int> CalcTypes => DefaultDeductionParamTitles.Select(t => t.CalcType).Distinct();
+
+    /// <summary>
     /// Row order matters only within a calcType, since FirstOrDefault takes the first subtype
     /// match. Adding a second row to a calcType that has one makes subType required for it.
     /// </summary>

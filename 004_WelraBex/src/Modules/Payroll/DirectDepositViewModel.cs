@@ -201,6 +201,7 @@ public partial class DirectDepositViewModel : GaltezaBaseViewModel
         // The payroll list has been reloaded, so the deposit rows for the previous selection are
         // cleared.
         DirectDepositInfoList?.Clear();
+        SelectedEmpsForDirectDeposit.Clear();
 
         (WpfWindow as DirectDepositWindow)?.PayrollDataGrid.ClearFilters();
         
@@ -268,9 +269,9 @@ public partial class DirectDepositViewModel : GaltezaBaseViewModel
 
         if (isPrenote == false)
         {
-            // For direct deposits, an effective date equal to today is rejected. Prenotes skip
-            // this check because they move no money.
-            if (DirectDepositEffDate.GetValueOrDefault().Date.Equals(DateTime.Today))
+            // For direct deposits, an effective date that is missing or not after today is
+            // rejected. Prenotes skip this check because they move no money.
+            if (DirectDepositEffDate is null || DirectDepositEffDate.Value.Date <= DateTime.Today)
             {
                 WpfMessageBox.Show(WpfWindow, "Please choose an effective date that is later than today.", "Invalid effective date", MessageBoxButton.OK, MessageBoxImage.Exclamation);
                 return null;
@@ -307,7 +308,9 @@ public partial class DirectDepositViewModel : GaltezaBaseViewModel
             CompanyDiscreationaryData = _selectedBankAccountInfo.CompanyDiscretionaryData,
             CompanyId = _selectedBankAccountInfo.CompanyIdentification,
             EffectiveEntryDate = DirectDepositEffDate.GetValueOrDefault(),
-            OriginatingDfiIdentification = _selectedBankAccountInfo.OriginatingDfiIdentification ?? string.Empty
+            OriginatingDfiIdentification = _selectedBankAccountInfo.OriginatingDfiIdentification ?? string.Empty,
+            EntryDescription = isPrenote ? "PRENOTE" : "PAYROLL",
+            StandardEntryClassCode = "PPD"
         };
 
         var batch = new Batch()
@@ -520,6 +523,7 @@ public partial class DirectDepositViewModel : GaltezaBaseViewModel
     {
         DirectDepositInfoList ??= new SynchronizedObservableCollection<DirectDepositInfo>();
         DirectDepositInfoList.Clear();
+        SelectedEmpsForDirectDeposit.Clear();
 
         // The bank settings come from the payroll's own BankAccountId. They are matched against
         // the table loaded in OnLoadedAsync.
@@ -558,6 +562,7 @@ public partial class DirectDepositViewModel : GaltezaBaseViewModel
             {
                 WpfMessageBox.Show(WpfWindow, "Employee number " + deduction.EmpNbr + " does not exist, cannot continue.", "Employee does not exist", MessageBoxButton.OK, MessageBoxImage.Warning);
                 DirectDepositInfoList.Clear();
+                SelectedEmpsForDirectDeposit.Clear();
                 return;
             }
 
@@ -565,6 +570,7 @@ public partial class DirectDepositViewModel : GaltezaBaseViewModel
             {
                 WpfMessageBox.Show(WpfWindow, "Deduction code " + deduction.DedCode + " does not exist for employee number " + tempEmp.EmpNbr + ", cannot continue.", "Deduction code does not exist for employee", MessageBoxButton.OK, MessageBoxImage.Warning);
                 DirectDepositInfoList.Clear();
+                SelectedEmpsForDirectDeposit.Clear();
                 return;
             }
 

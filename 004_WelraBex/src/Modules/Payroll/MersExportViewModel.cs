@@ -51,8 +51,9 @@ public partial class MersExportViewModel : GaltezaBaseViewModel
     [ObservableProperty]
     private string _mersPlanNumber;
 
+    // The window's first format (defined contribution) is picked when it opens.
     [ObservableProperty]
-    private int _selectedMersFileFormat;
+    private int _selectedMersFileFormat = 1;
 
     [ObservableProperty]
     private SynchronizedObservableCollection<MersRecord> _calculatedMersRecordList;

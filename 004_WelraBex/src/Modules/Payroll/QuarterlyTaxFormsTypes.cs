@@ -3,12 +3,13 @@ using Galteza.Data.Tables;
 namespace WelraBex.Modules.Payroll;
 
 /// <summary>
-/// One deduction taken on a paycheck: the employee, the deduction code and the amount.
+/// One deduction taken on a paycheck: the employee, the deduction code, its calc type and the amount.
 /// </summary>
 public class PayrollCheckDeduction
 {
     public string EmpNbr { get; set; } = string.Empty;
     public string DedCode { get; set; } = string.Empty;
+    public int CalcType { get; set; }
     public decimal DedAmt { get; set; }
 }
 
@@ -57,7 +58,7 @@ public partial class PrTaxData
             earnings.PrTaxData = new PayrollCheckTaxData
             {
                 Deductions = byPayroll[(earnings.PayrollId, earnings.EmpNbr.ToUpperInvariant())]
-                    .Select(r => new PayrollCheckDeduction { EmpNbr = r.EmpNbr, DedCode = r.DedCode, DedAmt = r.Amount ?? 0 })
+                    .Select(r => new PayrollCheckDeduction { EmpNbr = r.EmpNbr, DedCode = r.DedCode, CalcType = r.CalcType ?? 0, DedAmt = r.Amount ?? 0 })
                     .ToList(),
             };
         }

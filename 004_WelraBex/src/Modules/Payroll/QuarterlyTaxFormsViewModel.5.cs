@@ -273,11 +273,11 @@ public partial class QuarterlyTaxFormsViewModel : GaltezaBaseViewModel
                 retMe.PrYear = SelectedQtrYearToCalculate?.PrYear ?? 0;
                 retMe.PrQtr = SelectedQtrYearToCalculate?.PrQuarter ?? 0;
                 var fedWithhold = earnPrTaxGroup.PrTaxData?.Deductions.FirstOrDefault(f =>
-                    f.EmpNbr.Equals(currentEmpCalcRecord.EmpNbr, System.StringComparison.OrdinalIgnoreCase));
+                    f.EmpNbr.Equals(currentEmpCalcRecord.EmpNbr, System.StringComparison.OrdinalIgnoreCase) && f.CalcType == 1);
                 retMe.EmpNbr = currentEmpCalcRecord.EmpNbr;
                 retMe.LastName = currentEmpCalcRecord.LastName;
                 retMe.FirstName = currentEmpCalcRecord.FirstName;
-                // Month1Amt starts from the first deduction found for the employee on this
+                // Month1Amt starts from the employee's federal withholding (calc type 1) on this
                 // payroll. The quarter's FICA tax is then added to it.
                 retMe.Month1Amt = fedWithhold?.DedAmt ?? 0;
                 retMe.ElectionWorker = true;
@@ -337,11 +337,11 @@ public partial class QuarterlyTaxFormsViewModel : GaltezaBaseViewModel
                 // not this paycheck's own amount.
                 retMe.SSandMed = currentEmpCalcRecord.QTDFicaWages??0;
                 retMe.EIC = 0;
-                // The day's liability is dated by the check date and holds the federal income tax
-                // withheld plus the FICA and Medicare tax with the employer's matching share, which
-                // is what CalculateQtrAsync sums by DaAmount.
+                // The day's liability is dated by the check date and holds this check's federal
+                // income tax withheld (calc type 1) plus its FICA and Medicare tax (2 and 18) with
+                // the employer's matching share, which is what CalculateQtrAsync sums by DaAmount.
                 retMe.DaDate = retMe.ListKey;
-                retMe.DaAmount = (fedWithhold?.DedAmt ?? 0) + retMe.FicaTax * 2;
+                retMe.DaAmount = deds.Where(d => d.CalcType == 1).Sum(d => d.DedAmt) + deds.Where(d => d.CalcType is 2 or 18).Sum(d => d.DedAmt) * 2;
                 // Paychecks with no positive gross pay, social-security wages or Month1Amt are
                 // left out of the list.
                 if (retMe.Amount > 0 || retMe.SSandMed > 0 || retMe.Month1Amt > 0)

@@ -163,6 +163,25 @@ public partial class QuarterlyTaxFormsViewModel : GaltezaBaseViewModel
         }
     }
     
+    // Left out of the build: another copy of the window's load and close: the built overrides in QuarterlyTaxFormsViewModel.10.cs load the quarters, employees and deductions; this one calls GetFilledQtyYearTableAsync, PreparingOnClosing and ClosingCancelCheck, which exist nowhere in this program.
+#if FIRST_COMMIT_REPEAT
+    public override async Task OnLoadedAsync(object? passed)
+    {
+        QtrYearList = await GetFilledQtyYearTableAsync(CurrentFiscalYear);
+    }
+
+    public override async Task<bool> OnClosingAsync()
+    {
+        // Returns false without the cancel check when PreparingOnClosing is false, and otherwise
+        // lets ClosingCancelCheck decide. CurrentItem is assumed non-null here.
+        if(PreparingOnClosing is false)
+        {
+            return false;
+        }
+        return await ClosingCancelCheck(CurrentItem!);
+    }
+#endif
+
     // Printed forms
     private async Task PrintAsync(int selected)
     {
@@ -239,6 +258,46 @@ public partial class QuarterlyTaxFormsViewModel : GaltezaBaseViewModel
     }
     
     /// <summary>
+    // Left out of the build: repeats of properties QuarterlyTaxFormsViewModel.cs declares (built there, with their starting values).
+#if FIRST_COMMIT_REPEAT
+    /// CanUncalculate is re-raised on every change of the current record so bindings to it refresh.
+    /// </summary>
+    [ObservableProperty]
+    [NotifyPropertyChangedFor(nameof(CanUncalculate))]
+    private QuarterlyTax? _currentItem;
+
+    [ObservableProperty] 
+    [NotNull] 
+    private ObservableCollection<StateQuarterlyTaxReport>? _stateTaxReportList;
+
+    [ObservableProperty] 
+    [NotNull] 
+    private WahooTable<QuarterlyTax>? _quarterlyTaxTable;
+    
+    [ObservableProperty] 
+    private WahooTable<QuarterlyTaxYearAndQuarter>? _qtrYearList;
+
+    [ObservableProperty] 
+    private QuarterlyTaxYearAndQuarter? _selectedQtrYearToCalculate;
+
+    [ObservableProperty] 
+    private string? _mi1028Path;
+    
+    [ObservableProperty]
+    private string? _uiaEmployerNumber;
+
+    [ObservableProperty] 
+    private int _selectedFedForm;
+
+    [ObservableProperty] 
+    private int _selectedStateForm;
+
+    [ObservableProperty] 
+    private string? _selectedState;
+
+    /// <summary>
+#endif
+
     /// Only Michigan has a state wage report and e-file option. Every other value, including null,
     /// empties the list and turns e-file off, so StateTaxReportList must be set before
     /// SelectedState changes.
@@ -258,4 +317,47 @@ public partial class QuarterlyTaxFormsViewModel : GaltezaBaseViewModel
             HasEfile = false;
         }
     }
+    // Left out of the build: repeats of properties QuarterlyTaxFormsViewModel.cs declares, and hand-written repeats of the commands [RelayCommand] generates on the methods they name.
+#if FIRST_COMMIT_REPEAT
+    [ObservableProperty] 
+    private bool _hasEfile;
+    
+    [ObservableProperty]
+    private QuarterlyTax? _prevQtrRecord;
+
+    [ObservableProperty]
+    private string? _prevQtrCarryOver;
+    
+    [ObservableProperty]
+    private string? _employeeTypesToExclude;
+
+    private IAsyncRelayCommand? _printFedFormCommand;
+    private IAsyncRelayCommand? _printStateFormCommand;
+    private IRelayCommand<SfDataGrid>? _addIrsPaymentCommand;
+    private IRelayCommand<object>? _deleteIrsPaymentCommand;
+    private IAsyncRelayCommand? _resetIrsPaymentsCommand;
+    private IAsyncRelayCommand? _enterPaymentsCommand;
+    private IAsyncRelayCommand? _createEfileCommand;
+    private IAsyncRelayCommand? _uncalculate941Command;
+    
+    /// <summary>
+    /// Commands are created lazily on first access and the same instance is reused afterwards.
+    /// </summary>
+    public IAsyncRelayCommand PrintFedFormCommand => _printFedFormCommand ??= new AsyncRelayCommand(PrintFedFormAsync);
+    
+    public IAsyncRelayCommand PrintStateFormCommand => _printStateFormCommand ??= new AsyncRelayCommand(PrintStateFormAsync);
+
+    public IRelayCommand<SfDataGrid> AddIrsPaymentCommand => _addIrsPaymentCommand ??= new RelayCommand<SfDataGrid>(AddIrsPayment);
+
+    public IRelayCommand<object> DeleteIrsPaymentCommand => _deleteIrsPaymentCommand ??= new RelayCommand<object>(DeleteIrsPayment);
+    
+    public IAsyncRelayCommand ResetIrsPaymentsCommand => _resetIrsPaymentsCommand ??= new AsyncRelayCommand(ResetIrsPaymentsAsync);
+    
+    public IAsyncRelayCommand EnterPaymentsCommand => _enterPaymentsCommand ??= new AsyncRelayCommand(EnterPaymentsAsync);
+
+    public IAsyncRelayCommand CreateEfileCommand => _createEfileCommand ??= new AsyncRelayCommand(CreateEfileAsync);
+
+    public IAsyncRelayCommand Uncalculate941Command => _uncalculate941Command ??= new AsyncRelayCommand(Uncalculate941);
+#endif
+
 }

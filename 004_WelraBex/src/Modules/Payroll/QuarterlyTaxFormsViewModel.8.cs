@@ -19,5 +19,15 @@ namespace WelraBex.Modules.Payroll
         /// one quarterly calculation run at a time.
         /// </summary>
         private static readonly SemaphoreSlim sem = new(1, 1);
+        // Left out of the build: a hand-written repeat of CalculateQtrCommand, which [RelayCommand] on CalculateQtrAsync generates.
+#if FIRST_COMMIT_REPEAT
+        /// <summary>
+        /// Created lazily on first access and reused after that.
+        /// </summary>
+        [ExcludeFromCodeCoverage]
+        public IAsyncRelayCommand CalculateQtrCommand =>
+            calculateQtrCommand ??= new AsyncRelayCommand(CalculateQtrAsync);
+#endif
+
     }
 }

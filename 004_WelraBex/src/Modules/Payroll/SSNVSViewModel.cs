@@ -375,6 +375,22 @@ namespace WelraBex.Modules.Payroll
             return sortEmp[^8..];
         }
 
+        private bool _employeesDescending;
+
+        /// <summary>
+        /// The A-Z button: sorts the employee list by employee number, turning between ascending and
+        /// descending on each click.
+        /// </summary>
+        [RelayCommand]
+        private void ToggleAscendingDescending()
+        {
+            _employeesDescending = !_employeesDescending;
+            if (_employeesDescending)
+                EmployeeTable.Rows.SortDescending(GetEmpSortString, StringComparer.OrdinalIgnoreCase);
+            else
+                EmployeeTable.Rows.Sort(GetEmpSortString, StringComparer.OrdinalIgnoreCase);
+        }
+
         #endregion
 
         #region Host Overrides

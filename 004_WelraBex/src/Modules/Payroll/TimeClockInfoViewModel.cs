@@ -1,4 +1,6 @@
 using System;
+using System.Collections.Generic;
+using System.Linq;
 using System.Threading.Tasks;
 using System.Windows;
 using CogUiFramework.CogUiBase.WpfMessageBox;
@@ -38,6 +40,26 @@ namespace WelraBex.Modules.Payroll
         [ObservableProperty]
         private DateTime? _endDate;
 
+        /// <summary>
+        /// The punches the grid shows: ClockDetailTable's rows of the picked employee (all when none is
+        /// picked) from the start date through the end date.
+        /// </summary>
+        [ObservableProperty]
+        private List<ClockDetail> _timeClockItems = [];
+
+        partial void OnSelectedEmployeeChanged(PrFile? value) => ApplyFilters();
+
+        partial void OnStartDateChanged(DateTime? value) => ApplyFilters();
+
+        partial void OnEndDateChanged(DateTime? value) => ApplyFilters();
+
+        private void ApplyFilters() =>
+            TimeClockItems = ClockDetailTable.Rows.Where(cd =>
+                    (SelectedEmployee is null || string.Equals(cd.EmployeeNbr?.Trim(), SelectedEmployee.EmpNbr?.Trim(), StringComparison.OrdinalIgnoreCase)) &&
+                    (StartDate is null || cd.ClockTime >= StartDate.Value.Date) &&
+                    (EndDate is null || cd.ClockTime < EndDate.Value.Date.AddDays(1)))
+                .ToList();
+
         public override async Task OnLoadedAsync(object? passed)
         {
             try
@@ -75,6 +97,8 @@ namespace WelraBex.Modules.Payroll
                     item.WahooModified = WahooRecordStatus.Undefined;
                 }
                 ClockDetailTable.Rows.SuppressChangeNotifications = false; 
+                await EmployeeTable.PrepareWahooQueryAndReadResults("select * from prfile order by LastName, FirstName", "PRFILE");
+                ApplyFilters();
                 HideBusy();
             }
             catch (Exception ex)

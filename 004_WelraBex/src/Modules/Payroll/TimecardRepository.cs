@@ -103,7 +103,7 @@ public static class TimecardRepository
         var employeesTable = new WahooTable<PrFile>(wahooConnection) { UserId = StaticData.GaltezaUserId };
         employeesTable.Rows.SuppressChangeNotifications = true;
         await employeesTable.PrepareWahooQueryAndReadResults(
-            "select FirstName, LastName, Rate, SeasonalFlag, OvertimePRCode, PrFileId, EmpNbr, HoursPerDay from PrFile")
+            "select FirstName, LastName, Rate, SeasonalFlag, OvertimePRCode, PrFileId, EmpNbr, HoursPerDay, ActiveStatus, PayCode from PrFile")
             .ConfigureAwait(false);
 
         employeesTable.Rows.SuppressChangeNotifications = false;

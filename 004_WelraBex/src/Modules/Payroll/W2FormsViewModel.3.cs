@@ -146,6 +146,7 @@ namespace WelraBex.Modules.Payroll
                     ZipCode = w3Data.EmployerZip?.Substring(0, 5),
                     ZipCodeExtension = w3Data.EmployerZip?.Substring(5),
                     KindOfEmployer = w3Data.KindOfEmployer,
+                    EmploymentCode = SelectedEmploymentCode,
                     ThirdPartySickPayIndicator = w3Data.ThirdPartySick,
                     EmployerContactName = w3Data.EmployersContactPerson,
                     EmployerContactPhoneNumber = w3Data.EmployersTelephoneNumber.FixPhone(),

@@ -136,6 +136,68 @@ public partial class W2FormsViewModel : GaltezaBaseViewModel
 #endregion State Setting
 
 #region Observable Properties
+    // Left out of the build: repeats of the properties W2FormsViewModel.cs declares (built there, with their starting values).
+#if FIRST_COMMIT_REPEAT
+    [ObservableProperty]
+    [NotifyPropertyChangedFor(nameof(CanModifyRecord))]
+    private PRW2? _currentItem;
+
+    [ObservableProperty]
+    private string? _state;
+
+    [ObservableProperty]
+    private ObservableCollection<object> _selectedEmployees = [];
+
+    [ObservableProperty]
+    private WahooTable<PrDeds> _employeeDeds;
+
+    [ObservableProperty]
+    private WahooTable<PrFile> _employees;
+
+    [ObservableProperty]
+    private WahooTable<DedTypes> _deductionTypes;
+
+    [ObservableProperty]
+    private KindOfEmployerEnum _selectedKindOfEmployer;
+
+    [ObservableProperty]
+    private EmploymentCodeEnum _selectedEmploymentCode;
+
+    [ObservableProperty]
+    private WahooTable<W2CalcRecord> _w2Records;
+
+    [ObservableProperty]
+    private WahooTable<PRThirdPartyPay> _thirdPartyPay;
+
+    [ObservableProperty]
+    private WahooTable<PRW2> _calculatedW2RecordsTable;
+
+    [ObservableProperty]
+    private SynchronizedObservableCollection<int>? _w2YearList;
+
+    [ObservableProperty]
+    [NotifyPropertyChangedFor(nameof(CanCalculateW2))]
+    [NotifyPropertyChangedFor(nameof(CanModifyRecord))]
+    private int _selectedW2YearToCalculate;
+
+    [ObservableProperty]
+    private string? _selectedW2FormToPrint;
+
+    [ObservableProperty]
+    private bool _combineW2BySsn;
+
+    [ObservableProperty]
+    private bool _createThirdPartyPayW2;
+
+    [ObservableProperty]
+    private string? _ssaUserId;
+
+    [ObservableProperty]
+    private int? _ssaEmployerPin;
+
+    [ObservableProperty]
+    private bool _showDocManagementButton;
+#endif
 #endregion Observable Properties
 
     public void ClearAllFilters()
@@ -252,4 +314,148 @@ public partial class W2FormsViewModel : GaltezaBaseViewModel
     }
 #endregion Load Data On Tax Year Change
 
+    // Left out of the build: another copy of these commands. Its IrsLogin checks an IRS transmission file with
+    // IrsTransmissionWindow and _systemSettings, and its Modify, Print and Calculate call UpdateW2BoxesAsync,
+    // SaveEmployeeRecords, PrintSelectedW2FormsAsync and CalculateW2ForFormsAsync, none of which exist in this
+    // program; the window's buttons (SSA login, Modify, Print, Calculate W2s) run the copies in W2FormsViewModel.cs
+    // and .2.cs.
+#if FIRST_COMMIT_REPEAT
+#region IRS EFile
+    [RelayCommand]
+    public void IrsLogin()
+    {
+        var openFile = new OpenFileDialog()
+        {
+            Filter = "Tax Authority File (*.TAF)|*.TAF",
+            FilterIndex = 0,
+            Title = "Select the file for the upload. This should be a *.txf file.",
+            AddExtension = true,
+        };
+        // ShowDialog returns a nullable bool; the cast assumes it is never null here.
+        bool ret = (bool)openFile.ShowDialog(WpfWindow);
+
+        if (!ret)
+        {
+            // cancelled
+            return;
+        }
+
+        var filename = openFile.FileName;
+        const string user = "TRANSMITTER_ID_PLACEHOLDER";
+        const string interchange = "P";
+        const string pin = "PIN_PLACEHOLDER";
+        // Read the file
+        var fs = new FileStream(filename, System.IO.FileMode.Open, FileAccess.Read);
+        var sReader = new StreamReader(fs);
+        var line = sReader.ReadLine();
+
+        // Accepts the file only if its first record is exactly 392 characters and its first 23
+        // characters are "920" followed by the transmitter id, the interchange letter and the PIN;
+        // anything else, including an empty file, gets the not-approved warning.
+        if (line != null && line.Length == 392 && line.Substring(0, 23) == "920" + user + interchange + pin)
+        {
+            var connection = WahooConnection.ConnectionInformation;
+            // The transmission must come from the database this session is logged into; server and
+            // database names are trimmed and compared to the system settings, and a null name
+            // counts as empty.
+            if ((connection.ServerInfo.Address ?? string.Empty).Trim() != _systemSettings.SqlServer ||
+                (connection.DatabaseName ?? string.Empty).Trim() != _systemSettings.Database)
+            {
+                // The stream is closed on every path before returning or showing a dialog, because
+                // no using block owns it.
+                fs.Close();
+
+                WpfMessageBox.Show(WpfWindow, $"The transmission file selected is not in the correct database. You need to login again under the appropriate database.\n\nTransmitter: " +
+                    $"{user} {interchange}{pin}\nDatabase Attempted: {_systemSettings.SqlServer} {_systemSettings.Database}", "Transmitter Mismatch", MessageBoxButton.OK, MessageBoxImage.Warning);
+
+                return;
+            }
+
+            _frmTransWindow = new IrsTransmissionWindow();
+            _frmTransWindow.Owner = WpfWindow;
+
+            _frmTransWindow.txtEmer.Text = _systemSettings.IrsTransmitterFirmPhoneNumber;
+            _frmTransWindow.txtPass.Text = _systemSettings.IrsTransmitterPin;
+            _frmTransWindow.txtEmailName.Text = _systemSettings.IrsTransmitterFirmName;
+
+            // Closed before the modal window opens so the file is not held for as long as that
+            // window stays open.
+            fs.Close();
+
+            _frmTransWindow.ShowDialog();
+        }
+        else
+        {
+            WpfMessageBox.Show(WpfWindow, "This selected file is not IRS-approved for transmittal.", "Invalid File Selected", MessageBoxButton.OK, MessageBoxImage.Warning);
+            fs.Close();
+        }
+    }
+#endregion IRS EFile
+
+#region Modify Record
+    [RelayCommand]
+    public async Task ModifyRecordAsync()
+    {
+        try
+        {
+            PRW2 employee;
+
+            // With several rows selected, only the PRW2 items are updated; with one, the first
+            // selection is used. An empty selection throws here and is swallowed by the catch
+            // below, so nothing is saved.
+            if (SelectedEmployees != null && SelectedEmployees.Count > 1)
+            {
+                await UpdateW2BoxesAsync(SelectedEmployees.OfType<PRW2>());
+            }
+            else
+            {
+                employee = SelectedEmployees[0] as PRW2;
+                await UpdateW2BoxesAsync([employee]);
+            }
+
+            // Saving happens only after every selected record's boxes are updated.
+            SaveEmployeeRecords();
+        }
+        catch (Exception)
+        {
+            return;
+        }
+    }
+#endregion Modify Record
+
+#region Print Selected W2
+    [RelayCommand]
+    public async Task PrintSelectedW2FormAsync(object parameter, CancellationToken token)
+    {
+        // Chooses the output by the exact display text of the selected form; any other text does
+        // nothing.
+        if (SelectedW2FormToPrint.Equals("W2 Forms (PDF)"))
+        {
+            await PrintSelectedW2FormsAsync(parameter, OutputDevice.Pdf);
+        }
+        else if (SelectedW2FormToPrint.Equals("W2 Forms (Print)"))
+        {
+            await PrintSelectedW2FormsAsync(parameter, OutputDevice.Printer);
+        }
+        else if (SelectedW2FormToPrint.Equals("Attachment A (PDF)"))
+        {
+            await PrintSelectedW2AttachmentsAsync(parameter, OutputDevice.Pdf, SelectedEmployees?.Count);
+        }
+        else if (SelectedW2FormToPrint.Equals("Attachment A (Other)"))
+        {
+            // In search state the attachment count is the full employee list rather than the
+            // selection.
+            await PrintSelectedW2AttachmentsAsync(parameter, OutputDevice.Printer, State == States.Search ? Employees.Rows.Count : SelectedEmployees.Count);
+        }
+    }
+#endregion Print Selected W2
+
+#region Calculate W2
+    [RelayCommand]
+    public async Task CalculateW2Async(CancellationToken token)
+    {
+        await CalculateW2ForFormsAsync();
+    }
+#endregion Calculate W2
+#endif
 }

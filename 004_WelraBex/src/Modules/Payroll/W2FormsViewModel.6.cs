@@ -8,6 +8,19 @@ namespace WelraBex.Modules.Payroll;
 
 public partial class W2FormsViewModel : GaltezaBaseViewModel
 {
+  // Left out of the build: hand-written repeats of commands [RelayCommand] generates on CreateW2ElectronicFileAsync, SaveChangesAsync and BackAsync.
+#if FIRST_COMMIT_REPEAT
+  /// <summary>
+  /// The command is created on first access and the same instance is returned afterwards.
+  /// </summary>
+  public IAsyncRelayCommand CreateW2ElectronicFileCommand =>
+    createW2ElectronicFileCommand ??= new AsyncRelayCommand(CreateW2ElectronicFileAsync);
+
+  public IAsyncRelayCommand SaveChangesCommand =>
+    saveChangesCommand ??= new AsyncRelayCommand(SaveChangesAsync);
+  public IAsyncRelayCommand BackCommand => backCommand ??= new AsyncRelayCommand(BackAsync);
+#endif
+
   private static readonly decimal WithholdingVariance = 2M;
   
   public static decimal CalcAdvEic(TaxEmpPayrollEarnings s) => s.SocSecTips;

@@ -33,6 +33,7 @@ public partial class W2FormsViewModel : GaltezaBaseViewModel {
     /// exclusion counts as zero.
     /// </summary>
     private async Task EmployeeWageCalc(TaxEmployee w2Wage, List<W2EmployeeDeductionTotals> listedDeductions, PrFile employee, System.DateTime w2EndDate) {
+        listedDeductions = listedDeductions.Where(d => string.Equals(d.EmpNbr, w2Wage.EmpNbr, StringComparison.OrdinalIgnoreCase)).ToList();
         TaxPrDeductions deductions = _taxData?.DeductionTotals.FirstOrDefault(t => string.Equals(t.EmpNbr, w2Wage.EmpNbr, StringComparison.Ordinal));
         var socSecTips = w2Wage.EarningsByPayroll?.Sum(s => s.SocSecTips) ?? 0;
         var allTips = w2Wage.EarningsByPayroll?.Sum(s => s.AllocTips) ?? 0;

@@ -382,6 +382,7 @@ public partial class W2FormsViewModel : GaltezaBaseViewModel
         // The totals are matched by employee number, so an employee with no tax data gets zero
         // withholding through the null fallbacks.
         var deductionTotals = _taxData?.DeductionTotals.FirstOrDefault(d => d.EmpNbr == w2Wage.EmpNbr);
+        listedDeductions = listedDeductions.Where(d => string.Equals(d.EmpNbr, w2Wage.EmpNbr, StringComparison.OrdinalIgnoreCase)).ToList();
 
         // If we have tax data and have amounts then populate the information into the table.
         var w2Rec = W2Records.NewRow(true);
