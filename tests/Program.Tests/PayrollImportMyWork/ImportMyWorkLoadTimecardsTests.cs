@@ -32,7 +32,7 @@ public class ImportMyWorkLoadTimecardsTests : IClassFixture<CogPortalFixture>
 		"JobTypes (JobTypesId INTEGER PRIMARY KEY, JobTypeCode NVARCHAR(10))",
 		"Inventor (InventorId INTEGER PRIMARY KEY, Code NVARCHAR(10))",
 		"Equipmen (EquipmenId INTEGER PRIMARY KEY, Code NVARCHAR(10))",
-		"PrFile (PrFileId INTEGER PRIMARY KEY, EmpNbr NVARCHAR(10), FirstName NVARCHAR(20), LastName NVARCHAR(20), Rate DECIMAL(18,4), SeasonalFlag BIT, OvertimePRCode NVARCHAR(5), HoursPerDay DECIMAL(18,2))",
+		"PrFile (PrFileId INTEGER PRIMARY KEY, EmpNbr NVARCHAR(10), FirstName NVARCHAR(20), LastName NVARCHAR(20), Rate DECIMAL(18,4), SeasonalFlag BIT, OvertimePRCode NVARCHAR(5), HoursPerDay DECIMAL(18,2), ActiveStatus NVARCHAR(1), PayCode NVARCHAR(1))",
 		"TimeCardItem (TimeCardItemId INTEGER PRIMARY KEY, EntryType INT, EmpId INT, PayTypeId INT, EffDate DATETIME, ImportedDate DATETIME, ApprovedDate DATETIME, Hours DECIMAL(18,2), Rejected BIT, CompTime BIT, ExtraRate BIT)",
 		"Tci_Attachment (Tci_AttachmentId INTEGER PRIMARY KEY, TimeCardItemId INT, RefType INT, RefDataId INT)",
 	];
@@ -46,7 +46,7 @@ public class ImportMyWorkLoadTimecardsTests : IClassFixture<CogPortalFixture>
 			await conn.ExecuteNonQueryAsync("CREATE TABLE " + table);
 		}
 		await conn.ExecuteNonQueryAsync("INSERT INTO PayrollInfo VALUES (4, '2026-02-20', 'Feb 2', '2026-02-01', '2026-02-15'), (5, '2026-03-20', 'Mar 1', '2026-03-01', '2026-03-15')");
-		await conn.ExecuteNonQueryAsync("INSERT INTO PrFile VALUES (1, '100', 'Ann', 'Lee', 20, 0, '', 8), (2, '200', 'Bob', 'Ray', 20, 0, '', 8), (3, '300', 'Cy', 'Dow', 20, 0, '', 8)");
+		await conn.ExecuteNonQueryAsync("INSERT INTO PrFile VALUES (1, '100', 'Ann', 'Lee', 20, 0, '', 8, 'A', 'H'), (2, '200', 'Bob', 'Ray', 20, 0, '', 8, 'A', 'H'), (3, '300', 'Cy', 'Dow', 20, 0, '', 8, 'A', 'H')");
 		const string day = "'2026-03-10T00:00:00'";
 		await conn.ExecuteNonQueryAsync("INSERT INTO TimeCardItem VALUES " +
 			$"(1, 4, 1, 0, {day}, NULL, {day}, 5, 0, 0, 0), (2, 4, 1, 0, {day}, NULL, NULL, 2, 0, 0, 0), " + // Ann: approved and unapproved, 7 of 8 hours
