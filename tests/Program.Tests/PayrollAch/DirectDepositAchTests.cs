@@ -3,8 +3,8 @@ using Galteza.Data.Enums;
 using Galteza.Data.Tables;
 using WelraBex.Common;
 using WelraBex.Modules.Payroll;
+using Program.Tests.DocumentManager;
 using Xunit;
-using Program.Tests.Payroll;
 using DepositInfo = WelraBex.Modules.Payroll.DirectDepositViewModel.DirectDepositInfo;
 
 namespace Program.Tests.PayrollAch;
@@ -99,9 +99,9 @@ public class DirectDepositAchTests
 		var vm = NewViewModel(false, Deposit("101", "Ann", "Lee", 100m, "072403004", "1", TransactionCode.CheckingCredit));
 		vm.DirectDepositEffDate = null;
 
-		var refusal = Assert.ThrowsAny<Exception>(() => Build(vm, false));
-
-		Assert.Contains("\"Invalid effective date\"", MessageBoxCall.SourceLine(refusal));
+		ShownMessages.Capture = [];
+		Assert.Null(Build(vm, false));
+		Assert.Equal(["Please choose an effective date that is later than today."], ShownMessages.Capture);
 	}
 
 	[Fact]

@@ -1,5 +1,5 @@
 using Galteza.Data.Tables;
-using Program.Tests.Payroll;
+using Program.Tests.DocumentManager;
 using Program.Tests.SharedCode;
 using WahooORM;
 using WelraBex.Modules.Payroll;
@@ -10,8 +10,7 @@ namespace Program.Tests.PayrollFixes;
 /// <summary>
 /// Renumbering payroll checks (RenumberPrChecksViewModel.RenumberChecks): the payroll's checks and deduction checks
 /// in the chosen range move by the same shift once ExistingCheckNbrs finds the new numbers free on the bank account;
-/// a range that runs into a used number is refused. Both end in a message box, which can't be shown here, so the test
-/// checks which message the code went to show (MessageBoxCall) and reads DedHist after that last step has failed.
+/// a range that runs into a used number is refused.
 /// </summary>
 public class RenumberPrChecksTests : IClassFixture<CogPortalFixture>
 {
@@ -29,21 +28,21 @@ public class RenumberPrChecksTests : IClassFixture<CogPortalFixture>
 		await conn.ExecuteNonQueryAsync("INSERT INTO DedHist (PayrollID, CheckNbr, DedCheckNbr) VALUES " +
 			"(7, '100', NULL), (7, '101', NULL), (7, NULL, '102'), (7, '103', NULL), (8, '300', NULL)");
 
-		var log = new ExceptionLog<RenumberPrChecksViewModel>();
-		var vm = new RenumberPrChecksViewModel(log)
+		var vm = new RenumberPrChecksViewModel(Microsoft.Extensions.Logging.Abstractions.NullLogger<RenumberPrChecksViewModel>.Instance)
 		{
 			WahooConnection = conn, StartingCheckNbr = 100, EndingCheckNbr = 102, NewStartingCheckNbr = 200,
 			SelectedPayroll = new PrInfoLookup { PayrollID = 7, BankAccountId = 1, MinChkNbr = "100", MaxChkNbr = "103" },
 		};
-		await Assert.ThrowsAnyAsync<Exception>(() => vm.RenumberChecksCommand.ExecuteAsync(null));
-		Assert.Contains("Payroll checks renumbered successfully.", MessageBoxCall.SourceLine(Assert.Single(log.Exceptions)));
+		ShownMessages.Capture = [];
+		await vm.RenumberChecksCommand.ExecuteAsync(null);
+		Assert.Equal("Payroll checks renumbered successfully.", ShownMessages.Capture[0]);
 		Assert.Equal(["200|", "201|", "|202", "103|", "300|"], await ChecksAsync(conn));
 
 		// 103 would become 300, which payroll 8 on the same account already uses: nothing changes.
 		(vm.StartingCheckNbr, vm.EndingCheckNbr, vm.NewStartingCheckNbr) = (103, 103, 300);
-		log.Exceptions.Clear();
-		await Assert.ThrowsAnyAsync<Exception>(() => vm.RenumberChecksCommand.ExecuteAsync(null));
-		Assert.Contains("Some of the new check numbers already exist.", MessageBoxCall.SourceLine(Assert.Single(log.Exceptions)));
+		ShownMessages.Capture = [];
+		await vm.RenumberChecksCommand.ExecuteAsync(null);
+		Assert.StartsWith("Some of the new check numbers already exist.", Assert.Single(ShownMessages.Capture));
 		Assert.Equal(["200|", "201|", "|202", "103|", "300|"], await ChecksAsync(conn));
 	}
 
