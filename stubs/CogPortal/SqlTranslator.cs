@@ -9,6 +9,8 @@
 // GaltezaJournalLocking @Action=a, @UserId=.., @Soe=.., @JournalNbr=.. (JournalLock.cs) keeps its locks in JournalLocks:
 // Lock (1) takes a free journal (Success 1, or 0 when another user holds it), MakePending (0) marks this user's lock
 // pending (JrnlStatus 1), Unlock (2) drops it, ListLocks (3) lists the locks matching the arguments given.
+// CONVERT(varchar, x) becomes CAST(x AS TEXT), and a quoted 'MM/dd/yyyy' date literal (payment posting's open-invoice
+// query) becomes 'yyyy-MM-dd', the order SQLite compares stored dates in.
 // ExistingCheckNbrs @startCheckNbr, @endCheckNbr, @pBankAccountId (the check renumbering screens) returns 2 when no bank
 // account is given or the range runs backwards, 1 when a payroll check of the account's payrolls (DedHist CheckNbr or
 // DedCheckNbr) already has a number in the range, else 0.
@@ -35,6 +37,12 @@ internal static partial class SqlTranslator
 
     [GeneratedRegex(@"\[dbo\]\.|\bdbo\.", RegexOptions.IgnoreCase)]
     private static partial Regex Dbo();
+
+    [GeneratedRegex(@"\bCONVERT\s*\(\s*n?varchar(?:\s*\(\s*\d+\s*\))?\s*,\s*([^(),]+?)\s*\)", RegexOptions.IgnoreCase)]
+    private static partial Regex ConvertToText();
+
+    [GeneratedRegex(@"'(\d{2})/(\d{2})/(\d{4})'")]
+    private static partial Regex UsDate();
 
     [GeneratedRegex(@"^\s*SELECT\s+TOP\s*\(?\s*(\d+)\s*\)?\s+", RegexOptions.IgnoreCase)]
     private static partial Regex Top();
@@ -66,6 +74,8 @@ internal static partial class SqlTranslator
         sql = IsNull().Replace(sql, "IFNULL(");
         sql = NationalString().Replace(sql, "'");
         sql = Dbo().Replace(sql, string.Empty);
+        sql = ConvertToText().Replace(sql, "CAST($1 AS TEXT)");
+        sql = UsDate().Replace(sql, "'$3-$1-$2'");
 
         var proc = NumberingProcedure().Match(sql);
         if (proc.Success)

@@ -1088,6 +1088,7 @@ public partial class CogPostBaseViewModel : GaltezaBaseViewModel
             // The rows are cleared before the empty-entity check, so an empty entity leaves an
             // empty list rather than the previous entity's journals.
             JournalNumberTable.Rows.Clear();
+            JournalNumberList.Clear();
 
             if (string.IsNullOrEmpty(soe))
             {
@@ -1110,6 +1111,8 @@ public partial class CogPostBaseViewModel : GaltezaBaseViewModel
             {
                 JrnlNbr = -1, JrnlDescription = "Next Journal", DisplayJournalNbr = "Next Journal", IsNextJournal = true
             });
+            // The journal pickers list these journals by their display text.
+            JournalNumberList = JournalNumberTable.Rows.Select(s => s.DisplayJournalNbr).ToObservableCollection();
             
             // This always selects the "Next Journal" entry, because it was just inserted at index
             // 0.

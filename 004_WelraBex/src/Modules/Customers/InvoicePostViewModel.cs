@@ -833,7 +833,7 @@ namespace WelraBex.Modules.Customers
         {
             // A locked journal that this user cannot access is reloaded instead of receiving a new
             // invoice.
-            if (PostingJournal?.IsLocked == true && !await PostingJournal.CanAccessLockedJournal())
+            if (PostingJournal?.IsLocked == true && !await PostingJournal.CanAccessLockedJournal(LoadedJournalSoe))
             {
                 IsJournalLoaded = false;
                 await ReloadJournalCommand.ExecuteAsync(null);
@@ -855,7 +855,7 @@ namespace WelraBex.Modules.Customers
             }
 
             var soeControlNbr = await CogMsdbHelpers.GetNextSoeControlUpdateLocked(WahooConnection, SelectedSoe);
-            var newInvoice = CogBeaconTableService.AddNewRecordInTable<Post>(PostingJournal.PostJournalTable, 0, SelectedSoe, "AR");
+            var newInvoice = CogBeaconTableService.AddNewRecordInTable<Post>(PostingJournal.PostJournalTable, 0, SelectedSoe, "INV");
             newInvoice.InvoiceNbr = soeControlNbr.ToString();
             newInvoice.SOEControlNbr = soeControlNbr;
             newInvoice.CustomerCode = CustomersTable.Rows.FirstOrDefault()?.CustomerCode;
@@ -1278,13 +1278,14 @@ namespace WelraBex.Modules.Customers
                         "Unload Journal Confirmation", MessageBoxButton.YesNo, MessageBoxImage.Question) != MessageBoxResult.Yes)
                     return;
 
-                // Invoices are re-marked as new records on unload. Their change state then no
-                // longer counts as pending edits.
+                // Invoices are re-marked as unchanged on unload. Their change state then no
+                // longer counts as pending edits, and the journal's unload still removes their
+                // saved header rows from Post with the lines.
                 if (Invoices != null)
                 {
                     foreach (var inv in Invoices)
                     {
-                        inv.WahooModified = WahooRecordStatus.NewRecord;
+                        inv.WahooModified = WahooRecordStatus.Unchanged;
                     }
                 }
                 

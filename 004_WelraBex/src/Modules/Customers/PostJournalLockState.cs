@@ -14,9 +14,9 @@ public static class PostJournalLockState
     {
         public bool IsLocked => journal.JournalNbr > 0;
 
-        public async Task<bool> CanAccessLockedJournal()
+        /// <summary>Only the locks of the screen's own SOE count: another SOE's journal of the same number is not this one.</summary>
+        public async Task<bool> CanAccessLockedJournal(string? soe)
         {
-            var soe = journal.PostJournalTable.Rows.FirstOrDefault()?.SOE;
             var locks = await journal.JournalLock.ListLocksAsync(false, soe, journal.JournalNbr);
             var machine = SecurityRepository.GetMachineName();
             return locks.All(l => l.UserId == StaticData.GaltezaUserId &&
