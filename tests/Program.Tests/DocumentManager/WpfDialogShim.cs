@@ -41,6 +41,8 @@ static class WpfDialogShim
 				var core = new PersistedAssemblyBuilder(new AssemblyName(name.Name) { Version = name.Version }, typeof(object).Assembly);
 				var coreModule = core.DefineDynamicModule(name.Name);
 				coreModule.DefineType("System.Windows.Media.DrawingImage", TypeAttributes.Public | TypeAttributes.Class).CreateType();
+				// A toolbar button's icon (payment posting and cash receipting read theirs from the application's resources).
+				coreModule.DefineType("System.Windows.Media.ImageSource", TypeAttributes.Public | TypeAttributes.Abstract | TypeAttributes.Class).CreateType();
 				DefineCursors(coreModule);
 				return Load(context, core);
 			}
@@ -141,6 +143,24 @@ static class WpfDialogShim
 			current.Emit(OpCodes.Newobj, applicationCtor);
 			current.Emit(OpCodes.Ret);
 			application.DefineProperty("Current", PropertyAttributes.None, application, Type.EmptyTypes).SetGetMethod(getCurrent);
+			// Its Resources hold nothing: every key gives null.
+			var resources = module.DefineType("System.Windows.ResourceDictionary", TypeAttributes.Public | TypeAttributes.Class);
+			var resourcesCtor = resources.DefineDefaultConstructor(MethodAttributes.Public);
+			var item = resources.DefineMethod("get_Item", MethodAttributes.Public | MethodAttributes.SpecialName | MethodAttributes.HideBySig, typeof(object), [typeof(object)]).GetILGenerator();
+			item.Emit(OpCodes.Ldnull);
+			item.Emit(OpCodes.Ret);
+			resources.CreateType();
+			var getResources = application.DefineMethod("get_Resources", MethodAttributes.Public | MethodAttributes.SpecialName | MethodAttributes.HideBySig, resources, Type.EmptyTypes);
+			var newResources = getResources.GetILGenerator();
+			newResources.Emit(OpCodes.Newobj, resourcesCtor);
+			newResources.Emit(OpCodes.Ret);
+			application.DefineProperty("Resources", PropertyAttributes.None, resources, Type.EmptyTypes).SetGetMethod(getResources);
+			// It has no main window (the chart of accounts' load names it as its error box's owner).
+			var getMainWindow = application.DefineMethod("get_MainWindow", MethodAttributes.Public | MethodAttributes.SpecialName | MethodAttributes.HideBySig, window, Type.EmptyTypes);
+			var noWindow = getMainWindow.GetILGenerator();
+			noWindow.Emit(OpCodes.Ldnull);
+			noWindow.Emit(OpCodes.Ret);
+			application.DefineProperty("MainWindow", PropertyAttributes.None, window, Type.EmptyTypes).SetGetMethod(getMainWindow);
 			application.CreateType();
 
 			var messageBox = module.DefineType("System.Windows.MessageBox", TypeAttributes.Public | TypeAttributes.Abstract | TypeAttributes.Sealed);

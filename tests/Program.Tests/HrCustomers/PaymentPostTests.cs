@@ -1,11 +1,26 @@
+using Galteza.Data.Common;
 using Galteza.Data.Tables;
+using Microsoft.Extensions.Logging.Abstractions;
+using Program.Tests.GeneralLedger;
+using Program.Tests.SharedCode;
+using WahooORM;
+using WelraBex.Common;
 using WelraBex.Modules.Customers;
 using Xunit;
 
 namespace Program.Tests.HrCustomers;
 
-public class PaymentPostTests
+/// <summary>
+/// Payment posting (menu 22, PaymentPostViewModel over CogPostBaseViewModel): how a receipt's cash is spread over the
+/// customer's invoices, and a journal loaded against the portal stand-in, whose open invoices come from the committed
+/// invoice journal and take a new receipt's payment.
+/// </summary>
+public class PaymentPostTests : IClassFixture<CogPortalFixture>
 {
+    private readonly CogPortalFixture _portal;
+
+    public PaymentPostTests(CogPortalFixture portal) => _portal = portal;
+
     private static PaymentPostInvoice Invoice(int nbr, DateTime date, params decimal[] lineBalances)
     {
         var invoice = new PaymentPostInvoice { SOEControlNbr = nbr, InvoiceDate = date, InvoiceLines = [] };
@@ -49,5 +64,66 @@ public class PaymentPostTests
 
         Assert.Equal(20m, newer.WrittenOffAmount);
         Assert.Equal(0m, newer.BalanceDue);
+    }
+
+    [Fact]
+    public async Task Loading_a_payment_journal_lists_the_open_invoices_and_a_new_receipt_pays_one()
+    {
+        using var conn = _portal.Connect();
+        foreach (var sql in new[]
+        {
+            $"CREATE TABLE GLAccts (AutoIncrementID INTEGER PRIMARY KEY AUTOINCREMENT, {InvoicePostTests.Segments()}, AcctName NVARCHAR(40), AcctType NVARCHAR(1), AcctContent NVARCHAR(3))",
+            $"CREATE TABLE Post (PostTransactionId INTEGER PRIMARY KEY AUTOINCREMENT, TransactionId INT, {InvoicePostTests.Trans()})",
+            $"CREATE TABLE GLTrans (TransactionId INTEGER PRIMARY KEY AUTOINCREMENT, {InvoicePostTests.Trans()})",
+            "CREATE TABLE JrnlDscr (JrnlDscrId INTEGER PRIMARY KEY AUTOINCREMENT, JrnlNbr INT, SOE NVARCHAR(5), JrnlDescription NVARCHAR(50), PayrollID INT)",
+            "CREATE TABLE GLSOE (GLSOEId INTEGER PRIMARY KEY AUTOINCREMENT, SOE NVARCHAR(5), LastJrnlNbrUsed INT, SOEControlNbr INT)",
+            "CREATE TABLE Customers (CustomerID INTEGER PRIMARY KEY AUTOINCREMENT, CustomerCode NVARCHAR(10), CustomerName NVARCHAR(40), CustomerStatus NVARCHAR(1), CustomerType NVARCHAR(20))",
+            "INSERT INTO GLAccts (Acct1, Acct2, AcctType) VALUES ('101', NULL, NULL), ('101', '115', 'A'), ('101', '626', 'R')",
+            "INSERT INTO Customers (CustomerCode, CustomerName, CustomerStatus, CustomerType) VALUES ('ACME', 'Acme Supply', 'A', 'Accts Receivable'), ('BOLT', 'Bolt Hardware', 'A', 'Accts Receivable')",
+            // Invoice 501 to ACME, committed in ARI journal 8: its header and two lines (AR with its REV pair).
+            "INSERT INTO GLTrans (SOE, SOEType, SOEControlNbr, JrnlNbr, JrnlLine, Acct1, Acct2, AcctId, Amount, EffDate, InvoiceDate, CustomerCode, InvoiceNbr, JobTypeCode, Description, Flag5) VALUES " +
+            "('ARI', 'INV', 501, 8, 1, '101', '115', 2, 0, '2026-02-10 00:00:00', '2026-02-10 00:00:00', 'ACME', '501', NULL, NULL, NULL), " +
+            "('ARI', 'AR', 501, 8, 2, '101', '115', 2, 120, '2026-02-10 00:00:00', '2026-02-10 00:00:00', 'ACME', '501', 'MOW', 'Mowing', 1), " +
+            "('ARI', 'REV', 501, 8, 3, '101', '626', 3, -120, '2026-02-10 00:00:00', '2026-02-10 00:00:00', 'ACME', '501', 'MOW', 'Mowing', 1), " +
+            "('ARI', 'AR', 501, 8, 4, '101', '115', 2, 25, '2026-02-10 00:00:00', '2026-02-10 00:00:00', 'ACME', '501', 'TRASH', 'Trash pickup', 2), " +
+            "('ARI', 'REV', 501, 8, 5, '101', '626', 3, -25, '2026-02-10 00:00:00', '2026-02-10 00:00:00', 'ACME', '501', 'TRASH', 'Trash pickup', 2)",
+        })
+        {
+            await conn.ExecuteNonQueryAsync(sql);
+        }
+
+        StaticData.SysFiscalYearStartDate = new DateTime(2026, 1, 1);
+        var chart = await AccountChangeTests.LoadChartAsync(conn);
+        var vm = new PaymentPostViewModel(NullLogger<PaymentPostViewModel>.Instance, chart) { WahooConnection = conn };
+        // What the window's OnLoadedAsync (which needs the window) sets up: the journal and its tables, and the receivable customers.
+        vm.PostingJournal = (PostJournal)Activator.CreateInstance(typeof(PostJournal), StaticData.GaltezaUserId, conn, null, MenuId.Receipts)!;
+        vm.WahooTableConfiguration(vm.CustomersTable);
+        vm.WahooTableConfiguration(vm.InvoiceLineAmountsTable);
+        vm.WahooTableConfiguration(vm.InvoiceLineTransTable);
+        await vm.CustomersTable.PrepareWahooQueryAndReadResults("SELECT CustomerID, CustomerCode, CustomerName, CustomerStatus FROM Customers WHERE CustomerType='Accts Receivable'");
+
+        vm.SelectedJournalNumber = "Next Journal";
+        vm.EffDate = new DateTime(2026, 3, 2);
+        Assert.True(await vm.OnLoadJournalAsync(false, false, "ARP"));
+        Assert.True(vm.IsJournalLoaded);
+        var invoice = Assert.Single(vm.OpenInvoices);
+        Assert.Equal(("ACME", (int?)501, 145m), (invoice.CustomerCode, invoice.SOEControlNbr, invoice.BalanceDue ?? 0m));
+
+        // New receipt, then the customer picked in the window's customer box.
+        await vm.OnAddAsync();
+        Assert.True(vm.IsAdding);
+        var receipt = Assert.IsType<PaymentPostReceipt>(vm.CurrentItem);
+        vm.OnCustomerChanged(vm.CustomersTable.Rows.Single(c => c.CustomerCode == "ACME"));
+        Assert.Same(invoice, Assert.Single(vm.OpenInvoicesForCustomer));
+        Assert.Equal(145m, receipt.Amount);
+
+        // The receipt pays 100 of the mowing line.
+        receipt.Amount = 100m;
+        var mowing = invoice.InvoiceLines!.Single(l => l.BillCode == "MOW");
+        mowing.EnteredAmount = 100m;
+        vm.PayInvoiceLine(mowing);
+        Assert.Equal((100m, 20m), (mowing.AmountApplied ?? 0m, mowing.BalanceDue ?? 0m));
+        Assert.Equal((100m, 45m), (invoice.AppliedAmount ?? 0m, invoice.BalanceDue ?? 0m));
+        Assert.Equal(0m, vm.ReceiptRemaining);
     }
 }

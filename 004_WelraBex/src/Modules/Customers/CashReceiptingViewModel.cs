@@ -407,6 +407,18 @@ public partial class CashReceiptingViewModel : CogMaintBaseViewModel<JournalForC
         _holdPreviousRecord = CurrentItem;
         await base.OnAddAsync();
         DataGridBeginUpdate();
+
+        // The new receipt has no journal number until it is saved (-1 shows blank); its lines are
+        // written through its own table on this window's connection.
+        var receipt = _receiptLoadingTable.NewRow(true);
+        receipt.JrnlNbr = -1;
+        receipt.EffDate = DateTime.Today;
+        receipt.PostBy = StaticData.GaltezaUserName;
+        receipt.CustomersList = CustomersTable.Rows;
+        receipt.SalesTaxCodesList = SalesTaxCodes;
+        this.WahooTableConfiguration(receipt.ReceiptTransTable);
+        CurrentItem = receipt;
+        IsAdding = true;
     }
 
     public static string GetInitials(string fullName)

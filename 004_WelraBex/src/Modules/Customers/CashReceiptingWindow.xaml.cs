@@ -93,12 +93,8 @@ public partial class CashReceiptingWindow
             return;
         }
 
-        var dropDownControl = (Syncfusion.UI.Xaml.Grid.SfMultiColumnDropDownControl)sender;
-
-        // The cell's DataContext is the grid's record wrapper, so the line is taken from its Data.
-        var rowRecord = (CashReceiptLine)((RecordEntry)dropDownControl.DataContext).Data;
-
-        rowRecord.UpdateFromBillCode(selectedBillingCode);
+        // A cell template's DataContext is the line itself (the grid's record wrapper elsewhere).
+        LineOf(sender)?.UpdateFromBillCode(selectedBillingCode);
     }
 
     /// <summary>

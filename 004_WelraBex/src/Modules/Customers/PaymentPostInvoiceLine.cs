@@ -58,13 +58,15 @@ namespace WelraBex.Modules.Customers
         [property: WahooIgnore]
         private Decimal? prevPaid;
 
+        /// <summary>A line read from the open invoices starts with nothing of this receipt on it, so Pay and Write off
+        /// add back zero, not an unknown that would empty the balance.</summary>
         [ObservablePropertyAttribute]
         [property: WahooIgnore]
-        private Decimal? amountApplied;
+        private Decimal? amountApplied = decimal.Zero;
 
         [ObservablePropertyAttribute]
         [property: WahooIgnore]
-        private Decimal? writeOffAmount;
+        private Decimal? writeOffAmount = decimal.Zero;
 
         /// <summary>The amount typed against the line, before Pay/Write off applies it.</summary>
         [ObservablePropertyAttribute]

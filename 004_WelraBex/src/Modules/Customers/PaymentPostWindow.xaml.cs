@@ -20,6 +20,15 @@ public partial class PaymentPostWindow : CogBaseWindow
         InitializeComponent();
     }
 
+    /// <summary>
+    /// The customer picked for the receipt lists that customer's open invoices and credit balance.
+    /// </summary>
+    private void CustomerBox_SelectionChanged(object sender, System.Windows.Controls.SelectionChangedEventArgs e)
+    {
+        if (DataContext is PaymentPostViewModel vm && sender is System.Windows.Controls.ComboBox box)
+            vm.OnCustomerChanged(box.SelectedItem as Galteza.Data.Tables.Customers);
+    }
+
     protected override void OnClosed(EventArgs e)
     {
         TransactionsGrid.Dispose();
