@@ -18,6 +18,8 @@ namespace Program.Tests.HrCustomers;
 /// a receipt with no number yet, lines are added to it and picked from bill codes, and saving writes each line as a
 /// BNK row on its debit account and a REV row on its credit account under the next CRJ journal number.
 /// </summary>
+// Joins the static settings' collection: its account check reads the account levels in use (AppSettings), which the settings tests change.
+[Collection("AppSettings")]
 public class CashReceiptingTests : IClassFixture<CogPortalFixture>
 {
     private readonly CogPortalFixture _portal;

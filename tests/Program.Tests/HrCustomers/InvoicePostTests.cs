@@ -19,6 +19,8 @@ namespace Program.Tests.HrCustomers;
 /// same journal number; saving writes its AR/REV line pairs; after the commit the journal picker lists the journal and
 /// loading it again shows the invoice with its lines.
 /// </summary>
+// Joins the static settings' collection: its journal load reads whether journals may skip numbers (AppSettings), which the settings tests change.
+[Collection("AppSettings")]
 public class InvoicePostTests : IClassFixture<CogPortalFixture>
 {
     private readonly CogPortalFixture _portal;

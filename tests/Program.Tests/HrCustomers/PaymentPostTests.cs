@@ -15,6 +15,8 @@ namespace Program.Tests.HrCustomers;
 /// customer's invoices, and a journal loaded against the portal stand-in, whose open invoices come from the committed
 /// invoice journal and take a new receipt's payment.
 /// </summary>
+// Joins the static settings' collection: its journal load reads whether journals may skip numbers (AppSettings), which the settings tests change.
+[Collection("AppSettings")]
 public class PaymentPostTests : IClassFixture<CogPortalFixture>
 {
     private readonly CogPortalFixture _portal;
