@@ -93,8 +93,12 @@ public partial class CashReceiptingWindow
             return;
         }
 
+        var dropDownControl = (Syncfusion.UI.Xaml.Grid.SfMultiColumnDropDownControl)sender;
+
         // A cell template's DataContext is the line itself (the grid's record wrapper elsewhere).
-        LineOf(sender)?.UpdateFromBillCode(selectedBillingCode);
+        var rowRecord = LineOf(dropDownControl);
+
+        rowRecord?.UpdateFromBillCode(selectedBillingCode);
     }
 
     /// <summary>
