@@ -95,10 +95,10 @@ public partial class CashReceiptingWindow
 
         var dropDownControl = (Syncfusion.UI.Xaml.Grid.SfMultiColumnDropDownControl)sender;
 
-        // The cell's DataContext is the grid's record wrapper, so the line is taken from its Data.
-        var rowRecord = (CashReceiptLine)((RecordEntry)dropDownControl.DataContext).Data;
+        // A cell template's DataContext is the line itself (the grid's record wrapper elsewhere).
+        var rowRecord = LineOf(dropDownControl);
 
-        rowRecord.UpdateFromBillCode(selectedBillingCode);
+        rowRecord?.UpdateFromBillCode(selectedBillingCode);
     }
 
     /// <summary>
