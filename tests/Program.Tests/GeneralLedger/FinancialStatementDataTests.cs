@@ -14,6 +14,7 @@ namespace Program.Tests.GeneralLedger;
 /// The totals themselves are written by CreateFinancialResults, which can't run here: it shows its
 /// busy overlay through WPF's Application, and its SQL is SQL Server's (a view, Month(), dates as text).
 /// </summary>
+[Collection("AppSettings")]
 public class FinancialStatementDataTests : IClassFixture<CogPortalFixture>
 {
     private readonly CogPortalFixture _portal;

@@ -5,6 +5,7 @@ using System.Threading.Tasks;
 using Galteza.Data.Common;
 using Galteza.Data.Tables;
 using Microsoft.Extensions.Logging.Abstractions;
+using Program.Tests.DocumentManager;
 using Program.Tests.SharedCode;
 using WahooORM;
 using WelraBex.Common;
@@ -91,10 +92,10 @@ public class CashReceiptingTests : IClassFixture<CogPortalFixture>
             vm.SelectedLine.UpdateTotal();
         }
 
-        // The save runs up to selecting the saved receipt in the window's grid, which needs WPF, as does the error box that
-        // follows (Window.ShowDialog).
-        var errorBox = await Assert.ThrowsAsync<MissingMethodException>(() => vm.OnSaveChangesAsync(receipt, true, true));
-        Assert.Contains("Window.ShowDialog", errorBox.Message);
+        // The save's last step selects the saved row in the window's grid (WPF's Selector), which can't run here and
+        // ends in the save's error box; the rows checked below are what the save wrote before it.
+        ShownMessages.Capture = [];
+        await vm.OnSaveChangesAsync(receipt, true, true);
         Assert.False(vm.IsAdding);
         Assert.Equal(901, receipt.JrnlNbr);
 

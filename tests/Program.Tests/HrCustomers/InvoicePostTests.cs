@@ -5,6 +5,7 @@ using Galteza.Data.Common;
 using Galteza.Data.Tables;
 using Microsoft.Extensions.Logging.Abstractions;
 using Program.Tests.GeneralLedger;
+using Program.Tests.DocumentManager;
 using Program.Tests.SharedCode;
 using WahooORM;
 using WelraBex.Common;
@@ -112,9 +113,10 @@ public class InvoicePostTests : IClassFixture<CogPortalFixture>
             line.Quantity = qty;
         }
 
-        // Everything up to the closing "saved successfully" box runs; a message box needs WPF's Window.ShowDialog.
-        var closingBox = await Assert.ThrowsAsync<MissingMethodException>(() => vm.OnSaveChangesAsync(invoice, true, true));
-        Assert.Contains("Window.ShowDialog", closingBox.Message);
+        // The save's last step selects the saved row in the window's grid (WPF's Selector), which can't run here and
+        // ends in the save's error box; the rows checked below are what the save wrote before it.
+        ShownMessages.Capture = [];
+        await vm.OnSaveChangesAsync(invoice, true, true);
         Assert.False(vm.IsAdding);
         using (var post = new WahooTable<Post>(conn))
         {
