@@ -1,6 +1,7 @@
 using Galteza.Data.Common;
 using Galteza.Data.Tables;
 using Microsoft.Extensions.Logging.Abstractions;
+using Program.Tests.DocumentManager;
 using Program.Tests.GeneralLedger;
 using Program.Tests.SharedCode;
 using WahooORM;
@@ -80,7 +81,7 @@ public class PaymentPostTests : IClassFixture<CogPortalFixture>
             "CREATE TABLE JrnlDscr (JrnlDscrId INTEGER PRIMARY KEY AUTOINCREMENT, JrnlNbr INT, SOE NVARCHAR(5), JrnlDescription NVARCHAR(50), PayrollID INT)",
             "CREATE TABLE GLSOE (GLSOEId INTEGER PRIMARY KEY AUTOINCREMENT, SOE NVARCHAR(5), LastJrnlNbrUsed INT, SOEControlNbr INT)",
             "CREATE TABLE Customers (CustomerID INTEGER PRIMARY KEY AUTOINCREMENT, CustomerCode NVARCHAR(10), CustomerName NVARCHAR(40), CustomerStatus NVARCHAR(1), CustomerType NVARCHAR(20))",
-            "INSERT INTO GLAccts (Acct1, Acct2, AcctType) VALUES ('101', NULL, NULL), ('101', '115', 'A'), ('101', '626', 'R')",
+            "INSERT INTO GLAccts (Acct1, Acct2, AcctType) VALUES ('101', NULL, NULL), ('101', '115', 'A'), ('101', '626', 'R'), ('101', '001', 'A')",
             "INSERT INTO Customers (CustomerCode, CustomerName, CustomerStatus, CustomerType) VALUES ('ACME', 'Acme Supply', 'A', 'Accts Receivable'), ('BOLT', 'Bolt Hardware', 'A', 'Accts Receivable')",
             // Invoice 501 to ACME, committed in ARI journal 8: its header and two lines (AR with its REV pair).
             "INSERT INTO GLTrans (SOE, SOEType, SOEControlNbr, JrnlNbr, JrnlLine, Acct1, Acct2, AcctId, Amount, EffDate, InvoiceDate, CustomerCode, InvoiceNbr, JobTypeCode, Description, Flag5) VALUES " +
@@ -121,11 +122,23 @@ public class PaymentPostTests : IClassFixture<CogPortalFixture>
 
         // The receipt pays 100 of the mowing line.
         receipt.Amount = 100m;
+        receipt.SelectedCashOverrideAcct = chart.GetGlAcctsFromId(4)!;
         var mowing = invoice.InvoiceLines!.Single(l => l.BillCode == "MOW");
         mowing.EnteredAmount = 100m;
         vm.PayInvoiceLine(mowing);
         Assert.Equal((100m, 20m), (mowing.AmountApplied ?? 0m, mowing.BalanceDue ?? 0m));
         Assert.Equal((100m, 45m), (invoice.AppliedAmount ?? 0m, invoice.BalanceDue ?? 0m));
         Assert.Equal(0m, vm.ReceiptRemaining);
+
+        // The payment goes into the journal as the receipt's BNK (cash) and AR rows, and saving writes them.
+        Assert.Equal([("BNK", 100m), ("AR", -100m)], vm.PostingJournal.PostJournalTable.Rows.Select(r => (r.SOEType!, r.Amount ?? 0m)));
+        // (Saved without re-selecting the receipt, which needs the window's grid.)
+        ShownMessages.Capture = [];
+        Assert.True(await vm.OnSaveChangesAsync(receipt, true, false));
+        Assert.Empty(ShownMessages.Capture);
+        using var post = new WahooTable<Post>(conn);
+        await post.PrepareWahooQueryAndReadResults("SELECT * FROM Post WHERE SOE = 'ARP' ORDER BY JrnlLine");
+        Assert.Equal([("BNK", "001", 100m), ("AR", "115", -100m)], post.Rows.Select(r => (r.SOEType!, r.Acct2!, r.Amount ?? 0m)));
+        Assert.All(post.Rows, r => Assert.Equal((501, "ACME"), (r.SOEControlNbr ?? 0, r.CustomerCode)));
     }
 }

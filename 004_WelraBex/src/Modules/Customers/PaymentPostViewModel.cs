@@ -243,6 +243,7 @@ public partial class PaymentPostViewModel : CogPostBaseViewModel
         if (!invoiceLine.IsPrepayment)
             invoiceLine.BalanceDue -= invoiceLine.EnteredAmount.Value;
         invoiceLine.ApplyPaymentToLine();
+        PostToReceiptLine(invoiceLine, invoiceLine.AmountApplied, false);
 
         foreach (var invoice in OpenInvoicesForCustomer)
         {
@@ -280,6 +281,7 @@ public partial class PaymentPostViewModel : CogPostBaseViewModel
             invoiceLine.EnteredAmount = invoiceLine.BalanceDue;
         invoiceLine.BalanceDue -= invoiceLine.EnteredAmount.Value;
         invoiceLine.ApplyWriteOffToLine();
+        PostToReceiptLine(invoiceLine, invoiceLine.WriteOffAmount, true);
 
         foreach (var invoice in OpenInvoicesForCustomer)
         {
@@ -589,6 +591,28 @@ public partial class PaymentPostViewModel : CogPostBaseViewModel
         receiptLine.IsWriteOff = isWriteOff;
     }
 
+    /// <summary>
+    /// Posts a payment or write-off applied to an invoice line through the current receipt's line for it (made the
+    /// first time), so its BNK and AR rows are in the journal.
+    /// </summary>
+    private void PostToReceiptLine(PaymentPostInvoiceLine invoiceLine, decimal? amount, bool isWriteOff)
+    {
+        if (CurrentItem is not PaymentPostReceipt receipt ||
+            OpenInvoicesForCustomer.FirstOrDefault(fd => fd.InvoiceLines?.Contains(invoiceLine) == true) is not { } invoice)
+            return;
+
+        var receiptLine = receipt.ReceiptLines.FirstOrDefault(fd => fd.IsWriteOff == isWriteOff && fd.SelectedInvoiceLine == invoiceLine)
+                          ?? new PaymentPostReceiptLine { IsNew = true };
+        FillInReceiptLine(receiptLine, amount.GetValueOrDefault(), invoice, invoiceLine, receipt.SelectedCashOverrideAcct, isWriteOff);
+        if (receiptLine.BnkTransaction is null || receipt.ReceiptLines.Contains(receiptLine))
+            return;
+
+        // As a loaded receipt does, a new one takes its cash account from its first line's BNK row.
+        receipt.AcctId ??= receiptLine.BnkTransaction.AcctId;
+        receipt.ReceiptLines.Add(receiptLine);
+        (isWriteOff ? invoiceLine.WriteOffReceiptLines ??= [] : invoiceLine.PaymentReceiptLines ??= []).Add(receiptLine);
+    }
+
     public void EnterPrepayment(PaymentPostReceiptLine? receiptLine, GLAccts? prepayAccount)
     {
         if (receiptLine is null || prepayAccount is null || receiptLine.Amount is null)
@@ -645,6 +669,8 @@ public partial class PaymentPostViewModel : CogPostBaseViewModel
         {
             receipt.Customer =
                 customer; //only assign if changed or the customer must be assigned when adding a new receipt, otherwise it won't update on the screen
+            // The receipt's rows carry the picked customer's code.
+            receipt.CustomerCode = customer?.CustomerCode;
         }
 
         // Rebuilt from OpenInvoices on every call, so calling this again for the same customer
