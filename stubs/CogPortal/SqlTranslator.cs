@@ -12,6 +12,8 @@
 // ExistingCheckNbrs @startCheckNbr, @endCheckNbr, @pBankAccountId (the check renumbering screens) returns 2 when no bank
 // account is given or the range runs backwards, 1 when a payroll check of the account's payrolls (DedHist CheckNbr or
 // DedCheckNbr) already has a number in the range, else 0.
+// ChangeJournalNumbers 'S', old, new (squeeze journal numbers) moves S's journal old to new in GLTrans and JrnlDscr and
+// returns 0, or returns 1 and moves nothing when S already has a journal new in GLTrans.
 using System.Text.RegularExpressions;
 
 namespace CogPortal;
@@ -50,6 +52,9 @@ internal static partial class SqlTranslator
     [GeneratedRegex(@"^\s*(?:DECLARE\s+@\w+\s+int\s+)?EXEC(?:UTE)?\s+(?:@\w+\s*=\s*)?\[?ExistingCheckNbrs\b", RegexOptions.IgnoreCase)]
     private static partial Regex ExistingCheckNumbers();
 
+    [GeneratedRegex(@"^\s*(?:EXEC(?:UTE)?\s+)?\[?ChangeJournalNumbers\]?\s+('(?:[^']|'')*')\s*,\s*(-?\d+)\s*,\s*(-?\d+)\s*$", RegexOptions.IgnoreCase)]
+    private static partial Regex ChangeJournalNumbers();
+
     [GeneratedRegex(@"@(\w+)\s*=\s*('(?:[^']|'')*'|-?\d+)")]
     private static partial Regex NamedArgument();
 
@@ -87,6 +92,15 @@ internal static partial class SqlTranslator
                 $"CAST({args.GetValueOrDefault("endCheckNbr", "NULL")} AS INTEGER)", args.GetValueOrDefault("pBankAccountId", "NULL"));
             return $"SELECT CASE WHEN {bank} IS NULL OR {end} < {start} THEN 2 WHEN EXISTS (SELECT 1 FROM DedHist D JOIN PayrollInfo P ON P.PayrollID = D.PayrollID " +
                    $"WHERE P.BankAccountId = {bank} AND (CAST(D.CheckNbr AS INTEGER) BETWEEN {start} AND {end} OR CAST(D.DedCheckNbr AS INTEGER) BETWEEN {start} AND {end})) THEN 1 ELSE 0 END";
+        }
+
+        var change = ChangeJournalNumbers().Match(sql);
+        if (change.Success)
+        {
+            var (soe, from, to) = (change.Groups[1].Value, change.Groups[2].Value, change.Groups[3].Value);
+            return $"UPDATE GLTrans SET JrnlNbr = {to} WHERE SOE = {soe} AND JrnlNbr = {from} AND NOT EXISTS (SELECT 1 FROM GLTrans WHERE SOE = {soe} AND JrnlNbr = {to}); " +
+                   $"UPDATE JrnlDscr SET JrnlNbr = {to} WHERE SOE = {soe} AND JrnlNbr = {from} AND NOT EXISTS (SELECT 1 FROM GLTrans WHERE SOE = {soe} AND JrnlNbr = {from}); " +
+                   $"SELECT CASE WHEN EXISTS (SELECT 1 FROM GLTrans WHERE SOE = {soe} AND JrnlNbr = {from}) THEN 1 ELSE 0 END";
         }
 
         var top = Top().Match(sql);

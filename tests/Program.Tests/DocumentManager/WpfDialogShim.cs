@@ -171,6 +171,11 @@ static class WpfDialogShim
 			current.Emit(OpCodes.Newobj, applicationCtor);
 			current.Emit(OpCodes.Ret);
 			application.DefineProperty("Current", PropertyAttributes.None, application, Type.EmptyTypes).SetGetMethod(getCurrent);
+			// No main window: a job that closes the program's main window (ShutdownProgram) closes nothing.
+			var getMainWindow = application.DefineMethod("get_MainWindow", MethodAttributes.Public | MethodAttributes.SpecialName, window, Type.EmptyTypes);
+			getMainWindow.GetILGenerator().Emit(OpCodes.Ldnull);
+			getMainWindow.GetILGenerator().Emit(OpCodes.Ret);
+			application.DefineProperty("MainWindow", PropertyAttributes.None, window, Type.EmptyTypes).SetGetMethod(getMainWindow);
 			application.CreateType();
 
 			var messageBox = module.DefineType("System.Windows.MessageBox", TypeAttributes.Public | TypeAttributes.Abstract | TypeAttributes.Sealed);
