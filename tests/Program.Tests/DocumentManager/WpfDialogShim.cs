@@ -291,11 +291,19 @@ static class WpfDialogShim
 /// <summary>
 /// The message boxes WpfMessageBox asked for in this test's flow (the shim's Dispatcher.Invoke hands
 /// each here): their text, in order. A test starts capturing by setting Capture; then a box shows
-/// nothing and answers None. Without Capture a box throws, as WPF's absence makes it do.
+/// nothing and answers None, or the MessageBoxResult value a test sets in Answer (6 is Yes). Without Capture a box
+/// throws, as WPF's absence makes it do.
 /// </summary>
 public static class ShownMessages
 {
 	static readonly AsyncLocal<List<string>> capture = new();
+	static readonly AsyncLocal<int> answer = new();
+
+	public static int Answer
+	{
+		get => answer.Value;
+		set => answer.Value = value;
+	}
 
 	public static List<string> Capture
 	{
@@ -312,6 +320,6 @@ public static class ShownMessages
 
 		// ShowCore's lambda keeps its parameters as fields of its closure; "text" is the message.
 		capture.Value.Add(show.Target?.GetType().GetField("text")?.GetValue(show.Target) as string);
-		return default;
+		return typeof(TResult).IsEnum ? (TResult)Enum.ToObject(typeof(TResult), answer.Value) : default;
 	}
 }

@@ -1,12 +1,12 @@
 using System;
 using System.Collections.ObjectModel;
 using System.Linq;
-using System.Reflection;
 using System.Threading.Tasks;
 using Galteza.Data.Common;
 using Galteza.Data.Extensions;
 using Galteza.Data.Tables;
 using Microsoft.Extensions.Logging.Abstractions;
+using Program.Tests.DocumentManager;
 using Program.Tests.SharedCode;
 using WahooORM;
 using WelraBex.Common;
@@ -18,9 +18,8 @@ namespace Program.Tests.GeneralLedger;
 /// <summary>
 /// Fixed asset calculation (menu 69, FixedAssetsCalculationViewModel): the funds picked in the fund grid load their
 /// assets, and the assets picked in the asset grid are depreciated and posted as one FA journal (a debit and a credit
-/// line per asset) in one committed transaction. The window's load (OnLoadedAsync, which needs the window) and the
-/// Calculate command's Yes/No prompt can't run here, so the load is what OnRefreshAsync reads, and the step behind the
-/// prompt is the command's own: each picked asset's straight-line run up to the effective date, then SaveFaJournal.
+/// line per asset) in one committed transaction. The window's load (OnLoadedAsync, which needs the window) can't run
+/// here, so the load is what OnRefreshAsync reads; the Calculate command runs as the window runs it, answered Yes.
 /// </summary>
 public class FixedAssetCalculationTests : IClassFixture<CogPortalFixture>
 {
@@ -29,9 +28,6 @@ public class FixedAssetCalculationTests : IClassFixture<CogPortalFixture>
     public FixedAssetCalculationTests(CogPortalFixture portal) => _portal = portal;
 
     private static string Segments() => string.Join(", ", Enumerable.Range(1, 8).Select(i => $"Acct{i} NVARCHAR(10)"));
-
-    private static T Call<T>(string name, object? target, params object[] args) =>
-        (T)typeof(FixedAssetsCalculationViewModel).GetMethod(name, BindingFlags.NonPublic | BindingFlags.Instance | BindingFlags.Static)!.Invoke(target, args)!;
 
     [Fact]
     public async Task Two_picked_assets_post_their_depreciation_as_one_committed_FA_journal()
@@ -85,16 +81,18 @@ public class FixedAssetCalculationTests : IClassFixture<CogPortalFixture>
 
         // The asset grid hands its selected list to SelectedFixedAssets: the truck and the plow.
         vm.SelectedFixedAssets = new ObservableCollection<object>(vm.DisplayFixedAssets.Where(a => a.Code != "MOWER"));
-        foreach (var asset in vm.SelectedFixedAssets.Cast<FixedAssWDeprSum>())
-        {
-            var start = Call<DateTime>("GetStartOfDepreciationPeriod", null, asset.ServiceDate!.Value.AddMonths(asset.MonthsAlreadyDepr ?? 0));
-            Call<decimal>("StraightLineCalc", vm, asset, asset.CumulativeDepreciation, start, vm.EffectiveDate.LastDayOfMonth(), false);
-        }
-        var journal = await vm.SaveFaJournal(vm.PostSingleEntry);
+        // The window the command closes when it is done.
+        typeof(FixedAssetsCalculationViewModel).GetProperty("WpfWindow")!.SetValue(vm, Activator.CreateInstance(Type.GetType("System.Windows.Window, PresentationFramework", true)!));
+        ShownMessages.Capture = [];
+        ShownMessages.Answer = 6; // Yes
+        await vm.CalculateFixedAssCommand.ExecuteAsync(null);
 
+        Assert.Equal("Are you sure you want to calculate the selected fixed asset items?", ShownMessages.Capture[0]);
+        Assert.Equal(["Journal Nbr:      8", "FAs Calculated:   2", "Total Depr:       900"],
+            ShownMessages.Capture[1].Split(Environment.NewLine).Skip(2).Take(3).Select(line => line.TrimEnd()));
+        Assert.Equal(2, ShownMessages.Capture.Count);
         // Read on a fresh statement, outside the save's transaction: only committed rows are seen. January to March at
         // 200 and 100 a month, one line per asset on 31 March.
-        Assert.Equal(8, journal);
         using var posted = new WahooTable<GLTrans>(conn);
         await posted.PrepareWahooQueryAndReadResults("SELECT * FROM GLTrans ORDER BY JrnlLine", "GLTrans");
         Assert.Equal(["TRUCK DB 101-950 600.00", "TRUCK CR 101-160 -600.00", "PLOW DB 101-950 300.00", "PLOW CR 101-160 -300.00"],
