@@ -23,12 +23,13 @@ sealed class DocumentManagerRunning : IDisposable
 	readonly CogIpcManager _listener;
 	readonly Mutex _running;
 	readonly FieldInfo _applicationCurrent;
+	readonly string _name;
 
 	public DocumentManagerRunning()
 	{
-		string name = "document-manager-" + Guid.NewGuid().ToString("N");
-		_sent = new CogIpcManager(name, 5000);
-		_listener = new CogIpcManager(name, 5000);
+		_name = "document-manager-" + Guid.NewGuid().ToString("N");
+		_sent = new CogIpcManager(_name, 5000);
+		_listener = new CogIpcManager(_name, 5000);
 		_sent.Open();
 		_listener.Open();
 		_running = new Mutex(false, DocumentManagerMutex);
@@ -60,6 +61,8 @@ sealed class DocumentManagerRunning : IDisposable
 		_running.Dispose();
 		_sent.Dispose();
 		_listener.Dispose();
+		// Off Windows the block is a file in the temp folder (CogIpcManager).
+		File.Delete(Path.Combine(Path.GetTempPath(), _name + ".ipc"));
 	}
 
 	sealed class Host(IServiceProvider services) : IHost
