@@ -32,7 +32,11 @@ namespace WelraBex.Modules.Payables
         [ObservableProperty]
         public partial VendFile SelectedVendFile { get; set; }
         [ObservableProperty]
+        [NotifyPropertyChangedFor(nameof(PayerAddressBlock), nameof(RecipientAddressBlock))]
         public partial Irs1099 CurrentEntry { get; set; } = new() { VendFileId = -1 };
+        /// <summary>The entry's payer and recipient addresses as the form's address boxes show them (street and suite, then city, state and zip); the window shows them read-only.</summary>
+        public string PayerAddressBlock => $"{CurrentEntry?.PayerStreetAddr} {CurrentEntry?.PayerSuiteNo}".Trim() + Environment.NewLine + $"{CurrentEntry?.PayerCity}, {CurrentEntry?.PayerState} {CurrentEntry?.PayerZip}";
+        public string RecipientAddressBlock => $"{CurrentEntry?.RecipientStreetAddr} {CurrentEntry?.RecipientAptNo}".Trim() + Environment.NewLine + $"{CurrentEntry?.RecipientCity}, {CurrentEntry?.RecipientState} {CurrentEntry?.RecipientZip}";
         [ObservableProperty]
         public partial int SelectedYear { get; set; } = DateTime.Now.Year;
         [ObservableProperty]
