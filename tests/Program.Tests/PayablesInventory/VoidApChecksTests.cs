@@ -53,8 +53,7 @@ public class VoidApChecksTests : IClassFixture<CogPortalFixture>
         }
 
         StaticData.SysFiscalYearStartDate = new DateTime(2026, 1, 1);
-        var logger = new FirstErrorLogger<VoidApChecksViewModel>();
-        var vm = new VoidApChecksViewModel(logger) { WahooConnection = conn };
+        var vm = new VoidApChecksViewModel { WahooConnection = conn };
         vm.SelectedPayments = new ObservableCollection<object>
         {
             new VoidApChecksViewModel.VapcGlTrans { JrnlNbr = 40, CheckNbr = "1001", VendorCode = "ACME", Amount = 100m,
