@@ -1,11 +1,10 @@
 namespace WelraBex.Common;
 
 /// <summary>
-/// How a barcode printer is reached: over the network (raw TCP, CogZebraController) or as a
-/// Windows printer by name.
+/// How a barcode printer is reached: over the network (raw TCP, CogZebraController), the only
+/// connection the label print paths read (TCP:address:port).
 /// </summary>
 public enum BarcodePrinterConnectionTypes
 {
-    Network,
-    WindowsPrinter
+    Network
 }

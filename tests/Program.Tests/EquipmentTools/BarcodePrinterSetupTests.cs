@@ -45,7 +45,7 @@ public class BarcodePrinterSetupTests
         [
             new CogBarcodePrinterInfo { PrinterName = "Shop", LabelSize = "Small", ConnectionString = "10.0.0.5:9100" },
             new CogBarcodePrinterInfo { PrinterName = "Yard", LabelSize = "Large", DefaultPrinter = true, ConnectionString = "10.0.0.6:9100" },
-            new CogBarcodePrinterInfo { PrinterName = "Office", DefaultPrinter = true, ConnectionType = BarcodePrinterConnectionTypes.WindowsPrinter, ConnectionString = "Zebra" },
+            new CogBarcodePrinterInfo { PrinterName = "Office", DefaultPrinter = true, ConnectionString = "10.0.0.7:9100" },
         ], BarcodePrinterViewModel.BarcodePrintersPath);
 
         var printers = LookupListRepository.LoadBarcodePrinterInfo();
@@ -53,7 +53,6 @@ public class BarcodePrinterSetupTests
         Assert.Equal(["Yard", "Shop", "Office"], printers.Select(p => p.PrinterName));
         Assert.Single(printers, p => p.DefaultPrinter);
         Assert.Equal("Large", printers[0].LabelSize);
-        Assert.Equal(BarcodePrinterConnectionTypes.WindowsPrinter, printers[2].ConnectionType);
     });
 
     [Fact]

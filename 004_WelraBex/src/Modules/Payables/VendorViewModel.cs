@@ -113,7 +113,7 @@ namespace WelraBex.Modules.Payables
             if (CurrentItem != null)
             {
                 // The report receives the vendor code as a name=value parameter.
-                ReportLoader.LoadReportAutomatically((int)MenuId.VendorHistoryReport, null, $"VendorCode={CurrentItem.VndCode}");
+                ReportLoader.LoadReportAutomatically((int)MenuId.VendorHistoryReport, null, $"p_VendorCode={CurrentItem.VndCode}");
             }
         }
         [RelayCommand]

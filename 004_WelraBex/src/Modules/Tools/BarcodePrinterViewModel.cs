@@ -94,7 +94,7 @@ public partial class BarcodePrinterViewModel : GaltezaBaseViewModel
         if (missing is not null)
         {
             SelectedPrinter = missing;
-            WpfMessageBox.Show(WpfWindow, "Each printer needs a name and a connection (address:port for a network printer, the Windows printer name otherwise).",
+            WpfMessageBox.Show(WpfWindow, "Each printer needs a name and a connection (address:port of the network printer).",
                 "Barcode Printers", MessageBoxButton.OK, MessageBoxImage.Exclamation);
             return;
         }
