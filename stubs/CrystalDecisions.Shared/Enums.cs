@@ -16,8 +16,6 @@ public enum ParameterValueKind
 public enum DiscreteOrRangeKind
 {
 	DiscreteValue,
-	RangeValue,
-	DiscreteAndRangeValue,
 }
 
 /// <summary>
@@ -41,7 +39,6 @@ public static class ParameterFieldType
 public enum RangeBoundType
 {
 	NoBound,
-	BoundExclusive,
 	BoundInclusive,
 }
 
@@ -55,18 +52,12 @@ public enum PaperOrientation
 public enum OpenReportMethod
 {
 	OpenReportByDefault,
-	OpenReportByTempCopy,
 }
 
 public enum ReportObjectKind
 {
 	FieldObject,
 	TextObject,
-	LineObject,
-	BoxObject,
-	SubreportObject,
-	PictureObject,
-	ChartObject,
 	CrossTabObject,
 	BlobFieldObject,
 }

@@ -16,15 +16,12 @@ public enum ToolPanelViewType
 
 public class NavigateEventArgs : EventArgs
 {
-	public NavigateEventArgs(int currentPageNumber, int newPageNumber)
+	public NavigateEventArgs(int newPageNumber)
 	{
-		CurrentPageNumber = currentPageNumber;
 		NewPageNumber = newPageNumber;
 	}
 
-	public int CurrentPageNumber { get; }
 	public int NewPageNumber { get; }
-	public bool Handled { get; set; }
 }
 
 public delegate void NavigateEventHandler(object source, NavigateEventArgs e);
@@ -80,10 +77,8 @@ public class CrystalReportViewer : UserControl
 	{
 		var newPage = Math.Min(Math.Max(pageNumber, 1), LastPage);
 		if (newPage == _currentPage) return;
-		var args = new NavigateEventArgs(_currentPage, newPage);
-		Navigate?.Invoke(this, args);
-		if (!args.Handled)
-			_currentPage = newPage;
+		Navigate?.Invoke(this, new NavigateEventArgs(newPage));
+		_currentPage = newPage;
 	}
 
 	/// <summary>

@@ -21,15 +21,12 @@ namespace Dropbox.Api
         }
     }
 
-    /// <summary>An error the service answered with; ErrorResponse says which.</summary>
+    /// <summary>An error the service answered with; TError says which.</summary>
     public class ApiException<TError> : Exception
     {
-        public ApiException(TError errorResponse, string message) : base(message)
+        public ApiException(string message) : base(message)
         {
-            ErrorResponse = errorResponse;
         }
-
-        public TError ErrorResponse { get; }
     }
 }
 
@@ -60,7 +57,6 @@ namespace Dropbox.Api.Files
     public class FileMetadata
     {
         public string Name { get; init; } = string.Empty;
-        public string PathDisplay { get; init; } = string.Empty;
         public ulong Size { get; init; }
     }
 
@@ -92,8 +88,8 @@ namespace Dropbox.Api.Files
             return Path.Combine(_root, path.TrimStart('/').Replace('/', Path.DirectorySeparatorChar));
         }
 
-        private static FileMetadata MetadataOf(string path, string localPath) =>
-            new() { Name = Path.GetFileName(localPath), PathDisplay = path, Size = (ulong)new FileInfo(localPath).Length };
+        private static FileMetadata MetadataOf(string localPath) =>
+            new() { Name = Path.GetFileName(localPath), Size = (ulong)new FileInfo(localPath).Length };
 
         public async Task<FileMetadata> UploadAsync(string path, WriteMode mode, Stream body)
         {
@@ -103,7 +99,7 @@ namespace Dropbox.Api.Files
             {
                 await body.CopyToAsync(file);
             }
-            return MetadataOf(path, localPath);
+            return MetadataOf(localPath);
         }
 
         public Task<IDownloadResponse<FileMetadata>> DownloadAsync(string path)
@@ -111,9 +107,9 @@ namespace Dropbox.Api.Files
             var localPath = LocalPath(path);
             if (!File.Exists(localPath))
             {
-                throw new ApiException<LookupError>(new LookupError(), $"path/not_found: {path}");
+                throw new ApiException<LookupError>($"path/not_found: {path}");
             }
-            return Task.FromResult<IDownloadResponse<FileMetadata>>(new DownloadResponse(MetadataOf(path, localPath), localPath));
+            return Task.FromResult<IDownloadResponse<FileMetadata>>(new DownloadResponse(MetadataOf(localPath), localPath));
         }
 
         public Task<DeleteResult> DeleteV2Async(string path)
@@ -121,9 +117,9 @@ namespace Dropbox.Api.Files
             var localPath = LocalPath(path);
             if (!File.Exists(localPath))
             {
-                throw new ApiException<LookupError>(new LookupError(), $"path_lookup/not_found: {path}");
+                throw new ApiException<LookupError>($"path_lookup/not_found: {path}");
             }
-            var metadata = MetadataOf(path, localPath);
+            var metadata = MetadataOf(localPath);
             File.Delete(localPath);
             return Task.FromResult(new DeleteResult { Metadata = metadata });
         }

@@ -12,9 +12,6 @@ public enum Driver
     Default,
     Wia,
     Twain,
-    Sane,
-    Escl,
-    Apple
 }
 
 public enum PaperSource
@@ -168,10 +165,7 @@ public class ScanningContext : IDisposable
 {
     public ScanningContext(ImageContext imageContext)
     {
-        ImageContext = imageContext;
     }
-
-    public ImageContext ImageContext { get; }
 
     /// <summary>TWAIN runs through a 32-bit worker in the real SDK; the stand-in has none to start.</summary>
     public void SetUpWin32Worker()

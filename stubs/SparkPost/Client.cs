@@ -2,8 +2,7 @@
 // BlackBoxEmail's BBSparkPostSender calls. SparkPost can't be reached from this build: each
 // transmission is kept as a message file (JSON: from, reply-to, subject, text, html, attachments,
 // recipients with their type) in the outbox under the user's local application data folder
-// ("SparkPost stand-in\Outbox"), and the answer counts the recipients with an email address as
-// accepted.
+// ("SparkPost stand-in\Outbox").
 using System.Text.Json;
 using System.Text.Json.Serialization;
 
@@ -13,11 +12,8 @@ public class Client
 {
 	public Client(string apiKey)
 	{
-		ApiKey = apiKey;
 		Transmissions = new Transmissions(this);
 	}
-
-	public string ApiKey { get; }
 
 	public Transmissions Transmissions { get; }
 }
@@ -42,7 +38,6 @@ public class Transmissions
 		var response = new SendTransmissionResponse
 		{
 			Id = $"{DateTime.Now:yyyyMMdd-HHmmss-fff}-{Guid.NewGuid():N}",
-			TotalAcceptedRecipients = transmission.Recipients.Count(r => !string.IsNullOrWhiteSpace(r.Address?.Email)),
 		};
 
 		Directory.CreateDirectory(OutboxPath);
@@ -54,6 +49,4 @@ public class Transmissions
 public class SendTransmissionResponse
 {
 	public string Id { get; set; }
-
-	public int TotalAcceptedRecipients { get; set; }
 }

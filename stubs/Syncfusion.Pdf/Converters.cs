@@ -11,11 +11,7 @@ namespace Syncfusion.PdfToImageConverter
     {
         private PdfLoadedDocument _document;
 
-        public int PageCount => _document?.Pages.Count ?? 0;
-
         public void Load(Stream stream) => _document = new PdfLoadedDocument(stream);
-
-        public void Load(Stream stream, string password) => _document = new PdfLoadedDocument(stream, password);
 
         /// <summary>A PNG stream of page pageIndex: white, at the page's size in points.</summary>
         public Stream Convert(int pageIndex, bool keepTransparency, bool isSkipAnnotations)
@@ -25,9 +21,6 @@ namespace Syncfusion.PdfToImageConverter
                 : _document.Pages[pageIndex].Size;
             return BlankPng.Create(Math.Max(1, (int)size.Width), Math.Max(1, (int)size.Height));
         }
-
-        public Stream[] Convert(int startPageIndex, int endPageIndex, bool keepTransparency, bool isSkipAnnotations)
-            => Enumerable.Range(startPageIndex, Math.Max(0, endPageIndex - startPageIndex + 1)).Select(i => Convert(i, keepTransparency, isSkipAnnotations)).ToArray();
 
         public void Dispose()
         {
@@ -109,23 +102,14 @@ namespace Syncfusion.OCRProcessor
 
     public class OCRProcessor : IDisposable
     {
-        public OCRProcessor()
-        {
-        }
-
         public OCRProcessor(string tesseractBinariesPath)
         {
-            TesseractPath = tesseractBinariesPath;
         }
-
-        public string TesseractPath { get; }
 
         public OCRSettings Settings { get; set; } = new();
 
         /// <summary>No OCR engine is present: the document is left as it is and no text is found.</summary>
         public string PerformOCR(PdfLoadedDocument document, int startPageIndex, int endPageIndex, string tessDataPath) => string.Empty;
-
-        public string PerformOCR(PdfLoadedDocument document, string tessDataPath) => string.Empty;
 
         public void Dispose()
         {

@@ -23,10 +23,7 @@ namespace Syncfusion.Pdf
     public enum PdfConformanceLevel
     {
         None,
-        Pdf_A1B,
         Pdf_A1A,
-        Pdf_A2B,
-        Pdf_A3B
     }
 
     /// <summary>Page sizes in points.</summary>
@@ -729,9 +726,6 @@ namespace Syncfusion.Pdf.Security
     public enum PdfEncryptionOptions
     {
         None = 0,
-        EncryptAllContents = 0,
-        EncryptAllContentsExceptMetadata = 1,
-        EncryptOnlyAttachments = 2
     }
 
     /// <summary>Encryption settings; with no password to encrypt with, the document is saved as it is.</summary>

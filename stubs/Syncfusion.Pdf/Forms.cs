@@ -20,8 +20,6 @@ namespace Syncfusion.Pdf.Interactive
     {
         Solid,
         Dashed,
-        Beveled,
-        Inset,
         Underline
     }
 
@@ -30,7 +28,6 @@ namespace Syncfusion.Pdf.Interactive
         Visible,
         Hidden,
         VisibleNotPrintable,
-        HiddenPrintable
     }
 
     /// <summary>A form field.</summary>

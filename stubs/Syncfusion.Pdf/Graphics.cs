@@ -139,7 +139,6 @@ public enum PdfWordWrapType
 {
     None,
     Word,
-    WordOnly,
     Character
 }
 

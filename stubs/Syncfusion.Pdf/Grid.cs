@@ -278,24 +278,9 @@ public enum PdfGridBuiltinStyle
     TableGrid,
     TableGridLight,
     PlainTable1,
-    PlainTable2,
     PlainTable3,
     PlainTable4,
     PlainTable5,
-    GridTable1Light,
-    GridTable2,
-    GridTable3,
-    GridTable4,
-    GridTable5Dark,
-    GridTable6Colorful,
-    GridTable7Colorful,
-    ListTable1Light,
-    ListTable2,
-    ListTable3,
-    ListTable4,
-    ListTable5Dark,
-    ListTable6Colorful,
-    ListTable7Colorful
 }
 
 public class PdfGridLayoutFormat : PdfLayoutFormat
@@ -448,11 +433,8 @@ public class PdfGrid : PdfLayoutElement
         var thin = new PdfPen(Color.FromArgb(191, 191, 191), 0.5f);
         var band = new PdfSolidBrush(Color.FromArgb(242, 242, 242));
         var bold = new PdfStandardFont(PdfFontFamily.Helvetica, (Style.Font?.Size ?? 8), PdfFontStyle.Bold);
-        var banded = style is PdfGridBuiltinStyle.PlainTable1 or PdfGridBuiltinStyle.PlainTable3 or PdfGridBuiltinStyle.PlainTable4 or PdfGridBuiltinStyle.PlainTable5
-            || style.ToString().StartsWith("GridTable", StringComparison.Ordinal) && style != PdfGridBuiltinStyle.GridTable1Light
-            || style.ToString().StartsWith("ListTable", StringComparison.Ordinal);
-        var grid = style is PdfGridBuiltinStyle.TableGrid or PdfGridBuiltinStyle.TableGridLight or PdfGridBuiltinStyle.PlainTable1
-            || style.ToString().StartsWith("GridTable", StringComparison.Ordinal);
+        var banded = style is PdfGridBuiltinStyle.PlainTable1 or PdfGridBuiltinStyle.PlainTable3 or PdfGridBuiltinStyle.PlainTable4 or PdfGridBuiltinStyle.PlainTable5;
+        var grid = style is PdfGridBuiltinStyle.TableGrid or PdfGridBuiltinStyle.TableGridLight or PdfGridBuiltinStyle.PlainTable1;
         foreach (var header in Headers)
         {
             foreach (var cell in header.Cells)

@@ -25,7 +25,6 @@ public enum PdfViewerPrintOrientation
 public enum PdfViewerPrintSize
 {
     Default,
-    ActualSize,
     Fit
 }
 

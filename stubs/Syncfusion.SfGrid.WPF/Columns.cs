@@ -376,7 +376,6 @@ public enum DateTimePickerMode
     Day,
     Month,
     Year,
-    Decade
 }
 
 /// <summary>A date column.</summary>

@@ -50,12 +50,6 @@ namespace Syncfusion.Data
         EndsWith
     }
 
-    public enum FilterBehavior
-    {
-        StronglyTyped,
-        StringTyped
-    }
-
     public enum ColumnFilter
     {
         Value,
@@ -80,26 +74,22 @@ namespace Syncfusion.Data
     {
         public FilterType FilterType { get; set; }
         public object FilterValue { get; set; }
-        public FilterBehavior FilterBehavior { get; set; }
         public PredicateType PredicateType { get; set; }
-        public bool IsCaseSensitive { get; set; }
         public ColumnFilter FilterMode { get; set; }
 
         /// <summary>Whether a cell value meets this condition.</summary>
         public bool Matches(object value)
         {
-            if (FilterType is FilterType.Contains or FilterType.StartsWith or FilterType.EndsWith || FilterBehavior == FilterBehavior.StringTyped)
+            if (FilterType is FilterType.Contains or FilterType.StartsWith or FilterType.EndsWith)
             {
                 var text = Convert.ToString(value, CultureInfo.CurrentCulture) ?? string.Empty;
                 var wanted = Convert.ToString(FilterValue, CultureInfo.CurrentCulture) ?? string.Empty;
-                var comparison = IsCaseSensitive ? StringComparison.CurrentCulture : StringComparison.CurrentCultureIgnoreCase;
+                var comparison = StringComparison.CurrentCultureIgnoreCase;
                 return FilterType switch
                 {
                     FilterType.Contains => text.Contains(wanted, comparison),
                     FilterType.StartsWith => text.StartsWith(wanted, comparison),
-                    FilterType.EndsWith => text.EndsWith(wanted, comparison),
-                    FilterType.NotEquals => !string.Equals(text, wanted, comparison),
-                    _ => Compare(text, wanted, comparison)
+                    _ => text.EndsWith(wanted, comparison)
                 };
             }
             var order = CompareValues(value, FilterValue);
@@ -107,20 +97,6 @@ namespace Syncfusion.Data
             {
                 FilterType.Equals => order == 0,
                 FilterType.NotEquals => order != 0,
-                FilterType.LessThan => order < 0,
-                FilterType.LessThanOrEqual => order <= 0,
-                FilterType.GreaterThan => order > 0,
-                FilterType.GreaterThanOrEqual => order >= 0,
-                _ => false
-            };
-        }
-
-        private bool Compare(string text, string wanted, StringComparison comparison)
-        {
-            var order = string.Compare(text, wanted, comparison);
-            return FilterType switch
-            {
-                FilterType.Equals => order == 0,
                 FilterType.LessThan => order < 0,
                 FilterType.LessThanOrEqual => order <= 0,
                 FilterType.GreaterThan => order > 0,

@@ -33,7 +33,6 @@ public enum GridCopyOption
 {
     None = 0,
     CopyData = 1,
-    CutData = 2,
     IncludeHeaders = 4
 }
 
@@ -42,14 +41,11 @@ public enum GridPasteOption
 {
     None = 0,
     PasteData = 1,
-    ExcludeFirstLine = 2
 }
 
 public enum LiveDataUpdateMode
 {
     Default,
-    AllowDataShaping,
-    AllowSummaryUpdate,
     AllowChildViewUpdate
 }
 

@@ -25,8 +25,6 @@ namespace Syncfusion.UI.Xaml.ScrollAxis
         public bool Equals(RowColumnIndex other) => other.RowIndex == RowIndex && other.ColumnIndex == ColumnIndex;
         public override bool Equals(object obj) => obj is RowColumnIndex other && Equals(other);
         public override int GetHashCode() => HashCode.Combine(RowIndex, ColumnIndex);
-        public static bool operator ==(RowColumnIndex a, RowColumnIndex b) => a.Equals(b);
-        public static bool operator !=(RowColumnIndex a, RowColumnIndex b) => !a.Equals(b);
         public override string ToString() => $"R{RowIndex}C{ColumnIndex}";
     }
 }
@@ -50,14 +48,12 @@ namespace Syncfusion.UI.Xaml.Grid
     /// <summary>Selection change of a multi-column drop-down.</summary>
     public class SelectionChangedEventArgs : EventArgs
     {
-        public SelectionChangedEventArgs(object selectedItem, object previousSelectedItem)
+        public SelectionChangedEventArgs(object selectedItem)
         {
             SelectedItem = selectedItem;
-            PreviousSelectedItem = previousSelectedItem;
         }
 
         public object SelectedItem { get; }
-        public object PreviousSelectedItem { get; }
     }
 
     public delegate void SelectionChangedEventHandler(object sender, SelectionChangedEventArgs e);

@@ -15,7 +15,6 @@ namespace Syncfusion.UI.Xaml.Grid;
 public class SfMultiColumnDropDownControl : ComboBox
 {
     private SfDataGrid _grid;
-    private object _previousItem;
 
     static SfMultiColumnDropDownControl()
     {
@@ -147,8 +146,6 @@ public class SfMultiColumnDropDownControl : ComboBox
         base.OnSelectionChanged(e);
         if (!ReferenceEquals(e.OriginalSource, this))
             return;
-        var previous = _previousItem;
-        _previousItem = SelectedItem;
-        SelectionChanged?.Invoke(this, new SelectionChangedEventArgs(SelectedItem, previous));
+        SelectionChanged?.Invoke(this, new SelectionChangedEventArgs(SelectedItem));
     }
 }

@@ -9,7 +9,6 @@ public enum VisualStyles
 {
     Default,
     FluentDark,
-    FluentLight,
     MaterialDark,
     MaterialDarkBlue,
     MaterialLight,
@@ -29,16 +28,9 @@ public enum VisualStyles
 /// <summary>A theme chosen by name.</summary>
 public class Theme
 {
-    public Theme()
-    {
-    }
-
     public Theme(string themeName)
     {
-        ThemeName = themeName;
     }
-
-    public string ThemeName { get; set; }
 }
 
 /// <summary>Font sizes a theme is asked to use.</summary>

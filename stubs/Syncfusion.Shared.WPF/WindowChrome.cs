@@ -8,7 +8,4 @@ public static class WindowChrome
 {
     public static void SetIsHitTestVisibleInChrome(IInputElement inputElement, bool hitTestVisible)
         => System.Windows.Shell.WindowChrome.SetIsHitTestVisibleInChrome(inputElement, hitTestVisible);
-
-    public static bool GetIsHitTestVisibleInChrome(IInputElement inputElement)
-        => System.Windows.Shell.WindowChrome.GetIsHitTestVisibleInChrome(inputElement);
 }

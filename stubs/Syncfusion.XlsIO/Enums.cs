@@ -5,9 +5,6 @@ public enum ExcelVersion
 {
     Excel97to2003,
     Excel2007,
-    Excel2010,
-    Excel2013,
-    Excel2016,
     Xlsx
 }
 
@@ -65,7 +62,6 @@ public enum ExcelBordersIndex
 public enum ExcelGroupBy
 {
     ByRows,
-    ByColumns
 }
 
 /// <summary>The file kinds an export is asked for.</summary>

@@ -9,14 +9,18 @@ namespace Program.Tests.DocumentManager;
 /// WelraBex writes DocumentDataForIpc messages into the shared block through CogIpcManager and
 /// the document manager's listener reads them back and switches on the command.
 /// </summary>
-public class IpcCommandTests
+public class IpcCommandTests : IDisposable
 {
-    private static (CogIpcManager sender, CogIpcManager reader) OpenPair()
+    private readonly string _name = "ipc-test-" + Guid.NewGuid().ToString("N");
+
+    // Off Windows the block is a file in the temp folder (CogIpcManager); the tests dispose both ends first.
+    public void Dispose() => File.Delete(Path.Combine(Path.GetTempPath(), _name + ".ipc"));
+
+    private (CogIpcManager sender, CogIpcManager reader) OpenPair()
     {
         // Both programs open the same name with the same size, as their App classes do.
-        string name = "ipc-test-" + Guid.NewGuid().ToString("N");
-        var sender = new CogIpcManager(name, 5000);
-        var reader = new CogIpcManager(name, 5000);
+        var sender = new CogIpcManager(_name, 5000);
+        var reader = new CogIpcManager(_name, 5000);
         sender.Open();
         reader.Open();
         return (sender, reader);

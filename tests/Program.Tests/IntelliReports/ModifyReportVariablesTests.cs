@@ -8,11 +8,15 @@ using static IntelliReports.Model.ReportParameterDefinition;
 namespace Program.Tests.IntelliReports;
 
 /// <summary>The designer's table and parameter editor writes its definitions back into the report's t_/p_ variables.</summary>
-public class ModifyReportVariablesTests
+public class ModifyReportVariablesTests : IDisposable
 {
-    private static (ModifyReportTablesAndParametersViewModel vm, StiReport report, string file) Open()
+    private readonly string _file = Path.Combine(Path.GetTempPath(), $"rep009-{Guid.NewGuid():N}.mrt");
+
+    public void Dispose() => File.Delete(_file);
+
+    private (ModifyReportTablesAndParametersViewModel vm, StiReport report, string file) Open()
     {
-        var file = Path.Combine(Path.GetTempPath(), $"rep009-{Guid.NewGuid():N}.mrt");
+        var file = _file;
         var report = new StiReport();
         report.Dictionary.Variables.Add("t_Old", "sqltable=Old\nselect=*");
         report.Dictionary.Variables.Add("p_Old", "table=OLD\nfield=Id\nprompt=Old\nentrytype=s\ndatatype=integer");

@@ -17,11 +17,27 @@ public class ReportControllerLoadTests
     [Fact]
     public async Task TableAndParameterVariablesBecomeTheReportQueries()
     {
-        // Parse reads the report list file; a fresh machine has none.
+        // Parse reads the report list file; a fresh machine has none. Folders and a file the test makes are removed afterwards.
+        var madeFolders = new[] { GaltezaLocalFilePaths.ReportDataPath, GaltezaLocalFilePaths.CommonAppDataPath }.Where(folder => !Directory.Exists(folder)).ToList();
+        var madeReportList = !File.Exists(GaltezaLocalFilePaths.GlobalSettingsReportDataFilePath);
         Directory.CreateDirectory(GaltezaLocalFilePaths.ReportDataPath);
-        if (!File.Exists(GaltezaLocalFilePaths.GlobalSettingsReportDataFilePath))
+        if (madeReportList)
             File.WriteAllText(GaltezaLocalFilePaths.GlobalSettingsReportDataFilePath, "<ReportData />");
+        try
+        {
+            await ParseAndLoad();
+        }
+        finally
+        {
+            if (madeReportList)
+                File.Delete(GaltezaLocalFilePaths.GlobalSettingsReportDataFilePath);
+            foreach (var folder in madeFolders.Where(folder => !Directory.EnumerateFileSystemEntries(folder).Any()))
+                Directory.Delete(folder);
+        }
+    }
 
+    private static async Task ParseAndLoad()
+    {
         var report = new StiReport();
         report.Dictionary.Variables.Add("t_ap", "sqltable=ApInvoice\nselect=VendorId,Amount\nwhere=Posted=1\norderby=VendorId");
         report.Dictionary.Variables.Add("t_Totals", "sqlstoredprocedure=spTotals\nspparameters=@Fund_02");

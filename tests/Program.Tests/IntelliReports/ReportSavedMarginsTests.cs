@@ -14,6 +14,7 @@ public class ReportSavedMarginsTests
 
         var fromReport = new ReportSavedMargins("1", "1", "1", "1");
         fromReport.ReadSavedMargins(file);
+        Directory.Delete(Path.GetDirectoryName(file)!, true);
 
         Assert.Equal(("0.25", "0.5", "0.75", "1"), (fromReport.TopMargin, fromReport.LeftMargin, fromReport.RightMargin, fromReport.BottomMargin));
         Assert.True(fromReport.IsLandscape);

@@ -69,6 +69,7 @@ public class GeneralLedgerPostTests : IClassFixture<CogPortalFixture>
         Line(unbalanced, 8, "101", "100", 250m);
         Line(unbalanced, 8, "101", "400", -200m);
         Assert.Equal(1, unbalanced.VerifyPostJournalBalance());
-        await Assert.ThrowsAsync<Exception>(() => unbalanced.SaveGlTransJournal("GJ", 0, "GJ"));
+        var refusal = await Assert.ThrowsAsync<Exception>(() => unbalanced.SaveGlTransJournal("GJ", 0, "GJ"));
+        Assert.Equal("Out of balance", refusal.Message);
     }
 }
