@@ -45,6 +45,8 @@ static class WpfDialogShim
 				// A toolbar button's icon (payment posting and cash receipting read theirs from the application's resources).
 				coreModule.DefineType("System.Windows.Media.ImageSource", TypeAttributes.Public | TypeAttributes.Abstract | TypeAttributes.Class).CreateType();
 				DefineCursors(coreModule);
+				// A view model's shown/hidden property (the bank calculation's anniversary dates).
+				DefineEnum(coreModule, "Visibility", ("Visible", 0), ("Hidden", 1), ("Collapsed", 2));
 				return Load(context, core);
 			}
 			if (name.Name == "System.Xaml")

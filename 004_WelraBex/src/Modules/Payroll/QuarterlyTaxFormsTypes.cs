@@ -58,7 +58,7 @@ public partial class PrTaxData
             earnings.PrTaxData = new PayrollCheckTaxData
             {
                 Deductions = byPayroll[(earnings.PayrollId, earnings.EmpNbr.ToUpperInvariant())]
-                    .Select(r => new PayrollCheckDeduction { EmpNbr = r.EmpNbr, DedCode = r.DedCode, CalcType = r.CalcType ?? 0, DedAmt = r.Amount ?? 0 })
+                    .Select(r => new PayrollCheckDeduction { EmpNbr = r.EmpNbr, DedCode = r.DedCode, CalcType = r.CalcType ?? 0, DedAmt = r.PostCalcAdjustment ?? r.Amount ?? 0 })
                     .ToList(),
             };
         }
