@@ -9,6 +9,8 @@
 // GaltezaJournalLocking @Action=a, @UserId=.., @Soe=.., @JournalNbr=.. (JournalLock.cs) keeps its locks in JournalLocks:
 // Lock (1) takes a free journal (Success 1, or 0 when another user holds it), MakePending (0) marks this user's lock
 // pending (JrnlStatus 1), Unlock (2) drops it, ListLocks (3) lists the locks matching the arguments given.
+// A one-column VALUES table named with its column, (VALUES (5), (9)) AS T(a) (payment posting's paid invoices), becomes
+// (SELECT column1 AS a FROM (VALUES (5), (9))) AS T, as SQLite takes no column list there.
 // CONVERT(varchar, x) becomes CAST(x AS TEXT), and a quoted 'MM/dd/yyyy' date literal (payment posting's open-invoice
 // query) becomes 'yyyy-MM-dd', the order SQLite compares stored dates in.
 // ExistingCheckNbrs @startCheckNbr, @endCheckNbr, @pBankAccountId (the check renumbering screens) returns 2 when no bank
@@ -44,6 +46,9 @@ internal static partial class SqlTranslator
 
     [GeneratedRegex(@"\bCONVERT\s*\(\s*n?varchar(?:\s*\(\s*\d+\s*\))?\s*,\s*([^(),]+?)\s*\)", RegexOptions.IgnoreCase)]
     private static partial Regex ConvertToText();
+
+    [GeneratedRegex(@"\(\s*VALUES\s*((?:\([^()]*\)\s*,?\s*)+)\)\s*AS\s+(\w+)\s*\(\s*(\w+)\s*\)", RegexOptions.IgnoreCase)]
+    private static partial Regex NamedValues();
 
     [GeneratedRegex(@"'(\d{2})/(\d{2})/(\d{4})'")]
     private static partial Regex UsDate();
@@ -83,6 +88,7 @@ internal static partial class SqlTranslator
         sql = Dbo().Replace(sql, string.Empty);
         sql = ConvertToText().Replace(sql, "CAST($1 AS TEXT)");
         sql = UsDate().Replace(sql, "'$3-$1-$2'");
+        sql = NamedValues().Replace(sql, "(SELECT column1 AS $3 FROM (VALUES $1)) AS $2");
 
         var proc = NumberingProcedure().Match(sql);
         if (proc.Success)

@@ -69,10 +69,13 @@ public class PaymentPostTests : IClassFixture<CogPortalFixture>
         Assert.Equal(0m, newer.BalanceDue);
     }
 
-    [Fact]
-    public async Task Loading_a_payment_journal_lists_the_open_invoices_and_a_new_receipt_pays_one()
+    /// <summary>
+    /// The tables payment posting reads on the portal stand-in: the chart (fund 101: receivables 115, revenue 626,
+    /// cash 001, prepayments 220), the receivable customers ACME and BOLT, and ACME's invoice 501 committed in ARI
+    /// journal 8.
+    /// </summary>
+    internal static async Task SeedAsync(PortalSqlCalls conn)
     {
-        using var conn = _portal.Connect();
         foreach (var sql in new[]
         {
             $"CREATE TABLE GLAccts (AutoIncrementID INTEGER PRIMARY KEY AUTOINCREMENT, {InvoicePostTests.Segments()}, AcctName NVARCHAR(40), AcctType NVARCHAR(1), AcctContent NVARCHAR(3))",
@@ -81,7 +84,7 @@ public class PaymentPostTests : IClassFixture<CogPortalFixture>
             "CREATE TABLE JrnlDscr (JrnlDscrId INTEGER PRIMARY KEY AUTOINCREMENT, JrnlNbr INT, SOE NVARCHAR(5), JrnlDescription NVARCHAR(50), PayrollID INT)",
             "CREATE TABLE GLSOE (GLSOEId INTEGER PRIMARY KEY AUTOINCREMENT, SOE NVARCHAR(5), LastJrnlNbrUsed INT, SOEControlNbr INT)",
             "CREATE TABLE Customers (CustomerID INTEGER PRIMARY KEY AUTOINCREMENT, CustomerCode NVARCHAR(10), CustomerName NVARCHAR(40), CustomerStatus NVARCHAR(1), CustomerType NVARCHAR(20))",
-            "INSERT INTO GLAccts (Acct1, Acct2, AcctType) VALUES ('101', NULL, NULL), ('101', '115', 'A'), ('101', '626', 'R'), ('101', '001', 'A')",
+            "INSERT INTO GLAccts (Acct1, Acct2, AcctType) VALUES ('101', NULL, NULL), ('101', '115', 'A'), ('101', '626', 'R'), ('101', '001', 'A'), ('101', '220', 'L')",
             "INSERT INTO Customers (CustomerCode, CustomerName, CustomerStatus, CustomerType) VALUES ('ACME', 'Acme Supply', 'A', 'Accts Receivable'), ('BOLT', 'Bolt Hardware', 'A', 'Accts Receivable')",
             // Invoice 501 to ACME, committed in ARI journal 8: its header and two lines (AR with its REV pair).
             "INSERT INTO GLTrans (SOE, SOEType, SOEControlNbr, JrnlNbr, JrnlLine, Acct1, Acct2, AcctId, Amount, EffDate, InvoiceDate, CustomerCode, InvoiceNbr, JobTypeCode, Description, Flag5) VALUES " +
@@ -94,16 +97,32 @@ public class PaymentPostTests : IClassFixture<CogPortalFixture>
         {
             await conn.ExecuteNonQueryAsync(sql);
         }
+    }
 
+    /// <summary>
+    /// The view model as the window makes it, with what the window's OnLoadedAsync (which needs the window) sets up:
+    /// the journal and its tables, the journal list's table and the receivable customers.
+    /// </summary>
+    internal static async Task<(PaymentPostViewModel Vm, GlAcctData Chart)> ViewModelAsync(PortalSqlCalls conn)
+    {
         StaticData.SysFiscalYearStartDate = new DateTime(2026, 1, 1);
         var chart = await AccountChangeTests.LoadChartAsync(conn);
         var vm = new PaymentPostViewModel(NullLogger<PaymentPostViewModel>.Instance, chart) { WahooConnection = conn };
-        // What the window's OnLoadedAsync (which needs the window) sets up: the journal and its tables, and the receivable customers.
         vm.PostingJournal = (PostJournal)Activator.CreateInstance(typeof(PostJournal), StaticData.GaltezaUserId, conn, null, MenuId.Receipts)!;
         vm.WahooTableConfiguration(vm.CustomersTable);
         vm.WahooTableConfiguration(vm.InvoiceLineAmountsTable);
         vm.WahooTableConfiguration(vm.InvoiceLineTransTable);
+        vm.WahooTableConfiguration(vm.JournalNumberTable);
         await vm.CustomersTable.PrepareWahooQueryAndReadResults("SELECT CustomerID, CustomerCode, CustomerName, CustomerStatus FROM Customers WHERE CustomerType='Accts Receivable'");
+        return (vm, chart);
+    }
+
+    [Fact]
+    public async Task Loading_a_payment_journal_lists_the_open_invoices_and_a_new_receipt_pays_one()
+    {
+        using var conn = _portal.Connect();
+        await SeedAsync(conn);
+        var (vm, chart) = await ViewModelAsync(conn);
 
         vm.SelectedJournalNumber = "Next Journal";
         vm.EffDate = new DateTime(2026, 3, 2);

@@ -552,8 +552,8 @@ Where DueAmt <> 0 and EffDate <= '{EffDate:MM/dd/yyyy}'";
                     : 1;
             CurrentItem.PostBy = StaticData.GaltezaUserName;
             CurrentItem.PostDate = DateTime.Today.Date;
-            // The voucher starts as the placeholder "0". The real receipt number is not assigned
-            // anywhere in this class.
+            // The voucher starts as the placeholder "0". The receipt's first save gives it the
+            // next ARP receipt number.
             CurrentItem.VoucherNbr = "0";
             IsAdding = true;
             OnPropertyChanged(nameof(CanChangeCustomer));
@@ -663,7 +663,10 @@ Where DueAmt <> 0 and EffDate <= '{EffDate:MM/dd/yyyy}'";
                         (!fd.IsPrepayment || fd.PrepayReceiptNbr == receiptForValidation.VoucherNbr) &&
                         string.Equals(fd.CustomerCode, item?.CustomerCode, StringComparison.OrdinalIgnoreCase))
                     : null;
-                if (invoice is not null && pp0 is not null)
+                // Only another copy of the receipt being saved (same receipt number) is replaced;
+                // the receipt itself and other receipts of the customer stay.
+                if (invoice is not null && pp0 is not null && r != pp0 &&
+                    string.Equals(r.VoucherNbr, pp0.VoucherNbr, StringComparison.OrdinalIgnoreCase))
                 {
                     r.Wahoo_LastModified = DateTime.Now;
                     r.WahooModified = WahooRecordStatus.Deleted;
@@ -683,7 +686,7 @@ Where DueAmt <> 0 and EffDate <= '{EffDate:MM/dd/yyyy}'";
                         }
                     }
 
-                    var receipt = Receipts.FirstOrDefault(fd => string.Equals(fd.VoucherNbr, pp0.VoucherNbr));
+                    var receipt = r;
                     if (receipt is not null)
                         Receipts.Remove(receipt);
                     continue;
@@ -698,6 +701,20 @@ Where DueAmt <> 0 and EffDate <= '{EffDate:MM/dd/yyyy}'";
             }
         }
         
+        // A new receipt takes the next ARP receipt number at its first save, and its rows carry it, so the
+        // journal's receipts stay apart when it is loaded again. The number is taken, so the journal must be committed.
+        if (item is PaymentPostReceipt { VoucherNbr: "0", ReceiptLines.Count: > 0 } newReceipt)
+        {
+            newReceipt.VoucherNbr = (await CogMsdbHelpers.GetNextSoeControlUpdateLocked(WahooConnection, "ARP")).ToString();
+            foreach (var line in newReceipt.ReceiptLines)
+            {
+                line.BnkTransaction?.VoucherNbr = newReceipt.VoucherNbr;
+                line.ArTransaction?.VoucherNbr = newReceipt.VoucherNbr;
+            }
+
+            MustCommitJournal = true;
+        }
+
         // This override always suppresses the base success message, whatever the caller passed in.
         showSuccessMessage = false;
 

@@ -46,6 +46,8 @@ public partial class PaymentPostViewModel : CogPostBaseViewModel
     [ObservableProperty] private ObservableCollection<PaymentPostInvoice> _openInvoicesForCustomer = [];
     [ObservableProperty] private bool _canOpenBillCodes;
     [ObservableProperty] private decimal? _creditBalanceForCustomer;
+    /// <summary>The account the window's Prepay Remaining button posts the unapplied cash to.</summary>
+    [ObservableProperty] private GLAccts? _prepaymentAccount;
     public bool HasCreditBalance => CreditBalanceForCustomer is not null;
     /// <summary>
     /// A customer can only be changed on a receipt that is being added and has no lines yet.
@@ -601,8 +603,11 @@ public partial class PaymentPostViewModel : CogPostBaseViewModel
             OpenInvoicesForCustomer.FirstOrDefault(fd => fd.InvoiceLines?.Contains(invoiceLine) == true) is not { } invoice)
             return;
 
-        var receiptLine = receipt.ReceiptLines.FirstOrDefault(fd => fd.IsWriteOff == isWriteOff && fd.SelectedInvoiceLine == invoiceLine)
-                          ?? new PaymentPostReceiptLine { IsNew = true };
+        var receiptLine = receipt.ReceiptLines.FirstOrDefault(fd => fd.IsWriteOff == isWriteOff && fd.SelectedInvoiceLine == invoiceLine);
+        // A Pay or Write off of nothing on a line this receipt has not posted to makes no rows.
+        if (receiptLine is null && amount.GetValueOrDefault() == decimal.Zero)
+            return;
+        receiptLine ??= new PaymentPostReceiptLine { IsNew = true };
         FillInReceiptLine(receiptLine, amount.GetValueOrDefault(), invoice, invoiceLine, receipt.SelectedCashOverrideAcct, isWriteOff);
         if (receiptLine.BnkTransaction is null || receipt.ReceiptLines.Contains(receiptLine))
             return;
@@ -660,6 +665,29 @@ public partial class PaymentPostViewModel : CogPostBaseViewModel
         OnPropertyChanged(nameof(ReceiptTotal));
         OnPropertyChanged(nameof(ReceiptRemaining));
         OnPropertyChanged(nameof(JournalTotal));
+    }
+
+    /// <summary>
+    /// The window's Prepay Remaining button: the receipt's cash not applied to invoices (Remaining) goes to the picked
+    /// prepayment account through EnterPrepayment, as a line of the receipt. The line is not marked new, so picking
+    /// its made-up invoice line keeps the amount.
+    /// </summary>
+    [RelayCommand]
+    private void EnterPrepaymentForRemaining()
+    {
+        if (CurrentItem is not PaymentPostReceipt receipt || ReceiptRemaining <= decimal.Zero)
+            return;
+
+        var line = new PaymentPostReceiptLine { Amount = ReceiptRemaining };
+        EnterPrepayment(line, PrepaymentAccount);
+        if (line.BnkTransaction is null)
+            return;
+
+        receipt.AcctId ??= line.BnkTransaction.AcctId;
+        receipt.ReceiptLines.Add(line);
+        line.SelectedInvoice?.CalculateTotals();
+        _hasChanges = true;
+        OnPropertyChanged(nameof(ReceiptRemaining));
     }
 
     public void OnCustomerChanged(Galteza.Data.Tables.Customers? customer)

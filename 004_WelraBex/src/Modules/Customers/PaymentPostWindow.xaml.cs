@@ -29,6 +29,15 @@ public partial class PaymentPostWindow : CogBaseWindow
             vm.OnCustomerChanged(box.SelectedItem as Galteza.Data.Tables.Customers);
     }
 
+    /// <summary>
+    /// A receipt amount typed in the box shows the receipt's new remaining cash.
+    /// </summary>
+    private void AmountBox_SourceUpdated(object sender, System.Windows.Data.DataTransferEventArgs e)
+    {
+        if (DataContext is PaymentPostViewModel vm)
+            vm.OnAmountChanged();
+    }
+
     protected override void OnClosed(EventArgs e)
     {
         TransactionsGrid.Dispose();
