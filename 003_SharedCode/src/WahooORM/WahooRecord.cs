@@ -7,7 +7,7 @@ namespace WahooORM;
 /// Base of the row classes read and written by WahooTable. It keeps the row's change state
 /// (WahooModified) and the values as last read from or written to the database (WahooOrigdata,
 /// by column ordinal of the table's result schema). Changing a column property of a loaded row
-/// marks it Modified.
+/// marks it Modified and Updated.
 /// </summary>
 public class WahooRecord : ObservableObject
 {
@@ -31,7 +31,7 @@ public class WahooRecord : ObservableObject
     public DateTime Wahoo_LastModified { get; set; }
 
     /// <summary>True while the row has not been saved to the database.</summary>
-    public bool IsNewRecord() => WahooModified.HasFlag(WahooRecordStatus.New) || WahooOrigdata is null;
+    public bool IsNewRecord() => WahooModified.HasFlag(WahooRecordStatus.New) || (WahooOrigdata is null && !WahooModified.HasFlag(WahooRecordStatus.KeepForUpdate));
 
     /// <summary>True when the row is new, modified, deleted or has changed children not yet saved.</summary>
     public bool HasPendingChanges() =>
@@ -50,14 +50,14 @@ public class WahooRecord : ObservableObject
             return;
         }
 
-        if ((_wahooModified & (WahooRecordStatus.New | WahooRecordStatus.Modified | WahooRecordStatus.UnassignedJump)) != 0)
+        if ((_wahooModified & (WahooRecordStatus.New | WahooRecordStatus.UnassignedJump)) != 0)
         {
             return;
         }
 
         if (WahooMapper.IsColumn(GetType(), e.PropertyName))
         {
-            WahooModified = _wahooModified | WahooRecordStatus.Modified;
+            WahooModified = _wahooModified | WahooRecordStatus.Modified | WahooRecordStatus.Updated;
         }
     }
 }

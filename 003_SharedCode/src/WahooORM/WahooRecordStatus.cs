@@ -17,6 +17,10 @@ public enum WahooRecordStatus
     UnassignedJump = 16,
     /// <summary>A new row created by the program rather than the user; it is still new.</summary>
     NewByProgram = 32 | New,
+    /// <summary>A user's edit: a row's change tracking sets it with Modified; set alone it marks the values read as the unchanged baseline.</summary>
+    Updated = 64,
+    /// <summary>A saved row: not new (IsNewRecord) though its table holds no values read for it.</summary>
+    KeepForUpdate = 128,
 
     ModifiedNew = New | Modified,
 
@@ -60,7 +64,6 @@ public enum WahooRecordStatus
     AddOrUpdate = New,
 
     // modified
-    Updated = Modified,
     Update = Modified,
     RowModified = Modified,
     RecordChanged = Modified,
@@ -73,7 +76,6 @@ public enum WahooRecordStatus
     NameChanged = Modified,
     modified = Modified,
     Field = Modified,
-    KeepForUpdate = Modified,
 
     // deleted / children
     Remove = Deleted,

@@ -30,6 +30,7 @@ public class WahooTable<T> : IEnumerable<T>, IDisposable where T : new()
     private HashSet<string> _tableColumns;
     private CogSqlResults _pendingReader;
     private int _pendingTransactionId;
+    private T _blankRow;
 
     public WahooTable()
     {
@@ -672,7 +673,7 @@ public class WahooTable<T> : IEnumerable<T>, IDisposable where T : new()
     private async Task UpdateRowAsync(T row, WahooColumn[] columns, WahooRecordStatus status, int transactionId)
     {
         var orig = GetOrig(row);
-        var flagged = status.HasFlag(WahooRecordStatus.Modified);
+        var flagged = (status & (WahooRecordStatus.Modified | WahooRecordStatus.Updated | WahooRecordStatus.KeepForUpdate)) != 0;
         var changed = new List<WahooColumn>();
         foreach (var c in columns.Where(c => !c.IsAutoGen && !c.IsKey))
         {
@@ -684,7 +685,8 @@ public class WahooTable<T> : IEnumerable<T>, IDisposable where T : new()
                     changed.Add(c);
                 }
             }
-            else if (flagged)
+            // a column the row's query didn't read is written only when the row holds a value it wasn't created with
+            else if (flagged && !WahooMapper.SameValue(c.GetValue(row), c.GetValue(_blankRow ??= new T()), c.Property.PropertyType))
             {
                 changed.Add(c);
             }
@@ -692,7 +694,7 @@ public class WahooTable<T> : IEnumerable<T>, IDisposable where T : new()
 
         if (changed.Count == 0)
         {
-            SetStatus(row, status & ~WahooRecordStatus.Modified);
+            SetStatus(row, status & ~(WahooRecordStatus.Modified | WahooRecordStatus.Updated | WahooRecordStatus.KeepForUpdate));
             return;
         }
 

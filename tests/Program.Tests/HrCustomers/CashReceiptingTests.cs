@@ -27,9 +27,9 @@ public class CashReceiptingTests : IClassFixture<CogPortalFixture>
 
     public CashReceiptingTests(CogPortalFixture portal) => _portal = portal;
 
-    private async Task<PortalSqlCalls> ConnectAsync()
+    internal static async Task<PortalSqlCalls> ConnectAsync(CogPortalFixture portal)
     {
-        var conn = _portal.Connect();
+        var conn = portal.Connect();
         foreach (var sql in new[]
         {
             $"CREATE TABLE GLAccts (AutoIncrementID INTEGER PRIMARY KEY AUTOINCREMENT, {InvoicePostTests.Segments()}, AcctName NVARCHAR(40), AcctType NVARCHAR(1), AcctContent NVARCHAR(3))",
@@ -59,7 +59,7 @@ public class CashReceiptingTests : IClassFixture<CogPortalFixture>
     [Fact]
     public async Task A_new_receipt_with_two_lines_saves_a_BNK_and_REV_row_for_each_line()
     {
-        using var conn = await ConnectAsync();
+        using var conn = await ConnectAsync(_portal);
         StaticData.SysFiscalYearStartDate = new DateTime(2026, 1, 1);
         var vm = new CashReceiptingViewModel(NullLogger<CashReceiptingViewModel>.Instance, new GlAcctData(NullLogger<GlAcctData>.Instance)) { WahooConnection = conn };
         // What the window's OnLoadedAsync (whose connection comes from the SQL Server settings) and its refresh (which ends by
@@ -72,6 +72,9 @@ public class CashReceiptingTests : IClassFixture<CogPortalFixture>
         await vm.BillCodesTable.PrepareWahooQueryAndReadResults("SELECT * FROM BillingCodes WHERE BillCodeType IN ('Cash Receipting', 'Sales Tax')");
 
         await vm.OnAddAsync();
+        // Setting the new receipt current starts the window's document-link check on the same connection without waiting
+        // for it; the portal connection can't carry two calls at once, so that check is given time to answer before the save.
+        await Task.Delay(300);
         Assert.True(vm.IsAdding);
         var receipt = Assert.IsType<JournalForCashReceipt>(vm.CurrentItem);
         Assert.Null(receipt.JrnlNbrDisplay);

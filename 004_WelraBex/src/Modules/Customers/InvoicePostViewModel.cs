@@ -171,7 +171,7 @@ namespace WelraBex.Modules.Customers
                     // Flagging the header as modified makes the invoice show pending changes even
                     // when no field on it changed.
                     if (CurrentItem is { } item)
-                        item.WahooModified |= WahooRecordStatus.Modified;
+                        item.WahooModified |= WahooRecordStatus.Modified | WahooRecordStatus.Updated;
                 }
 
                 LineItemsForInvoice?.Remove(invoiceLineToDelete);

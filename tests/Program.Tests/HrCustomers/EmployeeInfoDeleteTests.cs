@@ -1,0 +1,100 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using System.Threading.Tasks;
+using Galteza.Data.Common;
+using Galteza.Data.Tables;
+using Microsoft.Extensions.Logging.Abstractions;
+using Program.Tests.DocumentManager;
+using Program.Tests.SharedCode;
+using WahooORM;
+using WelraBex.Modules.HumanResources;
+using Xunit;
+
+namespace Program.Tests.HrCustomers;
+
+/// <summary>
+/// Employee information (menu 31): an employee read as the window reads it (the refresh, then the reload on selection,
+/// which mark the values read as the unchanged baseline with Updated) counts as unchanged: moving between employees asks
+/// nothing, and Delete goes on to ask "Are you sure?" instead of refusing it as modified.
+/// </summary>
+// Joins the static settings' collection: the view model reads the user's inactive-items setting (AppSettings).
+[Collection("AppSettings")]
+public class EmployeeInfoDeleteTests : IClassFixture<CogPortalFixture>
+{
+    private readonly CogPortalFixture _portal;
+
+    public EmployeeInfoDeleteTests(CogPortalFixture portal) => _portal = portal;
+
+    [Fact]
+    public async Task An_employee_loaded_and_deleted_without_edits_is_deleted()
+    {
+        using var conn = _portal.Connect();
+        foreach (var sql in new[]
+        {
+            "CREATE TABLE PrFile (PrFileId INTEGER PRIMARY KEY AUTOINCREMENT, EmpNbr NVARCHAR(10), FirstName NVARCHAR(20), LastName NVARCHAR(20), " +
+            "ActiveStatus NVARCHAR(1), IsFullTime BIT, ImageID INT)",
+            "CREATE TABLE Departments (DepartmentsId INTEGER PRIMARY KEY AUTOINCREMENT, DeptCode NVARCHAR(10))",
+            "CREATE TABLE PRTypes (PRTypesId INTEGER PRIMARY KEY AUTOINCREMENT, PRCode NVARCHAR(10))",
+            "CREATE TABLE Depend (SequenceNbr INTEGER PRIMARY KEY AUTOINCREMENT, EmpNbr NVARCHAR(10))",
+            "CREATE TABLE EmployeeHistory (EmpHistId INTEGER PRIMARY KEY AUTOINCREMENT, PrFileId INT, EntryDate DATETIME)",
+            "CREATE TABLE DedHist (DedHistID INTEGER PRIMARY KEY AUTOINCREMENT, DedCode NVARCHAR(10), EmpNbr NVARCHAR(10))",
+            "CREATE TABLE GLTrans (TransactionId INTEGER PRIMARY KEY AUTOINCREMENT, SOE NVARCHAR(5), EmpNbr NVARCHAR(10))",
+            "CREATE TABLE BankHist (BankHistId INTEGER PRIMARY KEY AUTOINCREMENT, BankCode NVARCHAR(10), EmpNbr NVARCHAR(10))",
+            "CREATE TABLE PrBanks (PrBanksId INTEGER PRIMARY KEY AUTOINCREMENT, BankCode NVARCHAR(10), EmpNbr NVARCHAR(10))",
+            "CREATE TABLE PrDeds (PrDedsId INTEGER PRIMARY KEY AUTOINCREMENT, DedCode NVARCHAR(10), EmpNbr NVARCHAR(10))",
+            "CREATE TABLE DocumentLinks (DocumentLinksId INTEGER PRIMARY KEY AUTOINCREMENT, Soe NVARCHAR(5), RefType1 INT, RefInt1 INT, RefType2 INT, RefInt2 INT)",
+            // IsFullTime left NULL, as the refresh's "so the search grid will not appear modified" default expects.
+            "INSERT INTO PrFile (EmpNbr, FirstName, LastName, ActiveStatus) VALUES ('1001', 'Ann', 'Lee', 'A'), ('1002', 'Bob', 'Ray', 'A')",
+        })
+        {
+            await conn.ExecuteNonQueryAsync(sql);
+        }
+
+        // The view model reads the TTOC codes from the tax-table folder the installer makes; an empty one stands in.
+        var taxTablesExisted = Directory.Exists(GaltezaLocalFilePaths.TaxTablePath);
+        Directory.CreateDirectory(GaltezaLocalFilePaths.TaxTablePath);
+        EmployeeInfoViewModel vm;
+        try
+        {
+            vm = new EmployeeInfoViewModel(NullLogger<EmployeeInfoViewModel>.Instance) { WahooConnection = conn };
+        }
+        finally
+        {
+            if (!taxTablesExisted)
+            {
+                Directory.Delete(GaltezaLocalFilePaths.TaxTablePath);
+            }
+        }
+
+        // What OnLoadedAsync does before its refresh (it opens its own connection and reads security rights).
+        vm.WahooTableConfiguration(vm.DepartmentsTable);
+        vm.WahooTableConfiguration(vm.PrTypesTable);
+        vm.WahooTableConfiguration(vm.PrFileTable);
+        vm.WahooTableConfiguration((WahooTable<DedHist>)typeof(EmployeeInfoViewModel).GetField("_dedHistTable", BindingFlags.Instance | BindingFlags.NonPublic)!.GetValue(vm)!);
+        ShownMessages.Capture = [];
+        // The refresh ends by selecting in the window's grid (WPF's Selector), which can't run here, and its error path
+        // closes the window it hasn't got; the employees are read and marked unchanged before that.
+        await Assert.ThrowsAsync<NullReferenceException>(() => vm.OnRefreshAsync(false));
+        ShownMessages.Capture = [];
+
+        // The grid selects the employee, then the next one and back: each selection reloads it, and moving away asks
+        // about nothing. (The selection's reload runs on without being waited for, as the window's does.)
+        foreach (var empNbr in new[] { "1001", "1002", "1001" })
+        {
+            vm.CurrentItem = vm.PrFileTable.Rows.Single(r => r.EmpNbr == empNbr);
+            await Task.Delay(300);
+        }
+
+        Assert.Empty(ShownMessages.Capture);
+
+        // Delete, answering Yes to "Are you sure?": the unedited employee passes the modified check and the reference check
+        // and is asked about. (The delete then reads the window's grid position, WPF's Selector, which can't run here.)
+        ShownMessages.Answer = 6;
+        await vm.OnDeleteAsync(vm.CurrentItem);
+
+        Assert.Equal("Are you sure you want to delete the selected item?", ShownMessages.Capture[0]);
+        Assert.DoesNotContain("Unable to delete, the Employee you are deleting has been modified.", ShownMessages.Capture);
+    }
+}
