@@ -112,6 +112,7 @@ static class WpfDialogShim
 				var run = invokeAsync.GetILGenerator();
 				run.Emit(OpCodes.Ldarg_1);
 				run.Emit(OpCodes.Callvirt, TypeBuilder.GetMethod(funcOf, typeof(Func<>).GetMethod("Invoke")!));
+				run.Emit(OpCodes.Call, typeof(DispatcherWork).GetMethod(nameof(DispatcherWork.Track))!.MakeGenericMethod(resultOf));
 				run.Emit(OpCodes.Call, typeof(Task).GetMethod("FromResult")!.MakeGenericMethod(resultOf));
 				run.Emit(OpCodes.Newobj, TypeBuilder.GetConstructor(operation.MakeGenericType(resultOf), operationCtor));
 				run.Emit(OpCodes.Ret);
@@ -302,6 +303,38 @@ static class WpfDialogShim
 		var property = type.DefineProperty(name, PropertyAttributes.None, returns, null);
 		property.SetGetMethod(get);
 		return property;
+	}
+}
+
+/// <summary>
+/// The async work the shim's Dispatcher.InvokeAsync started and nobody awaits (a screen's CurrentItem hooks, such as the
+/// document-link check on the screen's connection): a test awaits Idle before its next call on that connection.
+/// </summary>
+public static class DispatcherWork
+{
+	static readonly List<Task> started = [];
+
+	public static TResult Track<TResult>(TResult result)
+	{
+		if (result is Task task)
+			lock (started) started.Add(task);
+		return result;
+	}
+
+	public static async Task Idle()
+	{
+		Task[] pending;
+		while ((pending = Pending()).Length > 0)
+			await Task.WhenAll(pending);
+	}
+
+	static Task[] Pending()
+	{
+		lock (started)
+		{
+			started.RemoveAll(task => task.IsCompleted);
+			return [.. started];
+		}
 	}
 }
 

@@ -41,7 +41,7 @@ public class CashReceiptResaveTests : IClassFixture<CogPortalFixture>
 
         await vm.OnAddAsync();
         // Let the document-link check that setting the receipt current starts answer first (see CashReceiptingTests).
-        await Task.Delay(300);
+        await DispatcherWork.Idle();
         var receipt = Assert.IsType<JournalForCashReceipt>(vm.CurrentItem);
         receipt.EffDate = new DateTime(2026, 3, 2);
         receipt.CustomerCode = "ACME";

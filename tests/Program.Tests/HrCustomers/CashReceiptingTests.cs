@@ -73,8 +73,8 @@ public class CashReceiptingTests : IClassFixture<CogPortalFixture>
 
         await vm.OnAddAsync();
         // Setting the new receipt current starts the window's document-link check on the same connection without waiting
-        // for it; the portal connection can't carry two calls at once, so that check is given time to answer before the save.
-        await Task.Delay(300);
+        // for it; the portal connection can't carry two calls at once, so that check is let answer before the save.
+        await DispatcherWork.Idle();
         Assert.True(vm.IsAdding);
         var receipt = Assert.IsType<JournalForCashReceipt>(vm.CurrentItem);
         Assert.Null(receipt.JrnlNbrDisplay);

@@ -84,7 +84,7 @@ public class EmployeeInfoDeleteTests : IClassFixture<CogPortalFixture>
         foreach (var empNbr in new[] { "1001", "1002", "1001" })
         {
             vm.CurrentItem = vm.PrFileTable.Rows.Single(r => r.EmpNbr == empNbr);
-            await Task.Delay(300);
+            await DispatcherWork.Idle();
         }
 
         Assert.Empty(ShownMessages.Capture);
