@@ -710,6 +710,9 @@ Where DueAmt <> 0 and EffDate <= '{EffDate:MM/dd/yyyy}'";
             {
                 line.BnkTransaction?.VoucherNbr = newReceipt.VoucherNbr;
                 line.ArTransaction?.VoucherNbr = newReceipt.VoucherNbr;
+                // A prepayment's made-up invoice belongs to this receipt, as the load reads it back.
+                if (line.SelectedInvoice is { IsPrepayment: true } prepayment)
+                    prepayment.PrepayReceiptNbr = newReceipt.VoucherNbr;
             }
 
             MustCommitJournal = true;
