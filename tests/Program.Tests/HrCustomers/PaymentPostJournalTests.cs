@@ -52,9 +52,8 @@ public class PaymentPostJournalTests : IClassFixture<CogPortalFixture>
     {
         using var conn = await ConnectAsync();
         var (vm, chart) = await PaymentPostTests.ViewModelAsync(conn);
-        // Loaded and saved receipts may be asked about as unsaved (how the record's change flags read them is another
-        // job's); the question's box answers OK, which it takes as neither Yes nor No, so the selection hooks (which
-        // the test doesn't await) neither save nor reload behind the test's steps.
+        // Should a receipt be asked about as unsaved, the question's box answers OK, which it takes as neither Yes nor No,
+        // so the selection hooks (which the test doesn't await) neither save nor reload behind the test's steps.
         ShownMessages.Capture = [];
         ShownMessages.Answer = 1;
         vm.SelectedJournalNumber = "Next Journal";
@@ -73,6 +72,10 @@ public class PaymentPostJournalTests : IClassFixture<CogPortalFixture>
         Assert.True(await vm.OnLoadJournalAsync(false, false, "ARP"));
         var reloaded = Assert.Single(vm.Receipts);
         vm.CurrentItem = reloaded;
+        await DispatcherWork.Idle();
+        // The load marks its receipts Modified, which is no user's edit: nothing is unsaved, nothing was asked.
+        Assert.False(vm.CheckIfWahooRecordHasPendingChanges(reloaded));
+        Assert.Empty(ShownMessages.Capture);
         // (Saved without re-selecting it after, which needs the window's grid.)
         Assert.True(await vm.OnSaveChangesAsync(reloaded, true, false));
         Assert.Same(reloaded, Assert.Single(vm.Receipts));
