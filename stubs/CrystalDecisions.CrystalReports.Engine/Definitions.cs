@@ -55,7 +55,6 @@ public class TextObject : ReportObject
 
 public class BlobFieldObject : ReportObject
 {
-	public override ReportObjectKind Kind => ReportObjectKind.BlobFieldObject;
 	public FieldDefinition DataSource { get; set; } = new FieldDefinition();
 }
 

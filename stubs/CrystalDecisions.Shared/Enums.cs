@@ -59,5 +59,4 @@ public enum ReportObjectKind
 	FieldObject,
 	TextObject,
 	CrossTabObject,
-	BlobFieldObject,
 }

@@ -30,7 +30,6 @@ public class PrintLayoutSettings
 	{
 		DoNotScale,
 		ShrinkOnly,
-		Scale,
 	}
 
 	public bool FitHorizontalPages { get; set; } = true;

@@ -12,9 +12,7 @@ namespace NAPS2.Images
     {
         Unknown,
         Bmp,
-        Png,
-        Jpeg,
-        Tiff
+        Png
     }
 
     public abstract class ImageContext
@@ -148,8 +146,6 @@ namespace NAPS2.Images.Wpf
             BitmapEncoder encoder = format switch
             {
                 ImageFileFormat.Bmp => new BmpBitmapEncoder(),
-                ImageFileFormat.Jpeg => new JpegBitmapEncoder(),
-                ImageFileFormat.Tiff => new TiffBitmapEncoder(),
                 _ => new PngBitmapEncoder()
             };
             encoder.Frames.Add(BitmapFrame.Create(Bitmap));

@@ -10,7 +10,6 @@ namespace NAPS2.Scan;
 public enum Driver
 {
     Default,
-    Wia,
     Twain,
 }
 
@@ -179,7 +178,7 @@ public class ScanningContext : IDisposable
 
 public class ScanController
 {
-    private static readonly ScanDevice StandInDevice = new(Driver.Wia, "stand-in", "Stand-in scanner");
+    private static readonly ScanDevice StandInDevice = new(Driver.Default, "stand-in", "Stand-in scanner");
 
     private readonly ScanningContext _scanningContext;
 
@@ -195,7 +194,7 @@ public class ScanController
     public Task<List<ScanDevice>> GetDeviceList(Driver driver)
     {
         var devices = new List<ScanDevice>();
-        if (driver is Driver.Default or Driver.Wia)
+        if (driver == Driver.Default)
         {
             devices.Add(StandInDevice);
         }

@@ -380,7 +380,6 @@ namespace Syncfusion.Pdf
         public string Title { get => _document.Inner.Info.Title; set => _document.Inner.Info.Title = value; }
         public string Subject { get => _document.Inner.Info.Subject; set => _document.Inner.Info.Subject = value; }
         public string Keywords { get => _document.Inner.Info.Keywords; set => _document.Inner.Info.Keywords = value; }
-        public string Creator { get => _document.Inner.Info.Creator; set => _document.Inner.Info.Creator = value; }
 
         /// <summary>The producer; PDFsharp writes its own name there when saving.</summary>
         public string Producer { get; set; }
@@ -711,14 +710,12 @@ namespace Syncfusion.Pdf.Security
     public enum PdfEncryptionAlgorithm
     {
         RC4,
-        AES,
         AESx256
     }
 
     public enum PdfEncryptionKeySize
     {
         Key40Bit,
-        Key128Bit,
         Key256Bit
     }
 
@@ -731,8 +728,8 @@ namespace Syncfusion.Pdf.Security
     /// <summary>Encryption settings; with no password to encrypt with, the document is saved as it is.</summary>
     public class PdfSecurity
     {
-        public PdfEncryptionAlgorithm Algorithm { get; set; } = PdfEncryptionAlgorithm.AES;
-        public PdfEncryptionKeySize KeySize { get; set; } = PdfEncryptionKeySize.Key128Bit;
+        public PdfEncryptionAlgorithm Algorithm { get; set; }
+        public PdfEncryptionKeySize KeySize { get; set; }
         public PdfEncryptionOptions EncryptionOptions { get; set; }
     }
 }
@@ -761,15 +758,12 @@ namespace Syncfusion.Pdf.Xmp
         public BasicSchema BasicSchema { get; } = new();
         public PDFSchema PDFSchema { get; } = new();
         public string Title { get; set; }
-        public string Creator { get; set; }
         public string Description { get; set; }
 
         internal void ApplyTo(SharpDocument document)
         {
             if (!string.IsNullOrEmpty(Title) && string.IsNullOrEmpty(document.Info.Title))
                 document.Info.Title = Title;
-            if (!string.IsNullOrEmpty(Creator) && string.IsNullOrEmpty(document.Info.Author))
-                document.Info.Author = Creator;
             if (!string.IsNullOrEmpty(Description) && string.IsNullOrEmpty(document.Info.Subject))
                 document.Info.Subject = Description;
             if (!string.IsNullOrEmpty(BasicSchema.CreatorTool))

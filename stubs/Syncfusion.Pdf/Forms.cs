@@ -18,16 +18,13 @@ namespace Syncfusion.Pdf.Interactive
 {
     public enum PdfBorderStyle
     {
-        Solid,
-        Dashed,
-        Underline
+        Solid
     }
 
     public enum PdfFormFieldVisibility
     {
         Visible,
         Hidden,
-        VisibleNotPrintable,
     }
 
     /// <summary>A form field.</summary>
@@ -512,7 +509,7 @@ namespace Syncfusion.Pdf.Parsing
         public PdfFormFieldVisibility Visibility
         {
             get => Visible ? PdfFormFieldVisibility.Visible : PdfFormFieldVisibility.Hidden;
-            set => Visible = value is PdfFormFieldVisibility.Visible or PdfFormFieldVisibility.VisibleNotPrintable;
+            set => Visible = value is PdfFormFieldVisibility.Visible;
         }
 
         /// <summary>The font size of the default appearance (/DA "... 10 Tf"); 0 means auto.</summary>

@@ -104,10 +104,7 @@ public static class PdfPens
 public enum PdfFontFamily
 {
     Helvetica,
-    Courier,
-    TimesRoman,
-    Symbol,
-    ZapfDingbats
+    Courier
 }
 
 [Flags]
@@ -115,17 +112,14 @@ public enum PdfFontStyle
 {
     Regular = 0,
     Bold = 1,
-    Italic = 2,
-    Underline = 4,
-    Strikeout = 8
+    Italic = 2
 }
 
 public enum PdfTextAlignment
 {
     Left,
     Center,
-    Right,
-    Justify
+    Right
 }
 
 public enum PdfVerticalAlignment
@@ -160,9 +154,6 @@ public abstract class PdfFont
 
     internal abstract string FamilyName { get; }
 
-    /// <summary>The text as the font's family shows it (a symbol font's codes as Unicode symbols).</summary>
-    internal virtual string MapText(string text) => text;
-
     internal XFont XFont
     {
         get
@@ -175,10 +166,6 @@ public abstract class PdfFont
                 style |= XFontStyleEx.Bold;
             if (Style.HasFlag(PdfFontStyle.Italic))
                 style |= XFontStyleEx.Italic;
-            if (Style.HasFlag(PdfFontStyle.Underline))
-                style |= XFontStyleEx.Underline;
-            if (Style.HasFlag(PdfFontStyle.Strikeout))
-                style |= XFontStyleEx.Strikeout;
             return _xfont = new XFont(FamilyName, Size, style);
         }
     }
@@ -187,7 +174,6 @@ public abstract class PdfFont
 
     public SizeF MeasureString(string text, PdfStringFormat format)
     {
-        text = MapText(text);
         if (string.IsNullOrEmpty(text))
             return new SizeF(0, Height);
         var size = TextMeasure.Measure(text, XFont);
@@ -240,22 +226,8 @@ public class PdfStandardFont : PdfFont
     internal override string FamilyName => FontFamily switch
     {
         PdfFontFamily.Courier => "Courier New",
-        PdfFontFamily.TimesRoman => "Times New Roman",
-        PdfFontFamily.Symbol => "Symbol",
-        PdfFontFamily.ZapfDingbats => "Segoe UI Symbol",
         _ => "Arial"
     };
-
-    /// <summary>
-    /// ZapfDingbats codes 0x21-0x7E are the Unicode Dingbats U+2701-U+275E ("3" is the check mark
-    /// U+2713), which a Unicode symbol font shows.
-    /// </summary>
-    internal override string MapText(string text)
-    {
-        if (FontFamily != PdfFontFamily.ZapfDingbats || string.IsNullOrEmpty(text))
-            return text;
-        return new string(text.Select(c => c is >= '!' and <= '~' ? (char)(0x2700 + (c - 0x20)) : c).ToArray());
-    }
 }
 
 public class PdfTrueTypeFont : PdfFont
@@ -293,10 +265,6 @@ public class PdfTrueTypeFont : PdfFont
             result |= PdfFontStyle.Bold;
         if (style.HasFlag(System.Drawing.FontStyle.Italic))
             result |= PdfFontStyle.Italic;
-        if (style.HasFlag(System.Drawing.FontStyle.Underline))
-            result |= PdfFontStyle.Underline;
-        if (style.HasFlag(System.Drawing.FontStyle.Strikeout))
-            result |= PdfFontStyle.Strikeout;
         return result;
     }
 }
@@ -496,7 +464,6 @@ public class PdfGraphics
     {
         if (Record(g => g.DrawString(s, font, pen, brush, point, format)))
             return;
-        s = font.MapText(s);
         if (string.IsNullOrEmpty(s))
             return;
         // A point gives the top-left corner of the text (right/centre alignment measure from it).
@@ -523,7 +490,6 @@ public class PdfGraphics
     {
         if (Record(g => g.DrawString(s, font, pen, brush, layoutRectangle, format)))
             return;
-        s = font.MapText(s);
         if (string.IsNullOrEmpty(s))
             return;
         var lines = TextLayout.Wrap(s, font, layoutRectangle.Width, format);
@@ -616,17 +582,6 @@ public class PdfGraphics
         _states.Push((G.Save(), _alpha));
     }
 
-    public void Restore()
-    {
-        if (Record(g => g.Restore()))
-            return;
-        if (_states.Count == 0)
-            return;
-        var (state, alpha) = _states.Pop();
-        G.Restore(state);
-        _alpha = alpha;
-    }
-
     /// <summary>Drawing after this call is this opaque (0 transparent .. 1 opaque).</summary>
     public void SetTransparency(float alpha)
     {
@@ -640,19 +595,5 @@ public class PdfGraphics
         if (Record(g => g.RotateTransform(angle)))
             return;
         G.RotateTransform(angle);
-    }
-
-    public void TranslateTransform(float offsetX, float offsetY)
-    {
-        if (Record(g => g.TranslateTransform(offsetX, offsetY)))
-            return;
-        G.TranslateTransform(offsetX, offsetY);
-    }
-
-    public void ScaleTransform(float scaleX, float scaleY)
-    {
-        if (Record(g => g.ScaleTransform(scaleX, scaleY)))
-            return;
-        G.ScaleTransform(scaleX, scaleY);
     }
 }

@@ -90,10 +90,4 @@ public class PdfViewerControl : ContentControl
 
     /// <summary>Prints on the default printer.</summary>
     public void Print() => Print(new PrinterSettings().PrinterName);
-
-    public void Unload()
-    {
-        DocumentPath = null;
-        ((TextBlock)Content).Text = string.Empty;
-    }
 }

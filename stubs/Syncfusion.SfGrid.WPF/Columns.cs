@@ -129,10 +129,7 @@ public abstract class GridColumn : DataGridBoundColumn
             _columnSizer = value;
             Width = value switch
             {
-                GridLengthUnitType.Star or GridLengthUnitType.AutoWithLastColumnFill or GridLengthUnitType.AutoLastColumnFill => new DataGridLength(1, DataGridLengthUnitType.Star),
-                GridLengthUnitType.SizeToCells => DataGridLength.SizeToCells,
-                GridLengthUnitType.SizeToHeader => DataGridLength.SizeToHeader,
-                GridLengthUnitType.Auto => DataGridLength.Auto,
+                GridLengthUnitType.Star or GridLengthUnitType.AutoWithLastColumnFill => new DataGridLength(1, DataGridLengthUnitType.Star),
                 _ => Width
             };
         }
@@ -337,26 +334,14 @@ public class GridDateTimeColumn : GridColumn
     public DateTimePickerMode PickerStartMode { get; set; }
 
     /// <summary>
-    /// FormatString wins; else CustomPattern when Pattern is CustomPattern; else the pattern's
-    /// standard .NET format ("d" for ShortDate).
+    /// FormatString wins; else CustomPattern when Pattern is CustomPattern; else the short date
+    /// ("d").
     /// </summary>
     protected override void ConfigureBinding(Binding binding)
     {
         var format = !string.IsNullOrEmpty(FormatString) ? FormatString
             : Pattern == DateTimePattern.CustomPattern && !string.IsNullOrEmpty(CustomPattern) ? CustomPattern
-            : Pattern switch
-            {
-                DateTimePattern.LongDate => "D",
-                DateTimePattern.LongTime => "T",
-                DateTimePattern.ShortTime => "t",
-                DateTimePattern.FullDateTime => "F",
-                DateTimePattern.MonthDay => "M",
-                DateTimePattern.RFC1123 => "R",
-                DateTimePattern.SortableDateTime => "s",
-                DateTimePattern.UniversalSortableDateTime => "u",
-                DateTimePattern.YearMonth => "Y",
-                _ => "d"
-            };
+            : "d";
         binding.StringFormat = "{0:" + format + "}";
     }
 

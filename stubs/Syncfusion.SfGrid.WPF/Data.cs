@@ -39,15 +39,7 @@ namespace Syncfusion.Data
 
     public enum FilterType
     {
-        Equals,
-        NotEquals,
-        LessThan,
-        LessThanOrEqual,
-        GreaterThan,
-        GreaterThanOrEqual,
-        Contains,
-        StartsWith,
-        EndsWith
+        Equals
     }
 
     public enum ColumnFilter
@@ -78,32 +70,7 @@ namespace Syncfusion.Data
         public ColumnFilter FilterMode { get; set; }
 
         /// <summary>Whether a cell value meets this condition.</summary>
-        public bool Matches(object value)
-        {
-            if (FilterType is FilterType.Contains or FilterType.StartsWith or FilterType.EndsWith)
-            {
-                var text = Convert.ToString(value, CultureInfo.CurrentCulture) ?? string.Empty;
-                var wanted = Convert.ToString(FilterValue, CultureInfo.CurrentCulture) ?? string.Empty;
-                var comparison = StringComparison.CurrentCultureIgnoreCase;
-                return FilterType switch
-                {
-                    FilterType.Contains => text.Contains(wanted, comparison),
-                    FilterType.StartsWith => text.StartsWith(wanted, comparison),
-                    _ => text.EndsWith(wanted, comparison)
-                };
-            }
-            var order = CompareValues(value, FilterValue);
-            return FilterType switch
-            {
-                FilterType.Equals => order == 0,
-                FilterType.NotEquals => order != 0,
-                FilterType.LessThan => order < 0,
-                FilterType.LessThanOrEqual => order <= 0,
-                FilterType.GreaterThan => order > 0,
-                FilterType.GreaterThanOrEqual => order >= 0,
-                _ => false
-            };
-        }
+        public bool Matches(object value) => FilterType == FilterType.Equals && CompareValues(value, FilterValue) == 0;
 
         private static int CompareValues(object a, object b)
         {

@@ -12,19 +12,13 @@ public enum GridSelectionMode
 
 public enum GridSelectionUnit
 {
-    Row,
-    Cell,
-    Any
+    Row
 }
 
 public enum GridLengthUnitType
 {
     None,
-    Auto,
     AutoWithLastColumnFill,
-    AutoLastColumnFill,
-    SizeToCells,
-    SizeToHeader,
     Star
 }
 
@@ -32,8 +26,7 @@ public enum GridLengthUnitType
 public enum GridCopyOption
 {
     None = 0,
-    CopyData = 1,
-    IncludeHeaders = 4
+    CopyData = 1
 }
 
 [Flags]

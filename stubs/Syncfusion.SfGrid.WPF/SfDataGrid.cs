@@ -78,7 +78,6 @@ public class SfGridBase : DataGrid
             new PropertyMetadata(GridCopyOption.CopyData, (d, e) => ((DataGrid)d).ClipboardCopyMode = (GridCopyOption)e.NewValue switch
             {
                 GridCopyOption.None => DataGridClipboardCopyMode.None,
-                var o when o.HasFlag(GridCopyOption.IncludeHeaders) => DataGridClipboardCopyMode.IncludeHeader,
                 _ => DataGridClipboardCopyMode.ExcludeHeader
             }));
     public GridCopyOption GridCopyOption
@@ -107,12 +106,7 @@ public class SfGridBase : DataGrid
 
     public static new readonly DependencyProperty SelectionUnitProperty =
         DependencyProperty.Register(nameof(SelectionUnit), typeof(GridSelectionUnit), typeof(SfGridBase),
-            new PropertyMetadata(GridSelectionUnit.Row, (d, e) => ((DataGrid)d).SetValue(DataGrid.SelectionUnitProperty, (GridSelectionUnit)e.NewValue switch
-            {
-                GridSelectionUnit.Cell => DataGridSelectionUnit.Cell,
-                GridSelectionUnit.Any => DataGridSelectionUnit.CellOrRowHeader,
-                _ => DataGridSelectionUnit.FullRow
-            })));
+            new PropertyMetadata(GridSelectionUnit.Row));
     public new GridSelectionUnit SelectionUnit
     {
         get => (GridSelectionUnit)GetValue(SelectionUnitProperty);
@@ -186,8 +180,6 @@ public class SfDataGrid : SfGridBase, IDisposable
             new PropertyMetadata(GridLengthUnitType.None, (d, e) => ((DataGrid)d).ColumnWidth = (GridLengthUnitType)e.NewValue switch
             {
                 GridLengthUnitType.Star => new DataGridLength(1, DataGridLengthUnitType.Star),
-                GridLengthUnitType.SizeToCells => DataGridLength.SizeToCells,
-                GridLengthUnitType.SizeToHeader => DataGridLength.SizeToHeader,
                 GridLengthUnitType.None => new DataGridLength(150),
                 _ => DataGridLength.Auto
             }));
@@ -997,8 +989,7 @@ public class CurrentCellManager
 
 public enum CurrentCellActivation
 {
-    Click,
-    DoubleClick
+    Click
 }
 
 /// <summary>A row of a selection change: its row index and data item.</summary>

@@ -52,14 +52,6 @@ public class ChromelessWindow : Window
         set => SetValue(ShowMinimizeButtonProperty, value);
     }
 
-    public static readonly DependencyProperty ShowMaximizeButtonProperty =
-        DependencyProperty.Register(nameof(ShowMaximizeButton), typeof(bool), typeof(ChromelessWindow), new PropertyMetadata(true));
-    public bool ShowMaximizeButton
-    {
-        get => (bool)GetValue(ShowMaximizeButtonProperty);
-        set => SetValue(ShowMaximizeButtonProperty, value);
-    }
-
     public static readonly DependencyProperty CornerRadiusProperty =
         DependencyProperty.Register(nameof(CornerRadius), typeof(CornerRadius), typeof(ChromelessWindow), new PropertyMetadata(default(CornerRadius)));
     public CornerRadius CornerRadius

@@ -10,15 +10,6 @@ namespace Syncfusion.Windows.Shared;
 public enum DateTimePattern
 {
     ShortDate,
-    LongDate,
-    LongTime,
-    ShortTime,
-    FullDateTime,
-    MonthDay,
-    RFC1123,
-    SortableDateTime,
-    UniversalSortableDateTime,
-    YearMonth,
     CustomPattern
 }
 
@@ -84,15 +75,12 @@ public class DateTimeEdit : DatePicker
     }
 
     public static readonly DependencyProperty PatternProperty =
-        DependencyProperty.Register(nameof(Pattern), typeof(DateTimePattern), typeof(DateTimeEdit), new PropertyMetadata(DateTimePattern.ShortDate, OnPatternChanged));
+        DependencyProperty.Register(nameof(Pattern), typeof(DateTimePattern), typeof(DateTimeEdit), new PropertyMetadata(DateTimePattern.ShortDate));
     public DateTimePattern Pattern
     {
         get => (DateTimePattern)GetValue(PatternProperty);
         set => SetValue(PatternProperty, value);
     }
-
-    private static void OnPatternChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
-        => ((DateTimeEdit)d).SelectedDateFormat = (DateTimePattern)e.NewValue == DateTimePattern.LongDate ? DatePickerFormat.Long : DatePickerFormat.Short;
 
     public static readonly DependencyProperty NullValueProperty =
         DependencyProperty.Register(nameof(NullValue), typeof(DateTime?), typeof(DateTimeEdit), new PropertyMetadata(null));

@@ -4,69 +4,41 @@ namespace Syncfusion.XlsIO;
 public enum ExcelVersion
 {
     Excel97to2003,
-    Excel2007,
-    Xlsx
+    Excel2007
 }
 
 public enum ExcelHAlign
 {
     HAlignGeneral,
     HAlignLeft,
-    HAlignCenter,
     HAlignRight,
-    HAlignFill,
-    HAlignJustify,
-    HAlignCenterAcrossSelection,
-    HAlignDistributed
+    HAlignCenterAcrossSelection
 }
 
 public enum ExcelVAlign
 {
     VAlignTop,
     VAlignCenter,
-    VAlignBottom,
-    VAlignJustify,
-    VAlignDistributed
+    VAlignBottom
 }
 
 public enum ExcelLineStyle
 {
     None,
-    Thin,
     Medium,
-    Dashed,
     Dotted,
-    Thick,
-    Double,
-    Hair,
-    Medium_dashed,
-    Dash_dot,
-    Medium_dash_dot,
-    Dash_dot_dot,
-    Medium_dash_dot_dot,
-    Slanted_dash_dot
+    Double
 }
 
 public enum ExcelBordersIndex
 {
     DiagonalDown,
-    DiagonalUp,
-    EdgeLeft,
     EdgeTop,
     EdgeBottom,
-    EdgeRight,
-    InsideVertical,
-    InsideHorizontal
+    EdgeRight
 }
 
 public enum ExcelGroupBy
 {
     ByRows,
-}
-
-/// <summary>The file kinds an export is asked for.</summary>
-public enum ExcelFileType
-{
-    Xls,
-    Xlsx
 }

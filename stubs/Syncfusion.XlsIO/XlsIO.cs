@@ -573,24 +573,16 @@ namespace Syncfusion.XlsIO.Implementation
         public static XLAlignmentHorizontalValues ToX(ExcelHAlign value) => value switch
         {
             ExcelHAlign.HAlignLeft => XLAlignmentHorizontalValues.Left,
-            ExcelHAlign.HAlignCenter => XLAlignmentHorizontalValues.Center,
             ExcelHAlign.HAlignRight => XLAlignmentHorizontalValues.Right,
-            ExcelHAlign.HAlignFill => XLAlignmentHorizontalValues.Fill,
-            ExcelHAlign.HAlignJustify => XLAlignmentHorizontalValues.Justify,
             ExcelHAlign.HAlignCenterAcrossSelection => XLAlignmentHorizontalValues.CenterContinuous,
-            ExcelHAlign.HAlignDistributed => XLAlignmentHorizontalValues.Distributed,
             _ => XLAlignmentHorizontalValues.General
         };
 
         public static ExcelHAlign FromX(XLAlignmentHorizontalValues value) => value switch
         {
             XLAlignmentHorizontalValues.Left => ExcelHAlign.HAlignLeft,
-            XLAlignmentHorizontalValues.Center => ExcelHAlign.HAlignCenter,
             XLAlignmentHorizontalValues.Right => ExcelHAlign.HAlignRight,
-            XLAlignmentHorizontalValues.Fill => ExcelHAlign.HAlignFill,
-            XLAlignmentHorizontalValues.Justify => ExcelHAlign.HAlignJustify,
             XLAlignmentHorizontalValues.CenterContinuous => ExcelHAlign.HAlignCenterAcrossSelection,
-            XLAlignmentHorizontalValues.Distributed => ExcelHAlign.HAlignDistributed,
             _ => ExcelHAlign.HAlignGeneral
         };
 
@@ -598,8 +590,6 @@ namespace Syncfusion.XlsIO.Implementation
         {
             ExcelVAlign.VAlignTop => XLAlignmentVerticalValues.Top,
             ExcelVAlign.VAlignCenter => XLAlignmentVerticalValues.Center,
-            ExcelVAlign.VAlignJustify => XLAlignmentVerticalValues.Justify,
-            ExcelVAlign.VAlignDistributed => XLAlignmentVerticalValues.Distributed,
             _ => XLAlignmentVerticalValues.Bottom
         };
 
@@ -607,26 +597,14 @@ namespace Syncfusion.XlsIO.Implementation
         {
             XLAlignmentVerticalValues.Top => ExcelVAlign.VAlignTop,
             XLAlignmentVerticalValues.Center => ExcelVAlign.VAlignCenter,
-            XLAlignmentVerticalValues.Justify => ExcelVAlign.VAlignJustify,
-            XLAlignmentVerticalValues.Distributed => ExcelVAlign.VAlignDistributed,
             _ => ExcelVAlign.VAlignBottom
         };
 
         public static XLBorderStyleValues ToX(ExcelLineStyle value) => value switch
         {
-            ExcelLineStyle.Thin => XLBorderStyleValues.Thin,
             ExcelLineStyle.Medium => XLBorderStyleValues.Medium,
-            ExcelLineStyle.Dashed => XLBorderStyleValues.Dashed,
             ExcelLineStyle.Dotted => XLBorderStyleValues.Dotted,
-            ExcelLineStyle.Thick => XLBorderStyleValues.Thick,
             ExcelLineStyle.Double => XLBorderStyleValues.Double,
-            ExcelLineStyle.Hair => XLBorderStyleValues.Hair,
-            ExcelLineStyle.Medium_dashed => XLBorderStyleValues.MediumDashed,
-            ExcelLineStyle.Dash_dot => XLBorderStyleValues.DashDot,
-            ExcelLineStyle.Medium_dash_dot => XLBorderStyleValues.MediumDashDot,
-            ExcelLineStyle.Dash_dot_dot => XLBorderStyleValues.DashDotDot,
-            ExcelLineStyle.Medium_dash_dot_dot => XLBorderStyleValues.MediumDashDotDot,
-            ExcelLineStyle.Slanted_dash_dot => XLBorderStyleValues.SlantDashDot,
             _ => XLBorderStyleValues.None
         };
     }
@@ -727,9 +705,6 @@ namespace Syncfusion.XlsIO.Implementation
                 var border = _range.Style.Border;
                 switch (_index)
                 {
-                    case ExcelBordersIndex.EdgeLeft:
-                        _range.FirstColumn().Style.Border.LeftBorder = style;
-                        break;
                     case ExcelBordersIndex.EdgeRight:
                         _range.LastColumn().Style.Border.RightBorder = style;
                         break;
@@ -739,16 +714,8 @@ namespace Syncfusion.XlsIO.Implementation
                     case ExcelBordersIndex.EdgeBottom:
                         _range.LastRow().Style.Border.BottomBorder = style;
                         break;
-                    case ExcelBordersIndex.InsideHorizontal:
-                    case ExcelBordersIndex.InsideVertical:
-                        border.InsideBorder = style;
-                        break;
                     case ExcelBordersIndex.DiagonalDown:
                         border.DiagonalDown = true;
-                        border.DiagonalBorder = style;
-                        break;
-                    case ExcelBordersIndex.DiagonalUp:
-                        border.DiagonalUp = true;
                         border.DiagonalBorder = style;
                         break;
                 }
