@@ -334,13 +334,14 @@ public class GridDateTimeColumn : GridColumn
     public DateTimePickerMode PickerStartMode { get; set; }
 
     /// <summary>
-    /// FormatString wins; else CustomPattern when Pattern is CustomPattern; else the short date
-    /// ("d").
+    /// FormatString wins; else CustomPattern when Pattern is CustomPattern; else the short date and
+    /// time ("g") for DateTime, or the short date ("d").
     /// </summary>
     protected override void ConfigureBinding(Binding binding)
     {
         var format = !string.IsNullOrEmpty(FormatString) ? FormatString
             : Pattern == DateTimePattern.CustomPattern && !string.IsNullOrEmpty(CustomPattern) ? CustomPattern
+            : Pattern == DateTimePattern.DateTime ? "g"
             : "d";
         binding.StringFormat = "{0:" + format + "}";
     }

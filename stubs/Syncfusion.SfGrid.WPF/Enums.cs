@@ -12,13 +12,15 @@ public enum GridSelectionMode
 
 public enum GridSelectionUnit
 {
-    Row
+    Row,
+    FullRow
 }
 
 public enum GridLengthUnitType
 {
     None,
     AutoWithLastColumnFill,
+    AutoWithHeader,
     Star
 }
 
@@ -58,5 +60,6 @@ public enum NumberPattern
 {
     Numeric,
     Currency,
-    Percent
+    Percent,
+    HundredGroupString
 }

@@ -10,6 +10,7 @@ namespace Syncfusion.Windows.Shared;
 public enum DateTimePattern
 {
     ShortDate,
+    DateTime,
     CustomPattern
 }
 
