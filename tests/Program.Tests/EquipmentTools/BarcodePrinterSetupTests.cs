@@ -18,12 +18,15 @@ namespace Program.Tests.EquipmentTools;
 /// setup's file (BarcodePrinters.xml under the common application data folder) is kept and put
 /// back around each test.
 /// </summary>
+[Collection("AppSettings")]
 public class BarcodePrinterSetupTests
 {
     private static void WithPrintersFileKept(Action test)
     {
         var path = BarcodePrinterViewModel.BarcodePrintersPath;
         var kept = File.Exists(path) ? File.ReadAllBytes(path) : null;
+        var folder = Path.GetDirectoryName(path)!;
+        var folderExisted = Directory.Exists(folder);
         try
         {
             test();
@@ -34,6 +37,8 @@ public class BarcodePrinterSetupTests
                 File.Delete(path);
             else
                 File.WriteAllBytes(path, kept);
+            if (!folderExisted && !Directory.EnumerateFileSystemEntries(folder).Any())
+                Directory.Delete(folder);
         }
     }
 

@@ -54,6 +54,7 @@ public class EmployeeInfoDeleteTests : IClassFixture<CogPortalFixture>
 
         // The view model reads the TTOC codes from the tax-table folder the installer makes; an empty one stands in.
         var taxTablesExisted = Directory.Exists(GaltezaLocalFilePaths.TaxTablePath);
+        var commonDataExisted = Directory.Exists(GaltezaLocalFilePaths.CommonAppDataPath);
         Directory.CreateDirectory(GaltezaLocalFilePaths.TaxTablePath);
         EmployeeInfoViewModel vm;
         try
@@ -65,6 +66,11 @@ public class EmployeeInfoDeleteTests : IClassFixture<CogPortalFixture>
             if (!taxTablesExisted)
             {
                 Directory.Delete(GaltezaLocalFilePaths.TaxTablePath);
+            }
+
+            if (!commonDataExisted)
+            {
+                Directory.Delete(GaltezaLocalFilePaths.CommonAppDataPath);
             }
         }
 

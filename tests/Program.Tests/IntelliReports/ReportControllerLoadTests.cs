@@ -12,6 +12,7 @@ namespace Program.Tests.IntelliReports;
 /// table's query (logged in the report's SQLScripts variable before it runs). The rows themselves come from SQL
 /// Server (StaticData.CreateWahooConnection), which isn't here.
 /// </summary>
+[Collection("AppSettings")]
 public class ReportControllerLoadTests
 {
     [Fact]

@@ -51,7 +51,9 @@ public class Irs941FormTests : IClassFixture<CogPortalFixture>
         // The builder reads its blank form from the machine's forms folder (FormsPath, not configurable): a form
         // already there is kept and put back afterwards, as are the settings the test sets.
         var (contactName, contactTitle, mainPhone) = (AppSettings.OrgContactName, AppSettings.OrgContactTitle, AppSettings.OrgMainPhone);
-        var formsFolderExisted = Directory.Exists(GaltezaLocalFilePaths.FormsPath);
+        // Folders the test makes go again afterwards, each before its parent.
+        var madeFolders = new[] { GaltezaLocalFilePaths.FormsPath, GaltezaLocalFilePaths.CommonAppDataPath, GaltezaLocalFilePaths.LocalAppDataTempPath,
+            Path.GetDirectoryName(GaltezaLocalFilePaths.LocalAppDataTempPath)! }.Where(folder => !Directory.Exists(folder)).ToList();
         var template = Path.Combine(GaltezaLocalFilePaths.FormsPath, "F941-2024.pdf");
         var userForm = File.Exists(template) ? await File.ReadAllBytesAsync(template) : null;
         string output = null;
@@ -88,10 +90,6 @@ public class Irs941FormTests : IClassFixture<CogPortalFixture>
             if (userForm is null)
             {
                 File.Delete(template);
-                if (!formsFolderExisted && !Directory.EnumerateFileSystemEntries(GaltezaLocalFilePaths.FormsPath).Any())
-                {
-                    Directory.Delete(GaltezaLocalFilePaths.FormsPath);
-                }
             }
             else
             {
@@ -101,6 +99,11 @@ public class Irs941FormTests : IClassFixture<CogPortalFixture>
             if (output is { Length: > 0 })
             {
                 File.Delete(output);
+            }
+
+            foreach (var folder in madeFolders.Where(folder => Directory.Exists(folder) && !Directory.EnumerateFileSystemEntries(folder).Any()))
+            {
+                Directory.Delete(folder);
             }
         }
     }

@@ -34,6 +34,8 @@ public sealed class CogPortalFixture : IAsyncLifetime
 
         var host = Environment.GetEnvironmentVariable("DOTNET_HOST_PATH") is { Length: > 0 } h && File.Exists(h) ? h : "dotnet";
         var start = new ProcessStartInfo(host) { RedirectStandardOutput = true, RedirectStandardError = true, UseShellExecute = false };
+        // The portal is killed at the end; without diagnostics it leaves no debug pipes or sockets in the temp folder.
+        start.Environment["DOTNET_EnableDiagnostics"] = "0";
         start.ArgumentList.Add(dll);
         start.ArgumentList.Add(Port.ToString());
         start.ArgumentList.Add(_dbFile);
