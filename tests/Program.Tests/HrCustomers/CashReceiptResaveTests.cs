@@ -1,14 +1,10 @@
 using System;
 using System.Linq;
-using System.Reflection;
 using System.Threading.Tasks;
-using Galteza.Data.Common;
 using Galteza.Data.Tables;
-using Microsoft.Extensions.Logging.Abstractions;
 using Program.Tests.DocumentManager;
 using Program.Tests.SharedCode;
 using WahooORM;
-using WelraBex.Common;
 using WelraBex.Modules.Customers;
 using Xunit;
 
@@ -28,20 +24,8 @@ public class CashReceiptResaveTests : IClassFixture<CogPortalFixture>
     [Fact]
     public async Task A_receipt_saved_and_saved_again_keeps_its_journal_number_and_BNK_rows()
     {
-        using var conn = await CashReceiptingTests.ConnectAsync(_portal);
-        StaticData.SysFiscalYearStartDate = new DateTime(2026, 1, 1);
-        var vm = new CashReceiptingViewModel(NullLogger<CashReceiptingViewModel>.Instance, new GlAcctData(NullLogger<GlAcctData>.Instance)) { WahooConnection = conn };
-        // What OnLoadedAsync and the refresh set up (see CashReceiptingTests).
-        var chart = (GlAcctData)typeof(CashReceiptingViewModel).GetField("_glAcctData", BindingFlags.Instance | BindingFlags.NonPublic)!.GetValue(vm)!;
-        await chart.LoadDataAsync(conn);
-        vm.WahooTableConfiguration(vm.CustomersTable);
-        vm.WahooTableConfiguration(vm.BillCodesTable);
-        await vm.CustomersTable.PrepareWahooQueryAndReadResults("SELECT * FROM Customers");
-        await vm.BillCodesTable.PrepareWahooQueryAndReadResults("SELECT * FROM BillingCodes WHERE BillCodeType IN ('Cash Receipting', 'Sales Tax')");
-
-        await vm.OnAddAsync();
-        // Let the document-link check that setting the receipt current starts answer first (see CashReceiptingTests).
-        await DispatcherWork.Idle();
+        var (conn, vm) = await CashReceiptingTests.NewReceiptAsync(_portal);
+        using var _ = conn;
         var receipt = Assert.IsType<JournalForCashReceipt>(vm.CurrentItem);
         receipt.EffDate = new DateTime(2026, 3, 2);
         receipt.CustomerCode = "ACME";

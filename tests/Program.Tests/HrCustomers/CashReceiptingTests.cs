@@ -27,7 +27,8 @@ public class CashReceiptingTests : IClassFixture<CogPortalFixture>
 
     public CashReceiptingTests(CogPortalFixture portal) => _portal = portal;
 
-    internal static async Task<PortalSqlCalls> ConnectAsync(CogPortalFixture portal)
+    /// <summary>The seeded tables, and the view model set up as the window's load leaves it, with New pressed.</summary>
+    internal static async Task<(PortalSqlCalls conn, CashReceiptingViewModel vm)> NewReceiptAsync(CogPortalFixture portal)
     {
         var conn = portal.Connect();
         foreach (var sql in new[]
@@ -53,13 +54,6 @@ public class CashReceiptingTests : IClassFixture<CogPortalFixture>
             await conn.ExecuteNonQueryAsync(sql);
         }
 
-        return conn;
-    }
-
-    [Fact]
-    public async Task A_new_receipt_with_two_lines_saves_a_BNK_and_REV_row_for_each_line()
-    {
-        using var conn = await ConnectAsync(_portal);
         StaticData.SysFiscalYearStartDate = new DateTime(2026, 1, 1);
         var vm = new CashReceiptingViewModel(NullLogger<CashReceiptingViewModel>.Instance, new GlAcctData(NullLogger<GlAcctData>.Instance)) { WahooConnection = conn };
         // What the window's OnLoadedAsync (whose connection comes from the SQL Server settings) and its refresh (which ends by
@@ -75,6 +69,14 @@ public class CashReceiptingTests : IClassFixture<CogPortalFixture>
         // Setting the new receipt current starts the window's document-link check on the same connection without waiting
         // for it; the portal connection can't carry two calls at once, so that check is let answer before the save.
         await DispatcherWork.Idle();
+        return (conn, vm);
+    }
+
+    [Fact]
+    public async Task A_new_receipt_with_two_lines_saves_a_BNK_and_REV_row_for_each_line()
+    {
+        var (conn, vm) = await NewReceiptAsync(_portal);
+        using var _ = conn;
         Assert.True(vm.IsAdding);
         var receipt = Assert.IsType<JournalForCashReceipt>(vm.CurrentItem);
         Assert.Null(receipt.JrnlNbrDisplay);

@@ -686,9 +686,7 @@ Where DueAmt <> 0 and EffDate <= '{EffDate:MM/dd/yyyy}'";
                         }
                     }
 
-                    var receipt = r;
-                    if (receipt is not null)
-                        Receipts.Remove(receipt);
+                    Receipts.Remove(r);
                     continue;
                 }
             }

@@ -131,7 +131,7 @@ public partial class BarcodePrinterViewModel : GaltezaBaseViewModel
         {
             printer.DefaultPrinter = ReferenceEquals(printer, defaultPrinter);
             // The label windows read a network connection as "TCP:address:port" (address second, port third).
-            if (printer.ConnectionType == BarcodePrinterConnectionTypes.Network && printer.ConnectionString?.Split(':').Length == 2)
+            if (printer.ConnectionString?.Split(':').Length == 2)
                 printer.ConnectionString = "TCP:" + printer.ConnectionString;
         }
 
