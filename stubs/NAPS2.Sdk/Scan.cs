@@ -10,6 +10,7 @@ namespace NAPS2.Scan;
 public enum Driver
 {
     Default,
+    Wia,
     Twain,
 }
 

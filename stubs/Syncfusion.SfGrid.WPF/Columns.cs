@@ -422,9 +422,29 @@ public class GridTemplateColumn : GridColumn
 /// </summary>
 public class GridHyperlinkColumn : GridColumn
 {
-    public ICommand Command { get; set; }
-    public ICommand CancelNavigationCommand { get; set; }
-    public string ContentDisplayString { get; set; }
+    public static readonly DependencyProperty CommandProperty =
+        DependencyProperty.Register(nameof(Command), typeof(ICommand), typeof(GridHyperlinkColumn), new PropertyMetadata(null));
+    public ICommand Command
+    {
+        get => (ICommand)GetValue(CommandProperty);
+        set => SetValue(CommandProperty, value);
+    }
+
+    public static readonly DependencyProperty CancelNavigationCommandProperty =
+        DependencyProperty.Register(nameof(CancelNavigationCommand), typeof(ICommand), typeof(GridHyperlinkColumn), new PropertyMetadata(null));
+    public ICommand CancelNavigationCommand
+    {
+        get => (ICommand)GetValue(CancelNavigationCommandProperty);
+        set => SetValue(CancelNavigationCommandProperty, value);
+    }
+
+    public static readonly DependencyProperty ContentDisplayStringProperty =
+        DependencyProperty.Register(nameof(ContentDisplayString), typeof(string), typeof(GridHyperlinkColumn), new PropertyMetadata(null));
+    public string ContentDisplayString
+    {
+        get => (string)GetValue(ContentDisplayStringProperty);
+        set => SetValue(ContentDisplayStringProperty, value);
+    }
 
     public bool AllowEdit
     {

@@ -44,10 +44,12 @@ namespace Syncfusion.UI.Xaml.ProgressBar
 {
     public class SfLinearProgressBar : System.Windows.Controls.ProgressBar
     {
+        public static readonly DependencyProperty ProgressProperty =
+            DependencyProperty.Register(nameof(Progress), typeof(double), typeof(SfLinearProgressBar), new PropertyMetadata(0d, (d, e) => ((SfLinearProgressBar)d).Value = (double)e.NewValue));
         public double Progress
         {
-            get => Value;
-            set => Value = value;
+            get => (double)GetValue(ProgressProperty);
+            set => SetValue(ProgressProperty, value);
         }
     }
 }

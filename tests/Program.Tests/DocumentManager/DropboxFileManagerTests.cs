@@ -12,10 +12,13 @@ public class DropboxFileManagerTests : IClassFixture<CogPortalFixture>, IDisposa
     private readonly CogPortalFixture _portal;
     private readonly string _root = "Documents-" + Guid.NewGuid().ToString("N");
     private readonly string _source = Path.Combine(Path.GetTempPath(), "check-" + Guid.NewGuid().ToString("N") + ".pdf");
+    private readonly string _standIn = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "Dropbox stand-in");
+    private readonly bool _madeStandIn;
 
     public DropboxFileManagerTests(CogPortalFixture portal)
     {
         _portal = portal;
+        _madeStandIn = !Directory.Exists(_standIn);
         using var document = new PdfSharp.Pdf.PdfDocument();
         document.AddPage();
         document.Save(_source);
@@ -24,8 +27,10 @@ public class DropboxFileManagerTests : IClassFixture<CogPortalFixture>, IDisposa
     public void Dispose()
     {
         File.Delete(_source);
-        var standIn = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "Dropbox stand-in", _root);
+        var standIn = Path.Combine(_standIn, _root);
         if (Directory.Exists(standIn)) Directory.Delete(standIn, true);
+        // The stand-in's upload made its folder: it goes too when nothing else is in it.
+        if (_madeStandIn && Directory.Exists(_standIn) && !Directory.EnumerateFileSystemEntries(_standIn).Any()) Directory.Delete(_standIn);
     }
 
     [Fact]
