@@ -1,5 +1,6 @@
 using System.Reflection;
 using System.Runtime.CompilerServices;
+using Galteza.Data.Enums;
 using Galteza.Data.Tables;
 using WahooORM;
 using WelraBex.Modules.Payroll;
@@ -28,7 +29,7 @@ public class W2PerEmployeeTests
 			taxData.EmployeeTaxableEarnings.Add(new TaxEmployee { EmpNbr = empNbr, TotEarnings = 10000m, EarningsByPayroll = [] });
 		typeof(W2FormsViewModel).GetField("_taxData", BindingFlags.Instance | BindingFlags.NonPublic)!.SetValue(vm, taxData);
 		vm.DeductionTypes.Rows.Add(new DedTypes { DedCode = "SIT", CalcType = 3, W2TaxID = "MI", ShortName2 = "MI SIT" });
-		vm.DeductionTypes.Rows.Add(new DedTypes { DedCode = "DEF", CalcType = 5, W2TaxID = "E", ShortName2 = "457", W2BoxLocation = 12 });
+		vm.DeductionTypes.Rows.Add(new DedTypes { DedCode = "DEF", CalcType = 5, W2TaxID = "E", ShortName2 = "457", W2BoxLocation = (int)W2BoxLocation.Box12 });
 		var listedDeductions = taxData.GetCleanDeductionTotals(vm.DeductionTypes);
 
 		var wageCalc = typeof(W2FormsViewModel).GetMethod("EmployeeWageCalc", BindingFlags.Instance | BindingFlags.NonPublic)!;

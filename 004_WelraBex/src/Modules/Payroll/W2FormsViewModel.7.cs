@@ -7,6 +7,7 @@ using System.Xml.Serialization;
 using WelraBex.Common;
 using Galteza.Data;
 using Galteza.Data.CustomData;
+using Galteza.Data.Enums;
 using Galteza.Data.Tables;
 using WahooORM;
 using Syncfusion.Data.Extensions;
@@ -51,7 +52,7 @@ public partial class W2FormsViewModel : GaltezaBaseViewModel {
         w2Rec.SocSecTips = socSecTips;
         w2Rec.AllocatedTips = allTips + w9Tips;
         w2Rec.DependentCareBene = depCar;
-        var empPlans = listedDeductions.Where(deduct => deduct.W2Box.Equals(14)).ToList();
+        var empPlans = listedDeductions.Where(deduct => deduct.W2Box == (int)W2BoxLocation.DependentCare).ToList();
         w2Rec.DependentCareBene += empPlans.Sum(s => s.TotAmount ?? 0);
         // Exempt pay, dependent care and allocated tips come off all three wage boxes; only
         // deferred pay, on the next lines, comes off box 1 alone. Example: 50,000 earnings, 2,000
@@ -114,7 +115,7 @@ public partial class W2FormsViewModel : GaltezaBaseViewModel {
             }
         }
 
-        var box12Listed = listedDeductions.Where(deduct => deduct.W2Box.Equals(12)).ToList();
+        var box12Listed = listedDeductions.Where(deduct => deduct.W2Box == (int)W2BoxLocation.Box12).ToList();
         // For box 12 codes FF, DD and W, Param5Total is added into TotAmount on the shared
         // deduction objects. Any later use of listedDeductions sees the raised amount.
         foreach (var deduct in box12Listed.Where(deduct => string.Equals(deduct.W2TaxId, "ff", StringComparison.OrdinalIgnoreCase) ||
@@ -125,7 +126,7 @@ public partial class W2FormsViewModel : GaltezaBaseViewModel {
 
         w2Rec.Box12 = box12Listed.GroupBy(gr => gr.W2TaxId).Select(sl => new CodeAmount(sl.First().W2TaxId, sl.Sum(sm => sm.TotAmount ?? 0))).ToList();
 
-        var box14Listed = listedDeductions.Where(deduct => deduct.W2Box.Equals(14)).ToList();
+        var box14Listed = listedDeductions.Where(deduct => deduct.W2Box == (int)W2BoxLocation.Box14).ToList();
 
         // Box 14 adds Param5Total for every code here, not only the ones raised above.
         w2Rec.Box14 = box14Listed.GroupBy(gr => gr.TaxId).Select(sl => new CodeAmount(sl.First().TaxId, sl.Sum(sm => (sm.TotAmount ?? 0) + (sm.Param5Total ?? 0)))).ToList();
