@@ -33,9 +33,10 @@ public class WahooRecord : ObservableObject
     /// <summary>True while the row has not been saved to the database.</summary>
     public bool IsNewRecord() => WahooModified.HasFlag(WahooRecordStatus.New) || (WahooOrigdata is null && !WahooModified.HasFlag(WahooRecordStatus.KeepForUpdate));
 
-    /// <summary>True when the row is new, modified, deleted or has changed children not yet saved.</summary>
+    /// <summary>True when the row is new, modified, deleted or has changed children not yet saved, or was never read and is marked Updated.</summary>
     public bool HasPendingChanges() =>
-        (WahooModified & (WahooRecordStatus.New | WahooRecordStatus.Modified | WahooRecordStatus.Deleted | WahooRecordStatus.Child)) != 0;
+        (WahooModified & (WahooRecordStatus.New | WahooRecordStatus.Modified | WahooRecordStatus.Deleted | WahooRecordStatus.Child)) != 0
+        || (WahooModified.HasFlag(WahooRecordStatus.Updated) && IsNewRecord());
 
     /// <summary>Stops change tracking while the table fills the row.</summary>
     internal void SuspendTracking() => _trackingSuspended++;

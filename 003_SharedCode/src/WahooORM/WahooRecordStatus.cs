@@ -17,7 +17,7 @@ public enum WahooRecordStatus
     UnassignedJump = 16,
     /// <summary>A new row created by the program rather than the user; it is still new.</summary>
     NewByProgram = 32 | New,
-    /// <summary>A user's edit: a row's change tracking sets it with Modified; set alone it marks the values read as the unchanged baseline.</summary>
+    /// <summary>A user's edit: a row's change tracking sets it with Modified; set alone it marks the values read as the unchanged baseline (a row never read stays pending).</summary>
     Updated = 64,
     /// <summary>A saved row: not new (IsNewRecord) though its table holds no values read for it.</summary>
     KeepForUpdate = 128,

@@ -127,6 +127,8 @@ static class WpfDialogShim
 				dispatcher.CreateType();
 				dispatcherObject.CreateType();
 				baseModule.DefineType("System.Windows.DependencyObject", TypeAttributes.Public | TypeAttributes.Class, dispatcherObject).CreateType();
+				// The view a grid's rows are counted through (a maintenance screen names it but reaches it only through its window).
+				baseModule.DefineType("System.ComponentModel.ICollectionView", TypeAttributes.Public | TypeAttributes.Interface | TypeAttributes.Abstract).CreateType();
 				// The runtime's own WindowsBase facade holds the name in this context, so the shim gets one of its own.
 				return windowsBaseShim ??= Load(new AssemblyLoadContext("WindowsBase shim"), windowsBase);
 			}
@@ -147,6 +149,11 @@ static class WpfDialogShim
 			showDialog.Emit(OpCodes.Throw);
 			window.CreateType();
 			module.DefineType("System.Windows.Controls.DataGrid", TypeAttributes.Public | TypeAttributes.Class).CreateType();
+			// A maintenance screen names its search grid's row (Selector.SelectedIndex) but reaches it only through its window, which it hasn't got here.
+			var selector = module.DefineType("System.Windows.Controls.Primitives.Selector", TypeAttributes.Public | TypeAttributes.Abstract | TypeAttributes.Class);
+			selector.DefineMethod("get_SelectedIndex", MethodAttributes.Public | MethodAttributes.Abstract | MethodAttributes.Virtual | MethodAttributes.SpecialName, typeof(int), Type.EmptyTypes);
+			selector.DefineMethod("set_SelectedIndex", MethodAttributes.Public | MethodAttributes.Abstract | MethodAttributes.Virtual | MethodAttributes.SpecialName, typeof(void), [typeof(int)]);
+			selector.CreateType();
 			// The report viewer's view model keeps its parameter controls in a list of UserControl.
 			module.DefineType("System.Windows.Controls.UserControl", TypeAttributes.Public | TypeAttributes.Class).CreateType();
 			// A window whose templates attach handlers implements IStyleConnector as well.

@@ -17,7 +17,7 @@ namespace Program.Tests.HrCustomers;
 /// <summary>
 /// Employee information (menu 31): an employee read as the window reads it (the refresh, then the reload on selection,
 /// which mark the values read as the unchanged baseline with Updated) counts as unchanged: moving between employees asks
-/// nothing, and Delete goes on to ask "Are you sure?" instead of refusing it as modified.
+/// nothing, and Delete asks "Are you sure?" instead of refusing it as modified, then deletes it.
 /// </summary>
 // Joins the static settings' collection: the view model reads the user's inactive-items setting (AppSettings).
 [Collection("AppSettings")]
@@ -80,10 +80,8 @@ public class EmployeeInfoDeleteTests : IClassFixture<CogPortalFixture>
         vm.WahooTableConfiguration(vm.PrFileTable);
         vm.WahooTableConfiguration((WahooTable<DedHist>)typeof(EmployeeInfoViewModel).GetField("_dedHistTable", BindingFlags.Instance | BindingFlags.NonPublic)!.GetValue(vm)!);
         ShownMessages.Capture = [];
-        // The refresh ends by selecting in the window's grid (WPF's Selector), which can't run here, and its error path
-        // closes the window it hasn't got; the employees are read and marked unchanged before that.
-        await Assert.ThrowsAsync<NullReferenceException>(() => vm.OnRefreshAsync(false));
-        ShownMessages.Capture = [];
+        // Without a window the refresh selects in no grid.
+        await vm.OnRefreshAsync(false);
 
         // The grid selects the employee, then the next one and back: each selection reloads it, and moving away asks
         // about nothing. (The selection's reload runs on without being waited for, as the window's does.)
@@ -95,12 +93,12 @@ public class EmployeeInfoDeleteTests : IClassFixture<CogPortalFixture>
 
         Assert.Empty(ShownMessages.Capture);
 
-        // Delete, answering Yes to "Are you sure?": the unedited employee passes the modified check and the reference check
-        // and is asked about. (The delete then reads the window's grid position, WPF's Selector, which can't run here.)
+        // Delete, answering Yes to "Are you sure?": the unedited employee passes the modified check and the reference check,
+        // is asked about and deleted. (Without a window there is no grid position to keep or restore.)
         ShownMessages.Answer = 6;
         await vm.OnDeleteAsync(vm.CurrentItem);
 
-        Assert.Equal("Are you sure you want to delete the selected item?", ShownMessages.Capture[0]);
-        Assert.DoesNotContain("Unable to delete, the Employee you are deleting has been modified.", ShownMessages.Capture);
+        Assert.Equal(["Are you sure you want to delete the selected item?"], ShownMessages.Capture);
+        Assert.Equal(0, Convert.ToInt32(await conn.ExecuteScalerAsync("SELECT COUNT(*) FROM PrFile WHERE EmpNbr = '1001'")));
     }
 }
