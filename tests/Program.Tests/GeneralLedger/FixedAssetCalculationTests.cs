@@ -7,6 +7,7 @@ using Galteza.Data.Extensions;
 using Galteza.Data.Tables;
 using Microsoft.Extensions.Logging.Abstractions;
 using Program.Tests.DocumentManager;
+using Program.Tests.HrCustomers;
 using Program.Tests.SharedCode;
 using WahooORM;
 using WelraBex.Common;
@@ -27,16 +28,14 @@ public class FixedAssetCalculationTests : IClassFixture<CogPortalFixture>
 
     public FixedAssetCalculationTests(CogPortalFixture portal) => _portal = portal;
 
-    private static string Segments() => string.Join(", ", Enumerable.Range(1, 8).Select(i => $"Acct{i} NVARCHAR(10)"));
-
     [Fact]
     public async Task Two_picked_assets_post_their_depreciation_as_one_committed_FA_journal()
     {
         using var conn = _portal.Connect();
         foreach (var sql in new[]
         {
-            $"CREATE TABLE GLAccts (AutoIncrementID INTEGER PRIMARY KEY AUTOINCREMENT, {Segments()}, AcctName NVARCHAR(40), AcctType NVARCHAR(1), AcctContent NVARCHAR(3))",
-            $"CREATE TABLE GLTrans (TransactionId INTEGER PRIMARY KEY AUTOINCREMENT, SOE NVARCHAR(5), SOEType NVARCHAR(5), SOEControlNbr INT, JrnlNbr INT, JrnlLine INT, {Segments()}, " +
+            $"CREATE TABLE GLAccts (AutoIncrementID INTEGER PRIMARY KEY AUTOINCREMENT, {InvoicePostTests.Segments()}, AcctName NVARCHAR(40), AcctType NVARCHAR(1), AcctContent NVARCHAR(3))",
+            $"CREATE TABLE GLTrans (TransactionId INTEGER PRIMARY KEY AUTOINCREMENT, SOE NVARCHAR(5), SOEType NVARCHAR(5), SOEControlNbr INT, JrnlNbr INT, JrnlLine INT, {InvoicePostTests.Segments()}, " +
             "Amount DECIMAL(18,2), EffDate DATETIME, FACode NVARCHAR(20), Flag5 INT, Description NVARCHAR(50), PostDate DATETIME, PostBy NVARCHAR(20))",
             "CREATE TABLE JrnlDscr (JrnlDscrId INTEGER PRIMARY KEY AUTOINCREMENT, JrnlNbr INT, SOE NVARCHAR(5), JrnlDescription NVARCHAR(50), PayrollID INT)",
             "CREATE TABLE GLSOE (GLSOEId INTEGER PRIMARY KEY AUTOINCREMENT, SOE NVARCHAR(5), LastJrnlNbrUsed INT, SOEControlNbr INT)",

@@ -4,6 +4,7 @@ using System.Threading.Tasks;
 using Galteza.Data.Tables;
 using Microsoft.Extensions.Logging.Abstractions;
 using Program.Tests.GeneralLedger;
+using Program.Tests.HrCustomers;
 using Program.Tests.SharedCode;
 using WahooORM;
 using WelraBex.Modules.Payables;
@@ -25,15 +26,13 @@ public class PayInvoicesTests : IClassFixture<CogPortalFixture>
     private const string Vendor = "VndCode NVARCHAR(10), VndName NVARCHAR(40), VndAddr1 NVARCHAR(40), VndAddr2 NVARCHAR(40), VndCity NVARCHAR(20), " +
         "VndState NVARCHAR(2), VndZip NVARCHAR(10), VndPhone NVARCHAR(20), VndFax NVARCHAR(20), VndEmail NVARCHAR(40), VndRoutingNbr NVARCHAR(9), VndAccountNbr NVARCHAR(20)";
 
-    private static string Segments() => string.Join(", ", Enumerable.Range(1, 8).Select(i => $"Acct{i} NVARCHAR(10)"));
-
     private static async Task<PortalSqlCalls> ConnectAsync(CogPortalFixture portal)
     {
         var conn = portal.Connect();
         foreach (var sql in new[]
         {
-            $"CREATE TABLE GLAccts (AutoIncrementID INTEGER PRIMARY KEY AUTOINCREMENT, {Segments()}, AcctName NVARCHAR(40), AcctType NVARCHAR(1), AcctContent NVARCHAR(3))",
-            $"CREATE TABLE GLTrans (TransactionId INTEGER PRIMARY KEY AUTOINCREMENT, SOE NVARCHAR(5), SOEType NVARCHAR(5), SOEControlNbr INT, JrnlNbr INT, JrnlLine INT, {Segments()}, " +
+            $"CREATE TABLE GLAccts (AutoIncrementID INTEGER PRIMARY KEY AUTOINCREMENT, {InvoicePostTests.Segments()}, AcctName NVARCHAR(40), AcctType NVARCHAR(1), AcctContent NVARCHAR(3))",
+            $"CREATE TABLE GLTrans (TransactionId INTEGER PRIMARY KEY AUTOINCREMENT, SOE NVARCHAR(5), SOEType NVARCHAR(5), SOEControlNbr INT, JrnlNbr INT, JrnlLine INT, {InvoicePostTests.Segments()}, " +
             "AcctId INT, Amount DECIMAL(18,2), DiscAmount DECIMAL(18,2), EffDate DATETIME, InvoiceNbr NVARCHAR(20), InvoiceDate DATETIME, DiscountDate DATETIME, VendorCode NVARCHAR(10), " +
             "VendorId INT, CheckNbr NVARCHAR(20), VoucherNbr NVARCHAR(20), Flag4 INT, TicketNbr NVARCHAR(20), Description NVARCHAR(50), PostDate DATETIME, PostBy NVARCHAR(20))",
             "CREATE TABLE JrnlDscr (JrnlDscrId INTEGER PRIMARY KEY AUTOINCREMENT, JrnlNbr INT, SOE NVARCHAR(5), JrnlDescription NVARCHAR(50), PayrollID INT)",

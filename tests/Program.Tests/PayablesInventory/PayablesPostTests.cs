@@ -6,6 +6,7 @@ using Galteza.Data.Tables;
 using Microsoft.Extensions.Logging.Abstractions;
 using Program.Tests.DocumentManager;
 using Program.Tests.GeneralLedger;
+using Program.Tests.HrCustomers;
 using Program.Tests.SharedCode;
 using WahooORM;
 using WelraBex.Common;
@@ -26,9 +27,7 @@ public class PayablesPostTests : IClassFixture<CogPortalFixture>
 
     public PayablesPostTests(CogPortalFixture portal) => _portal = portal;
 
-    private static string Segments() => string.Join(", ", Enumerable.Range(1, 8).Select(i => $"Acct{i} NVARCHAR(10)"));
-
-    private static readonly string Trans = $"SOE NVARCHAR(5), SOEType NVARCHAR(5), SOEControlNbr INT, JrnlNbr INT, JrnlLine INT, {Segments()}, AcctId INT, " +
+    private static readonly string Trans = $"SOE NVARCHAR(5), SOEType NVARCHAR(5), SOEControlNbr INT, JrnlNbr INT, JrnlLine INT, {InvoicePostTests.Segments()}, AcctId INT, " +
         "Amount DECIMAL(18,2), DiscAmount DECIMAL(18,2), Qty DECIMAL(18,2), EffDate DATETIME, PostDate DATETIME, PostBy NVARCHAR(20), " +
         "Description NVARCHAR(50), VendorCode NVARCHAR(10), VendorId INT, InvoiceNbr NVARCHAR(20), InvoiceDate DATETIME, DiscountDate DATETIME, NetDate DATETIME";
 
@@ -37,7 +36,7 @@ public class PayablesPostTests : IClassFixture<CogPortalFixture>
         var conn = _portal.Connect();
         foreach (var sql in new[]
         {
-            $"CREATE TABLE GLAccts (AutoIncrementID INTEGER PRIMARY KEY AUTOINCREMENT, {Segments()}, AcctName NVARCHAR(40), AcctType NVARCHAR(1), AcctContent NVARCHAR(3))",
+            $"CREATE TABLE GLAccts (AutoIncrementID INTEGER PRIMARY KEY AUTOINCREMENT, {InvoicePostTests.Segments()}, AcctName NVARCHAR(40), AcctType NVARCHAR(1), AcctContent NVARCHAR(3))",
             $"CREATE TABLE Post (PostTransactionId INTEGER PRIMARY KEY AUTOINCREMENT, TransactionId INT, {Trans})",
             $"CREATE TABLE GLTrans (TransactionId INTEGER PRIMARY KEY AUTOINCREMENT, {Trans})",
             "CREATE TABLE JrnlDscr (JrnlDscrId INTEGER PRIMARY KEY AUTOINCREMENT, JrnlNbr INT, SOE NVARCHAR(5), JrnlDescription NVARCHAR(50), PayrollID INT)",
@@ -46,7 +45,7 @@ public class PayablesPostTests : IClassFixture<CogPortalFixture>
             "CREATE TABLE APPrepay (APPrepayId INTEGER PRIMARY KEY AUTOINCREMENT, SOEControlNbr INT, VendorCode NVARCHAR(10), InvoiceNbr NVARCHAR(20), Amount DECIMAL(18,2))",
             "CREATE TABLE Funds (FundsId INTEGER PRIMARY KEY AUTOINCREMENT, AccountLink INT, AccountsPayableLink INT)",
             $"CREATE TABLE VendFile (VendFileId INTEGER PRIMARY KEY AUTOINCREMENT, VndCode NVARCHAR(10), VndName NVARCHAR(40), VndNetDays INT, VndDiscDays INT, " +
-            $"VndDiscPct DECIMAL(9,4), VndStatus NVARCHAR(1), AccountId INT, {Segments()})",
+            $"VndDiscPct DECIMAL(9,4), VndStatus NVARCHAR(1), AccountId INT, {InvoicePostTests.Segments()})",
             // Funds 101 and 202: fund account, accounts payable and an expense account each (ids 1-6).
             "INSERT INTO GLAccts (Acct1, Acct2, AcctType) VALUES ('101', NULL, NULL), ('101', '202', 'L'), ('101', '750', 'E'), ('202', NULL, NULL), ('202', '202', 'L'), ('202', '750', 'E')",
             "INSERT INTO Funds (AccountLink, AccountsPayableLink) VALUES (1, 2), (4, 5)",
