@@ -85,6 +85,7 @@ public static class TextSelectionBehavior
     {
         if( sender is TextBox textbox )
         {
+            textbox.GotMouseCapture -= TextBox_GotMouseCapture;
             textbox.GotMouseCapture += TextBox_GotMouseCapture;
         }
     }
