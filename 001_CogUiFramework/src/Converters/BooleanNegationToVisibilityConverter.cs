@@ -16,9 +16,9 @@ namespace CogUiFramework.Converters
 
         public object ConvertBack(object value, Type targetType, object parameter, System.Globalization.CultureInfo language)
         {
-            // Hidden and Collapsed both map back to false, so a round trip from true is lossless
+            // Hidden and Collapsed both map back to true, so a round trip from true is lossless
             // but not from non-bool input.
-            return (value is Visibility && ((Visibility)value) == Visibility.Visible);
+            return (value is Visibility && ((Visibility)value) != Visibility.Visible);
         }
     }
 }
