@@ -62,14 +62,11 @@ namespace WahooORM
         /// </summary>
         public void CloseConnection()
         {
-            if (TcpClientConnection.Connected)
+            TcpClientConnection.Close();
+            TcpClientConnection = new TcpClient
             {
-                TcpClientConnection.Close();
-                TcpClientConnection = new TcpClient
-                {
-                    NoDelay = true
-                };
-            }
+                NoDelay = true
+            };
         }
 
 
@@ -89,6 +86,7 @@ namespace WahooORM
                     // Attempt to connect to the last remote endpoint.
                     if (TcpClientConnection.Connected == false)
                     {
+                        CloseConnection();
                         await TcpClientConnection.ConnectAsync(RemoteEndPoint.Address, Port).ConfigureAwait(false);
                     }
 
@@ -97,6 +95,7 @@ namespace WahooORM
             }
             catch
             {
+                CloseConnection();
                 LocalEndPoint = null;
                 RemoteEndPoint = null;
             }
@@ -240,10 +239,7 @@ namespace WahooORM
             }
             catch (Exception)
             {
-                if (TcpClientConnection.Connected)
-                {
-                    CloseConnection();
-                }
+                CloseConnection();
 
                 if (Debugger.IsAttached)
                 {
@@ -315,10 +311,7 @@ namespace WahooORM
             }
             catch (Exception)
             {
-                if (TcpClientConnection.Connected)
-                {
-                    CloseConnection();
-                }
+                CloseConnection();
 
                 if (Debugger.IsAttached)
                 {
@@ -378,10 +371,7 @@ namespace WahooORM
             }
             catch (Exception)
             {
-                if (TcpClientConnection.Connected)
-                {
-                    CloseConnection();
-                }
+                CloseConnection();
 
                 if (Debugger.IsAttached)
                 {
