@@ -194,7 +194,7 @@ namespace WelraBex.Common {
         private PrimaryInfoErrorsGrpType primaryInfoErrorsGrpField;
         private SpouseInfoErrorsGrpType spouseInfoErrorsGrpField;
         private DependentInfoErrorsGrpType[] dependentInfoErrorsGrpField;
-        private EPDErrorDetailType[][] associatedPolicyErrorDtlField;
+        private EPDErrorDetailType[] associatedPolicyErrorDtlField;
         private EPDErrorDetailType[] ePDErrorDetailField;
 
         public PrimaryInfoErrorsGrpType PrimaryInfoErrorsGrp {
@@ -225,8 +225,8 @@ namespace WelraBex.Common {
             }
         }
 
-        [System.Xml.Serialization.XmlArrayItemAttribute("EPDErrorDetail", typeof(EPDErrorDetailType), IsNullable=false)]
-        public EPDErrorDetailType[][] AssociatedPolicyErrorDtl {
+        [System.Xml.Serialization.XmlArrayItemAttribute("EPDErrorDetail", IsNullable=false)]
+        public EPDErrorDetailType[] AssociatedPolicyErrorDtl {
             get {
                 return this.associatedPolicyErrorDtlField;
             }
