@@ -610,7 +610,7 @@ public partial class CogMaintBaseViewModel<T> : GaltezaBaseViewModel where T : c
         string safeNewResultId = newResultId.Replace("'", "''");
         
         string sql = string.Format(!changeSelf ? $"DECLARE @return_value int EXEC @return_value = [{storedProcedureToRun}] '{safeOldCode}', '{safeNewResultId}',0 SELECT 'Return Value'=@return_value" : $"DECLARE @return_value int EXEC @return_value = [{storedProcedureToRun}] '{safeOldCode}', '{safeNewResultId}' SELECT 'Return Value'=@return_value");
-        var result = await this.WahooConnection.ExecuteScalerAsync<int?>(sql).ConfigureAwait(false);
+        var result = await this.WahooConnection.ExecuteScalerAsync<int?>(sql);
         if (result != 0)
         {
             WpfMessageBox.Show(this.WpfWindow, $"There was an issue with changing the {displayString}.", $"Code not modified", MessageBoxButton.OK, MessageBoxImage.Error);
