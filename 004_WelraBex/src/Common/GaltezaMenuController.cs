@@ -1027,7 +1027,7 @@ public static class GaltezaMenuController
                 // Favourite copies take their change and delete rights from the permitted entry,
                 // so a favourite never grants more than the original entry. OriginalMenuItemParent
                 // lets RemoveFavoritesAsync find the original again and clear its IsFavorite flag.
-                var favMenuItem = new MenuItem { DisplayName = allMenuItem.DisplayName, MenuCategory = allMenuItem.MenuCategory, MenuIdentifier = allMenuItem.MenuIdentifier, OriginalMenuItemParent = allMenuItem.ParentMenuItem, ShowAddFavorites = false, ShowRemoveFavorites = true, ExecuteCommandLine = string.Empty, CanChange = allMenuItem.CanChange, CanDelete = allMenuItem.CanDelete, UserSortOrder = item.UserSortOrder, MenuParentDescription = allMenuItem.DisplayName, VideoUrl = allMenuItem.VideoUrl, HelpIndex = allMenuItem.HelpIndex };
+                var favMenuItem = new MenuItem { DisplayName = allMenuItem.DisplayName, MenuCategory = allMenuItem.MenuCategory, MenuIdentifier = allMenuItem.MenuIdentifier, OriginalMenuItemParent = allMenuItem.ParentMenuItem, ShowAddFavorites = false, ShowRemoveFavorites = true, ExecuteCommandLine = string.Empty, CanChange = allMenuItem.CanChange, CanDelete = allMenuItem.CanDelete, UserSortOrder = item.UserSortOrder, MenuParentDescription = list.FirstOrDefault(men => men.MenuIdentifier == allMenuItem.ParentMenuItem)?.DisplayName, VideoUrl = allMenuItem.VideoUrl, HelpIndex = allMenuItem.HelpIndex };
                 allMenuItem.IsFavorite = true;
                 q?.MenuItems.Add(favMenuItem);
             }
