@@ -1071,21 +1071,24 @@ public class GlAcctData
                         continue;
                     }
 
-                    // An empty segment here is normalized to null rather than "NULL", so the saved
-                    // placeholder keeps a real null column.
+                    // An empty segment here is normalized to null rather than "NULL" and needs no
+                    // placeholder, so the row falls through to the deeper levels.
                     if (string.IsNullOrEmpty(currentAcct.Acct2))
                     {
                         currentAcct.Acct2 = null;
                     }
-                    // ParentId comes from the enclosing cursor's database id. For a parent that is
-                    // itself a newly inserted placeholder, this is whatever default id the new row
-                    // had before saving.
-                    var newacct = new GLAccts() { Acct1 = currentLevel1.Acct1, Acct2 = currentAcct.Acct2, AcctName = currentLevel1.AcctName, ParentId = currentLevel1.AutoIncrementID };
-                    acctTable.Rows.Insert(i, newacct);
-                    accountList.Add(newacct);
-                    i--;
-                    currentLevel2 = null;
-                    continue;
+                    else
+                    {
+                        // ParentId comes from the enclosing cursor's database id. For a parent that is
+                        // itself a newly inserted placeholder, this is whatever default id the new row
+                        // had before saving.
+                        var newacct = new GLAccts() { Acct1 = currentLevel1.Acct1, Acct2 = currentAcct.Acct2, AcctName = currentLevel1.AcctName, ParentId = currentLevel1.AutoIncrementID };
+                        acctTable.Rows.Insert(i, newacct);
+                        accountList.Add(newacct);
+                        i--;
+                        currentLevel2 = null;
+                        continue;
+                    }
                 }
             }
 
@@ -1108,12 +1111,15 @@ public class GlAcctData
                     {
                         currentAcct.Acct3 = null;
                     }
-                    var newacct = new GLAccts() { Acct1 = currentLevel1.Acct1, Acct2 = currentLevel2?.Acct2, Acct3 = currentAcct.Acct3, AcctName = currentLevel2?.AcctName, ParentId = currentLevel2?.AutoIncrementID };
-                    acctTable.Rows.Insert(i, newacct);
-                    accountList.Add(newacct);
-                    i--;
-                    currentLevel3 = null;
-                    continue;
+                    else
+                    {
+                        var newacct = new GLAccts() { Acct1 = currentLevel1.Acct1, Acct2 = currentLevel2?.Acct2, Acct3 = currentAcct.Acct3, AcctName = currentLevel2?.AcctName, ParentId = currentLevel2?.AutoIncrementID };
+                        acctTable.Rows.Insert(i, newacct);
+                        accountList.Add(newacct);
+                        i--;
+                        currentLevel3 = null;
+                        continue;
+                    }
                 }
             }
 
@@ -1136,20 +1142,23 @@ public class GlAcctData
                     {
                         currentAcct.Acct4 = null;
                     }
-                    var newacct = new GLAccts()
+                    else
                     {
-                        Acct1 = currentLevel1.Acct1,
-                        Acct2 = currentLevel2?.Acct2,
-                        Acct3 = currentLevel3?.Acct3,
-                        Acct4 = currentAcct.Acct4,
-                        AcctName = currentLevel3?.AcctName,
-                        ParentId = currentLevel3?.AutoIncrementID
-                    };
-                    acctTable.Rows.Insert(i, newacct);
-                    accountList.Add(newacct);
-                    i--;
-                    currentLevel4 = null;
-                    continue;
+                        var newacct = new GLAccts()
+                        {
+                            Acct1 = currentLevel1.Acct1,
+                            Acct2 = currentLevel2?.Acct2,
+                            Acct3 = currentLevel3?.Acct3,
+                            Acct4 = currentAcct.Acct4,
+                            AcctName = currentLevel3?.AcctName,
+                            ParentId = currentLevel3?.AutoIncrementID
+                        };
+                        acctTable.Rows.Insert(i, newacct);
+                        accountList.Add(newacct);
+                        i--;
+                        currentLevel4 = null;
+                        continue;
+                    }
                 }
             }
 
@@ -1170,21 +1179,24 @@ public class GlAcctData
                     {
                         currentAcct.Acct5 = null;
                     }
-                    var newacct = new GLAccts()
+                    else
                     {
-                        Acct1 = currentLevel1.Acct1,
-                        Acct2 = currentLevel2?.Acct2,
-                        Acct3 = currentLevel3?.Acct3,
-                        Acct4 = currentLevel4?.Acct4,
-                        Acct5 = currentAcct.Acct5,
-                        AcctName = currentLevel4?.AcctName,
-                        ParentId = currentLevel4?.AutoIncrementID
-                    };
-                    acctTable.Rows.Insert(i, newacct);
-                    accountList.Add(newacct);
-                    i--;
-                    currentLevel5 = null;
-                    continue;
+                        var newacct = new GLAccts()
+                        {
+                            Acct1 = currentLevel1.Acct1,
+                            Acct2 = currentLevel2?.Acct2,
+                            Acct3 = currentLevel3?.Acct3,
+                            Acct4 = currentLevel4?.Acct4,
+                            Acct5 = currentAcct.Acct5,
+                            AcctName = currentLevel4?.AcctName,
+                            ParentId = currentLevel4?.AutoIncrementID
+                        };
+                        acctTable.Rows.Insert(i, newacct);
+                        accountList.Add(newacct);
+                        i--;
+                        currentLevel5 = null;
+                        continue;
+                    }
                 }
             }
 
@@ -1204,23 +1216,25 @@ public class GlAcctData
                     {
                         currentAcct.Acct6 = null;
                     }
-
-                    var newacct = new GLAccts()
+                    else
                     {
-                        Acct1 = currentLevel1.Acct1,
-                        Acct2 = currentLevel2?.Acct2,
-                        Acct3 = currentLevel3?.Acct3,
-                        Acct4 = currentLevel4?.Acct4,
-                        Acct5 = currentLevel5?.Acct5,
-                        Acct6 = currentAcct.Acct6,
-                        AcctName = currentLevel5?.AcctName,
-                        ParentId = currentLevel5?.AutoIncrementID
-                    };
-                    acctTable.Rows.Insert(i, newacct);
-                    accountList.Add(newacct);
-                    i--;
-                    currentLevel6 = null;
-                    continue;
+                        var newacct = new GLAccts()
+                        {
+                            Acct1 = currentLevel1.Acct1,
+                            Acct2 = currentLevel2?.Acct2,
+                            Acct3 = currentLevel3?.Acct3,
+                            Acct4 = currentLevel4?.Acct4,
+                            Acct5 = currentLevel5?.Acct5,
+                            Acct6 = currentAcct.Acct6,
+                            AcctName = currentLevel5?.AcctName,
+                            ParentId = currentLevel5?.AutoIncrementID
+                        };
+                        acctTable.Rows.Insert(i, newacct);
+                        accountList.Add(newacct);
+                        i--;
+                        currentLevel6 = null;
+                        continue;
+                    }
                 }
             }
 
@@ -1239,24 +1253,26 @@ public class GlAcctData
                     {
                         currentAcct.Acct7 = null;
                     }
-
-                    var newacct = new GLAccts()
+                    else
                     {
-                        Acct1 = currentLevel1.Acct1,
-                        Acct2 = currentLevel2?.Acct2,
-                        Acct3 = currentLevel3?.Acct3,
-                        Acct4 = currentLevel4?.Acct4,
-                        Acct5 = currentLevel5?.Acct5,
-                        Acct6 = currentLevel6?.Acct6,
-                        Acct7 = currentAcct.Acct7,
-                        AcctName = currentLevel6?.AcctName,
-                        ParentId = currentLevel6?.AutoIncrementID
-                    };
-                    acctTable.Rows.Insert(i, newacct);
-                    accountList.Add(newacct);
-                    i--;
-                    currentLevel7 = null;
-                    continue;
+                        var newacct = new GLAccts()
+                        {
+                            Acct1 = currentLevel1.Acct1,
+                            Acct2 = currentLevel2?.Acct2,
+                            Acct3 = currentLevel3?.Acct3,
+                            Acct4 = currentLevel4?.Acct4,
+                            Acct5 = currentLevel5?.Acct5,
+                            Acct6 = currentLevel6?.Acct6,
+                            Acct7 = currentAcct.Acct7,
+                            AcctName = currentLevel6?.AcctName,
+                            ParentId = currentLevel6?.AutoIncrementID
+                        };
+                        acctTable.Rows.Insert(i, newacct);
+                        accountList.Add(newacct);
+                        i--;
+                        currentLevel7 = null;
+                        continue;
+                    }
                 }
             }
 
