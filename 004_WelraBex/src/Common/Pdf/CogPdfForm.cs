@@ -104,7 +104,7 @@ public abstract class CogPdfForm : ICogEditablePdf
             }
 
             // Reload with memory optimisation so fields are re-indexed
-            using var newstream = new MemoryStream();
+            var newstream = new MemoryStream();
             prepdfdoc.Save(newstream);
             newstream.Position = 0;
             var loaded = new PdfLoadedDocument(newstream) { EnableMemoryOptimization = true };
@@ -144,7 +144,7 @@ public abstract class CogPdfForm : ICogEditablePdf
                 }
                 if (savelock) currentFieldCollection[i].ReadOnly = true;
             }
-            newstream.Close();
+            // newstream backs the returned document and must stay open until the caller closes it
             return loaded;
         }
         catch (Exception)
