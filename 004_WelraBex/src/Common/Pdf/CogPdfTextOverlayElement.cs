@@ -40,6 +40,7 @@ public class CogPdfTextOverlayElement : PdfTextElement
     public CogPdfTextOverlayElement(string text, RectangleF bounds, PdfFont font, PdfPen pen, PdfBrush brush, PdfTextAlignment al, PdfVerticalAlignment vl) : base(text, font, TextPen, PdfBrushes.Black, StringFmt)
     {
         Initialize();
+        Font = font ?? Font;
         Alignment = al;
         LineAlignment = vl;
         Bounds = bounds;
