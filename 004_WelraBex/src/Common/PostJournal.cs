@@ -232,7 +232,7 @@ namespace WelraBex.Common
                 PostJournalTable.DeleteRow(row);
             }
 
-            await PostJournalTable.UpdateAsync(0);
+            await PostJournalTable.UpdateAsync(transId);
             PostJournalTable.Rows.Clear();
             GlTransJournalTable.Rows.Clear();
             JournalDescriptionTable.Rows.Clear();
