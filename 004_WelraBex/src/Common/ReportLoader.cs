@@ -128,7 +128,10 @@ internal static class ReportLoader
 
         var fileExtension = report.EngineType.Equals(1) ? ".rpt" : ".mrt";
         var prefix = report.EngineType.Equals(2) ? $"{report.ReportId}_" : string.Empty;
-        report.ReportFilePath = Path.Combine(GaltezaLocalFilePaths.ReportDataPath,
+        report.ReportFilePath = Path.Combine(
+            report.ReportId < 10000
+                ? GaltezaLocalFilePaths.ReportDataPath
+                : GaltezaLocalFilePaths.CustomReportDataPath,
             $"{prefix}{report.ReportFileName}{fileExtension}");
         if (System.IO.File.Exists(report.ReportFilePath))
         {
