@@ -52,7 +52,7 @@ public static class StaticCode
                     Galteza.Data.Converters.SafeConverters.SafeConvertStringToInt(split[2])
                 );
 
-                if (parsedEffDate < effDate.Date)
+                if (parsedEffDate <= effDate.Date)
                 {
                     return fn;
                 }
