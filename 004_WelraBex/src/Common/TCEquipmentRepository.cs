@@ -49,7 +49,9 @@ public static class TCEquipmentRepository
                     break;
                 wo.LinesList.Add(wol);
             }
+            wo.LinesList.SuppressChangeNotifications = false;
         }
+        workorertable.Rows.SuppressChangeNotifications = false;
         return workorertable;
     }
 }
