@@ -158,7 +158,8 @@ public static partial class UpdateManager
 										DateTime.UtcNow, wpfWindow, "Updater", 
 										new Progress<Tuple<string, int>>());
 
-				// On a failed transfer RemoteTable keeps what it held and the check goes on.
+				// On a failed transfer the check stops; TransferWebFile has already shown its message.
+				if (!transferOk) return false;
 				if (transferOk)
 				{
 					results.RemoteTable.Rows.Clear();
