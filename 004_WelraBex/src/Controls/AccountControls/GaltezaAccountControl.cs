@@ -1215,9 +1215,9 @@ namespace WelraBex.Controls.AccountControls
             _inputText[level] = box.Text;
             if (string.IsNullOrEmpty(_inputText[level]))
             {
-                // Clearing a box clears it and the levels below it. This loop stops before the
-                // last index, so entry 7 is left as it was.
-                for (var i = level; i < (MaxNumberOfAccountLevels - 1); i++)
+                // Clearing a box clears it and the levels below it, up to and including the
+                // last index.
+                for (var i = level; i < MaxNumberOfAccountLevels; i++)
                 {
                     _glAcctArray[i] = null;
                     _inputText[i] = string.Empty;
@@ -1576,7 +1576,15 @@ namespace WelraBex.Controls.AccountControls
             if (Settings.ScanCodeIndex.ContainsKey(ComboAccount.Text))
             {
                 var acctFound = Settings.ScanCodeIndex[ComboAccount.Text];
-                if (acctFound != null) SetComboAccount(acctFound);
+                if (acctFound != null)
+                {
+                    SetComboAccount(acctFound);
+                    for (var i = 0; i < MaxNumberOfAccountLevels; i++)
+                    {
+                        _inputText[i] = _glAcctArray[i]?.AccountLevelValue ?? string.Empty;
+                        if (_boxes[i] is { } b) b.Text = _inputText[i];
+                    }
+                }
                 return;
             }
 
@@ -1733,7 +1741,9 @@ namespace WelraBex.Controls.AccountControls
             // With one candidate left and nothing typed at its level, the candidate is recorded.
             // If it is a level-1 account, it is rejected so that the first segment is never
             // supplied.
-            if (searchList is [{ } singleResult] && autoAddSingle)
+            if (searchList is [{ } singleResult] && autoAddSingle
+                && (string.IsNullOrEmpty(_inputText[singleResult.AcctLevel - 1])
+                    || string.Compare(singleResult.AccountLevelValue, _inputText[singleResult.AcctLevel - 1], StringComparison.OrdinalIgnoreCase) == 0))
             {
                 if (string.IsNullOrEmpty(_inputText[singleResult.AcctLevel - 1]))
                 {
