@@ -107,9 +107,11 @@ namespace WelraBex.Controls
         {
             try
             {
-                if (Clipboard.ContainsImage())
+                if (Clipboard.ContainsImage() && !Clipboard.ContainsFileDropList())
                 {
                     Image = ImageManagement.PasteImageFromClipboard();
+                    ImageBytes = ImageManagement.GetByteArrayFromImageSource(Image, TranslateImageBackgroundColor);
+                    UpdateDatabaseCommand?.Execute(null);
                 }
 
                 // Checked after the image format. When the clipboard has both, the file drop list
