@@ -28,6 +28,18 @@ namespace WelraBex.Controls
             typeof(string),
             typeof(TCIViewCard),
             new UIPropertyMetadata("0", OnFooterChanged));
+
+        public static readonly DependencyProperty BackgroundColorProperty = DependencyProperty.Register(
+            "BackgroundColor",
+            typeof(SolidColorBrush),
+            typeof(TCIViewCard),
+            new UIPropertyMetadata(null));
+
+        public static readonly DependencyProperty DisplayTextProperty = DependencyProperty.Register(
+            "DisplayText",
+            typeof(string),
+            typeof(TCIViewCard),
+            new UIPropertyMetadata(string.Empty));
         #endregion
 
         #region Public Members
@@ -44,11 +56,20 @@ namespace WelraBex.Controls
         }
 
         /// <summary>
-        /// BackgroundColor and DisplayText are plain properties, so the XAML bindings read them
-        /// once and do not see later changes made in OnItemChanged.
+        /// BackgroundColor and DisplayText are dependency properties, so the XAML bindings see
+        /// later changes made in OnItemChanged.
         /// </summary>
-        public SolidColorBrush BackgroundColor { get; set; }
-        public string DisplayText { get;  set; } = string.Empty;
+        public SolidColorBrush BackgroundColor
+        {
+            get => (SolidColorBrush)GetValue(BackgroundColorProperty);
+            set => SetValue(BackgroundColorProperty, value);
+        }
+
+        public string DisplayText
+        {
+            get => (string)GetValue(DisplayTextProperty);
+            set => SetValue(DisplayTextProperty, value);
+        }
         #endregion
 
         #region Constructor
