@@ -11,7 +11,8 @@ namespace WelraBex.Extensions
         {
             // Walks up from the element hit at the point to the item that contains it. The result
             // is null when the point is not over a ListViewItem.
-            DependencyObject visual = VisualTreeHelper.HitTest(listView, clientRelativePosition).VisualHit;
+            HitTestResult hitResult = VisualTreeHelper.HitTest(listView, clientRelativePosition);
+            DependencyObject visual = hitResult != null ? hitResult.VisualHit : null;
 
             while (visual != null)
             {
