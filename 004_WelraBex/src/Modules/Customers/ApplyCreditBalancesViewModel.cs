@@ -105,6 +105,8 @@ public partial class ApplyCreditBalancesViewModel : GaltezaBaseViewModel
 			// Line numbers run across all selected credits, so they stay unique within the single
 			// journal built below.
 			int currentJournalLine = 1;
+			// Amount already applied to each open invoice by earlier credits in this run.
+			var appliedToInvoices = new Dictionary<string, decimal>();
             
 			foreach (CreditBalances creditBalance in SelectedRecords)
 			{
@@ -151,7 +153,9 @@ public partial class ApplyCreditBalancesViewModel : GaltezaBaseViewModel
 						$"Applying {creditBalance.CustomerCode} invoice #{inv.InvoiceNbr} with bill code {inv.JobTypeCode}"));
 
 					//Figure out how much to apply to the invoice
-					decimal amountApplied = Math.Min(customerCredit, inv.DueAmt ?? 0);
+					string invoiceKey = $"{inv.SOEControlNbr}|{inv.TransactionId}|{inv.JobTypeCode}|{inv.CustomerCode}|{inv.Acct1}|{inv.Acct2}|{inv.Acct3}|{inv.Acct4}|{inv.Acct5}|{inv.Acct6}|{inv.Acct7}|{inv.Acct8}";
+					appliedToInvoices.TryGetValue(invoiceKey, out decimal alreadyApplied);
+					decimal amountApplied = Math.Min(customerCredit, (inv.DueAmt ?? 0) - alreadyApplied);
 					// An invoice with a null or non-positive DueAmt gives zero here and is skipped
 					// without using a voucher number.
 					if (amountApplied <= 0)
@@ -285,6 +289,7 @@ public partial class ApplyCreditBalancesViewModel : GaltezaBaseViewModel
 					// Reduce the remaining credit only after all four entries have used the same
 					// amountApplied.
 					customerCredit -= amountApplied;
+					appliedToInvoices[invoiceKey] = alreadyApplied + amountApplied;
 
 					journalEntries.Add(toInvoiceInverse);
 					journalEntries.Add(fromCRInverse);
