@@ -174,15 +174,19 @@ public partial class CallLogContactsViewModel : CogMaintBaseViewModel<CallLogCon
                     MenuId.CallLogContacts);
             }
 
+            var wasAdding = IsAdding;
             IsAdding = false;
             _holdPreviousRecord = null;
 
             await OnReloadRecordAsync(item);
 
-            // Called twice, once each for the begin-update calls made by OnAddAsync and by this
-            // save.
+            // Called once for the begin-update made by this save, and once more for the one made
+            // by OnAddAsync when the record was being added.
             DataGridEndUpdate();
-            DataGridEndUpdate();
+            if (wasAdding)
+            {
+                DataGridEndUpdate();
+            }
 
             // When stayOnRecord is false the selection is left where the reload put it.
             if (stayOnRecord)
