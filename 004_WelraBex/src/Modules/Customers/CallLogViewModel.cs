@@ -736,7 +736,7 @@ public partial class CallLogViewModel : CogMaintBaseViewModel<CallLog>
                 return false;
             }
 
-            if (string.IsNullOrEmpty(item.ProblemDescription.Trim()))
+            if (string.IsNullOrWhiteSpace(item.ProblemDescription))
             {
                 WpfMessageBox.Show(WpfWindow, "There is no problem description entered. Please enter a problem description for this call log", "No problem description", MessageBoxButton.OK, MessageBoxImage.Warning);
                 HideBusy();
@@ -744,7 +744,7 @@ public partial class CallLogViewModel : CogMaintBaseViewModel<CallLog>
                 return false;
             }
 
-            if (item.CallLogCorrespondenceTable?.Rows.Any(corItem => string.IsNullOrEmpty(corItem.CorDescription.Trim())) == true)
+            if (item.CallLogCorrespondenceTable?.Rows.Any(corItem => string.IsNullOrWhiteSpace(corItem.CorDescription)) == true)
             {
                 WpfMessageBox.Show(WpfWindow, "An activity for this call log is missing a description. Please enter a description for this call log activity item.", "No description entered", MessageBoxButton.OK, MessageBoxImage.Warning);
                 HideBusy();
