@@ -748,7 +748,7 @@ public partial class CashReceiptingViewModel : CogMaintBaseViewModel<JournalForC
                 }
             }
 
-            if (receipt.SalesTaxBillCode != null)
+            if (receipt.SalesTaxBillCode != null && receipt.SalesTaxBillCode != _noSalesTaxCode)
             {
                 // Sales tax is added only when every line carries a real debit account; lines
                 // loaded from the database hold the -999 marker, so a reloaded receipt gets no new
