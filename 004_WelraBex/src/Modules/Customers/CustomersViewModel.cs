@@ -11,6 +11,7 @@ using Galteza.Data.CustomData;
 using WelraBex.Common;
 using SharedCode;
 using System.Data;
+using System.Globalization;
 using System.Diagnostics.CodeAnalysis;
 using System.Windows;
 using WahooORM;
@@ -145,7 +146,7 @@ public partial class CustomersViewModel : CogMaintBaseViewModel<Galteza.Data.Tab
             var custCode = _customersTable.GetColumnOriginalValue(CurrentItem, "CustomerCode")?.ToString()?.Replace("'", "''");
             await CustomerTransactionHistory.PrepareWahooQueryAndReadResults(
                 $"select * from GLTrans where SOE in ('ARI','ARP') and SOEType in ('REV','BNK') and CustomerCode='{custCode}' AND " +
-                $"EffDate >= '{(HistoryBeginDate ?? new DateTime(1900, 1, 1)).Date}' AND EffDate <= '{(HistoryEndDate ?? DateTime.Today).Date}' order by EffDate desc");
+                $"EffDate >= '{(HistoryBeginDate ?? new DateTime(1900, 1, 1)).Date.ToString("yyyyMMdd", CultureInfo.InvariantCulture)}' AND EffDate <= '{(HistoryEndDate ?? DateTime.Today).Date.ToString("yyyyMMdd", CultureInfo.InvariantCulture)}' order by EffDate desc");
 
             HideBusy();
         }
