@@ -771,7 +771,7 @@ namespace WelraBex.Modules.Customers
                         var revRec = arRec.Flag5 != null ? revRecords.FirstOrDefault(fd => fd.SOEControlNbr == arRec.SOEControlNbr && fd.Flag5 == arRec.Flag5) : revRecords.FirstOrDefault(fd => fd.SOEControlNbr == arRec.SOEControlNbr && string.Equals(fd.InvoiceNbr, arRec.InvoiceNbr, StringComparison.OrdinalIgnoreCase) && string.Equals(fd.JobTypeCode, arRec.JobTypeCode, StringComparison.OrdinalIgnoreCase) && fd.Rate == arRec.Rate && fd.Qty == arRec.Qty && fd.InvoiceDate == arRec.InvoiceDate && fd.EffDate == arRec.EffDate && string.Equals(fd.Description, arRec.Description, StringComparison.OrdinalIgnoreCase));
                         
                         // Rows loaded without a pairing value get the next Flag5 here, on both AR
-                        // and REV. They are then marked as new records so the stamped value is
+                        // and REV. They are then marked as modified so the stamped value is
                         // written on the next save.
                         if (arRec.Flag5 == null)
                         {
@@ -780,9 +780,9 @@ namespace WelraBex.Modules.Customers
                                 revRec.Flag5 = _lineItemControl;
                             ++_lineItemControl;
 
-                            arRec.WahooModified = WahooRecordStatus.NewRecord;
+                            arRec.WahooModified |= WahooRecordStatus.Modified;
                             if (revRec != null)
-                                revRec.WahooModified = WahooRecordStatus.NewRecord;
+                                revRec.WahooModified |= WahooRecordStatus.Modified;
                         }
 
                         if (revRec != null)
@@ -1432,7 +1432,10 @@ namespace WelraBex.Modules.Customers
                 }
             }
             else
+            {
                 await WahooConnection.TransactionMaintAsync(transaction, TransactionActionEnum.Rollback);
+                return false;
+            }
 
             UpdateInvoiceAndJournalTotal();
             return true;
@@ -1479,7 +1482,7 @@ namespace WelraBex.Modules.Customers
                 WahooTableConfiguration(CustomersTable);
                 WahooTableConfiguration(BillCodesTable);
                 WahooTableConfiguration(PaymentTransactions);
-                await CustomersTable.PrepareWahooQueryAndReadResults("SELECT CustomerCode, CustomerName, CustomerStatus, DaysBeforeDue FROM Customers WHERE CustomerType='Accts Receivable'");
+                await CustomersTable.PrepareWahooQueryAndReadResults("SELECT CustomerCode, CustomerName, CustomerStatus, DaysBeforeDue, TaxableFlag FROM Customers WHERE CustomerType='Accts Receivable'");
                 await BillCodesTable.PrepareWahooQueryAndReadResults("SELECT * FROM BillingCodes WHERE BillCodeType IN ('Accts Receivable', 'Sales Tax')");
                 
                 foreach (var rec in BillCodesTable.Rows)
