@@ -60,9 +60,9 @@ namespace WelraBex.Modules.Equipment
                         line = line.Trim();
                         if (line.Length > 0 && !line.StartsWith(';'))
                         {
-                            // Split() with no arguments keeps empty entries, so two spaces in a
-                            // row leave the amount empty and it becomes 0.
-                            string[] vals = line.Split();
+                            // Empty entries are dropped here, so any run of whitespace separates the
+                            // key from the amount.
+                            string[] vals = line.Split((char[]?)null, StringSplitOptions.RemoveEmptyEntries);
                             string vin = string.Empty;
                             string amt = string.Empty;
                             if (vals.Length != 0)
