@@ -417,7 +417,7 @@ public partial class EquipmentViewModel : CogMaintBaseViewModel<EquipmentWMeters
             // Load the labor history
             var laborHistoryDataQuery = $"SELECT EffDate, EmpNbr, Amount, Qty, HrsType, WONbr, WOLineNbr FROM {nameof(GLTrans)} "
                                         + $"WHERE SOE = 'PR' AND SOEType = 'PR' AND EquNbr = '{CurrentItem.Code.Replace("'", "''")}' "
-                                        + $"AND EFFDATE BETWEEN '{HistoryLoadStartDate:d}' AND '{HistoryLoadEndDate.Date:d}' "
+                                        + $"AND EFFDATE BETWEEN '{HistoryLoadStartDate:yyyyMMdd}' AND '{HistoryLoadEndDate.Date:yyyyMMdd}' "
                                         + "ORDER BY EFFDATE DESC";
 
             LaborHistoryTable.Rows.SuppressChangeNotifications = true;
@@ -427,10 +427,10 @@ public partial class EquipmentViewModel : CogMaintBaseViewModel<EquipmentWMeters
 
             // Load the Additional Irems History
             var additionalItemHistoryDataQuery = $"SELECT EffDate, EmpNbr, EquNbr, Amount, Rate, Qty, JrnlNbr, HrsType "
-                                                 + $"FROM (SELECT * FROM {nameof(GLTrans)} WHERE SOE = 'EQU' AND SOEType = 'EQU' AND EFFDATE BETWEEN '{HistoryLoadStartDate:d}' AND '{HistoryLoadEndDate.Date:d}') AS ge "
+                                                 + $"FROM (SELECT * FROM {nameof(GLTrans)} WHERE SOE = 'EQU' AND SOEType = 'EQU' AND EFFDATE BETWEEN '{HistoryLoadStartDate:yyyyMMdd}' AND '{HistoryLoadEndDate.Date:yyyyMMdd}') AS ge "
                                                  + $"INNER JOIN (SELECT SOEControlNbr FROM {nameof(GLTrans)} "
                                                      + $"WHERE SOE = 'PR' AND SOEType = 'PR' AND EquNbr = '{CurrentItem.Code.Replace("'", "''")}' "
-                                                     + $"AND EFFDATE BETWEEN '{HistoryLoadStartDate:d}' AND '{HistoryLoadEndDate.Date:d}') AS gp ON gp.SOEControlNbr = ge.SOEControlNbr "
+                                                     + $"AND EFFDATE BETWEEN '{HistoryLoadStartDate:yyyyMMdd}' AND '{HistoryLoadEndDate.Date:yyyyMMdd}') AS gp ON gp.SOEControlNbr = ge.SOEControlNbr "
                                                  + "ORDER BY ge.EffDate DESC, ge.SOEControlNbr DESC, ge.EmpNbr";
 
             AdditionalEquHistoryTable.Rows.SuppressChangeNotifications = true;
@@ -441,7 +441,7 @@ public partial class EquipmentViewModel : CogMaintBaseViewModel<EquipmentWMeters
             // Load the Inventory History
             var inventoryHistoryDataQuery = $"SELECT EffDate, UPPER(InvenType) AS InvenType, InvCode, COALESCE(NULLIF(GLT.Description, ''), inv.Description) AS Description, Qty, Rate, Amount, JrnlNbr "
                                             + $"FROM (SELECT * FROM {nameof(GLTrans)} WHERE SOE = 'INV' AND SOEType = 'CHG' AND EquNbr = '{CurrentItem.Code.Replace("'", "''")}' "
-                                            + $"AND EFFDATE BETWEEN '{HistoryLoadStartDate:d}' AND '{HistoryLoadEndDate.Date:d}') AS glt "
+                                            + $"AND EFFDATE BETWEEN '{HistoryLoadStartDate:yyyyMMdd}' AND '{HistoryLoadEndDate.Date:yyyyMMdd}') AS glt "
                                             + $"LEFT JOIN {nameof(Inventor)} AS inv ON glt.InvCode = inv.Code "
                                             + "ORDER BY EffDate DESC, InvenType, InvCode";
 
@@ -518,7 +518,7 @@ public partial class EquipmentViewModel : CogMaintBaseViewModel<EquipmentWMeters
                         + $"FROM {nameof(GLTrans)} "
                         + "WHERE SOE NOT IN ('PR', 'EQU', 'INV') AND (InvCode IS NULL OR InvCode = '') AND (" +
                         $"{string.Join(" OR ", accountSegmentConditions)}) "
-                        + $"AND EffDate BETWEEN '{HistoryLoadStartDate:d}' AND '{HistoryLoadEndDate.Date:d}' "
+                        + $"AND EffDate BETWEEN '{HistoryLoadStartDate:yyyyMMdd}' AND '{HistoryLoadEndDate.Date:yyyyMMdd}' "
                         + "ORDER BY EffDate DESC, SOE, SOEType, JrnlNbr, JrnlLine";
 
                     await OtherHistoryTable.PrepareWahooQueryAndReadResults(otherEquHistoryQuery);
