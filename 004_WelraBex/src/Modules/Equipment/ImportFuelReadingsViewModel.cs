@@ -339,8 +339,8 @@ namespace WelraBex.Modules.Equipment
                 {
                     using WahooTable<GLTrans> previousFuelTable = new();
                     WahooTableConfiguration(previousFuelTable);
-                    var minDate = validFuelReads.Min(fr => fr.FuelRead.Date);
-                    var maxDate = validFuelReads.Max(fr => fr.FuelRead.Date);
+                    var minDate = UseDatesFromData ? validFuelReads.Min(fr => fr.FuelRead.Date) : EffDate.Date;
+                    var maxDate = UseDatesFromData ? validFuelReads.Max(fr => fr.FuelRead.Date) : EffDate.Date;
                     await previousFuelTable.PrepareWahooQueryAndReadResults(
                         $"SELECT EffDate, EquNbr, InvCode, Qty FROM {nameof(GLTrans)} WHERE SOE = 'INV' " +
                         $"AND InvenType = 'F' AND SOEType = 'CHG' AND EffDate BETWEEN '{minDate:yyyy/MM/dd}' AND '{maxDate:yyyy/MM/dd}'");
@@ -348,7 +348,7 @@ namespace WelraBex.Modules.Equipment
                     {
                         try
                         {
-                            if (previousFuelTable.Rows.Any(t => t.EffDate == fuelRead.Date && string.Equals(fuelRead.Equ?.Code, t.EquNbr, StringComparison.OrdinalIgnoreCase)
+                            if (previousFuelTable.Rows.Any(t => t.EffDate == (UseDatesFromData ? fuelRead.Date : EffDate.Date) && string.Equals(fuelRead.Equ?.Code, t.EquNbr, StringComparison.OrdinalIgnoreCase)
                                 && fuelRead.InvCode.Equals(t.InvCode, StringComparison.OrdinalIgnoreCase) && fuelRead.Qty == t.Qty))
                             {
                                 FuelReadingErrors.Add(new MeterReadingErrorMsg { LineNbr = fuelRead.RowNbr, ErrorMessage = "Already posted" });
@@ -523,7 +523,7 @@ namespace WelraBex.Modules.Equipment
                                 }
                             }
                         }
-                        if (fr.IsValidPost && fr.Amount != 0)
+                        if (fr.IsValidPost && fr.Amount != 0 && (!UseDatesFromData || StaticCode.ValidateEffDate(fr.Date) == StaticCode.DateCheckResult.InRange))
                         {
                             GLTrans debit = glTransJournal.NewTransaction();
                             debit.PostBy = "FuelImport";
