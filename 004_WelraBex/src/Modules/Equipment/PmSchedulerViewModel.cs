@@ -614,7 +614,7 @@ public partial class PmSchedulerViewModel : GaltezaBaseViewModel
 		// Get all fleet equipment.
 		using WahooTable<Equipmen> equTable = new();
 		this.WahooTableConfiguration(equTable);
-		await equTable.PrepareWahooQueryAndReadResults(@"SELECT EquipmenId, Code, Name, Category, Make, ModelYear, VINNumber, FleetCode FROM Equipmen WHERE FleetCode IS NOT NULL");
+		await equTable.PrepareWahooQueryAndReadResults(@"SELECT EquipmenId, Code, Name, Category, Make, Model, ModelYear, VINNumber, FleetCode FROM Equipmen WHERE FleetCode IS NOT NULL");
 
 		ShowBusy("Gathering Fleet Defect Data");
 		using (WahooTable<FleetDefect> defectTable = new())
