@@ -996,7 +996,7 @@ public partial class PreventiveMaintenanceViewModel : GaltezaBaseViewModel
     private void CopyEquPmParts(EquPm srcEquPm, EquPm destEquPm)
     {
         var destEquPmParts = EquPmPartsTable.Rows.Where(wh => wh.EquPm == destEquPm).ToList();
-        var srcEquPmParts = EquPmPartsTable.Rows.Where(wh => wh.EquPm == srcEquPm);
+        var srcEquPmParts = EquPmPartsTable.Rows.Where(wh => wh.EquPm == srcEquPm).ToList();
         foreach (var srcEquPmPart in srcEquPmParts)
         {
             var destEquPmPart = destEquPmParts.FirstOrDefault(fd => fd.InvId == srcEquPmPart.InvId);
@@ -1094,7 +1094,7 @@ public partial class PreventiveMaintenanceViewModel : GaltezaBaseViewModel
                 // Now handle parts
                 var currentDestEquPmParts =
                     EquPmPartsTable.Rows.Where(wh => wh.EquPm == survivorEquPm).ToList();
-                foreach (var partToMerge in EquPmPartsTable.Rows.Where(wh => wh.EquPm == equPmToMerge))
+                foreach (var partToMerge in EquPmPartsTable.Rows.Where(wh => wh.EquPm == equPmToMerge).ToList())
                 {
                     var survivorEquPmPart =
                         currentDestEquPmParts.FirstOrDefault(fd => fd.InvId == partToMerge.InvId);
@@ -1134,7 +1134,7 @@ public partial class PreventiveMaintenanceViewModel : GaltezaBaseViewModel
 
         // Migrate pm parts
         var currSurvPmParts = PmPartsTable.Rows.Where(wh => wh.Pm == survivingTask).ToList();
-        foreach (var partToMerge in PmPartsTable.Rows.Where(wh => wh.Pm == taskToMerge))
+        foreach (var partToMerge in PmPartsTable.Rows.Where(wh => wh.Pm == taskToMerge).ToList())
         {
             var survivorPmPart = currSurvPmParts.FirstOrDefault(fd => fd.InvId == partToMerge.InvId);
 
