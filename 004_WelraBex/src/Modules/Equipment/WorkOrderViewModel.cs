@@ -196,6 +196,8 @@ public partial class WorkOrderViewModel : CogMaintBaseViewModel<WoWSearchFields>
                 woLineBom.WOLinesId = woLine.WOLinesId;
                 woLineBom.WoTask = woLine;
                 woLineBom.InventoryId = inv.InventorId;
+                woLine.EquWOLineBOMTable ??= [];
+                woLine.EquWOLineBOMTable.Rows.Add(woLineBom);
             }
 
             woLineBom.PartQty = part.Qty;
@@ -1131,7 +1133,7 @@ public partial class WorkOrderViewModel : CogMaintBaseViewModel<WoWSearchFields>
                     {
                         await equPmTable.PrepareWahooQueryAndReadResults("SELECT EquPmId, COALESCE(e.HoursInterval, p.HoursInterval) AS HoursInterval, COALESCE(e.MilesInterval, p.MilesInterval) " +
                                                                          "AS MilesInterval, DoneAtDate, DoneAtHours, DoneAtMileage " +
-                                                                         $"FROM {nameof(EquPm)} AS e INNER JOIN PmTask AS p ON e.PmId = p.PmId " +
+                                                                         $"FROM {nameof(EquPm)} AS e LEFT JOIN PmTask AS p ON e.PmId = p.PmId " +
                                                                          $"WHERE EquPmId IN ({string.Join(',', equPmIds.Distinct())})");
                         equPms = equPmTable.Rows.ToLookup(e => e.EquPmId);
                     }
