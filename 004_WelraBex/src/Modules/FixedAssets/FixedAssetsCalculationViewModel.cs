@@ -297,10 +297,15 @@ public partial class FixedAssetsCalculationViewModel : GaltezaBaseViewModel
 
             var returnJrnlNbr = 0;
             // A journal is written only when some depreciation was worked out. Either way the
-            // window closes.
+            // window closes, unless the save fails.
             if (totalAssetsCalced > 0 && totalDepreciation > 0)
             {
                 returnJrnlNbr = await SaveFaJournal(PostSingleEntry);
+                if (returnJrnlNbr == 0)
+                {
+                    await OnRefreshAsync(false);
+                    return;
+                }
                 WpfMessageBox.Show($"Calculate Fixed Assets Successful " + NewLine +
                                    "------------------------------- " + NewLine +
                                    "Journal Nbr:      " + returnJrnlNbr + " " + NewLine +
@@ -476,8 +481,8 @@ public partial class FixedAssetsCalculationViewModel : GaltezaBaseViewModel
             var startDate = selectedAsset.ServiceDate ?? selectedAsset.PurchaseDate ?? DateTime.Now;
             var adjustedStartDate = GetStartOfDepreciationPeriod(startDate);
             // DeprCounter − 1 is used because GetMonths counts inclusively. A null counter leaves
-            // the end at the start date, so one month is returned.
-            var endDate = startDate.AddMonths((selectedAsset.DeprCounter - 1) ?? 0);
+            // the end at the start period, so one month is returned.
+            var endDate = adjustedStartDate.AddMonths((selectedAsset.DeprCounter - 1) ?? 0);
             switch (selectedAsset.DeprType)
             {
                 case 1: //StraightLine
@@ -597,7 +602,7 @@ public partial class FixedAssetsCalculationViewModel : GaltezaBaseViewModel
                 return false;
             var startingDate = selectedAsset.ServiceDate ?? selectedAsset.PurchaseDate ?? DateTime.Now;
             var endDate = startingDate.AddMonths(selectedAsset.MonthsAlreadyDepr.GetValueOrDefault());
-            var adjStartDate = endDate.LastDay();
+            var adjStartDate = GetStartOfDepreciationPeriod(endDate);
             var maxEndingDate = selectedAsset.DispDate == null ? DateTime.Now : selectedAsset.DispDate.Value.LastDay();
             if (selectedAsset.DispDate != null &&
                 selectedAsset.DispDate.Value.LastDay() > adjStartDate.AddYears((int)selectedAsset.LifeYears!))
