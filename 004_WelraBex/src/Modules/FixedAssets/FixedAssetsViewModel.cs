@@ -14,6 +14,7 @@ using Galteza.Data.Extensions;
 using Galteza.Data.Tables;
 using SharedCode;
 using System.Threading.Tasks;
+using System.Globalization;
 using Microsoft.Data.SqlClient;
 using WahooORM;
 
@@ -165,8 +166,8 @@ public partial class FixedAssetsViewModel : CogMaintBaseViewModel<FixedAss>
                                                                                      $"SOE in ('FA','FA1') " +
                                                                                      $"AND FACode='{queryAccount?.ToString()?.Replace("'", "''")}' " +
                                                                                      $"AND SOEControlNbr is null AND " +
-                                                                                     $"EffDate >= '{ActivityBeginDate?.Date ?? new DateTime(1900, 1, 1)}' " +
-                                                                                     $"AND EffDate <= '{ActivityEndDate?.Date ?? DateTime.Today}' " +
+                                                                                     $"EffDate >= '{(ActivityBeginDate?.Date ?? new DateTime(1900, 1, 1)).ToString("yyyyMMdd", CultureInfo.InvariantCulture)}' " +
+                                                                                     $"AND EffDate <= '{(ActivityEndDate?.Date ?? DateTime.Today).ToString("yyyyMMdd", CultureInfo.InvariantCulture)}' " +
                                                                                      $"ORDER BY EffDate DESC");
 
             FixedAssetsActivityList.Rows.SuppressChangeNotifications = false;
@@ -364,9 +365,10 @@ public partial class FixedAssetsViewModel : CogMaintBaseViewModel<FixedAss>
             }
 
             var jrnlNbr = await facVm.SaveFaJournal();
-            // SaveFaJournal reports a failed save as -1.
-            if (jrnlNbr == -1)
+            // SaveFaJournal reports a failed save as 0.
+            if (jrnlNbr == 0)
             {
+                HideBusy(false);
                 WpfMessageBox.Show(WpfWindow, "Error saving journal. " + Environment.NewLine + "Please try again.",
                     "Error Saving Journal",
                     MessageBoxButton.OK, MessageBoxImage.Error);
@@ -383,14 +385,15 @@ public partial class FixedAssetsViewModel : CogMaintBaseViewModel<FixedAss>
             if (_depreciationTable.Rows.Count != 0)
             {
                 var fadep = _depreciationTable.Rows[0];
-                // The displayed total includes the depreciation carried in as StartDepr on top of
-                // what was posted.
-                CurrentItem.DepAmount = (fadep.Amount ?? 0) + (CurrentItem.StartDepr ?? 0);
+                // DepAmount holds what was posted. The displayed total includes the depreciation
+                // carried in as StartDepr on top of it.
+                CurrentItem.DepAmount = fadep.Amount;
                 CurrentItem.LastDepDate = fadep.EffDate;
                 CurrentItem.TotalMonthsDep = GetMonths(CurrentItem.ServiceDate ?? CurrentItem.PurchaseDate,
                     CurrentItem.LastDepDate);
+                CurrentItem.WahooModified = WahooRecordStatus.NoChanges;
                 ValueDisplayString =
-                    $"Depreciated Through: {CurrentItem.LastDepDate.GetValueOrDefault().ToShortDateString()}  Total Depreciation: {CurrentItem.DepAmount:C2}  " +
+                    $"Depreciated Through: {CurrentItem.LastDepDate.GetValueOrDefault().ToShortDateString()}  Total Depreciation: {(CurrentItem.DepAmount ?? 0) + (CurrentItem.StartDepr ?? 0):C2}  " +
                     $"Months Depreciated: {CurrentItem.TotalMonthsDep.ToString()}";
             }
 
