@@ -17,10 +17,13 @@ namespace WelraBex.Modules
         private void button_Click(object sender, RoutedEventArgs e)
         {
             string portalAddress = this.PortalAddressTextBox.Text;
-            // Convert.ToInt32 throws FormatException for empty or non-numeric text and
-            // OverflowException beyond Int32 range; fields start empty, so OK before typing an
-            // identifier throws.
-            int databaseId = Convert.ToInt32(this.DatabaseIdTextBox.Text);
+            // Empty, non-numeric or out-of-range text is not a valid identifier; fields start
+            // empty, so OK before typing an identifier does nothing.
+            int databaseId;
+            if (!int.TryParse(this.DatabaseIdTextBox.Text, out databaseId))
+            {
+                return;
+            }
         }
 
         /// <summary>
