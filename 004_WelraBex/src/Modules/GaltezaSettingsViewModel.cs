@@ -747,6 +747,10 @@ public partial class GaltezaSettingsViewModel : GaltezaBaseViewModel
             {
                 EmailProfilesTable.DeleteRow(SelectedEmailProfile);
             }
+            else
+            {
+                return;
+            }
         }
             
         // Stops any sign-in that is still running for the discarded profile.
@@ -1052,7 +1056,14 @@ public partial class GaltezaSettingsViewModel : GaltezaBaseViewModel
                     //generate everything to use. It will get generated if the other phrases calls it
                     if (appSetting is not null)
                     {
-                        PropertyFromString(pInfo, appSetting.SettingsValue, BindAppSettings);
+                        try
+                        {
+                            PropertyFromString(pInfo, appSetting.SettingsValue, BindAppSettings);
+                        }
+                        catch (Exception ex)
+                        {
+                            _logger?.LogError(ex, "Unable to load setting {SettingName}.", pInfo.Name);
+                        }
                     }
                 }
             }
