@@ -10,6 +10,7 @@ using SharedCode;
 using Syncfusion.Windows.Shared;
 using System;
 using System.Collections.ObjectModel;
+using System.Globalization;
 using System.Linq;
 using System.Text.Json;
 using System.Threading.Tasks;
@@ -123,7 +124,7 @@ public partial class BankReconciliationViewModel : GaltezaBaseViewModel
                        if (trans.CheckCleared.Equals(null))
                         { checkCleared = "@CheckCleared = NULL"; }
                         else
-                        { checkCleared = $"@CheckCleared = N'{trans.CheckCleared?.Date}'"; }
+                        { checkCleared = $"@CheckCleared = N'{trans.CheckCleared?.Date.ToString("yyyyMMdd", CultureInfo.InvariantCulture)}'"; }
 
                     //database command to perform update
                 if (BankAccountToReconcile is not null)
@@ -132,9 +133,9 @@ public partial class BankReconciliationViewModel : GaltezaBaseViewModel
                     string cmd = $"EXEC [dbo].[UpdateBankRecTrans] " +
                         $"@bankid = {BankAccountToReconcile.BankAccountInfoId}," +
                         $"@CheckNumber = N'{SqlText(trans.CheckNumber)}'," +
-                        $"@CheckDate = N'{trans.CheckDate}'," +
+                        $"@CheckDate = N'{trans.CheckDate.ToString("s", CultureInfo.InvariantCulture)}'," +
                         $"@Code = N'{SqlText(trans.Code)}'," +
-                        $"@Amount = N'{trans.Amount}'," +
+                        $"@Amount = N'{trans.Amount.ToString(CultureInfo.InvariantCulture)}'," +
                         $"{checkCleared}," +
                         $"@CheckType = {trans.CheckType}";
                     await WahooConnection.ExecuteNonQueryAsync(cmd, transid);
@@ -187,9 +188,9 @@ public partial class BankReconciliationViewModel : GaltezaBaseViewModel
                             string cmd = $"EXEC [dbo].[UpdateBankRecTrans] " +
                 $"@bankid = {BankAccountToReconcile.BankAccountInfoId}," +
                 $"@CheckNumber = N'{SqlText(trans.CheckNumber)}'," +
-                $"@CheckDate = N'{trans.CheckDate}'," +
+                $"@CheckDate = N'{trans.CheckDate.ToString("s", CultureInfo.InvariantCulture)}'," +
                 $"@Code = N'{SqlText(trans.Code)}'," +
-                $"@Amount = N'{trans.Amount}'," +
+                $"@Amount = N'{trans.Amount.ToString(CultureInfo.InvariantCulture)}'," +
                 $"@CheckCleared = NULL, " +
                 $"@CheckType = {trans.CheckType}";
                             await WahooConnection.ExecuteNonQueryAsync(cmd, transid);
@@ -256,7 +257,7 @@ public partial class BankReconciliationViewModel : GaltezaBaseViewModel
                 trans.CheckCleared = !trans.Cleared ? null : StatementDate;
                 string checkCleared;
                 if (!trans.CheckCleared.Equals(null))
-                { checkCleared = $"@CheckCleared = N'{trans.CheckCleared?.Date}'"; }
+                { checkCleared = $"@CheckCleared = N'{trans.CheckCleared?.Date.ToString("yyyyMMdd", CultureInfo.InvariantCulture)}'"; }
                 else
                 { checkCleared = "@CheckCleared = NULL"; }
 
@@ -267,9 +268,9 @@ public partial class BankReconciliationViewModel : GaltezaBaseViewModel
                     string cmd = $"EXEC [dbo].[UpdateBankRecTrans] " +
                         $"@bankid = {BankAccountToReconcile.BankAccountInfoId}," +
                         $"@CheckNumber = N'{SqlText(trans.CheckNumber)}'," +
-                        $"@CheckDate = N'{trans.CheckDate}'," +
+                        $"@CheckDate = N'{trans.CheckDate.ToString("s", CultureInfo.InvariantCulture)}'," +
                         $"@Code = N'{SqlText(trans.Code)}'," +
-                        $"@Amount = N'{trans.Amount}'," +
+                        $"@Amount = N'{trans.Amount.ToString(CultureInfo.InvariantCulture)}'," +
                         $"{checkCleared}," +
                         $"@CheckType = {trans.CheckType}";
                     await WahooConnection.ExecuteNonQueryAsync(cmd, transId);
@@ -343,8 +344,8 @@ public partial class BankReconciliationViewModel : GaltezaBaseViewModel
                 //need to get all unreconciled
                 await ActivityTable.PrepareWahooQueryAndReadResults(
                     $"EXEC [dbo].[GetBankRecTransactions] @bankid = {BankAccountToReconcile.BankAccountInfoId}," +
-                    @$"@startdate = N'{BankAccountToReconcile.OpeningDate.Value}'," +
-                    @$"@enddate = N'{StatementDate}'," +
+                    @$"@startdate = N'{BankAccountToReconcile.OpeningDate.Value.ToString("yyyyMMdd", CultureInfo.InvariantCulture)}'," +
+                    @$"@enddate = N'{StatementDate.ToString("yyyyMMdd", CultureInfo.InvariantCulture)}'," +
                     "@recordtypes = 4, @datetype = 0");
 
                 ActivityTable.Rows.SuppressChangeNotifications = false;
@@ -414,8 +415,8 @@ public partial class BankReconciliationViewModel : GaltezaBaseViewModel
                 //need to get all reconciled
                 await ActivityTable.PrepareWahooQueryAndReadResults(
                     $"EXEC [dbo].[GetBankRecTransactions] @bankid = {BankAccountToReconcile.BankAccountInfoId}," +
-                    $"@startdate = N'{StartDate}'," +
-                    $"@enddate = N'{EndDate}'," +
+                    $"@startdate = N'{StartDate.ToString("yyyyMMdd", CultureInfo.InvariantCulture)}'," +
+                    $"@enddate = N'{EndDate.ToString("yyyyMMdd", CultureInfo.InvariantCulture)}'," +
                     "@recordtypes = 1," +
                     $"@datetype ={(int.TryParse(SelectedUnrecDateMode, out int dateType) ? dateType : 0)}");
 
