@@ -1,3 +1,4 @@
+using System.Globalization;
 using System.Windows;
 
 using CogUiFramework.CogUiBase.WpfMessageBox;
@@ -108,7 +109,7 @@ public partial class ChangeJournalEffectiveDateViewModel : GaltezaBaseViewModel
             if (journal.IsSelected)
             {
                 var command = $"SELECT count(effdate) FROM GLTrans WHERE soe = '{Soe?.Replace("'", "''")}' and jrnlnbr ={JournalNumber}" +
-                              $"and effdate = '{journal.JournalDate.Date}'";
+                              $"and effdate = '{journal.JournalDate.Date.ToString("yyyyMMdd", CultureInfo.InvariantCulture)}'";
 
                 var countedtransactions = await WahooConnection.ExecuteScalerAsync<int>(command);
                 WpfMessageBox.Show(WpfWindow, $"There are {countedtransactions} transactions with the effective date of " +
@@ -227,8 +228,8 @@ public partial class ChangeJournalEffectiveDateViewModel : GaltezaBaseViewModel
 
                     // The old and new dates are taken with .Date, so the time part is dropped.
                     // Only rows whose stored effective date equals that value exactly are changed.
-                    var command = $"Update GLTrans set effdate='{Newdate.Date}' WHERE soe = '{Soe.Replace("'", "''")}' and jrnlnbr ={JournalNumber}" +
-                                  $" and effdate='{journal.JournalDate.Date}'";
+                    var command = $"Update GLTrans set effdate='{Newdate.Date.ToString("yyyyMMdd", CultureInfo.InvariantCulture)}' WHERE soe = '{Soe.Replace("'", "''")}' and jrnlnbr ={JournalNumber}" +
+                                  $" and effdate='{journal.JournalDate.Date.ToString("yyyyMMdd", CultureInfo.InvariantCulture)}'";
 
                     await WahooConnection.ExecuteNonQueryAsync(command, transId);
                 }
