@@ -507,6 +507,29 @@ public partial class CorsViewModel : GaltezaBaseViewModel
                 return false;
             }
 
+            if ((!string.IsNullOrEmpty(LowAcct7) || !string.IsNullOrEmpty(HighAcct7)) &&
+                (string.IsNullOrEmpty(LowAcct7) ||
+                 string.IsNullOrEmpty(HighAcct7)))
+            {
+                HideBusy(true);
+                WpfMessageBox.Show(WpfWindow,
+                    "When one of the Low Account 7 or High Account 7 is entered, the other must be as well.",
+                    "Cost of Roads Spread Validation",
+                    MessageBoxButton.OK, MessageBoxImage.Warning);
+                return false;
+            }
+
+            if ((!string.IsNullOrEmpty(LowAcct7) || !string.IsNullOrEmpty(HighAcct7)) &&
+                string.Compare(LowAcct7, HighAcct7, StringComparison.OrdinalIgnoreCase) > 0)
+            {
+                HideBusy(true);
+                WpfMessageBox.Show(WpfWindow,
+                    "The High Account 7 must be greater than or equal to the low Account 7.",
+                    "Cost of Roads Spread Validation",
+                    MessageBoxButton.OK, MessageBoxImage.Warning);
+                return false;
+            }
+
             if (CreditAcct.AutoIncrementID == 0)
             {
                 HideBusy(true);
@@ -575,8 +598,9 @@ public partial class CorsViewModel : GaltezaBaseViewModel
             return;
         }
 
-        // LoadGlTrans shows its own message on failure and leaves the previously loaded rows in
-        // the table, so the row check below depends only on what is currently in the table.
+        // LoadGlTrans shows its own message on failure. The table is emptied first, so after a
+        // failed load the row check below finds no rows.
+        _glTransTable.Rows.Clear();
         await LoadGlTrans();
 
         if (_glTransTable.Rows.Count <= 0)
@@ -749,6 +773,7 @@ public partial class CorsViewModel : GaltezaBaseViewModel
             // after a lock object was created.
             if (transId != 0) await WahooConnection.TransactionMaintAsync(transId, TransactionActionEnum.ROLLBACK);
             if (journalStatus is not null) await journalStatus.UnlockAsync();
+            foreach (var rec in newEntries) _updateTransTable.Rows.Remove(rec);
             _logger?.LogError(ex, "There was an issue calculating the Cost of Roads Spread.");
             WpfMessageBox.Show(WpfWindow, "There was an issue calculating the Cost of Roads Spread.",
                 "Cost of Roads Spread Calculation Error", MessageBoxButton.OK, MessageBoxImage.Error,
