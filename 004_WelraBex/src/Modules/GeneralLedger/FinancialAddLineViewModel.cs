@@ -225,6 +225,7 @@ namespace WelraBex.Modules.GeneralLedger
                                     else
                                     {
                                         WpfMessageBox.Show(WpfWindow, " The selected account already exists in expense for the selected budget. " + Environment.NewLine + " Unable to add expense account", "Account Already Exists", MessageBoxButton.OK, MessageBoxImage.Warning);
+                                        return;
                                     }
                                 }
                                 else
@@ -418,7 +419,7 @@ namespace WelraBex.Modules.GeneralLedger
                 }
                 temprow.GlAcctId = SelectedBudgetLine.GlAcctId;
                 temprow.IsOriginal = true;
-                if ((Cbvm.SelectedFinancial?.DetailMode ?? false) && SelectedBudgetLine.IsExpense == true)
+                if ((Cbvm.SelectedFinancial?.DetailMode ?? false) && temprow.IsExpense == true)
                 {
                     temprow.LaborAmt = NewAdjustment?.LaborAmt;
                     temprow.EquipAmt = NewAdjustment?.EquipAmt;
