@@ -229,7 +229,7 @@ namespace WelraBex.Modules.GeneralLedger
         try
         {
             // The busy indicator is hidden on the success path and in the catch, and also before
-            // each early return below, except the one where the user declines a blank budget.
+            // each early return below.
             ShowBusy("Loading Financial Setup");
             // first check to see if an option has been selected.
             if (UseLastActual != true && CreateEmpty != true && UsePreviousYear != true)
@@ -238,7 +238,10 @@ namespace WelraBex.Modules.GeneralLedger
                     $" You have not made a selection for creating the budget. Do you want a blank budget? {Environment.NewLine}" +
                     $" Click yes to continue", "No Creation Selected",
                     MessageBoxButton.YesNo, MessageBoxImage.Error) != MessageBoxResult.Yes)
+                {
+                    HideBusy(true);
                     return;
+                }
                 // and make any updates to the financial record
 
                 Financials newFinancials = Fsvm?.FinancialTable.NewRow(true)!;
