@@ -339,9 +339,10 @@ namespace WelraBex.Modules.GeneralLedger
                                     WpfMessageBox.Show(WpfWindow,
                                         $" Last years budget is not in detail mode. Unable to create a new budget from last year. {Environment.NewLine} Please make sure the new budget is in the same mode as last year.",
                                         "Cannot Create", MessageBoxButton.OK, MessageBoxImage.Error);
-                                    // Closing with a false DialogResult leaves the Financials row
-                                    // already saved above in place. Only the catch block removes
-                                    // it.
+                                    // The Financials row already saved above is removed and that
+                                    // removal is saved before closing with a false DialogResult.
+                                    Fsvm?.FinancialTable.DeleteRow(fn);
+                                    if (Fsvm != null) await Fsvm.FinancialTable.UpdateAsync(0);
                                     HideBusy(true);
                                     if (WpfWindow != null) WpfWindow.DialogResult = false;
                                     return;
@@ -352,6 +353,8 @@ namespace WelraBex.Modules.GeneralLedger
                                     WpfMessageBox.Show(WpfWindow,
                                         $" Last years budget is in detail mode. Unable to create a new budget from last year{Environment.NewLine} Please make sure the new budget is in the same mode as last year.",
                                         "Cannot Create", MessageBoxButton.OK, MessageBoxImage.Error);
+                                    Fsvm?.FinancialTable.DeleteRow(fn);
+                                    if (Fsvm != null) await Fsvm.FinancialTable.UpdateAsync(0);
                                     HideBusy(true);
                                     if (WpfWindow != null) WpfWindow.DialogResult = false;
                                     return;
