@@ -373,13 +373,14 @@ public partial class FinancialEditMunicipalViewModel : GaltezaBaseViewModel
             ShowBusy("Applying Changes");
 
             var newvaluearr = new[] { M1 ?? string.Empty, M2 ?? string.Empty, M3 ?? string.Empty, M4 ?? string.Empty, M5 ?? string.Empty, M6 ?? string.Empty, M7 ?? string.Empty, M8 ?? string.Empty, M9 ?? string.Empty, M10 ?? string.Empty, M11 ?? string.Empty, M12 ?? string.Empty };
+            var scaledRows = new HashSet<Budget>();
             foreach (var cell in SelectedGridCells)
             {
                    if(cell.RowData is Budget budget)
                    {
-                       // Scaling happens once per selected cell, so a row with several cells
-                       // selected is scaled again for each one.
-                       if(percentChange != 0)
+                       // Scaling happens once per row, even when several of its cells are
+                       // selected.
+                       if(percentChange != 0 && scaledRows.Add(budget))
                        {
                            budget.BudgetAmt = budget.BudgetAmt * (1 + percentChange);
                        }
@@ -1064,7 +1065,7 @@ public partial class FinancialEditMunicipalViewModel : GaltezaBaseViewModel
                 {
                     // Correct GL accounts and add proper names for all subitems/account items
                     if (line.LineItems == null)
-                        return;
+                        continue;
                     foreach (var lineitem in line.LineItems)
                     {
                         // Names are refreshed from the current GL data so that renamed accounts
