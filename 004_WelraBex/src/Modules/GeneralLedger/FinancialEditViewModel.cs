@@ -333,15 +333,16 @@ public partial class FinancialEditViewModel : GaltezaBaseViewModel
                                     M5 ?? string.Empty, M6 ?? string.Empty, M7 ?? string.Empty, M8 ?? string.Empty,
                                     M9 ?? string.Empty, M10 ?? string.Empty, M11 ?? string.Empty, M12 ?? string.Empty};
 
+            var scaledRows = new HashSet<Budget>();
             foreach (var cell in SelectedGridCells)
             {
                 if (cell.RowData is not Budget row) continue;
 
-                if (percentChange != 0)
+                if (percentChange != 0 && scaledRows.Add(row))
                 {
                     // Scales the yearly amount in place. Example: 1000 with 5% becomes 1000 * 1.05
-                    // = 1050. This runs once for every selected cell, so a row with several
-                    // selected cells is scaled several times.
+                    // = 1050. Each row is scaled once, even when several of its cells are
+                    // selected.
                     row.BudgetAmt = row.BudgetAmt * (1 + percentChange);
                 }
 
@@ -438,9 +439,10 @@ public partial class FinancialEditViewModel : GaltezaBaseViewModel
                 var result = await ShowDeleteConfirmationAsync(WpfWindow!, "Are you sure you want to delete the selected item?", "WelraBex", MenuId.GeneralLedger);
                 if (result)
                 {
-                    // Only the in-memory list changes here. The line is not marked as modified, so
-                    // this removal does not count as unsaved work on close.
+                    // Only the in-memory list changes here. The line is marked as modified, so
+                    // this removal counts as unsaved work on close.
                     SelectedLine.LineItems?.Remove(SelectedLineItem);
+                    SelectedLine.WahooModified |= WahooRecordStatus.RecordChanged;
                 }
             }
         }
@@ -926,8 +928,8 @@ public partial class FinancialEditViewModel : GaltezaBaseViewModel
 
             foreach (var balanceset in fdbs.BalanceSheetTable.Rows)
             {
-                // One line with no items ends the whole load loop, so later lines are not shown.
-                if (balanceset.LineItems == null) return;
+                // A line with no items skips the account lookup but is still shown.
+                if (balanceset.LineItems != null)
                 foreach (var acct in balanceset.LineItems)
                 {
                     var accts = glAcctsData.GetGlAcctsFromId(acct.GlAcctId);
