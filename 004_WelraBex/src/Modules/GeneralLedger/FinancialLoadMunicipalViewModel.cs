@@ -40,8 +40,8 @@ namespace WelraBex.Modules.GeneralLedger
         public int? SelectedYear
         {
             get => diq;
-            // Setting the year reloads the grid synchronously, so the list matches the new year
-            // before the setter returns.
+            // Setting the year starts a reload of the grid on the calling thread; the list
+            // matches the new year once that load finishes.
             set
             {
                 SetProperty(ref diq, value, nameof(SelectedYear));
@@ -202,9 +202,9 @@ namespace WelraBex.Modules.GeneralLedger
 
         void ResetGrid()
         {
-            // Blocks the UI thread until the load finishes; Task.Run keeps the awaits off the UI
-            // context, which avoids a deadlock on Wait.
-            Task.Run(async () => await LoadGridDateAsync()).Wait();
+            // Starts the load on the UI context without blocking; LoadGridDateAsync handles its
+            // own errors.
+            _ = LoadGridDateAsync();
         }
 
         async Task LoadGridDateAsync()
