@@ -291,6 +291,11 @@ namespace WelraBex.Modules.GeneralLedger
                             HideBusy();
                             return;
                         }
+                        RevenueAccts.Clear();
+                        ExpenseAccts.Clear();
+                        AssetAccts.Clear();
+                        LiabilitiesAccts.Clear();
+                        FundEquityAccts.Clear();
                         //Look at all the accts and summarize the needed accounts for the budget.
                         foreach (GLAccts acct2 in acct.ChildAccountList)
                         {
