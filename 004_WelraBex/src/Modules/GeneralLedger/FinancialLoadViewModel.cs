@@ -371,10 +371,6 @@ namespace WelraBex.Modules.GeneralLedger
 
                 foreach (var year in FinancialTable.Rows)
                 {
-                    // The lookup uses the calendar year of the start date, but any year added
-                    // below uses FiscalYearInt, which can be one higher.
-                    var item = _yearTable.Rows.FirstOrDefault(fd => fd.Year == year.FiscalYear.Year);
-
                     // A fiscal year ending in the next calendar year is numbered by its end year,
                     // e.g. a start of 07/01/2024 gives 2025.
                     if ((year.FiscalYear.AddYears(1).AddDays(-1).Year) > (year.FiscalYear.Year))
@@ -385,6 +381,9 @@ namespace WelraBex.Modules.GeneralLedger
                     {
                         year.FiscalYearInt = year.FiscalYear.Year;
                     }
+
+                    // The lookup and any year added below both use FiscalYearInt.
+                    var item = _yearTable.Rows.FirstOrDefault(fd => fd.Year == year.FiscalYearInt);
 
                     // Years with a saved budget but no GL transactions are still listed.
                     if (item is null)
