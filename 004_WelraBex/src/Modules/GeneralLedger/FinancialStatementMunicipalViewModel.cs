@@ -442,9 +442,12 @@ namespace WelraBex.Modules.GeneralLedger
                             if (amt != null)
                                 budgetSheet[$"E{rownum}"].Value2 = amt;
                         }
-                        budgetSheet[$"F{rownum}"].Formula = $"=E{rownum}-(C{rownum}+D{rownum})";
-                        budgetSheet[$"G{rownum}"].Formula = $"=IF(C{rownum}=0,,(E{rownum}/(C{rownum}+D{rownum}))-1)";
-                        budgetSheet[$"G{rownum}"].NumberFormat = "0.00%";
+                        if (!SelectedFinancial.DetailMode)
+                        {
+                            budgetSheet[$"F{rownum}"].Formula = $"=E{rownum}-(C{rownum}+D{rownum})";
+                            budgetSheet[$"G{rownum}"].Formula = $"=IF(C{rownum}=0,,(E{rownum}/(C{rownum}+D{rownum}))-1)";
+                            budgetSheet[$"G{rownum}"].NumberFormat = "0.00%";
+                        }
                         rownum++;
                     }
 
@@ -1094,7 +1097,7 @@ namespace WelraBex.Modules.GeneralLedger
                 int beginrow = rownum;
                 foreach (var row in budgetrows ?? Enumerable.Empty<FdBudget>())
                 {
-                    if (!row.IsExpense)
+                    if (!row.IsExpense && row.Account != null)
                     {
                         string compstring;
                         compstring = row.GlAcctId.ToString() + row.Account?.AcctLevel + row.DisplayType;
@@ -1144,7 +1147,7 @@ namespace WelraBex.Modules.GeneralLedger
                 int beginrow2 = rownum;
                 foreach (var row in budgetrows ?? Enumerable.Empty<FdBudget>())
                 {
-                    if (row.IsExpense)
+                    if (row.IsExpense && row.Account != null)
                     {
                         string compstring;
                         compstring = row.GlAcctId.ToString() + row.Account?.AcctLevel + row.DisplayType;
