@@ -420,9 +420,8 @@ public partial class FinancialStatementViewModel(ILogger<FinancialStatementViewM
 			int currentrow = rowctr;
 			foreach (var row in orginalbudgetlines)
 			{
-				// Lines with no Account are skipped here. The month sheets do not skip them.
-				// Because the month sheets point at the same row numbers on Budget Details, their
-				// rows only line up when every budget line has an Account.
+				// Lines with no Account are skipped here and on the month sheets, so the month
+				// sheets' rows line up with the same row numbers on Budget Details.
 				if (!row.IsExpense && row.Account is not null)
 				{
 					var compstring = $"{row.GlAcctId}{row.Account?.AcctLevel}{row.DisplayType}";
@@ -454,7 +453,7 @@ public partial class FinancialStatementViewModel(ILogger<FinancialStatementViewM
 					{
 						budgetsheet[$"O{rowctr}"].Formula = $"=C{rowctr}";
 						// Detail-mode actual for the row.
-						budgetsheet[$"P{rowctr}"].Formula = $"=SUM(D{rowctr},F{rowctr},H{rowctr},J{rowctr},L{rowctr},N{rowctr})";
+						budgetsheet[$"P{rowctr}"].Formula = $"=SUM(E{rowctr},F{rowctr},H{rowctr},J{rowctr},L{rowctr},N{rowctr})";
 						budgetsheet[$"Q{rowctr}"].Formula = $"=P{rowctr}-O{rowctr}";
 						// The percent variance is 0 when the budget is 0, which avoids a
 						// divide-by-zero.
@@ -1328,7 +1327,7 @@ public partial class FinancialStatementViewModel(ILogger<FinancialStatementViewM
 			{
 				foreach (var row in budgetrows)
 				{
-					if (!row.IsExpense)
+					if (!row.IsExpense && row.Account is not null)
 					{
 						var compstring = $"{row.GlAcctId}{row.Account?.AcctLevel}{row.DisplayType}";
 						var amount = selectedmonth?.Where(wh => string.Equals(wh.LevelKey, compstring, StringComparison.CurrentCulture)).Sum(sm => sm.Amount);
@@ -1434,7 +1433,7 @@ public partial class FinancialStatementViewModel(ILogger<FinancialStatementViewM
 			{
 				foreach (var row in budgetrows)
 				{
-					if (row.IsExpense)
+					if (row.IsExpense && row.Account is not null)
 					{
 						var compstring = $"{row.GlAcctId}{row.Account?.AcctLevel}{row.DisplayType}";
 						var amount = selectedmonth?.Where(wh => string.Equals(wh.LevelKey, compstring, StringComparison.CurrentCulture)).Sum(sm => sm.Amount);
