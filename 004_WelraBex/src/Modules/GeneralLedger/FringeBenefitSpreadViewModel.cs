@@ -212,10 +212,10 @@ public partial class FringeBenefitSpreadViewModel : GaltezaBaseViewModel
             if (!String.IsNullOrEmpty(Acct3ExclusionString))
             {
                 string[] excludeArray = GetExclusionArray(Acct3ExclusionString);
-                // Contains is case-sensitive, and Acct3 arrives upper-cased. An exclusion entry
-                // therefore matches only when it is typed in upper case and in full.
+                // The match ignores case, so an exclusion entry matches the upper-cased Acct3
+                // whenever it is typed in full.
                 _filteredTrans = _filteredTrans
-                    .Where(rw => !excludeArray.Contains(rw.Acct3))
+                    .Where(rw => !excludeArray.Contains(rw.Acct3, StringComparer.OrdinalIgnoreCase))
                     .ToWahooObservableCollection();
             }
 
