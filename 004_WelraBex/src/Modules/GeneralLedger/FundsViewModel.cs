@@ -201,7 +201,7 @@ namespace WelraBex.Modules.GeneralLedger
                 await glAccts.PrepareWahooQueryAndReadResults(
                     $"SELECT * FROM {nameof(GLAccts)} WHERE AutoIncrementID IN ({string.Join(", ", glAcctMap.Keys)})");
 
-                foreach (var row in glAccts.Rows)
+                foreach (var row in glAccts.Rows.ToList())
                 {
                     var oldGlAcct = _glAcctData.GetGlAcctsFromId(row.AutoIncrementID);
                     // This looks for an account that already exists under the new fund number with
