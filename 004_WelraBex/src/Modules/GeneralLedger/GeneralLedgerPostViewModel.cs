@@ -930,10 +930,17 @@ public partial class GeneralLedgerPostViewModel : CogPostBaseViewModel
         {
             ShowBusy("Committing Journal");
 
-            // These two returns leave the busy indicator showing, because HideBusy is not called
-            // here.
-            if (string.IsNullOrEmpty(LoadedJournalSoe)) return false;
-            if (LoadedJournalNumber == null) return false;
+            // These two returns hide the busy indicator before leaving.
+            if (string.IsNullOrEmpty(LoadedJournalSoe))
+            {
+                HideBusy(false);
+                return false;
+            }
+            if (LoadedJournalNumber == null)
+            {
+                HideBusy(false);
+                return false;
+            }
 
             // If no description set the defaults using the SOE and the EffDate or last post EffDate (probably not the current EffDate as people might commit without refreshing the UI.)
             if (string.IsNullOrEmpty(LoadedJournalDescription))
@@ -1105,10 +1112,9 @@ public partial class GeneralLedgerPostViewModel : CogPostBaseViewModel
     {
         if (await DoCheckIfWahooRecordHasPendingChanges(CurrentItem)) return;
             
-        // With no posting journal these are null. With an empty table, Min and Max on the rows
-        // would throw, and nothing here catches that.
-        var startDate = PostingJournal?.PostJournalTable.Rows.Min(mn => mn.EffDate);
-        var endDate = PostingJournal?.PostJournalTable.Rows.Max(mx => mx.EffDate);
+        // With no posting journal these are null. With an empty table they are null as well.
+        var startDate = PostingJournal?.PostJournalTable.Rows.Min(mn => (DateTime?)mn.EffDate);
+        var endDate = PostingJournal?.PostJournalTable.Rows.Max(mx => (DateTime?)mx.EffDate);
         
         // Process report
         var reportParams = "p_ReportTableS=PST|" +
