@@ -237,6 +237,7 @@ namespace WelraBex.Modules.GeneralLedger
                             " Error saving transactions." + Environment.NewLine + " " + e.Message + ".",
                             "Cannot Make Deposit",
                             MessageBoxButton.OK, MessageBoxImage.Error);
+                        await ReloadData();
                         HideBusy(false);
                         return;
                     }
