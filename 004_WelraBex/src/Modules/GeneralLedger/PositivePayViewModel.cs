@@ -150,6 +150,7 @@ public partial class PositivePayViewModel : GaltezaBaseViewModel
             // Rows from an earlier load are dropped first so a second search does not stack onto
             // the first.
             _activityTable.Rows.Clear();
+            SelectedTransactions.Clear();
 
             // The dates go into the query text in the current culture's DateTime format, so the
             // stored procedure must be able to parse that form.
@@ -182,8 +183,8 @@ public partial class PositivePayViewModel : GaltezaBaseViewModel
             {
                 if (trans.Cleared)
                 {
-                    // Nothing clears SelectedTransactions here, so checks picked on an earlier
-                    // load stay selected alongside the new ones.
+                    // SelectedTransactions was emptied before the query, so only checks from
+                    // this load are selected.
                     SelectedTransactions.Add(trans);
                 }
             }
