@@ -140,12 +140,11 @@ namespace WelraBex.Modules.GeneralLedger
             }
 
             var newline = SelectedField.DisplaySeq;
-            // Numbers below 1 are refused and the previous value is restored. The row is then
-            // marked Existing so the rejected edit does not count as a pending change.
+            // Numbers below 1 are refused and the previous value is restored. The row keeps its
+            // status, so a new row is still inserted and its other edits are still saved.
             if (newline < 1)
             {
                 SelectedField.DisplaySeq = _oldLine;
-                SelectedField.WahooModified = WahooRecordStatus.Existing;
                 WpfMessageBox.Show(WpfWindow, $" The soe field could not be reorder. Number has to be at least 1.",
                     "Invalid Entry", MessageBoxButton.OK, MessageBoxImage.Warning);
                 return;
@@ -296,10 +295,9 @@ namespace WelraBex.Modules.GeneralLedger
                 ShowBusy("Adding new field");
                 var newRow = CurrentItem.ReferenceTable.NewRow(true);
                 newRow.SOE = CurrentItem.SOE;
-                // The new row goes after the highest existing sequence. Max throws on an empty
-                // collection, so adding the first field to an empty list ends in the error
-                // handler.
-                newRow.DisplaySeq = CurrentItem.ReferenceTable.Rows.Max(fd => fd.DisplaySeq) + 1;
+                // The new row goes after the highest existing sequence, or gets 1 when the list
+                // is empty.
+                newRow.DisplaySeq = CurrentItem.ReferenceTable.Rows.Select(fd => fd.DisplaySeq).DefaultIfEmpty(0).Max() + 1;
                 newRow.Required = false;
                 SelectedField = newRow;
                 newRow.RelField = string.Empty;
