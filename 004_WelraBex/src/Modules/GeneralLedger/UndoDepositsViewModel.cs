@@ -6,6 +6,7 @@ using Galteza.Data.CustomData;
 using Galteza.Data.Tables;
 using SharedCode;
 using System;
+using System.Globalization;
 using System.Threading;
 using System.Threading.Tasks;
 using System.Windows;
@@ -103,13 +104,17 @@ namespace WelraBex.Modules.GeneralLedger
 
         // This query groups the bank-side rows into one row per journal, using SUM for the amount
         // and MAX for everything else, with the newest journal first. Only deposits from the
-        // current fiscal year start onward are listed; if no start date is set, the default date
-        // is used and every deposit matches.
+        // current fiscal year start onward are listed; if no start date is set, no date filter
+        // is applied and every deposit matches.
         await JournalsForUnpay.PrepareWahooQueryAndReadResults(
 @"SELECT MAX(GLTrans.JrnlNbr) as JrnlNbr, MAX(GLTrans.EffDate) as EffDate, MAX(BankAccountInfo.BankAccountDescription) as BankAccountDescription, " +
  "SUM(Amount) as Amount , MAX(CheckCleared) as CheckCleared " +
  "FROM GLTrans LEFT JOIN BankAccountInfo ON(BankAccountInfo.BankAccountInfoId = GLTrans.Flag2) " +
- "WHERE gltrans.SOE = 'DEP' AND GLTrans.SOEType = 'BNK' AND GLTrans.JrnlNbr IS NOT NULL AND EffDate >= '" + Galteza.Data.Common.StaticData.SysFiscalYearStartDate.GetValueOrDefault().Date + "' GROUP BY GLTRANS.JrnlNbr ORDER BY GLTrans.JrnlNbr DESC");
+ "WHERE gltrans.SOE = 'DEP' AND GLTrans.SOEType = 'BNK' AND GLTrans.JrnlNbr IS NOT NULL" +
+ (Galteza.Data.Common.StaticData.SysFiscalYearStartDate.HasValue
+   ? " AND EffDate >= '" + Galteza.Data.Common.StaticData.SysFiscalYearStartDate.Value.Date.ToString("yyyyMMdd", CultureInfo.InvariantCulture) + "'"
+   : string.Empty) +
+ " GROUP BY GLTRANS.JrnlNbr ORDER BY GLTrans.JrnlNbr DESC");
 
         // One extra query runs for each deposit to fill its detail lines. The amount sign is
         // flipped, so a detail stored as -100 is shown as 100.
