@@ -518,6 +518,7 @@ namespace WelraBex.Modules.HumanResources
                                 && ValidateDepend(dependent) == false)
                             {
                                 await WahooConnection.TransactionMaintAsync(transId, SharedCode.TransactionActionEnum.TransactionRollback);
+                                DataGridEndUpdate();
                                 return false;
                             }
                         }
@@ -551,6 +552,7 @@ namespace WelraBex.Modules.HumanResources
                 catch (Exception err)
                 {
                     await WahooConnection!.TransactionMaintAsync(transId, TransactionRollback);
+                    DataGridEndUpdate();
                     HideBusy(true);
                     _logger?.LogError(err, "There was an issue with saving the changes made to the Employee.");
                     WpfMessageBox.Show(WpfWindow!,
