@@ -103,10 +103,11 @@ namespace WelraBex.Modules.HumanResources
                     root.Form1094BUpstreamDetail[k].Form1095BUpstreamDetail[i].CorrectedInd = DigitBooleanType.Item0;
                     root.Form1094BUpstreamDetail[k].Form1095BUpstreamDetail[i].TaxYr = SelectedReportYear.ToString();
 
-                    // If emp.State does not parse, TryParse leaves x at the enum's default value
-                    // and the address is still written with it; no error is raised here.
+                    // If emp.State does not parse, ignoring case, an error is raised rather than
+                    // writing the enum's default value into the address.
                     StateType x;
-                    Enum.TryParse(emp.State, out x);
+                    if (!Enum.TryParse(emp.State, true, out x))
+                        throw new InvalidOperationException("Employee " + emp.EmpNbr + " has an unrecognized state: " + emp.State);
                     // The responsible individual is the employee. The name control comes from
                     // LastName and falls back to FirstName only when LastName is null, not when it
                     // is empty.
