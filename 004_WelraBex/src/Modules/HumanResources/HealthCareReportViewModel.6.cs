@@ -373,8 +373,8 @@ namespace WelraBex.Modules.HumanResources
                             };
 
                         // A yearly full-time count is written only inside the yearly detail. If
-                        // the offer months differ but the counts are all equal, neither this
-                        // branch nor the monthly one below writes a full-time count.
+                        // the offer months differ or scenario 4 runs, the monthly branch below
+                        // writes the counts instead.
                         if (allFteMatch)
                         {
                             temp.Form1094CUpstreamDetail[i].ALEMemberInformationGrp.YearlyALEMemberDetail
@@ -393,8 +393,8 @@ namespace WelraBex.Modules.HumanResources
                     }
 
                     // This writes into the monthly groups, which exist because a differing
-                    // full-time count forces them to be created above.
-                    if (!allFteMatch)
+                    // full-time count or a monthly offer forces them to be created above.
+                    if (!allFteMatch || !allMonthsMatch || isTestS4)
                     {
                         temp.Form1094CUpstreamDetail[i].ALEMemberInformationGrp.JanALEMonthlyInfoGrp
                             .ALEMemberFTECnt = employer.NumFulltimeEmployees[0].ToString();
@@ -424,7 +424,7 @@ namespace WelraBex.Modules.HumanResources
 
                     // Monthly totals rely in the same way on a differing total count having forced
                     // the monthly groups into existence.
-                    if (!allEmployeesMatch)
+                    if (!allEmployeesMatch || !allMonthsMatch || isTestS4)
                     {
                         temp.Form1094CUpstreamDetail[i].ALEMemberInformationGrp.JanALEMonthlyInfoGrp.TotalEmployeeCnt =
                             employer.NumEmployees[0].ToString();
@@ -909,62 +909,62 @@ namespace WelraBex.Modules.HumanResources
                                     Item3 = new MonthlyICHRAZipCdGrpType
                                     {
                                         JanICHRAZipCd =
-                                            !string.IsNullOrEmpty(offerOfCoverage?[0].Zipcode)
+                                            !string.IsNullOrEmpty(offerOfCoverage?[0]?.Zipcode)
                                                 ? FormatString(offerOfCoverage?[0].Zipcode, "", 5,
                                                     true)
                                                 : null,
                                         FebICHRAZipCd =
-                                            !string.IsNullOrEmpty(offerOfCoverage?[1].Zipcode)
+                                            !string.IsNullOrEmpty(offerOfCoverage?[1]?.Zipcode)
                                                 ? FormatString(offerOfCoverage?[1].Zipcode, "", 5,
                                                     true)
                                                 : null,
                                         MarICHRAZipCd =
-                                            !string.IsNullOrEmpty(offerOfCoverage?[2].Zipcode)
+                                            !string.IsNullOrEmpty(offerOfCoverage?[2]?.Zipcode)
                                                 ? FormatString(offerOfCoverage?[2].Zipcode, "", 5,
                                                     true)
                                                 : null,
                                         AprICHRAZipCd =
-                                            !string.IsNullOrEmpty(offerOfCoverage?[3].Zipcode)
+                                            !string.IsNullOrEmpty(offerOfCoverage?[3]?.Zipcode)
                                                 ? FormatString(offerOfCoverage?[3].Zipcode, "", 5,
                                                     true)
                                                 : null,
                                         MayICHRAZipCd =
-                                            !string.IsNullOrEmpty(offerOfCoverage?[4].Zipcode)
+                                            !string.IsNullOrEmpty(offerOfCoverage?[4]?.Zipcode)
                                                 ? FormatString(offerOfCoverage?[4].Zipcode, "", 5,
                                                     true)
                                                 : null,
                                         JunICHRAZipCd =
-                                            !string.IsNullOrEmpty(offerOfCoverage?[5].Zipcode)
+                                            !string.IsNullOrEmpty(offerOfCoverage?[5]?.Zipcode)
                                                 ? FormatString(offerOfCoverage?[5].Zipcode, "", 5,
                                                     true)
                                                 : null,
                                         JulICHRAZipCd =
-                                            !string.IsNullOrEmpty(offerOfCoverage?[6].Zipcode)
+                                            !string.IsNullOrEmpty(offerOfCoverage?[6]?.Zipcode)
                                                 ? FormatString(offerOfCoverage?[6].Zipcode, "", 5,
                                                     true)
                                                 : null,
                                         AugICHRAZipCd =
-                                            !string.IsNullOrEmpty(offerOfCoverage?[7].Zipcode)
+                                            !string.IsNullOrEmpty(offerOfCoverage?[7]?.Zipcode)
                                                 ? FormatString(offerOfCoverage?[7].Zipcode, "", 5,
                                                     true)
                                                 : null,
                                         SepICHRAZipCd =
-                                            !string.IsNullOrEmpty(offerOfCoverage?[8].Zipcode)
+                                            !string.IsNullOrEmpty(offerOfCoverage?[8]?.Zipcode)
                                                 ? FormatString(offerOfCoverage?[8].Zipcode, "", 5,
                                                     true)
                                                 : null,
                                         OctICHRAZipCd =
-                                            !string.IsNullOrEmpty(offerOfCoverage?[9].Zipcode)
+                                            !string.IsNullOrEmpty(offerOfCoverage?[9]?.Zipcode)
                                                 ? FormatString(offerOfCoverage?[9].Zipcode, "", 5,
                                                     true)
                                                 : null,
                                         NovICHRAZipCd =
-                                            !string.IsNullOrEmpty(offerOfCoverage?[10].Zipcode)
+                                            !string.IsNullOrEmpty(offerOfCoverage?[10]?.Zipcode)
                                                 ? FormatString(offerOfCoverage?[10].Zipcode, "",
                                                     5, true)
                                                 : null,
                                         DecICHRAZipCd =
-                                            !string.IsNullOrEmpty(offerOfCoverage?[11].Zipcode)
+                                            !string.IsNullOrEmpty(offerOfCoverage?[11]?.Zipcode)
                                                 ? FormatString(offerOfCoverage?[11].Zipcode, "",
                                                     5, true)
                                                 : null
