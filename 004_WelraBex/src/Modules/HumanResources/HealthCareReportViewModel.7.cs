@@ -80,7 +80,7 @@ namespace WelraBex.Modules.HumanResources
 
                                 hraLst[date.Month - 1] = new EmployeeOfferOfCoverage
                                 {
-                                    AuthorizedEmployers = authorized.Where(an => date.Date >= an.EffectiveDt && date.Date <= an.TermDt.GetValueOrDefault()).Select(an => an.EmployerId).ToArray(),
+                                    AuthorizedEmployers = authorized.Where(an => date.Date >= an.EffectiveDt && date.Date <= an.TermDt.GetValueOrDefault(DateTime.MaxValue)).Select(an => an.EmployerId).ToArray(),
                                     OfferCode = OfferCoverageType.Item1E, // Affordable Safe Harbors lories, reimburesement will display as an offer and not have a contribution
                                     Contribution = 0m,
                                     SafeHarborCode = SafeHarborCdType.Item3, // affordable safe harbors always have the hra offer
