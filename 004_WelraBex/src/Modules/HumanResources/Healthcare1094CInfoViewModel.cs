@@ -328,6 +328,7 @@ public partial class Healthcare1094CInfoViewModel : CogMaintBaseViewModel<Health
 
             if (await DoCheckIfWahooRecordHasPendingChanges(CurrentItem))
             {
+                HideBusy();
                 return;
             }
 
