@@ -89,8 +89,7 @@ namespace WelraBex.Modules.HumanResources
                 Zipcode = orgZip;
             }
 
-            // The flag can only be switched on here, never off. On a reused instance it stays true
-            // after the offer code changes to a non-HRA one.
+            // The flag is set for the HRA codes and cleared for any other code.
             if (OfferCode == OfferCoverageType.Item1L ||
                 OfferCode == OfferCoverageType.Item1M ||
                 OfferCode == OfferCoverageType.Item1N ||
@@ -102,9 +101,13 @@ namespace WelraBex.Modules.HumanResources
             {
                 IsOfferHra = true;
             }
+            else
+            {
+                IsOfferHra = false;
+            }
 
             // This covers the eight HRA codes plus B, C, D, E, J and K. Like IsOfferHra, it is
-            // only ever set and never cleared.
+            // cleared for any other code.
             if (OfferCode == OfferCoverageType.Item1B ||
                 OfferCode == OfferCoverageType.Item1C ||
                 OfferCode == OfferCoverageType.Item1D ||
@@ -121,6 +124,10 @@ namespace WelraBex.Modules.HumanResources
                 OfferCode == OfferCoverageType.Item1U)
             {
                 IsShowEmployeeContribution = true;
+            }
+            else
+            {
+                IsShowEmployeeContribution = false;
             }
         }
     }
