@@ -178,6 +178,7 @@ namespace WelraBex.Modules.HumanResources
             {
                 _logger?.LogError(ex, "There was an issue loading the xml documents.");
                 WpfMessageBox.Show(WpfWindow, "There was an issue loading the xml documents.", "Load Error", MessageBoxButton.OK, MessageBoxImage.Error, exception: ex);
+                return;
             }
             
             // Grab the employer from the settings if we are just filing the 1094
@@ -289,8 +290,10 @@ namespace WelraBex.Modules.HumanResources
             // Always filed as a non-aggregated ALE member, so the other-ALE-members list is never
             // written from this path.
             employer.IsAggregatedAleMember = false;
-            // Only this flag is set here. The B and 1095-C flags keep whatever the last
-            // LoadAcaFiles left, and GenerateAcaCorrection checks those first.
+            // The B and 1095-C flags are cleared so that GenerateAcaCorrection builds only the
+            // 1094-C.
+            isBForm = false;
+            is1095CForm = false;
             is1094CForm = true;
             GenerateAcaCorrection(employer);
         }
@@ -847,6 +850,7 @@ namespace WelraBex.Modules.HumanResources
                 {
                     _logger?.LogError(ex, "There was an issue creating the 1094/1095 B correction file.");
                     WpfMessageBox.Show(WpfWindow, "There was an issue creating the 1094/1095 B correction file.", "Unable to Create Correction File", MessageBoxButton.OK, MessageBoxImage.Error, exception: ex);
+                    formB = null;
                 }
 
                 fileName = $"1094B";
@@ -880,6 +884,7 @@ namespace WelraBex.Modules.HumanResources
                 {
                     _logger?.LogError(ex, "There was an issue creating the 1095 C correction file.");
                     WpfMessageBox.Show(WpfWindow, "There was an issue creating the 1095 C correction file.", "Unable to Create Correction File", MessageBoxButton.OK, MessageBoxImage.Error, exception: ex);
+                    form1095C = null;
                 }
                 // Null means the offer-code check failed and the user was already told, so no
                 // files are written.
@@ -911,6 +916,7 @@ namespace WelraBex.Modules.HumanResources
                 {
                     _logger?.LogError(ex, "There was an issue creating the 1094 C correction file.");
                     WpfMessageBox.Show(WpfWindow, "There was an issue creating the 1094 C correction file.", "Unable to Create Correction File", MessageBoxButton.OK, MessageBoxImage.Error, exception: ex);
+                    form1095C = null;
                 }
                 if (form1095C == null)
                 {
@@ -1568,9 +1574,10 @@ namespace WelraBex.Modules.HumanResources
                             correction1094C.Form1094CUpstreamDetail[i].ALEMemberInformationGrp!.YearlyALEMemberDetail.TotalEmployeeCnt = employer.NumEmployees[0].ToString();
                         }
                     }
-                    // Varying full-time counts go month by month. Example: 40 in January and 42 in
-                    // February means both values are written.
-                    if (!allFte)
+                    // Varying full-time counts go month by month, as do all counts when there is no
+                    // yearly detail. Example: 40 in January and 42 in February means both values
+                    // are written.
+                    if (!allFte || !allMec)
                     {
                         correction1094C.Form1094CUpstreamDetail[i].ALEMemberInformationGrp!.JanALEMonthlyInfoGrp.ALEMemberFTECnt = employer.NumFulltimeEmployees[0].ToString();
                         correction1094C.Form1094CUpstreamDetail[i].ALEMemberInformationGrp!.FebALEMonthlyInfoGrp.ALEMemberFTECnt = employer.NumFulltimeEmployees[1].ToString();
@@ -1586,7 +1593,7 @@ namespace WelraBex.Modules.HumanResources
                         correction1094C.Form1094CUpstreamDetail[i].ALEMemberInformationGrp!.DecALEMonthlyInfoGrp.ALEMemberFTECnt = employer.NumFulltimeEmployees[11].ToString();
                     }
                     
-                    if (!allEmp)
+                    if (!allEmp || !allMec)
                     {
                         correction1094C.Form1094CUpstreamDetail[i].ALEMemberInformationGrp!.JanALEMonthlyInfoGrp.TotalEmployeeCnt = employer.NumEmployees[0].ToString();
                         correction1094C.Form1094CUpstreamDetail[i].ALEMemberInformationGrp!.FebALEMonthlyInfoGrp.TotalEmployeeCnt = employer.NumEmployees[1].ToString();
@@ -2126,7 +2133,7 @@ namespace WelraBex.Modules.HumanResources
         /// <summary>
         /// Cleans free text for the XML fields. It trims the input, keeps letters, digits (when
         /// allowNum is true) and the listed symbols, collapses runs of whitespace or hyphens to one
-        /// character, escapes '&amp;', '&lt;' and '"' as entities, and stops once the result
+        /// character, leaves entity escaping to the XML serializer, and stops once the result
         /// reaches maxLength. Example: "  12  Oak St.--N " with "-/ " and 35 gives "12 Oak St-N".
         /// Null or empty input gives an empty string.
         /// </summary>
@@ -2148,15 +2155,15 @@ namespace WelraBex.Modules.HumanResources
                 {
                     // Skips a whitespace character that would follow another kept whitespace
                     // character. Example: "Oak   St" gives "Oak St".
-                    if(!char.IsWhiteSpace(str[i]) || !char.IsWhiteSpace(fixedString[fixedString.Length - 1]))
+                    if(!char.IsWhiteSpace(str[i]) || (fixedString.Length > 0 && !char.IsWhiteSpace(fixedString[fixedString.Length - 1])))
                     {
                         // Skips a hyphen that would follow another kept hyphen. Example: "A--B"
                         // gives "A-B".
-                        if(!(str[i] == '-') || !(fixedString[fixedString.Length - 1] == '-'))
+                        if(!(str[i] == '-') || fixedString.Length == 0 || !(fixedString[fixedString.Length - 1] == '-'))
                         {
                             if (str[i].Equals('&'))
                             {
-                                fixedString += "&amp;";
+                                fixedString += '&';
                             }
                             else if (str[i].Equals("'"))
                             {
@@ -2164,11 +2171,11 @@ namespace WelraBex.Modules.HumanResources
                             }
                             else if (str[i].Equals('<'))
                             {
-                                fixedString += "&lt;";
+                                fixedString += '<';
                             }
                             else if (str[i].Equals('"'))
                             {
-                                fixedString += "&quot;";
+                                fixedString += '"';
                             }
                             else
                             {
