@@ -225,8 +225,8 @@ public partial class MetLifeFileViewModel : GaltezaBaseViewModel
             this.WahooTableConfiguration(_weeklyPaidPrsTable);
             _weeklyPaidPrsTable.Rows.SuppressChangeNotifications = true;
             // This query keeps per-date quantities so FillEmployeeData can pick out a single week.
-            // Identical quantities on the same date for one employee collapse into one row.
-            await _weeklyPaidPrsTable.PrepareWahooQueryAndReadResults($"select EmpNbr, Qty, EffDate from GLTransPaidPRs where EffDate > '{SelectedDate.AddMonths(-12):MM/dd/yyyy}' AND EffDate <= '{SelectedDate:MM/dd/yyyy}' group by EmpNbr, Qty, EffDate");
+            // Quantities on the same date for one employee are summed into one row.
+            await _weeklyPaidPrsTable.PrepareWahooQueryAndReadResults($"select EmpNbr, sum(Qty) as Qty, EffDate from GLTransPaidPRs where EffDate > '{SelectedDate.AddMonths(-12):MM/dd/yyyy}' AND EffDate <= '{SelectedDate:MM/dd/yyyy}' group by EmpNbr, EffDate");
             _paidPrsTable.Rows.SuppressChangeNotifications = false;
         }
         catch
