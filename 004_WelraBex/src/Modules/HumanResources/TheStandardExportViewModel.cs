@@ -166,7 +166,7 @@ public partial class TheStandardExportViewModel : GaltezaBaseViewModel
                             DateOfTermination = emp.TerminationDate == new DateTime(1, 1, 1) ? null : emp.TerminationDate,
                             EmpNbr = emp.EmpNbr,
                             ExcludedEmployees = days > NbrDaysWorkedBeforeElig ? 0 : 1,
-                            TotalComp = emp.Type == null || emptypesstring.Contains(emp.Type) ? 0 : amt
+                            TotalComp = emp.Type != null && emptypesstring.Contains(emp.Type) ? 0 : amt
                         };
 
                         // The termination date falls back to the retirement date. A date of
@@ -263,7 +263,7 @@ public partial class TheStandardExportViewModel : GaltezaBaseViewModel
 
                         pr457Grec.ContributionRatePreTax = DefContribPreTaxRate;
 
-                        if (dedcodestring.Length == 0)
+                        if (string.IsNullOrEmpty(DedCodesToUse))
                         {
                             //Skip this record because DedCode is empty
                             pr457Grec.ExcludedEmployees = 1;
