@@ -1197,6 +1197,11 @@ public partial class ImportBarcodeViewModel : GaltezaBaseViewModel
                     lookupaccount.Acct5 = defaultAccount.Acct5;
                     lookupaccount.Acct7 = defaultAccount.Acct7;
                 }
+                else
+                {
+                    lookupaccount.Acct5 = "0";
+                    lookupaccount.Acct7 = "0";
+                }
             }
         }
         else
@@ -1217,6 +1222,11 @@ public partial class ImportBarcodeViewModel : GaltezaBaseViewModel
                 {
                     lookupaccount.Acct5 = defaultAccount.Acct5;
                     lookupaccount.Acct7 = defaultAccount.Acct7;
+                }
+                else
+                {
+                    lookupaccount.Acct5 = "0";
+                    lookupaccount.Acct7 = "0";
                 }
             }
         }
@@ -1798,7 +1808,7 @@ public partial class ImportBarcodeViewModel : GaltezaBaseViewModel
                                     }
 
                                     bctrans.Transaction.Amount = bctrans.Transaction.PriceEach *
-                                                                 bctrans.Quantity;
+                                                                 bctrans.Transaction.Qty;
                                     bctrans.HasErrors = false;
                                     bctrans.ErrorMessage = string.Empty;
                                     break;
