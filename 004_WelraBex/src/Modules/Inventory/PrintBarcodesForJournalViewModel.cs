@@ -118,7 +118,23 @@ public partial class PrintBarcodesForJournalViewModel : GaltezaBaseViewModel
         
         // One query fetches the inventory details for every item at once, instead of one round
         // trip per label.
-        await _inventoryTable.PrepareWahooQueryAndReadResults(invQuery.ToString());
+        try
+        {
+            await _inventoryTable.PrepareWahooQueryAndReadResults(invQuery.ToString());
+        }
+        catch (Exception e)
+        {
+            HideBusy(true);
+            _logger?.LogError(e, "Unable to load inventory details for barcode labels.");
+            CogUiFramework.CogUiBase.WpfMessageBox.WpfMessageBox.Show(
+                WpfWindow,
+                "There was an error loading the inventory details for the labels.",
+                "Load Error",
+                MessageBoxButton.OK,
+                MessageBoxImage.Error,
+                e);
+            return;
+        }
 
         // Any printer whose label size is not "Large" (case-insensitive) gets size 3.
         int labelSize = string.Equals(SelectedPrinter.LabelSize, "Large", StringComparison.OrdinalIgnoreCase) ? 4 : 3;
