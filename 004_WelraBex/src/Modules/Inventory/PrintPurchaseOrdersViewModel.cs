@@ -206,7 +206,7 @@ public partial class PrintPurchaseOrdersViewModel : GaltezaBaseViewModel
 
 			// Row notifications are off during the load and the lookups, then turned back on.
 			PoHeaderTable.Rows.SuppressChangeNotifications = true;
-			await PoHeaderTable.PrepareWahooQueryAndReadResults($"select * from POHeader where PODate Between '{BeginDate}' and '{EndDate}' order by PONumber Desc");
+			await PoHeaderTable.PrepareWahooQueryAndReadResults($"select * from POHeader where PODate Between '{BeginDate:s}' and '{EndDate:s}' order by PONumber Desc");
 			await _addressTable.PrepareWahooQueryAndReadResults("Select * from Address where Category=1");
 			await _vendTable.PrepareWahooQueryAndReadResults("Select * from VendFile");
 
