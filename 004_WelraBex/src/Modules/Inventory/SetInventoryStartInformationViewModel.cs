@@ -1,5 +1,6 @@
 using System.Threading;
 using System;
+using System.Globalization;
 using WelraBex.Common;
 using CommunityToolkit.Mvvm.ComponentModel;
 using CommunityToolkit.Mvvm.Input;
@@ -66,15 +67,15 @@ public partial class SetInventoryStartInformationViewModel : GaltezaBaseViewMode
 
             //Query to update the inventor table with the start information
 
-            string inventorUpdateStatement = "update inventor set OrigStartDate='" + SelectedComboItem.OrigStartDate.GetValueOrDefault(DateTime.Now).ToShortDateString() + "', ";
+            string inventorUpdateStatement = "update inventor set OrigStartDate='" + SelectedComboItem.OrigStartDate.GetValueOrDefault(DateTime.Now).ToString("yyyyMMdd", CultureInfo.InvariantCulture) + "', ";
 
             if (SelectedComboItem.OrigValue != null)
-                inventorUpdateStatement += $"origvalue={SelectedComboItem.OrigValue}, ";
+                inventorUpdateStatement += FormattableString.Invariant($"origvalue={SelectedComboItem.OrigValue}, ");
             else
                 inventorUpdateStatement += $"origvalue=null, ";
 
             if (SelectedComboItem.OrigQty != null)
-                inventorUpdateStatement += $"OrigQty={SelectedComboItem.OrigQty} ";
+                inventorUpdateStatement += FormattableString.Invariant($"OrigQty={SelectedComboItem.OrigQty} ");
             else
                 inventorUpdateStatement += $"OrigQty=null ";
 
