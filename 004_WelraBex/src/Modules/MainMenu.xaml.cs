@@ -73,10 +73,15 @@ namespace WelraBex.Modules {
             this.MainWindowViewModel.CloseGaltezaDll();
             base.OnClosing( e );
 
-            // Not awaited, so the window finishes closing without waiting for the locks to be
-            // cleared or the user to be logged out. Any exception from this task never reaches
-            // this method.
-            _ = ClearLocksAndLogoutAsync();
+            // Waited on, so the window finishes closing only after the locks are cleared and the
+            // user is logged out. It runs on a pool thread so the wait does not block its own
+            // continuations, and any exception from it is logged.
+            try {
+                Task.Run( () => ClearLocksAndLogoutAsync() ).GetAwaiter().GetResult();
+            }
+            catch ( Exception ex ) {
+                _logger?.LogError( ex, "Failed to clear program locks and log out on exit." );
+            }
         }
 
         private async Task ClearLocksAndLogoutAsync() {
