@@ -172,7 +172,7 @@ public partial class MainViewModel : GaltezaBaseViewModel
 				// being true means an update was found, and it suppresses the "up to date"
 				// message.
 				noUpdatesFound = checkForUpdates.HasFlag(DbUpdateCheckResult.UpdateAvailable);
-				manualCheckForUpdates = (checkForUpdates & DbUpdateCheckResult.ManualUpdateAvailable) == DbUpdateCheckResult.UpdateAvailable;
+				manualCheckForUpdates = (checkForUpdates & DbUpdateCheckResult.ManualUpdateAvailable) == DbUpdateCheckResult.ManualUpdateAvailable;
 
 				if (checkForUpdates.HasFlag(DbUpdateCheckResult.Installing))
 				{
@@ -934,6 +934,7 @@ public partial class MainViewModel : GaltezaBaseViewModel
 		var dllinitThread = new Thread(_initGaltezaDll);
 		_logger?.LogTrace("Created Delphi starter thread");
 		dllinitThread.SetApartmentState(ApartmentState.STA);
+		dllinitThread.IsBackground = true;
 		_logger?.LogTrace("Set Delphi starter thread to STA");
 		_logger?.LogTrace("Starting Delphi starter thread");
 		dllinitThread.Start();
