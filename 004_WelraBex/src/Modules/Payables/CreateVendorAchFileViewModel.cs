@@ -213,11 +213,11 @@ public partial class CreateVendorAchFileViewModel : GaltezaBaseViewModel
             AchPaymentsTable.Rows.SuppressChangeNotifications = true;
 
             // The bank id and dates are written straight into the SQL text, and the dates use the
-            // current culture's short date format. Rows marked with a void description prefix are
+            // invariant year-month-day format. Rows marked with a void description prefix are
             // left out, and amounts are summed per journal, vendor and date.
             string sqString = $"SELECT SUM(GLT.Amount) AS GroupedAmount, GLT.EffDate, GLT.ExtraDate1, GLT.JrnlNbr, GLT.VendorCode, VFH.VndName, VFH.VndRoutingNbr, VFH.VndAccountNbr " +
                 $"FROM GLTrans GLT LEFT JOIN VendFileHistory VFH ON GLT.TicketNbr=VFH.VendHistId " +
-                $"WHERE GLT.SOE='AP' AND GLT.SOEType='PAY' AND GLT.CheckNbr='ACH' AND GLT.Flag4={SelectedBankId} AND GLT.EffDate >= '{(StartDate ?? DateTime.Now).ToShortDateString()}' AND GLT.EffDate <= '{(EndDate ?? DateTime.Now).ToShortDateString()}' " +
+                $"WHERE GLT.SOE='AP' AND GLT.SOEType='PAY' AND GLT.CheckNbr='ACH' AND GLT.Flag4={SelectedBankId} AND GLT.EffDate >= '{(StartDate ?? DateTime.Now).ToString("yyyyMMdd", CultureInfo.InvariantCulture)}' AND GLT.EffDate <= '{(EndDate ?? DateTime.Now).ToString("yyyyMMdd", CultureInfo.InvariantCulture)}' " +
                 $"AND COALESCE(Description,'') NOT LIKE '#VOID-%' " +
                 $"GROUP BY GLT.JrnlNbr, GLT.EffDate, GLT.ExtraDate1, GLT.JrnlNbr, GLT.VendorCode, VFH.VndName, VFH.VndRoutingNbr, VFH.VndAccountNbr";
 
@@ -512,8 +512,8 @@ public partial class CreateVendorAchFileViewModel : GaltezaBaseViewModel
         if (SelectedTransForAch != null)
         {
             // All stamp updates run in one transaction, so either every selected payment is marked
-            // as sent or none is. A failure rolls back without raising an error, so the success
-            // message is still shown afterward.
+            // as sent or none is. A failure rolls back and the error is raised again to the
+            // caller.
             int transId = await WahooConnection.TransactionMaintAsync(0, SharedCode.TransactionActionEnum.Start);
 
             try
@@ -531,6 +531,7 @@ public partial class CreateVendorAchFileViewModel : GaltezaBaseViewModel
             catch
             {
                 await WahooConnection.TransactionMaintAsync(transId, SharedCode.TransactionActionEnum.Rollback);
+                throw;
             }
         }
     }
