@@ -184,9 +184,9 @@ public partial class ExportVendorPaymentsViewModel : GaltezaBaseViewModel
                 case ExportVendorPaymentsAction.Save:
                 {
                     MaxProgress = expPayments.Count;
-                    // Rows without a VendFileId all get key 0, so they land in one group and
-                    // produce one PDF. The header comes from whichever of those rows is first.
-                    foreach (var vndGroup in expPayments.GroupBy(g => g.VendFileId ?? 0))
+                    // Rows without a VendFileId are grouped by vendor code instead, so each vendor
+                    // gets its own PDF. The header comes from the first row of each group.
+                    foreach (var vndGroup in expPayments.GroupBy(g => (g.VendFileId, g.VendFileId.HasValue ? null : g.VndCode)))
                     {
                         var vndTransList = vndGroup.ToList();
                         var vnd = vndGroup.FirstOrDefault();
