@@ -1,3 +1,4 @@
+using System.Globalization;
 using System.Linq;
 using Galteza.Data.CustomData;
 
@@ -108,7 +109,9 @@ public class Form1099NECEFile
                     PayerPhoneType.ToString(),
                     PayerPhone.FixPhone(),
                     RecipientTINRequestTypeCd.ToString(),
-                    string.Format("{0:" + TaxTypeEditMask + "}", int.Parse(RecipientTIN.FixSsn() ?? string.Empty)),
+                    string.IsNullOrEmpty(RecipientTIN.FixSsn())
+                        ? string.Empty
+                        : string.Format("{0:" + TaxTypeEditMask + "}", int.Parse(RecipientTIN.FixSsn())),
                     RecipientNameType.ToString(),
                     FormatField(RecipientBusinessNameLine1, "#-()&' ", 40),
                     FormatField(RecipientBusinessNameLine2, "#-()&/%' ", 40),
@@ -151,9 +154,9 @@ public class Form1099NECEFile
     /// </summary>
     internal static string FormatDecimal(decimal? dec)
     {
-        // F2 uses the current culture's decimal separator, so output under a culture with a comma
-        // separator would add a column break.
-        var str = dec.GetValueOrDefault().ToString("F2");
+        // F2 with the invariant culture always uses a period as the decimal separator, so no
+        // column break is added.
+        var str = dec.GetValueOrDefault().ToString("F2", CultureInfo.InvariantCulture);
         // Truncation keeps the leftmost 18 characters, so an amount longer than that loses its
         // trailing digits, not its leading ones.
         if (str.Length > 18) str = str[..18];
