@@ -458,12 +458,16 @@ public partial class Form1099ViewModel : GaltezaBaseViewModel
             }
 
             string eFileFolderPath = Path.Combine(GaltezaLocalFilePaths.LocalAppDataTempPath, "1099Temp");
-            // CreateDirectory does nothing if the folder already exists. Any files already in it
-            // are zipped along with the new PDF.
+            // Any folder left by an earlier run is removed first, so only the new PDF is zipped.
+            if (Directory.Exists(eFileFolderPath))
+            {
+                Directory.Delete(eFileFolderPath, true);
+            }
+
             Directory.CreateDirectory(eFileFolderPath);
             string eFilePdf = Path.Combine(eFileFolderPath, $"MI 1099 {formType} {SelectedYear}.pdf");
             // The PDF is saved before the folder dialog. Cancelling or hitting an unwritable
-            // folder leaves it in the temp folder, and the next run zips it again.
+            // folder leaves it in the temp folder until the next run clears it.
             doc.Save(eFilePdf);
             docTemplate.Close();
             doc.Close();
