@@ -65,11 +65,11 @@ public partial class Form1099ViewModel : GaltezaBaseViewModel
 
             txtOverlay.PrintText(page, AppSettings.OrgLegalName, new RectangleF(baseX + 53, baseY + 110, 310, 14), PdfTextAlignment.Left);
             txtOverlay.PrintText(page, AppSettings.OrgContactName, new RectangleF(baseX + 53, baseY + 202, 195, 14), PdfTextAlignment.Left);
-            // Convert.ToInt64 throws on an empty or non-numeric phone or fax, which also aborts
-            // the whole form through the catch.
+            // Convert.ToInt64 throws on an empty or non-numeric phone or a non-numeric fax, which
+            // also aborts the whole form through the catch; an empty fax prints blank.
             txtOverlay.PrintText(page, Convert.ToInt64(AppSettings.OrgMainPhone.FixPhone()).ToString("(000)000-0000"), new RectangleF(baseX + 255, baseY + 202, 145, 14), PdfTextAlignment.Left);
             txtOverlay.PrintText(page, AppSettings.OrgEmail, new RectangleF(baseX + 53, baseY + 225, 195, 14), PdfTextAlignment.Left);
-            txtOverlay.PrintText(page, Convert.ToInt64(AppSettings.OrgFax.FixPhone()).ToString("(000)000-0000"), new RectangleF(baseX + 255, baseY + 225, 145, 14), PdfTextAlignment.Left);
+            txtOverlay.PrintText(page, string.IsNullOrWhiteSpace(AppSettings.OrgFax) ? string.Empty : Convert.ToInt64(AppSettings.OrgFax.FixPhone()).ToString("(000)000-0000"), new RectangleF(baseX + 255, baseY + 225, 145, 14), PdfTextAlignment.Left);
 
             txtOverlay.PrintText(page, AppSettings.OrgEmployerIdNumber.ToEin(), new RectangleF(baseX + 53, baseY + 250, 95, 14), PdfTextAlignment.Center);
             txtOverlay.PrintText(page, formType == "MISC" ? SelectedMiscVendors?.Count.ToString() : SelectedNecVendors?.Count.ToString(), new RectangleF(baseX + 255, baseY + 250, 80, 14), PdfTextAlignment.Center);
