@@ -217,11 +217,10 @@ namespace WelraBex.Modules.Payables
                     }
                     else
                     {
-                        // With two or fewer address lines the second one is indexed directly, so
-                        // this expects at least two lines from BuildAddressLines; a single-line
-                        // result throws and lands in the catch, which reports the failure and
-                        // returns false.
-                        recipLine2 = recipAddrLines[1];
+                        // With two or fewer address lines the second one is printed as is, and
+                        // the second row is left blank when BuildAddressLines returns fewer
+                        // than two lines.
+                        recipLine2 = recipAddrLines.Length > 1 ? recipAddrLines[1] : string.Empty;
                     }
                     payer.PrintText(page, recipLine1, new SysDrawing::RectangleF(baseX + 53, baseY + 177, 240, 14), PdfTextAlignment.Left);
                     payer.PrintText(page, recipLine2, new SysDrawing::RectangleF(baseX + 53, baseY + 202, 240, 14), PdfTextAlignment.Left);
