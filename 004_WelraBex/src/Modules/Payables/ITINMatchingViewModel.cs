@@ -142,16 +142,15 @@ namespace WelraBex.Modules.Payables
                             if (manualName is null) continue;
 
                             var manualNameFormatted = string.Empty;
-                            var Allowedchars = "-&";
+                            var Allowedchars = "-& ";
                             foreach (var la in manualName)
                             {
                                 if (char.IsLetter(la) || char.IsDigit(la) || Allowedchars.Contains(la))
                                 {
-                                    // Letters, digits, '-' and '&' are never whitespace, so every
-                                    // kept character is appended. The whitespace check on the last
-                                    // character never decides anything and is not reached for
-                                    // spaces.
-                                    if (char.IsWhiteSpace(la) is false || char.IsWhiteSpace(manualNameFormatted[^1]) is false)
+                                    // Letters, digits, '-' and '&' are always appended. A space is
+                                    // appended only after a kept non-space character, so leading
+                                    // and repeated spaces are dropped.
+                                    if (char.IsWhiteSpace(la) is false || (manualNameFormatted.Length > 0 && char.IsWhiteSpace(manualNameFormatted[^1]) is false))
                                         manualNameFormatted += la;
                                 }
 
