@@ -163,7 +163,6 @@ namespace WelraBex.Modules.Payables
                 WpfMessageBox.Show(WpfWindow, "Unable to save 1099 Entry.", "Load Error",
                     MessageBoxButton.OK, MessageBoxImage.Error, exception: exception);
                 IsLoadedCompleted = true;
-                WpfWindow.Close();
             }
         }
 
