@@ -371,11 +371,11 @@ public partial class PayablesPostViewModel : CogPostBaseViewModel
             {
 
 
-                var sql = $@"SELECT Amount FROM SysSecurity where KeyNbr = {GlobalUserKeyNbr}";
+                var sql = $@"SELECT Amount FROM SysSecurity where KeyNbr = {GlobalUserKeyNbr} AND Amount = 911";
                 var check = await WahooConnection.ExecuteScalerAsync<decimal?>(sql) ?? 0m;
                 CanOpenEquipment = check == 911;
 
-                string sqlString = $@"SELECT Amount FROM SysSecurity WHERE KeyNbr = {GlobalUserKeyNbr}";
+                string sqlString = $@"SELECT Amount FROM SysSecurity WHERE KeyNbr = {GlobalUserKeyNbr} AND Amount = 913";
 
                 // The flag changes only when the scalar comes back as a decimal. Otherwise it
                 // keeps its earlier value.
@@ -383,7 +383,7 @@ public partial class PayablesPostViewModel : CogPostBaseViewModel
                 if (obj is decimal jobCheck)
                     CanOpenJobTypes = jobCheck == 913;
 
-                string sqlString2 = $@"SELECT Amount FROM SysSecurity WHERE KeyNbr = {GlobalUserKeyNbr}";
+                string sqlString2 = $@"SELECT Amount FROM SysSecurity WHERE KeyNbr = {GlobalUserKeyNbr} AND Amount = 914";
 
                 object? obj2 = await WahooConnection.ExecuteScalerAsync<decimal>(sqlString2);
                 if (obj2 is decimal poCheck)
@@ -482,8 +482,7 @@ public partial class PayablesPostViewModel : CogPostBaseViewModel
             if (CurrentItem is PayablesPostInvoice invoice)
                 invoice.UpdateNetAmount();
 
-            // CustomSave (.6) empties the queue before its base save, so the queued lines are
-            // taken first.
+            // The queued lines are taken before CustomSave (.6) runs.
             var queuedDeletes = _distributionsToDelete.ToList();
             var result = await CustomSave(item, showSuccessMessage, false, isLoad);
 
@@ -499,9 +498,10 @@ public partial class PayablesPostViewModel : CogPostBaseViewModel
                 }
             }
 
-            // The queue is emptied whether or not the save succeeded, so a failed save does not
-            // retry those deletes later.
-            _distributionsToDelete?.Clear();
+            // The queue is emptied only when the save succeeded, so a failed save retries those
+            // deletes later.
+            if (result)
+                _distributionsToDelete?.Clear();
             OnPropertyChanged(nameof(InvoiceTotal));
             return result;
         }

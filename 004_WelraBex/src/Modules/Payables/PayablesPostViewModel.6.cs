@@ -668,10 +668,6 @@ namespace WelraBex.Modules.Payables
                     }
                 }
 
-                // The pending deletions are cleared before the base save runs, so they are not
-                // applied again even if that save fails.
-                _distributionsToDelete.Clear();
-
                 if (!await base.OnSaveChangesAsync(item, showSuccessMessage, stayOnRecord, isLoad))
                 {
                     HideBusy();
