@@ -232,15 +232,15 @@ public partial class PayablesPostViewModel : CogPostBaseViewModel
                         PostingJournal.PostJournalTable.DeleteRow(distribution.DistTrans);
                 }
 
-                invoice.Distributions.Clear();
                 foreach (var transaction in invoice.ApTransByFund)
                 {
                     PostingJournal.PostJournalTable.DeleteRow(transaction);
                 }
-
-                invoice.ApTransByFund.Clear();
         
                 await PostingJournal.PostJournalTable.UpdateAsync(transId);
+
+                invoice.Distributions.Clear();
+                invoice.ApTransByFund.Clear();
                 
                 // The invoice leaves the list only after the database update succeeds. If the
                 // update throws, the invoice stays visible.
@@ -316,9 +316,7 @@ public partial class PayablesPostViewModel : CogPostBaseViewModel
             {
                 PostingJournal.PostJournalTable.DeleteRow(dist.DistTrans);
                 await PostingJournal.PostJournalTable.UpdateAsync();
-                // The line is kept in the pending-delete list so a reload can put it back on the
-                // invoice.
-                _distributionsToDelete.Add(dist);
+                // The row delete is already committed, so a reload must not put the line back.
                 item.DeleteDistribution(dist);
                 
                 UpdateJournalBalance();
@@ -525,7 +523,7 @@ public partial class PayablesPostViewModel : CogPostBaseViewModel
                 // A retainage line carrying an account outside the invoice fund gets a separate
                 // retainage distribution added ahead of the auto-calculation. The loop walks a
                 // copy of the list, so lines added here are not walked again.
-                if (dist.HasRetainage && glAcct?.Acct2 != glFund && retainage)
+                if (dist.HasRetainage && glAcct?.Acct1 != glFund && retainage)
                 {
                     var retainageDistribution = new PayablesPostDistribution();
                     retainageDistribution.LoadFromRetainage(item, AccountControlSet);
@@ -548,11 +546,11 @@ public partial class PayablesPostViewModel : CogPostBaseViewModel
         
         if (CurrentItem is PayablesPostInvoice invoice)
         {
-            // The query reads the 50 newest AP rows whose invoice number differs from the current
-            // one, then picks the first whose index column matches the vendor code, ignoring case.
-            // A vendor whose last invoice is older than those 50 rows is reported as not found.
+            // The query reads the vendor's 50 newest AP rows whose invoice number differs from the
+            // current one, then picks the first whose index column matches the vendor code, ignoring case.
             var returnList = await Wahoo.Query(nameof(ApTrans))
                 .Where("InvoiceNbr", "<>", invoice.InvoiceNbr)
+                .Where("IdxCol", "=", invoice.VendorCode)
                 .OrderByDesc("EntryDate")
                 .PagingTake(50)
                 .FillListAsync<ApTrans>(WahooConnection);
