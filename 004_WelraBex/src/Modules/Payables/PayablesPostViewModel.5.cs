@@ -196,10 +196,10 @@ namespace WelraBex.Modules.Payables
                 }
 
                 //get the distinct control list
-                List<int?>? controlNumbers = PostingJournal?.PostJournalTable.Rows.Select((s) => s.SOEControlNbr).Distinct().ToList();
+                List<int?>? controlNumbers = PostingJournal?.PostJournalTable.Rows.Select((s) => s.SOEControlNbr).Where((w) => w.HasValue).Distinct().ToList();
                 if (controlNumbers == null) { controlNumbers = new List<int?>(); }
                 // Adding 0 keeps the IN clause from being empty, which would be invalid SQL. Rows
-                // with a null control number are joined in as empty text between the commas.
+                // with a null control number are left out of the list.
                 if (controlNumbers.Count == 0) { controlNumbers.Add(0); }
 
                 // Payments are always read from the AP SOE, whatever soeToLoad is.
