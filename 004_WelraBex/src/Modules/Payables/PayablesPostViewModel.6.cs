@@ -219,8 +219,8 @@ namespace WelraBex.Modules.Payables
                             }
 
                             // Payable lines are stored as negatives of the invoice, so an invoice
-                            // of 500 matches a payable line of -500.
-                            if (invoiceForValidate.Amount != firstTrans.Amount * -1)
+                            // of 500 matches payable lines totalling -500.
+                            if (invoiceForValidate.Amount != invoiceForValidate.ApTransByFund.Sum(x => x.Amount ?? 0) * -1)
                             {
                                 WpfMessageBox.Show(WpfWindow, "A payment or prepayment exists for this invoice. The invoice amount may not be modified.",
                                     "Cannot Modify Paid Invoice", MessageBoxButton.OK, MessageBoxImage.Error);
@@ -425,10 +425,11 @@ namespace WelraBex.Modules.Payables
                                     }
 
                                     var priceEachPostTransBase = 0M;
-                                    // The zero guard tests base quantity minus the distribution
-                                    // quantity, but the division below adds quantities. A result
-                                    // of 0 here stands for "no price".
-                                    if (inventoryBaseQty - (invoiceDistribution.Quantity ?? 0M) != 0)
+                                    // The zero guard tests the same divisor used by the division
+                                    // below. A result of 0 here stands for "no price".
+                                    if ((invoiceDistribution.InventoryAtLoad?.InventorId == invoiceDistribution.SelectedInventory.InventorId
+                                            ? inventoryBaseQty + ((invoiceDistribution.Quantity ?? 0) - (invoiceDistribution.QuantityAtLoad ?? 0))
+                                            : inventoryBaseQty + (invoiceDistribution.Quantity ?? 0M)) != 0)
                                     {
                                         // When the same inventory item was already on the
                                         // distribution at load, only the change since load is
@@ -592,18 +593,24 @@ namespace WelraBex.Modules.Payables
                         fundApTrans.VendorId = invoice.VendorId;
                         fundApTrans.DiscountDate = invoice.DiscountDate;
                         fundApTrans.NetDate = invoice.NetDate;
-                        // This value is overwritten just below. The per-fund discount is either
-                        // recomputed or left at 0.
-                        fundApTrans.DiscAmount = invoice.DiscAmount;
+                        // When the discount is spread again, this value is overwritten just below.
+                        // Otherwise the stored per-fund discount is kept.
+                        if (isLoad == false && transactionsExist == false)
+                        {
+                            fundApTrans.DiscAmount = invoice.DiscAmount;
+                        }
                         fundApTrans.PONbr = invoice.PONbr;
                         fundApTrans.POId = invoice.POId;
-                        fundApTrans.DiscAmount = 0M;
+                        if (isLoad == false && transactionsExist == false)
+                        {
+                            fundApTrans.DiscAmount = 0M;
+                        }
                         if (isLoad == false && transactionsExist == false && invoice.Amount != null && invoice.Amount != 0)
                         {
                             // The invoice discount is split across funds in proportion to amount,
                             // for example 1000 invoice, 30 discount, fund share 400 gives 12.00.
-                            // When the invoice is paid or being loaded, the discount stays 0 here,
-                            // and the stored per-fund discounts were already required to match.
+                            // When the invoice is paid or being loaded, the stored per-fund
+                            // discount is kept, and those were already required to match.
                             fundApTrans.DiscAmount = Math.Round((fundGroup.Sum(x => x.Amount ?? 0) / invoice.Amount.Value) *
                                 invoice.DiscAmount.GetValueOrDefault(), 2, MidpointRounding.AwayFromZero);
                         }
