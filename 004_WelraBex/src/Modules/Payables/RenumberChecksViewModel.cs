@@ -246,12 +246,11 @@ public partial class RenumberChecksViewModel : GaltezaBaseViewModel
             }
 
             await existingChecks.PrepareWahooQueryAndReadResults(query1);
-            // The destination range starts at the lowest existing voucher (stub) number in the old
-            // range plus the shift, not at the new check number. If no rows are found this becomes
-            // 0 + shift. For example, if the lowest voucher is 5001 and the shift is -100, the
-            // destination start is 4901.
+            // The destination range starts at the old starting check number plus the shift, which
+            // is the new starting check number. For example, with a starting check of 1001 and a
+            // shift of -100, the destination start is 901.
             var tmpNewStartVoucherNbr = int.Parse(existingChecks.Rows.MinBy(rw => int.Parse(rw.VoucherNbr ?? "0"))?.VoucherNbr ?? "0");
-            int? newStartVoucherNbr = tmpNewStartVoucherNbr + shift;
+            int? newStartVoucherNbr = StartingCheckNbr + shift;
 
             // The destination end is the old ending check number plus the shift. For example, with
             // an ending check of 1050 and a shift of 100, the end is 1150.
@@ -356,9 +355,9 @@ public partial class RenumberChecksViewModel : GaltezaBaseViewModel
                             // makes UpdateAsync write this new row.
                             newModTrans.WahooOrigdata = null;
                             newModTrans.SOEType = string.Equals(trans.SOEType.ToUpper(), "PAY") ? "REN" : "DSC";
-                            // The post-increment gives this row the current maximum line number
-                            // and then bumps the counter for the next row.
-                            newModTrans.JrnlLine = tmpTrans.MaxJrnlLine++;
+                            // The pre-increment bumps the counter past the current maximum line
+                            // number and gives this row the new value.
+                            newModTrans.JrnlLine = ++tmpTrans.MaxJrnlLine;
                             // A zero amount keeps the journal's totals unchanged; the row only
                             // records the old check and stub numbers.
                             newModTrans.Amount = 0;
