@@ -643,6 +643,12 @@ namespace WelraBex.Modules.Payables
                         return false;
                     }
                 }
+                if (param.VendorContacts != null && param.VendorContacts.Rows.Any(vc => string.IsNullOrEmpty(vc.Name)))
+                {
+                    WpfMessageBox.Show(WpfWindow, "Each vendor contact must have a name.", "Cannot save", MessageBoxButton.OK, MessageBoxImage.Warning);
+                    HideBusy();
+                    return false;
+                }
                 // For a new record there is no original code, so the comparison is false and the
                 // uniqueness check always runs.
                 object origCode = _vendorsList.GetColumnOriginalValue(param, nameof(VendFile.VndCode));
