@@ -393,10 +393,10 @@ public partial class AddressViewModel : CogMaintBaseViewModel<Address>
                 // Look remotely on SqlDb if not found locally
                 if (found == null)
                 {
-                    // The remote lookup is limited to the current Category and reports a duplicate
+                    // The remote lookup covers every Category and reports a duplicate
                     // only when a row comes back.
                     if (await AddressTable.PortalInterfaceCalls.ExecuteScalerAsync(
-                            $"select {nameof(Address.AddressCode)} from {TableNames.Address} where {nameof(Address.AddressCode)}='{param.AddressCode}' and {nameof(Address.Category)}={Category}") == null)
+                            $"select {nameof(Address.AddressCode)} from {TableNames.Address} where {nameof(Address.AddressCode)}='{param.AddressCode}'") == null)
                     {
                         dupKey = false;
                     }
@@ -522,7 +522,7 @@ public partial class AddressViewModel : CogMaintBaseViewModel<Address>
 
             ShowBusy("Please wait while the addresses are being loaded");
 
-            RefreshUserSecurityRights(MenuId.AddressPayroll);
+            RefreshUserSecurityRights(IsPayrollAddress ? MenuId.AddressPayroll : MenuId.AddressTable);
 
             await OnRefreshAsync(false);
 
