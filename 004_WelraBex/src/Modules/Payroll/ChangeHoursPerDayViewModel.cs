@@ -42,6 +42,8 @@ public partial class ChangeHoursPerDayViewModel : GaltezaBaseViewModel
     [RelayCommand(IncludeCancelCommand = true)]
     private async Task HoursPerDayAsync(CancellationToken token)
     {
+        int transId = 0;
+        bool transactionOpen = false;
         try
         {
             // Only the upper bound is checked; zero and negative values pass this check.
@@ -93,7 +95,8 @@ public partial class ChangeHoursPerDayViewModel : GaltezaBaseViewModel
                 return;
             }
 
-            int transId = await WahooConnection.TransactionMaintAsync();
+            transId = await WahooConnection.TransactionMaintAsync();
+            transactionOpen = true;
             await WahooConnection.ExecuteNonQueryAsync(sqlTextBuilder.ToString(), transId);
 
             // The update has already run inside the transaction; rolling back here leaves PrFile
@@ -101,6 +104,7 @@ public partial class ChangeHoursPerDayViewModel : GaltezaBaseViewModel
             if (token.IsCancellationRequested)
             {
                 await WahooConnection.TransactionMaintAsync(transId, SharedCode.TransactionActionEnum.Rollback);
+                transactionOpen = false;
                 WpfMessageBox.Show(WpfWindow, "The hours per day task has been canceled.", "Update canceled",
                     MessageBoxButton.OK, MessageBoxImage.Information);
                 return;
@@ -109,6 +113,7 @@ public partial class ChangeHoursPerDayViewModel : GaltezaBaseViewModel
             // The window closes only after a commit; on an error it stays open so the user can
             // retry.
             await WahooConnection.TransactionMaintAsync(transId, SharedCode.TransactionActionEnum.Commit);
+            transactionOpen = false;
             WpfMessageBox.Show(WpfWindow, "The hours per day have been updated successfully.", "Update successful",
                 MessageBoxButton.OK, MessageBoxImage.Information);
             WpfWindow.Close();
@@ -116,6 +121,17 @@ public partial class ChangeHoursPerDayViewModel : GaltezaBaseViewModel
         catch (Exception e)
         {
             _logger?.LogError(e, "An error occurred when changing the hours per day.");
+            if (transactionOpen)
+            {
+                try
+                {
+                    await WahooConnection.TransactionMaintAsync(transId, SharedCode.TransactionActionEnum.Rollback);
+                }
+                catch (Exception rollbackException)
+                {
+                    _logger?.LogError(rollbackException, "Unable to roll back the hours per day transaction.");
+                }
+            }
             WpfMessageBox.Show(WpfWindow, "An error occurred when changing the hours per day. Please try again.",
                 "Error Changing Hours Per Day", MessageBoxButton.OK, MessageBoxImage.Error, MessageBoxResult.OK,
                 MessageBoxOptions.None, 0, e);
