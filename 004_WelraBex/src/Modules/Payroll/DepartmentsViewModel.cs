@@ -226,6 +226,7 @@ namespace WelraBex.Modules.Payroll
 
                 if (await DoCheckIfWahooRecordHasPendingChanges(CurrentItem))
                 {
+                    HideBusy(false);
                     return;
                 }
 
