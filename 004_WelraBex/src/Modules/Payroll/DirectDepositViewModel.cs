@@ -397,7 +397,7 @@ public partial class DirectDepositViewModel : GaltezaBaseViewModel
                 checkingAccountOffsetEntry.AccountNumber = _selectedBankAccountInfo.AccountNumber;
                 // The negative sum is taken before the offset entry is added to the selection. It
                 // is flipped to a positive value in the entry loop below.
-                checkingAccountOffsetEntry.DeductionAmount = SelectedEmpsForDirectDeposit.Sum(dd => ((DirectDepositInfo)dd).DeductionAmount) * -1; //Get total amount so it can be debited from the company ('CO') account
+                checkingAccountOffsetEntry.DeductionAmount = SelectedEmpsForDirectDeposit.Sum(dd => Math.Abs(((DirectDepositInfo)dd).DeductionAmount)) * -1; //Get total amount so it can be debited from the company ('CO') account
                 checkingAccountOffsetEntry.IsSelected = true;
                 checkingAccountOffsetEntry.TransactionType = "Employer Direct Deposit";
                 checkingAccountOffsetEntry.TransactionCodeEnum = transactionCode;
@@ -795,14 +795,22 @@ public partial class DirectDepositViewModel : GaltezaBaseViewModel
 
     #region OnPropertyChanged Methods
 
-    partial void OnSelectedPayrollInfoChanged(PayrollInfo? value)
+    async partial void OnSelectedPayrollInfoChanged(PayrollInfo? value)
     {
         if (value is not null)
         {
             // Loading the deductions for the new selection is queued on the UI dispatcher, and
-            // this call waits on the returned operation.
-            var temp = Application.Current.Dispatcher.InvokeAsync(() => GetPayrollDirectDepositData(value));
-            temp.Wait();
+            // the returned task is awaited.
+            try
+            {
+                var temp = await Application.Current.Dispatcher.InvokeAsync(() => GetPayrollDirectDepositData(value));
+                await temp;
+            }
+            catch (Exception ex)
+            {
+                _logger?.LogError(ex, "Unable to load the direct deposit data for the selected payroll.");
+                WpfMessageBox.Show(WpfWindow, "Unable to load the direct deposit data for the selected payroll.", "Load Error", MessageBoxButton.OK, MessageBoxImage.Error, exception: ex);
+            }
         }
 
         (WpfWindow as DirectDepositWindow)?.DirectDepositDataGrid.ClearFilters();
