@@ -19,6 +19,7 @@ using Syncfusion.Data;
 using Syncfusion.Windows.Shared;
 using WahooORM;
 using System.Runtime.InteropServices;
+using System.Globalization;
 
 namespace WelraBex.Modules.Payroll
 {
@@ -85,16 +86,16 @@ namespace WelraBex.Modules.Payroll
                 // YtdTotal only sums rows dated today or earlier, so future-dated entries show in
                 // the total but not in the current balance. The LEFT JOIN with ISNULL gives 0 when
                 // all rows are future-dated.
-                await bankBalanceTable.PrepareWahooQueryAndReadResults($"SELECT t1.*, ISNULL(t2.YtdTotal, 0) AS YtdTotal FROM (SELECT EmpNbr, BankCode AS Code, ISNULL(SUM(Amount), 0) AS TotalBalance FROM BankHist GROUP BY BankCode, EmpNbr) t1 LEFT JOIN (SELECT EmpNbr, BankCode, ISNULL(SUM(Amount), 0) AS YtdTotal FROM BankHist WHERE EffDate <= '{todayDate.ToShortDateString()}' GROUP BY BankCode, EmpNbr) t2 ON t1.EmpNbr = t2.EmpNbr AND t1.Code = t2.BankCode");
+                await bankBalanceTable.PrepareWahooQueryAndReadResults($"SELECT t1.*, ISNULL(t2.YtdTotal, 0) AS YtdTotal FROM (SELECT EmpNbr, BankCode AS Code, ISNULL(SUM(Amount), 0) AS TotalBalance FROM BankHist GROUP BY BankCode, EmpNbr) t1 LEFT JOIN (SELECT EmpNbr, BankCode, ISNULL(SUM(Amount), 0) AS YtdTotal FROM BankHist WHERE EffDate <= '{todayDate.ToString("yyyyMMdd", CultureInfo.InvariantCulture)}' GROUP BY BankCode, EmpNbr) t2 ON t1.EmpNbr = t2.EmpNbr AND t1.Code = t2.BankCode");
                 // Benefit totals come from GLTrans payroll postings keyed by ReferenceId, which is
                 // matched against BenefitTypesId, and cover January 1 of the current year through
-                // today. For example, on a day in 2025 the range starts at '01/01/2025'.
+                // today. For example, on a day in 2025 the range starts at '20250101'.
                 await benefitTotalsTable.PrepareWahooQueryAndReadResults($"SELECT ISNULL(EmpNbr, '') AS EmpNbr, ReferenceId, ISNULL(SUM(Amount), 0) AS YtdTotal FROM GLTrans WHERE SOE = 'PR' AND SOEType = 'PR' " +
-                                                                         $"AND ReferenceId IN (SELECT DISTINCT(BenefitTypesId) FROM PrBenefits) AND EffDate >= '01/01/{todayDate.Year}' AND EffDate <= '{todayDate.ToShortDateString()}' GROUP BY ReferenceId, EmpNbr");
+                                                                         $"AND ReferenceId IN (SELECT DISTINCT(BenefitTypesId) FROM PrBenefits) AND EffDate >= '{todayDate.Year:D4}0101' AND EffDate <= '{todayDate.ToString("yyyyMMdd", CultureInfo.InvariantCulture)}' GROUP BY ReferenceId, EmpNbr");
                 // Deduction year-to-date uses the same January 1 to today window, read from
                 // DedHist by deduction code.
                 await deductionTotalsTable.PrepareWahooQueryAndReadResults($"SELECT ISNULL(EmpNbr, '') AS EmpNbr, DedCode AS Code, ISNULL(SUM(Amount), 0) AS YtdTotal FROM DedHist " +
-                                                                           $"WHERE EffDate >= '01/01/{todayDate.Year}' AND EffDate <= '{todayDate.ToShortDateString()}' GROUP BY DedCode, EmpNbr");
+                                                                           $"WHERE EffDate >= '{todayDate.Year:D4}0101' AND EffDate <= '{todayDate.ToString("yyyyMMdd", CultureInfo.InvariantCulture)}' GROUP BY DedCode, EmpNbr");
 
                 // Set all of the YtdTotal amounts for each employees balance, benefit and deduction record.
                 foreach (var prBank in _prBanksTable.Rows)
