@@ -118,6 +118,8 @@ namespace WelraBex.Modules.Payroll
                     WpfMessageBox.Show(WpfWindow!, $"There was an issue with saving this record, Unable to insert this record.", "SAVE ISSUE", MessageBoxButton.OK, MessageBoxImage.Error);
                     return false;
                 }
+
+                result = true;
             }
 
             return result;
@@ -301,7 +303,7 @@ namespace WelraBex.Modules.Payroll
                 return;
 
             if (BanksAndDedsAccts == null)
-                _ = LoadBankAndDedAccounts();
+                await LoadBankAndDedAccounts();
 
             ShowBusy("Tying Off Bank...");
             try
