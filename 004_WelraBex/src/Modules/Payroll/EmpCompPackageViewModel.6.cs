@@ -1,5 +1,6 @@
 using System;
 using System.Data;
+using System.Globalization;
 using System.Linq;
 using System.Threading.Tasks;
 using CogUiFramework.CogUiBase;
@@ -91,7 +92,7 @@ namespace WelraBex.Modules.Payroll
                     $"LEFT JOIN (" +
                     $"SELECT EmpNbr, BankCode, ISNULL(SUM(Amount), 0) AS YtdTotal " +
                     $"FROM BankHist " +
-                    $"WHERE EffDate <= '{toDay.ToShortDateString()}' AND EmpNbr='{empNbr}' " +
+                    $"WHERE EffDate <= '{toDay.ToString("yyyyMMdd", CultureInfo.InvariantCulture)}' AND EmpNbr='{empNbr}' " +
                     $"GROUP BY BankCode, EmpNbr) t2 ON t1.EmpNbr = t2.EmpNbr AND t1.Code = t2.BankCode");
                 // Benefit totals come from payroll GL transactions whose ReferenceId is a benefit
                 // type id, from 1 January of this year up to today; for example, a date in 2025
@@ -101,12 +102,12 @@ namespace WelraBex.Modules.Payroll
                     $"FROM GLTrans " +
                     $"WHERE SOE = 'PR' AND SOEType = 'PR' " +
                     $"AND ReferenceId IN (SELECT DISTINCT(BenefitTypesId) FROM PrBenefits) " +
-                    $"AND EffDate >= '01/01/{toDay.Year}' AND EffDate <= '{toDay.ToShortDateString()}' AND EmpNbr='{empNbr}' " +
+                    $"AND EffDate >= '01/01/{toDay.Year}' AND EffDate <= '{toDay.ToString("yyyyMMdd", CultureInfo.InvariantCulture)}' AND EmpNbr='{empNbr}' " +
                     $"GROUP BY ReferenceId, EmpNbr");
                 await _deductionsTable.PrepareWahooQueryAndReadResults(
                     $"SELECT ISNULL(EmpNbr, '') AS EmpNbr, DedCode AS Code, ISNULL(SUM(Amount), 0) AS YtdTotal " +
                     $"FROM DedHist " +
-                    $"WHERE EffDate >= '01/01/{toDay.Year}' AND EffDate <= '{toDay.ToShortDateString()}' AND EmpNbr='{empNbr}' " +
+                    $"WHERE EffDate >= '01/01/{toDay.Year}' AND EffDate <= '{toDay.ToString("yyyyMMdd", CultureInfo.InvariantCulture)}' AND EmpNbr='{empNbr}' " +
                     $"GROUP BY DedCode, EmpNbr");
 
 
