@@ -247,6 +247,7 @@ public partial class EquipmentGroupsViewModel : CogMaintBaseViewModel<EquipGroup
             if (param.IsNewRecord())
             {
                 this._groupTable.UndoRow(param);
+                DataGridEndUpdate();
                 await OnFirstAsync();
                 this.IsAdding = this.CurrentItem?.IsNewRecord() ?? false;
                 param.EquGroups.Dispose();
@@ -521,6 +522,7 @@ public partial class EquipmentGroupsViewModel : CogMaintBaseViewModel<EquipGroup
                 }
             }
 
+            bool wasNewRecord = param.IsNewRecord();
             DataGridBeginUpdate();
             await param.EquGroups.UpdateAsync();
             param.WahooModified = WahooRecordStatus.Loaded;
@@ -536,9 +538,12 @@ public partial class EquipmentGroupsViewModel : CogMaintBaseViewModel<EquipGroup
             // are set again.
             await OnReloadRecordAsync(param);
             DataGridEndUpdate();
-            // Called twice because DataGridBeginUpdate ran twice: once here before saving, and
-            // once before this during Add.
-            DataGridEndUpdate();
+            // Called again for a new group, because DataGridBeginUpdate also ran once before this
+            // during Add.
+            if (wasNewRecord)
+            {
+                DataGridEndUpdate();
+            }
             if (stayOnRecord)
             {
                 await SetCurrentItem(param);
