@@ -248,11 +248,9 @@ namespace WelraBex.Modules.Payroll
                                 tci.HasErrors = false;
                             }
 
-                            // HasErrors still holds its value from before this run, or false if
-                            // the line above just cleared it. The "no account" error is therefore
-                            // raised only when there is no DisplayAccount and the entry was
-                            // already flagged.
-                            if (tci.HasErrors)
+                            // The "no account" error is raised only when there is no
+                            // DisplayAccount.
+                            if (tci.DisplayAccount is null)
                             {
                                 var mi = new MessageInfo("Timecard template account number not found ", tci.TimeCardItemId, MessageInfo.MessageCode.TimeCardTemplateNoAccount);
                                 tci.NewError(mi);
@@ -329,16 +327,14 @@ namespace WelraBex.Modules.Payroll
                                 var mi = new MessageInfo("Equipment has already been disposed of, cannot use ", tci.TimeCardItemId, MessageInfo.MessageCode.EquipmentDisposed);
                                 tci.NewError(mi);
                             }
-                            // Clearing the flag here stops the "Equipment code not found" check
-                            // below from firing when a DisplayAccount exists. Any disposed error
-                            // added above stays in ErrorList and still counts at the end.
+                            // The "Equipment code not found" check below does not fire when a
+                            // DisplayAccount exists. Any disposed error added above stays in
+                            // ErrorList and still counts at the end.
                             tci.HasErrors = false;
                         }
 
-                        // When DisplayAccount is null, this depends on HasErrors carried over from
-                        // the previous run. A first validation of an entry whose flag is still
-                        // false will not add this error.
-                        if (tci.HasErrors)
+                        // This error is added whenever DisplayAccount is null.
+                        if (tci.DisplayAccount is null)
                         {
                             var mi = new MessageInfo("Equipment code not found ", tci.TimeCardItemId, MessageInfo.MessageCode.EquipmentCodeNotFound);
                             tci.NewError(mi);
