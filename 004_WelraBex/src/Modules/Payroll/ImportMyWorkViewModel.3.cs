@@ -89,6 +89,13 @@ public partial class ImportMyWorkViewModel : GaltezaBaseViewModel
                 continue;
             }
 
+            // If CreditAcct1 is null, this transaction cannot be processed for credit accounts.
+            // This should ideally be caught earlier or handled by business logic validation.
+            if (a.InventoryRecord.CreditAcct1 == null)
+            {
+                continue;
+            }
+
             var iGlt = invJrnl.NewTransaction();
 
             // Set basic GlTransaction properties from the original
@@ -206,13 +213,6 @@ public partial class ImportMyWorkViewModel : GaltezaBaseViewModel
             // Create the inventory credit transaction
             var iGltCr = invJrnl.NewTransaction();
             iGltCr.EffDate = effDate;
-
-            // If CreditAcct1 is null, this transaction cannot be processed for credit accounts.
-            // This should ideally be caught earlier or handled by business logic validation.
-            if (a.InventoryRecord.CreditAcct1 == null)
-            {
-                return;
-            }
 
             iGltCr.Acct1 = a.InventoryRecord.CreditAcct1;
             iGltCr.Acct2 = a.InventoryRecord.CreditAcct2;
