@@ -64,7 +64,7 @@ public partial class ImportMyWorkViewModel : GaltezaBaseViewModel
 
             // Accounts marked DEE are parents; GetLevelChildren adds their descendants at the
             // configured number of account levels into collectExpAccts.
-            var dirEquipAccts = _glAcctsData.AccountTable.Rows.Where(fd => string.Equals(fd.AcctContent, "DEE", StringComparison.OrdinalIgnoreCase) && fd.RetiredAccount == false);
+            var dirEquipAccts = _glAcctsData.AccountTable.Rows.Where(fd => string.Equals(fd.AcctContent, "DEE", StringComparison.OrdinalIgnoreCase) && fd.RetiredAccount.GetValueOrDefault() == false);
             var collectExpAccts = new List<GLAccts>();
 
             foreach (var dea in dirEquipAccts)
@@ -75,7 +75,7 @@ public partial class ImportMyWorkViewModel : GaltezaBaseViewModel
             DirectEquipmentAccounts.Clear();
             DirectEquipmentAccounts.AddRange(collectExpAccts);
 
-            var dirInvAccts = _glAcctsData.AccountTable.Rows.Where(fd => string.Equals(fd.AcctContent, "INV", StringComparison.OrdinalIgnoreCase) && fd.RetiredAccount == false);
+            var dirInvAccts = _glAcctsData.AccountTable.Rows.Where(fd => string.Equals(fd.AcctContent, "INV", StringComparison.OrdinalIgnoreCase) && fd.RetiredAccount.GetValueOrDefault() == false);
             // The same list is reused for each account group; clearing it here matters because the
             // collection above already received a copy of its items, and without the clear the
             // inventory accounts would also contain every equipment child.
@@ -89,7 +89,7 @@ public partial class ImportMyWorkViewModel : GaltezaBaseViewModel
             DirectInventoryAccounts.Clear();
             DirectInventoryAccounts.AddRange(collectExpAccts);
 
-            var ecoAccts = _glAcctsData.AccountTable.Rows.Where(fd => string.Equals(fd.AcctContent, "ECO", StringComparison.OrdinalIgnoreCase) && fd.RetiredAccount == false);
+            var ecoAccts = _glAcctsData.AccountTable.Rows.Where(fd => string.Equals(fd.AcctContent, "ECO", StringComparison.OrdinalIgnoreCase) && fd.RetiredAccount.GetValueOrDefault() == false);
             collectExpAccts.Clear();
 
             foreach (var ecoAcct in ecoAccts)
