@@ -169,6 +169,7 @@ public partial class ImportMyWorkViewModel : GaltezaBaseViewModel
                     _lockedJournalList.Add(lockEqu);
                 }
 
+                var equNotesTables = new Dictionary<(int?, DateTime), WahooTable<EquNotes>>();
                 foreach (var list in SelectedTransactions.Cast<EmployeeTimeCardList>())
                 {
                     if (list?.TimeCardItems == null)
@@ -245,11 +246,14 @@ public partial class ImportMyWorkViewModel : GaltezaBaseViewModel
                                         WahooTableConfiguration(EquNotesTable);
                                         EquNotesTable.Rows.SuppressChangeNotifications = true;
                                         // Notes are looked up by equipment id and the item's day.
-                                        // The table is replaced for each item, so only the last
-                                        // item's note changes reach the save at line 700.
+                                        // One table is kept for each equipment and day, so a later
+                                        // item on the same day adds to the note the earlier one
+                                        // read or made, and every table is saved.
                                         await EquNotesTable.PrepareWahooQueryAndReadResults(
                                                                 $"select * from {nameof(EquNotes)} where equid = {tci.DirectEquipmentRecord?.EquipmenId} and Date='{tci.EffDate.Date:MM/dd/yyyy}'");
                                         EquNotesTable.Rows.SuppressChangeNotifications = false;
+                                        if (!equNotesTables.TryAdd((tci.DirectEquipmentRecord?.EquipmenId, tci.EffDate.Date), EquNotesTable))
+                                            EquNotesTable = equNotesTables[(tci.DirectEquipmentRecord?.EquipmenId, tci.EffDate.Date)];
                                         var newNote = $"{list.EmpNbr}  {tci.Notes}";// adds the time sheet note with the employee number.
                                        
                                         if (EquNotesTable.Rows.Any())
@@ -784,7 +788,8 @@ public partial class ImportMyWorkViewModel : GaltezaBaseViewModel
 
                     await _empTciAttachments.UpdateAsync(WahooTrans);
                     await EmpTimeCards.UpdateAsync(WahooTrans);
-                    await EquNotesTable.UpdateAsync(WahooTrans);
+                    foreach (var equNotes in equNotesTables.Values)
+                        await equNotes.UpdateAsync(WahooTrans);
                     await WorkLinesTable.UpdateAsync(WahooTrans);
 
                     string desc = $"MW {SelectedPri?.PayDate.ToShortDateString()} Eff {effDate.Month}/{effDate.Day} On {DateTime.Now.ToShortDateString()}";
