@@ -62,6 +62,7 @@ public partial class ImportMyWorkViewModel : GaltezaBaseViewModel
 	private PRTypes _compTimePrType;
 	private readonly List<JournalLock> _lockedJournalList = new();
 	public int WahooTrans = 0;
+	private bool _rowPropertyChangedAttached;
 	public SynchronizedObservableCollection<GLAccts> DirectEquipmentAccounts { get; } = new();
 	public SynchronizedObservableCollection<GLAccts> EcoAccounts { get; } = new();
 	public SynchronizedObservableCollection<GLAccts> DirectInventoryAccounts { get; } = new();
@@ -194,8 +195,9 @@ public partial class ImportMyWorkViewModel : GaltezaBaseViewModel
 					if (ImportDates.Rows.Count == 0)
 					{
 						WpfMessageBox.Show(WpfWindow, "No TimeCards are available for import at this time", "Import My Work Timecards", exception: null, button: MessageBoxButton.OK);
-						// Returning here skips the commit, but the finally block of the outer try
-						// still clears the busy indicator.
+						// Returning here rolls the transaction back instead of committing it, and the
+						// finally block of the outer try still clears the busy indicator.
+						await WahooConnection.TransactionMaintAsync(WahooTrans, TransactionActionEnum.RollBack);
 						return;
 					}
 
@@ -254,15 +256,20 @@ public partial class ImportMyWorkViewModel : GaltezaBaseViewModel
 						empTc.HasWarningsEmp = true;
 					}
 
-					// This handler is subscribed on every load and is never removed, so repeated
-					// loads add more handlers to the same table.
-					EmpTimeCards.RowPropertyChanged += async (current, previous, list) => await EmpTimeCards_RowPropertyChanged(current, previous, list as WahooTable<TimeCardItem>);
+					// This handler is subscribed on the first load only, so repeated loads do not
+					// add more handlers to the same table.
+					if (!_rowPropertyChangedAttached)
+					{
+						EmpTimeCards.RowPropertyChanged += async (current, previous, list) => await EmpTimeCards_RowPropertyChanged(current, previous, list as WahooTable<TimeCardItem>);
+						_rowPropertyChangedAttached = true;
+					}
 
 					await WahooConnection.TransactionMaintAsync(WahooTrans, TransactionActionEnum.Commit);
 				}
 				catch (Exception ex)
 				{
 					await WahooConnection.TransactionMaintAsync(WahooTrans, TransactionActionEnum.RollBack);
+					throw;
 				}
 			}
 		}
