@@ -79,10 +79,10 @@ namespace WelraBex.Modules.Payroll
         [RelayCommand(IncludeCancelCommand = true)]
         private async Task CreateStubsAsync(CancellationToken token)
         {
-            // The token from the generated cancel command is replaced by a fresh source, so
-            // cancellation reaches this run through CancelToken; CancelAsync and the
-            // unwritable-folder check in CreatePayStubPdf both cancel through it.
-            CancelToken = new CancellationTokenSource();
+            // The token from the generated cancel command is linked into a fresh source, so
+            // cancellation reaches this run through either; CancelAsync and the
+            // unwritable-folder check in CreatePayStubPdf both cancel through CancelToken.
+            CancelToken = CancellationTokenSource.CreateLinkedTokenSource(token);
             token = CancelToken.Token;
 
             // confirm that the user has selected a payroll to create pay stubs for
