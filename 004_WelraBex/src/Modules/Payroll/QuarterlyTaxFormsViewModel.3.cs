@@ -56,11 +56,10 @@ public partial class QuarterlyTaxFormsViewModel : GaltezaBaseViewModel
         {
             ShowBusy($"Calculating Taxes");
 
-            // This delete runs on its own, before the transaction further down that saves the new
+            // This delete runs inside the transaction further down that saves the new
             // rows.
             var cmd =
                 $"DELETE FROM {nameof(PRTAX)} WHERE PRYear={SelectedQtrYearToCalculate.PrYear ?? 0} AND PRQtr={SelectedQtrYearToCalculate.PrQuarter}";
-            await _calculatedQtrRecordsTable.PortalInterfaceCalls.ExecuteNonQueryAsync(cmd);
             _calculatedQtrRecordsTable.Rows.Clear();
 
             var qtrTaxData = new PrTaxData();
@@ -219,7 +218,7 @@ public partial class QuarterlyTaxFormsViewModel : GaltezaBaseViewModel
 
                     grossPay = ytdThirdPartyPays.Sum(sm => sm.PayAmount);
 
-                    socialSecurityPay = ytdThirdPartyPays.Where(em => em.FicaExempt == false)
+                    socialSecurityPay = ytdThirdPartyPays.Where(em => em.FicaExempt != true)
                                                          .Sum(sm => sm.PayAmount);
 
                     record.YTDGrossWages = grossPay ?? 0;
@@ -272,7 +271,11 @@ public partial class QuarterlyTaxFormsViewModel : GaltezaBaseViewModel
                     record.YTDLocal3IncomeTaX = 0;
 
                     // Cancellation leaves here, before anything is saved.
-                    if (token.IsCancellationRequested) return;
+                    if (token.IsCancellationRequested)
+                    {
+                        HideBusy(true);
+                        return;
+                    }
                 }
             }
 
@@ -589,9 +592,11 @@ public partial class QuarterlyTaxFormsViewModel : GaltezaBaseViewModel
                 // records.
                 transId = await WahooConnection.TransactionMaintAsync(0, TransactionActionEnum.BEGIN);
 
-                await _calculatedQtrRecordsTable.UpdateAsync(0);
+                await _calculatedQtrRecordsTable.PortalInterfaceCalls.ExecuteNonQueryAsync(cmd, transId);
 
-                await QuarterlyTaxTable.UpdateAsync(CurrentItem, 0);
+                await _calculatedQtrRecordsTable.UpdateAsync(transId);
+
+                await QuarterlyTaxTable.UpdateAsync(CurrentItem, transId);
 
                 await WahooConnection.TransactionMaintAsync(transId, TransactionActionEnum.COMMIT);
             }
