@@ -150,11 +150,10 @@ namespace WelraBex.Modules.Payroll
                     }
                 }
 
-                // Both accumulators start from the year-to-date totals before the quarter, since
-                // the tax data is loaded only through the day before the quarter starts. With no
-                // taxable earnings record they start at 0.
-                var ssEarningsAccumulate = fica_Wages_OnDues_Max ?? 0;
-                var medEarningsAccumulate = tot_Earnings ?? 0;
+                // Both accumulators start at 0, since the rows below already cover the
+                // year-to-date tax data loaded through the day before the quarter starts.
+                var ssEarningsAccumulate = 0m;
+                var medEarningsAccumulate = 0m;
 
                 // Regular payroll rows sort before third-party sick pay on the same pay date,
                 // because false orders before true. The wage bases are therefore used up by
@@ -235,7 +234,7 @@ namespace WelraBex.Modules.Payroll
 
             var allEmpEarningsAndLiablitiesGroupedByEmp = allEmpEarningsAndLiabilities.GroupBy(gb => { return gb.EmpNbr; });
             //add entry for sick pay
-            var thirdPartyPays = tpPayGroups.Where(wh => { return wh.Any(a1 => { return a1.FicaExempt == false; }); }).ToList();
+            var thirdPartyPays = tpPayGroups.Where(wh => { return wh.Any(a1 => { return a1.FicaExempt == false; }) && !qtrTaxData.EmployeeTaxableEarnings.Any(e => { return e.EmpNbr == wh.Key; }); }).ToList();
 
             if (thirdPartyPays.Any())
             {
