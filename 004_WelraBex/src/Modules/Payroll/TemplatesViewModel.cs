@@ -96,16 +96,13 @@ public partial class TemplatesViewModel : GaltezaBaseViewModel
                     
             foreach (TCTemplates template in _templatesTable.Rows) {
 
-                    // Every row is checked the same way, but the save is blocked only when a fresh
-                    // build of either status tree gives the row as a root with no children.
+                    // Every row is checked the same way, but the save is blocked only when no row of
+                    // either status has the row as its parent.
                     if (template?.AccountID == 0 && template.Status == (int)Enums.TreeFilterStatus.Active && template.TemplateType == (int) Enums.TemplateTypes.Items && template.Children.Any() == false)
                     {
-                        ObservableCollection<TCTemplates> activeItems = BuildTreeAndReturnRootNodes(_templatesTable.Rows, (int)Enums.TreeFilterStatus.Active);
-                        ObservableCollection<TCTemplates> inActiveItems = BuildTreeAndReturnRootNodes(_templatesTable.Rows, (int)Enums.TreeFilterStatus.Inactive);
-                        TCTemplates activeItem =  activeItems.FirstOrDefault(fd => fd.Id == template.Id);
-                        TCTemplates inactiveItem =  inActiveItems.FirstOrDefault(fd => fd.Id == template.Id);
+                        bool hasChildRows = template.Id != 0 && _templatesTable.Rows.Any(r => r.parent == template.Id);
 
-                        if ((activeItem != null && !activeItem.Children.Any()) || (inactiveItem != null && !inactiveItem.Children.Any()))
+                        if (!hasChildRows)
                         {
                             WpfMessageBox.Show(WpfWindow, $"The following active template has an invalid account number set: {template.DisplayName}. Make sure the template has a blank or a valid account number", "Error Saving Template", MessageBoxButton.OK, MessageBoxImage.Error);
                             HideBusy();
@@ -365,17 +362,14 @@ public partial class TemplatesViewModel : GaltezaBaseViewModel
     private void Move(TCTemplates source, TCTemplates dest)
     {
         if (source.Id == dest.Id) { return; }
-        // The table row with the same Id is repointed too; for unsaved items every Id 0 row
-        // matches, so the first one found is changed.
-        var sourceNode = _templatesTable.Rows.FirstOrDefault(temp => temp.Id == source.Id);
+        // A cut item with children is not moved onto a level 4 node.
+        if (dest.TreeLevel == 4 && source.Children.Count > 0) { return; }
+        // The table row for the item is repointed too; an unsaved item is its own row.
+        var sourceNode = source.Id == 0 ? source : _templatesTable.Rows.FirstOrDefault(temp => temp.Id == source.Id);
         if(sourceNode != null){ sourceNode.parent = dest.Id; }
 
         /* copied template*/
         source.parent = dest.Id;
-        
-        // A cut item with children is not moved onto a level 4 node, yet its parent value was
-        // already changed above and still takes effect on the next rebuild or save.
-        if (dest.TreeLevel == 4 && source.Children.Count > 0) { return; }
 
         if (source.ParentNode?.Children != null)
         {
@@ -427,6 +421,7 @@ public partial class TemplatesViewModel : GaltezaBaseViewModel
             {
                 if (templateName.Length < 3) { ValidationErrors.Add(new VmValidateErrors { MessageType = VmValidateErrors.MessageTypes.Error, Message = "The template: " + ttv.DisplayName + " has a name less than 3 characters", TtvItem = ttv }); }
             }
+            foreach (TCTemplates sub in ttv.Children) { ValidateATemplate(sub); }
         }
 
         if (ttv.TemplateType == (int)Enums.TemplateTypes.Items)
@@ -453,11 +448,11 @@ public partial class TemplatesViewModel : GaltezaBaseViewModel
                     }
                 }
                 
-                // A missing account (null) becomes -1 and is not reported as missing; it then goes
-                // to the account lookup.
+                // A missing account (null) becomes -1 and is not reported; it counts as blank and
+                // skips the account lookup.
                 int accountId = ttv.AccountID ?? -1;
                 if (accountId == 0) { ValidationErrors.Add(new VmValidateErrors{ MessageType = VmValidateErrors.MessageTypes.Error, Message = "The template: " + ttv.DisplayName + " has a missing account number", TtvItem = ttv }); }
-                else
+                else if (accountId != -1)
                 {
                     GLAccts glAcct = _glAcctData?.GetGlAcctsFromId(accountId);
                     if (glAcct is null) { ValidationErrors.Add(new VmValidateErrors { MessageType = VmValidateErrors.MessageTypes.Error, Message = "The template: " + ttv.DisplayName + " has a bad account number", TtvItem = ttv }); }
@@ -565,9 +560,9 @@ public partial class TemplatesViewModel : GaltezaBaseViewModel
             item.ParentNode = parent;
             SetupContextMenuForTemplateItem(item);
             
-            // Children are checked by Id before adding, so a rebuild or a second pass never
+            // Children are checked by reference before adding, so a rebuild or a second pass never
             // attaches the same item twice.
-            if (parent.Children.All(an => an.Id != item.Id)) {parent.AddChildItem(item);}
+            if (parent.Children.All(an => !ReferenceEquals(an, item))) {parent.AddChildItem(item);}
             
             // When the parent belongs to the other status tree, its ancestors are linked up as
             // well, so an item of this status under a parent of the other status still reaches a
