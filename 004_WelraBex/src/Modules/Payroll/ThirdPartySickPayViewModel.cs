@@ -198,24 +198,36 @@ public partial class ThirdPartySickPayViewModel : GaltezaBaseViewModel
 	{
 		if (value is not null)
 		{
-			// Rows and filters from the previous employee are cleared before the new read, so
-			// filters do not hide the new rows.
-			PrThirdPartyPayTable.Rows.Clear();
-			(WpfWindow as ThirdPartySickPayWindow)?.Thirdpartypaytransgrid.ClearFilters();
-			PrThirdPartyPayTable.Rows.SuppressChangeNotifications = true;
-			await PrThirdPartyPayTable.PrepareWahooQueryAndReadResults(
-				$"select * from {nameof(PRThirdPartyPay)} where EmpNbr='{value.EmpNbr?.Replace("'", "''")}'");
+			try
+			{
+				// Rows and filters from the previous employee are cleared before the new read, so
+				// filters do not hide the new rows.
+				PrThirdPartyPayTable.Rows.Clear();
+				(WpfWindow as ThirdPartySickPayWindow)?.Thirdpartypaytransgrid.ClearFilters();
+				PrThirdPartyPayTable.Rows.SuppressChangeNotifications = true;
+				await PrThirdPartyPayTable.PrepareWahooQueryAndReadResults(
+					$"select * from {nameof(PRThirdPartyPay)} where EmpNbr='{value.EmpNbr?.Replace("'", "''")}'");
 
-			// Null FicaExempt values are set to false and marked Modified so the next update
-			// stores the default.
-			foreach (var row in PrThirdPartyPayTable.Rows)
-				if (row.FicaExempt is null)
-				{
-					row.FicaExempt = false;
-					row.WahooModified = WahooRecordStatus.Modified;
-				}
-
-			PrThirdPartyPayTable.Rows.SuppressChangeNotifications = false;
+				// Null FicaExempt values are set to false and marked Modified so the next update
+				// stores the default.
+				foreach (var row in PrThirdPartyPayTable.Rows)
+					if (row.FicaExempt is null)
+					{
+						row.FicaExempt = false;
+						row.WahooModified = WahooRecordStatus.Modified;
+					}
+			}
+			catch (Exception ex)
+			{
+				_logger?.LogError(ex, "Unable to load Third Party Pay for the selected employee.");
+				CogUiFramework.CogUiBase.WpfMessageBox.WpfMessageBox.Show(WpfWindow,
+					"Unable to load Third Party Pay for the selected employee.", "Load Error",
+					MessageBoxButton.OK, MessageBoxImage.Error, ex: ex);
+			}
+			finally
+			{
+				PrThirdPartyPayTable.Rows.SuppressChangeNotifications = false;
+			}
 		}
 	}
 
