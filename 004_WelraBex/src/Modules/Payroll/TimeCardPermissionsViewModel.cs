@@ -131,6 +131,7 @@ public partial class TimeCardPermissionsViewModel : GaltezaBaseViewModel
         // started.
         if (!string.IsNullOrEmpty(updateVals))
         {
+            int transactionId = 0;
             try
             {
                 this.ShowBusy("Saving Employee Permissions");
@@ -142,7 +143,7 @@ public partial class TimeCardPermissionsViewModel : GaltezaBaseViewModel
                 // UpdateAsync in the same transaction. Example: only Inventory and Templates
                 // changed gives "1,4" after trimming the trailing comma.
                 string dbQuery = $"Delete from Tc_Permit where EmployeeId = {this.SelectedEmployee.EmpId} and RefTableType in ({realValues})";
-                int transactionId = await this.SelectedEmployee.EmpRefList.PortalInterfaceCalls.TransactionMaintAsync(0);
+                transactionId = await this.SelectedEmployee.EmpRefList.PortalInterfaceCalls.TransactionMaintAsync(0);
                 await this.SelectedEmployee.EmpRefList.PortalInterfaceCalls.ExecuteNonQueryAsync(dbQuery, transactionId);
                 await this.SelectedEmployee.EmpRefList.UpdateAsync(transactionId);
                 await this.SelectedEmployee.EmpRefList.PortalInterfaceCalls.TransactionMaintAsync(transactionId, TransactionActionEnum.Commit);
@@ -169,6 +170,7 @@ public partial class TimeCardPermissionsViewModel : GaltezaBaseViewModel
             }
             catch (Exception ex)
             {
+                await this.RollbackTransactionAsync(transactionId);
                 this.HideBusy(true);
                 _logger?.LogError(ex, " There was an issue with saving the employee permissions.");
                 WpfMessageBox.Show(WpfWindow, " There was an issue with saving the employee permissions.", "Error", MessageBoxButton.OK, MessageBoxImage.Error, ex);
@@ -219,10 +221,12 @@ public partial class TimeCardPermissionsViewModel : GaltezaBaseViewModel
             // false when changes were discarded or the dialog was dismissed. Modify mode is
             // entered only on true.
             bool changesMade = await this.ListView_BeforeEmployeeSelectionChangeAsync();
-            if (changesMade)
+            if (!changesMade)
             {
-                this.InModify = true;
+                this.HideBusy();
+                return;
             }
+            this.InModify = true;
             // If the read fails the error is shown but the tree is still built from whatever rows
             // EmpRefList holds.
             try
@@ -381,6 +385,7 @@ public partial class TimeCardPermissionsViewModel : GaltezaBaseViewModel
             // InView is set before loading so CanSave and CanModify turn off while the view is
             // built.
             this.InView = true;
+            this.GaltezaPermissionsTv.Clear();
             this.ShowBusy("Loading permissions");
             await this.ListView_BeforeEmployeeSelectionChangeAsync();
             try
@@ -669,10 +674,11 @@ public partial class TimeCardPermissionsViewModel : GaltezaBaseViewModel
         // to be copied.
         if (this.SelectedEmployee.EmpId == this.CopiedEmployeeId)
             return;
+        int transactionId = 0;
         try
         {
             this.ShowBusy("Pasting permissions");
-            int transactionId = await this.SelectedEmployee.EmpRefList.PortalInterfaceCalls.TransactionMaintAsync(0);
+            transactionId = await this.SelectedEmployee.EmpRefList.PortalInterfaceCalls.TransactionMaintAsync(0);
             // refresh is false so the table level rows are not recreated here; the copied rows,
             // including the source's table level rows, replace them within the same transaction.
             await this.ClearPermissionsForEmployee(false,transactionId);
@@ -687,6 +693,7 @@ public partial class TimeCardPermissionsViewModel : GaltezaBaseViewModel
         }
         catch (Exception ex)
         {
+            await this.RollbackTransactionAsync(transactionId);
             this.HideBusy(true);
             _logger?.LogError(ex, " There was an issue with pasting employee permissions.");
             WpfMessageBox.Show(WpfWindow, " There was an issue with pasting employee permissions.", "Error", MessageBoxButton.OK, MessageBoxImage.Error, ex);
@@ -719,9 +726,12 @@ public partial class TimeCardPermissionsViewModel : GaltezaBaseViewModel
         }
         catch (Exception ex)
         {
+            if (transactionId != 0)
+                throw;
             this.HideBusy(true);
             _logger?.LogError(ex, " There was an issue with clearing employee permissions.");
             WpfMessageBox.Show(WpfWindow, " There was an issue with clearing employee permissions.", "Error", MessageBoxButton.OK, MessageBoxImage.Error, ex);
+            return;
         }
         if (refresh)
         {
@@ -796,6 +806,20 @@ public partial class TimeCardPermissionsViewModel : GaltezaBaseViewModel
             deleteMe.RefTableType = permission.RefTableType;
         }
         deleteMe.RefDataId = permission.RefDataId;
+    }
+
+    private async Task RollbackTransactionAsync(int transactionId)
+    {
+        if (transactionId == 0 || this.SelectedEmployee is null)
+            return;
+        try
+        {
+            await this.SelectedEmployee.EmpRefList.PortalInterfaceCalls.TransactionMaintAsync(transactionId, TransactionActionEnum.Rollback);
+        }
+        catch (Exception ex)
+        {
+            _logger?.LogError(ex, " There was an issue with rolling back the transaction.");
+        }
     }
 
     private void UpdatePermissionBoxTitle()
