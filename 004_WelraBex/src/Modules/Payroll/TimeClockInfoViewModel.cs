@@ -77,7 +77,7 @@ namespace WelraBex.Modules.Payroll
                 // punch first.
                 await ClockDetailTable.PrepareWahooQueryAndReadResults("select cd.ClockDetailId,cd.ClockTime,cd.EmployeeNbr," +
                                                                        " cd.PostedTime, pfad.DeviceName, " +
-                                                                       "CASE cd.OutFlag WHEN 1 THEN 'In' WHEN 0 THEN 'Out' END As OutDescription,"+
+                                                                       "CASE cd.OutFlag WHEN 1 THEN 'Out' WHEN 0 THEN 'In' END As OutDescription,"+
                                                                        "CAST(CONCAT(RTRIM(prf.FirstName), ' ', RTRIM(prf.LastName)) AS VARCHAR(56)) as EmployeeName " +
                                                                        "from ClockDetail as cd left outer join GALTEZADeviceProduct as pfd " +
                                                                        "on cd.DeviceId = pfd.ID left outer join GALTEZADevices as pfad " +
