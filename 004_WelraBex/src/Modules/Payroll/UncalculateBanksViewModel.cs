@@ -6,6 +6,7 @@ using WahooORM;
 using Syncfusion.UI.Xaml.Grid;
 using Syncfusion.UI.Xaml.Grid.Converter;
 
+using System.Globalization;
 using Microsoft.Extensions.Logging;
 using CogUiFramework.CogUiBase.WpfMessageBox;
 using Galteza.Data.Common;
@@ -160,7 +161,7 @@ public partial class UncalculateBanksViewModel : GaltezaBaseViewModel
             (
                 "SELECT * FROM JrnlDscr " +
                 "WHERE SOE IN ('PRB', 'PRZ') AND JrnlNbr IN " +
-                $"(SELECT DISTINCT JrnlNbr FROM BankHist WHERE effDate >= '{StaticData.SysFiscalYearStartDate.GetValueOrDefault()}') " +
+                $"(SELECT DISTINCT JrnlNbr FROM BankHist WHERE effDate >= '{StaticData.SysFiscalYearStartDate.GetValueOrDefault().ToString("s", CultureInfo.InvariantCulture)}') " +
                 "ORDER BY JrnlNbr DESC"
             );
             SourceTable.Rows.SuppressChangeNotifications = false;
