@@ -301,12 +301,11 @@ public partial class UnimportTimecardViewModel : GaltezaBaseViewModel
                                 GLTrans? attGlt = removeGlTransTable.Rows.FirstOrDefault(fd => fd.TimecardTransId == att.Tci_AttachmentId);
                                 if (attGlt != null)
                                 {
-                                    // This adds the journal of the card's own PR posting, not the
-                                    // attachment's. That journal was already added above, so this
-                                    // check never adds anything new.
-                                    if (!jrNbrs.Contains(glt.JrnlNbr))
+                                    // This adds the journal of the attachment's own posting, which
+                                    // can differ from the journal of the card's PR posting.
+                                    if (!jrNbrs.Contains(attGlt.JrnlNbr))
                                     {
-                                        jrNbrs.Add(glt.JrnlNbr);
+                                        jrNbrs.Add(attGlt.JrnlNbr);
                                     }
 
                                     removeGlTransTable.DeleteRow(attGlt);
