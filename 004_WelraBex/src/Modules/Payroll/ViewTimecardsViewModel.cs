@@ -279,13 +279,13 @@ namespace WelraBex.Modules.Payroll
         /// <param name="e">GridFilterEventArgs</param>
         public void OnGridFilterChanged(Syncfusion.UI.Xaml.Grid.GridFilterEventArgs e)
         {
-            // When no filter is left, every day flag is cleared so the checkboxes match a grid
+            // When no filter is left, every day flag is set so the checkboxes match a grid
             // with no weekday filter.
             if (e.FilterPredicates.Count == 0)
             {
                 for (var i = 0; i < MissingDaysToShow.Count; i++)
                 {
-                    MissingDaysToShow[i] = false;
+                    MissingDaysToShow[i] = true;
                 }
 
                 return;
