@@ -413,7 +413,7 @@ namespace WelraBex.Modules.Payroll {
 						doc.Save(outputFileName);
 						doc.Close(true);
 					}
-					PdfForm pdfForm = GetPdfFormFromDocument(string.Empty, PdfFormType.Fw2CopyA, new DateTime(year, 12, 31),
+					PdfForm pdfForm = GetPdfFormFromDocument(string.Empty, aform ? PdfFormType.Fw2CopyA : PdfFormType.Fw2Copy1, new DateTime(year, 12, 31),
 						outputFileName);
 					pdfForms.Add(pdfForm);
 
