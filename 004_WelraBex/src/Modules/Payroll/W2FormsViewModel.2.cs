@@ -316,12 +316,13 @@ public partial class W2FormsViewModel : GaltezaBaseViewModel
                         firstRecord.Local.AddRange(record.Local);
                     }
 
-                    // QOP is put back only when no TT entry was found.
+                    // The TT and QOP entries are each put back when found.
                     if (topFoundRecord != null)
                     {
                         firstRecord.Box12.Add(topFoundRecord);
                     }
-                    else if (bottomFoundRecord != null)
+
+                    if (bottomFoundRecord != null)
                     {
                         firstRecord.Box14.Add(bottomFoundRecord);
                     }
@@ -626,15 +627,16 @@ public partial class W2FormsViewModel : GaltezaBaseViewModel
         }
         catch (Exception exc)
         {
-            // After an error the code still goes on to save and reload, so whatever rows were
-            // built before the failure are written.
+            // After an error the run stops without saving, so rows built before the failure are
+            // not written.
             HideBusy(true);
             _logger?.LogError(exc, "An error occurred while calculating the W2s.");
             WpfMessageBox.Show(WpfWindow, "An error occurred while calculating the W2s. Please try again.","W2 Calculation Error",
                 MessageBoxButton.OK, MessageBoxImage.Error, exception: exc);
+            return;
         }
 
-        // This save runs after both a completed run and a caught error, but not after a cancel or
+        // This save runs only after a completed run, not after a caught error, a cancel or
         // an early return.
         await W2Records.UpdateAsync();
         await CalculatedW2RecordsTable.PrepareWahooQueryAndReadResults($"SELECT * from PRW2 where pryear={w2EndDate.Year}");
