@@ -41,9 +41,9 @@ namespace WelraBex.Modules.Payroll
                 // A null PIN skips both checks and the file is written with no employer PIN.
                 if (SsaEmployerPin != null)
                 {
-                    string sep = SsaEmployerPin.ToString();
-                    // ToString of a negative or short number fails here, so the PIN must format to
-                    // exactly six digit characters.
+                    string sep = SsaEmployerPin.Value.ToString("D6");
+                    // A short number is padded with leading zeros; a negative or longer one fails
+                    // here, so the PIN must format to exactly six digit characters.
                     if (sep.Length != 6 || sep.Any(a => !char.IsDigit(a)))
                     {
                         WpfMessageBox.Show(WpfWindow, "The Employer PIN must be exactly six digits.", "Employer PIN Not Six Digits", MessageBoxButton.OK, MessageBoxImage.Warning);
@@ -214,9 +214,9 @@ namespace WelraBex.Modules.Payroll
                         MessageBoxButton.OK,
                         MessageBoxImage.Error,
                         ex);
+                    return;
                 }
-                // The record count follows the employees actually added, which can be fewer than
-                // selected if the loop above failed.
+                // The record count follows the employees actually added.
                 employerRecordRevords.TotalRecord.NumberOfRwRecords = employerRecordRevords.EmployeeRwRecords.Count;
                 // Box 1 to 10 totals and third-party sick pay tax are taken from the W3
                 // calculation; the Box 12 totals below are summed from the employee records built
