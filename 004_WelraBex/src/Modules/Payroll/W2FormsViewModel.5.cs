@@ -248,6 +248,9 @@ public partial class W2FormsViewModel : GaltezaBaseViewModel
             await Employees.PrepareWahooQueryAndReadResults("SELECT * FROM PRFILE");
             await EmployeeDeds.PrepareWahooQueryAndReadResults("SELECT * FROM PRDEDS");
             await DeductionTypes.PrepareWahooQueryAndReadResults("SELECT * FROM DEDTYPES");
+            Employees.Rows.SuppressChangeNotifications = false;
+            DeductionTypes.Rows.SuppressChangeNotifications = false;
+            EmployeeDeds.Rows.SuppressChangeNotifications = false;
             // PRYEAR=-1 matches no real year, so this loads the table shape with no rows until a
             // tax year is chosen.
             await W2Records.PrepareReadAsync("SELECT * FROM PRW2 where PRYEAR=-1", "PRW2");
@@ -401,7 +404,7 @@ public partial class W2FormsViewModel : GaltezaBaseViewModel
             PRW2 employee;
 
             // With several rows selected, only the PRW2 items are updated; with one, the first
-            // selection is used. An empty selection throws here and is swallowed by the catch
+            // selection is used. An empty selection throws here and is reported by the catch
             // below, so nothing is saved.
             if (SelectedEmployees != null && SelectedEmployees.Count > 1)
             {
@@ -416,8 +419,10 @@ public partial class W2FormsViewModel : GaltezaBaseViewModel
             // Saving happens only after every selected record's boxes are updated.
             SaveEmployeeRecords();
         }
-        catch (Exception)
+        catch (Exception ex)
         {
+            _logger?.LogError(ex, "Unable to modify the W2 records.");
+            WpfMessageBox.Show(WpfWindow, "Unable to modify the W2 records.", "Modify Error", MessageBoxButton.OK, MessageBoxImage.Error, MessageBoxResult.None, MessageBoxOptions.None, 0, ex);
             return;
         }
     }
@@ -429,6 +434,11 @@ public partial class W2FormsViewModel : GaltezaBaseViewModel
     {
         // Chooses the output by the exact display text of the selected form; any other text does
         // nothing.
+        if (SelectedW2FormToPrint == null)
+        {
+            return;
+        }
+
         if (SelectedW2FormToPrint.Equals("W2 Forms (PDF)"))
         {
             await PrintSelectedW2FormsAsync(parameter, OutputDevice.Pdf);
