@@ -24,8 +24,8 @@ public partial class W2FormsViewModel : GaltezaBaseViewModel
   private static readonly decimal WithholdingVariance = 2M;
   
   public static decimal CalcAdvEic(TaxEmpPayrollEarnings s) => s.SocSecTips;
-  public static decimal DependCare(TaxEmpPayrollEarnings s) => s.AllocTips;
-  public static decimal Tips(TaxEmpPayrollEarnings s) => s.DepCare;
+  public static decimal DependCare(TaxEmpPayrollEarnings s) => s.DepCare;
+  public static decimal Tips(TaxEmpPayrollEarnings s) => s.SocSecTips;
   public static decimal Allocated(TaxEmpPayrollEarnings s) => s.AllocTips;
 
   /// <summary>
