@@ -34,6 +34,7 @@ public partial class EditGroupWindow
             // The container is null for an item whose container was never generated, and
             // GetChildrenCount does not accept null.
             var container = ItemControl.ItemContainerGenerator.ContainerFromIndex(i);
+            if (container == null) continue;
 
             for (int j = 0; j < VisualTreeHelper.GetChildrenCount(container); j++)
             {
