@@ -466,7 +466,7 @@ public partial class EditUserViewModel : GaltezaValidationViewModelBase
             // decide which group masks are combined. GlobalMenuList must also already exist, since
             // its items are what get filled in.
             var x = await SecurityRepository
-                .GetGroupsForUserAsync(WahooConnection, SelectedUser?.UserId).ConfigureAwait(false);
+                .GetGroupsForUserAsync(WahooConnection, SelectedUser?.UserId);
 
             // If nothing comes back, the empty table created with the field is kept. Later group
             // edits then start from no memberships.
