@@ -18,14 +18,21 @@ public static class DatabaseHelpers
         bool showMessage=false)
     {
         baseViewModel.ShowBusy("Verifying item is not currently in use");
-        var selfcheck= Convert.ToInt32(checkSelf);
-        var safeItemCode = itemCode?.Replace("'", "''");
-        var result = await wahooSqlConnection.ExecuteScalerAsync<bool>
-            ("DECLARE @return_value bit EXEC @return_value = [CheckIfItemExists] @strItemCode ='" 
-                + safeItemCode + "', @intItemEnum = " 
-                + (int)dataTypesToVerify 
-                + ", @selfcheck =" + selfcheck + " SELECT @return_value");
-        baseViewModel.HideBusy();
+        bool result;
+        try
+        {
+            var selfcheck= Convert.ToInt32(checkSelf);
+            var safeItemCode = itemCode?.Replace("'", "''");
+            result = await wahooSqlConnection.ExecuteScalerAsync<bool>
+                ("DECLARE @return_value bit EXEC @return_value = [CheckIfItemExists] @strItemCode ='" 
+                    + safeItemCode + "', @intItemEnum = " 
+                    + (int)dataTypesToVerify 
+                    + ", @selfcheck =" + selfcheck + " SELECT @return_value");
+        }
+        finally
+        {
+            baseViewModel.HideBusy();
+        }
 
         if (!showMessage) return result;
         if (result)
