@@ -333,15 +333,17 @@ namespace WelraBex.Modules.SharedView
             {
                 ShowBusy("Committing Journal");
                 var loadedSoeText = LoadedJournalSoe;
-                // These early returns leave the busy indicator from the line above still showing,
-                // unlike the later checks.
+                // These early returns clear the busy indicator from the line above, like the
+                // later checks.
                 if (string.IsNullOrEmpty(loadedSoeText))
                 {
+                    HideBusy();
                     return false;
                 }
 
                 if (LoadedJournalNumber == null)
                 {
+                    HideBusy();
                     return false;
                 }
 
@@ -472,10 +474,10 @@ namespace WelraBex.Modules.SharedView
             
 
                     // The report covers the span from the earliest to the latest effective date in
-                    // the journal. With no rows loaded, Min and Max on an empty sequence throw,
-                    // and nothing here catches that.
-                    var (minEffDate, maxEffDate) = (PostingJournal?.PostJournalTable.Rows.Min(mn => mn.EffDate),
-                        PostingJournal?.PostJournalTable.Rows.Max(mx => mx.EffDate));
+                    // the journal. With no rows loaded, both dates are null and the range is left
+                    // empty.
+                    var (minEffDate, maxEffDate) = (PostingJournal?.PostJournalTable.Rows.Select(mn => (DateTime?)mn.EffDate).Min(),
+                        PostingJournal?.PostJournalTable.Rows.Select(mx => (DateTime?)mx.EffDate).Max());
 
                     // The parameters are name=value pairs separated by '|'. The date range is
                     // given as "min, max" in the default DateTime string form.
