@@ -139,8 +139,8 @@ public partial class PullDownItemsViewModel : GaltezaBaseViewModel
         {
             PickListsTable.DeleteRow(param);
             CurrentItem = PickListsTable.Rows.FirstOrDefault();
-            // IsAdding follows whether the removed row carried the Added flag.
-            IsAdding = param.WahooModified.HasFlag(WahooRecordStatus.Added);
+            // The unsaved row is gone, so the view leaves add mode.
+            IsAdding = false;
             return;
         }
 
@@ -291,7 +291,7 @@ public partial class PullDownItemsViewModel : GaltezaBaseViewModel
                 return false;
             // Success requires the procedure to return exactly 0. A null or any other value is
             // reported as failure and the save stops.
-            var rtncode = await WahooConnection.ExecuteScalerAsync<int?>(strSql).ConfigureAwait(false);
+            var rtncode = await WahooConnection.ExecuteScalerAsync<int?>(strSql);
             if (rtncode != 0)
             {
                 WpfMessageBox.Show(this.WpfWindow,
@@ -334,14 +334,12 @@ public partial class PullDownItemsViewModel : GaltezaBaseViewModel
                 "WORK ORDER REASON" => DataTypesToVerify.WorkOrderReasons,
                 _ => DataTypesToVerify.None
             };
-            // Sets outside this mapping return here, before UpdateAsync.
-            if (dataType == DataTypesToVerify.None)
-                return;
+            // Sets outside this mapping skip the checks below and go on to UpdateAsync.
             // The uniqueness check runs only for new rows or when the entry differs from the value
             // originally loaded at WahooOrigdata[2]. This lets an unchanged row be saved without
             // matching itself.
-            if (CurrentItem.IsNewRecord() ||
-                CurrentItem.PickListEntry.Equals(CurrentItem.WahooOrigdata?[2]) == false)
+            if (dataType != DataTypesToVerify.None && (CurrentItem.IsNewRecord() ||
+                CurrentItem.PickListEntry.Equals(CurrentItem.WahooOrigdata?[2]) == false))
             {
                 if (await DatabaseHelpers.CheckIfItemExists(CurrentItem.PickListEntry, dataType, WahooConnection, WpfWindow, this, true))
                 {
@@ -358,7 +356,8 @@ public partial class PullDownItemsViewModel : GaltezaBaseViewModel
             // For sets referenced by id, a rename needs no cascade. Only value-referenced sets,
             // garage locations and work order reasons, reach the cascade below.
             var changeSelf = dataType is DataTypesToVerify.CallCategories
-                or DataTypesToVerify.Equspecs or DataTypesToVerify.Ordinancedescrs or DataTypesToVerify.Townships;
+                or DataTypesToVerify.Equspecs or DataTypesToVerify.Ordinancedescrs or DataTypesToVerify.Townships
+                or DataTypesToVerify.None;
             if (CurrentItem.WahooOrigdata?[2] is not null && CurrentItem.IsNewRecord() == false &&
                 CurrentItem.PickListEntry.Equals(CurrentItem.WahooOrigdata[2]) == false &&
                 changeSelf == false)
@@ -440,9 +439,12 @@ public partial class PullDownItemsViewModel : GaltezaBaseViewModel
                 _executeCommand = true;
             }
             // With no set passed in, the first set in the list is selected. That goes through the
-            // change handler, so it loads only if _executeCommand is already true.
+            // change handler, which loads it once _executeCommand is true.
             if (string.IsNullOrEmpty(passedPickListSet))
+            {
+                _executeCommand = true;
                 SelectedPickListSet = PickListConstantsList.FirstOrDefault();
+            }
             ScrollToCurrentItem();
         }
         catch (Exception e)
