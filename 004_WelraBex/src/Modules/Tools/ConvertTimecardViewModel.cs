@@ -52,15 +52,16 @@ namespace WelraBex.Modules.Tools
                     MessageBoxImage.Warning
                 ) == MessageBoxResult.OK)
             {
+                DirectSqlCalls wahooAdminConnection = null;
                 try
                 {
                     this.ShowBusy("Converting Timecard Entries");
 
                     var connString = StaticData.GetConnectionString(true);
-                    var wahooAdminConnection = new DirectSqlCalls(connString);
+                    wahooAdminConnection = new DirectSqlCalls(connString);
 
-                    // Triggers stay off for the whole run and are switched back on only on the
-                    // success path, so an exception before line 148 leaves them disabled.
+                    // Triggers stay off for the whole run and are switched back on at the end,
+                    // or in the error handler if an exception occurs.
                     await wahooAdminConnection.ExecuteNonQueryAsync("DISABLE TRIGGER ALL ON TimeCardItem");
                     await wahooAdminConnection.ExecuteNonQueryAsync("DISABLE TRIGGER ALL ON Tci_Attachment");
 
@@ -180,6 +181,19 @@ namespace WelraBex.Modules.Tools
                 }
                 catch (Exception ex)
                 {
+                    if (wahooAdminConnection != null)
+                    {
+                        try
+                        {
+                            await wahooAdminConnection.ExecuteNonQueryAsync("ENABLE TRIGGER ALL ON TimeCardItem");
+                            await wahooAdminConnection.ExecuteNonQueryAsync("ENABLE TRIGGER ALL ON Tci_Attachment");
+                        }
+                        catch (Exception enableEx)
+                        {
+                            _logger?.LogError(enableEx, "Unable to re-enable triggers after the timecard conversion error.");
+                        }
+                    }
+
                     // Busy is hidden before the error box so the message is not shown behind the
                     // busy overlay.
                     this.HideBusy(true);
