@@ -74,13 +74,14 @@ public partial class DevicesViewModel : CogMaintBaseViewModel<GALTEZADevices>
                 if (device?.GaltezaDeviceProductTable != null)
                 {
                     var deviceproduct = device.GaltezaDeviceProductTable.Rows.FirstOrDefault(fd => fd.ProductID == param.ProductID);
-                    // Clearing DeviceGuid and RegistrationDate here only changes the in-memory
-                    // row; the update below writes only the row passed in.
+                    // DeviceGuid and RegistrationDate are cleared on the matching row and written
+                    // with it, before the row passed in is written below.
                     if (deviceproduct != null)
                     {
                         deviceproduct.ProductActive = false;
                         deviceproduct.DeviceGuid = null;
                         deviceproduct.RegistrationDate = null;
+                        await device.GaltezaDeviceProductTable.UpdateAsync(deviceproduct);
                     }
 
                     param.ProductActive = false;
