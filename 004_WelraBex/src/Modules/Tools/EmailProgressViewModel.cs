@@ -344,6 +344,5 @@ public partial class EmailProgressViewModel : GaltezaBaseViewModel
         //force event notification since it doesn't update unless requested by user
         OnPropertyChanged(nameof(TotalEmailsToSend));
         IsLoadedCompleted = true;
-        WpfWindow.Close();
     }
 }
