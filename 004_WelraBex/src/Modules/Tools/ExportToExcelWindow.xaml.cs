@@ -370,6 +370,7 @@ namespace WelraBex.Modules.Tools
                                         MessageBoxButton.OK, MessageBoxImage.Error);
                                     return string.Empty;
                                 }
+                                else continue;
 
                             switch (p.DataType)
                             {
