@@ -82,7 +82,7 @@ namespace WelraBex.Modules.Tools
                 threadfinish[currentIndex] = false;
                 // Each Task wraps an async lambda, so WaitAll sees it end at the first await; the
                 // loop below waits on threadfinish flags for real completion.
-                tasks[currentIndex] = new Task(async () => { await MyThread(currentIndex); });
+                tasks[currentIndex] = new Task(async () => { try { await MyThread(currentIndex); } catch (Exception e) { _logger?.LogError(e, "Lock journal test attempt failed."); } finally { threadfinish[currentIndex] = true; } });
                 tasks[currentIndex].Start();
             }
             // Released only after every task is started so the lock attempts overlap as much as
