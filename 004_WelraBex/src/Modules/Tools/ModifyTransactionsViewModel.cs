@@ -216,9 +216,8 @@ namespace WelraBex.Modules.Tools
             }
             if (SourceAccount != null)
             {
-                // A null source segment yields Acct2='' here, which does not match rows that store
-                // NULL.
-                whereString += " and Acct2='" + SqlQuote(SourceAccount.Acct2) + "'";
+                // A null source segment yields Acct2 IS NULL here, so rows that store NULL match.
+                whereString += " and Acct2" + SqlEquals(SourceAccount.Acct2);
             }
 
             if (AppSettings.SysNumberOfAccountLevelsUsed == 2)
@@ -228,7 +227,7 @@ namespace WelraBex.Modules.Tools
             if (SourceAccount != null)
             {
 
-                whereString += " and Acct3='" + SqlQuote(SourceAccount.Acct3) + "'";
+                whereString += " and Acct3" + SqlEquals(SourceAccount.Acct3);
             }
 
             if (AppSettings.SysNumberOfAccountLevelsUsed == 3)
@@ -238,7 +237,7 @@ namespace WelraBex.Modules.Tools
             if (SourceAccount != null)
             {
 
-                whereString += " and Acct4='" + SqlQuote(SourceAccount.Acct4) + "'";
+                whereString += " and Acct4" + SqlEquals(SourceAccount.Acct4);
             }
 
             if (AppSettings.SysNumberOfAccountLevelsUsed == 4)
@@ -248,7 +247,7 @@ namespace WelraBex.Modules.Tools
             if (SourceAccount != null)
             {
 
-                whereString += " and Acct5='" + SqlQuote(SourceAccount.Acct5) + "'";
+                whereString += " and Acct5" + SqlEquals(SourceAccount.Acct5);
             }
 
             if (AppSettings.SysNumberOfAccountLevelsUsed == 5)
@@ -258,7 +257,7 @@ namespace WelraBex.Modules.Tools
             if (SourceAccount != null)
             {
 
-                whereString += " and Acct6='" + SqlQuote(SourceAccount.Acct6) + "'";
+                whereString += " and Acct6" + SqlEquals(SourceAccount.Acct6);
             }
 
             if (AppSettings.SysNumberOfAccountLevelsUsed == 6)
@@ -268,7 +267,7 @@ namespace WelraBex.Modules.Tools
             if (SourceAccount != null)
             {
 
-                whereString += " and Acct7='" + SqlQuote(SourceAccount.Acct7) + "'";
+                whereString += " and Acct7" + SqlEquals(SourceAccount.Acct7);
             }
             if (AppSettings.SysNumberOfAccountLevelsUsed == 7)
             {
@@ -278,7 +277,7 @@ namespace WelraBex.Modules.Tools
             if (SourceAccount != null)
             {
 
-                whereString += " and Acct8='" + SqlQuote(SourceAccount.Acct8) + "'";
+                whereString += " and Acct8" + SqlEquals(SourceAccount.Acct8);
             }
             return whereString;
         }
@@ -290,6 +289,14 @@ namespace WelraBex.Modules.Tools
         private static string SqlQuote(string value)
         {
             return value?.Replace("'", "''");
+        }
+
+        /// <summary>
+        /// Returns ='value' for a non-null segment, or IS NULL for a null one.
+        /// </summary>
+        private static string SqlEquals(string value)
+        {
+            return value != null ? "='" + SqlQuote(value) + "'" : " IS NULL";
         }
 
         public override async Task OnLoadedAsync(object passed)
