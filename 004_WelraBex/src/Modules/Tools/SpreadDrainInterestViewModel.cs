@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.Linq;
 using System.Threading.Tasks;
 using System.Windows;
@@ -91,8 +92,8 @@ public partial class SpreadDrainInterestViewModel : GaltezaBaseViewModel
         var assetStr = 'A'.ToString();
         var revenueStr = 'R'.ToString();
 
-        // Drains with a zero or negative balance get no lines, yet FilteredDrainList.Count and the
-        // proportional total below still include them.
+        // Drains with a zero or negative balance get no lines. The even share below counts only
+        // the drains that do, yet the proportional total below still includes them.
         foreach (var drain in FilteredDrainList.Where(dr => dr.BankAccountBalance > 0.0m))
         {
             // A drain missing either resolved account is skipped, so every drain that is kept adds
@@ -131,7 +132,7 @@ public partial class SpreadDrainInterestViewModel : GaltezaBaseViewModel
             {
                 // Each share is rounded to cents, so the shares can miss the total by a few cents;
                 // for example, 100.00 over 3 drains gives 33.33 each, summing to 99.99.
-                decimal amountToSpread = Math.Round(AmountToSpread / FilteredDrainList.Count, 2, MidpointRounding.AwayFromZero);
+                decimal amountToSpread = Math.Round(AmountToSpread / FilteredDrainList.Count(dr => dr.BankAccountBalance > 0.0m && dr.ResolvedBankAccount != null && dr.ResolvedInterestRevenueAccount != null), 2, MidpointRounding.AwayFromZero);
                 bankLine.Amount = amountToSpread;
                 revenueLine.Amount = -amountToSpread;
             }
@@ -232,8 +233,8 @@ public partial class SpreadDrainInterestViewModel : GaltezaBaseViewModel
                 // it stands at load time. Changing EffectiveDate later does not reload the
                 // balances.
                 var q = "select sum(amount) from gltrans where effdate>='" +
-                    (StaticData.SysFiscalYearStartDate ?? DateTime.Now).Date +
-                    "' and effdate <='" + (EffectiveDate ?? DateTime.Now).Date + "'";
+                    (StaticData.SysFiscalYearStartDate ?? DateTime.Now).Date.ToString("yyyyMMdd", CultureInfo.InvariantCulture) +
+                    "' and effdate <='" + (EffectiveDate ?? DateTime.Now).Date.ToString("yyyyMMdd", CultureInfo.InvariantCulture) + "'";
                 q = AddAccountLevelsToQueryWhereClause(q, drain.ResolvedBankAccount);
 
                 // A null sum, meaning no matching transactions, leaves BankAccountBalance at
