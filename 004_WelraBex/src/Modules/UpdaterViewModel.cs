@@ -258,7 +258,7 @@ public partial class UpdaterViewModel : GaltezaBaseViewModel
                                 return false; 
                             }
 
-                            foreach (var dbName in dbNames)
+                            foreach (var dbName in dbNames.ToList())
                             {
                                 var newcmdString = cmdString.Replace("COGMSDB", dbName.DatabaseName, StringComparison.OrdinalIgnoreCase);
                                 try
@@ -394,7 +394,7 @@ public partial class UpdaterViewModel : GaltezaBaseViewModel
                 await StaticCode.GetCurrentDatabaseVersion(WahooConnection);
             }
             IsLoadedCompleted = true;
-            await Task.Factory.StartNew(async () => await StartUpdateProcess(WahooConnection));
+            await Task.Factory.StartNew(async () => await StartUpdateProcess(WahooConnection)).Unwrap();
         }
         catch (Exception e)
         {
