@@ -28,14 +28,13 @@ public partial class ViewUserWindow : CogBaseWindow
         Admintext.Text = StaticData.GaltezaUserIsAdmin ? "Admin" : "Regular";
     }
 
-    private void CogBaseWindow_Loaded(object sender, RoutedEventArgs e)
+    private async void CogBaseWindow_Loaded(object sender, RoutedEventArgs e)
     {
         WahooTable<UserGroups> ugs = null;
         WahooTable<UserAndGroups> ugl = null;
         string dbversion = string.Empty;
 
-        // Task.Run puts the queries on a pool thread, so their awaits do not try to resume on the
-        // UI thread that Wait blocks below.
+        // Task.Run puts the queries on a pool thread, so they do not run on the UI thread.
         var dbload = Task.Run(async () =>
         {
             var wahooconn = await StaticData.CreateWahooConnection();
@@ -45,9 +44,16 @@ public partial class ViewUserWindow : CogBaseWindow
 
         });
 
-        // This blocks the UI thread until all queries finish. A failure is rethrown here as an
-        // AggregateException.
-        dbload.Wait();
+        // The UI thread stays free while the queries run. On a failure the fields that were not
+        // loaded stay empty.
+        try
+        {
+            await dbload;
+        }
+        catch (Exception ex)
+        {
+            MessageBox.Show(ex.Message);
+        }
 
         string gn = string.Empty;
 
