@@ -15,6 +15,7 @@ using SharedCode;
 using Syncfusion.SfSkinManager;
 using System.ComponentModel;
 using System.Diagnostics;
+using System.Globalization;
 using System.IO;
 using System.Security.Principal;
 using System.Windows;
@@ -387,9 +388,9 @@ namespace CogDocumentManager
 												//Link Multiple documents
 
 												var sql = $"UPDATE {nameof(DocumentLinks)} SET DocumentFileId={fileId} " +
-															$"WHERE CategoryId={dataLocal.CategoryId} AND EffDate='{dataLocal.EffDate.GetValueOrDefault():d}' " +
-															$"AND ((RefType1={dataLocal.RefType1} AND RefInt1={dataLocal.RefInt1}) " +
-															$"OR (RefType2={dataLocal.RefType1} AND RefInt2={dataLocal.RefInt1}))";
+															$"WHERE CategoryId={dataLocal.CategoryId ?? 0} AND EffDate='{dataLocal.EffDate.GetValueOrDefault().ToString("yyyyMMdd", CultureInfo.InvariantCulture)}' " +
+															$"AND ((RefType1={dataLocal.RefType1} AND RefInt1={dataLocal.RefInt1 ?? 0}) " +
+															$"OR (RefType2={dataLocal.RefType1} AND RefInt2={dataLocal.RefInt1 ?? 0}))";
 
 												await wahooConnection.ExecuteNonQueryAsync(sql, 0, false);
 
@@ -458,7 +459,7 @@ namespace CogDocumentManager
 														// A window matches on case-insensitive Soe plus
 														// RefType1 and RefInt1; a match is brought forward
 														// instead of opening a duplicate.
-														if (dataLocal.Soe.Equals(toolTipInfo.Soe, StringComparison.OrdinalIgnoreCase) &&
+														if (string.Equals(dataLocal.Soe, toolTipInfo.Soe, StringComparison.OrdinalIgnoreCase) &&
 															dataLocal.RefType1 == toolTipInfo.RefType1 &&
 															dataLocal.RefInt1 == toolTipInfo.RefInt1)
 														{
@@ -516,7 +517,7 @@ namespace CogDocumentManager
 												{
 													if (aWindow.Tag is DocumentDataForIpc toolTipInfo)
 													{
-														if (dataLocal.Soe.Equals(toolTipInfo.Soe, StringComparison.OrdinalIgnoreCase) &&
+														if (string.Equals(dataLocal.Soe, toolTipInfo.Soe, StringComparison.OrdinalIgnoreCase) &&
 															dataLocal.RefType1 == toolTipInfo.RefType1 &&
 															dataLocal.RefInt1 == toolTipInfo.RefInt1)
 														{
