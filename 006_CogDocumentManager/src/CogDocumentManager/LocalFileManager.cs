@@ -256,10 +256,9 @@ namespace CogDocumentManager
                 existingFile.PageCount = pageCount;
                 existingFile.Description = fileDescription;
                 existingFile.OcrResults = string.IsNullOrEmpty(cleanOcrText) ? null : cleanOcrText;
-                // For a new row this line runs before UpdateAsync, so ParentDocId gets the id held
-                // before the save, not the id assigned by the insert. The existingParentDocId
-                // argument is never used.
-                existingFile.ParentDocId = existingFile.DocumentFileId;
+                // For a new row without a supplied parent this line runs before UpdateAsync, so
+                // ParentDocId gets the id held before the save, not the id assigned by the insert.
+                existingFile.ParentDocId = existingParentDocId ?? existingFile.DocumentFileId;
                 existingFile.Soe = soe;
                 existingFile.Crc64bit = crc;
                 await _documentFileTable.UpdateAsync();
@@ -286,11 +285,13 @@ namespace CogDocumentManager
                 Directory.CreateDirectory(finalPath);
 
                 var savePath = Path.Combine(finalPath, finalFilename);
+                var saved = false;
                 await using (var localFileStream = new FileStream(savePath, FileMode.Create, FileAccess.ReadWrite))
                 {
                     try
                     {
                         loadedDocument.Save(localFileStream);
+                        saved = true;
                     }
                     catch (Exception ex)
                     {
@@ -308,9 +309,9 @@ namespace CogDocumentManager
                 loadedDocument.Dispose();
 
                 // When saving fails, the database row has already been written, and an empty
-                // result is returned. A save exception is swallowed here and detected only by
-                // checking whether the file exists.
-                if (File.Exists(savePath)) return new DocumentManagerResults { FileId = finalFileId };
+                // result is returned. A save exception is swallowed here and detected through the
+                // saved flag together with checking whether the file exists.
+                if (saved && File.Exists(savePath)) return new DocumentManagerResults { FileId = finalFileId };
             }
             catch (Exception ex)
             {
