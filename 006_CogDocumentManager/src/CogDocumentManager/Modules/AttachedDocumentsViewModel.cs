@@ -418,7 +418,8 @@ namespace CogDocumentManager.Modules
                 DocumentLinksTable.DeleteRow(documentLink);
                 await DocumentLinksTable.UpdateAsync();
                 //check if there are other links to this file
-                if (DocumentLinksTable.Rows.FirstOrDefault(fd => documentLink.DocumentFileId == fd.DocumentFileId) == null)
+                if (await _wahooConnection.ExecuteScalerAsync<int>(
+                        $"SELECT COUNT(*) FROM DocumentLinks WHERE DocumentFileId={documentLink.DocumentFileId}") == 0)
                 {
                     await DocumentFileTableForFileManager.PrepareWahooQueryAndReadResults(
                         $"SELECT DocumentFileId, EnteredBy, EntryDate FROM DocumentFile WHERE DocumentFileId={documentLink.DocumentFileId}");
