@@ -8,6 +8,7 @@ using Galteza.Data.Enums;
 using Galteza.Data.Tables;
 using System;
 using System.Collections.ObjectModel;
+using System.Globalization;
 using System.Threading.Tasks;
 using System.Windows;
 using WahooORM;
@@ -47,7 +48,7 @@ namespace CogDocumentManager.Modules
             }
 
             var description = PassedInLinkDescription?.Replace("'", "''");
-            var q = $"UPDATE {nameof(DocumentLinks)} SET CategoryId={PassedInLinkCategoryId}, EffDate='{PassedInLinkEffDate!.Value.ToShortDateString()}', LinkDescription='{description}' WHERE DocumentLinksId={PassedInLinkId}";
+            var q = $"UPDATE {nameof(DocumentLinks)} SET CategoryId={PassedInLinkCategoryId}, EffDate='{PassedInLinkEffDate!.Value.ToString("yyyyMMdd", CultureInfo.InvariantCulture)}', LinkDescription='{description}' WHERE DocumentLinksId={PassedInLinkId}";
 
             await _wahooConnection.ExecuteNonQueryAsync(q);
             WpfWindow.Close();
