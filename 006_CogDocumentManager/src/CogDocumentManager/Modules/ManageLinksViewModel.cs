@@ -323,10 +323,12 @@ public partial class ManageLinksViewModel : CogBaseWindowViewModel
             // The deletion is written to the database before the last-link check, so a failed save
             // throws before any file removal is offered.
             await DocumentLinkTable.UpdateAsync();
-            // The link row is deleted and saved first, then only the rows loaded for this area are
+            // The link row is deleted and saved first, then all stored links, in every area, are
             // searched for another link to the same file. The file-removal prompt appears only
             // when none is found.
-            if (DocumentLinkTable.Rows.FirstOrDefault(fd => docFileId == fd.DocumentFileId) == null)
+            var remainingLinks = new WahooTable<DocumentLinks> { PortalInterfaceCalls = _wahooConnection, UserId = StaticData.GaltezaUserId };
+            await remainingLinks.PrepareWahooQueryAndReadResults($"SELECT * FROM {nameof(DocumentLinks)} WHERE DocumentFileId={docFileId}");
+            if (remainingLinks.Rows.FirstOrDefault() == null)
             {
                 await _documentFileTable.PrepareWahooQueryAndReadResults($"SELECT DocumentFileId, EnteredBy, EntryDate FROM {nameof(DocumentFile)} WHERE DocumentFileId={docFileId}");
                 if (_documentFileTable.Rows.FirstOrDefault() is { } file)
