@@ -184,10 +184,9 @@ namespace CogDocumentManager.Modules
                     SelectedResolution = (DpiList.LastOrDefault(ld => ld.DataItem as int? < 300))?.DataItem as int?;
                 }
 
-                // This compares by the DataItem reference. A size restored from saved settings is
-                // built with PageSize.Parse, so it matches only when that compares equal to the
-                // entry in _allPageSizes.
-                SelectedPageSize = PageSizeList.FirstOrDefault(fd => fd.DataItem == origPageSize?.DataItem);
+                // This compares by the display name, which is what saved settings store, so a
+                // restored size matches its entry in _allPageSizes.
+                SelectedPageSize = PageSizeList.FirstOrDefault(fd => fd.DisplayString == origPageSize?.DisplayString);
                 if (SelectedPageSize == null)
                 {
                     SelectedPageSize = PageSizeList.FirstOrDefault();
@@ -345,6 +344,7 @@ namespace CogDocumentManager.Modules
 
         private ISqlInterfaceCalls _wahooConnection = new DirectSqlCalls(string.Empty);
         private ScanController? _scanController;
+        private ScanningContext? _scanningContext;
         private IDocumentManager? _documentManager;
 
         private WahooTable<DocumentFile> MetadataTable { get; } = new WahooTable<DocumentFile>();
@@ -358,7 +358,10 @@ namespace CogDocumentManager.Modules
         public void RemoveScan()
         {
             if (SelectedScan is null){ return; }
-            ImageList.Remove(SelectedScan);
+            if (!ImageList.Remove(SelectedScan) && _selectedScanIndex < ImageList.Count)
+            {
+                ImageList.RemoveAt(_selectedScanIndex);
+            }
         }
                
         [RelayCommand]
@@ -989,6 +992,7 @@ namespace CogDocumentManager.Modules
                 PngBitmapEncoder pngEncoder = new PngBitmapEncoder();
                 pngEncoder.Frames.Add(BitmapFrame.Create(memoryImage.AsBitmapSource()));
                 pngEncoder.Save(ms);
+                ms.Position = 0;
                 bitmapImage.BeginInit();
                 bitmapImage.StreamSource = ms;
                 bitmapImage.EndInit();
@@ -1031,6 +1035,7 @@ namespace CogDocumentManager.Modules
                 PngBitmapEncoder pngEncoder = new PngBitmapEncoder();
                 pngEncoder.Frames.Add(BitmapFrame.Create(memoryImage.AsBitmapSource()));
                 pngEncoder.Save(ms);
+                ms.Position = 0;
                 bitmapImage.BeginInit();
                 bitmapImage.StreamSource = ms;
                 bitmapImage.EndInit();
@@ -1106,11 +1111,12 @@ namespace CogDocumentManager.Modules
             if (SelectedScan == null) { return; }
 
             // ImageList is updated in place at the remembered index. SelectedScan is then
-            // reassigned with _isNewSelectedScan true, so _editImage is rebuilt from the committed
-            // image. Later slider moves start from it.
+            // reassigned and _editImage is rebuilt from the committed image. Later slider moves
+            // start from it.
             int index = _selectedScanIndex;
             ImageList[_selectedScanIndex] = SelectedScan;
             SelectedScan = ImageList[index];
+            RefreshEditImage(SelectedScan);
             // The sliders return to their neutral 1000. Each change handler runs with an
             // adjustment of 0 against the new base.
             BrightnessValue = 1000;
@@ -1201,7 +1207,7 @@ namespace CogDocumentManager.Modules
 
                 try
                 {
-                    using (var scanningContext = new ScanningContext(new WpfImageContext()))
+                    var scanningContext = _scanningContext = new ScanningContext(new WpfImageContext());
                     {
                         _scanController = new ScanController(scanningContext);
 
@@ -1322,6 +1328,14 @@ namespace CogDocumentManager.Modules
 
             // The busy state is cleared on every path, including after an error.
             HideBusy(true);
+        }
+
+        public override async Task<bool> OnClosingAsync()
+        {
+            // The loading scan context stays open for the controller's caps lookups until the window closes.
+            var canClose = await base.OnClosingAsync();
+            if (canClose) _scanningContext?.Dispose();
+            return canClose;
         }
 
         #endregion
