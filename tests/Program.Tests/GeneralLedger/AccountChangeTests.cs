@@ -109,4 +109,32 @@ public class AccountChangeTests : IClassFixture<CogPortalFixture>
         Assert.Equal(2, Convert.ToInt32(await conn.ExecuteScalerAsync("SELECT COUNT(*) FROM GLAccts WHERE Acct2 = '220'")));
         Assert.Equal("220", Convert.ToString(await conn.ExecuteScalerAsync("SELECT Acct2 FROM GLTrans WHERE Amount = 60")));
     }
+
+    [Fact]
+    public async Task Updating_accounts_passes_over_an_empty_middle_segment_and_adds_the_missing_parent()
+    {
+        using var conn = _portal.Connect();
+        await conn.ExecuteNonQueryAsync("DROP TABLE IF EXISTS GLAccts");
+        await conn.ExecuteNonQueryAsync("CREATE TABLE GLAccts (AutoIncrementID INTEGER PRIMARY KEY AUTOINCREMENT, " + Segments("Acct") +
+            ", AcctName NVARCHAR(40), AcctType NVARCHAR(1), AcctContent NVARCHAR(3), MiscCode NVARCHAR(10), MiscDescription NVARCHAR(40), " +
+            "MiscNumber DECIMAL(18,2), RetiredAccount BIT, RetiredDate DATETIME, AccountLevel INT, Act51LineId INT, Act51Category INT, ScannerCode NVARCHAR(20))");
+        try
+        {
+            // 101--300 has no level 2; 101-200-310 lacks its parent 101-200.
+            await conn.ExecuteNonQueryAsync("INSERT INTO GLAccts (Acct1, Acct2, Acct3, AcctName) VALUES " +
+                "('101', NULL, NULL, 'General'), ('101', NULL, '300', 'Gravel'), ('101', '200', '310', 'Salt')");
+
+            // The Accounts screen's "update accounts and missing levels", once the user answers Yes.
+            await GlAcctData.UpdateAccounts(conn).WaitAsync(TimeSpan.FromSeconds(30));
+
+            using var accounts = new WahooTable<GLAccts>(conn);
+            await accounts.PrepareWahooQueryAndReadResults("SELECT * FROM GLAccts ORDER BY AutoIncrementID");
+            Assert.Equal(["101--:General", "101--300:Gravel", "101-200-310:Salt", "101-200-:General"],
+                accounts.Rows.Select(r => $"{r.Acct1}-{r.Acct2}-{r.Acct3}:{r.AcctName}"));
+        }
+        finally
+        {
+            await conn.ExecuteNonQueryAsync("DROP TABLE GLAccts");
+        }
+    }
 }

@@ -1,5 +1,8 @@
 using System;
+using System.Collections.Generic;
 using System.Linq;
+using System.Net;
+using System.Net.Sockets;
 using System.Threading.Tasks;
 using CommunityToolkit.Mvvm.ComponentModel;
 using SharedCode;
@@ -178,5 +181,47 @@ public class WahooTablePortalTests : IClassFixture<CogPortalFixture>
 
         Assert.Equal(4002, table.Rows.Count);
         Assert.Equal(4002, table.Rows.Select(r => r.VendorId).Distinct().Count());
+    }
+
+    [Fact]
+    public async Task DroppedConnection_IsMadeAgain_OnALaterCall()
+    {
+        // A relay on the way to the portal stands in for the network; it can reset a connection.
+        var relay = new TcpListener(IPAddress.Loopback, 0);
+        relay.Start();
+        var links = new List<TcpClient>();
+        _ = Task.Run(async () =>
+        {
+            while (true)
+            {
+                var client = await relay.AcceptTcpClientAsync();
+                var server = new TcpClient();
+                await server.ConnectAsync(IPAddress.Loopback, _portal.Port);
+                lock (links) links.AddRange([client, server]);
+                _ = client.GetStream().CopyToAsync(server.GetStream());
+                _ = server.GetStream().CopyToAsync(client.GetStream());
+            }
+        });
+        try
+        {
+            using var conn = new PortalSqlCalls("127.0.0.1", ((IPEndPoint)relay.LocalEndpoint).Port) { AccessToken = PortalSqlCalls.MakeTokenCode(DateTime.Now, 1, 1) };
+            Assert.Equal(1, await conn.ExecuteScalerAsync<int>("SELECT 1"));
+
+            lock (links)
+            {
+                links[0].Client.LingerState = new LingerOption(true, 0);
+                links[0].Close();
+            }
+            await Task.Delay(200);
+            // The call that meets the reset connection may fail; the user's next one connects again.
+            try { await conn.ExecuteScalerAsync<int>("SELECT 2"); } catch (WahooException) { }
+
+            Assert.Equal(3, await conn.ExecuteScalerAsync<int>("SELECT 3"));
+        }
+        finally
+        {
+            relay.Stop();
+            lock (links) links.ForEach(link => link.Dispose());
+        }
     }
 }
