@@ -14,6 +14,7 @@ public static class InventoryRepository
         };
         inventoryTable.Rows.SuppressChangeNotifications = true;
         await inventoryTable.PrepareWahooQueryAndReadResults("select * from Inventor Order by Code");
+        inventoryTable.Rows.SuppressChangeNotifications = false;
         return inventoryTable;
     }
 }
