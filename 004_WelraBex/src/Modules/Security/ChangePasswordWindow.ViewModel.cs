@@ -137,8 +137,7 @@ public partial class ChangePasswordViewModel : GaltezaBaseViewModel
 					cw.SetFocus(this.IsSetupPassword ? "NewPwdBox" : "ExistPwdBox");
 
 				_usertable			  = new WahooTable<Users>(WahooConnection);
-				await _usertable.PrepareWahooQueryAndReadResults($"select * from users where userid={((int)param[0]).ToString()};")
-								.ConfigureAwait(false);
+				await _usertable.PrepareWahooQueryAndReadResults($"select * from users where userid={((int)param[0]).ToString()};");
 				_currentUser = _usertable.Rows.FirstOrDefault();
 				_nbrpwdchars = AppSettings.SysMinPasswordChars;
 			}
