@@ -92,8 +92,8 @@ public partial class SpreadDrainInterestViewModel : GaltezaBaseViewModel
         var assetStr = 'A'.ToString();
         var revenueStr = 'R'.ToString();
 
-        // Drains with a zero or negative balance get no lines. The even share below counts only
-        // the drains that do, yet the proportional total below still includes them.
+        // Drains with a zero or negative balance get no lines, and neither the even share nor the
+        // proportional total below counts them.
         foreach (var drain in FilteredDrainList.Where(dr => dr.BankAccountBalance > 0.0m))
         {
             // A drain missing either resolved account is skipped, so every drain that is kept adds
@@ -141,9 +141,9 @@ public partial class SpreadDrainInterestViewModel : GaltezaBaseViewModel
             // proportional amount overwrites the even one.
             if (SpreadProp)
             {
-                // The total is recomputed for every drain and includes non-positive balances. If
-                // it is zero, the division throws and the busy indicator is never hidden.
-                decimal bankBalanceTotal = Math.Round(FilteredDrainList.Sum(dr => dr.BankAccountBalance), 2, MidpointRounding.AwayFromZero);
+                // The total is recomputed for every drain and counts only the positive balances
+                // that get lines, so it is never zero here.
+                decimal bankBalanceTotal = Math.Round(FilteredDrainList.Where(dr => dr.BankAccountBalance > 0.0m).Sum(dr => dr.BankAccountBalance), 2, MidpointRounding.AwayFromZero);
                 // Worked example: balances of 300 and 700 with 10.00 to spread give 3.00 and 7.00.
                 // Rounding each share to cents can leave a remainder.
                 decimal amountToSpread = Math.Round(drain.BankAccountBalance * AmountToSpread / bankBalanceTotal, 2, MidpointRounding.AwayFromZero);
