@@ -1,0 +1,51 @@
+using System.Reflection;
+using Galteza.Data.Tables;
+using Program.Tests.DocumentManager;
+using Program.Tests.SharedCode;
+using WahooORM;
+using WelraBex.Modules.Tools;
+using Xunit;
+
+namespace Program.Tests.EquipmentTools;
+
+/// <summary>
+/// Device manager (Tools): deactivating a device's product saves the device, then stores the
+/// product inactive with its device registration (guid and date) cleared.
+/// </summary>
+public class DeviceProductTests : IClassFixture<CogPortalFixture>
+{
+    private readonly CogPortalFixture _portal;
+
+    public DeviceProductTests(CogPortalFixture portal) => _portal = portal;
+
+    [Fact]
+    public async Task Deactivating_a_product_stores_it_inactive_and_unregistered()
+    {
+        using var conn = _portal.Connect();
+        await conn.ExecuteNonQueryAsync("CREATE TABLE GALTEZADevices (DeviceID INTEGER PRIMARY KEY AUTOINCREMENT, DeviceName NVARCHAR(50))");
+        await conn.ExecuteNonQueryAsync("CREATE TABLE GALTEZADeviceProduct (ID INTEGER PRIMARY KEY AUTOINCREMENT, DeviceGuid UNIQUEIDENTIFIER, " +
+            "ProductActive BIT, DeviceCode NVARCHAR(4), RegistrationDate DATETIME, ProductID SMALLINT, DeviceID INT)");
+        // The name the reload reads the products by.
+        await conn.ExecuteNonQueryAsync("CREATE VIEW pfadeviceproduct AS SELECT * FROM GALTEZADeviceProduct");
+        await conn.ExecuteNonQueryAsync("INSERT INTO GALTEZADevices (DeviceName) VALUES ('Garage clock')");
+        await conn.ExecuteNonQueryAsync("INSERT INTO GALTEZADeviceProduct (DeviceGuid, ProductActive, DeviceCode, RegistrationDate, ProductID, DeviceID) " +
+            "VALUES ('6f9619ff-8b86-d011-b42d-00c04fc964ff', 1, '1234', '2026-03-02', 1, 1)");
+
+        // What OnLoadedAsync does (its base needs a window): the device table, then the refresh; the
+        // window's grid would then select the device.
+        var vm = new DevicesViewModel { WahooConnection = conn, State = "Search" };
+        vm.WahooTableConfiguration((WahooTable<GALTEZADevices>)typeof(DevicesViewModel)
+            .GetField("_galtezaDeviceTable", BindingFlags.Instance | BindingFlags.NonPublic)!.GetValue(vm)!);
+        ShownMessages.Capture = [];
+        await vm.OnRefreshAsync(false);
+        vm.CurrentItem = vm.GridItemsSource.Cast<GALTEZADevices>().Single();
+        await DispatcherWork.Idle();
+
+        await vm.DeactivateDeviceProductCommand.ExecuteAsync(vm.CurrentItem.GaltezaDeviceProductTable!.Rows.Single());
+
+        using var stored = new WahooTable<GALTEZADeviceProduct>(conn);
+        await stored.PrepareWahooQueryAndReadResults("select * from GALTEZADeviceProduct");
+        Assert.True(stored.Rows.Single() is { ProductActive: false, DeviceGuid: null, RegistrationDate: null });
+        Assert.Equal(["The changes made to this Device have been saved successfully."], ShownMessages.Capture);
+    }
+}
