@@ -406,8 +406,10 @@ namespace WelraBex.Modules.GeneralLedger
                                         $" Last years budget is not in detail mode. Unable to create a new budget from last year. {Environment.NewLine}" +
                                         $" Please make sure the new budget is in the same mode as last year.", "Cannot Create",
                                         MessageBoxButton.OK, MessageBoxImage.Error);
-                                // The new financials record saved above stays in place on this
-                                // return. The dialog closes with a false result.
+                                // The new financials record saved above is removed again before
+                                // the dialog closes with a false result.
+                                Fsvm?.FinancialTable.DeleteRow(newFinancials);
+                                if (Fsvm is not null) await Fsvm.FinancialTable.UpdateAsync();
                                 HideBusy(true);
                                 this.WpfWindow.DialogResult = false;
                                 return;
@@ -424,6 +426,8 @@ namespace WelraBex.Modules.GeneralLedger
                                       $" Last years budget is in detail mode. Unable to create a new budget from last year{Environment.NewLine}" +
                                      $" Please make sure the new budget is in the same mode as last year.", "Cannot Create",
                                       MessageBoxButton.OK, MessageBoxImage.Error);
+                                Fsvm?.FinancialTable.DeleteRow(newFinancials);
+                                if (Fsvm is not null) await Fsvm.FinancialTable.UpdateAsync();
                                 HideBusy(true);
                                 this.WpfWindow.DialogResult = false;
                                 return;
