@@ -210,6 +210,7 @@ namespace WelraBex.Modules.GeneralLedger
                     }
                     else
                     {
+                        HideBusy(true);
                         return;
                     }
                 }
