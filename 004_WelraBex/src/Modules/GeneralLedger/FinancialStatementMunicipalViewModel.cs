@@ -373,9 +373,9 @@ namespace WelraBex.Modules.GeneralLedger
                         {
                             budgetSheet[$"O{rownum}"].Formula = $"=C{rownum}";
                             // Detail-mode totals live in columns O to R: O is the budget, P sums
-                            // the odd columns D to N, Q is the difference, and R is the ratio,
+                            // the actual in E and the odd columns F to N, Q is the difference, and R is the ratio,
                             // which falls back to 0 when the budget is 0.
-                            budgetSheet[$"P{rownum}"].Formula = $"=SUM(D{rownum},F{rownum},H{rownum},J{rownum},L{rownum},N{rownum})";
+                            budgetSheet[$"P{rownum}"].Formula = $"=SUM(E{rownum},F{rownum},H{rownum},J{rownum},L{rownum},N{rownum})";
                             budgetSheet[$"Q{rownum}"].Formula = $"=P{rownum}-O{rownum}";
                             budgetSheet[$"R{rownum}"].Formula = $"=IF(O{rownum}=0,0,Q{rownum}/O{rownum})";
                         }
