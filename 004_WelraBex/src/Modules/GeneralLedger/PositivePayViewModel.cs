@@ -152,10 +152,10 @@ public partial class PositivePayViewModel : GaltezaBaseViewModel
             _activityTable.Rows.Clear();
             SelectedTransactions.Clear();
 
-            // The dates go into the query text in the current culture's DateTime format, so the
-            // stored procedure must be able to parse that form.
+            // The dates go into the query text as yyyyMMdd, which the server reads the same way
+            // whatever the client's culture.
             await _activityTable.PrepareWahooQueryAndReadResults(
-                $"EXEC [dbo].[GetBankRecTransactions] @bankid = {BankAccount.BankAccountInfoId},@startdate = N'{StartDate}',@enddate = N'{EndDate}',@recordtypes = 0, @datetype=0");
+                $"EXEC [dbo].[GetBankRecTransactions] @bankid = {BankAccount.BankAccountInfoId},@startdate = N'{StartDate?.ToString("yyyyMMdd", System.Globalization.CultureInfo.InvariantCulture)}',@enddate = N'{EndDate?.ToString("yyyyMMdd", System.Globalization.CultureInfo.InvariantCulture)}',@recordtypes = 0, @datetype=0");
 
             for (var i = 0; i < _activityTable.Rows.Count; i++)
             {
