@@ -109,7 +109,7 @@ public partial class CorsViewModel : GaltezaBaseViewModel
     /// <summary>
     /// Every fragment starts with AND, so the result has to be appended after an existing WHERE
     /// condition. The Acct3 range is always included. The Acct4 to Acct7 ranges are added only when
-    /// their low value is set. The dates are written using the current culture's DateTime format.
+    /// their low value is set. The dates are written in the sortable ISO form, whatever the culture.
     /// </summary>
     private string WhereClause()
     {
@@ -122,7 +122,7 @@ public partial class CorsViewModel : GaltezaBaseViewModel
             whereClause += $"AND Acct6 BETWEEN '{Quote(LowAcct6)}' AND '{Quote(HighAcct6)}' ";
         if (!string.IsNullOrEmpty(LowAcct7))
             whereClause += $"AND Acct7 BETWEEN '{Quote(LowAcct7)}' AND '{Quote(HighAcct7)}' ";
-        whereClause += $"AND EffDate BETWEEN '{StartDate}' AND '{EndDate}' ";
+        whereClause += $"AND EffDate BETWEEN '{StartDate:s}' AND '{EndDate:s}' ";
 
         return whereClause;
     }
@@ -193,7 +193,7 @@ public partial class CorsViewModel : GaltezaBaseViewModel
                     sql =
                         "SELECT Acct1, Acct2, Acct3, Acct4, Acct5, Acct6, Acct7, SUM(Amount) AS Amount, ISNULL(MIN(EffDate), GETDATE()) AS EffDate FROM GLTrans " +
                         $"WHERE SOE != 'COR' AND Acct1 = '{Quote(cogDefault.Acct1)}' AND Acct2 = '{Quote(cogDefault.Acct2)}' " +
-                        $"AND EffDate BETWEEN '{StartDate}' AND '{EndDate}' " +
+                        $"AND EffDate BETWEEN '{StartDate:s}' AND '{EndDate:s}' " +
                         "AND Amount != 0 " +
                         WhereClause() +
                         "GROUP BY Acct1, Acct2, Acct3, Acct4, Acct5, Acct6, Acct7 ORDER BY Acct1, Acct2, Acct3, Acct4, Acct5, Acct6, Acct7, EffDate ";
