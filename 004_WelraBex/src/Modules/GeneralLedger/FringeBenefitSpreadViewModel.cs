@@ -131,7 +131,7 @@ public partial class FringeBenefitSpreadViewModel : GaltezaBaseViewModel
                          $"FROM {nameof(GLTrans)} " +
                          $"WHERE SOE IN ('FB')" +
                          $" AND Acct1 = '{creditAcct1.Replace("'", "''")}'" +
-                         $" AND EffDate = '{effDate}'";
+                         $" AND EffDate = '{effDate:s}'";
 
         int? rt = await WahooConnection.ExecuteScalerAsync<int?>(sqlStmt);
 
@@ -186,7 +186,7 @@ public partial class FringeBenefitSpreadViewModel : GaltezaBaseViewModel
                                     $"FROM {nameof(GLTrans)} " +
                                     // grab first the employee totals from HR
                                     $"WHERE Acct1 = '{safeAcct1}' AND Acct2 = '0' " +
-                                    $"AND EffDate BETWEEN '{StartDate}' AND '{EndDate}' " + 
+                                    $"AND EffDate BETWEEN '{StartDate:s}' AND '{EndDate:s}' " + 
                                     $"AND SOE = 'PR' AND SOEType = 'PR' And Taxable = 1 " +
                                     $"GROUP BY Acct1, Acct2, Acct3, Acct4, Acct5, Acct6, Acct7, Acct8, SOE, SOEType " +
                                     // then employee accounts from Payroll
@@ -199,7 +199,7 @@ public partial class FringeBenefitSpreadViewModel : GaltezaBaseViewModel
                                     $"LTRIM(RTRIM(UPPER(Acct8))) AS Acct8, SOE, SOEType, SUM(Amount) AS Amount " +
                                     $"FROM {nameof(GLTrans)} " +
                                     $"WHERE Acct1 = '{safeAcct1}' AND Acct2 = '{safeAcct2}' " +
-                                    $"AND EffDate BETWEEN '{StartDate}' AND '{EndDate}' " +
+                                    $"AND EffDate BETWEEN '{StartDate:s}' AND '{EndDate:s}' " +
                                     $"AND SOE IN ('LBR') " +
                                     $"GROUP BY Acct1, Acct2, Acct3, Acct4, Acct5, Acct6, Acct7, Acct8, SOE, SOEType " +
                                     $"ORDER BY Acct1, Acct2, Acct3, Acct4, Acct5, Acct6, Acct7, Acct8";
