@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using System.Threading.Tasks;
 using WelraBex.Common;
@@ -129,7 +130,7 @@ public partial class FinancialStatementViewModel(ILogger<FinancialStatementViewM
 				// Finds the earliest balances-forward posting (soe 'BF') after the fiscal year
 				// start. Data after that posting belongs to the next period, so the end date is
 				// pulled back to just before it.
-				var value = await WahooConnection.ExecuteScalerAsync($"select min(distinct(EffDate)) from GLTrans where soe='BF' and effdate>'{fiscalYear.ToShortDateString()}'");
+				var value = await WahooConnection.ExecuteScalerAsync($"select min(distinct(EffDate)) from GLTrans where soe='BF' and effdate>'{fiscalYear.ToString("yyyyMMdd", CultureInfo.InvariantCulture)}'");
 				if (value is DateTime dateValue && EndDate > dateValue)
 				{
 					// One second before the posting. Line 152 then moves the time to 23:59:59 of
@@ -194,7 +195,7 @@ public partial class FinancialStatementViewModel(ILogger<FinancialStatementViewM
 	($"SELECT SUM([LaborAmount]) as LaborAmount,SUM([EquipmentAmount]) as EquipmentAmount,SUM([MaterialAmount]) as MaterialAmount" +
 	$",SUM([VoucherAmount]) as VoucherAmount,SUM([MiscAmount]) as MiscAmount,SUM([ReceiptAmount]) as ReceiptAmount,SUM([FringeAmount]) as FringeAmount" +
 	$",[Acct1],[Acct2],[Acct3],[Acct4],[Acct5],[Acct6],[Acct7],SUM([Qty]) as Qty,SUM([Amount]) as Amount, Month(Effdate) as Month, NULL as LevelKey " +
-	$"FROM GLTDISTRIBUTIONSLISTVIEW WHERE EFFDATE BETWEEN '{fiscalYear}' AND '{EndDate}' and ACCT1='{EscapeSql(SelectedFinancial.Fund?.FundNumber)}' " +
+	$"FROM GLTDISTRIBUTIONSLISTVIEW WHERE EFFDATE BETWEEN '{fiscalYear:s}' AND '{EndDate:s}' and ACCT1='{EscapeSql(SelectedFinancial.Fund?.FundNumber)}' " +
 	$"GROUP BY ACCT1, ACCT2, ACCT3, ACCT4,ACCT5,ACCT6,ACCT7, Month(EffDate)");
 			await budgetrows.PrepareWahooQueryAndReadResults(compareQueryString);
 			foreach (var data in budgetrows.Rows)
@@ -967,7 +968,7 @@ public partial class FinancialStatementViewModel(ILogger<FinancialStatementViewM
 			// the joined table drops postings that have no matching account.
 			var pandlQueryString = $"select glt.Acct1,glt.Acct2,glt.Acct3,glt.Acct4,glt.Acct5,glt.Acct6,glt.Acct7,max(gla.AcctName)as Name,Max(gla.AcctType)as Type,ISNULL(Max(gla.AutoIncrementID),0) as GlAcctId,SUM([Qty]) as Qty, " +
 				$"SUM(glt.Amount) as Amount from GLTrans as glt left join(select acct1,acct2,acct3,acct4,acct5,acct6,acct7, AcctName,Accttype,AutoIncrementID from GLaccts) as gla on glt.acct1=gla.acct1 and glt.acct2=gla.acct2 " +
-				$"and glt.acct3=gla.acct3 and glt.acct4=gla.acct4 and glt.acct5=gla.acct5 and glt.acct6=gla.acct6 and glt.acct7=gla.acct7 where glt.EffDate Between'{fiscalYear}' and '{EndDate}' and glt.ACCT1='{EscapeSql(SelectedFinancial.Fund?.FundNumber)}'" +
+				$"and glt.acct3=gla.acct3 and glt.acct4=gla.acct4 and glt.acct5=gla.acct5 and glt.acct6=gla.acct6 and glt.acct7=gla.acct7 where glt.EffDate Between'{fiscalYear:s}' and '{EndDate:s}' and glt.ACCT1='{EscapeSql(SelectedFinancial.Fund?.FundNumber)}'" +
 				$"and gla.AcctType in ('X','R') and soe not in ('CE') group by glt.Acct1,glt.Acct2,glt.Acct3,glt.Acct4,glt.Acct5,glt.Acct6,glt.Acct7";
 			await pandlrows.PrepareWahooQueryAndReadResults(pandlQueryString);
 			net_amount = default(decimal);
@@ -1654,43 +1655,43 @@ public partial class FinancialStatementViewModel(ILogger<FinancialStatementViewM
 			case 1:
 				query = $"select glt.Acct1,max(gla.AcctName)as Name,Max(gla.AcctType)as Type,ISNULL(Max(gla.AutoIncrementID),0) as GlAcctId, SUM(glt.Amount) as Amount from GLTrans as glt " +
 				$"left join(select acct1,AcctName,Accttype,AutoIncrementID from GLaccts where acct2 is null) as gla on glt.acct1=gla.acct1 " +
-				$"where glt.EffDate>='{begingdate.ToShortDateString()}' and glt.EffDate<='{enddate.ToShortDateString()}' and gla.AcctType in ('L','E','A','F') and glt.ACCT1='{fundNumber}'" +
+				$"where glt.EffDate>='{begingdate.ToString("yyyyMMdd", CultureInfo.InvariantCulture)}' and glt.EffDate<='{enddate.ToString("yyyyMMdd", CultureInfo.InvariantCulture)}' and gla.AcctType in ('L','E','A','F') and glt.ACCT1='{fundNumber}'" +
 				$"group by glt.Acct1";
 				break;
 			case 2:
 				query = $"select glt.Acct1,glt.Acct2,max(gla.AcctName)as Name,Max(gla.AcctType)as Type, ISNULL(Max(gla.AutoIncrementID),0) as GlAcctId, SUM(glt.Amount) as Amount from GLTrans as glt " +
 				$"left join(select acct1,acct2,AcctName,Accttype,AutoIncrementID from GLaccts where acct3 is null) as gla on glt.acct1=gla.acct1 and glt.acct2=gla.acct2 " +
-				$"where glt.EffDate>='{begingdate.ToShortDateString()}' and glt.EffDate<='{enddate.ToShortDateString()}' and gla.AcctType in ('L','E','A','F') and glt.ACCT1='{fundNumber}'" +
+				$"where glt.EffDate>='{begingdate.ToString("yyyyMMdd", CultureInfo.InvariantCulture)}' and glt.EffDate<='{enddate.ToString("yyyyMMdd", CultureInfo.InvariantCulture)}' and gla.AcctType in ('L','E','A','F') and glt.ACCT1='{fundNumber}'" +
 				$"group by glt.Acct1,glt.Acct2";
 				break;
 			case 3:
 				query = $"select glt.Acct1,glt.Acct2,glt.Acct3,max(gla.AcctName)as Name,Max(gla.AcctType)as Type,ISNULL(Max(gla.AutoIncrementID),0) as GlAcctId, SUM(glt.Amount) as Amount from GLTrans as glt " +
 				$"left join(select acct1,acct2,acct3,AcctName,Accttype,AutoIncrementID from GLaccts where acct4 is null) as gla on glt.acct1=gla.acct1 and glt.acct2=gla.acct2 and glt.acct3=gla.acct3 " +
-				$"where glt.EffDate>='{begingdate.ToShortDateString()}' and glt.EffDate<='{enddate.ToShortDateString()}' and gla.AcctType in ('L','E','A','F') and glt.ACCT1='{fundNumber}'" +
+				$"where glt.EffDate>='{begingdate.ToString("yyyyMMdd", CultureInfo.InvariantCulture)}' and glt.EffDate<='{enddate.ToString("yyyyMMdd", CultureInfo.InvariantCulture)}' and gla.AcctType in ('L','E','A','F') and glt.ACCT1='{fundNumber}'" +
 				$"group by glt.Acct1,glt.Acct2,glt.Acct3";
 				break;
 			case 4:
 				query = $"select glt.Acct1,glt.Acct2,glt.Acct3,glt.Acct4,max(gla.AcctName)as Name,Max(gla.AcctType)as Type,ISNULL(Max(gla.AutoIncrementID),0) as GlAcctId, SUM(glt.Amount) as Amount from GLTrans as glt " +
 				$"left join(select acct1,acct2,acct3,acct4,AcctName,Accttype,AutoIncrementID from GLaccts where acct5 is null) as gla on glt.acct1=gla.acct1 and glt.acct2=gla.acct2 and glt.acct3=gla.acct3 and glt.acct4=gla.acct4 " +
-				$"where glt.EffDate>='{begingdate.ToShortDateString()}' and glt.EffDate<='{enddate.ToShortDateString()}' and gla.AcctType in ('L','E','A','F') and glt.ACCT1='{fundNumber}'" +
+				$"where glt.EffDate>='{begingdate.ToString("yyyyMMdd", CultureInfo.InvariantCulture)}' and glt.EffDate<='{enddate.ToString("yyyyMMdd", CultureInfo.InvariantCulture)}' and gla.AcctType in ('L','E','A','F') and glt.ACCT1='{fundNumber}'" +
 				$"group by glt.Acct1,glt.Acct2,glt.Acct3,glt.Acct4";
 				break;
 			case 5:
 				query = $"select glt.Acct1,glt.Acct2,glt.Acct3,glt.Acct4,glt.Acct5,max(gla.AcctName)as Name,Max(gla.AcctType)as Type,ISNULL(Max(gla.AutoIncrementID),0) as GlAcctId, SUM(glt.Amount) as Amount from GLTrans as glt " +
 				$"left join(select acct1,acct2,acct3,acct4,acct5, AcctName,Accttype,AutoIncrementID from GLaccts where acct6 is null) as gla on glt.acct1=gla.acct1 and glt.acct2=gla.acct2 and glt.acct3=gla.acct3 and glt.acct4=gla.acct4 " +
-				$"and glt.acct5=gla.acct5 where glt.EffDate>='{begingdate.ToShortDateString()}' and glt.EffDate<='{enddate.ToShortDateString()}' and gla.AcctType in ('L','E','A','F') and glt.ACCT1='{fundNumber}'" +
+				$"and glt.acct5=gla.acct5 where glt.EffDate>='{begingdate.ToString("yyyyMMdd", CultureInfo.InvariantCulture)}' and glt.EffDate<='{enddate.ToString("yyyyMMdd", CultureInfo.InvariantCulture)}' and gla.AcctType in ('L','E','A','F') and glt.ACCT1='{fundNumber}'" +
 				$"group by glt.Acct1,glt.Acct2,glt.Acct3,glt.Acct4,glt.Acct5";
 				break;
 			case 6:
 				query = $"select glt.Acct1,glt.Acct2,glt.Acct3,glt.Acct4,glt.Acct5,glt.Acct6,max(gla.AcctName)as Name,Max(gla.AcctType)as Type,ISNULL(Max(gla.AutoIncrementID),0) as GlAcctId, SUM(glt.Amount) as Amount from GLTrans as glt " +
 				$"left join(select acct1,acct2,acct3,acct4,acct5,acct6, AcctName,Accttype,AutoIncrementID from GLaccts where acct7 is null) as gla on glt.acct1=gla.acct1 and glt.acct2=gla.acct2 and glt.acct3=gla.acct3 and glt.acct4=gla.acct4 " +
-				$"and glt.acct5=gla.acct5 and glt.acct6=gla.acct6 where glt.EffDate>='{begingdate.ToShortDateString()}' and glt.EffDate<='{enddate.ToShortDateString()}' and gla.AcctType in ('L','E','A','F') and glt.ACCT1='{fundNumber}'" +
+				$"and glt.acct5=gla.acct5 and glt.acct6=gla.acct6 where glt.EffDate>='{begingdate.ToString("yyyyMMdd", CultureInfo.InvariantCulture)}' and glt.EffDate<='{enddate.ToString("yyyyMMdd", CultureInfo.InvariantCulture)}' and gla.AcctType in ('L','E','A','F') and glt.ACCT1='{fundNumber}'" +
 				$"group by glt.Acct1,glt.Acct2,glt.Acct3,glt.Acct4,glt.Acct5,glt.Acct6";
 				break;
 			case 7:
 				query = $"select glt.Acct1,glt.Acct2,glt.Acct3,glt.Acct4,glt.Acct5,glt.Acct6,glt.Acct7,max(gla.AcctName)as Name,Max(gla.AcctType)as Type,ISNULL(Max(gla.AutoIncrementID),0) as GlAcctId, SUM(glt.Amount) as Amount from GLTrans as glt " +
 				$"left join(select acct1,acct2,acct3,acct4,acct5,acct6,acct7, AcctName,Accttype,AutoIncrementID from GLaccts) as gla on glt.acct1=gla.acct1 and glt.acct2=gla.acct2 and glt.acct3=gla.acct3 and glt.acct4=gla.acct4 " +
-				$"and glt.acct5=gla.acct5 and glt.acct6=gla.acct6 and glt.acct7=gla.acct7 where glt.EffDate>='{begingdate.ToShortDateString()}' and glt.EffDate<='{enddate.ToShortDateString()}' and gla.AcctType in ('L','E','A','F') and glt.ACCT1='{fundNumber}'" +
+				$"and glt.acct5=gla.acct5 and glt.acct6=gla.acct6 and glt.acct7=gla.acct7 where glt.EffDate>='{begingdate.ToString("yyyyMMdd", CultureInfo.InvariantCulture)}' and glt.EffDate<='{enddate.ToString("yyyyMMdd", CultureInfo.InvariantCulture)}' and gla.AcctType in ('L','E','A','F') and glt.ACCT1='{fundNumber}'" +
 				$"group by glt.Acct1,glt.Acct2,glt.Acct3,glt.Acct4,glt.Acct5,glt.Acct6,glt.Acct7";
 				break;
 		}
