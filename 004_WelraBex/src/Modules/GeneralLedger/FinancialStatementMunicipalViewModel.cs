@@ -18,6 +18,7 @@ using Syncfusion.Windows.Shared;
 using Syncfusion.XlsIO;
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using System.Security.Cryptography;
 using System.Threading.Tasks;
@@ -123,7 +124,7 @@ namespace WelraBex.Modules.GeneralLedger
                 {
                     // Finds the earliest balance-forward posting after the fiscal year start.
                     // Results after that date would mix in the next year's opening balances.
-                    var lastpostbf = await WahooConnection.ExecuteScalerAsync($"select min(distinct(EffDate)) from GLTrans where soe='BF' and effdate>'{fundstartmonth.ToShortDateString()}'");
+                    var lastpostbf = await WahooConnection.ExecuteScalerAsync($"select min(distinct(EffDate)) from GLTrans where soe='BF' and effdate>'{fundstartmonth.ToString("yyyyMMdd", CultureInfo.InvariantCulture)}'");
                     if (lastpostbf is DateTime dt)
                     {
                         if (EndDate > dt)
@@ -174,7 +175,7 @@ namespace WelraBex.Modules.GeneralLedger
                 var selstr = $"SELECT SUM([LaborAmount]) as LaborAmount,SUM([EquipmentAmount]) as EquipmentAmount,SUM([MaterialAmount]) as MaterialAmount" +
                $",SUM([VoucherAmount]) as VoucherAmount,SUM([MiscAmount]) as MiscAmount,SUM([ReceiptAmount]) as ReceiptAmount,SUM([FringeAmount]) as FringeAmount" +
                $",[Acct1],[Acct2],[Acct3],[Acct4],[Acct5],[Acct6],[Acct7],[ACCT8],SUM([Qty]) as Qty,SUM([Amount]) as Amount, Month(Effdate) as Month, NULL as LevelKey " +
-               $"FROM GLTDISTRIBUTIONSLISTVIEW WHERE EFFDATE BETWEEN '{fundstartmonth}' AND '{EndDate}' and ACCT1='{SqlEscape(SelectedFinancial.Fund?.FundNumber)}' " +
+               $"FROM GLTDISTRIBUTIONSLISTVIEW WHERE EFFDATE BETWEEN '{fundstartmonth:s}' AND '{EndDate:s}' and ACCT1='{SqlEscape(SelectedFinancial.Fund?.FundNumber)}' " +
                $"GROUP BY ACCT1, ACCT2, ACCT3, ACCT4,ACCT5,ACCT6,ACCT7,ACCT8, Month(EffDate)";
                 await eltDistYtd.PrepareWahooQueryAndReadResults(selstr);
 
@@ -799,7 +800,7 @@ namespace WelraBex.Modules.GeneralLedger
 
                 // Only revenue ("R") and expense ("X") accounts are included, and entries with soe
                 // "CE" are excluded from the profit and loss totals.
-                selstr = $"{selstr} where glt.EffDate Between'{fundstartmonth}' and '{EndDate}' and glt.ACCT1='{SqlEscape(SelectedFinancial.Fund?.FundNumber)}' " +
+                selstr = $"{selstr} where glt.EffDate Between'{fundstartmonth:s}' and '{EndDate:s}' and glt.ACCT1='{SqlEscape(SelectedFinancial.Fund?.FundNumber)}' " +
                          $"and gla.AcctType in ('X','R') and soe not in ('CE') group by glt.Acct1,glt.Acct2,glt.Acct3,glt.Acct4,glt.Acct5,glt.Acct6,glt.Acct7,glt.Acct8";
                 await plview.PrepareWahooQueryAndReadResults(selstr);
                 int begindetrows = 0;
@@ -1247,15 +1248,15 @@ namespace WelraBex.Modules.GeneralLedger
                    $"SUM(glt.Amount) as Amount from GLTrans as glt " +
                    $"left join(select acct1,AcctName,Accttype,AutoIncrementID from GLaccts where acct2 is null) as gla " +
                    $"on glt.acct1=gla.acct1 " +
-                   $"where glt.EffDate>='{begingdate.ToShortDateString()}' and " +
-                   $"glt.EffDate<='{enddate.ToShortDateString()}' and gla.AcctType in ('L','E','A','F') and glt.ACCT1='{SqlEscape(SelectedFinancial?.Fund?.FundNumber)}'" +
+                   $"where glt.EffDate>='{begingdate.ToString("yyyyMMdd", CultureInfo.InvariantCulture)}' and " +
+                   $"glt.EffDate<='{enddate.ToString("yyyyMMdd", CultureInfo.InvariantCulture)}' and gla.AcctType in ('L','E','A','F') and glt.ACCT1='{SqlEscape(SelectedFinancial?.Fund?.FundNumber)}'" +
                    $"group by glt.Acct1";
                     break;
                 case 2:
                     sql = $"select glt.Acct1,glt.Acct2,max(gla.AcctName)as Name,Max(gla.AcctType)as Type, ISNULL(Max(gla.AutoIncrementID),0) as GlAcctId, "
                         + $"SUM(glt.Amount) as Amount from GLTrans as glt " +
                         $"left join(select acct1,acct2,AcctName,Accttype,AutoIncrementID from GLaccts where acct3 is null) as gla on glt.acct1=gla.acct1 and glt.acct2=gla.acct2 " +
-                        $"where glt.EffDate>='{begingdate.ToShortDateString()}' and glt.EffDate<='{enddate.ToShortDateString()}' and gla.AcctType in ('L','E','A','F') and glt.ACCT1='{SqlEscape(SelectedFinancial?.Fund?.FundNumber)}'" +
+                        $"where glt.EffDate>='{begingdate.ToString("yyyyMMdd", CultureInfo.InvariantCulture)}' and glt.EffDate<='{enddate.ToString("yyyyMMdd", CultureInfo.InvariantCulture)}' and gla.AcctType in ('L','E','A','F') and glt.ACCT1='{SqlEscape(SelectedFinancial?.Fund?.FundNumber)}'" +
                         $"group by glt.Acct1,glt.Acct2";
                     break;
                 case 3:
@@ -1263,7 +1264,7 @@ namespace WelraBex.Modules.GeneralLedger
                           $"SUM(glt.Amount) as Amount from GLTrans as glt " +
                           $"left join(select acct1,acct2,acct3,AcctName,Accttype,AutoIncrementID from GLaccts where acct4 is null) as gla on " +
                           $"glt.acct1=gla.acct1 and glt.acct2=gla.acct2 and glt.acct3=gla.acct3 " +
-                          $"where glt.EffDate>='{begingdate.ToShortDateString()}' and glt.EffDate<='{enddate.ToShortDateString()}' and gla.AcctType in ('L','E','A','F') and glt.ACCT1='{SqlEscape(SelectedFinancial?.Fund?.FundNumber)}'" +
+                          $"where glt.EffDate>='{begingdate.ToString("yyyyMMdd", CultureInfo.InvariantCulture)}' and glt.EffDate<='{enddate.ToString("yyyyMMdd", CultureInfo.InvariantCulture)}' and gla.AcctType in ('L','E','A','F') and glt.ACCT1='{SqlEscape(SelectedFinancial?.Fund?.FundNumber)}'" +
                           $"group by glt.Acct1,glt.Acct2,glt.Acct3";
                     break;
                 case 4:
@@ -1271,7 +1272,7 @@ namespace WelraBex.Modules.GeneralLedger
                           $"SUM(glt.Amount) as Amount from GLTrans as glt " +
                           $"left join(select acct1,acct2,acct3,acct4,AcctName,Accttype,AutoIncrementID from GLaccts where acct5 is null) as gla on " +
                           $"glt.acct1=gla.acct1 and glt.acct2=gla.acct2 and glt.acct3=gla.acct3 and glt.acct4=gla.acct4 " +
-                          $"where glt.EffDate>='{begingdate.ToShortDateString()}' and glt.EffDate<='{enddate.ToShortDateString()}' and gla.AcctType in ('L','E','A','F') and glt.ACCT1='{SqlEscape(SelectedFinancial?.Fund?.FundNumber)}'" +
+                          $"where glt.EffDate>='{begingdate.ToString("yyyyMMdd", CultureInfo.InvariantCulture)}' and glt.EffDate<='{enddate.ToString("yyyyMMdd", CultureInfo.InvariantCulture)}' and gla.AcctType in ('L','E','A','F') and glt.ACCT1='{SqlEscape(SelectedFinancial?.Fund?.FundNumber)}'" +
                           $"group by glt.Acct1,glt.Acct2,glt.Acct3,glt.Acct4";
                     break;
                 case 5:
@@ -1279,7 +1280,7 @@ namespace WelraBex.Modules.GeneralLedger
                           $"SUM(glt.Amount) as Amount from GLTrans as glt " +
                           $"left join(select acct1,acct2,acct3,acct4,acct5, AcctName,Accttype,AutoIncrementID from GLaccts where acct6 is null) as gla on " +
                           $"glt.acct1=gla.acct1 and glt.acct2=gla.acct2 and glt.acct3=gla.acct3 and glt.acct4=gla.acct4 " +
-                          $"and glt.acct5=gla.acct5 where glt.EffDate>='{begingdate.ToShortDateString()}' and glt.EffDate<='{enddate.ToShortDateString()}' and gla.AcctType in ('L','E','A','F') and glt.ACCT1='{SqlEscape(SelectedFinancial?.Fund?.FundNumber)}'" +
+                          $"and glt.acct5=gla.acct5 where glt.EffDate>='{begingdate.ToString("yyyyMMdd", CultureInfo.InvariantCulture)}' and glt.EffDate<='{enddate.ToString("yyyyMMdd", CultureInfo.InvariantCulture)}' and gla.AcctType in ('L','E','A','F') and glt.ACCT1='{SqlEscape(SelectedFinancial?.Fund?.FundNumber)}'" +
                           $"group by glt.Acct1,glt.Acct2,glt.Acct3,glt.Acct4,glt.Acct5";
                     break;
                 case 6:
@@ -1287,7 +1288,7 @@ namespace WelraBex.Modules.GeneralLedger
                           $"SUM(glt.Amount) as Amount from GLTrans as glt " +
                           $"left join(select acct1,acct2,acct3,acct4,acct5,acct6, AcctName,Accttype,AutoIncrementID from GLaccts where acct7 is null) as gla on " +
                           $"glt.acct1=gla.acct1 and glt.acct2=gla.acct2 and glt.acct3=gla.acct3 and glt.acct4=gla.acct4 " +
-                          $"and glt.acct5=gla.acct5 and glt.acct6=gla.acct6 where glt.EffDate>='{begingdate.ToShortDateString()}' and glt.EffDate<='{enddate.ToShortDateString()}' and gla.AcctType in ('L','E','A','F') and glt.ACCT1='{SqlEscape(SelectedFinancial?.Fund?.FundNumber)}'" +
+                          $"and glt.acct5=gla.acct5 and glt.acct6=gla.acct6 where glt.EffDate>='{begingdate.ToString("yyyyMMdd", CultureInfo.InvariantCulture)}' and glt.EffDate<='{enddate.ToString("yyyyMMdd", CultureInfo.InvariantCulture)}' and gla.AcctType in ('L','E','A','F') and glt.ACCT1='{SqlEscape(SelectedFinancial?.Fund?.FundNumber)}'" +
                           $"group by glt.Acct1,glt.Acct2,glt.Acct3,glt.Acct4,glt.Acct5,glt.Acct6";
                     break;
                 case 7:
@@ -1295,7 +1296,7 @@ namespace WelraBex.Modules.GeneralLedger
                           $"SUM(glt.Amount) as Amount from GLTrans as glt " +
                           $"left join(select acct1,acct2,acct3,acct4,acct5,acct6,acct7, AcctName,Accttype,AutoIncrementID from GLaccts) as gla on " +
                           $"glt.acct1=gla.acct1 and glt.acct2=gla.acct2 and glt.acct3=gla.acct3 and glt.acct4=gla.acct4 " +
-                          $"and glt.acct5=gla.acct5 and glt.acct6=gla.acct6 and glt.acct7=gla.acct7 where glt.EffDate>='{begingdate.ToShortDateString()}' and glt.EffDate<='{enddate.ToShortDateString()}' and gla.AcctType in ('L','E','A','F') and glt.ACCT1='{SqlEscape(SelectedFinancial?.Fund?.FundNumber)}'" +
+                          $"and glt.acct5=gla.acct5 and glt.acct6=gla.acct6 and glt.acct7=gla.acct7 where glt.EffDate>='{begingdate.ToString("yyyyMMdd", CultureInfo.InvariantCulture)}' and glt.EffDate<='{enddate.ToString("yyyyMMdd", CultureInfo.InvariantCulture)}' and gla.AcctType in ('L','E','A','F') and glt.ACCT1='{SqlEscape(SelectedFinancial?.Fund?.FundNumber)}'" +
                           $"group by glt.Acct1,glt.Acct2,glt.Acct3,glt.Acct4,glt.Acct5,glt.Acct6,glt.Acct7";
                     break;
 
