@@ -1,6 +1,7 @@
 using CommunityToolkit.Mvvm.ComponentModel;
 using System;
 using System.Linq;
+using System.Globalization;
 using System.Threading.Tasks;
 using System.Windows;
 using System.Xml.Linq;
@@ -272,7 +273,7 @@ namespace WelraBex.Modules.GeneralLedger
                                 var sqlCommand = $"SELECT SUM([LaborAmount]) as LaborAmount,SUM([EquipmentAmount]) as EquipmentAmount,SUM([MaterialAmount]) as MaterialAmount" +
                                                  $",SUM([VoucherAmount]) as VoucherAmount,SUM([MiscAmount]) as MiscAmount,SUM([ReceiptAmount]) as ReceiptAmount,SUM([FringeAmount]) as FringeAmount" +
                                                  $",[Acct1],[Acct2],[Acct3],[Acct4],[Acct5],[Acct6],[Acct7],SUM([Qty]) as Qty,SUM([Amount]) as Amount, Month(Effdate) as Month, NULL as LevelKey " +
-                                                 $"FROM [GLTDISTRIBUTIONSLISTVIEW] WHERE EFFDATE BETWEEN '{ldate.Date.ToShortDateString()}' AND '{fdate.Date.ToShortDateString()}' and ACCT1='{Fsvm?.SelectedFund?.Fund?.FundNumber?.Replace("'", "''")}' ";
+                                                 $"FROM [GLTDISTRIBUTIONSLISTVIEW] WHERE EFFDATE BETWEEN '{ldate.Date.ToString("yyyyMMdd", CultureInfo.InvariantCulture)}' AND '{fdate.Date.ToString("yyyyMMdd", CultureInfo.InvariantCulture)}' and ACCT1='{Fsvm?.SelectedFund?.Fund?.FundNumber?.Replace("'", "''")}' ";
                                 // Postings with SOE 'COR' or 'FB' are left out, so the budget is
                                 // built from actuals without the closing entries.
                                 if (UseLastActualMinusFB == true)
