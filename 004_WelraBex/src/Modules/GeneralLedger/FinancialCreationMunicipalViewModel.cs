@@ -9,6 +9,7 @@ using Galteza.Data.Tables;
 using WelraBex.Common;
 using System.ComponentModel.DataAnnotations;
 using System.Windows;
+using System.Globalization;
 using System.Xml.Serialization;
 using WahooORM;
 using static Galteza.Data.Tables.Financials;
@@ -332,7 +333,7 @@ namespace WelraBex.Modules.GeneralLedger
                         string query = "SELECT SUM([LaborAmount]) as LaborAmount,SUM([EquipmentAmount]) as EquipmentAmount,SUM([MaterialAmount]) as MaterialAmount" +
                             ",SUM([VoucherAmount]) as VoucherAmount,SUM([MiscAmount]) as MiscAmount,SUM([ReceiptAmount]) as ReceiptAmount,SUM([FringeAmount]) as FringeAmount" +
                             ",[Acct1],[Acct2],[Acct3],[Acct4],[Acct5],[Acct6],[Acct7],[ACCT8],SUM([Qty]) as Qty,SUM([Amount]) as Amount " +
-                            $"FROM [GLTDISTRIBUTIONSLISTVIEW] WHERE EFFDATE BETWEEN '{EffBegDate.Date.ToShortDateString()}' AND '{EffEndDate.Date.ToShortDateString()}' and ACCT1='{fundNumber}' " +
+                            $"FROM [GLTDISTRIBUTIONSLISTVIEW] WHERE EFFDATE BETWEEN '{EffBegDate.Date.ToString("yyyyMMdd", CultureInfo.InvariantCulture)}' AND '{EffEndDate.Date.ToString("yyyyMMdd", CultureInfo.InvariantCulture)}' and ACCT1='{fundNumber}' " +
                             "AND SOE NOT IN ('COR','FB') GROUP BY ACCT1, ACCT2, ACCT3, ACCT4,ACCT5,ACCT6,ACCT7,ACCT8";
 
                         await oBudgetData.PrepareWahooQueryAndReadResults(query);
@@ -818,7 +819,7 @@ namespace WelraBex.Modules.GeneralLedger
                 LastYearFinancials.Rows.SuppressChangeNotifications = true;
                 // The previous year is found by an exact match on the fiscal year date one year
                 // back, together with the fund id.
-                await LastYearFinancials.PrepareWahooQueryAndReadResults($"select * from {Financials.CTableName} where fiscalyear='{this.Fsvm?.SelectedFund.FiscalYear.AddYears(-1)}' and fundid={this.Fsvm?.SelectedFund.Fund.FundId}");
+                await LastYearFinancials.PrepareWahooQueryAndReadResults($"select * from {Financials.CTableName} where fiscalyear='{this.Fsvm?.SelectedFund.FiscalYear.AddYears(-1):s}' and fundid={this.Fsvm?.SelectedFund.Fund.FundId}");
                 if (fdbs is not null)
                     await fdbs.LoadFinancialData(this.glAcctData);
                 ShowLastYear = true;
