@@ -347,7 +347,7 @@ namespace WelraBex.Modules.GeneralLedger
                     /*
                     * GLTrans
                     */
-                    string sqlGlTrans = $"UPDATE GLTrans SET Acct{changeIndex + 1}='{newSegment}',ChangedDate='{DateTime.Now}',ChangedBy='MT:{StaticData.GaltezaUserName?.Replace("'", "''")}' WHERE Acct1='{origFund}'";
+                    string sqlGlTrans = $"UPDATE GLTrans SET Acct{changeIndex + 1}='{newSegment}',ChangedDate='{DateTime.Now:s}',ChangedBy='MT:{StaticData.GaltezaUserName?.Replace("'", "''")}' WHERE Acct1='{origFund}'";
 
                     sqlGlTrans += GetWhereString(origAcctNumArray, "Acct");
                     sqlGlTrans += "; ";
