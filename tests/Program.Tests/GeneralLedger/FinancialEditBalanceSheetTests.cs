@@ -1,8 +1,10 @@
 using System.Threading.Tasks;
 using Galteza.Data.Tables;
 using Microsoft.Extensions.Logging.Abstractions;
+using Program.Tests.DocumentManager;
 using Program.Tests.HrCustomers;
 using Program.Tests.SharedCode;
+using WahooORM;
 using WelraBex.Common;
 using WelraBex.Modules.GeneralLedger;
 using Xunit;
@@ -56,5 +58,87 @@ public class FinancialEditBalanceSheetTests : IClassFixture<CogPortalFixture>
         Assert.Equal("Cash", item.LineItemName);
         Assert.Same(item, vm.SelectedLineItem);
         Assert.Equal(0, vm.SelectedAcctId);
+    }
+
+    [Fact]
+    public async Task Removing_an_account_from_a_saved_line_counts_as_unsaved_work_on_close()
+    {
+        var vm = new FinancialEditViewModel(NullLogger<FinancialEditViewModel>.Instance, new GlAcctData(NullLogger<GlAcctData>.Instance))
+        {
+            UserCanDelete = true,
+        };
+        // An assets line as the balance sheet load leaves it: its own item list, and saved (unchanged).
+        var cash = new FdBalanceSheetLineItem { GlAcctId = 1, LineItemName = "Cash" };
+        var line = new FdBalanceSheetLine { LineCategory = "A", LineName = "Current assets" };
+        line.LineItems = [cash];
+        line.WahooModified = WahooRecordStatus.Loaded;
+        vm.AssetLinesTab.Add(line);
+        vm.SelectedLine = line;
+        vm.SelectedLineItem = cash;
+
+        ShownMessages.Capture = [];
+        ShownMessages.Answer = 6; // Yes, delete the selected item.
+        await vm.DeleteBalanceSheetLineSubvalueCommand.ExecuteAsync(null);
+        ShownMessages.Answer = 7; // No, keep the window open.
+        Assert.False(await vm.OnClosingAsync());
+
+        Assert.Empty(line.LineItems);
+        Assert.Equal(2, ShownMessages.Capture.Count);
+        Assert.StartsWith("There are unsaved changes.", ShownMessages.Capture[1]);
+    }
+}
+
+/// <summary>
+/// Financials edit budget (menu 162), "Add line" dialog on the expense tab of a financial in detail mode: the new
+/// expense line takes the labor, equipment, material, voucher and misc amounts typed in the dialog.
+/// </summary>
+[Collection("AppSettings")]
+public class FinancialAddLineTests : IClassFixture<CogPortalFixture>
+{
+    private readonly CogPortalFixture _portal;
+
+    public FinancialAddLineTests(CogPortalFixture portal) => _portal = portal;
+
+    [Fact]
+    public async Task A_new_expense_line_in_detail_mode_is_saved_with_its_detail_amounts()
+    {
+        using var conn = _portal.Connect();
+        await conn.ExecuteNonQueryAsync($"CREATE TABLE GLAccts (AutoIncrementID INTEGER PRIMARY KEY AUTOINCREMENT, {InvoicePostTests.Segments()}, " +
+            "AcctName NVARCHAR(40), AcctType NVARCHAR(1), AcctContent NVARCHAR(3))");
+        await conn.ExecuteNonQueryAsync("INSERT INTO GLAccts (Acct1, Acct2, Acct3, Acct4, Acct5, Acct6, Acct7, AcctName, AcctType) VALUES " +
+            "('101', '700', '1', '1', '1', '1', '1', 'Road work', 'X')");
+        await conn.ExecuteNonQueryAsync("CREATE TABLE BalanceSheetLines (BalanceSheetLinesId INTEGER PRIMARY KEY AUTOINCREMENT, FinancialId INT, LineName NVARCHAR(40), LineCategory NVARCHAR(1), GlAcctsXml NVARCHAR(400))");
+        await conn.ExecuteNonQueryAsync("CREATE TABLE Budget (BudgetId INTEGER PRIMARY KEY AUTOINCREMENT, GlAcctId INT, EffDate DATETIME, LaborAmt DECIMAL(18,2), " +
+            "EquipAmt DECIMAL(18,2), MatAmt DECIMAL(18,2), VchAmt DECIMAL(18,2), MiscAmt DECIMAL(18,2), BudgetAmt DECIMAL(18,2), IsOriginal BIT, IsExpense BIT, FinancialId INT, LineNum INT)");
+        var chart = await AccountChangeTests.LoadChartAsync(conn);
+        var roadWork = chart.GetAccountId("101", "700", "1", "1", "1", "1", "1", null)!.Value;
+
+        // The editor as its load leaves it on the expense tab, and the dialog as its load and the account picker leave it.
+        var editor = new FinancialEditViewModel(NullLogger<FinancialEditViewModel>.Instance, chart)
+        {
+            SelectedFinancial = new Financials { FinancialId = 1, DetailMode = true, Fund = new Funds { FundNumber = "101" } },
+            SelectedMainTab = 1,
+            fdbs = new FinancialData(conn, 1),
+        };
+        await editor.fdbs.LoadFinancialData(chart);
+        editor.InitilizeBudget();
+        var dialog = new FinancialAddLineViewModel(NullLogger<FinancialAddLineViewModel>.Instance, chart)
+        {
+            Cbvm = editor,
+            SelectedBudgetLine = new FdBudget(),
+            SelectAcctId = roadWork,
+            ExpenseAmount = 250m,
+        };
+        dialog.SelectedBudgetLine.Account = chart.GetGlAcctsFromId(roadWork);
+        dialog.NewAdjustment.LaborAmt = 100m;
+        dialog.NewAdjustment.EquipAmt = 150m;
+
+        // What the add command runs for an expense account on the expense tab.
+        await dialog.CreateBudgetLine(true);
+
+        using var saved = new WahooTable<Budget>(conn);
+        await saved.PrepareWahooQueryAndReadResults("SELECT * FROM Budget");
+        var row = Assert.Single(saved.Rows);
+        Assert.Equal((roadWork, true, 250m, 100m, 150m), (row.GlAcctId, row.IsExpense, row.BudgetAmt, row.LaborAmt, row.EquipAmt));
     }
 }
