@@ -527,9 +527,10 @@ namespace WelraBex.Modules.HumanResources
                                 currentEmployeeSummary?.HealthcareReportSummaryMonthlyDetailList,
                                 currentEmployee);
                         StateType state;
-                        // If the state does not parse, TryParse leaves state at the enum's default
-                        // and the record is still written.
-                        Enum.TryParse(currentEmployee.State, out state);
+                        // If the state does not parse, ignoring case, an error is raised rather than
+                        // writing the enum's default value into the address.
+                        if (!Enum.TryParse(currentEmployee.State, true, out state))
+                            throw new InvalidOperationException("Employee " + currentEmployee.EmpNbr + " has an unrecognized state: " + currentEmployee.State);
                         // Splitting on '-' turns "12345-6789" into "12345" and "6789". A ZIP
                         // without a hyphen yields no extension, and a null ZIP gives null for both
                         // parts.
