@@ -301,7 +301,7 @@ namespace WelraBex.Modules.HumanResources
         }
         /// <summary>
         /// Cleans text for the filing: trims, keeps letters, digits when allowNum, and
-        /// allowedSymbols, collapses repeated whitespace and dashes, and escapes XML characters.
+        /// allowedSymbols, collapses repeated whitespace and dashes, and leaves XML escaping to the serializer.
         /// </summary>
         private string FormatString(string str, string? allowedSymbols, int maxLength, bool allowNum = true)
         {
@@ -314,8 +314,8 @@ namespace WelraBex.Modules.HumanResources
 
             for (int i = 0; i < str.Length; i++)
             {
-                // Symbols not listed in allowedSymbols are dropped, so '&', '\'', '<' and '"' are
-                // escaped only when they are allowed.
+                // Symbols not listed in allowedSymbols are dropped; the allowed ones are kept as
+                // they are and the XML serializer escapes them.
                 if (char.IsLetter(str[i]) || (allowNum && char.IsDigit(str[i])) || allowedSymbols?.Contains(str[i]) == true)
                 {
                     /* Avoiding double white spaces */
@@ -326,19 +326,19 @@ namespace WelraBex.Modules.HumanResources
                         {
                             if (str[i].Equals('&'))
                             {
-                                cleanString += "&amp;";
+                                cleanString += '&';
                             }
                             else if (str[i].Equals('\''))
                             {
-                                cleanString += "&apos;";
+                                cleanString += '\'';
                             }
                             else if (str[i].Equals('<'))
                             {
-                                cleanString += "&lt;";
+                                cleanString += '<';
                             }
                             else if (str[i].Equals('"'))
                             {
-                                cleanString += "&quot;";
+                                cleanString += '"';
                             }
                             else
                             {
