@@ -24,7 +24,7 @@ public class AcaFormsTests : IClassFixture<CogPortalFixture>
 
     public AcaFormsTests(CogPortalFixture portal) => _portal = portal;
 
-    private static readonly string[] Tables =
+    internal static readonly string[] Tables =
     [
         "PrFile (PrFileId INTEGER PRIMARY KEY, EmpNbr NVARCHAR(10), FirstName NVARCHAR(20), LastName NVARCHAR(20), Address1 NVARCHAR(40), " +
         "Address2 NVARCHAR(40), City NVARCHAR(30), State NVARCHAR(2), ZipCode NVARCHAR(10), SSN NVARCHAR(11), Type NVARCHAR(1), " +
@@ -134,6 +134,82 @@ public class AcaFormsTests : IClassFixture<CogPortalFixture>
         {
             AppContext.SetData(WpfDialogShim.ChosenFolderKey, null);
             Directory.Delete(folder, true);
+        }
+    }
+}
+
+/// <summary>
+/// The authoritative 1094-C e-file of an employer whose minimum essential coverage offer starts mid-year while its
+/// employee counts stay the same all year, with the 1095-C employee's state stored in lower case.
+/// </summary>
+[Collection("AppSettings")]
+public class AcaMonthlyOfferEfileTests : IClassFixture<CogPortalFixture>
+{
+    private readonly CogPortalFixture _portal;
+
+    public AcaMonthlyOfferEfileTests(CogPortalFixture portal) => _portal = portal;
+
+    private static readonly string[] Months = ["Jan", "Feb", "Mar", "Apr", "May", "Jun", "Jul", "Aug", "Sep", "Oct", "Nov", "Dec"];
+
+    [Fact]
+    public async Task Efile_1094C_with_an_offer_from_July_writes_the_counts_of_every_month_and_the_employees_state()
+    {
+        using var conn = _portal.Connect();
+        foreach (var table in AcaFormsTests.Tables.Where(t => !t.StartsWith("Healthcare1094CData")))
+            await conn.ExecuteNonQueryAsync("CREATE TABLE " + table);
+        await conn.ExecuteNonQueryAsync("CREATE TABLE Healthcare1094CData (Year INT PRIMARY KEY, NumFormsFiled INT, IsQualifying BIT, IsNinetyEight BIT, " +
+            string.Join(", ", Months.Select(m => $"EmpCount{m} INT, FulltimeEmpCount{m} INT, MinEssentialCoverage{m} BIT")) + ")");
+        // 40 full-time of 50 employees all year; coverage is offered from July.
+        await conn.ExecuteNonQueryAsync("INSERT INTO Healthcare1094CData (Year, NumFormsFiled, " +
+            string.Join(", ", Months.Select(m => $"EmpCount{m}, FulltimeEmpCount{m}, MinEssentialCoverage{m}")) + ") VALUES (2025, 1, " +
+            string.Join(", ", Months.Select((_, i) => $"50, 40, {(i >= 6 ? 1 : 0)}")) + ")");
+        await conn.ExecuteNonQueryAsync("INSERT INTO PrFile VALUES " +
+            "(1, '100', 'Ann', 'Lee', '1 Main St', NULL, 'Elm', 'mi', '48000', '123-45-6789', 'H', 0, 1, 1)");
+        await conn.ExecuteNonQueryAsync("INSERT INTO HealthcarePlans VALUES (1, 'County plan', '07', '1E', 0, 'A')");
+        for (var month = 6; month < 12; month++)
+            await conn.ExecuteParameterizedNonQueryAsync(
+                "INSERT INTO IrsHealthDetails (EmpNbr, OfferCode, MonthlyShareAmt, SafeHarborCode, MonthCode) VALUES (@p0, @p1, @p2, @p3, @p4)",
+                ["100", "1E", 95m, "2C", HealthcareTaxReportingViewModel.GetMonthCodeFromIndex(month)]);
+
+        var settings = (AppSettings.OrgLegalName, AppSettings.OrgEmployerIdNumber, AppSettings.OrgAddressLine1, AppSettings.OrgAddressLine2,
+            AppSettings.OrgCity, AppSettings.OrgState, AppSettings.OrgZip, AppSettings.OrgContactName, AppSettings.OrgMainPhone);
+        (AppSettings.OrgLegalName, AppSettings.OrgEmployerIdNumber, AppSettings.OrgAddressLine1, AppSettings.OrgAddressLine2, AppSettings.OrgCity,
+            AppSettings.OrgState, AppSettings.OrgZip, AppSettings.OrgContactName, AppSettings.OrgMainPhone) =
+            ("Village of Elm", "38-1234567", "10 Hall St", null, "Elm", "MI", "48000", "Pat Clerk", "555-555-0100");
+        var folder = Directory.CreateTempSubdirectory("aca-efile-").FullName;
+        AppContext.SetData(WpfDialogShim.ChosenFolderKey, folder);
+        try
+        {
+            var reporting = new HealthcareTaxReportingViewModel(null) { WahooConnection = conn };
+            reporting.WahooTableConfiguration(reporting.HealthcarePlanList);
+            await reporting.HealthcarePlanList.PrepareWahooQueryAndReadResults("select * from HealthcarePlans");
+
+            var vm = new HealthCareReportViewModel(NullLogger<HealthCareReportViewModel>.Instance)
+            {
+                WahooConnection = conn, MainViewModel = reporting, SelectedForm = 5, SelectedReportYear = 2025, TccNumber = "ab12c",
+                IsAuthoritativeTransmit = true,
+            };
+            await vm.LoadEmployeesCommand.ExecuteAsync(null);
+            vm.SelectedEmployees = new ObservableCollection<object> { Assert.Single(vm.EmployeeTable.Rows) };
+
+            ShownMessages.Capture = [];
+            await vm.CreateFileCommand.ExecuteAsync(null);
+            Assert.Equal(["Efile creation complete"], ShownMessages.Capture);
+
+            var form = XDocument.Load(Assert.Single(Directory.GetFiles(folder, "1094C_Request_AB12C_*Z.xml")));
+            string[] Values(string name) => form.Descendants().Where(e => e.Name.LocalName == name).Select(e => e.Value).ToArray();
+            // With no yearly detail the counts go month by month.
+            Assert.Equal(Enumerable.Repeat("40", 12), Values("ALEMemberFTECnt"));
+            Assert.Equal(Enumerable.Repeat("50", 12), Values("TotalEmployeeCnt"));
+            var record = Assert.Single(form.Descendants(), e => e.Name.LocalName == "Form1095CUpstreamDetail");
+            Assert.Equal("MI", record.Descendants().First(e => e.Name.LocalName == "USStateCd").Value);
+        }
+        finally
+        {
+            AppContext.SetData(WpfDialogShim.ChosenFolderKey, null);
+            Directory.Delete(folder, true);
+            (AppSettings.OrgLegalName, AppSettings.OrgEmployerIdNumber, AppSettings.OrgAddressLine1, AppSettings.OrgAddressLine2, AppSettings.OrgCity,
+                AppSettings.OrgState, AppSettings.OrgZip, AppSettings.OrgContactName, AppSettings.OrgMainPhone) = settings;
         }
     }
 }
