@@ -75,6 +75,17 @@ public class LocalFileManagerTests : IClassFixture<CogPortalFixture>, IDisposabl
     }
 
     [Fact]
+    public async Task AddOfAnAdminProjectDocumentKeepsTheParentDocumentItWasGiven()
+    {
+        using var conn = await ConnectAsync();
+        var manager = new LocalFileManager(new WahooTable<DocumentFile>(conn) { UserId = 5 }, _root);
+
+        var added = await manager.AddDocumentManagerFileAsync(_source, 5, "Project drawing", null, 42, "PR", true);
+
+        Assert.Equal(42, await conn.ExecuteScalerAsync<int>($"SELECT ParentDocId FROM DocumentFile WHERE DocumentFileId = {added.FileId}"));
+    }
+
+    [Fact]
     public async Task LoadOpensTheStoredCopyUnderItsOriginalName()
     {
         using var conn = await ConnectAsync();
