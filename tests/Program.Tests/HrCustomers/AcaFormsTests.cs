@@ -140,7 +140,8 @@ public class AcaFormsTests : IClassFixture<CogPortalFixture>
 
 /// <summary>
 /// The authoritative 1094-C e-file of an employer whose minimum essential coverage offer starts mid-year while its
-/// employee counts stay the same all year, with the 1095-C employee's state stored in lower case.
+/// employee counts stay the same all year (the 1095-C employee's state stored in lower case), and the correction of
+/// that 1094-C alone made from the filed pair in the corrections window.
 /// </summary>
 [Collection("AppSettings")]
 public class AcaMonthlyOfferEfileTests : IClassFixture<CogPortalFixture>
@@ -152,7 +153,7 @@ public class AcaMonthlyOfferEfileTests : IClassFixture<CogPortalFixture>
     private static readonly string[] Months = ["Jan", "Feb", "Mar", "Apr", "May", "Jun", "Jul", "Aug", "Sep", "Oct", "Nov", "Dec"];
 
     [Fact]
-    public async Task Efile_1094C_with_an_offer_from_July_writes_the_counts_of_every_month_and_the_employees_state()
+    public async Task Efile_1094C_with_an_offer_from_July_and_its_1094C_correction_write_the_counts_of_every_month()
     {
         using var conn = _portal.Connect();
         foreach (var table in AcaFormsTests.Tables.Where(t => !t.StartsWith("Healthcare1094CData")))
@@ -177,6 +178,7 @@ public class AcaMonthlyOfferEfileTests : IClassFixture<CogPortalFixture>
             AppSettings.OrgState, AppSettings.OrgZip, AppSettings.OrgContactName, AppSettings.OrgMainPhone) =
             ("Village of Elm", "38-1234567", "10 Hall St", null, "Elm", "MI", "48000", "Pat Clerk", "555-555-0100");
         var folder = Directory.CreateTempSubdirectory("aca-efile-").FullName;
+        var correctionFolder = Directory.CreateTempSubdirectory("aca-correction-").FullName;
         AppContext.SetData(WpfDialogShim.ChosenFolderKey, folder);
         try
         {
@@ -203,11 +205,30 @@ public class AcaMonthlyOfferEfileTests : IClassFixture<CogPortalFixture>
             Assert.Equal(Enumerable.Repeat("50", 12), Values("TotalEmployeeCnt"));
             var record = Assert.Single(form.Descendants(), e => e.Name.LocalName == "Form1095CUpstreamDetail");
             Assert.Equal("MI", record.Descendants().First(e => e.Name.LocalName == "USStateCd").Value);
+
+            // The corrections window corrects the 1094-C alone from the filed pair.
+            var corrections = new HealthcareCorrectionsViewModel(NullLogger<HealthcareCorrectionsViewModel>.Instance)
+            {
+                WahooConnection = conn, OriginalReceiptId = "1095C-25-00000001",
+                ManifestFileName = Assert.Single(Directory.GetFiles(folder, "manifest_1094C_Request_AB12C_*Z.xml")),
+                DataFileName = Assert.Single(Directory.GetFiles(folder, "1094C_Request_AB12C_*Z.xml")),
+            };
+            AppContext.SetData(WpfDialogShim.ChosenFolderKey, correctionFolder);
+            ShownMessages.Capture = [];
+            await corrections.LoadAndCreate1094CorrectionCommand.ExecuteAsync(null);
+            Assert.Equal(["Efile correction creation complete"], ShownMessages.Capture);
+
+            var correction = XDocument.Load(Assert.Single(Directory.GetFiles(correctionFolder, "1094C_Request_*Z.xml")));
+            string[] Corrected(string name) => correction.Descendants().Where(e => e.Name.LocalName == name).Select(e => e.Value).ToArray();
+            Assert.Empty(Corrected("Form1095CUpstreamDetail"));
+            Assert.Equal(Enumerable.Repeat("40", 12), Corrected("ALEMemberFTECnt"));
+            Assert.Equal(Enumerable.Repeat("50", 12), Corrected("TotalEmployeeCnt"));
         }
         finally
         {
             AppContext.SetData(WpfDialogShim.ChosenFolderKey, null);
             Directory.Delete(folder, true);
+            Directory.Delete(correctionFolder, true);
             (AppSettings.OrgLegalName, AppSettings.OrgEmployerIdNumber, AppSettings.OrgAddressLine1, AppSettings.OrgAddressLine2, AppSettings.OrgCity,
                 AppSettings.OrgState, AppSettings.OrgZip, AppSettings.OrgContactName, AppSettings.OrgMainPhone) = settings;
         }
