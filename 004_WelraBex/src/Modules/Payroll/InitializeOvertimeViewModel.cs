@@ -1,5 +1,6 @@
 using System;
 using System.Diagnostics.CodeAnalysis;
+using System.Globalization;
 using System.Threading.Tasks;
 using System.Windows;
 using CommunityToolkit.Mvvm.ComponentModel;
@@ -50,8 +51,8 @@ public partial class InitializeOvertimeViewModel : GaltezaBaseViewModel
             ShowBusy("Initializing Overtime");
 
             // No WHERE clause: every row of the table is reset, zeroing both overtime fields and
-            // setting the through-date to the chosen date as short-date text.
-            await WahooConnection.ExecuteNonQueryAsync($"UPDATE {nameof(PrFile)} SET OTAccum = 0, OTHrsDeclined = 0, OTAccumThruDate='{NewOvertimeDate.ToShortDateString()}'");
+            // setting the through-date to the chosen date as yyyyMMdd text.
+            await WahooConnection.ExecuteNonQueryAsync($"UPDATE {nameof(PrFile)} SET OTAccum = 0, OTHrsDeclined = 0, OTAccumThruDate='{NewOvertimeDate.ToString("yyyyMMdd", CultureInfo.InvariantCulture)}'");
 
             // The busy indicator is hidden before the success message, so it is not left showing
             // behind the dialog.
