@@ -70,6 +70,21 @@ public class DirectDepositAchTests
 	}
 
 	[Fact]
+	public void ANegativeDepositIsCreditedAsPositiveAndTheOffsetDebitsEveryCreditWritten()
+	{
+		var vm = NewViewModel(true,
+			Deposit("101", "Ann", "Lee", 500m, "021000021", "55501", TransactionCode.CheckingCredit),
+			Deposit("102", "Bob", "Ray", -100m, "011000015", "66602", TransactionCode.CheckingCredit));
+
+		var lines = Build(vm, false).Item1.Generate().Split(Environment.NewLine, StringSplitOptions.RemoveEmptyEntries);
+
+		// The credits are written as 500 and 100, so the batch balances only with a debit of 600.
+		var batchControl = lines.Single(l => l[0] == '8');
+		Assert.Equal("000000060000", batchControl.Substring(20, 12));
+		Assert.Equal("000000060000", batchControl.Substring(32, 12));
+	}
+
+	[Fact]
 	public void ThreeDepositsGiveControlCountsOfTheEntriesTheHashOfTheirDfiIdsAndOneBlock()
 	{
 		var vm = NewViewModel(false,
