@@ -167,10 +167,10 @@ public partial class W2FormsViewModel : GaltezaBaseViewModel
                     w2Record.Employee = emplookup;
                     var createdW2Pays = _taxData.ThirdPartyPayTable.Rows.Where(tpp => tpp.EmpNbr.Equals(tppEmployee, StringComparison.OrdinalIgnoreCase)).ToList();
                     var subTotal = createdW2Pays.Sum(sm => sm.PayAmount);
-                    // FicaExempt == false leaves out rows where the flag is null as well as rows
-                    // where it is true. Only explicit non-exempt pay counts toward social security
+                    // Only rows marked FICA exempt are left out; a null flag counts as not exempt,
+                    // as in the quarterly calculation, so that pay counts toward social security
                     // and Medicare wages.
-                    var taxableSubTotal = createdW2Pays.Where(em => em.FicaExempt == false).Sum(sm => sm.PayAmount);
+                    var taxableSubTotal = createdW2Pays.Where(em => em.FicaExempt != true).Sum(sm => sm.PayAmount);
                     // Sums over nullable amounts return null when every value is null, so each
                     // total falls back to 0.
                     w2Record.WagesTipsOther = subTotal ?? 0;
