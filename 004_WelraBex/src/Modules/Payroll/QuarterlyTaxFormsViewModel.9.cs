@@ -234,7 +234,7 @@ namespace WelraBex.Modules.Payroll
 
             var allEmpEarningsAndLiablitiesGroupedByEmp = allEmpEarningsAndLiabilities.GroupBy(gb => { return gb.EmpNbr; });
             //add entry for sick pay
-            var thirdPartyPays = tpPayGroups.Where(wh => { return wh.Any(a1 => { return a1.FicaExempt == false; }) && !qtrTaxData.EmployeeTaxableEarnings.Any(e => { return e.EmpNbr == wh.Key; }); }).ToList();
+            var thirdPartyPays = tpPayGroups.Where(wh => { return wh.Any(a1 => { return a1.FicaExempt != true; }) && !qtrTaxData.EmployeeTaxableEarnings.Any(e => { return e.EmpNbr == wh.Key; }); }).ToList();
 
             if (thirdPartyPays.Any())
             {
