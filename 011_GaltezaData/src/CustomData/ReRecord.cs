@@ -134,9 +134,9 @@ namespace Galteza.Data.CustomData
             la_record.Append(EmployerContactPhoneExtension.ToString().TrimAndPadRight(5, ' '));
             la_record.Append(EmployerContactFaxNumber.TrimAndPadRight(10, ' '));
             la_record.Append(EmployerContactEmailInternetAddress.TrimAndPadRight(40, ' '));
-            // The PIN is written as "S-", the PIN, "-" and the checksum divided by 10, then cut or
-            // padded to ten characters; with no PIN the field is ten blanks.
-            la_record.Append(EmployerPin.HasValue ? $"S-{EmployerPin}-{EmployerPin.Value.GetCheckSum() / 10}".TrimAndPadRight(10, ' ') : " ".PadLeft(10));
+            // The PIN is written as "S-", the PIN as six digits, "-" and the checksum divided by 10,
+            // then cut or padded to ten characters; with no PIN the field is ten blanks.
+            la_record.Append(EmployerPin.HasValue ? $"S-{EmployerPin:D6}-{EmployerPin.Value.GetCheckSum() / 10}".TrimAndPadRight(10, ' ') : " ".PadLeft(10));
             // The rest of the record is filled with spaces.
             la_record.Append(" ".PadLeft(184));
             la_record.AppendLine();
