@@ -71,7 +71,7 @@ public class Efw2RecordTests
         Assert.Equal("RE2024", body[..6]);
         Assert.Equal(new[] { "A", "H", "M", "Q", "X", "F", "R" }[(int)employmentCode], body.Substring(218, 1));
         Assert.Equal(new[] { "F", "S", "T", "Y", "N" }[(int)kindOfEmployer], body.Substring(173, 1));
-        // PIN 1234: digit sum with every second digit doubled is 14, so the check digit is 1.
-        Assert.Equal("S-1234-1  ", body.Substring(318, 10));
+        // PIN 001234: digit sum with every second digit doubled is 14, so the check digit is 1.
+        Assert.Equal("S-001234-1", body.Substring(318, 10));
     }
 }
