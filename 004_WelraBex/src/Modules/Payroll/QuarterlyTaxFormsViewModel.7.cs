@@ -52,7 +52,7 @@ public partial class QuarterlyTaxFormsViewModel : GaltezaBaseViewModel
             }
             decimal grossEarnings = trdPayAmount;
 
-            if (trdpay.FicaExempt == false)
+            if (trdpay.FicaExempt != true)
             {
                 // Expected amounts are rounded half away from zero to cents. A 1,000.00 payment at
                 // a 0.0145 medicare rate gives 14.50, and a payment of 1,234.57 gives 17.901265,
