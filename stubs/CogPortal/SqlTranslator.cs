@@ -53,7 +53,7 @@ internal static partial class SqlTranslator
     [GeneratedRegex(@"'(\d{2})/(\d{2})/(\d{4})'")]
     private static partial Regex UsDate();
 
-    [GeneratedRegex(@"^\s*SELECT\s+TOP\s*\(?\s*(\d+)\s*\)?\s+", RegexOptions.IgnoreCase)]
+    [GeneratedRegex(@"^\s*SELECT\s+TOP\s*\(?\s*(\d+)\s*(?:\)\s*|\s+)", RegexOptions.IgnoreCase)]
     private static partial Regex Top();
 
     [GeneratedRegex(@"^\s*(?:DECLARE\s+@\w+\s+int\s+)?(?:EXEC(?:UTE)?\s+(?:@\w+\s*=\s*)?)?\[?(GetNextJrnlNbr|GetNextSOEControl|SetGLSOELastJrnlNbrUsed|SetNextSOEControl)UpdateLocked\]?\s+(?:@strMainSOE\s*=\s*)?('(?:[^']|'')*')(?:\s*,\s*(?:@\w+\s*=\s*)?(-?\d+))?", RegexOptions.IgnoreCase)]
