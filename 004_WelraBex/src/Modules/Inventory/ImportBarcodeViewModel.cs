@@ -227,11 +227,11 @@ public partial class ImportBarcodeViewModel : GaltezaBaseViewModel
             {
                 await _barcodeTable.PrepareWahooQueryAndReadResults(
                     $"Select * from {nameof(BarCodeTrans)} " +
-                    $"where EffDate <= '{EndDate}' order by EffDate, TransType");
+                    $"where EffDate <= '{EndDate:yyyyMMdd}' order by EffDate, TransType");
 
                 await JournalList.PrepareWahooQueryAndReadResults($"select * from JrnlDscr " +
                                                                   $"where jrnlnbr in (select distinct (JrnlNbr) from GLTrans " +
-                                                                  $"where soe='INV' and ExtraDate1='{EndDate}')");
+                                                                  $"where soe='INV' and ExtraDate1='{EndDate:yyyyMMdd}')");
                 // Journal number 0 stands for a new journal. After sorting, the last entry, the
                 // highest existing journal, is selected by default.
                 JournalList.Rows.Add(new JrnlDscr
