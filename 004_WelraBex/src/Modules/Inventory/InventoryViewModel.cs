@@ -231,7 +231,7 @@ public partial class InventoryViewModel : CogMaintBaseViewModel<Galteza.Data.Tab
             // Rows match on either InvCode or InvCode2. Both date bounds are inclusive and use
             // only the date part. Results come newest first.
             await HistoryTable.PrepareWahooQueryAndReadResults($@"Select SOE,SOEType,JrnlNbr,EffDate,Qty,Amount,Description,StateAmount,Acct1,Acct2,Acct3,Acct4,Acct5,Acct6,Acct7 from GLTrans where (InvCode='{code}' or InvCode2='{code}') " +
-                                                              $"and EffDate >= '{HistDateBegin.Date}' and EffDate <=  '{HistDateEnd.Date}' order by EffDate DESC", 0);
+                                                              $"and EffDate >= '{HistDateBegin.Date:yyyyMMdd}' and EffDate <=  '{HistDateEnd.Date:yyyyMMdd}' order by EffDate DESC", 0);
 
             HistoryTable.Rows.SuppressChangeNotifications = false;
             HideBusy(false);
