@@ -221,7 +221,7 @@ public partial class UncalculateFixedAssetsViewModel : GaltezaBaseViewModel
                                                                           $"FROM {nameof(GLTrans)} GLT " +
                                                                           $"LEFT JOIN {nameof(FixedAss)} FA ON GLT.FACode=FA.Code " +
                                                                           $"WHERE GLT.SOE='FA' AND GLT.SOEType IN ('DB', 'CR') " +
-                                                                          $"AND GLT.EffDate >= '{StaticData.SysFiscalYearStartDate}' Order BY GLT.FACode, GLT.EffDate DESC",
+                                                                          $"AND GLT.EffDate >= '{StaticData.SysFiscalYearStartDate:yyyyMMdd}' Order BY GLT.FACode, GLT.EffDate DESC",
                                                                           nameof(GLTrans));
 
             // Only DB rows are shown. CR rows stay in the table so the uncalculate step can find
