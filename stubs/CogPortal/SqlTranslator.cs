@@ -12,7 +12,8 @@
 // A one-column VALUES table named with its column, (VALUES (5), (9)) AS T(a) (payment posting's paid invoices), becomes
 // (SELECT column1 AS a FROM (VALUES (5), (9))) AS T, as SQLite takes no column list there.
 // CONVERT(varchar, x) becomes CAST(x AS TEXT), and a quoted 'MM/dd/yyyy' date literal (payment posting's open-invoice
-// query) becomes 'yyyy-MM-dd', the order SQLite compares stored dates in.
+// query) becomes 'yyyy-MM-dd', the order SQLite compares stored dates in; SQL Server's language-independent literals,
+// 'yyyyMMdd' and 'yyyy-MM-ddTHH:mm:ss', become 'yyyy-MM-dd HH:mm:ss', the form a bound DateTime is stored in.
 // ExistingCheckNbrs @startCheckNbr, @endCheckNbr, @pBankAccountId (the check renumbering screens) returns 2 when no bank
 // account is given or the range runs backwards, 1 when a payroll check of the account's payrolls (DedHist CheckNbr or
 // DedCheckNbr) already has a number in the range, else 0.
@@ -53,6 +54,12 @@ internal static partial class SqlTranslator
     [GeneratedRegex(@"'(\d{2})/(\d{2})/(\d{4})'")]
     private static partial Regex UsDate();
 
+    [GeneratedRegex(@"'((?:19|20)\d{2})(0[1-9]|1[0-2])(0[1-9]|[12]\d|3[01])'")]
+    private static partial Regex UnseparatedDate();
+
+    [GeneratedRegex(@"'(\d{4}-\d{2}-\d{2})T(\d{2}:\d{2}:\d{2})'")]
+    private static partial Regex IsoDateTime();
+
     [GeneratedRegex(@"^\s*SELECT\s+TOP\s*\(?\s*(\d+)\s*(?:\)\s*|\s+)", RegexOptions.IgnoreCase)]
     private static partial Regex Top();
 
@@ -88,6 +95,8 @@ internal static partial class SqlTranslator
         sql = Dbo().Replace(sql, string.Empty);
         sql = ConvertToText().Replace(sql, "CAST($1 AS TEXT)");
         sql = UsDate().Replace(sql, "'$3-$1-$2'");
+        sql = UnseparatedDate().Replace(sql, "'$1-$2-$3 00:00:00'");
+        sql = IsoDateTime().Replace(sql, "'$1 $2'");
         sql = NamedValues().Replace(sql, "(SELECT column1 AS $3 FROM (VALUES $1)) AS $2");
 
         var proc = NumberingProcedure().Match(sql);
