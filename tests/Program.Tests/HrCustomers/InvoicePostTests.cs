@@ -37,7 +37,7 @@ public class InvoicePostTests : IClassFixture<CogPortalFixture>
         "NetDate DATETIME, PONbr NVARCHAR(20), JobTypeCode NVARCHAR(10), InvCode2 NVARCHAR(20), VoucherNbr NVARCHAR(20), CheckNbr NVARCHAR(20), " +
         "TicketNbr NVARCHAR(20), ReferenceId INT, Flag5 INT, Flag6 INT, DocumentLink INT";
 
-    private async Task<PortalSqlCalls> ConnectAsync()
+    internal async Task<PortalSqlCalls> ConnectAsync()
     {
         var conn = _portal.Connect();
         foreach (var sql in new[]
@@ -138,5 +138,61 @@ public class InvoicePostTests : IClassFixture<CogPortalFixture>
         var reloaded = Assert.Single(vm.Invoices!);
         Assert.Equal(("INV", (int?)501), (reloaded.SOEType, reloaded.SOEControlNbr));
         Assert.Equal([("MOW", 120m), ("TRASH", 25m)], vm.AllLineItems.Select(l => (l.BillCode?.BillCode, l.Amount ?? 0m)));
+    }
+}
+
+/// <summary>
+/// Invoice posting: a pending journal whose AR and REV rows carry no pairing value (Flag5) is given one when loaded, and
+/// saving an invoice then rewrites those rows instead of adding them to the journal again.
+/// </summary>
+[Collection("AppSettings")]
+public class InvoicePostPendingJournalTests : IClassFixture<CogPortalFixture>
+{
+    private readonly CogPortalFixture _portal;
+
+    public InvoicePostPendingJournalTests(CogPortalFixture portal) => _portal = portal;
+
+    [Fact]
+    public async Task Saving_an_invoice_of_a_pending_journal_whose_lines_have_no_pairing_value_rewrites_its_rows_without_adding_any()
+    {
+        using var conn = await new InvoicePostTests(_portal).ConnectAsync();
+        // Pending ARI journal 8: invoice 501 with one mowing line, its AR and REV rows saved before lines carried Flag5.
+        await conn.ExecuteNonQueryAsync(
+            "INSERT INTO Post (SOE, SOEType, SOEControlNbr, JrnlNbr, JrnlLine, Acct1, Acct2, AcctId, Amount, Qty, Rate, EffDate, InvoiceDate, NetDate, CustomerCode, InvoiceNbr, JobTypeCode, Description) VALUES " +
+            "('ARI', 'INV', 501, 8, 1, '101', '115', 2, 0, NULL, NULL, '2026-03-02 00:00:00', '2026-03-02 00:00:00', '2026-04-01 00:00:00', 'ACME', '501', NULL, 'Acme Supply'), " +
+            "('ARI', 'AR', 501, 8, 2, '101', '115', 2, 120, 3, 40, '2026-03-02 00:00:00', '2026-03-02 00:00:00', '2026-04-01 00:00:00', 'ACME', '501', 'MOW', 'Mowing'), " +
+            "('ARI', 'REV', 501, 8, 3, '101', '626', 3, -120, 3, 40, '2026-03-02 00:00:00', '2026-03-02 00:00:00', '2026-04-01 00:00:00', 'ACME', '501', 'MOW', 'Mowing')");
+        StaticData.SysFiscalYearStartDate = new DateTime(2026, 1, 1);
+        var chart = await AccountChangeTests.LoadChartAsync(conn);
+        var vm = new InvoicePostViewModel(NullLogger<InvoicePostViewModel>.Instance, chart) { WahooConnection = conn };
+        // What the window's OnLoadedAsync sets up, as in the test above.
+        vm.PostingJournal = (PostJournal)Activator.CreateInstance(typeof(PostJournal), StaticData.GaltezaUserId, conn, null, MenuId.InvoicePost)!;
+        vm.WahooTableConfiguration(vm.CustomersTable);
+        vm.WahooTableConfiguration(vm.BillCodesTable);
+        vm.WahooTableConfiguration(vm.PaymentTransactions);
+        vm.WahooTableConfiguration(vm.JournalNumberTable);
+        await vm.CustomersTable.PrepareWahooQueryAndReadResults("SELECT CustomerCode, CustomerName, CustomerStatus, DaysBeforeDue FROM Customers WHERE CustomerType='Accts Receivable'");
+        await vm.BillCodesTable.PrepareWahooQueryAndReadResults("SELECT * FROM BillingCodes WHERE BillCodeType IN ('Accts Receivable', 'Sales Tax')");
+        foreach (var code in vm.BillCodesTable.Rows)
+        {
+            code.DebitAccount = chart.GetGlAcctsFromId(code.DebitAccountId);
+            code.CreditAccount = chart.GetGlAcctsFromId(code.CreditAccountId);
+        }
+
+        typeof(CogPostBaseViewModel).GetField("_selectedSoe", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic)!.SetValue(vm, "ARI");
+        vm.SelectedJournalNumber = "8";
+        Assert.True(await vm.OnLoadJournalAsync(false, false, "ARI"));
+        var invoice = Assert.Single(vm.Invoices!);
+        Assert.Equal([("MOW", 120m)], vm.AllLineItems.Select(l => (l.BillCode?.BillCode, l.Amount ?? 0m)));
+
+        // The line's quantity changed to 4 and the invoice saved.
+        vm.AllLineItems[0].Quantity = 4m;
+        ShownMessages.Capture = [];
+        await vm.OnSaveChangesAsync(invoice, true, true);
+
+        using var post = new WahooTable<Post>(conn);
+        await post.PrepareWahooQueryAndReadResults("SELECT * FROM Post WHERE SOE = 'ARI' AND JrnlNbr = 8 ORDER BY JrnlLine");
+        Assert.Equal([("INV", 0m), ("AR", 160m), ("REV", -160m)], post.Rows.Select(r => (r.SOEType!, r.Amount ?? 0m)));
+        Assert.Equal(post.Rows[1].Flag5, post.Rows[2].Flag5);
     }
 }
