@@ -483,11 +483,12 @@ public partial class BillCodesViewModel : CogMaintBaseViewModel<BillingCodes>
                 await ShowSaveConfirmationAsync(WpfWindow, "The changes made to this bill code have been saved successfully.", "Changes saved successfully", MenuId.MaintBillCodes);
             }
 
+            var wasAdding = IsAdding;
             IsAdding = false;
             _holdPreviousRecord = null;
             await OnReloadRecordAsync(param);
             DataGridEndUpdate();
-            DataGridEndUpdate();
+            if (wasAdding) DataGridEndUpdate();
             // The filtered view is a snapshot, so it is rebuilt after a save to pick up a status
             // change; Modify state lets OnFilterAsync reselect the saved record.
             if (IsFiltered)
