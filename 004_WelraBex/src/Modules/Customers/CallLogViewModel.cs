@@ -802,13 +802,14 @@ public partial class CallLogViewModel : CogMaintBaseViewModel<CallLog>
 
             State = "Modify";
             _holdPreviousRecord = null;
+            var wasAdding = IsAdding;
             IsAdding = false;
 
             //this needs to refresh the table again (everything need to be re-queried) otherwise connecting to another table could get invalid results
             await OnReloadRecordAsync(item);
             DataGridEndUpdate();
 
-            DataGridEndUpdate();
+            if (wasAdding) DataGridEndUpdate();
 
             if (stayOnRecord)
                 await SetCurrentItem(item);
