@@ -827,10 +827,10 @@ public partial class CashReceiptingViewModel : CogMaintBaseViewModel<JournalForC
             _receiptLoadingTable.Rows.SortDescending(st => st.JrnlNbr);
             await OnReloadRecordAsync(receipt);
             receipt.ReceiptTransTable.Rows.SuppressChangeNotifications = false;
-            // There are two EndUpdate calls: one pairs with DataGridBeginUpdate at the start of
-            // the save, and the other with the BeginUpdate left open by OnAddAsync.
+            // One EndUpdate pairs with DataGridBeginUpdate at the start of the save, and the other,
+            // made only when adding, with the BeginUpdate left open by OnAddAsync.
             DataGridEndUpdate();
-            DataGridEndUpdate();
+            if (IsAdding) DataGridEndUpdate();
 
             _holdPreviousRecord = null;
             IsAdding = false;
