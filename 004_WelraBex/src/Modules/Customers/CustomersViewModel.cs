@@ -786,12 +786,13 @@ public partial class CustomersViewModel : CogMaintBaseViewModel<Galteza.Data.Tab
                     MenuId.Customers);
             }
 
+            var wasAdding = IsAdding;
             IsAdding = false;
             _holdPreviousRecord = null;
             // Reloads the saved record so derived account fields and contacts match the database.
             await OnReloadRecordAsync(param);
             DataGridEndUpdate();
-            DataGridEndUpdate();
+            if (wasAdding) DataGridEndUpdate();
 
             if (stayOnRecord)
             {
