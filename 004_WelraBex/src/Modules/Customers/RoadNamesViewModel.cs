@@ -467,13 +467,14 @@ public partial class RoadNamesViewModel : CogMaintBaseViewModel<RoadNames>
             // The save also ends any add in progress, so there is no longer a previous record to
             // return to.
             _holdPreviousRecord = null; //reset value if add has been cancelled
+            var wasAdding = IsAdding;
             IsAdding = false;
             // Re-reading the record loads values assigned by the database and replaces its segment
             // table with fresh data.
             await OnReloadRecordAsync(param);
 
             DataGridEndUpdate();
-            DataGridEndUpdate();
+            if (wasAdding) DataGridEndUpdate();
 
             if (stayOnRecord == true) await SetCurrentItem(param);
 
