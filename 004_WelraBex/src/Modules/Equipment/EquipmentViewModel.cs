@@ -1317,7 +1317,7 @@ public partial class EquipmentViewModel : CogMaintBaseViewModel<EquipmentWMeters
 
             await OnReloadRecordAsync(param);
             DataGridEndUpdate();
-            DataGridEndUpdate();
+            if (IsAdding) DataGridEndUpdate();
 
             IsAdding = false;
 
