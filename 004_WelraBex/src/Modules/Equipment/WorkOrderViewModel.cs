@@ -1297,6 +1297,7 @@ public partial class WorkOrderViewModel : CogMaintBaseViewModel<WoWSearchFields>
             }
 
             _holdPreviousRecord = null;
+            var wasAdding = IsAdding;
             IsAdding = false;
             EquList.SuppressChangeNotifications = true;
             EquList.Clear();
@@ -1304,9 +1305,9 @@ public partial class WorkOrderViewModel : CogMaintBaseViewModel<WoWSearchFields>
             EquList.SuppressChangeNotifications = false;
             OnPropertyChanged(nameof(CanPrint));
             await OnReloadRecordAsync(param);
-            // EndUpdate is called twice, one for each BeginUpdate made during adding and saving.
+            // EndUpdate is called once for the save's BeginUpdate, and once more for the add's when adding.
             DataGridEndUpdate();
-            DataGridEndUpdate();
+            if (wasAdding) DataGridEndUpdate();
             // When filtered, the grid is rebuilt so that a work order that has just been closed
             // drops out of the open list.
             if (IsFiltered) // Catch from pending changes
