@@ -1139,6 +1139,7 @@ public partial class FixedAssetsViewModel : CogMaintBaseViewModel<FixedAss>
                 await ShowSaveConfirmationAsync(WpfWindow,
                     "The changes made to this Fixed Asset have been saved successfully.",
                     "Changes saved successfully", MenuId.FixedAssets);
+            var wasAdding = IsAdding;
             IsAdding = false;
             _holdPreviousRecord = null;
 
@@ -1147,7 +1148,7 @@ public partial class FixedAssetsViewModel : CogMaintBaseViewModel<FixedAss>
             await OnReloadRecordAsync(param);
 
             DataGridEndUpdate();
-            DataGridEndUpdate();
+            if (wasAdding) DataGridEndUpdate();
 
             if (IsFiltered)
             {
