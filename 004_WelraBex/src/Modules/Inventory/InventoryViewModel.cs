@@ -856,6 +856,7 @@ public partial class InventoryViewModel : CogMaintBaseViewModel<Galteza.Data.Tab
                 param.PriceEach = param.FixedSellPrice;
             }
             await _inventoryTable.UpdateAsync(param);
+            var wasAdding = IsAdding;
             IsAdding = false;
             if (!UserCanEdit) { CanEditCode = false; }
             _holdPreviousRecord = null;
@@ -863,7 +864,7 @@ public partial class InventoryViewModel : CogMaintBaseViewModel<Galteza.Data.Tab
             // CreditAcctId again.
             await OnReloadRecordAsync(param);
             DataGridEndUpdate();
-            DataGridEndUpdate();
+            if (wasAdding) DataGridEndUpdate();
             // The filter is applied again so that an item saved as inactive drops out of the
             // filtered grid.
             if (IsFiltered)
