@@ -1258,9 +1258,10 @@ public partial class PurchaseOrdersViewModel : CogMaintBaseViewModel<POHeader>
 				}
 			}
 
+			var wasAdding = IsAdding;
 			IsAdding = false;
 			DataGridEndUpdate();
-			DataGridEndUpdate();
+			if (wasAdding) DataGridEndUpdate();
 			if (stayOnRecord)
 			{
 				await SetCurrentItem(param);
