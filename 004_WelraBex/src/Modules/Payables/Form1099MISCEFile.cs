@@ -153,7 +153,9 @@ public class Form1099MISCEFile
                     PhoneTypeCode.ToString(),
                     PayerPhone.FixPhone(),
                     RecipientTINRequestTypeCd.ToString(),
-                    string.Format("{0:" + TaxTypeEditMask + "}", int.Parse(RecipientEin.FixSsn() ?? string.Empty)),
+                    string.IsNullOrEmpty(RecipientEin.FixSsn())
+                        ? string.Empty
+                        : string.Format("{0:" + TaxTypeEditMask + "}", int.Parse(RecipientEin.FixSsn())),
                     RecipientNameType.ToString(),
                     FormatField(RecipientBusinessNameLine1, "#-()&' ", 40),
                     FormatField(RecipientBusinessNameLine2, "#-()&/%' ", 40),
