@@ -522,7 +522,7 @@ public partial class CreateVendorAchFileViewModel : GaltezaBaseViewModel
                 {
                     // ExtraDate1 is the sent marker that the loading query checks for null. The
                     // vendor code has its single quotes doubled to fit inside the SQL literal.
-                    string sqString = $"UPDATE {nameof(GLTrans)} SET ExtraDate1 = '{DateTime.Now}' WHERE JrnlNbr = {tr.JrnlNbr} AND VendorCode='{tr.VendorCode?.Replace("'", "''")}' AND CheckNbr='ACH'";
+                    string sqString = $"UPDATE {nameof(GLTrans)} SET ExtraDate1 = '{DateTime.Now.ToString("s", CultureInfo.InvariantCulture)}' WHERE JrnlNbr = {tr.JrnlNbr} AND VendorCode='{tr.VendorCode?.Replace("'", "''")}' AND CheckNbr='ACH'";
                     await WahooConnection.ExecuteNonQueryAsync(sqString, transId);
                 }
 
