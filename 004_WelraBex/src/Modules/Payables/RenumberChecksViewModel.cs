@@ -1,4 +1,5 @@
 using System.Collections.ObjectModel;
+using System.Globalization;
 using System.Windows;
 using CogUiFramework.CogUiBase.WpfMessageBox;
 using CommunityToolkit.Mvvm.ComponentModel;
@@ -447,7 +448,7 @@ public partial class RenumberChecksViewModel : GaltezaBaseViewModel
             var query = $"SELECT SOEType, SUM(Amount) AS Amount, CheckNbr, DiscAmount, EffDate, JrnlNbr, VendorCode, CheckCleared FROM {nameof(GLTrans)} " +
                         $"WHERE SOE = 'AP' AND SOEType IN ('PAY', 'DSC') " +
                         $"AND ISNUMERIC(CheckNbr) = 1 " +
-                        $"AND EffDate >= '{LoadStartDate.ToShortDateString()}' AND EffDate <= '{LoadEndDate.ToShortDateString()}' " +
+                        $"AND EffDate >= '{LoadStartDate.ToString("yyyyMMdd", CultureInfo.InvariantCulture)}' AND EffDate <= '{LoadEndDate.ToString("yyyyMMdd", CultureInfo.InvariantCulture)}' " +
                         $"AND Flag4 = {SelectedBankId} " +
                         $"AND COALESCE(Description, '') NOT LIKE '#VOID-%' " +
                         $"GROUP BY SOEType, JrnlNbr, DiscAmount, CheckNbr, VendorCode, EffDate, CheckCleared " +
