@@ -14,6 +14,7 @@ using Syncfusion.UI.Xaml.Grid;
 using Syncfusion.UI.Xaml.ScrollAxis;
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using System.Threading.Tasks;
 using System.Windows;
@@ -135,7 +136,7 @@ namespace WelraBex.Modules.Payables
                 // date it stops at today. Only AP payment and distribution rows are read, newest
                 // first.
                 await VendorTransactionHistory.PrepareWahooQueryAndReadResults($"SELECT * FROM {nameof(GLTrans)} WHERE SOE='AP' AND SOEType IN ('PAY','DST') AND VendorCode='{currentcode?.ToString()?.Replace("'", "''")}' AND " +
-                    $"EffDate >= '{HistoryBeginDate?.Date ?? new DateTime(1900, 1, 1)}' AND EffDate <= '{HistoryEndDate?.Date ?? DateTime.Today}' ORDER BY EffDate DESC");
+                    $"EffDate >= '{(HistoryBeginDate?.Date ?? new DateTime(1900, 1, 1)).ToString("yyyyMMdd", CultureInfo.InvariantCulture)}' AND EffDate <= '{(HistoryEndDate?.Date ?? DateTime.Today).ToString("yyyyMMdd", CultureInfo.InvariantCulture)}' ORDER BY EffDate DESC");
 
                 HideBusy();
             }
