@@ -1,3 +1,4 @@
+using System.Globalization;
 using System.Windows;
 
 using CogUiFramework.Behaviors;
@@ -157,7 +158,7 @@ namespace WelraBex.Modules.Payables
                 await JournalsForUnpay.PrepareWahooQueryAndReadResults("SELECT DISTINCT Cast(GLTrans.JrnlNbr as int) as JrnlNbr, Cast(MIN(GLTrans.EffDate) as datetime) as EffDate, JrnlDscr.JrnlDescription, MAX(CheckCleared) AS CheckCleared " +
                     "FROM GLTrans LEFT JOIN JrnlDscr ON(JrnlDscr.SOE = GLTrans.SOE AND JrnlDscr.JrnlNbr = GLTrans.JrnlNbr) " +
                     "WHERE GLTrans.SOE = 'AP' AND GLTrans.SOEType IN ('PAY', 'DSC') " +
-                    $"AND GLTrans.JrnlNbr IS NOT NULL AND EffDate >= '{StaticData.SysFiscalYearStartDate.GetValueOrDefault().Date}' " +
+                    $"AND GLTrans.JrnlNbr IS NOT NULL AND EffDate >= '{StaticData.SysFiscalYearStartDate.GetValueOrDefault().ToString("yyyyMMdd", CultureInfo.InvariantCulture)}' " +
                     "GROUP BY GLTrans.JrnlNbr, JrnlDscr.JrnlDescription ORDER BY JrnlNbr DESC, JrnlDescription");
 
                 // Each journal runs its own query, so loading costs one round trip per journal.
