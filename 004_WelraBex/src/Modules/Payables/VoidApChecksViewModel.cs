@@ -1,5 +1,6 @@
 using System.Collections.ObjectModel;
 using System.Data;
+using System.Globalization;
 using System.Windows;
 using CommunityToolkit.Mvvm.ComponentModel;
 using CommunityToolkit.Mvvm.Input;
@@ -76,12 +77,12 @@ public partial class VoidApChecksViewModel : GaltezaBaseViewModel
             await PaymentsTable.PrepareWahooQueryAndReadResults(
                 "SELECT SUM(Amount) AS Amount, JrnlNbr, CheckNbr, ISNULL(MAX(EffDate), CAST('01/01/1900' AS DateTime)) AS EffDate, MAX(Description) AS Description, ISNULL(MAX(GLTrans.Acct1), '0') AS Acct1, Max(GLTrans.Acct2) AS Acct2, Max(GLTrans.Acct3) AS Acct3, MAX(GLTrans.Acct4) AS Acct4, MAX(GLTrans.Acct5) AS Acct5, MAX(GLTrans.Acct6) AS Acct6, MAX(GLTrans.Acct7) AS Acct7, MAX(GLTrans.Acct8) AS Acct8, MAX(GLTrans.VendorCode) AS VendorCode, MAX(vfh.VndName) AS ExtraString1, " +
                 "ISNULL(CASE WHEN ISNULL(MAX(EffDate), CAST('01/01/1900' AS DateTime)) < " +
-                    $"ISNULL('{StaticData.SysFiscalYearStartDate}', DATEFROMPARTS(YEAR(GETDATE()), 1, 1)) " +
-                    $"THEN ISNULL('{StaticData.SysFiscalYearStartDate}', DATEFROMPARTS(YEAR(GETDATE()), 1, 1)) " +
+                    $"ISNULL('{StaticData.SysFiscalYearStartDate?.ToString("yyyyMMdd", CultureInfo.InvariantCulture)}', DATEFROMPARTS(YEAR(GETDATE()), 1, 1)) " +
+                    $"THEN ISNULL('{StaticData.SysFiscalYearStartDate?.ToString("yyyyMMdd", CultureInfo.InvariantCulture)}', DATEFROMPARTS(YEAR(GETDATE()), 1, 1)) " +
                     "ELSE ISNULL(MAX(EffDate), CAST('01/01/1900' AS DateTime)) END, CAST('01/01/1900' AS DateTime)) AS VoidDate " +
                 "FROM GLTrans AS GLTrans INNER JOIN VendFileHistory AS vfh ON GLTrans.TicketNbr=vfh.VendHistID WHERE GLTrans.SOE = 'AP' AND GLTrans.SOEType IN ('PAY', "
                 + "'DSC') " +
-                $"AND EffDate <='{EndDate.Date}' AND EffDate >='{StartDate.Date}' " +
+                $"AND EffDate <='{EndDate.ToString("yyyyMMdd", CultureInfo.InvariantCulture)}' AND EffDate >='{StartDate.ToString("yyyyMMdd", CultureInfo.InvariantCulture)}' " +
                 "AND COALESCE(Description, '') NOT LIKE '#VOID-%' AND CheckCleared IS NULL GROUP BY JrnlNbr, CheckNbr, VendorCode ORDER BY EffDate DESC");
             PaymentsTable.Rows.SuppressChangeNotifications = false;
             HideBusy(false);
