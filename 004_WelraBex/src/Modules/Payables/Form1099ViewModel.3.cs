@@ -1,4 +1,5 @@
 using System.Collections;
+using System.Globalization;
 using System.IO;
 using System.Reflection;
 using System.Runtime.InteropServices;
@@ -179,9 +180,9 @@ public partial class Form1099ViewModel : GaltezaBaseViewModel
                             newEntry.PayerTIN = AppSettings.OrgEmployerIdNumber.ToEin() ?? string.Empty;
                             // The federal ID is parsed as an int and then formatted with the
                             // vendor's mask, so it must hold only digits once FixSsn has been
-                            // applied. An empty or non-numeric value throws, and the whole
-                            // recalculation lands in the catch block with nothing saved.
-                            newEntry.RecipientTIN = string.Format($"{{0:{vendor.TaxTypeFormatMask}}}", int.Parse(vendor.VndFederalIDNbr.FixSsn() ?? string.Empty));
+                            // applied. An empty value leaves the TIN empty; a non-numeric value throws, and the
+                            // whole recalculation lands in the catch block with nothing saved.
+                            newEntry.RecipientTIN = string.IsNullOrEmpty(vendor.VndFederalIDNbr.FixSsn()) ? string.Empty : string.Format($"{{0:{vendor.TaxTypeFormatMask}}}", int.Parse(vendor.VndFederalIDNbr.FixSsn()));
                             // Only the box matching Vnd1099BoxNbr gets the year total. Any box
                             // number not listed here leaves every amount unset on the new row.
                             switch (vendor.Vnd1099BoxNbr)
@@ -293,7 +294,7 @@ public partial class Form1099ViewModel : GaltezaBaseViewModel
                                 newEntry.RecipientZip = vendor.VndZip ?? string.Empty;
                             }
                             newEntry.PayerTIN = AppSettings.OrgEmployerIdNumber.ToEin() ?? string.Empty;
-                            newEntry.RecipientTIN = string.Format($"{{0:{vendor.TaxTypeFormatMask}}}", int.Parse(vendor.VndFederalIDNbr.FixSsn() ?? string.Empty));
+                            newEntry.RecipientTIN = string.IsNullOrEmpty(vendor.VndFederalIDNbr.FixSsn()) ? string.Empty : string.Format($"{{0:{vendor.TaxTypeFormatMask}}}", int.Parse(vendor.VndFederalIDNbr.FixSsn()));
                             switch (vendor.Vnd1099BoxNbr)
                             {
                                 case 2:
@@ -365,12 +366,12 @@ public partial class Form1099ViewModel : GaltezaBaseViewModel
             WahooTableConfiguration(docLinksTable);
 
             // December 31 of the selected year is used as the effective date of every filed 1099.
-            // For example, 2024 gives 12/31/2024. The query formats it with the current culture's
-            // short date.
+            // For example, 2024 gives 2024-12-31. The query formats it as invariant
+            // year-month-day.
             var lastDay = new DateTime(SelectedYear ?? DateTime.Now.Year, 12, 31);
             await docLinksTable.PrepareWahooQueryAndReadResults(
                 $"SELECT * FROM {nameof(DocumentLinks)} " +
-                $"WHERE CategoryId={(int)DocumentCategoryIds.Payables} AND EffDate='{lastDay.ToShortDateString()}'");
+                $"WHERE CategoryId={(int)DocumentCategoryIds.Payables} AND EffDate='{lastDay.ToString("yyyyMMdd", CultureInfo.InvariantCulture)}'");
 
             string filePath;
             IEnumerable selectedVendors;
