@@ -202,11 +202,11 @@ namespace WelraBex.Modules.Payables
                 CurrentEntry.PayerPhone = (AppSettings.OrgMainPhone.FixPhone()) ?? string.Empty;
                 CurrentEntry.PayerTIN = AppSettings.OrgEmployerIdNumber.ToEin() ?? string.Empty;
                 // The vendor's federal id is reduced by FixSsn, parsed as an integer and
-                // re-formatted with the vendor's mask; a null result becomes 0, and any
+                // re-formatted with the vendor's mask; a null or empty result becomes 0, and any
                 // non-numeric result makes int.Parse throw, which the caller's catch turns into a
                 // load error.
                 CurrentEntry.RecipientTIN = string.Format($"{{0:{SelectedVendFile.TaxTypeFormatMask}}}",
-                    int.Parse(SelectedVendFile.VndFederalIDNbr.FixSsn() ?? "0"));
+                    int.Parse(string.IsNullOrEmpty(SelectedVendFile.VndFederalIDNbr.FixSsn()) ? "0" : SelectedVendFile.VndFederalIDNbr.FixSsn()));
                 // The separate 1099 name wins when present; otherwise the vendor's ordinary name
                 // is used.
                 CurrentEntry.RecipientName = (string.IsNullOrEmpty(SelectedVendFile.Vnd1099Name) ? SelectedVendFile.VndName : SelectedVendFile.Vnd1099Name) ?? string.Empty; 
