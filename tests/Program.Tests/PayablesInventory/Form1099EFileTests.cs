@@ -51,4 +51,27 @@ public class Form1099EFileTests
         Assert.Equal("Smith", person[26]);
         Assert.Equal("600.00", person[37]);
     }
+
+    [Fact]
+    public void A_recipient_without_a_tin_still_gives_a_whole_row_and_amounts_keep_a_full_stop_under_a_comma_culture()
+    {
+        var culture = System.Globalization.CultureInfo.CurrentCulture;
+        System.Globalization.CultureInfo.CurrentCulture = new System.Globalization.CultureInfo("de-DE");
+        try
+        {
+            var withTin = NecRow(Form1099MISCEFile.TINRequestTypeCodeType.EIN, "12-3456789", Form1099MISCEFile.NameType.B, "Acme Paving", 1234.5m).ToString().Split(',');
+            var noTin = NecRow(Form1099MISCEFile.TINRequestTypeCodeType.EIN, string.Empty, Form1099MISCEFile.NameType.B, "Acme Paving", 1234.5m).ToString().Split(',');
+            var misc = new Form1099MISCEFile { RecipientEin = string.Empty, Box1 = 600m }.ToString();
+
+            Assert.Equal(withTin.Length, noTin.Length);
+            Assert.Equal(string.Empty, noTin[20]);
+            Assert.Equal("Acme Paving", noTin[22]);
+            Assert.Equal("1234.50", noTin[37]);
+            Assert.Contains(",600.00,", misc);
+        }
+        finally
+        {
+            System.Globalization.CultureInfo.CurrentCulture = culture;
+        }
+    }
 }
