@@ -31,7 +31,7 @@ public class PayablesPostTests : IClassFixture<CogPortalFixture>
         "Amount DECIMAL(18,2), DiscAmount DECIMAL(18,2), Qty DECIMAL(18,2), EffDate DATETIME, PostDate DATETIME, PostBy NVARCHAR(20), " +
         "Description NVARCHAR(50), VendorCode NVARCHAR(10), VendorId INT, InvoiceNbr NVARCHAR(20), InvoiceDate DATETIME, DiscountDate DATETIME, NetDate DATETIME";
 
-    private async Task<PortalSqlCalls> ConnectAsync()
+    internal async Task<PortalSqlCalls> ConnectAsync()
     {
         var conn = _portal.Connect();
         foreach (var sql in new[]
@@ -132,5 +132,87 @@ public class PayablesPostTests : IClassFixture<CogPortalFixture>
         Assert.Equal(0, Convert.ToInt32(await conn.ExecuteScalerAsync("SELECT COUNT(*) FROM Post")));
         Assert.Equal($"AP {new DateTime(2026, 3, 2):d}", Convert.ToString(await conn.ExecuteScalerAsync("SELECT JrnlDescription FROM JrnlDscr WHERE SOE = 'AP' AND JrnlNbr = 41")));
         Assert.Equal(41, Convert.ToInt32(await conn.ExecuteScalerAsync("SELECT LastJrnlNbrUsed FROM GLSOE WHERE SOE = 'AP'")));
+    }
+}
+
+/// <summary>
+/// Reopening a committed AP journal in payables posting: a row without a control number loads with the rest, and an
+/// invoice spread over two funds that has been paid saves again unchanged, keeping the per-fund discounts it was
+/// stored with.
+/// </summary>
+public class PayablesPostReopenTests : IClassFixture<CogPortalFixture>
+{
+    private readonly CogPortalFixture _portal;
+
+    public PayablesPostReopenTests(CogPortalFixture portal) => _portal = portal;
+
+    [Fact]
+    public async Task A_paid_invoice_over_two_funds_saves_again_unchanged_and_keeps_its_stored_discounts()
+    {
+        using var conn = await new PayablesPostTests(_portal).ConnectAsync();
+        StaticData.SysFiscalYearStartDate = new DateTime(2026, 1, 1);
+        var chart = await AccountChangeTests.LoadChartAsync(conn);
+        var logger = new FirstErrorLogger<PayablesPostViewModel>();
+        var vm = new PayablesPostViewModel(logger, chart) { WahooConnection = conn };
+        // What the window's OnLoadedAsync (which needs the window) sets up, as in PayablesPostTests.
+        vm.PostingJournal = (PostJournal)Activator.CreateInstance(typeof(PostJournal), 1, conn, null, MenuId.Payables)!;
+        vm.WahooTableConfiguration(vm.VendorsTable);
+        vm.WahooTableConfiguration(vm.FundsTable);
+        vm.WahooTableConfiguration(vm.PaymentTransactions);
+        vm.WahooTableConfiguration(vm.ApPrepayTable);
+        await vm.VendorsTable.PrepareWahooQueryAndReadResults("SELECT * FROM VendFile");
+        await vm.FundsTable.PrepareWahooQueryAndReadResults("SELECT AccountLink, AccountsPayableLink FROM Funds");
+        foreach (var fund in vm.FundsTable.Rows)
+            fund.FundNumber = chart.GetGlAcctsFromId(fund.AccountLink)?.Acct1;
+        var menus = StaticCode.UserMenuList;
+        StaticCode.UserMenuList = [new MenuItem { MenuIdentifier = (int)MenuId.AccountsPayable, MenuItems = [new MenuItem { MenuIdentifier = (int)MenuId.AccountsPayablePost, CanChange = true }] }];
+        try
+        {
+            vm.RefreshUserSecurityRights(MenuId.AccountsPayablePost);
+        }
+        finally
+        {
+            StaticCode.UserMenuList = menus;
+        }
+
+        // Journal 41: invoice A-1 of 500 with a 10 discount, 350 on fund 101 and 150 on fund 202, committed.
+        vm.SelectedJournalNumber = "Next Journal";
+        vm.EffDate = new DateTime(2026, 3, 2);
+        Assert.True(await vm.OnLoadJournalAsync(false, false, "AP"));
+        var invoice = Assert.IsType<PayablesPostInvoice>(vm.CurrentItem);
+        invoice.SelectedVendor = vm.VendorsTable.Rows.Single();
+        invoice.SelectedInvoiceDate = new DateTime(2026, 3, 1);
+        invoice.InvoiceNbr = "A-1";
+        invoice.Description = "Gravel";
+        invoice.Amount = 500m;
+        invoice.UpdateDiscountAmount();
+        foreach (var (id, amount) in new[] { (3, 350m), (6, 150m) })
+        {
+            var acct = chart.GetGlAcctsFromId(id)!;
+            invoice.Distributions.Add(new PayablesPostDistribution(chart, false, vm.WorkOrderLinesTable, vm.InventoryTable)
+                { AcctId = id, Acct1 = acct.Acct1, Acct2 = acct.Acct2, Amount = amount, Description = "Gravel" });
+        }
+
+        ShownMessages.Capture = [];
+        await vm.OnSaveChangesAsync(invoice, true, true);
+        Assert.True(await vm.OnCommitAsync(false, false));
+        // Fund 101's share was paid in journal 42, and journal 41 holds a zero row that carries no control number.
+        await conn.ExecuteNonQueryAsync("INSERT INTO GLTrans (SOE, SOEType, SOEControlNbr, JrnlNbr, JrnlLine, Acct1, Acct2, Amount, EffDate, VendorCode, InvoiceNbr) " +
+            "VALUES ('AP', 'PAY', 1201, 42, 1, '101', '202', 343, '2026-03-10', 'ACME', 'A-1'), ('AP', 'DST', NULL, 41, 6, '101', '750', 0, '2026-03-02', NULL, NULL)");
+
+        vm.SelectedJournalNumber = "41";
+        Assert.True(await vm.OnLoadJournalAsync(false, false, "AP"));
+        Assert.Null(logger.Error);
+        var paid = vm.Invoices.OfType<PayablesPostInvoice>().Single(i => i.BaseSoeControlNbr == 12);
+        Assert.Equal((500m, 10m), (paid.Amount, paid.DiscAmount));
+        vm.CurrentItem = paid;
+
+        ShownMessages.Capture = [];
+        await vm.OnSaveChangesAsync(paid, true, true);
+        Assert.Null(logger.Error);
+        Assert.Equal(["The transaction has saved successfully."], ShownMessages.Capture);
+        using var post = new WahooTable<GLTrans>(conn);
+        await post.PrepareWahooQueryAndReadResults("SELECT * FROM Post WHERE SOE = 'AP' AND JrnlNbr = 41 AND SOEType = 'INV' ORDER BY SOEControlNbr");
+        Assert.Equal([(1201, -350m, 7m), (1202, -150m, 3m)], post.Rows.Select(r => (r.SOEControlNbr!.Value, r.Amount!.Value, r.DiscAmount!.Value)));
     }
 }
