@@ -983,8 +983,15 @@ public partial class CogMaintBaseViewModel<T> : GaltezaBaseViewModel where T : c
         base.ShowBusy("Verifying item is not currently in use");
         int intCheckSelf = Convert.ToInt32(checkSelf);
         string sqlCheck = string.Concat($"DECLARE @return_value bit EXEC @return_value = [CheckIfItemExists] @strItemCode ='{itemCode?.Replace("'", "''")}', @intItemEnum = {(int)dataTypesToVerify}, @selfcheck ={intCheckSelf}", " SELECT @return_value");
-        bool itemInUse = await wahooSqlConnection.ExecuteScalerAsync<bool>(sqlCheck);
-        base.HideBusy(false);
+        bool itemInUse;
+        try
+        {
+            itemInUse = await wahooSqlConnection.ExecuteScalerAsync<bool>(sqlCheck);
+        }
+        finally
+        {
+            base.HideBusy(false);
+        }
         if (showMessage & itemInUse)
         {
             WpfMessageBox.Show(windowOwner, "The data cannot be altered because it is currently being referenced in other records.", "Data in use", MessageBoxButton.OK, MessageBoxImage.Warning);
