@@ -74,7 +74,7 @@ namespace DravelorReportViewer.Helpers
             // Walks up from the visual hit to the enclosing ListViewItem; returns null when the
             // point is not over an item.
             System.Windows.Media.HitTestResult hit = System.Windows.Media.VisualTreeHelper.HitTest(listView, clientRelativePosition);
-            System.Windows.DependencyObject obj = hit.VisualHit;
+            System.Windows.DependencyObject obj = hit?.VisualHit;
             while (obj != null)
             {
                 if (obj is System.Windows.Controls.ListViewItem)
