@@ -3,6 +3,7 @@ using Galteza.Data;
 using Galteza.Data.Common;
 using Galteza.Data.Tables;
 using System;
+using System.Globalization;
 using System.Linq;
 using System.Reflection;
 using System.Threading.Tasks;
@@ -130,7 +131,7 @@ namespace WelraBex.Common
 
         public async Task DeleteJournalAsync(int transId, int journalNumber, string journalDescription, string soe, string deleteReason)
         {
-            string sql = $"INSERT INTO DeletedJournals VALUES ('{DateTime.Today.ToShortDateString()}', '{EscapeSql(StaticData.GaltezaUserName)}', {journalNumber}, '{EscapeSql(journalDescription)}', '{EscapeSql(soe)}', '{EscapeSql(deleteReason)}')";
+            string sql = $"INSERT INTO DeletedJournals VALUES ('{DateTime.Today.ToString("yyyyMMdd", CultureInfo.InvariantCulture)}', '{EscapeSql(StaticData.GaltezaUserName)}', {journalNumber}, '{EscapeSql(journalDescription)}', '{EscapeSql(soe)}', '{EscapeSql(deleteReason)}')";
             await _wahooConnection.ExecuteNonQueryAsync(sql, transId, false);
             sql = $"DELETE FROM {PostJournalTable.TableName} WHERE SOE = '{EscapeSql(soe)}' AND JrnlNbr = {journalNumber}";
             await _wahooConnection.ExecuteNonQueryAsync(sql, transId, false);
