@@ -2,6 +2,7 @@ namespace WelraBex.Modules.Payroll
 {
     using System;
     using System.Collections.Generic;
+    using System.Globalization;
     using System.Linq;
     using System.Threading.Tasks;
     using Galteza.Data.Common;
@@ -97,7 +98,7 @@ namespace WelraBex.Modules.Payroll
             // DedHist rows has an EffDate in the range, and Flag4 holds that payroll's id. The
             // LEFT JOIN keeps earnings whose payroll has no PayrollInfo row, leaving PayDate null.
             await allEarnings.PrepareWahooQueryAndReadResults($"SELECT Earnings.*, PayDate, LowEarningsEffDate, HighEarningsEffDate FROM (SELECT SUM([Amount]) AS TotPr,[EmpNbr], Flag4 AS PrId, HrsType, ReferenceId FROM [GLTrans] WHERE SOE = 'pr' AND SOEType = 'pr' AND taxable={convertToInt} AND Flag4 IN " +
-                    $"(SELECT DISTINCT PayrollID FROM dbo.DedHist WHERE EffDate >= '{beginDate.Date.ToShortDateString()}' AND EffDate <= '{endDate.Date.ToShortDateString()}') GROUP BY EmpNbr, Flag4, HrsType, ReferenceId) AS Earnings LEFT JOIN PayrollInfo ON Earnings.PrId = PayrollInfo.PayrollID");
+                    $"(SELECT DISTINCT PayrollID FROM dbo.DedHist WHERE EffDate >= '{beginDate.Date.ToString("yyyyMMdd", CultureInfo.InvariantCulture)}' AND EffDate <= '{endDate.Date.ToString("yyyyMMdd", CultureInfo.InvariantCulture)}') GROUP BY EmpNbr, Flag4, HrsType, ReferenceId) AS Earnings LEFT JOIN PayrollInfo ON Earnings.PrId = PayrollInfo.PayrollID");
 
             // Each call replaces only the list for its own taxable flag, so LoadTaxData needs both
             // calls to fill both lists.
@@ -192,10 +193,10 @@ namespace WelraBex.Modules.Payroll
         {
             this.ThirdPartyPayTable.PortalInterfaceCalls = wahooConnection;
             this.ThirdPartyPayTable.UserId = StaticData.GaltezaUserId;
-            // The dates go into SQL in the current culture's default string form, so the server
-            // has to read that format. The end date keeps its time of day, so with a midnight end
+            // The dates go into SQL in the invariant sortable (s) form, which the server reads
+            // under any language. The end date keeps its time of day, so with a midnight end
             // date, rows later on that day are left out.
-            string selectiveSyntax = $"SELECT * FROM {nameof(PRThirdPartyPay)} Where EffDate >='{beginDate}' and EffDate <='{endDate}'";
+            string selectiveSyntax = $"SELECT * FROM {nameof(PRThirdPartyPay)} Where EffDate >='{beginDate:s}' and EffDate <='{endDate:s}'";
             await this.ThirdPartyPayTable.PrepareWahooQueryAndReadResults(selectiveSyntax);
         }
 
@@ -212,7 +213,7 @@ namespace WelraBex.Modules.Payroll
             // The table gets a new instance on every load, so a reference to the old table held
             // elsewhere keeps the old rows. Rows are limited by their own EffDate, not by payroll.
             this.DeductionsTable = new WahooTable<DedHist>(wahooConnection) { UserId = StaticData.GaltezaUserId };
-            var selectiveSyntax = $"SELECT * FROM DedHist WHERE EffDate >= '{beginDate}' AND EffDate <= '{endDate}'";
+            var selectiveSyntax = $"SELECT * FROM DedHist WHERE EffDate >= '{beginDate:s}' AND EffDate <= '{endDate:s}'";
             await this.DeductionsTable.PrepareWahooQueryAndReadResults(selectiveSyntax);
             this.DeductionTotals = [];
 
