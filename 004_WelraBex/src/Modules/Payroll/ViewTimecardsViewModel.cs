@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.Linq;
 using System.Threading.Tasks;
 using CogUiFramework.CogUiBase.WpfMessageBox;
@@ -169,10 +170,10 @@ namespace WelraBex.Modules.Payroll
 				                     "SET NOCOUNT ON; " +
 				                     $"SET @DAYCOUNT = {(endingDate - beginningDate).TotalDays}; " +
 				                     "WHILE @DAYCOUNT >= 0 BEGIN INSERT INTO @TCTABLE " +
-				                     $"SELECT DATEADD(DAY, @DAYCOUNT, '{beginningDate:d}') AS EffDate, EmpNbr, CONCAT(TRIM(FirstName), ' ', TRIM(LastName)) AS [Name], 'Missing' AS TcStatus FROM PrFile " +
-				                     $"WHERE ActiveStatus = 'A' AND ISNULL(DateOfHire, '01/01/1900') <= DATEADD(DAY, @DAYCOUNT, '{beginningDate:d}') " +
+				                     $"SELECT DATEADD(DAY, @DAYCOUNT, '{beginningDate.ToString("yyyyMMdd", CultureInfo.InvariantCulture)}') AS EffDate, EmpNbr, CONCAT(TRIM(FirstName), ' ', TRIM(LastName)) AS [Name], 'Missing' AS TcStatus FROM PrFile " +
+				                     $"WHERE ActiveStatus = 'A' AND ISNULL(DateOfHire, '01/01/1900') <= DATEADD(DAY, @DAYCOUNT, '{beginningDate.ToString("yyyyMMdd", CultureInfo.InvariantCulture)}') " +
 				                     $"AND PrFileId IN (SELECT DISTINCT(EmployeeId) FROM PrSupervisors " +
-				                     $"WHERE EmployeeId NOT IN (SELECT EmpId FROM TimeCardItem WHERE EffDate = DATEADD(DAY, @DAYCOUNT, '{beginningDate:d}'))) " +
+				                     $"WHERE EmployeeId NOT IN (SELECT EmpId FROM TimeCardItem WHERE EffDate = DATEADD(DAY, @DAYCOUNT, '{beginningDate.ToString("yyyyMMdd", CultureInfo.InvariantCulture)}'))) " +
 				                     $"ORDER BY EmpNbr; SET @DAYCOUNT = @DAYCOUNT - 1; END SELECT * FROM @TCTABLE";
 
 				await wahooMissingTimes.PrepareWahooQueryAndReadResults(queryString, 0);
