@@ -9,6 +9,7 @@ using WelraBex.Common;
 using Syncfusion.Data;
 using Syncfusion.UI.Xaml.Grid;
 using System;
+using System.Globalization;
 using System.Linq;
 using System.Threading.Tasks;
 using System.Windows;
@@ -86,7 +87,7 @@ namespace WelraBex.Modules.Payroll
 
                 // Single quotes in the employee number and bank code are doubled before being
                 // placed inside the quoted SQL literals.
-                await BankHistTable.PrepareWahooQueryAndReadResults($"SELECT * FROM BankHist WHERE EmpNbr='{param.EmpNbr?.Replace("'", "''")}' AND BankCode='{param.BankCode?.Replace("'", "''")}' AND EffDate >= '{fromDate:d}' AND EffDate <= '{toDate:d}' ORDER BY EffDate Desc", "BankHist");
+                await BankHistTable.PrepareWahooQueryAndReadResults($"SELECT * FROM BankHist WHERE EmpNbr='{param.EmpNbr?.Replace("'", "''")}' AND BankCode='{param.BankCode?.Replace("'", "''")}' AND EffDate >= '{fromDate.ToString("yyyyMMdd", CultureInfo.InvariantCulture)}' AND EffDate <= '{toDate.ToString("yyyyMMdd", CultureInfo.InvariantCulture)}' ORDER BY EffDate Desc", "BankHist");
             }
             catch (Exception ex)
             {
@@ -104,7 +105,7 @@ namespace WelraBex.Modules.Payroll
                 DateTime fromDate = DedHistStartDate ?? new DateTime(1900, 1, 1);
                 DateTime toDate = DedHistEndDate ?? DateTime.MaxValue;
 
-                await DedHistTable.PrepareWahooQueryAndReadResults($"SELECT * FROM DedHist WHERE EmpNbr='{param.EmpNbr?.Replace("'", "''")}' AND DedCode='{param.DedCode?.Replace("'", "''")}' AND EffDate >= '{fromDate:d}' AND EffDate <= '{toDate:d}' ORDER BY EffDate Desc");
+                await DedHistTable.PrepareWahooQueryAndReadResults($"SELECT * FROM DedHist WHERE EmpNbr='{param.EmpNbr?.Replace("'", "''")}' AND DedCode='{param.DedCode?.Replace("'", "''")}' AND EffDate >= '{fromDate.ToString("yyyyMMdd", CultureInfo.InvariantCulture)}' AND EffDate <= '{toDate.ToString("yyyyMMdd", CultureInfo.InvariantCulture)}' ORDER BY EffDate Desc");
             }
             catch (Exception ex)
             {
