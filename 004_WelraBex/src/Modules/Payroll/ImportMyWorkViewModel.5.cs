@@ -1,4 +1,5 @@
 using System.ComponentModel;
+using System.Globalization;
 using System.Text;
 using System.Windows;
 using Microsoft.Extensions.Logging;
@@ -57,7 +58,7 @@ public partial class ImportMyWorkViewModel : GaltezaBaseViewModel
             // Finds existing PR and INV journals that already have payroll or charge lines on this
             // effective date, so the user can merge into them.
             await table.PrepareWahooQueryAndReadResults($"""
-                                                         select distinct jrdsc.JrnlNbr, jrdsc.JrnlDescription, jrdsc.SOE from JrnlDscr jrdsc left outer join Gltrans prjrnl on jrdsc.JrnlNbr=prjrnl.JrnlNbr and prjrnl.SOE = jrdsc.SOE  where prjrnl.effdate ='{effDate}' and (prjrnl.SOE='PR' or prjrnl.SOE='INV') and (prjrnl.SOEType='PR' or prjrnl.SOEType='CHG');
+                                                         select distinct jrdsc.JrnlNbr, jrdsc.JrnlDescription, jrdsc.SOE from JrnlDscr jrdsc left outer join Gltrans prjrnl on jrdsc.JrnlNbr=prjrnl.JrnlNbr and prjrnl.SOE = jrdsc.SOE  where prjrnl.effdate ='{effDate:s}' and (prjrnl.SOE='PR' or prjrnl.SOE='INV') and (prjrnl.SOEType='PR' or prjrnl.SOEType='CHG');
                                                          """);
 
             var invDescriptions = table.Rows.Where(row => row.SOE == "INV");
@@ -65,7 +66,7 @@ public partial class ImportMyWorkViewModel : GaltezaBaseViewModel
             try
             {
                 WahooTableConfiguration(tableOfExistingTransactions);
-                await tableOfExistingTransactions.PrepareWahooQueryAndReadResults($"select Distinct JrnlNbr from GLTransPaidPRs where EffDate='{effDate}'");
+                await tableOfExistingTransactions.PrepareWahooQueryAndReadResults($"select Distinct JrnlNbr from GLTransPaidPRs where EffDate='{effDate:s}'");
                 foreach (var prJrnl in table.Rows)
                 {
                     // PR journals listed in GLTransPaidPRs for this date are dropped so they
@@ -250,7 +251,7 @@ public partial class ImportMyWorkViewModel : GaltezaBaseViewModel
                                         // item on the same day adds to the note the earlier one
                                         // read or made, and every table is saved.
                                         await EquNotesTable.PrepareWahooQueryAndReadResults(
-                                                                $"select * from {nameof(EquNotes)} where equid = {tci.DirectEquipmentRecord?.EquipmenId} and Date='{tci.EffDate.Date:MM/dd/yyyy}'");
+                                                                $"select * from {nameof(EquNotes)} where equid = {tci.DirectEquipmentRecord?.EquipmenId} and Date='{tci.EffDate.Date.ToString("yyyyMMdd", CultureInfo.InvariantCulture)}'");
                                         EquNotesTable.Rows.SuppressChangeNotifications = false;
                                         if (!equNotesTables.TryAdd((tci.DirectEquipmentRecord?.EquipmenId, tci.EffDate.Date), EquNotesTable))
                                             EquNotesTable = equNotesTables[(tci.DirectEquipmentRecord?.EquipmenId, tci.EffDate.Date)];
