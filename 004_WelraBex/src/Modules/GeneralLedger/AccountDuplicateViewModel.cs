@@ -345,9 +345,9 @@ namespace WelraBex.Modules.GeneralLedger
                     qry += $"{(acct?.MiscNumber == null ? "NULL" : $"{acct.MiscNumber}")}, ";
                     // A null retired flag is stored as 0, not NULL.
                     qry += $"{(acct?.RetiredAccount == null ? "0" : $"{(acct.RetiredAccount.Value ? "1" : "0")}")}, ";
-                    // The date is written as month/day/year text, so it depends on the server
-                    // reading that order.
-                    qry += $"{(acct?.RetiredDate == null ? "NULL" : $"'{acct.RetiredDate.Value.ToString("MM/dd/yyyy")}'")}, ";
+                    // The date is written as yyyyMMdd text, which the server reads the same
+                    // under any language.
+                    qry += $"{(acct?.RetiredDate == null ? "NULL" : $"'{acct.RetiredDate.Value.ToString("yyyyMMdd", System.Globalization.CultureInfo.InvariantCulture)}'")}, ";
                     qry += $"{(acct?.AccountLevel == null ? "NULL" : $"{acct.AccountLevel}")}, ";
                     qry += $"{(acct?.Act51LineId == null ? "NULL" : $"{acct.Act51LineId}")}, ";
                     qry += $"{(acct?.Act51Category == null ? "NULL" : $"{acct.Act51Category}")}";
