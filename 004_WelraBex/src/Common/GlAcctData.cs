@@ -922,9 +922,9 @@ public class GlAcctData
         var sql = $@"UPDATE GLAccts SET {GetSetString(origAcctNumArray, newAcctNumArray, "Acct")} WHERE Acct1='{EscapeSql(origAcctNumArray[0])}'";
         sql += GetWhereString(origAcctNumArray, "Acct");
         sql += "; ";
-        // Only the GLTrans update stamps ChangedDate and ChangedBy. The date is formatted with the
-        // current culture's DateTime.ToString.
-        var sql2 = $@"UPDATE GLTrans SET {GetSetString(origAcctNumArray, newAcctNumArray, "Acct")}, ChangedDate='{DateTime.Now}', ChangedBy='MT:{EscapeSql(StaticData.GaltezaUserName)}' WHERE Acct1='{EscapeSql(origAcctNumArray[0])}'";
+        // Only the GLTrans update stamps ChangedDate and ChangedBy. The date is formatted in the
+        // invariant sortable (s) form.
+        var sql2 = $@"UPDATE GLTrans SET {GetSetString(origAcctNumArray, newAcctNumArray, "Acct")}, ChangedDate='{DateTime.Now:s}', ChangedBy='MT:{EscapeSql(StaticData.GaltezaUserName)}' WHERE Acct1='{EscapeSql(origAcctNumArray[0])}'";
         sql2 += GetWhereString(origAcctNumArray, "Acct");
         sql2 += "; ";
         // BillingCodes and FixedAss hold two account references per row, so each gets two
