@@ -8,6 +8,7 @@ using SharedCode;
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
+using System.Globalization;
 using System.Linq;
 using System.Threading.Tasks;
 using System.Windows;
@@ -456,7 +457,7 @@ public partial class ApplyCreditBalancesViewModel : GaltezaBaseViewModel
 				                             $"from GLTrans where soe in ('ari', 'arp') and soetype = 'AR' and CustomerCode = '{safeCustomerCode}' Group by SOEControlNbr, JobTypeCode, TransactionId, CustomerCode, Acct1, Acct2, Acct3, Acct4, Acct5, Acct6, Acct7, Acct8) " +
 				                             $"as j Group by SOEControlNbr, JobTypeCode, TransactionId, CustomerCode, Acct1, Acct2, Acct3, Acct4, Acct5, Acct6, Acct7, Acct8) as I where SOEControlNbr in (Select il.SOEControlNbr from " +
 				                             $"(select SOEControlNbr, sum(ISNULL(amount,0)) as DueAmt " +
-				                             $"from GLTrans where (SOE = 'ARI' and SOEtype IN ('AR', 'INV')) or ( SOE = 'ARP' and SOEtype = 'AR') group by SOEControlNbr) as IL Where DueAmt > 0) AND DueAmt > 0 AND EffDate <= '{this.SelectedDate:MM/dd/yyyy}'";
+				                             $"from GLTrans where (SOE = 'ARI' and SOEtype IN ('AR', 'INV')) or ( SOE = 'ARP' and SOEtype = 'AR') group by SOEControlNbr) as IL Where DueAmt > 0) AND DueAmt > 0 AND EffDate <= '{this.SelectedDate?.ToString("yyyyMMdd", CultureInfo.InvariantCulture)}'";
 				await cust.OpenInvoicesTable.PrepareWahooQueryAndReadResults(openInvoiceSqlQuery);
 				cust.OpenInvoicesTable.Rows.SuppressChangeNotifications = false;
 				// Only credits that have at least one open invoice are offered for selection.
