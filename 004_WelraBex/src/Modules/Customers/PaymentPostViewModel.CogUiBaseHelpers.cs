@@ -13,6 +13,7 @@ using WelraBex.Common;
 using Syncfusion.UI.Xaml.Grid;
 using WahooORM;
 using System;
+using System.Globalization;
 using Galteza.Data.Converters;
 using Microsoft.Extensions.Logging;
 
@@ -234,7 +235,7 @@ public partial class PaymentPostViewModel
 union all select sum(Amount) as Balance, SOEControlNbr, Max(ISNULL(ReferenceId, -1)) as TransactionId, JobTypeCode, MAX([Description]) AS [Description], 0 as SoeLine from Post 
 where soe in ('arp') and soetype = 'AR' and JrnlNbr <> '{(string.Equals(SelectedJournalNumber, "Next Journal", StringComparison.OrdinalIgnoreCase) ? "-1" : SelectedJournalNumber)}' Group by SOEControlNbr, JobTypeCode, TransactionId) as j Group by SOEControlNbr, JobTypeCode, TransactionId) as I 
 where SOEControlNbr in (Select il.SOEControlNbr from (select SOEControlNbr, sum(amount) as DueAmt, MIN(EffDate) AS EffDate from GLTrans where (SOE = 'ARI' and SOEtype IN ('AR', 'INV')) or ( SOE = 'ARP' and SOEtype = 'AR') group by SOEControlNbr) as IL 
-Where DueAmt <> 0 and EffDate <= '{EffDate:MM/dd/yyyy}'";
+Where DueAmt <> 0 and EffDate <= '{EffDate?.ToString("yyyyMMdd", CultureInfo.InvariantCulture)}'";
 
         if (existingIds is not null && existingIds.Count > 0)
         {
