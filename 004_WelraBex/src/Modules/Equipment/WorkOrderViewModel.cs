@@ -1,3 +1,4 @@
+using System.Globalization;
 using System.Runtime.ExceptionServices;
 using System.Windows;
 using System.Windows.Controls;
@@ -941,8 +942,8 @@ public partial class WorkOrderViewModel : CogMaintBaseViewModel<WoWSearchFields>
             {
                 // The end date is exclusive of the next day, so work orders dated on EndDate are
                 // included.
-                stmt = $"SELECT * FROM {nameof(WorkOrde)} WHERE WODate >= '{BeginDate ?? today:MM/dd/yyyy}' " +
-                       $"AND WODate < '{(EndDate ?? today).AddDays(1):MM/dd/yyyy}' ORDER BY WONbr DESC";
+                stmt = $"SELECT * FROM {nameof(WorkOrde)} WHERE WODate >= '{(BeginDate ?? today).ToString("yyyyMMdd", CultureInfo.InvariantCulture)}' " +
+                       $"AND WODate < '{(EndDate ?? today).AddDays(1).ToString("yyyyMMdd", CultureInfo.InvariantCulture)}' ORDER BY WONbr DESC";
             }
             else
             {
