@@ -8,6 +8,7 @@ using Galteza.Data.Common;
 using Galteza.Data.Tables;
 using WelraBex.Common;
 using System.Collections.ObjectModel;
+using System.Globalization;
 using System.Text.RegularExpressions;
 using System.Windows;
 using WahooORM;
@@ -120,16 +121,16 @@ public partial class AbsenceProFileViewModel : GaltezaBaseViewModel
          _prFileTable.Rows.SuppressChangeNotifications = true;
          await _prFileTable.PrepareWahooQueryAndReadResults(
             tableSql: $"SELECT *, Departments.Name AS DeptName FROM prfile LEFT JOIN Departments on prfile.DeptNbr = Departments.DeptNbr " +
-                      $"WHERE Type NOT IN ({excludedCodes}) AND ActiveStatus='A' AND (TerminationDate IS NULL OR TerminationDate > '{SelectedDate}') ORDER BY EmpNbr");
+                      $"WHERE Type NOT IN ({excludedCodes}) AND ActiveStatus='A' AND (TerminationDate IS NULL OR TerminationDate > '{SelectedDate:s}') ORDER BY EmpNbr");
          _prFileTable.Rows.SuppressChangeNotifications = false;
 
          WahooTableConfiguration(_prFileTerminatedTable);
          _prFileTerminatedTable.Rows.SuppressChangeNotifications = true;
          await _prFileTerminatedTable.PrepareWahooQueryAndReadResults(
             tableSql: $"SELECT *, Departments.Name AS DeptName FROM prfile LEFT JOIN Departments on prfile.DeptNbr = Departments.DeptNbr " +
-                      $"WHERE TerminationDate >= '{SelectedDate.AddDays(-30):MM/dd/yyyy}' AND " +
-                      $"TerminationDate <= '{SelectedDate}' AND " +
-                      $"(FmlaTerminationReported IS NULL OR FmlaTerminationReported = '{SelectedDate}') ORDER BY EmpNbr");
+                      $"WHERE TerminationDate >= '{SelectedDate.AddDays(-30).ToString("yyyyMMdd", CultureInfo.InvariantCulture)}' AND " +
+                      $"TerminationDate <= '{SelectedDate:s}' AND " +
+                      $"(FmlaTerminationReported IS NULL OR FmlaTerminationReported = '{SelectedDate:s}') ORDER BY EmpNbr");
          _prFileTerminatedTable.Rows.SuppressChangeNotifications = false;
          // Terminated rows are merged into the active table so one loop exports both and the later
          // UpdateAsync on _prFileTable saves their FmlaTerminationReported stamp.
@@ -139,7 +140,7 @@ public partial class AbsenceProFileViewModel : GaltezaBaseViewModel
          _paidPrsTable.Rows.SuppressChangeNotifications = true;
          await _paidPrsTable.PrepareWahooQueryAndReadResults(
             tableSql:
-            $"select EmpNbr, sum(Qty) as Qty from GLTransPaidPRs where EffDate > '{SelectedDate.AddMonths(-12):MM/dd/yyyy}' AND EffDate <= '{SelectedDate:MM/dd/yyyy}' group by EmpNbr");
+            $"select EmpNbr, sum(Qty) as Qty from GLTransPaidPRs where EffDate > '{SelectedDate.AddMonths(-12).ToString("yyyyMMdd", CultureInfo.InvariantCulture)}' AND EffDate <= '{SelectedDate.ToString("yyyyMMdd", CultureInfo.InvariantCulture)}' group by EmpNbr");
          _paidPrsTable.Rows.SuppressChangeNotifications = false;
       }
       catch (Exception)
