@@ -192,7 +192,7 @@ public partial class MetLifeFileViewModel : GaltezaBaseViewModel
             this.WahooTableConfiguration(_prFileTable);
             _prFileTable.Rows.SuppressChangeNotifications = true;
             await _prFileTable.PrepareWahooQueryAndReadResults($"SELECT *, Departments.Name AS DeptName FROM prfile LEFT JOIN Departments on prfile.DeptNbr = Departments.DeptNbr " +
-                $"WHERE Type NOT IN ({excl}) AND ActiveStatus='A' AND (TerminationDate IS NULL OR TerminationDate > '{SelectedDate}') ORDER BY EmpNbr");
+                $"WHERE Type NOT IN ({excl}) AND ActiveStatus='A' AND (TerminationDate IS NULL OR TerminationDate > '{SelectedDate:s}') ORDER BY EmpNbr");
             _prFileTable.Rows.SuppressChangeNotifications = false;
 
             this.WahooTableConfiguration(_prFileTerminatedTable);
@@ -201,8 +201,8 @@ public partial class MetLifeFileViewModel : GaltezaBaseViewModel
             // row is skipped once it has been reported on a different date. Re-running on the same
             // date returns it again.
             await _prFileTerminatedTable.PrepareWahooQueryAndReadResults($"SELECT *, Departments.Name AS DeptName FROM prfile LEFT JOIN Departments on prfile.DeptNbr = Departments.DeptNbr " +
-                $"WHERE TerminationDate >= '{SelectedDate.AddDays(-30):MM/dd/yyyy}' AND TerminationDate <= '{SelectedDate}' AND " +
-                $"(FmlaTerminationReported IS NULL OR FmlaTerminationReported = '{SelectedDate}') ORDER BY EmpNbr");
+                $"WHERE TerminationDate >= '{SelectedDate.AddDays(-30):yyyyMMdd}' AND TerminationDate <= '{SelectedDate:s}' AND " +
+                $"(FmlaTerminationReported IS NULL OR FmlaTerminationReported = '{SelectedDate:s}') ORDER BY EmpNbr");
             _prFileTerminatedTable.Rows.SuppressChangeNotifications = false;
 
             // The active query needs TerminationDate to be null or after SelectedDate, and this
@@ -219,14 +219,14 @@ public partial class MetLifeFileViewModel : GaltezaBaseViewModel
             _paidPrsTable.Rows.SuppressChangeNotifications = true;
             // This window is twelve months ending on SelectedDate and excludes its first day.
             // Grouping gives one total per employee, which GetHoursWorked relies on.
-            await _paidPrsTable.PrepareWahooQueryAndReadResults($"select EmpNbr, sum(Qty) as Qty from GLTransPaidPRs where EffDate > '{SelectedDate.AddMonths(-12):MM/dd/yyyy}' AND EffDate <= '{SelectedDate:MM/dd/yyyy}' group by EmpNbr");
+            await _paidPrsTable.PrepareWahooQueryAndReadResults($"select EmpNbr, sum(Qty) as Qty from GLTransPaidPRs where EffDate > '{SelectedDate.AddMonths(-12):yyyyMMdd}' AND EffDate <= '{SelectedDate:yyyyMMdd}' group by EmpNbr");
             _paidPrsTable.Rows.SuppressChangeNotifications = false;
 
             this.WahooTableConfiguration(_weeklyPaidPrsTable);
             _weeklyPaidPrsTable.Rows.SuppressChangeNotifications = true;
             // This query keeps per-date quantities so FillEmployeeData can pick out a single week.
             // Quantities on the same date for one employee are summed into one row.
-            await _weeklyPaidPrsTable.PrepareWahooQueryAndReadResults($"select EmpNbr, sum(Qty) as Qty, EffDate from GLTransPaidPRs where EffDate > '{SelectedDate.AddMonths(-12):MM/dd/yyyy}' AND EffDate <= '{SelectedDate:MM/dd/yyyy}' group by EmpNbr, EffDate");
+            await _weeklyPaidPrsTable.PrepareWahooQueryAndReadResults($"select EmpNbr, sum(Qty) as Qty, EffDate from GLTransPaidPRs where EffDate > '{SelectedDate.AddMonths(-12):yyyyMMdd}' AND EffDate <= '{SelectedDate:yyyyMMdd}' group by EmpNbr, EffDate");
             _paidPrsTable.Rows.SuppressChangeNotifications = false;
         }
         catch
