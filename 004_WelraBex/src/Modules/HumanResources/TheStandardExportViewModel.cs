@@ -1,3 +1,4 @@
+using System.Globalization;
 using System.Text;
 using System.IO;
 using System.Windows;
@@ -127,7 +128,7 @@ public partial class TheStandardExportViewModel : GaltezaBaseViewModel
                 var endDate = (SelectedPayrollInfo.HighEarningsEffDate ?? DateTime.Now).Date;
 
                 await _employeeTable.PrepareWahooQueryAndReadResults(
-                    $"select distinct prf.* from prfile as prf inner join gltrans as glt on prf.EmpNbr=glt.EmpNbr where (glt.Flag4 ={prId} and glt.SOE='PR' and glt.SOEType='PR' and prf.Type <> 'Z' and ActiveStatus='A' and SeasonalFlag=0) or (retireddate >='{startDate}' and RetiredDate <= '{endDate}') or (TerminationDate >='{startDate}' and TerminationDate <= '{endDate}')"
+                    $"select distinct prf.* from prfile as prf inner join gltrans as glt on prf.EmpNbr=glt.EmpNbr where (glt.Flag4 ={prId} and glt.SOE='PR' and glt.SOEType='PR' and prf.Type <> 'Z' and ActiveStatus='A' and SeasonalFlag=0) or (retireddate >='{startDate.ToString("yyyyMMdd", CultureInfo.InvariantCulture)}' and RetiredDate <= '{endDate.ToString("yyyyMMdd", CultureInfo.InvariantCulture)}') or (TerminationDate >='{startDate.ToString("yyyyMMdd", CultureInfo.InvariantCulture)}' and TerminationDate <= '{endDate.ToString("yyyyMMdd", CultureInfo.InvariantCulture)}')"
                 );
 
                 var prTransactions = new WahooTable<GLTrans>(WahooConnection) { UserId = StaticData.GaltezaUserId };
