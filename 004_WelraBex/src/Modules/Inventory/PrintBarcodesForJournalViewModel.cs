@@ -1,6 +1,7 @@
 using System.Collections.ObjectModel;
 using System.Collections.Specialized;
 using System.Diagnostics.CodeAnalysis;
+using System.Globalization;
 using System.Net;
 using System.Windows;
 using System.Windows.Threading;
@@ -263,7 +264,7 @@ public partial class PrintBarcodesForJournalViewModel : GaltezaBaseViewModel
             }
 
             // Used as the fallback effective date when a group has no EffDate.
-            var currentDate = DateTime.Now.ToString("yyyy-MM-dd");
+            var currentDate = DateTime.Now.ToString("yyyyMMdd", CultureInfo.InvariantCulture);
             // The inner rows are summed per InvCode and the total is truncated toward zero (ROUND
             // with function 1), e.g. 2.7 + 1.6 = 4.3 gives 4.
             System.Text.StringBuilder query = new($"SELECT ISNULL(CAST(ROUND(SUM(COALESCE(Qty, 0)), 0, 1) AS int), 0) AS Qty, InvCode, ISNULL(MAX(EffDate), '{currentDate}') AS EffDate, MAX(Description) AS Description FROM (" + @"SELECT Qty, InvCode, EffDate, Inventor.Description FROM GLTrans INNER JOIN Inventor ON GLTrans.InvCode = Inventor.Code WHERE ");
