@@ -1,6 +1,7 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Threading.Tasks;
@@ -979,7 +980,7 @@ public partial class PurchaseOrdersViewModel : CogMaintBaseViewModel<POHeader>
 			// The end date is exclusive at midnight after EndDate, so the whole last day is
 			// included. Open POs sort first, newest number first.
 			await PoHeaderTable.PrepareWahooQueryAndReadResults($"SELECT * FROM {nameof(POHeader)} WHERE" +
-				$" PODate >= '{BeginDate.GetValueOrDefault(DateTime.Today).ToString("MM/dd/yyyy")}' AND PODate < '{EndDate.GetValueOrDefault(DateTime.Today).AddDays(1).ToString("MM/dd/yyyy")}'" +
+				$" PODate >= '{BeginDate.GetValueOrDefault(DateTime.Today).ToString("yyyyMMdd", CultureInfo.InvariantCulture)}' AND PODate < '{EndDate.GetValueOrDefault(DateTime.Today).AddDays(1).ToString("yyyyMMdd", CultureInfo.InvariantCulture)}'" +
 				" ORDER BY COALESCE(POCompleteFlag, 0), PONumber DESC");
 			await VendTable.PrepareWahooQueryAndReadResults("Select * from VendFile");
 			await AddressTable.PrepareWahooQueryAndReadResults($"Select * from {nameof(Address)} where Category=1");
