@@ -15,6 +15,7 @@ using WelraBex.Common;
 using WelraBex.Modules.SharedView;
 
 using System.Collections.ObjectModel;
+using System.Globalization;
 using System.Windows;
 using System.Xml;
 using System.Xml.Serialization;
@@ -263,7 +264,7 @@ public partial class BankCalculationViewModel : GaltezaBaseViewModel
           // The window runs from the employee's DateParam1, or else the bank's start date, up to
           // the effective date. This is the same start used for the earned-to-date totals, so the
           // two can be compared.
-          await HoursByEmployeeTable.PrepareWahooQueryAndReadResults(@$"select glt.EmpNbr, sum(qty) as TotalHours from gltrans as glt left join prbanks as prb on glt.empnbr = prb.EmpNbr where soe='pr' and soetype='pr' and effdate between COALESCE(prb.DateParam1,'{(DateTime)bnktype.StartEarningsDate:MM/dd/yyyy}') and '{EffectiveDate:MM/dd/yyyy}' and prb.BankCode = '{bnktype.BankCode?.Replace("'", "''")}' {mtypes} group by glt.empnbr");
+          await HoursByEmployeeTable.PrepareWahooQueryAndReadResults(@$"select glt.EmpNbr, sum(qty) as TotalHours from gltrans as glt left join prbanks as prb on glt.empnbr = prb.EmpNbr where soe='pr' and soetype='pr' and effdate between COALESCE(prb.DateParam1,'{((DateTime)bnktype.StartEarningsDate).ToString("yyyyMMdd", CultureInfo.InvariantCulture)}') and '{EffectiveDate.ToString("yyyyMMdd", CultureInfo.InvariantCulture)}' and prb.BankCode = '{bnktype.BankCode?.Replace("'", "''")}' {mtypes} group by glt.empnbr");
           HoursByEmployeeTable.Rows.SuppressChangeNotifications = false;
         }
 
