@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Diagnostics.CodeAnalysis;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Text;
@@ -712,13 +713,13 @@ public partial class MersExportViewModel : GaltezaBaseViewModel
         // Year-to-date hours (Qty) and pay (Amount) per employee number come from paid payrolls
         // that are taxable and not MERS-exempt, and the two dates bound the range inclusively.
         // Example: a pay date of 2/14 covers 1/1 to 2/14.
-        await _paidPrsTable.PrepareWahooQueryAndReadResults($"select EmpNbr, sum(Qty) as Qty,SUM(Amount) AS Amount from GLTransPaidPRs where EffDate >= '{date:MM/dd/yyyy}' AND EffDate <= '{maxPayDate:MM/dd/yyyy}' " +
+        await _paidPrsTable.PrepareWahooQueryAndReadResults($"select EmpNbr, sum(Qty) as Qty,SUM(Amount) AS Amount from GLTransPaidPRs where EffDate >= '{date.ToString("yyyyMMdd", CultureInfo.InvariantCulture)}' AND EffDate <= '{maxPayDate.ToString("yyyyMMdd", CultureInfo.InvariantCulture)}' " +
                                                                    "and MersExempt=0 and Taxable=1 group by EmpNbr");
 
         _periodsWorkedTable.Rows.SuppressChangeNotifications = true;
         // This counts the distinct deduction dates per employee in the year as that employee's pay
         // periods worked. The salaried hours estimate uses this count.
-        await _periodsWorkedTable.PrepareWahooQueryAndReadResults($"select Count(Distinct(EffDate)) as NumofPayPeriods,EmpNbr from DedHist where EffDate between '{date}' and '{maxPayDate}' group by EmpNbr");
+        await _periodsWorkedTable.PrepareWahooQueryAndReadResults($"select Count(Distinct(EffDate)) as NumofPayPeriods,EmpNbr from DedHist where EffDate between '{date:s}' and '{maxPayDate:s}' group by EmpNbr");
 
         // Employee rows are grouped by SSN, so several employee numbers that share one SSN produce
         // a single export record. Rows with a null SSN fall into one group, but that group is
@@ -987,8 +988,8 @@ public partial class MersExportViewModel : GaltezaBaseViewModel
             }
 
             // Load Payrolls
-            await PayrollListTable.PrepareWahooQueryAndReadResults($"select * from PayrollInfoCalculation where PayDate >= '{new DateTime(SelectedYearNumber, SelectedMonthNumber, 1).Date}' " +
-                                                                   $"and PayDate <= '{new DateTime(SelectedYearNumber, SelectedMonthNumber, DateTime.DaysInMonth(SelectedYearNumber, SelectedMonthNumber))}'");
+            await PayrollListTable.PrepareWahooQueryAndReadResults($"select * from PayrollInfoCalculation where PayDate >= '{new DateTime(SelectedYearNumber, SelectedMonthNumber, 1).Date:s}' " +
+                                                                   $"and PayDate <= '{new DateTime(SelectedYearNumber, SelectedMonthNumber, DateTime.DaysInMonth(SelectedYearNumber, SelectedMonthNumber)):s}'");
             
             DeductionsTable.Rows.SuppressChangeNotifications = false;
             PayrollListTable.Rows.SuppressChangeNotifications = false;
