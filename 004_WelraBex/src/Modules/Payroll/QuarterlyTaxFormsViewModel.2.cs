@@ -1,3 +1,4 @@
+using System.Globalization;
 using System.Text;
 using System.Threading.Tasks;
 using Galteza.Data;
@@ -174,7 +175,7 @@ namespace WelraBex.Modules.Payroll
                         thirdmonth = 3;
                         start = new DateTime(SelectedQtrYearToCalculate.PrYear ?? 2024, 1, 1);
                         end = new DateTime(SelectedQtrYearToCalculate.PrYear ?? 2024, 3, 31);
-                        empquery = $"select EmpNbr,MONTH(PRPayDate) as Mon from GLTransPaidPRs where PRPayDate between '{start:MM/dd/yyyy}' and '{end:MM/dd/yyyy}' " +
+                        empquery = $"select EmpNbr,MONTH(PRPayDate) as Mon from GLTransPaidPRs where PRPayDate between '{start.ToString("yyyyMMdd", CultureInfo.InvariantCulture)}' and '{end.ToString("yyyyMMdd", CultureInfo.InvariantCulture)}' " +
                       $"group by empnbr,Month(PRPayDate)";
                         // The paid-payroll rows are only read for lookups, so change notifications
                         // are turned off while they load.
@@ -188,7 +189,7 @@ namespace WelraBex.Modules.Payroll
                         thirdmonth = 6;
                         start = new DateTime(SelectedQtrYearToCalculate.PrYear ?? 2024, 4, 1);
                         end = new DateTime(SelectedQtrYearToCalculate.PrYear ?? 2024, 6, 30);
-                        empquery = $"select EmpNbr,MONTH(PRPayDate) as Mon from GLTransPaidPRs where PRPayDate between '{start:MM/dd/yyyy}' and '{end:MM/dd/yyyy}' " +
+                        empquery = $"select EmpNbr,MONTH(PRPayDate) as Mon from GLTransPaidPRs where PRPayDate between '{start.ToString("yyyyMMdd", CultureInfo.InvariantCulture)}' and '{end.ToString("yyyyMMdd", CultureInfo.InvariantCulture)}' " +
                        $"group by empnbr,Month(PRPayDate)";
                         paidemplist.Rows.SuppressChangeNotifications = true;
                         await paidemplist.PrepareWahooQueryAndReadResults(empquery);
@@ -200,7 +201,7 @@ namespace WelraBex.Modules.Payroll
                         thirdmonth = 9;
                         start = new DateTime(SelectedQtrYearToCalculate.PrYear ?? 2024, 7, 1);
                         end = new DateTime(SelectedQtrYearToCalculate.PrYear ?? 2024, 9, 30);
-                        empquery = $"select EmpNbr,MONTH(PRPayDate) as Mon from GLTransPaidPRs where PRPayDate between '{start:MM/dd/yyyy}' and '{end:MM/dd/yyyy}' " +
+                        empquery = $"select EmpNbr,MONTH(PRPayDate) as Mon from GLTransPaidPRs where PRPayDate between '{start.ToString("yyyyMMdd", CultureInfo.InvariantCulture)}' and '{end.ToString("yyyyMMdd", CultureInfo.InvariantCulture)}' " +
                         $"group by empnbr,Month(PRPayDate)";
                         paidemplist.Rows.SuppressChangeNotifications = true;
                         await paidemplist.PrepareWahooQueryAndReadResults(empquery);
@@ -212,7 +213,7 @@ namespace WelraBex.Modules.Payroll
                         thirdmonth = 12;
                         start = new DateTime(SelectedQtrYearToCalculate.PrYear ?? 2024, 10, 1);
                         end = new DateTime(SelectedQtrYearToCalculate.PrYear ?? 2024, 12, 31);
-                        empquery = $"select EmpNbr,MONTH(PRPayDate) as Mon from GLTransPaidPRs where PRPayDate between '{start:MM/dd/yyyy}' and '{end:MM/dd/yyyy}' " +
+                        empquery = $"select EmpNbr,MONTH(PRPayDate) as Mon from GLTransPaidPRs where PRPayDate between '{start.ToString("yyyyMMdd", CultureInfo.InvariantCulture)}' and '{end.ToString("yyyyMMdd", CultureInfo.InvariantCulture)}' " +
                         $"group by empnbr,Month(PRPayDate)";
                         paidemplist.Rows.SuppressChangeNotifications = true;
                         await paidemplist.PrepareWahooQueryAndReadResults(empquery);
@@ -225,7 +226,7 @@ namespace WelraBex.Modules.Payroll
                         thirdmonth = 3;
                         start = new DateTime(SelectedQtrYearToCalculate.PrYear ?? 2024, 7, 1);
                         end = new DateTime(SelectedQtrYearToCalculate.PrYear ?? 2024, 9, 30);
-                        empquery = $"select EmpNbr,MONTH(PRPayDate) as Mon from GLTransPaidPRs where PRPayDate between '{start:MM/dd/yyyy}' and '{end:MM/dd/yyyy}' " +
+                        empquery = $"select EmpNbr,MONTH(PRPayDate) as Mon from GLTransPaidPRs where PRPayDate between '{start.ToString("yyyyMMdd", CultureInfo.InvariantCulture)}' and '{end.ToString("yyyyMMdd", CultureInfo.InvariantCulture)}' " +
                        $"group by empnbr,Month(PRPayDate)";
                         paidemplist.Rows.SuppressChangeNotifications = true;
                         await paidemplist.PrepareWahooQueryAndReadResults(empquery);
