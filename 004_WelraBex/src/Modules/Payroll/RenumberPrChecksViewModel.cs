@@ -157,7 +157,7 @@ public partial class RenumberPrChecksViewModel : GaltezaBaseViewModel
                 $"GROUP BY PayrollID) AS IQI " +
                 $"GROUP BY IQI.PayrollID) AS IQ " +
                 $"ON IQ.PayrollID = PRI.PayrollID " +
-                $"WHERE PRI.PayDate BETWEEN '{LoadStartDate}' AND '{LoadEndDate}' " +
+                $"WHERE PRI.PayDate BETWEEN '{LoadStartDate:s}' AND '{LoadEndDate:s}' " +
                 $"AND IQ.MinCheckNbr IS NOT NULL " + 
                 $"ORDER BY PRI.PayrollID DESC ";
             // Change notifications are suppressed while rows load so the bound grid does not
