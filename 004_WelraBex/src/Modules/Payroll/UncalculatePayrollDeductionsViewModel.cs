@@ -215,7 +215,7 @@ namespace WelraBex.Modules.Payroll
                 SourceTable.Rows.SuppressChangeNotifications = true;
                 await SourceTable.PrepareWahooQueryAndReadResults($"SELECT distinct PayDate, Description, LowEarningsEffDate, HighEarningsEffDate, PayrollInfo.PayrollID " +
                     $"FROM {PayrollInfo.TableName_Secure} left join (select * from dedhist) as dh on payrollinfo.PayrollID = dh.PayrollID" +
-                    $" where empnbr is not null and paydate >='{StaticData.SysFiscalYearStartDate.GetValueOrDefault()}'" +
+                    $" where empnbr is not null and paydate >='{StaticData.SysFiscalYearStartDate.GetValueOrDefault():s}'" +
                     $" order by PayDate Desc, Description Desc");
                 SourceTable.Rows.SuppressChangeNotifications = false;
                 // The newest payroll is selected, because the list is sorted by PayDate
