@@ -144,7 +144,7 @@ public partial class UnimportTimecardViewModel : GaltezaBaseViewModel
                 // The cards listed here already have a PR posting whose Flag4 matches a payroll ID
                 // in DedHist. Those cards are marked and dropped below, so they cannot be
                 // unimported from this window.
-                await removeGlTransTable.PrepareWahooQueryAndReadResults($"select TimecardTransId from gltrans where TimecardTransId in (select TimeCardItemId from TimeCardItem where EffDate = '{ProcessDate}') and Flag4 in (select distinct(PayrollID) from DedHist) and SOE='PR'", 0);
+                await removeGlTransTable.PrepareWahooQueryAndReadResults($"select TimecardTransId from gltrans where TimecardTransId in (select TimeCardItemId from TimeCardItem where EffDate = '{ProcessDate:s}') and Flag4 in (select distinct(PayrollID) from DedHist) and SOE='PR'", 0);
                 foreach (var card in _empTimeCards.Rows)
                 {
                     card.ShowHours = false;
@@ -258,7 +258,7 @@ public partial class UnimportTimecardViewModel : GaltezaBaseViewModel
             // All PR and EQU postings for the day are loaded once. Each selected card is then
             // matched by TimecardTransId, and only rows marked for deletion are removed on
             // UpdateAsync.
-            await removeGlTransTable.PrepareWahooQueryAndReadResults($"select * from gltrans where soe in ('PR','EQU') and effdate ='{ProcessDate}'", 0);
+            await removeGlTransTable.PrepareWahooQueryAndReadResults($"select * from gltrans where soe in ('PR','EQU') and effdate ='{ProcessDate:s}'", 0);
 
             foreach (TimeCardItem tci in SelectedTimeCardItems)
             {
@@ -493,7 +493,7 @@ public partial class UnimportTimecardViewModel : GaltezaBaseViewModel
         ImportDates.Rows.SuppressChangeNotifications = true;
         // Dates whose cards have a ConvertedId, or have never been imported, are left out.
         await ImportDates
-            .PrepareWahooQueryAndReadResults($"SELECT distinct(EffDate) FROM dbo.TimeCardItem where EffDate>='{MinDate}' and EffDate<='{MaxDate}' and ConvertedId is null and ImportedDate is not null order by effdate desc");
+            .PrepareWahooQueryAndReadResults($"SELECT distinct(EffDate) FROM dbo.TimeCardItem where EffDate>='{MinDate:s}' and EffDate<='{MaxDate:s}' and ConvertedId is null and ImportedDate is not null order by effdate desc");
         ImportDates.Rows.SuppressChangeNotifications = false;
     }
 
