@@ -326,9 +326,8 @@ namespace WelraBex.Modules.Payroll
         {
             _weeklyEmployeeQopTable.Rows.Clear();
             // The employee number is quoted by doubling single quotes so it stays inside its
-            // string literal; endDate is formatted with the current culture's default DateTime
-            // format.
-            await _weeklyEmployeeQopTable.PrepareWahooQueryAndReadResults($"EXEC GetQOPForEmployee '{endDate}', '{Convert.ToString(emp.EmpNbr).Replace("'", "''")}', 0");
+            // string literal; endDate is formatted in the invariant sortable (s) form.
+            await _weeklyEmployeeQopTable.PrepareWahooQueryAndReadResults($"EXEC GetQOPForEmployee '{endDate:s}', '{Convert.ToString(emp.EmpNbr).Replace("'", "''")}', 0");
             return Math.Round(_weeklyEmployeeQopTable.Rows.Sum(s => s.Qoc), 2, MidpointRounding.AwayFromZero);
         }
 
