@@ -281,7 +281,7 @@ public partial class W2FormsViewModel : GaltezaBaseViewModel
         var endDate = new DateTime(SelectedW2YearToCalculate, 12, 31);
         var startDate = new DateTime(SelectedW2YearToCalculate, 1, 1);
         var qry = $"SELECT * FROM {nameof(PRThirdPartyPay)} " +
-                  $"Where EffDate >='{startDate.Date}' and EffDate <='{endDate.Date}'";
+                  $"Where EffDate >='{startDate.Date:s}' and EffDate <='{endDate.Date:s}'";
         ThirdPartyPay = new WahooTable<PRThirdPartyPay>();
         WahooTableConfiguration(ThirdPartyPay);
         await ThirdPartyPay.PrepareWahooQueryAndReadResults(qry);
