@@ -8,6 +8,7 @@ using Galteza.Data.Tables;
 using WelraBex.Common;
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Threading.Tasks;
 using System.Windows;
 using WahooORM;
@@ -138,13 +139,12 @@ namespace WelraBex.Modules.Tools
             var statement = "update gltrans set ";
             // Every value is quoted with SqlQuote because the statement is built as text rather
             // than with parameters; ChangedBy is prefixed "MT:" to mark rows touched by this tool.
-            statement = statement + GetSetString() + $",ChangedDate='{DateTime.Now}',ChangedBy='MT:{SqlQuote(StaticData.GaltezaUserName)}'";
+            statement = statement + GetSetString() + $",ChangedDate='{DateTime.Now:s}',ChangedBy='MT:{SqlQuote(StaticData.GaltezaUserName)}'";
             statement += " where ";
             statement += (GetWhereString());
-            // The start date is inclusive and formatted MM/dd/yyyy, e.g. 3 July 2024 becomes
-            // '07/03/2024'; the comparison relies on the server reading that format as month
-            // first.
-            statement += $" And Effdate >='{this.FromDate?.Date:MM/dd/yyyy}'";
+            // The start date is inclusive and formatted yyyyMMdd, e.g. 3 July 2024 becomes
+            // '20240703', which the server reads the same under any language.
+            statement += $" And Effdate >='{this.FromDate?.Date.ToString("yyyyMMdd", CultureInfo.InvariantCulture)}'";
 
             base.ShowBusy("Updating Accounts");
 
