@@ -200,8 +200,8 @@ public partial class EquipmentQuestionnaireCalcViewModel : GaltezaBaseViewModel
             var equLevelColumn = $"Acct{Galteza.Data.AppSettings.SysEquipmentLevel}";
             var eqCodeColumn = "Debit" + equLevelColumn;
             var groupByEqCode = "GROUP BY " + equLevelColumn;
-            // Both limits are inclusive. Dates are put into the SQL text as yyyy/MM/dd literals.
-            var dateLimitFilter = $"EffDate >= '{startDate:yyyy/MM/dd}' AND EffDate <= '{EndDate:yyyy/MM/dd}'";
+            // Both limits are inclusive. Dates are put into the SQL text as yyyyMMdd literals.
+            var dateLimitFilter = $"EffDate >= '{startDate:yyyyMMdd}' AND EffDate <= '{EndDate:yyyyMMdd}'";
             var deeAcct3 = defaultDeeAcct.Acct3?.Replace("'", "''");
             var dfeAcct3 = defaultDfeAcct.Acct3?.Replace("'", "''");
             var equWhereClause = new List<string>();
@@ -246,7 +246,7 @@ public partial class EquipmentQuestionnaireCalcViewModel : GaltezaBaseViewModel
                         $"FROM {nameof(Galteza.Data.Tables.FixedAss)} " +
                         "LEFT JOIN (SELECT FACode, SUM(COALESCE(Amount, 0)) AS Amount FROM FADeprTrans GROUP BY FACode) AS tdt ON Code = tdt.FACode " +
                         $"LEFT JOIN (SELECT FACode, SUM(COALESCE(Amount, 0)) AS Amount FROM FADeprTrans WHERE {dateLimitFilter} GROUP BY FACode) AS ydt ON Code = ydt.FACode " +
-                        $"WHERE DispDate IS NULL OR DispDate >= '{startDate:yyyy/MM/dd}'), " +
+                        $"WHERE DispDate IS NULL OR DispDate >= '{startDate:yyyyMMdd}'), " +
                     // Use FA depreciation totals to gather the equipment depreciation
                     "EquDeprTotals AS " +
                         $"(SELECT {eqCodeColumn} AS EquCode, SUM(COALESCE(TDDepr, 0)) AS ReserveForDepr, SUM(COALESCE(YTDDepr, 0)) AS Depreciation " +
@@ -262,7 +262,7 @@ public partial class EquipmentQuestionnaireCalcViewModel : GaltezaBaseViewModel
                     "LEFT JOIN EquDeprTotals AS edt ON equ.Code = edt.EquCode " +
                     // Limit the equipment master result to equipment that was purchased on or before the estimated
                     // date and has not been disposed of before the start of the fiscal year
-                    $"WHERE (PurchaseDate <= '{EndDate:yyyy/MM/dd}' OR PurchaseDate IS NULL) AND (DisposalDate IS NULL OR DisposalDate >= '{startDate:yyyy/MM/dd}') " +
+                    $"WHERE (PurchaseDate <= '{EndDate:yyyyMMdd}' OR PurchaseDate IS NULL) AND (DisposalDate IS NULL OR DisposalDate >= '{startDate:yyyyMMdd}') " +
                     "ORDER BY Code");
 
             // Each Equipmen row that passes the date filter becomes one EquQuestionaire row for
