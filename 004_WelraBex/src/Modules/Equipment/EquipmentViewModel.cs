@@ -360,7 +360,7 @@ public partial class EquipmentViewModel : CogMaintBaseViewModel<EquipmentWMeters
 
             string query = "SELECT wol.WONbr, wol.WOLineNbr, wo.WODate, wol.CompletedDate, wol.TaskName, wol.Description, wol.Notes "
                            + $"FROM (SELECT * FROM {nameof(WorkOrde)} WHERE EquId = '{CurrentItem.EquipmenId}' " +
-                            $"AND WODate BETWEEN '{WoLoadStartDate:yyyy/MM/dd}' AND '{WoLoadEndDate:yyyy/MM/dd}') AS wo "
+                            $"AND WODate BETWEEN '{WoLoadStartDate:yyyyMMdd}' AND '{WoLoadEndDate:yyyyMMdd}') AS wo "
                            + $"INNER JOIN {nameof(WOLines)} AS wol ON wo.WONbr = wol.WONbr "
                            + "ORDER BY WODate DESC, WONbr DESC";
 
@@ -451,7 +451,7 @@ public partial class EquipmentViewModel : CogMaintBaseViewModel<EquipmentWMeters
 
             // Load Meter History
             var meterHistoryDataQuery = $"SELECT EM.*, U.UserName FROM {nameof(EquMeterHistory)} EM LEFT JOIN {nameof(Users)} U ON EM.UserId = U.UserId "
-                                        + $"WHERE EM.EquId = {CurrentItem.EquipmenId} AND EM.[Date] BETWEEN '{HistoryLoadStartDate:yyyy/MM/dd}' AND '{HistoryLoadEndDate:yyyy/MM/dd}' "
+                                        + $"WHERE EM.EquId = {CurrentItem.EquipmenId} AND EM.[Date] BETWEEN '{HistoryLoadStartDate:yyyyMMdd}' AND '{HistoryLoadEndDate:yyyyMMdd}' "
                                         + "ORDER BY EM.Date DESC, EM.MeterType DESC";
 
             EquMeterHistoryTable.Rows.SuppressChangeNotifications = true;
