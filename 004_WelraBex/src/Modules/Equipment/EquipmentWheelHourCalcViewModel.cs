@@ -101,7 +101,7 @@ public partial class EquipmentWheelHourCalcViewModel : GaltezaBaseViewModel
                 WahooTableConfiguration(ewhJournalsTable);
                 await ewhJournalsTable.PrepareWahooQueryAndReadResults(
                     $"SELECT DISTINCT JrnlNbr, EffDate FROM GLTrans " +
-                    $"WHERE SOE = 'EWH' AND EffDate >= '{StaticData.SysFiscalYearStartDate:yyyy/MM/dd}'");
+                    $"WHERE SOE = 'EWH' AND EffDate >= '{StaticData.SysFiscalYearStartDate:yyyyMMdd}'");
 
                 if (ewhJournalsTable.Rows.Count > 0)
                 {
@@ -177,7 +177,7 @@ public partial class EquipmentWheelHourCalcViewModel : GaltezaBaseViewModel
                     $"SELECT glt.EquNbr, SUM(COALESCE(glt.Qty, 0)) AS Qty FROM GLTrans AS glt " +
                     $"INNER JOIN (SELECT DISTINCT equ.Code AS EquNbr FROM EquTires AS eqt2 INNER JOIN Equipmen AS equ ON eqt2.EquId = equ.EquipmenId) AS eqt " +
                     $"ON glt.EquNbr = eqt.EquNbr " +
-                    $"WHERE EffDate >= '{StaticData.SysFiscalYearStartDate:yyyy/MM/dd}' AND EffDate <= '{EffDate:yyyy/MM/dd}' " +
+                    $"WHERE EffDate >= '{StaticData.SysFiscalYearStartDate:yyyyMMdd}' AND EffDate <= '{EffDate:yyyyMMdd}' " +
                     $"AND SOE = 'EQU' AND SOEType = 'EQU' " +
                     $"GROUP BY glt.EquNbr");
 
@@ -265,7 +265,7 @@ public partial class EquipmentWheelHourCalcViewModel : GaltezaBaseViewModel
                 var sql = $"SELECT ISNULL(Acct{equAcctLevel}, '') AS TireNbr, SUM(COALESCE(Amount, 0)) AS TotalExpense FROM GLTrans " +
                                     $"INNER JOIN (SELECT DISTINCT TireNbr FROM EquTires) AS eqt ON Acct{equAcctLevel} = eqt.TireNbr " +
                                     $"WHERE SOE <> 'EWH' " +
-                                    $"AND EffDate >= '{StaticData.SysFiscalYearStartDate:yyyy/MM/dd}' AND EffDate <= '{EffDate:yyyy/MM/dd}' " +
+                                    $"AND EffDate >= '{StaticData.SysFiscalYearStartDate:yyyyMMdd}' AND EffDate <= '{EffDate:yyyyMMdd}' " +
                                     $"AND {string.Join(" AND ", whereConditionParameters)} " +
                                     $"GROUP BY Acct{equAcctLevel}";
                 await tireExpenseTable.PrepareWahooQueryAndReadResults(sql);
@@ -307,7 +307,7 @@ public partial class EquipmentWheelHourCalcViewModel : GaltezaBaseViewModel
                 // Delete all EWH journals from the effective date to the beginning of the fiscal year
                 await WahooConnection!.ExecuteNonQueryAsync($"DELETE FROM GLTrans " +
                                                       $"WHERE SOE = 'EWH' " +
-                                                      $"AND EffDate >= '{StaticData.SysFiscalYearStartDate:yyyy/MM/dd}' AND EffDate <= '{EffDate:yyyy/MM/dd}'");
+                                                      $"AND EffDate >= '{StaticData.SysFiscalYearStartDate:yyyyMMdd}' AND EffDate <= '{EffDate:yyyyMMdd}'");
 
                 // Create a new journal (or edit the latest one found)
                 using var ewhJournal = new GlTransJournal("EWH", WahooConnection!, StaticData.GaltezaUserId);
