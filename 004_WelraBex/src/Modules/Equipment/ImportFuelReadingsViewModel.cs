@@ -343,7 +343,7 @@ namespace WelraBex.Modules.Equipment
                     var maxDate = UseDatesFromData ? validFuelReads.Max(fr => fr.FuelRead.Date) : EffDate.Date;
                     await previousFuelTable.PrepareWahooQueryAndReadResults(
                         $"SELECT EffDate, EquNbr, InvCode, Qty FROM {nameof(GLTrans)} WHERE SOE = 'INV' " +
-                        $"AND InvenType = 'F' AND SOEType = 'CHG' AND EffDate BETWEEN '{minDate:yyyy/MM/dd}' AND '{maxDate:yyyy/MM/dd}'");
+                        $"AND InvenType = 'F' AND SOEType = 'CHG' AND EffDate BETWEEN '{minDate:yyyyMMdd}' AND '{maxDate:yyyyMMdd}'");
                     foreach (var (fuelRead, fuelInv) in validFuelReads)
                     {
                         try
