@@ -177,7 +177,7 @@ namespace WelraBex.Modules.Equipment
                     $"SELECT emh.*, eq.Code AS EquCode, Users.UserName FROM {nameof(EquMeterHistory)} AS emh " +
                     $"INNER JOIN {nameof(Equipmen)} AS eq ON emh.EquId = eq.EquipmenId " +
                     "LEFT JOIN Users ON emh.UserId = Users.UserId " +
-                    $"WHERE emh.Date BETWEEN '{HistoryStartDate:yyyy/MM/dd}' AND '{HistoryEndDate:yyyy/MM/dd}' " +
+                    $"WHERE emh.Date BETWEEN '{HistoryStartDate:yyyyMMdd}' AND '{HistoryEndDate:yyyyMMdd}' " +
                 "ORDER BY emh.Date DESC, eq.Code, emh.MeterType DESC");
                 
                 EquMeterHistoryTable.Rows.SuppressChangeNotifications = false;
