@@ -890,7 +890,7 @@ public partial class PmSchedulerViewModel : GaltezaBaseViewModel
 		// has a line for this PM.
 		string sql = "WITH OpenWoLines AS (SELECT wol.WONbr, EquPmId FROM WOLines AS wol " +
 						"INNER JOIN (SELECT WONbr FROM WorkOrde WHERE COALESCE(ClosedFlag, 0) = 0) AS wo ON wol.WONbr = wo.WONbr), " +
-					$"EquGlTrans AS (SELECT EffDate, Qty, EquNbr FROM GLTrans WHERE EffDate <= '{PmLoadDate:yyyy/MM/dd}' AND SOE = 'EQU' AND SOEType = 'EQU') " +
+					$"EquGlTrans AS (SELECT EffDate, Qty, EquNbr FROM GLTrans WHERE EffDate <= '{PmLoadDate:yyyyMMdd}' AND SOE = 'EQU' AND SOEType = 'EQU') " +
 					"SELECT eq.Code AS EquCode, eq.EquipmenId AS EquId, eq.Name AS EquName, eq.Make AS EquMake, eq.ModelYear AS ModelYear, eq.Model AS EquModel, eq.VINNumber, eq.Category, " +
 					"emm.Value AS MilesValue, emh.Value AS HoursValue, " +
 					"CASE WHEN COALESCE(ep.UsageInterval, pt.UsageInterval) > 0 THEN " +
