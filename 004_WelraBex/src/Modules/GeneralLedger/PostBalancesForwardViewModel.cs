@@ -107,7 +107,7 @@ public partial class PostBalancesForwardViewModel : GaltezaBaseViewModel {
 				WahooTableConfiguration(existingJournalsTable);
 				// Finds CE journals dated in or after the current year and BF journals dated on or
 				// after the new start, so recalculation and already-closed years can be detected.
-				await existingJournalsTable.PrepareWahooQueryAndReadResults($"SELECT DISTINCT {nameof(GLTrans.SOE)}, {nameof(GLTrans.JrnlNbr)}, {nameof(GLTrans.EffDate)} FROM {nameof(GLTrans)} AS glt WHERE (({nameof(GLTrans.SOE)} = '{StaticData.SoeClosingEntries}' AND {nameof(GLTrans.EffDate)} >= '{_prevYearStartDate:yyyy/MM/dd}') OR ({nameof(GLTrans.SOE)} = '{StaticData.SoeOpeningBalances}' AND {nameof(GLTrans.EffDate)} >= '{NewYearEffDate:yyyy/MM/dd}'))");
+				await existingJournalsTable.PrepareWahooQueryAndReadResults($"SELECT DISTINCT {nameof(GLTrans.SOE)}, {nameof(GLTrans.JrnlNbr)}, {nameof(GLTrans.EffDate)} FROM {nameof(GLTrans)} AS glt WHERE (({nameof(GLTrans.SOE)} = '{StaticData.SoeClosingEntries}' AND {nameof(GLTrans.EffDate)} >= '{_prevYearStartDate:yyyyMMdd}') OR ({nameof(GLTrans.SOE)} = '{StaticData.SoeOpeningBalances}' AND {nameof(GLTrans.EffDate)} >= '{NewYearEffDate:yyyyMMdd}'))");
 				if (existingJournalsTable.Rows.Count > 0) {
 					// A CE on or after the new start, or a BF after it, belongs to a later
 					// year-end, so that year is already closed. A BF dated exactly on the new
@@ -499,7 +499,7 @@ public partial class PostBalancesForwardViewModel : GaltezaBaseViewModel {
 	/// new start belongs to the new year.
 	/// </summary>
 	private static string GltEffDateInRange(DateTime startDate, DateTime endDate, bool gltAlias = true) {
-		return $"{(gltAlias ? "glt." : null)}{nameof(GLTrans.EffDate)} >= '{startDate:yyyy/MM/dd}' AND {(gltAlias ? "glt." : null)}{nameof(GLTrans.EffDate)} < '{endDate:yyyy/MM/dd}'";
+		return $"{(gltAlias ? "glt." : null)}{nameof(GLTrans.EffDate)} >= '{startDate:yyyyMMdd}' AND {(gltAlias ? "glt." : null)}{nameof(GLTrans.EffDate)} < '{endDate:yyyyMMdd}'";
 	}
 
 	/// <summary>
