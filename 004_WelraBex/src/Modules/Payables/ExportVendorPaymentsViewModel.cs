@@ -308,8 +308,8 @@ public partial class ExportVendorPaymentsViewModel : GaltezaBaseViewModel
                          "LEFT JOIN VendFile AS vf ON vfh.VendFileId = vf.VendFileId " +
                          "JOIN GLTrans AS glti ON glti.SOEControlNbr = glt.SOEControlNbr AND glti.SOE = 'AP' AND glti.SOEType = 'INV' " +
                          "LEFT JOIN GLTrans AS gltd ON gltd.SOEControlNbr = glt.SOEControlNbr AND gltd.SOE = 'AP' AND gltd.SOEType = 'DSC' " +
-                         $"WHERE glt.SOE = 'AP' AND glt.SOEType = 'PAY' {(StartDate is null ? null : $"AND glt.EffDate >= '{StartDate:yyyy/MM/dd}'")}" +
-                         $"{(EndDate is null ? null : $" AND glt.EffDate <= '{EndDate:yyyy/MM/dd}' ")} " +
+                         $"WHERE glt.SOE = 'AP' AND glt.SOEType = 'PAY' {(StartDate is null ? null : $"AND glt.EffDate >= '{StartDate:yyyyMMdd}'")}" +
+                         $"{(EndDate is null ? null : $" AND glt.EffDate <= '{EndDate:yyyyMMdd}' ")} " +
                          "AND COALESCE(glt.Description, '') NOT LIKE '#VOID-%' " +
                          "ORDER BY COALESCE(vf.VndCode, vfh.VndCode), glt.EffDate, glt.JrnlNbr, glt.JrnlLine";
 
