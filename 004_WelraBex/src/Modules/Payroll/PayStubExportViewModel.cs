@@ -2,6 +2,7 @@ using System;
 using System.Collections.ObjectModel;
 using System.Data;
 using System.Diagnostics.CodeAnalysis;
+using System.Globalization;
 using System.Drawing;
 using System.IO;
 using System.Linq;
@@ -606,7 +607,7 @@ namespace WelraBex.Modules.Payroll
             WahooTableConfiguration(wahooDedHistTable);
             // The date range runs from the first of January of the payroll's pay-date year up to
             // its pay date; when no payroll matches, the current year is used.
-            strSqlString = "select * from dedhist " + " where EffDate <= '" + selectedPayroll?.PayDate.Date + "'" + " and EffDate >='" + new DateTime(selectedPayrollYear ?? DateTime.Now.Year, 1, 1) +
+            strSqlString = "select * from dedhist " + " where EffDate <= '" + selectedPayroll?.PayDate.Date.ToString("yyyyMMdd", CultureInfo.InvariantCulture) + "'" + " and EffDate >='" + new DateTime(selectedPayrollYear ?? DateTime.Now.Year, 1, 1).ToString("yyyyMMdd", CultureInfo.InvariantCulture) +
                            "'" + " order by Empnbr";
             await wahooDedHistTable.PrepareWahooQueryAndReadResults(strSqlString);
 
@@ -624,7 +625,7 @@ namespace WelraBex.Modules.Payroll
             // values.
             strSqlString =
                 "select sum(Amount) as CurrentHours, max(EmpNbr) as EmpNbr, max(BnkTypes.ShortName1) as Type from bankhist inner join BnkTypes on BnkTypes.BankCode=bankhist.BankCode where effdate <='" +
-                selectedPayroll?.HighEarningsEffDate?.Date + "'" + " group by EmpNbr, BankHist.BankCode";
+                selectedPayroll?.HighEarningsEffDate?.Date.ToString("yyyyMMdd", CultureInfo.InvariantCulture) + "'" + " group by EmpNbr, BankHist.BankCode";
             await bankHistTable.PrepareWahooQueryAndReadResults(strSqlString);
 
             // wahooDeductionTable query for dedtypes
@@ -636,7 +637,7 @@ namespace WelraBex.Modules.Payroll
             // wahooEarningsTable query for Earnings
             using WahooTable<GLTransPaidPRs> earningsTable = new WahooTable<GLTransPaidPRs>();
             WahooTableConfiguration(earningsTable);
-            strSqlString = "select * from GLTransPaidPRs where PRPayDate<='" + selectedPayroll?.PayDate.Date + "'" + " and PRPayDate >='" + new DateTime(selectedPayrollYear ?? DateTime.Now.Year, 1, 1) +
+            strSqlString = "select * from GLTransPaidPRs where PRPayDate<='" + selectedPayroll?.PayDate.Date.ToString("yyyyMMdd", CultureInfo.InvariantCulture) + "'" + " and PRPayDate >='" + new DateTime(selectedPayrollYear ?? DateTime.Now.Year, 1, 1).ToString("yyyyMMdd", CultureInfo.InvariantCulture) +
                            "'";
             await earningsTable.PrepareWahooQueryAndReadResults(strSqlString);
 
