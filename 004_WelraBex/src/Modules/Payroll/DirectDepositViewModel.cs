@@ -685,7 +685,7 @@ public partial class DirectDepositViewModel : GaltezaBaseViewModel
             await PayrollInfoTable.PrepareWahooQueryAndReadResults(
                 "SELECT distinct PayDate, Description, LowEarningsEffDate, HighEarningsEffDate, PayrollInfo.PayrollID, BankAccountId FROM PayrollInfo " +
                 "left join (select * from dedhist) as dh on payrollinfo.PayrollID = dh.PayrollID " +
-                "where empnbr is not null and PayDate>='" + _loadDate + "' " +
+                "where empnbr is not null and PayDate>='" + _loadDate.ToString("yyyyMMdd", CultureInfo.InvariantCulture) + "' " +
                 "order by PayDate Desc, Description Desc");
             PayrollInfoTable.Rows.SuppressChangeNotifications = false;
 
