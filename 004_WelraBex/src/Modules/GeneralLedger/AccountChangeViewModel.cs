@@ -582,7 +582,7 @@ namespace WelraBex.Modules.GeneralLedger
                     query += thisAccount?.MiscDescription is null ? $"NULL, " : $"'{thisAccount?.MiscDescription?.Replace("'", "''")}', ";
                     query += $"{(thisAccount?.MiscNumber is null ? "NULL" : (object?)thisAccount?.MiscNumber)}, ";
                     query += $"{(thisAccount?.RetiredAccount is null ? "0" : thisAccount?.RetiredAccount == true ? "1" : "0")}, ";
-                    query += $"{(thisAccount?.RetiredDate is null ? "NULL" : $"'{thisAccount?.RetiredDate:g}'")}, ";
+                    query += $"{(thisAccount?.RetiredDate is null ? "NULL" : $"'{thisAccount?.RetiredDate:s}'")}, ";
                     query += $"{(thisAccount?.AccountLevel is null ? "NULL" : (object?)thisAccount?.AccountLevel)}, ";
                     query += $"{(thisAccount?.Act51LineId is null ? "NULL" : (object?)thisAccount?.Act51LineId)}, ";
                     query += $"{(thisAccount?.Act51Category is null ? "NULL" : (object?)thisAccount?.Act51Category)}";
