@@ -1,5 +1,6 @@
 using System;
 using System.Data;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Text.Json;
@@ -325,7 +326,7 @@ namespace WelraBex.Modules.Tools
                     {
                         if (dateTypeSingle.ParameterValue == null)
                             dateTypeSingle.ExcelParameter.LowValue = string.Empty;
-                        else dateTypeSingle.ExcelParameter.LowValue = dateTypeSingle.ParameterValue.Value.ToShortDateString();
+                        else dateTypeSingle.ExcelParameter.LowValue = dateTypeSingle.ParameterValue.Value.ToString("s", CultureInfo.InvariantCulture);
                     }
                     else if (pNode is DateRange dateRange && dateRange.ExcelParameter != null)
                     {
@@ -338,8 +339,8 @@ namespace WelraBex.Modules.Tools
                         }
                         else
                         {
-                            dateRange.ExcelParameter.LowValue = lowValue.Value.Date.ToShortDateString();
-                            dateRange.ExcelParameter.HighValue = highValue.Value.Date.ToShortDateString();
+                            dateRange.ExcelParameter.LowValue = lowValue.Value.Date.ToString("s", CultureInfo.InvariantCulture);
+                            dateRange.ExcelParameter.HighValue = highValue.Value.Date.ToString("s", CultureInfo.InvariantCulture);
                         }
                     }
                 }
