@@ -342,7 +342,7 @@ namespace WelraBex.Modules.GeneralLedger
                     qry += $"{(acct?.AcctContent == null ? "NULL" : $"'{acct.AcctContent.Replace("'", "''")}'")}, ";
                     qry += $"{(acct?.MiscCode == null ? "NULL" : $"'{acct.MiscCode.Replace("'", "''")}'")}, ";
                     qry += $"{(acct?.MiscDescription == null ? "NULL" : $"'{acct.MiscDescription.Replace("'", "''")}'")}, ";
-                    qry += $"{(acct?.MiscNumber == null ? "NULL" : $"{acct.MiscNumber}")}, ";
+                    qry += $"{(acct?.MiscNumber == null ? "NULL" : $"{acct.MiscNumber?.ToString(System.Globalization.CultureInfo.InvariantCulture)}")}, ";
                     // A null retired flag is stored as 0, not NULL.
                     qry += $"{(acct?.RetiredAccount == null ? "0" : $"{(acct.RetiredAccount.Value ? "1" : "0")}")}, ";
                     // The date is written as yyyyMMdd text, which the server reads the same
