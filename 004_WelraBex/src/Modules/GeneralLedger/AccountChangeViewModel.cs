@@ -11,6 +11,7 @@ using Syncfusion.Windows.Shared;
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
+using System.Globalization;
 using System.Threading.Tasks;
 using System.Windows;
 
@@ -580,7 +581,7 @@ namespace WelraBex.Modules.GeneralLedger
                     query += thisAccount?.AcctContent is null ? $"NULL, " : $"'{SqlText(thisAccount?.AcctContent)}', ";
                     query += thisAccount?.MiscCode is null ? $"NULL, " : $"'{SqlText(thisAccount?.MiscCode)}', ";
                     query += thisAccount?.MiscDescription is null ? $"NULL, " : $"'{thisAccount?.MiscDescription?.Replace("'", "''")}', ";
-                    query += $"{(thisAccount?.MiscNumber is null ? "NULL" : (object?)thisAccount?.MiscNumber)}, ";
+                    query += $"{(thisAccount?.MiscNumber is null ? "NULL" : thisAccount?.MiscNumber?.ToString(CultureInfo.InvariantCulture))}, ";
                     query += $"{(thisAccount?.RetiredAccount is null ? "0" : thisAccount?.RetiredAccount == true ? "1" : "0")}, ";
                     query += $"{(thisAccount?.RetiredDate is null ? "NULL" : $"'{thisAccount?.RetiredDate:s}'")}, ";
                     query += $"{(thisAccount?.AccountLevel is null ? "NULL" : (object?)thisAccount?.AccountLevel)}, ";
