@@ -168,7 +168,7 @@ namespace WelraBex.Modules.Payroll
 				                                             "TcStatus varchar(10)); " +
 				                     "DECLARE @DAYCOUNT INT; " +
 				                     "SET NOCOUNT ON; " +
-				                     $"SET @DAYCOUNT = {(endingDate - beginningDate).TotalDays}; " +
+				                     $"SET @DAYCOUNT = {(endingDate - beginningDate).TotalDays.ToString(CultureInfo.InvariantCulture)}; " +
 				                     "WHILE @DAYCOUNT >= 0 BEGIN INSERT INTO @TCTABLE " +
 				                     $"SELECT DATEADD(DAY, @DAYCOUNT, '{beginningDate.ToString("yyyyMMdd", CultureInfo.InvariantCulture)}') AS EffDate, EmpNbr, CONCAT(TRIM(FirstName), ' ', TRIM(LastName)) AS [Name], 'Missing' AS TcStatus FROM PrFile " +
 				                     $"WHERE ActiveStatus = 'A' AND ISNULL(DateOfHire, '01/01/1900') <= DATEADD(DAY, @DAYCOUNT, '{beginningDate.ToString("yyyyMMdd", CultureInfo.InvariantCulture)}') " +
