@@ -1,6 +1,7 @@
 using CommunityToolkit.Mvvm.ComponentModel;
 using CommunityToolkit.Mvvm.Input;
 using System;
+using System.Globalization;
 using System.Linq;
 using System.Text;
 using System.Threading;
@@ -62,9 +63,9 @@ public partial class ChangeHoursPerDayViewModel : GaltezaBaseViewModel
                 return;
             }
 
-            // F2 fixes two decimals, e.g. 7.5 becomes 7.50; the format uses the current culture,
-            // so a culture with a comma decimal separator would put a comma into the SQL.
-            StringBuilder sqlTextBuilder = new($"UPDATE {nameof(PrFile)} SET HoursPerDay={Hours:F2}");
+            // F2 fixes two decimals, e.g. 7.5 becomes 7.50; the invariant culture keeps the decimal
+            // point as '.', so a culture with a comma decimal separator cannot put a comma into the SQL.
+            StringBuilder sqlTextBuilder = new($"UPDATE {nameof(PrFile)} SET HoursPerDay={Hours.ToString("F2", CultureInfo.InvariantCulture)}");
             // No WHERE clause means every PrFile row is updated, which is the all-employees case.
             if (IsByDepartment || AllActiveOnly)
             {
