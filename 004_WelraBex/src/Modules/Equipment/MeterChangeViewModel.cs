@@ -111,7 +111,7 @@ namespace WelraBex.Modules.Equipment
                     decimal diff = NewMeterStartValue.GetValueOrDefault() - OldMeterEndValue.GetValueOrDefault();
                     /// This updates onto any preventative maintenance entries done before the change date. Because we are comparing dates we
                     /// have to force convert to strings to strip out any hours.
-                    string changeDateStr = MeterChangeDate.ToString("yyyy/MM/dd", CultureInfo.InvariantCulture);
+                    string changeDateStr = MeterChangeDate.ToString("yyyyMMdd", CultureInfo.InvariantCulture);
                     // Invariant culture keeps the decimal point as '.' so the SQL literal parses
                     // the same under any user locale.
                     string diffStr = diff.ToString(CultureInfo.InvariantCulture);
