@@ -8,6 +8,7 @@ using SharedCode;
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
+using System.Globalization;
 using System.Linq;
 using System.Threading.Tasks;
 using System.Windows;
@@ -105,6 +106,8 @@ public partial class ApplyCreditBalancesViewModel : GaltezaBaseViewModel
 			// Line numbers run across all selected credits, so they stay unique within the single
 			// journal built below.
 			int currentJournalLine = 1;
+			// Amount already applied to each open invoice by earlier credits in this run.
+			var appliedToInvoices = new Dictionary<string, decimal>();
             
 			foreach (CreditBalances creditBalance in SelectedRecords)
 			{
@@ -151,7 +154,9 @@ public partial class ApplyCreditBalancesViewModel : GaltezaBaseViewModel
 						$"Applying {creditBalance.CustomerCode} invoice #{inv.InvoiceNbr} with bill code {inv.JobTypeCode}"));
 
 					//Figure out how much to apply to the invoice
-					decimal amountApplied = Math.Min(customerCredit, inv.DueAmt ?? 0);
+					string invoiceKey = $"{inv.SOEControlNbr}|{inv.TransactionId}|{inv.JobTypeCode}|{inv.CustomerCode}|{inv.Acct1}|{inv.Acct2}|{inv.Acct3}|{inv.Acct4}|{inv.Acct5}|{inv.Acct6}|{inv.Acct7}|{inv.Acct8}";
+					appliedToInvoices.TryGetValue(invoiceKey, out decimal alreadyApplied);
+					decimal amountApplied = Math.Min(customerCredit, (inv.DueAmt ?? 0) - alreadyApplied);
 					// An invoice with a null or non-positive DueAmt gives zero here and is skipped
 					// without using a voucher number.
 					if (amountApplied <= 0)
@@ -285,6 +290,7 @@ public partial class ApplyCreditBalancesViewModel : GaltezaBaseViewModel
 					// Reduce the remaining credit only after all four entries have used the same
 					// amountApplied.
 					customerCredit -= amountApplied;
+					appliedToInvoices[invoiceKey] = alreadyApplied + amountApplied;
 
 					journalEntries.Add(toInvoiceInverse);
 					journalEntries.Add(fromCRInverse);
@@ -451,7 +457,7 @@ public partial class ApplyCreditBalancesViewModel : GaltezaBaseViewModel
 				                             $"from GLTrans where soe in ('ari', 'arp') and soetype = 'AR' and CustomerCode = '{safeCustomerCode}' Group by SOEControlNbr, JobTypeCode, TransactionId, CustomerCode, Acct1, Acct2, Acct3, Acct4, Acct5, Acct6, Acct7, Acct8) " +
 				                             $"as j Group by SOEControlNbr, JobTypeCode, TransactionId, CustomerCode, Acct1, Acct2, Acct3, Acct4, Acct5, Acct6, Acct7, Acct8) as I where SOEControlNbr in (Select il.SOEControlNbr from " +
 				                             $"(select SOEControlNbr, sum(ISNULL(amount,0)) as DueAmt " +
-				                             $"from GLTrans where (SOE = 'ARI' and SOEtype IN ('AR', 'INV')) or ( SOE = 'ARP' and SOEtype = 'AR') group by SOEControlNbr) as IL Where DueAmt > 0) AND DueAmt > 0 AND EffDate <= '{this.SelectedDate:MM/dd/yyyy}'";
+				                             $"from GLTrans where (SOE = 'ARI' and SOEtype IN ('AR', 'INV')) or ( SOE = 'ARP' and SOEtype = 'AR') group by SOEControlNbr) as IL Where DueAmt > 0) AND DueAmt > 0 AND EffDate <= '{this.SelectedDate?.ToString("yyyyMMdd", CultureInfo.InvariantCulture)}'";
 				await cust.OpenInvoicesTable.PrepareWahooQueryAndReadResults(openInvoiceSqlQuery);
 				cust.OpenInvoicesTable.Rows.SuppressChangeNotifications = false;
 				// Only credits that have at least one open invoice are offered for selection.

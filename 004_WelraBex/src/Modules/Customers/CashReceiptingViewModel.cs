@@ -748,7 +748,7 @@ public partial class CashReceiptingViewModel : CogMaintBaseViewModel<JournalForC
                 }
             }
 
-            if (receipt.SalesTaxBillCode != null)
+            if (receipt.SalesTaxBillCode != null && receipt.SalesTaxBillCode != _noSalesTaxCode)
             {
                 // Sales tax is added only when every line carries a real debit account; lines
                 // loaded from the database hold the -999 marker, so a reloaded receipt gets no new
@@ -827,10 +827,10 @@ public partial class CashReceiptingViewModel : CogMaintBaseViewModel<JournalForC
             _receiptLoadingTable.Rows.SortDescending(st => st.JrnlNbr);
             await OnReloadRecordAsync(receipt);
             receipt.ReceiptTransTable.Rows.SuppressChangeNotifications = false;
-            // There are two EndUpdate calls: one pairs with DataGridBeginUpdate at the start of
-            // the save, and the other with the BeginUpdate left open by OnAddAsync.
+            // One EndUpdate pairs with DataGridBeginUpdate at the start of the save, and the other,
+            // made only when adding, with the BeginUpdate left open by OnAddAsync.
             DataGridEndUpdate();
-            DataGridEndUpdate();
+            if (IsAdding) DataGridEndUpdate();
 
             _holdPreviousRecord = null;
             IsAdding = false;

@@ -1,3 +1,4 @@
+using System.Globalization;
 using System.Runtime.ExceptionServices;
 using System.Windows;
 using System.Windows.Controls;
@@ -196,6 +197,8 @@ public partial class WorkOrderViewModel : CogMaintBaseViewModel<WoWSearchFields>
                 woLineBom.WOLinesId = woLine.WOLinesId;
                 woLineBom.WoTask = woLine;
                 woLineBom.InventoryId = inv.InventorId;
+                woLine.EquWOLineBOMTable ??= [];
+                woLine.EquWOLineBOMTable.Rows.Add(woLineBom);
             }
 
             woLineBom.PartQty = part.Qty;
@@ -939,8 +942,8 @@ public partial class WorkOrderViewModel : CogMaintBaseViewModel<WoWSearchFields>
             {
                 // The end date is exclusive of the next day, so work orders dated on EndDate are
                 // included.
-                stmt = $"SELECT * FROM {nameof(WorkOrde)} WHERE WODate >= '{BeginDate ?? today:MM/dd/yyyy}' " +
-                       $"AND WODate < '{(EndDate ?? today).AddDays(1):MM/dd/yyyy}' ORDER BY WONbr DESC";
+                stmt = $"SELECT * FROM {nameof(WorkOrde)} WHERE WODate >= '{(BeginDate ?? today).ToString("yyyyMMdd", CultureInfo.InvariantCulture)}' " +
+                       $"AND WODate < '{(EndDate ?? today).AddDays(1).ToString("yyyyMMdd", CultureInfo.InvariantCulture)}' ORDER BY WONbr DESC";
             }
             else
             {
@@ -1131,7 +1134,7 @@ public partial class WorkOrderViewModel : CogMaintBaseViewModel<WoWSearchFields>
                     {
                         await equPmTable.PrepareWahooQueryAndReadResults("SELECT EquPmId, COALESCE(e.HoursInterval, p.HoursInterval) AS HoursInterval, COALESCE(e.MilesInterval, p.MilesInterval) " +
                                                                          "AS MilesInterval, DoneAtDate, DoneAtHours, DoneAtMileage " +
-                                                                         $"FROM {nameof(EquPm)} AS e INNER JOIN PmTask AS p ON e.PmId = p.PmId " +
+                                                                         $"FROM {nameof(EquPm)} AS e LEFT JOIN PmTask AS p ON e.PmId = p.PmId " +
                                                                          $"WHERE EquPmId IN ({string.Join(',', equPmIds.Distinct())})");
                         equPms = equPmTable.Rows.ToLookup(e => e.EquPmId);
                     }
@@ -1295,6 +1298,7 @@ public partial class WorkOrderViewModel : CogMaintBaseViewModel<WoWSearchFields>
             }
 
             _holdPreviousRecord = null;
+            var wasAdding = IsAdding;
             IsAdding = false;
             EquList.SuppressChangeNotifications = true;
             EquList.Clear();
@@ -1302,9 +1306,9 @@ public partial class WorkOrderViewModel : CogMaintBaseViewModel<WoWSearchFields>
             EquList.SuppressChangeNotifications = false;
             OnPropertyChanged(nameof(CanPrint));
             await OnReloadRecordAsync(param);
-            // EndUpdate is called twice, one for each BeginUpdate made during adding and saving.
+            // EndUpdate is called once for the save's BeginUpdate, and once more for the add's when adding.
             DataGridEndUpdate();
-            DataGridEndUpdate();
+            if (wasAdding) DataGridEndUpdate();
             // When filtered, the grid is rebuilt so that a work order that has just been closed
             // drops out of the open list.
             if (IsFiltered) // Catch from pending changes

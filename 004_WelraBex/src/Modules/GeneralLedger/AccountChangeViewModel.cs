@@ -11,6 +11,7 @@ using Syncfusion.Windows.Shared;
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
+using System.Globalization;
 using System.Threading.Tasks;
 using System.Windows;
 
@@ -347,7 +348,7 @@ namespace WelraBex.Modules.GeneralLedger
                     /*
                     * GLTrans
                     */
-                    string sqlGlTrans = $"UPDATE GLTrans SET Acct{changeIndex + 1}='{newSegment}',ChangedDate='{DateTime.Now}',ChangedBy='MT:{StaticData.GaltezaUserName?.Replace("'", "''")}' WHERE Acct1='{origFund}'";
+                    string sqlGlTrans = $"UPDATE GLTrans SET Acct{changeIndex + 1}='{newSegment}',ChangedDate='{DateTime.Now:s}',ChangedBy='MT:{StaticData.GaltezaUserName?.Replace("'", "''")}' WHERE Acct1='{origFund}'";
 
                     sqlGlTrans += GetWhereString(origAcctNumArray, "Acct");
                     sqlGlTrans += "; ";
@@ -580,9 +581,9 @@ namespace WelraBex.Modules.GeneralLedger
                     query += thisAccount?.AcctContent is null ? $"NULL, " : $"'{SqlText(thisAccount?.AcctContent)}', ";
                     query += thisAccount?.MiscCode is null ? $"NULL, " : $"'{SqlText(thisAccount?.MiscCode)}', ";
                     query += thisAccount?.MiscDescription is null ? $"NULL, " : $"'{thisAccount?.MiscDescription?.Replace("'", "''")}', ";
-                    query += $"{(thisAccount?.MiscNumber is null ? "NULL" : (object?)thisAccount?.MiscNumber)}, ";
+                    query += $"{(thisAccount?.MiscNumber is null ? "NULL" : thisAccount?.MiscNumber?.ToString(CultureInfo.InvariantCulture))}, ";
                     query += $"{(thisAccount?.RetiredAccount is null ? "0" : thisAccount?.RetiredAccount == true ? "1" : "0")}, ";
-                    query += $"{(thisAccount?.RetiredDate is null ? "NULL" : $"'{thisAccount?.RetiredDate:g}'")}, ";
+                    query += $"{(thisAccount?.RetiredDate is null ? "NULL" : $"'{thisAccount?.RetiredDate:s}'")}, ";
                     query += $"{(thisAccount?.AccountLevel is null ? "NULL" : (object?)thisAccount?.AccountLevel)}, ";
                     query += $"{(thisAccount?.Act51LineId is null ? "NULL" : (object?)thisAccount?.Act51LineId)}, ";
                     query += $"{(thisAccount?.Act51Category is null ? "NULL" : (object?)thisAccount?.Act51Category)}";

@@ -342,12 +342,12 @@ namespace WelraBex.Modules.GeneralLedger
                     qry += $"{(acct?.AcctContent == null ? "NULL" : $"'{acct.AcctContent.Replace("'", "''")}'")}, ";
                     qry += $"{(acct?.MiscCode == null ? "NULL" : $"'{acct.MiscCode.Replace("'", "''")}'")}, ";
                     qry += $"{(acct?.MiscDescription == null ? "NULL" : $"'{acct.MiscDescription.Replace("'", "''")}'")}, ";
-                    qry += $"{(acct?.MiscNumber == null ? "NULL" : $"{acct.MiscNumber}")}, ";
+                    qry += $"{(acct?.MiscNumber == null ? "NULL" : $"{acct.MiscNumber?.ToString(System.Globalization.CultureInfo.InvariantCulture)}")}, ";
                     // A null retired flag is stored as 0, not NULL.
                     qry += $"{(acct?.RetiredAccount == null ? "0" : $"{(acct.RetiredAccount.Value ? "1" : "0")}")}, ";
-                    // The date is written as month/day/year text, so it depends on the server
-                    // reading that order.
-                    qry += $"{(acct?.RetiredDate == null ? "NULL" : $"'{acct.RetiredDate.Value.ToString("MM/dd/yyyy")}'")}, ";
+                    // The date is written as yyyyMMdd text, which the server reads the same
+                    // under any language.
+                    qry += $"{(acct?.RetiredDate == null ? "NULL" : $"'{acct.RetiredDate.Value.ToString("yyyyMMdd", System.Globalization.CultureInfo.InvariantCulture)}'")}, ";
                     qry += $"{(acct?.AccountLevel == null ? "NULL" : $"{acct.AccountLevel}")}, ";
                     qry += $"{(acct?.Act51LineId == null ? "NULL" : $"{acct.Act51LineId}")}, ";
                     qry += $"{(acct?.Act51Category == null ? "NULL" : $"{acct.Act51Category}")}";

@@ -109,7 +109,7 @@ public partial class CorsViewModel : GaltezaBaseViewModel
     /// <summary>
     /// Every fragment starts with AND, so the result has to be appended after an existing WHERE
     /// condition. The Acct3 range is always included. The Acct4 to Acct7 ranges are added only when
-    /// their low value is set. The dates are written using the current culture's DateTime format.
+    /// their low value is set. The dates are written in the sortable ISO form, whatever the culture.
     /// </summary>
     private string WhereClause()
     {
@@ -122,7 +122,7 @@ public partial class CorsViewModel : GaltezaBaseViewModel
             whereClause += $"AND Acct6 BETWEEN '{Quote(LowAcct6)}' AND '{Quote(HighAcct6)}' ";
         if (!string.IsNullOrEmpty(LowAcct7))
             whereClause += $"AND Acct7 BETWEEN '{Quote(LowAcct7)}' AND '{Quote(HighAcct7)}' ";
-        whereClause += $"AND EffDate BETWEEN '{StartDate}' AND '{EndDate}' ";
+        whereClause += $"AND EffDate BETWEEN '{StartDate:s}' AND '{EndDate:s}' ";
 
         return whereClause;
     }
@@ -193,7 +193,7 @@ public partial class CorsViewModel : GaltezaBaseViewModel
                     sql =
                         "SELECT Acct1, Acct2, Acct3, Acct4, Acct5, Acct6, Acct7, SUM(Amount) AS Amount, ISNULL(MIN(EffDate), GETDATE()) AS EffDate FROM GLTrans " +
                         $"WHERE SOE != 'COR' AND Acct1 = '{Quote(cogDefault.Acct1)}' AND Acct2 = '{Quote(cogDefault.Acct2)}' " +
-                        $"AND EffDate BETWEEN '{StartDate}' AND '{EndDate}' " +
+                        $"AND EffDate BETWEEN '{StartDate:s}' AND '{EndDate:s}' " +
                         "AND Amount != 0 " +
                         WhereClause() +
                         "GROUP BY Acct1, Acct2, Acct3, Acct4, Acct5, Acct6, Acct7 ORDER BY Acct1, Acct2, Acct3, Acct4, Acct5, Acct6, Acct7, EffDate ";
@@ -507,6 +507,29 @@ public partial class CorsViewModel : GaltezaBaseViewModel
                 return false;
             }
 
+            if ((!string.IsNullOrEmpty(LowAcct7) || !string.IsNullOrEmpty(HighAcct7)) &&
+                (string.IsNullOrEmpty(LowAcct7) ||
+                 string.IsNullOrEmpty(HighAcct7)))
+            {
+                HideBusy(true);
+                WpfMessageBox.Show(WpfWindow,
+                    "When one of the Low Account 7 or High Account 7 is entered, the other must be as well.",
+                    "Cost of Roads Spread Validation",
+                    MessageBoxButton.OK, MessageBoxImage.Warning);
+                return false;
+            }
+
+            if ((!string.IsNullOrEmpty(LowAcct7) || !string.IsNullOrEmpty(HighAcct7)) &&
+                string.Compare(LowAcct7, HighAcct7, StringComparison.OrdinalIgnoreCase) > 0)
+            {
+                HideBusy(true);
+                WpfMessageBox.Show(WpfWindow,
+                    "The High Account 7 must be greater than or equal to the low Account 7.",
+                    "Cost of Roads Spread Validation",
+                    MessageBoxButton.OK, MessageBoxImage.Warning);
+                return false;
+            }
+
             if (CreditAcct.AutoIncrementID == 0)
             {
                 HideBusy(true);
@@ -575,8 +598,9 @@ public partial class CorsViewModel : GaltezaBaseViewModel
             return;
         }
 
-        // LoadGlTrans shows its own message on failure and leaves the previously loaded rows in
-        // the table, so the row check below depends only on what is currently in the table.
+        // LoadGlTrans shows its own message on failure. The table is emptied first, so after a
+        // failed load the row check below finds no rows.
+        _glTransTable.Rows.Clear();
         await LoadGlTrans();
 
         if (_glTransTable.Rows.Count <= 0)
@@ -749,6 +773,7 @@ public partial class CorsViewModel : GaltezaBaseViewModel
             // after a lock object was created.
             if (transId != 0) await WahooConnection.TransactionMaintAsync(transId, TransactionActionEnum.ROLLBACK);
             if (journalStatus is not null) await journalStatus.UnlockAsync();
+            foreach (var rec in newEntries) _updateTransTable.Rows.Remove(rec);
             _logger?.LogError(ex, "There was an issue calculating the Cost of Roads Spread.");
             WpfMessageBox.Show(WpfWindow, "There was an issue calculating the Cost of Roads Spread.",
                 "Cost of Roads Spread Calculation Error", MessageBoxButton.OK, MessageBoxImage.Error,

@@ -9,6 +9,7 @@ using Galteza.Data.Tables;
 using WelraBex.Common;
 using System.ComponentModel.DataAnnotations;
 using System.Windows;
+using System.Globalization;
 using System.Xml.Serialization;
 using WahooORM;
 using static Galteza.Data.Tables.Financials;
@@ -229,7 +230,7 @@ namespace WelraBex.Modules.GeneralLedger
         try
         {
             // The busy indicator is hidden on the success path and in the catch, and also before
-            // each early return below, except the one where the user declines a blank budget.
+            // each early return below.
             ShowBusy("Loading Financial Setup");
             // first check to see if an option has been selected.
             if (UseLastActual != true && CreateEmpty != true && UsePreviousYear != true)
@@ -238,7 +239,10 @@ namespace WelraBex.Modules.GeneralLedger
                     $" You have not made a selection for creating the budget. Do you want a blank budget? {Environment.NewLine}" +
                     $" Click yes to continue", "No Creation Selected",
                     MessageBoxButton.YesNo, MessageBoxImage.Error) != MessageBoxResult.Yes)
+                {
+                    HideBusy(true);
                     return;
+                }
                 // and make any updates to the financial record
 
                 Financials newFinancials = Fsvm?.FinancialTable.NewRow(true)!;
@@ -329,7 +333,7 @@ namespace WelraBex.Modules.GeneralLedger
                         string query = "SELECT SUM([LaborAmount]) as LaborAmount,SUM([EquipmentAmount]) as EquipmentAmount,SUM([MaterialAmount]) as MaterialAmount" +
                             ",SUM([VoucherAmount]) as VoucherAmount,SUM([MiscAmount]) as MiscAmount,SUM([ReceiptAmount]) as ReceiptAmount,SUM([FringeAmount]) as FringeAmount" +
                             ",[Acct1],[Acct2],[Acct3],[Acct4],[Acct5],[Acct6],[Acct7],[ACCT8],SUM([Qty]) as Qty,SUM([Amount]) as Amount " +
-                            $"FROM [GLTDISTRIBUTIONSLISTVIEW] WHERE EFFDATE BETWEEN '{EffBegDate.Date.ToShortDateString()}' AND '{EffEndDate.Date.ToShortDateString()}' and ACCT1='{fundNumber}' " +
+                            $"FROM [GLTDISTRIBUTIONSLISTVIEW] WHERE EFFDATE BETWEEN '{EffBegDate.Date.ToString("yyyyMMdd", CultureInfo.InvariantCulture)}' AND '{EffEndDate.Date.ToString("yyyyMMdd", CultureInfo.InvariantCulture)}' and ACCT1='{fundNumber}' " +
                             "AND SOE NOT IN ('COR','FB') GROUP BY ACCT1, ACCT2, ACCT3, ACCT4,ACCT5,ACCT6,ACCT7,ACCT8";
 
                         await oBudgetData.PrepareWahooQueryAndReadResults(query);
@@ -403,8 +407,10 @@ namespace WelraBex.Modules.GeneralLedger
                                         $" Last years budget is not in detail mode. Unable to create a new budget from last year. {Environment.NewLine}" +
                                         $" Please make sure the new budget is in the same mode as last year.", "Cannot Create",
                                         MessageBoxButton.OK, MessageBoxImage.Error);
-                                // The new financials record saved above stays in place on this
-                                // return. The dialog closes with a false result.
+                                // The new financials record saved above is removed again before
+                                // the dialog closes with a false result.
+                                Fsvm?.FinancialTable.DeleteRow(newFinancials);
+                                if (Fsvm is not null) await Fsvm.FinancialTable.UpdateAsync();
                                 HideBusy(true);
                                 this.WpfWindow.DialogResult = false;
                                 return;
@@ -421,6 +427,8 @@ namespace WelraBex.Modules.GeneralLedger
                                       $" Last years budget is in detail mode. Unable to create a new budget from last year{Environment.NewLine}" +
                                      $" Please make sure the new budget is in the same mode as last year.", "Cannot Create",
                                       MessageBoxButton.OK, MessageBoxImage.Error);
+                                Fsvm?.FinancialTable.DeleteRow(newFinancials);
+                                if (Fsvm is not null) await Fsvm.FinancialTable.UpdateAsync();
                                 HideBusy(true);
                                 this.WpfWindow.DialogResult = false;
                                 return;
@@ -811,7 +819,7 @@ namespace WelraBex.Modules.GeneralLedger
                 LastYearFinancials.Rows.SuppressChangeNotifications = true;
                 // The previous year is found by an exact match on the fiscal year date one year
                 // back, together with the fund id.
-                await LastYearFinancials.PrepareWahooQueryAndReadResults($"select * from {Financials.CTableName} where fiscalyear='{this.Fsvm?.SelectedFund.FiscalYear.AddYears(-1)}' and fundid={this.Fsvm?.SelectedFund.Fund.FundId}");
+                await LastYearFinancials.PrepareWahooQueryAndReadResults($"select * from {Financials.CTableName} where fiscalyear='{this.Fsvm?.SelectedFund.FiscalYear.AddYears(-1):s}' and fundid={this.Fsvm?.SelectedFund.Fund.FundId}");
                 if (fdbs is not null)
                     await fdbs.LoadFinancialData(this.glAcctData);
                 ShowLastYear = true;

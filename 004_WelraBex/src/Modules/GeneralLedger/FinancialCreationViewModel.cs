@@ -1,6 +1,7 @@
 using CommunityToolkit.Mvvm.ComponentModel;
 using System;
 using System.Linq;
+using System.Globalization;
 using System.Threading.Tasks;
 using System.Windows;
 using System.Xml.Linq;
@@ -210,6 +211,7 @@ namespace WelraBex.Modules.GeneralLedger
                     }
                     else
                     {
+                        HideBusy(true);
                         return;
                     }
                 }
@@ -271,7 +273,7 @@ namespace WelraBex.Modules.GeneralLedger
                                 var sqlCommand = $"SELECT SUM([LaborAmount]) as LaborAmount,SUM([EquipmentAmount]) as EquipmentAmount,SUM([MaterialAmount]) as MaterialAmount" +
                                                  $",SUM([VoucherAmount]) as VoucherAmount,SUM([MiscAmount]) as MiscAmount,SUM([ReceiptAmount]) as ReceiptAmount,SUM([FringeAmount]) as FringeAmount" +
                                                  $",[Acct1],[Acct2],[Acct3],[Acct4],[Acct5],[Acct6],[Acct7],SUM([Qty]) as Qty,SUM([Amount]) as Amount, Month(Effdate) as Month, NULL as LevelKey " +
-                                                 $"FROM [GLTDISTRIBUTIONSLISTVIEW] WHERE EFFDATE BETWEEN '{ldate.Date.ToShortDateString()}' AND '{fdate.Date.ToShortDateString()}' and ACCT1='{Fsvm?.SelectedFund?.Fund?.FundNumber?.Replace("'", "''")}' ";
+                                                 $"FROM [GLTDISTRIBUTIONSLISTVIEW] WHERE EFFDATE BETWEEN '{ldate.Date.ToString("yyyyMMdd", CultureInfo.InvariantCulture)}' AND '{fdate.Date.ToString("yyyyMMdd", CultureInfo.InvariantCulture)}' and ACCT1='{Fsvm?.SelectedFund?.Fund?.FundNumber?.Replace("'", "''")}' ";
                                 // Postings with SOE 'COR' or 'FB' are left out, so the budget is
                                 // built from actuals without the closing entries.
                                 if (UseLastActualMinusFB == true)
@@ -339,9 +341,10 @@ namespace WelraBex.Modules.GeneralLedger
                                     WpfMessageBox.Show(WpfWindow,
                                         $" Last years budget is not in detail mode. Unable to create a new budget from last year. {Environment.NewLine} Please make sure the new budget is in the same mode as last year.",
                                         "Cannot Create", MessageBoxButton.OK, MessageBoxImage.Error);
-                                    // Closing with a false DialogResult leaves the Financials row
-                                    // already saved above in place. Only the catch block removes
-                                    // it.
+                                    // The Financials row already saved above is removed and that
+                                    // removal is saved before closing with a false DialogResult.
+                                    Fsvm?.FinancialTable.DeleteRow(fn);
+                                    if (Fsvm != null) await Fsvm.FinancialTable.UpdateAsync(0);
                                     HideBusy(true);
                                     if (WpfWindow != null) WpfWindow.DialogResult = false;
                                     return;
@@ -352,6 +355,8 @@ namespace WelraBex.Modules.GeneralLedger
                                     WpfMessageBox.Show(WpfWindow,
                                         $" Last years budget is in detail mode. Unable to create a new budget from last year{Environment.NewLine} Please make sure the new budget is in the same mode as last year.",
                                         "Cannot Create", MessageBoxButton.OK, MessageBoxImage.Error);
+                                    Fsvm?.FinancialTable.DeleteRow(fn);
+                                    if (Fsvm != null) await Fsvm.FinancialTable.UpdateAsync(0);
                                     HideBusy(true);
                                     if (WpfWindow != null) WpfWindow.DialogResult = false;
                                     return;

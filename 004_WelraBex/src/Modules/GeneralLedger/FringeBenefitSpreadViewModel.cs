@@ -131,7 +131,7 @@ public partial class FringeBenefitSpreadViewModel : GaltezaBaseViewModel
                          $"FROM {nameof(GLTrans)} " +
                          $"WHERE SOE IN ('FB')" +
                          $" AND Acct1 = '{creditAcct1.Replace("'", "''")}'" +
-                         $" AND EffDate = '{effDate}'";
+                         $" AND EffDate = '{effDate:s}'";
 
         int? rt = await WahooConnection.ExecuteScalerAsync<int?>(sqlStmt);
 
@@ -186,7 +186,7 @@ public partial class FringeBenefitSpreadViewModel : GaltezaBaseViewModel
                                     $"FROM {nameof(GLTrans)} " +
                                     // grab first the employee totals from HR
                                     $"WHERE Acct1 = '{safeAcct1}' AND Acct2 = '0' " +
-                                    $"AND EffDate BETWEEN '{StartDate}' AND '{EndDate}' " + 
+                                    $"AND EffDate BETWEEN '{StartDate:s}' AND '{EndDate:s}' " + 
                                     $"AND SOE = 'PR' AND SOEType = 'PR' And Taxable = 1 " +
                                     $"GROUP BY Acct1, Acct2, Acct3, Acct4, Acct5, Acct6, Acct7, Acct8, SOE, SOEType " +
                                     // then employee accounts from Payroll
@@ -199,7 +199,7 @@ public partial class FringeBenefitSpreadViewModel : GaltezaBaseViewModel
                                     $"LTRIM(RTRIM(UPPER(Acct8))) AS Acct8, SOE, SOEType, SUM(Amount) AS Amount " +
                                     $"FROM {nameof(GLTrans)} " +
                                     $"WHERE Acct1 = '{safeAcct1}' AND Acct2 = '{safeAcct2}' " +
-                                    $"AND EffDate BETWEEN '{StartDate}' AND '{EndDate}' " +
+                                    $"AND EffDate BETWEEN '{StartDate:s}' AND '{EndDate:s}' " +
                                     $"AND SOE IN ('LBR') " +
                                     $"GROUP BY Acct1, Acct2, Acct3, Acct4, Acct5, Acct6, Acct7, Acct8, SOE, SOEType " +
                                     $"ORDER BY Acct1, Acct2, Acct3, Acct4, Acct5, Acct6, Acct7, Acct8";
@@ -212,10 +212,10 @@ public partial class FringeBenefitSpreadViewModel : GaltezaBaseViewModel
             if (!String.IsNullOrEmpty(Acct3ExclusionString))
             {
                 string[] excludeArray = GetExclusionArray(Acct3ExclusionString);
-                // Contains is case-sensitive, and Acct3 arrives upper-cased. An exclusion entry
-                // therefore matches only when it is typed in upper case and in full.
+                // The match ignores case, so an exclusion entry matches the upper-cased Acct3
+                // whenever it is typed in full.
                 _filteredTrans = _filteredTrans
-                    .Where(rw => !excludeArray.Contains(rw.Acct3))
+                    .Where(rw => !excludeArray.Contains(rw.Acct3, StringComparer.OrdinalIgnoreCase))
                     .ToWahooObservableCollection();
             }
 

@@ -227,11 +227,11 @@ public partial class ImportBarcodeViewModel : GaltezaBaseViewModel
             {
                 await _barcodeTable.PrepareWahooQueryAndReadResults(
                     $"Select * from {nameof(BarCodeTrans)} " +
-                    $"where EffDate <= '{EndDate}' order by EffDate, TransType");
+                    $"where EffDate <= '{EndDate:yyyyMMdd}' order by EffDate, TransType");
 
                 await JournalList.PrepareWahooQueryAndReadResults($"select * from JrnlDscr " +
                                                                   $"where jrnlnbr in (select distinct (JrnlNbr) from GLTrans " +
-                                                                  $"where soe='INV' and ExtraDate1='{EndDate}')");
+                                                                  $"where soe='INV' and ExtraDate1='{EndDate:yyyyMMdd}')");
                 // Journal number 0 stands for a new journal. After sorting, the last entry, the
                 // highest existing journal, is selected by default.
                 JournalList.Rows.Add(new JrnlDscr
@@ -1197,6 +1197,11 @@ public partial class ImportBarcodeViewModel : GaltezaBaseViewModel
                     lookupaccount.Acct5 = defaultAccount.Acct5;
                     lookupaccount.Acct7 = defaultAccount.Acct7;
                 }
+                else
+                {
+                    lookupaccount.Acct5 = "0";
+                    lookupaccount.Acct7 = "0";
+                }
             }
         }
         else
@@ -1217,6 +1222,11 @@ public partial class ImportBarcodeViewModel : GaltezaBaseViewModel
                 {
                     lookupaccount.Acct5 = defaultAccount.Acct5;
                     lookupaccount.Acct7 = defaultAccount.Acct7;
+                }
+                else
+                {
+                    lookupaccount.Acct5 = "0";
+                    lookupaccount.Acct7 = "0";
                 }
             }
         }
@@ -1798,7 +1808,7 @@ public partial class ImportBarcodeViewModel : GaltezaBaseViewModel
                                     }
 
                                     bctrans.Transaction.Amount = bctrans.Transaction.PriceEach *
-                                                                 bctrans.Quantity;
+                                                                 bctrans.Transaction.Qty;
                                     bctrans.HasErrors = false;
                                     bctrans.ErrorMessage = string.Empty;
                                     break;

@@ -184,9 +184,9 @@ public partial class ExportVendorPaymentsViewModel : GaltezaBaseViewModel
                 case ExportVendorPaymentsAction.Save:
                 {
                     MaxProgress = expPayments.Count;
-                    // Rows without a VendFileId all get key 0, so they land in one group and
-                    // produce one PDF. The header comes from whichever of those rows is first.
-                    foreach (var vndGroup in expPayments.GroupBy(g => g.VendFileId ?? 0))
+                    // Rows without a VendFileId are grouped by vendor code instead, so each vendor
+                    // gets its own PDF. The header comes from the first row of each group.
+                    foreach (var vndGroup in expPayments.GroupBy(g => (g.VendFileId, g.VendFileId.HasValue ? null : g.VndCode)))
                     {
                         var vndTransList = vndGroup.ToList();
                         var vnd = vndGroup.FirstOrDefault();
@@ -308,8 +308,8 @@ public partial class ExportVendorPaymentsViewModel : GaltezaBaseViewModel
                          "LEFT JOIN VendFile AS vf ON vfh.VendFileId = vf.VendFileId " +
                          "JOIN GLTrans AS glti ON glti.SOEControlNbr = glt.SOEControlNbr AND glti.SOE = 'AP' AND glti.SOEType = 'INV' " +
                          "LEFT JOIN GLTrans AS gltd ON gltd.SOEControlNbr = glt.SOEControlNbr AND gltd.SOE = 'AP' AND gltd.SOEType = 'DSC' " +
-                         $"WHERE glt.SOE = 'AP' AND glt.SOEType = 'PAY' {(StartDate is null ? null : $"AND glt.EffDate >= '{StartDate:yyyy/MM/dd}'")}" +
-                         $"{(EndDate is null ? null : $" AND glt.EffDate <= '{EndDate:yyyy/MM/dd}' ")} " +
+                         $"WHERE glt.SOE = 'AP' AND glt.SOEType = 'PAY' {(StartDate is null ? null : $"AND glt.EffDate >= '{StartDate:yyyyMMdd}'")}" +
+                         $"{(EndDate is null ? null : $" AND glt.EffDate <= '{EndDate:yyyyMMdd}' ")} " +
                          "AND COALESCE(glt.Description, '') NOT LIKE '#VOID-%' " +
                          "ORDER BY COALESCE(vf.VndCode, vfh.VndCode), glt.EffDate, glt.JrnlNbr, glt.JrnlLine";
 

@@ -1,6 +1,7 @@
 using CommunityToolkit.Mvvm.ComponentModel;
 using CommunityToolkit.Mvvm.Input;
 using System;
+using System.Globalization;
 using System.Linq;
 using System.Text;
 using System.Threading;
@@ -42,6 +43,8 @@ public partial class ChangeHoursPerDayViewModel : GaltezaBaseViewModel
     [RelayCommand(IncludeCancelCommand = true)]
     private async Task HoursPerDayAsync(CancellationToken token)
     {
+        int transId = 0;
+        bool transactionOpen = false;
         try
         {
             // Only the upper bound is checked; zero and negative values pass this check.
@@ -60,9 +63,9 @@ public partial class ChangeHoursPerDayViewModel : GaltezaBaseViewModel
                 return;
             }
 
-            // F2 fixes two decimals, e.g. 7.5 becomes 7.50; the format uses the current culture,
-            // so a culture with a comma decimal separator would put a comma into the SQL.
-            StringBuilder sqlTextBuilder = new($"UPDATE {nameof(PrFile)} SET HoursPerDay={Hours:F2}");
+            // F2 fixes two decimals, e.g. 7.5 becomes 7.50; the invariant culture keeps the decimal
+            // point as '.', so a culture with a comma decimal separator cannot put a comma into the SQL.
+            StringBuilder sqlTextBuilder = new($"UPDATE {nameof(PrFile)} SET HoursPerDay={Hours.ToString("F2", CultureInfo.InvariantCulture)}");
             // No WHERE clause means every PrFile row is updated, which is the all-employees case.
             if (IsByDepartment || AllActiveOnly)
             {
@@ -93,7 +96,8 @@ public partial class ChangeHoursPerDayViewModel : GaltezaBaseViewModel
                 return;
             }
 
-            int transId = await WahooConnection.TransactionMaintAsync();
+            transId = await WahooConnection.TransactionMaintAsync();
+            transactionOpen = true;
             await WahooConnection.ExecuteNonQueryAsync(sqlTextBuilder.ToString(), transId);
 
             // The update has already run inside the transaction; rolling back here leaves PrFile
@@ -101,6 +105,7 @@ public partial class ChangeHoursPerDayViewModel : GaltezaBaseViewModel
             if (token.IsCancellationRequested)
             {
                 await WahooConnection.TransactionMaintAsync(transId, SharedCode.TransactionActionEnum.Rollback);
+                transactionOpen = false;
                 WpfMessageBox.Show(WpfWindow, "The hours per day task has been canceled.", "Update canceled",
                     MessageBoxButton.OK, MessageBoxImage.Information);
                 return;
@@ -109,6 +114,7 @@ public partial class ChangeHoursPerDayViewModel : GaltezaBaseViewModel
             // The window closes only after a commit; on an error it stays open so the user can
             // retry.
             await WahooConnection.TransactionMaintAsync(transId, SharedCode.TransactionActionEnum.Commit);
+            transactionOpen = false;
             WpfMessageBox.Show(WpfWindow, "The hours per day have been updated successfully.", "Update successful",
                 MessageBoxButton.OK, MessageBoxImage.Information);
             WpfWindow.Close();
@@ -116,6 +122,17 @@ public partial class ChangeHoursPerDayViewModel : GaltezaBaseViewModel
         catch (Exception e)
         {
             _logger?.LogError(e, "An error occurred when changing the hours per day.");
+            if (transactionOpen)
+            {
+                try
+                {
+                    await WahooConnection.TransactionMaintAsync(transId, SharedCode.TransactionActionEnum.Rollback);
+                }
+                catch (Exception rollbackException)
+                {
+                    _logger?.LogError(rollbackException, "Unable to roll back the hours per day transaction.");
+                }
+            }
             WpfMessageBox.Show(WpfWindow, "An error occurred when changing the hours per day. Please try again.",
                 "Error Changing Hours Per Day", MessageBoxButton.OK, MessageBoxImage.Error, MessageBoxResult.OK,
                 MessageBoxOptions.None, 0, e);

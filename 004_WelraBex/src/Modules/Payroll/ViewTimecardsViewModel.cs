@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.Linq;
 using System.Threading.Tasks;
 using CogUiFramework.CogUiBase.WpfMessageBox;
@@ -167,12 +168,12 @@ namespace WelraBex.Modules.Payroll
 				                                             "TcStatus varchar(10)); " +
 				                     "DECLARE @DAYCOUNT INT; " +
 				                     "SET NOCOUNT ON; " +
-				                     $"SET @DAYCOUNT = {(endingDate - beginningDate).TotalDays}; " +
+				                     $"SET @DAYCOUNT = {(endingDate - beginningDate).TotalDays.ToString(CultureInfo.InvariantCulture)}; " +
 				                     "WHILE @DAYCOUNT >= 0 BEGIN INSERT INTO @TCTABLE " +
-				                     $"SELECT DATEADD(DAY, @DAYCOUNT, '{beginningDate:d}') AS EffDate, EmpNbr, CONCAT(TRIM(FirstName), ' ', TRIM(LastName)) AS [Name], 'Missing' AS TcStatus FROM PrFile " +
-				                     $"WHERE ActiveStatus = 'A' AND ISNULL(DateOfHire, '01/01/1900') <= DATEADD(DAY, @DAYCOUNT, '{beginningDate:d}') " +
+				                     $"SELECT DATEADD(DAY, @DAYCOUNT, '{beginningDate.ToString("yyyyMMdd", CultureInfo.InvariantCulture)}') AS EffDate, EmpNbr, CONCAT(TRIM(FirstName), ' ', TRIM(LastName)) AS [Name], 'Missing' AS TcStatus FROM PrFile " +
+				                     $"WHERE ActiveStatus = 'A' AND ISNULL(DateOfHire, '01/01/1900') <= DATEADD(DAY, @DAYCOUNT, '{beginningDate.ToString("yyyyMMdd", CultureInfo.InvariantCulture)}') " +
 				                     $"AND PrFileId IN (SELECT DISTINCT(EmployeeId) FROM PrSupervisors " +
-				                     $"WHERE EmployeeId NOT IN (SELECT EmpId FROM TimeCardItem WHERE EffDate = DATEADD(DAY, @DAYCOUNT, '{beginningDate:d}'))) " +
+				                     $"WHERE EmployeeId NOT IN (SELECT EmpId FROM TimeCardItem WHERE EffDate = DATEADD(DAY, @DAYCOUNT, '{beginningDate.ToString("yyyyMMdd", CultureInfo.InvariantCulture)}'))) " +
 				                     $"ORDER BY EmpNbr; SET @DAYCOUNT = @DAYCOUNT - 1; END SELECT * FROM @TCTABLE";
 
 				await wahooMissingTimes.PrepareWahooQueryAndReadResults(queryString, 0);
@@ -279,13 +280,13 @@ namespace WelraBex.Modules.Payroll
         /// <param name="e">GridFilterEventArgs</param>
         public void OnGridFilterChanged(Syncfusion.UI.Xaml.Grid.GridFilterEventArgs e)
         {
-            // When no filter is left, every day flag is cleared so the checkboxes match a grid
+            // When no filter is left, every day flag is set so the checkboxes match a grid
             // with no weekday filter.
             if (e.FilterPredicates.Count == 0)
             {
                 for (var i = 0; i < MissingDaysToShow.Count; i++)
                 {
-                    MissingDaysToShow[i] = false;
+                    MissingDaysToShow[i] = true;
                 }
 
                 return;

@@ -167,10 +167,10 @@ public partial class W2FormsViewModel : GaltezaBaseViewModel
                     w2Record.Employee = emplookup;
                     var createdW2Pays = _taxData.ThirdPartyPayTable.Rows.Where(tpp => tpp.EmpNbr.Equals(tppEmployee, StringComparison.OrdinalIgnoreCase)).ToList();
                     var subTotal = createdW2Pays.Sum(sm => sm.PayAmount);
-                    // FicaExempt == false leaves out rows where the flag is null as well as rows
-                    // where it is true. Only explicit non-exempt pay counts toward social security
+                    // Only rows marked FICA exempt are left out; a null flag counts as not exempt,
+                    // as in the quarterly calculation, so that pay counts toward social security
                     // and Medicare wages.
-                    var taxableSubTotal = createdW2Pays.Where(em => em.FicaExempt == false).Sum(sm => sm.PayAmount);
+                    var taxableSubTotal = createdW2Pays.Where(em => em.FicaExempt != true).Sum(sm => sm.PayAmount);
                     // Sums over nullable amounts return null when every value is null, so each
                     // total falls back to 0.
                     w2Record.WagesTipsOther = subTotal ?? 0;
@@ -316,12 +316,13 @@ public partial class W2FormsViewModel : GaltezaBaseViewModel
                         firstRecord.Local.AddRange(record.Local);
                     }
 
-                    // QOP is put back only when no TT entry was found.
+                    // The TT and QOP entries are each put back when found.
                     if (topFoundRecord != null)
                     {
                         firstRecord.Box12.Add(topFoundRecord);
                     }
-                    else if (bottomFoundRecord != null)
+
+                    if (bottomFoundRecord != null)
                     {
                         firstRecord.Box14.Add(bottomFoundRecord);
                     }
@@ -626,15 +627,16 @@ public partial class W2FormsViewModel : GaltezaBaseViewModel
         }
         catch (Exception exc)
         {
-            // After an error the code still goes on to save and reload, so whatever rows were
-            // built before the failure are written.
+            // After an error the run stops without saving, so rows built before the failure are
+            // not written.
             HideBusy(true);
             _logger?.LogError(exc, "An error occurred while calculating the W2s.");
             WpfMessageBox.Show(WpfWindow, "An error occurred while calculating the W2s. Please try again.","W2 Calculation Error",
                 MessageBoxButton.OK, MessageBoxImage.Error, exception: exc);
+            return;
         }
 
-        // This save runs after both a completed run and a caught error, but not after a cancel or
+        // This save runs only after a completed run, not after a caught error, a cancel or
         // an early return.
         await W2Records.UpdateAsync();
         await CalculatedW2RecordsTable.PrepareWahooQueryAndReadResults($"SELECT * from PRW2 where pryear={w2EndDate.Year}");
