@@ -226,31 +226,9 @@ public partial class RenumberChecksViewModel : GaltezaBaseViewModel
             // shift is the amount that we will shift the numbers, positive or negative.
             int? shift = NewStartingCheckNbr - StartingCheckNbr;
             
-            // use check nbrs that are in the reange to figure out the starting range to look for checks.
-            var existingChecks = new WahooTable<GLTrans>();
-            WahooTableConfiguration(existingChecks);
-            // Check and voucher numbers are text, so both are left-padded with zeros to 16
-            // characters to make the string comparison match numeric order. For example, 987
-            // becomes 0000000000000987 and sorts below 0000000000001002, while unpadded '987'
-            // would sort above '1002'.
-            var query1 = $"SELECT (RIGHT(REPLICATE('0', 16) + LTRIM(RTRIM(VoucherNbr)), 16)) AS PaddedVoucherNbr, * " +
-                         $"FROM {nameof(GLTrans)} WHERE SOE = 'AP' AND SOEType = 'PAY' AND ISNUMERIC(CheckNbr)=1 AND Flag4 = {SelectedBankId} " +
-                         $"AND RIGHT(REPLICATE('0', 16) + LTRIM(RTRIM(CheckNbr)), 16) >= '{StartingCheckNbr?.ToString().PadLeft(16, '0')}' " + 
-                         $"AND RIGHT(REPLICATE('0', 16) + LTRIM(RTRIM(CheckNbr)), 16) <= '{EndingCheckNbr?.ToString().PadLeft(16, '0')}' " +
-                         $"ORDER BY PaddedVoucherNbr";
-            // The direction of the ordering follows the sign of the shift. The only value read
-            // from these rows below is the smallest voucher number, so the order does not change
-            // that result.
-            if (shift < 0)
-            {
-                query1 += " DESC "; // sort descending if shifting negatively
-            }
-
-            await existingChecks.PrepareWahooQueryAndReadResults(query1);
             // The destination range starts at the old starting check number plus the shift, which
             // is the new starting check number. For example, with a starting check of 1001 and a
             // shift of -100, the destination start is 901.
-            var tmpNewStartVoucherNbr = int.Parse(existingChecks.Rows.MinBy(rw => int.Parse(rw.VoucherNbr ?? "0"))?.VoucherNbr ?? "0");
             int? newStartVoucherNbr = StartingCheckNbr + shift;
 
             // The destination end is the old ending check number plus the shift. For example, with

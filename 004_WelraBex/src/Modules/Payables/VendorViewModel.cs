@@ -718,12 +718,6 @@ namespace WelraBex.Modules.Payables
                         // The vendor row is written first, so this sets VendFileId on each
                         // contact, which matters most for a new vendor.
                         vc.ContactLink = param.VendFileId;
-                        if (string.IsNullOrEmpty(vc.Name))
-                        {
-                            WpfMessageBox.Show(WpfWindow, "Each vendor contact must have a name.", "Cannot save", MessageBoxButton.OK, MessageBoxImage.Warning);
-                            HideBusy();
-                            return false;
-                        }
                     }
                     // After the write, each contact is marked as loaded so it no longer counts as
                     // a pending change.
