@@ -6,6 +6,7 @@ using Galteza.Data.Tables;
 using Microsoft.Extensions.Logging.Abstractions;
 using Program.Tests.DocumentManager;
 using Program.Tests.SharedCode;
+using WahooORM;
 using WelraBex.Modules.HumanResources;
 using Xunit;
 
@@ -38,6 +39,28 @@ public class AcaFormsTests : IClassFixture<CogPortalFixture>
         "Healthcare1094CData (Year INT PRIMARY KEY, NumFormsFiled INT)",
     ];
 
+    // The employer the e-files name, in the organization settings; the returned action puts the settings back.
+    internal static Action SetEmployer()
+    {
+        var settings = (AppSettings.OrgLegalName, AppSettings.OrgEmployerIdNumber, AppSettings.OrgAddressLine1, AppSettings.OrgAddressLine2,
+            AppSettings.OrgCity, AppSettings.OrgState, AppSettings.OrgZip, AppSettings.OrgContactName, AppSettings.OrgMainPhone);
+        (AppSettings.OrgLegalName, AppSettings.OrgEmployerIdNumber, AppSettings.OrgAddressLine1, AppSettings.OrgAddressLine2, AppSettings.OrgCity,
+            AppSettings.OrgState, AppSettings.OrgZip, AppSettings.OrgContactName, AppSettings.OrgMainPhone) =
+            ("Village of Elm", "38-1234567", "10 Hall St", null, "Elm", "MI", "48000", "Pat Clerk", "555-555-0100");
+        return () =>
+            (AppSettings.OrgLegalName, AppSettings.OrgEmployerIdNumber, AppSettings.OrgAddressLine1, AppSettings.OrgAddressLine2, AppSettings.OrgCity,
+                AppSettings.OrgState, AppSettings.OrgZip, AppSettings.OrgContactName, AppSettings.OrgMainPhone) = settings;
+    }
+
+    // The tax reporting screen the forms window is opened from, with the plans its OnLoadedAsync reads.
+    internal static async Task<HealthcareTaxReportingViewModel> OpenReportingAsync(PortalSqlCalls conn)
+    {
+        var reporting = new HealthcareTaxReportingViewModel(null) { WahooConnection = conn };
+        reporting.WahooTableConfiguration(reporting.HealthcarePlanList);
+        await reporting.HealthcarePlanList.PrepareWahooQueryAndReadResults("select * from HealthcarePlans");
+        return reporting;
+    }
+
     [Fact]
     public async Task Efile_1094C_for_the_picked_1095C_employee_writes_her_form_and_its_manifest()
     {
@@ -54,19 +77,12 @@ public class AcaFormsTests : IClassFixture<CogPortalFixture>
                 "INSERT INTO IrsHealthDetails (EmpNbr, OfferCode, MonthlyShareAmt, SafeHarborCode, MonthCode) VALUES (@p0, @p1, @p2, @p3, @p4)",
                 ["100", "1E", 95m, "2C", HealthcareTaxReportingViewModel.GetMonthCodeFromIndex(month)]);
 
-        var settings = (AppSettings.OrgLegalName, AppSettings.OrgEmployerIdNumber, AppSettings.OrgAddressLine1, AppSettings.OrgAddressLine2,
-            AppSettings.OrgCity, AppSettings.OrgState, AppSettings.OrgZip, AppSettings.OrgContactName, AppSettings.OrgMainPhone);
-        (AppSettings.OrgLegalName, AppSettings.OrgEmployerIdNumber, AppSettings.OrgAddressLine1, AppSettings.OrgAddressLine2, AppSettings.OrgCity,
-            AppSettings.OrgState, AppSettings.OrgZip, AppSettings.OrgContactName, AppSettings.OrgMainPhone) =
-            ("Village of Elm", "38-1234567", "10 Hall St", null, "Elm", "MI", "48000", "Pat Clerk", "555-555-0100");
+        var restoreSettings = SetEmployer();
         var folder = Directory.CreateTempSubdirectory("aca-efile-").FullName;
         AppContext.SetData(WpfDialogShim.ChosenFolderKey, folder);
         try
         {
-            // The tax reporting screen the forms window is opened from, with the plans its OnLoadedAsync reads.
-            var reporting = new HealthcareTaxReportingViewModel(null) { WahooConnection = conn };
-            reporting.WahooTableConfiguration(reporting.HealthcarePlanList);
-            await reporting.HealthcarePlanList.PrepareWahooQueryAndReadResults("select * from HealthcarePlans");
+            var reporting = await OpenReportingAsync(conn);
 
             var vm = new HealthCareReportViewModel(NullLogger<HealthCareReportViewModel>.Instance)
             {
@@ -105,8 +121,7 @@ public class AcaFormsTests : IClassFixture<CogPortalFixture>
         {
             AppContext.SetData(WpfDialogShim.ChosenFolderKey, null);
             Directory.Delete(folder, true);
-            (AppSettings.OrgLegalName, AppSettings.OrgEmployerIdNumber, AppSettings.OrgAddressLine1, AppSettings.OrgAddressLine2, AppSettings.OrgCity,
-                AppSettings.OrgState, AppSettings.OrgZip, AppSettings.OrgContactName, AppSettings.OrgMainPhone) = settings;
+            restoreSettings();
         }
     }
 
@@ -172,19 +187,13 @@ public class AcaMonthlyOfferEfileTests : IClassFixture<CogPortalFixture>
                 "INSERT INTO IrsHealthDetails (EmpNbr, OfferCode, MonthlyShareAmt, SafeHarborCode, MonthCode) VALUES (@p0, @p1, @p2, @p3, @p4)",
                 ["100", "1E", 95m, "2C", HealthcareTaxReportingViewModel.GetMonthCodeFromIndex(month)]);
 
-        var settings = (AppSettings.OrgLegalName, AppSettings.OrgEmployerIdNumber, AppSettings.OrgAddressLine1, AppSettings.OrgAddressLine2,
-            AppSettings.OrgCity, AppSettings.OrgState, AppSettings.OrgZip, AppSettings.OrgContactName, AppSettings.OrgMainPhone);
-        (AppSettings.OrgLegalName, AppSettings.OrgEmployerIdNumber, AppSettings.OrgAddressLine1, AppSettings.OrgAddressLine2, AppSettings.OrgCity,
-            AppSettings.OrgState, AppSettings.OrgZip, AppSettings.OrgContactName, AppSettings.OrgMainPhone) =
-            ("Village of Elm", "38-1234567", "10 Hall St", null, "Elm", "MI", "48000", "Pat Clerk", "555-555-0100");
+        var restoreSettings = AcaFormsTests.SetEmployer();
         var folder = Directory.CreateTempSubdirectory("aca-efile-").FullName;
         var correctionFolder = Directory.CreateTempSubdirectory("aca-correction-").FullName;
         AppContext.SetData(WpfDialogShim.ChosenFolderKey, folder);
         try
         {
-            var reporting = new HealthcareTaxReportingViewModel(null) { WahooConnection = conn };
-            reporting.WahooTableConfiguration(reporting.HealthcarePlanList);
-            await reporting.HealthcarePlanList.PrepareWahooQueryAndReadResults("select * from HealthcarePlans");
+            var reporting = await AcaFormsTests.OpenReportingAsync(conn);
 
             var vm = new HealthCareReportViewModel(NullLogger<HealthCareReportViewModel>.Instance)
             {
@@ -229,8 +238,7 @@ public class AcaMonthlyOfferEfileTests : IClassFixture<CogPortalFixture>
             AppContext.SetData(WpfDialogShim.ChosenFolderKey, null);
             Directory.Delete(folder, true);
             Directory.Delete(correctionFolder, true);
-            (AppSettings.OrgLegalName, AppSettings.OrgEmployerIdNumber, AppSettings.OrgAddressLine1, AppSettings.OrgAddressLine2, AppSettings.OrgCity,
-                AppSettings.OrgState, AppSettings.OrgZip, AppSettings.OrgContactName, AppSettings.OrgMainPhone) = settings;
+            restoreSettings();
         }
     }
 }

@@ -27,6 +27,30 @@ public class EmployeeInfoDeleteTests : IClassFixture<CogPortalFixture>
 
     public EmployeeInfoDeleteTests(CogPortalFixture portal) => _portal = portal;
 
+    // The view model reads the TTOC codes from the tax-table folder the installer makes; an empty one stands in.
+    internal static T WithTaxTableFolder<T>(Func<T> create)
+    {
+        var taxTablesExisted = Directory.Exists(GaltezaLocalFilePaths.TaxTablePath);
+        var commonDataExisted = Directory.Exists(GaltezaLocalFilePaths.CommonAppDataPath);
+        Directory.CreateDirectory(GaltezaLocalFilePaths.TaxTablePath);
+        try
+        {
+            return create();
+        }
+        finally
+        {
+            if (!taxTablesExisted)
+            {
+                Directory.Delete(GaltezaLocalFilePaths.TaxTablePath);
+            }
+
+            if (!commonDataExisted)
+            {
+                Directory.Delete(GaltezaLocalFilePaths.CommonAppDataPath);
+            }
+        }
+    }
+
     [Fact]
     public async Task An_employee_loaded_and_deleted_without_edits_is_deleted()
     {
@@ -52,27 +76,7 @@ public class EmployeeInfoDeleteTests : IClassFixture<CogPortalFixture>
             await conn.ExecuteNonQueryAsync(sql);
         }
 
-        // The view model reads the TTOC codes from the tax-table folder the installer makes; an empty one stands in.
-        var taxTablesExisted = Directory.Exists(GaltezaLocalFilePaths.TaxTablePath);
-        var commonDataExisted = Directory.Exists(GaltezaLocalFilePaths.CommonAppDataPath);
-        Directory.CreateDirectory(GaltezaLocalFilePaths.TaxTablePath);
-        EmployeeInfoViewModel vm;
-        try
-        {
-            vm = new EmployeeInfoViewModel(NullLogger<EmployeeInfoViewModel>.Instance) { WahooConnection = conn };
-        }
-        finally
-        {
-            if (!taxTablesExisted)
-            {
-                Directory.Delete(GaltezaLocalFilePaths.TaxTablePath);
-            }
-
-            if (!commonDataExisted)
-            {
-                Directory.Delete(GaltezaLocalFilePaths.CommonAppDataPath);
-            }
-        }
+        var vm = WithTaxTableFolder(() => new EmployeeInfoViewModel(NullLogger<EmployeeInfoViewModel>.Instance) { WahooConnection = conn });
 
         // What OnLoadedAsync does before its refresh (it opens its own connection and reads security rights).
         vm.WahooTableConfiguration(vm.DepartmentsTable);

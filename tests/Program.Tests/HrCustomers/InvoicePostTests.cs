@@ -68,10 +68,8 @@ public class InvoicePostTests : IClassFixture<CogPortalFixture>
         return conn;
     }
 
-    [Fact]
-    public async Task Adding_and_saving_an_invoice_writes_one_INV_header_with_its_lines_and_reloading_the_journal_shows_it()
+    internal static async Task<InvoicePostViewModel> OpenWindowAsync(PortalSqlCalls conn)
     {
-        using var conn = await ConnectAsync();
         StaticData.SysFiscalYearStartDate = new DateTime(2026, 1, 1);
         var chart = await AccountChangeTests.LoadChartAsync(conn);
         var vm = new InvoicePostViewModel(NullLogger<InvoicePostViewModel>.Instance, chart) { WahooConnection = conn };
@@ -91,7 +89,14 @@ public class InvoicePostTests : IClassFixture<CogPortalFixture>
         }
 
         typeof(CogPostBaseViewModel).GetField("_selectedSoe", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic)!.SetValue(vm, "ARI");
+        return vm;
+    }
 
+    [Fact]
+    public async Task Adding_and_saving_an_invoice_writes_one_INV_header_with_its_lines_and_reloading_the_journal_shows_it()
+    {
+        using var conn = await ConnectAsync();
+        var vm = await OpenWindowAsync(conn);
         vm.SelectedJournalNumber = "Next Journal";
         vm.EffDate = new DateTime(2026, 3, 2);
         Assert.True(await vm.OnLoadJournalAsync(false, false, "ARI"));
@@ -162,24 +167,7 @@ public class InvoicePostPendingJournalTests : IClassFixture<CogPortalFixture>
             "('ARI', 'INV', 501, 8, 1, '101', '115', 2, 0, NULL, NULL, '2026-03-02 00:00:00', '2026-03-02 00:00:00', '2026-04-01 00:00:00', 'ACME', '501', NULL, 'Acme Supply'), " +
             "('ARI', 'AR', 501, 8, 2, '101', '115', 2, 120, 3, 40, '2026-03-02 00:00:00', '2026-03-02 00:00:00', '2026-04-01 00:00:00', 'ACME', '501', 'MOW', 'Mowing'), " +
             "('ARI', 'REV', 501, 8, 3, '101', '626', 3, -120, 3, 40, '2026-03-02 00:00:00', '2026-03-02 00:00:00', '2026-04-01 00:00:00', 'ACME', '501', 'MOW', 'Mowing')");
-        StaticData.SysFiscalYearStartDate = new DateTime(2026, 1, 1);
-        var chart = await AccountChangeTests.LoadChartAsync(conn);
-        var vm = new InvoicePostViewModel(NullLogger<InvoicePostViewModel>.Instance, chart) { WahooConnection = conn };
-        // What the window's OnLoadedAsync sets up, as in the test above.
-        vm.PostingJournal = (PostJournal)Activator.CreateInstance(typeof(PostJournal), StaticData.GaltezaUserId, conn, null, MenuId.InvoicePost)!;
-        vm.WahooTableConfiguration(vm.CustomersTable);
-        vm.WahooTableConfiguration(vm.BillCodesTable);
-        vm.WahooTableConfiguration(vm.PaymentTransactions);
-        vm.WahooTableConfiguration(vm.JournalNumberTable);
-        await vm.CustomersTable.PrepareWahooQueryAndReadResults("SELECT CustomerCode, CustomerName, CustomerStatus, DaysBeforeDue FROM Customers WHERE CustomerType='Accts Receivable'");
-        await vm.BillCodesTable.PrepareWahooQueryAndReadResults("SELECT * FROM BillingCodes WHERE BillCodeType IN ('Accts Receivable', 'Sales Tax')");
-        foreach (var code in vm.BillCodesTable.Rows)
-        {
-            code.DebitAccount = chart.GetGlAcctsFromId(code.DebitAccountId);
-            code.CreditAccount = chart.GetGlAcctsFromId(code.CreditAccountId);
-        }
-
-        typeof(CogPostBaseViewModel).GetField("_selectedSoe", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic)!.SetValue(vm, "ARI");
+        var vm = await InvoicePostTests.OpenWindowAsync(conn);
         vm.SelectedJournalNumber = "8";
         Assert.True(await vm.OnLoadJournalAsync(false, false, "ARI"));
         var invoice = Assert.Single(vm.Invoices!);

@@ -59,10 +59,8 @@ public class PayablesPostTests : IClassFixture<CogPortalFixture>
         return conn;
     }
 
-    [Fact]
-    public async Task Posting_an_invoice_writes_balanced_distribution_and_payable_rows_and_commits_them()
+    internal static async Task<(PayablesPostViewModel Vm, GlAcctData Chart, FirstErrorLogger<PayablesPostViewModel> Logger)> OpenWindowAsync(PortalSqlCalls conn)
     {
-        using var conn = await ConnectAsync();
         StaticData.SysFiscalYearStartDate = new DateTime(2026, 1, 1);
         var chart = await AccountChangeTests.LoadChartAsync(conn);
         var logger = new FirstErrorLogger<PayablesPostViewModel>();
@@ -91,6 +89,14 @@ public class PayablesPostTests : IClassFixture<CogPortalFixture>
             StaticCode.UserMenuList = menus;
         }
 
+        return (vm, chart, logger);
+    }
+
+    [Fact]
+    public async Task Posting_an_invoice_writes_balanced_distribution_and_payable_rows_and_commits_them()
+    {
+        using var conn = await ConnectAsync();
+        var (vm, chart, logger) = await OpenWindowAsync(conn);
         Assert.True(vm.CanAddItem);
         vm.SelectedJournalNumber = "Next Journal";
         vm.EffDate = new DateTime(2026, 3, 2);
@@ -150,30 +156,7 @@ public class PayablesPostReopenTests : IClassFixture<CogPortalFixture>
     public async Task A_paid_invoice_over_two_funds_saves_again_unchanged_and_keeps_its_stored_discounts()
     {
         using var conn = await new PayablesPostTests(_portal).ConnectAsync();
-        StaticData.SysFiscalYearStartDate = new DateTime(2026, 1, 1);
-        var chart = await AccountChangeTests.LoadChartAsync(conn);
-        var logger = new FirstErrorLogger<PayablesPostViewModel>();
-        var vm = new PayablesPostViewModel(logger, chart) { WahooConnection = conn };
-        // What the window's OnLoadedAsync (which needs the window) sets up, as in PayablesPostTests.
-        vm.PostingJournal = (PostJournal)Activator.CreateInstance(typeof(PostJournal), 1, conn, null, MenuId.Payables)!;
-        vm.WahooTableConfiguration(vm.VendorsTable);
-        vm.WahooTableConfiguration(vm.FundsTable);
-        vm.WahooTableConfiguration(vm.PaymentTransactions);
-        vm.WahooTableConfiguration(vm.ApPrepayTable);
-        await vm.VendorsTable.PrepareWahooQueryAndReadResults("SELECT * FROM VendFile");
-        await vm.FundsTable.PrepareWahooQueryAndReadResults("SELECT AccountLink, AccountsPayableLink FROM Funds");
-        foreach (var fund in vm.FundsTable.Rows)
-            fund.FundNumber = chart.GetGlAcctsFromId(fund.AccountLink)?.Acct1;
-        var menus = StaticCode.UserMenuList;
-        StaticCode.UserMenuList = [new MenuItem { MenuIdentifier = (int)MenuId.AccountsPayable, MenuItems = [new MenuItem { MenuIdentifier = (int)MenuId.AccountsPayablePost, CanChange = true }] }];
-        try
-        {
-            vm.RefreshUserSecurityRights(MenuId.AccountsPayablePost);
-        }
-        finally
-        {
-            StaticCode.UserMenuList = menus;
-        }
+        var (vm, chart, logger) = await PayablesPostTests.OpenWindowAsync(conn);
 
         // Journal 41: invoice A-1 of 500 with a 10 discount, 350 on fund 101 and 150 on fund 202, committed.
         vm.SelectedJournalNumber = "Next Journal";

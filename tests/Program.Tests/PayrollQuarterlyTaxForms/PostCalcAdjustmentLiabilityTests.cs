@@ -21,18 +21,23 @@ public class PostCalcAdjustmentLiabilityTests : IClassFixture<CogPortalFixture>
 
 	public PostCalcAdjustmentLiabilityTests(CogPortalFixture portal) => _portal = portal;
 
+	// GLTrans, DedHist, PayrollInfo and PRTypes as PrTaxData.LoadTaxData reads them; each test adds its own PRThirdPartyPay.
+	internal static readonly string[] TaxDataTables =
+	[
+		"CREATE TABLE GLTrans (TransactionId INTEGER PRIMARY KEY AUTOINCREMENT, SOE NVARCHAR(5), SOEType NVARCHAR(5), Taxable BIT, Amount DECIMAL(18,2), EmpNbr NVARCHAR(10), " +
+		"Flag4 INT, HrsType NVARCHAR(10), ReferenceId INT)",
+		"CREATE TABLE DedHist (DedHistID INTEGER PRIMARY KEY AUTOINCREMENT, EmpNbr NVARCHAR(10), DedCode NVARCHAR(10), CalcType INT, Amount DECIMAL(18,2), " +
+		"PostCalcAdjustment DECIMAL(18,2), PayrollID INT, EffDate DATETIME, ExemptFlag BIT, DeferredCompFlag BIT)",
+		"CREATE TABLE PayrollInfo (PayrollInfoId INTEGER PRIMARY KEY AUTOINCREMENT, PayrollID INT, PayDate DATETIME, LowEarningsEffDate DATETIME, HighEarningsEffDate DATETIME)",
+		"CREATE TABLE PRTypes (PRTypesId INTEGER PRIMARY KEY AUTOINCREMENT, PRCode NVARCHAR(10), W2LineId INT)",
+	];
+
 	[Fact]
 	public async Task A_check_with_a_post_calculation_adjustment_has_its_liability_equal_its_total_tax()
 	{
 		using var conn = _portal.Connect();
-		foreach (var sql in new[]
+		foreach (var sql in TaxDataTables.Concat(new[]
 		{
-			"CREATE TABLE GLTrans (TransactionId INTEGER PRIMARY KEY AUTOINCREMENT, SOE NVARCHAR(5), SOEType NVARCHAR(5), Taxable BIT, Amount DECIMAL(18,2), EmpNbr NVARCHAR(10), " +
-			"Flag4 INT, HrsType NVARCHAR(10), ReferenceId INT)",
-			"CREATE TABLE DedHist (DedHistID INTEGER PRIMARY KEY AUTOINCREMENT, EmpNbr NVARCHAR(10), DedCode NVARCHAR(10), CalcType INT, Amount DECIMAL(18,2), " +
-			"PostCalcAdjustment DECIMAL(18,2), PayrollID INT, EffDate DATETIME, ExemptFlag BIT, DeferredCompFlag BIT)",
-			"CREATE TABLE PayrollInfo (PayrollInfoId INTEGER PRIMARY KEY AUTOINCREMENT, PayrollID INT, PayDate DATETIME, LowEarningsEffDate DATETIME, HighEarningsEffDate DATETIME)",
-			"CREATE TABLE PRTypes (PRTypesId INTEGER PRIMARY KEY AUTOINCREMENT, PRCode NVARCHAR(10), W2LineId INT)",
 			"CREATE TABLE PRThirdPartyPay (PRThirdPartyPayId INTEGER PRIMARY KEY AUTOINCREMENT, EmpNbr NVARCHAR(10), EffDate DATETIME)",
 			"INSERT INTO PRTypes (PRCode, W2LineId) VALUES ('REG', 1)",
 			// Payroll 7 paid on 15 January: 1,000 wages; federal 120 adjusted to 100 after the calculation, FICA 62, Medicare 14.50.
@@ -40,7 +45,7 @@ public class PostCalcAdjustmentLiabilityTests : IClassFixture<CogPortalFixture>
 			"INSERT INTO GLTrans (SOE, SOEType, Taxable, Amount, EmpNbr, Flag4, HrsType) VALUES ('pr', 'pr', 1, 1000, '100', 7, 'REG')",
 			"INSERT INTO DedHist (EmpNbr, DedCode, CalcType, Amount, PostCalcAdjustment, PayrollID, EffDate) VALUES " +
 			"('100', 'FIT', 1, 120, 100, 7, '2025-01-15 00:00:00'), ('100', 'FICA', 2, 62, NULL, 7, '2025-01-15 00:00:00'), ('100', 'MED', 18, 14.5, NULL, 7, '2025-01-15 00:00:00')",
-		})
+		}))
 			await conn.ExecuteNonQueryAsync(sql);
 
 		var culture = CultureInfo.CurrentCulture;

@@ -27,14 +27,8 @@ public class QuarterlyCalculationTests : IClassFixture<CogPortalFixture>
 	public async Task Recalculating_keeps_the_saved_rows_until_the_new_ones_are_saved_and_counts_unflagged_sick_pay_year_to_date()
 	{
 		using var conn = _portal.Connect();
-		foreach (var sql in new[]
+		foreach (var sql in PostCalcAdjustmentLiabilityTests.TaxDataTables.Concat(new[]
 		{
-			"CREATE TABLE GLTrans (TransactionId INTEGER PRIMARY KEY AUTOINCREMENT, SOE NVARCHAR(5), SOEType NVARCHAR(5), Taxable BIT, Amount DECIMAL(18,2), EmpNbr NVARCHAR(10), " +
-			"Flag4 INT, HrsType NVARCHAR(10), ReferenceId INT)",
-			"CREATE TABLE DedHist (DedHistID INTEGER PRIMARY KEY AUTOINCREMENT, EmpNbr NVARCHAR(10), DedCode NVARCHAR(10), CalcType INT, Amount DECIMAL(18,2), " +
-			"PostCalcAdjustment DECIMAL(18,2), PayrollID INT, EffDate DATETIME, ExemptFlag BIT, DeferredCompFlag BIT)",
-			"CREATE TABLE PayrollInfo (PayrollInfoId INTEGER PRIMARY KEY AUTOINCREMENT, PayrollID INT, PayDate DATETIME, LowEarningsEffDate DATETIME, HighEarningsEffDate DATETIME)",
-			"CREATE TABLE PRTypes (PRTypesId INTEGER PRIMARY KEY AUTOINCREMENT, PRCode NVARCHAR(10), W2LineId INT)",
 			"CREATE TABLE PRThirdPartyPay (PRThirdPartyPayId INTEGER PRIMARY KEY AUTOINCREMENT, EmpNbr NVARCHAR(10), EffDate DATETIME, PayAmount DECIMAL(18,2), " +
 			"FedWH DECIMAL(18,2), FICAWH DECIMAL(18,2), MedWH DECIMAL(18,2), StateWH DECIMAL(18,2), CityWH DECIMAL(18,2), FicaExempt BIT)",
 			"CREATE TABLE Departments (DepartmentsId INTEGER PRIMARY KEY AUTOINCREMENT, MDFICAEmpNbr NVARCHAR(10), MDMEDEmpNbr NVARCHAR(10))",
@@ -54,7 +48,7 @@ public class QuarterlyCalculationTests : IClassFixture<CogPortalFixture>
 			"('100', '2025-02-14 00:00:00', 1000, 0, 62, 14.5, 0, 0, NULL)",
 			// The quarter's row from an earlier calculation.
 			"INSERT INTO PRTAX (PRYear, PRQtr, EmpNbr, SickPay, QTDFicaWages, YTDFicaWages) VALUES (2025, 1, '100', 0, 500, 500)",
-		})
+		}))
 			await conn.ExecuteNonQueryAsync(sql);
 
 		var culture = CultureInfo.CurrentCulture;

@@ -2,10 +2,11 @@ using System.Globalization;
 using System.IO;
 using System.Reflection;
 using CogUiFramework.Services;
-using Galteza.Data.Common;
 using Galteza.Data.Tables;
 using Microsoft.Extensions.Logging.Abstractions;
 using Program.Tests.DocumentManager;
+using Program.Tests.HrCustomers;
+using Program.Tests.PayrollQuarterlyTaxForms;
 using Program.Tests.SharedCode;
 using WahooORM;
 using WelraBex.Modules.Payroll;
@@ -33,14 +34,8 @@ public class W2ThirdPartySickPayTests : IClassFixture<CogPortalFixture>
 	public async Task Sick_pay_without_a_FICA_exempt_flag_is_social_security_and_Medicare_wages_on_its_W2()
 	{
 		using var conn = _portal.Connect();
-		foreach (var sql in new[]
+		foreach (var sql in PostCalcAdjustmentLiabilityTests.TaxDataTables.Concat(new[]
 		{
-			"CREATE TABLE GLTrans (TransactionId INTEGER PRIMARY KEY AUTOINCREMENT, SOE NVARCHAR(5), SOEType NVARCHAR(5), Taxable BIT, Amount DECIMAL(18,2), EmpNbr NVARCHAR(10), " +
-			"Flag4 INT, HrsType NVARCHAR(10), ReferenceId INT)",
-			"CREATE TABLE DedHist (DedHistID INTEGER PRIMARY KEY AUTOINCREMENT, EmpNbr NVARCHAR(10), DedCode NVARCHAR(10), CalcType INT, Amount DECIMAL(18,2), " +
-			"PostCalcAdjustment DECIMAL(18,2), PayrollID INT, EffDate DATETIME, ExemptFlag BIT, DeferredCompFlag BIT)",
-			"CREATE TABLE PayrollInfo (PayrollInfoId INTEGER PRIMARY KEY AUTOINCREMENT, PayrollID INT, PayDate DATETIME, LowEarningsEffDate DATETIME, HighEarningsEffDate DATETIME)",
-			"CREATE TABLE PRTypes (PRTypesId INTEGER PRIMARY KEY AUTOINCREMENT, PRCode NVARCHAR(10), W2LineId INT)",
 			"CREATE TABLE PRThirdPartyPay (PRThirdPartyPayId INTEGER PRIMARY KEY AUTOINCREMENT, EmpNbr NVARCHAR(10), EffDate DATETIME, PayAmount DECIMAL(18,2), " +
 			"FedWH DECIMAL(18,2), FICAWH DECIMAL(18,2), MedWH DECIMAL(18,2), StateWH DECIMAL(18,2), CityWH DECIMAL(18,2), StateCode NVARCHAR(2), CityCode NVARCHAR(10), FicaExempt BIT)",
 			"CREATE TABLE PrFile (PrFileId INTEGER PRIMARY KEY AUTOINCREMENT, EmpNbr NVARCHAR(10), SSN NVARCHAR(11), FirstName NVARCHAR(20), LastName NVARCHAR(20), " +
@@ -54,25 +49,10 @@ public class W2ThirdPartySickPayTests : IClassFixture<CogPortalFixture>
 			"INSERT INTO PrFile (EmpNbr, SSN, FirstName, LastName, Type, ElectionWorkerFlag) VALUES ('100', '123-45-6789', 'Ann', 'Lee', 'R', 0)",
 			"INSERT INTO PRThirdPartyPay (EmpNbr, EffDate, PayAmount, FedWH, FICAWH, MedWH, StateWH, CityWH, FicaExempt) VALUES " +
 			"('100', '2025-02-14 00:00:00', 1000, 0, 62, 14.5, 0, 0, NULL)",
-		})
+		}))
 			await conn.ExecuteNonQueryAsync(sql);
 
-		// The view model reads the TTOC codes from the tax-table folder the installer makes; an empty one stands in.
-		var taxTablesExisted = Directory.Exists(GaltezaLocalFilePaths.TaxTablePath);
-		var commonDataExisted = Directory.Exists(GaltezaLocalFilePaths.CommonAppDataPath);
-		Directory.CreateDirectory(GaltezaLocalFilePaths.TaxTablePath);
-		W2FormsViewModel vm;
-		try
-		{
-			vm = new W2FormsViewModel(NullLogger<W2FormsViewModel>.Instance) { WahooConnection = conn };
-		}
-		finally
-		{
-			if (!taxTablesExisted)
-				Directory.Delete(GaltezaLocalFilePaths.TaxTablePath);
-			if (!commonDataExisted)
-				Directory.Delete(GaltezaLocalFilePaths.CommonAppDataPath);
-		}
+		var vm = EmployeeInfoDeleteTests.WithTaxTableFolder(() => new W2FormsViewModel(NullLogger<W2FormsViewModel>.Instance) { WahooConnection = conn });
 
 		// The year's tax table, which the year change reads (its handler runs without being waited for, so the test
 		// hands the table over and picks the year without it; the calculation loads the year's tax data itself).
