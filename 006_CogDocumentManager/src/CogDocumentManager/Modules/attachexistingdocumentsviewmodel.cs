@@ -108,7 +108,8 @@ public partial class AttachExistingDocumentsViewModel : CogBaseWindowViewModel
     //Observable property to track if search criteria has been turned on
     [ObservableProperty] private bool _isSearchAll = true;
     /// <summary>
-    /// These flags only guard each other through the change handlers below.
+    /// These flags guard each other through the change handlers below and choose what the search
+    /// matches.
     /// </summary>
     [ObservableProperty] private bool _isSearchDescription;
     [ObservableProperty] private bool _isSearchContent;
@@ -180,10 +181,12 @@ public partial class AttachExistingDocumentsViewModel : CogBaseWindowViewModel
             }
             else
             {
-                // Matches the text anywhere in the scanned text, ignoring case. A document with no
-                // OCR results never matches a non-empty search.
+                // Matches the text anywhere in the scanned text and/or the description, per the
+                // search criteria, ignoring case. A document with no such value never matches a
+                // non-empty search.
                 DisplayDocumentFiles = filteredDocs.Where(wh =>
-                    wh.OcrResults?.Contains(SearchText, StringComparison.OrdinalIgnoreCase) ?? false).ToObservableCollection();
+                    ((IsSearchAll || IsSearchContent) && (wh.OcrResults?.Contains(SearchText, StringComparison.OrdinalIgnoreCase) ?? false)) ||
+                    ((IsSearchAll || IsSearchDescription) && (wh.DisplayName?.Contains(SearchText, StringComparison.OrdinalIgnoreCase) ?? false))).ToObservableCollection();
             }
             
             // SortOptions keeps at most one true entry, so IndexOf finds the active sort. A new
@@ -246,9 +249,10 @@ public partial class AttachExistingDocumentsViewModel : CogBaseWindowViewModel
             // date, 3 size.
             var intVal = SafeConverters.SafeConvertStringToInt(field);
 
-            // Selecting the sort that is already active clears the grid's sort indicator and
-            // leaves DisplayDocumentFiles in its current order. Any other choice sorts now.
-            if (SortOptions[intVal])
+            // The binding has already set the clicked entry, so a chosen option (the active one
+            // too) sorts now. An entry that is off clears the grid's sort indicator and leaves
+            // DisplayDocumentFiles in its current order.
+            if (!SortOptions[intVal])
             {
                 var dataGrid = (WpfWindow as AttachExistingDocumentsWindow)?.DocumentsDataGrid;
                 
@@ -557,8 +561,8 @@ public partial class AttachExistingDocumentsViewModel : CogBaseWindowViewModel
         {
             if (isAscendingOrder)
             {
-                // Index 2 has no case in either switch, so sortDetails stays null and the grid
-                // sort is left untouched.
+                // An index with no case in either switch leaves sortDetails null and the grid
+                // sort untouched.
                 switch (sortOption)
                 {
                     case 0:
@@ -573,6 +577,11 @@ public partial class AttachExistingDocumentsViewModel : CogBaseWindowViewModel
                         DisplayDocumentFiles = DisplayDocumentFiles.OrderBy(ob => ob.FileDate).ToObservableCollection();
                         sortDetails = new SortColumnDescription
                             { ColumnName = "FileDate", SortDirection = ListSortDirection.Ascending };
+                        break;
+                    case 2:
+                        DisplayDocumentFiles = DisplayDocumentFiles.OrderBy(ob => ob.EntryDate).ToObservableCollection();
+                        sortDetails = new SortColumnDescription
+                            { ColumnName = "EntryDate", SortDirection = ListSortDirection.Ascending };
                         break;
                     case 3:
                         DisplayDocumentFiles = DisplayDocumentFiles.OrderBy(ob => ob.FileSize).ToObservableCollection();
@@ -608,6 +617,11 @@ public partial class AttachExistingDocumentsViewModel : CogBaseWindowViewModel
                     DisplayDocumentFiles = DisplayDocumentFiles.OrderByDescending(ob => ob.FileDate).ToObservableCollection();
                     sortDetails = new SortColumnDescription
                         { ColumnName = "FileDate", SortDirection = ListSortDirection.Descending };
+                    break;
+                case 2:
+                    DisplayDocumentFiles = DisplayDocumentFiles.OrderByDescending(ob => ob.EntryDate).ToObservableCollection();
+                    sortDetails = new SortColumnDescription
+                        { ColumnName = "EntryDate", SortDirection = ListSortDirection.Descending };
                     break;
                 case 3:
                     DisplayDocumentFiles = DisplayDocumentFiles.OrderByDescending(ob => ob.FileSize).ToObservableCollection();
