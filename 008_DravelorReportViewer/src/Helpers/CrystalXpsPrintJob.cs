@@ -89,7 +89,7 @@ namespace DravelorReportViewer.Helpers
                         string.Format("DUPLEX={0}", (int)_printSettings.Duplex),
                         string.Format("COPIES={0}", _printSettings.Copies),
                         string.Format("COLLATE={0}", Convert.ToInt32(_printSettings.Collate)),
-                        string.Format("LANDSCAPE={0}", Convert.ToInt32(_printSettings.DefaultPageSettings.Landscape))
+                        string.Format("LANDSCAPE={0}", Convert.ToInt32(_pageSettings?.Landscape ?? _printSettings.DefaultPageSettings.Landscape))
                     };
                     // Each key=value pair is separated by a single space; values that may hold
                     // spaces are quoted.
