@@ -403,7 +403,7 @@ namespace DravelorReportViewer.ViewModel
         {
             DateTime dt;
             // When parsing fails, dt is DateTime.MinValue, and that value is still assigned.
-            DateTime.TryParse(paramData.StartText, out dt);
+            DateTime.TryParse(paramData.StartText, CultureInfo.InvariantCulture, DateTimeStyles.None, out dt);
             _dateSingleControl.ParameterValue = dt;
         }
 
@@ -419,7 +419,7 @@ namespace DravelorReportViewer.ViewModel
             foreach (var item in parameterValues)
             {
                 DateTime dt;
-                DateTime.TryParse(item.StartText, out dt);
+                DateTime.TryParse(item.StartText, CultureInfo.InvariantCulture, DateTimeStyles.None, out dt);
                 _dateSingleControl.ParameterValue = dt;
                 _dateSingleControl.SaveParameter = true;
             }
