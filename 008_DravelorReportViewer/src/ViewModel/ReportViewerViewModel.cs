@@ -893,6 +893,7 @@ namespace DravelorReportViewer.ViewModel
 					{
 						var err = ex;
 						ExceptionLogger.LogException<ReportViewerViewModel>(err);
+						_tmpCrystalReport = null;
 						ShowWait = false;
 						return;
 					}
@@ -910,7 +911,8 @@ namespace DravelorReportViewer.ViewModel
 					}
 
 					// These lines turn twips back into inches. For example, 720 * 100 / 1440 = 50,
-					// and 50 / 100 = 0.5. The results are stored as invariant-culture strings.
+					// and 50 / 100 = 0.5. The results are stored as current-culture strings, as the
+					// margin boxes show them and the user types them.
 					var tmp = _tmpCrystalReport.PrintOptions.PageMargins.topMargin * 100 / 1440.0;
 					var tmp1 = _tmpCrystalReport.PrintOptions.PageMargins.bottomMargin * 100 / 1440.0;
 					var tmp2 = _tmpCrystalReport.PrintOptions.PageMargins.leftMargin * 100 / 1440.0;
@@ -919,15 +921,15 @@ namespace DravelorReportViewer.ViewModel
 					tmp1 /= 100.0;
 					tmp2 /= 100.0;
 					tmp3 /= 100.0;
-					DefaultMargins = new ReportSavedMargins(tmp2.ToString(CultureInfo.InvariantCulture),
-						tmp3.ToString(CultureInfo.InvariantCulture), tmp1.ToString(CultureInfo.InvariantCulture),
-						tmp.ToString(CultureInfo.InvariantCulture))
+					DefaultMargins = new ReportSavedMargins(tmp2.ToString(CultureInfo.CurrentCulture),
+						tmp3.ToString(CultureInfo.CurrentCulture), tmp1.ToString(CultureInfo.CurrentCulture),
+						tmp.ToString(CultureInfo.CurrentCulture))
 					{
 						IsLandscape = _tmpCrystalReport.PrintOptions.PaperOrientation == PaperOrientation.Landscape
 					};
-					CustomMargins = new ReportSavedMargins(tmp2.ToString(CultureInfo.InvariantCulture),
-						tmp3.ToString(CultureInfo.InvariantCulture), tmp1.ToString(CultureInfo.InvariantCulture),
-						tmp.ToString(CultureInfo.InvariantCulture))
+					CustomMargins = new ReportSavedMargins(tmp2.ToString(CultureInfo.CurrentCulture),
+						tmp3.ToString(CultureInfo.CurrentCulture), tmp1.ToString(CultureInfo.CurrentCulture),
+						tmp.ToString(CultureInfo.CurrentCulture))
 					{
 						IsLandscape = _tmpCrystalReport.PrintOptions.PaperOrientation == PaperOrientation.Landscape
 					};
