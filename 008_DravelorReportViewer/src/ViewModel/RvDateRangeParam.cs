@@ -128,12 +128,18 @@ internal class RvDateRangeParam : ReportViewerParameter
         }
 
 
-        // Dates are compared only when both ends are bounded. Convert.ToDateTime uses the current
-        // culture and throws on text it cannot parse.
+        // Dates are compared only when both ends are bounded. The text is parsed with the current
+        // culture, and text that cannot be parsed is reported as a validation message.
         if (!theRange.NoStartCheck && !theRange.NoEndCheck)
         {
-            var start = Convert.ToDateTime(theRange.StartText);
-            var end = Convert.ToDateTime(theRange.EndText);
+            if (!DateTime.TryParse(theRange.StartText, out var start) ||
+                !DateTime.TryParse(theRange.EndText, out var end))
+            {
+                msgBoxService.ShowWithResult(windowOwner,
+                    "The starting or ending date is not a valid date. Please fix and try again",
+                    "Parameter Validation", MsgBoxButton.OK, MsgBoxImage.Exclamation);
+                return false;
+            }
             if (DateTime.Compare(start, end) > 0)
             {
                 msgBoxService.ShowWithResult(windowOwner,
