@@ -55,6 +55,8 @@ internal class RvStringRangeParam : ReportViewerParameter
         foreach (var savedParamRangeItem in parameterValues)
         {
             _stringRangeControl.Range = savedParamRangeItem;
+            _stringRangeControl.StartValue = savedParamRangeItem.StartText ?? string.Empty;
+            _stringRangeControl.EndValue = savedParamRangeItem.EndText ?? string.Empty;
             _stringRangeControl.SaveParameter = true;
             _stringRangeControl.NoEndValue = savedParamRangeItem.NoEndCheck;
             _stringRangeControl.NoStartValue = savedParamRangeItem.NoStartCheck;
@@ -74,7 +76,7 @@ internal class RvStringRangeParam : ReportViewerParameter
         string connectionString)
     {
         CrystalParameter.CurrentValues.Clear();
-        var theRange = _stringRangeControl.Range;
+        var theRange = GetParameterData();
         theRange.NoEndCheck = _stringRangeControl.NoEndValue;
         theRange.NoStartCheck = _stringRangeControl.NoStartValue;
         var parmValue = new ParameterRangeValue();
@@ -186,6 +188,8 @@ internal class RvStringRangeParam : ReportViewerParameter
                 EndText = data
             };
             _stringRangeControl.Range = newRangeItems;
+            _stringRangeControl.StartValue = data;
+            _stringRangeControl.EndValue = data;
             break;
         }
     }
