@@ -160,17 +160,23 @@ namespace DravelorReportViewer.ViewModel
                         try
                         {
                             sql = "select paydate from payrollinfo where payrollid=@payrollid";
-                            SqlConnection conn = new SqlConnection(connectionString);
-                            conn.Open();
-
-                            SqlCommand Cmd = new SqlCommand(sql, conn);
-                            Cmd.Parameters.AddWithValue("@payrollid", (object)pDiscreteValue.Value?.ToString() ?? DBNull.Value);
-                            SqlDataReader SDR = Cmd.ExecuteReader();
                             string pdstring = "";
-                            // When several rows match, the last row read wins.
-                            while (SDR.Read())
+                            using (SqlConnection conn = new SqlConnection(connectionString))
                             {
-                                pdstring = SDR[0].ToString().Trim();
+                                conn.Open();
+
+                                using (SqlCommand Cmd = new SqlCommand(sql, conn))
+                                {
+                                    Cmd.Parameters.AddWithValue("@payrollid", (object)pDiscreteValue.Value?.ToString() ?? DBNull.Value);
+                                    using (SqlDataReader SDR = Cmd.ExecuteReader())
+                                    {
+                                        // When several rows match, the last row read wins.
+                                        while (SDR.Read())
+                                        {
+                                            pdstring = SDR[0].ToString().Trim();
+                                        }
+                                    }
+                                }
                             }
 
                             // pDV keeps no value when no row comes back or the paydate is blank;
