@@ -31,10 +31,9 @@ namespace DravelorReportViewer.Views.ParameterControls
         {
             // A DatePicker change before Range is assigned has nowhere to go and is dropped.
             if(((DateRange)sender).Range == null) return;
-            // A cleared picker gives null, and GetValueOrDefault then writes DateTime.MinValue's
-            // date rather than an empty string.
+            // A cleared picker gives null, which is written as an empty string.
             var value = e.NewValue as DateTime?;
-            ((DateRange)sender).Range.StartText = value.GetValueOrDefault().Date.ToShortDateString();
+            ((DateRange)sender).Range.StartText = value.HasValue ? value.Value.Date.ToShortDateString() : string.Empty;
         }
 
         public static readonly DependencyProperty EndValueProperty = DependencyProperty.Register("EndValue", typeof(DateTime?), typeof(DateRange), new PropertyMetadata(EndValuePropertyChangedCallback));
@@ -48,7 +47,7 @@ namespace DravelorReportViewer.Views.ParameterControls
         {
             if(((DateRange)sender).Range == null) return;
             var value = e.NewValue as DateTime?;
-            ((DateRange)sender).Range.EndText = value.GetValueOrDefault().Date.ToShortDateString();
+            ((DateRange)sender).Range.EndText = value.HasValue ? value.Value.Date.ToShortDateString() : string.Empty;
         }
 
         /// <summary>
