@@ -176,19 +176,16 @@ namespace DravelorReportViewer.Views.ParameterControls
         }
 
         /// <summary>
-        /// Removes the selected row when there is one. Otherwise it removes the row whose X button
-        /// raised the event, taken from that button's DataContext.
+        /// Removes the row whose X button raised the event, taken from that button's DataContext.
+        /// Otherwise it removes the selected row when there is one.
         /// </summary>
         private void delbtn_Click(object sender, RoutedEventArgs e)
         {
-            if (SelectedParameterItem != null)
+            var bbtn = e.Source as Button;
+            if (bbtn?.DataContext is CrystalRangeParameterItem item)
+                CrystalParameterItemList.Remove(item);
+            else if (SelectedParameterItem != null)
                 CrystalParameterItemList.Remove(SelectedParameterItem);
-            else
-            {
-                var bbtn = e.Source as Button;
-                if (bbtn?.DataContext is CrystalRangeParameterItem item)
-                    CrystalParameterItemList.Remove(item);
-            }
         }
 
         #endregion // Event Handlers
