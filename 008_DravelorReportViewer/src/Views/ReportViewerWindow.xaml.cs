@@ -87,12 +87,14 @@ namespace DravelorReportViewer.Views
                 Application.Current.Shutdown();
                 return;
             }
+#if DEBUG
             if (string.IsNullOrEmpty(_userId) && string.IsNullOrEmpty(_password))
             {
                 //for debugging only
                 _userId = "ReportUser";
                 _password = "<password>";
             }
+#endif
             GlobalStorage.SetConnection(_userId, _password, _serverName, new IniFile(GaltezaLocalFilePaths.GlobalSettingsIniFilePath));
             // The wait cursor stays up for view-model construction and InitializeComponent, and is
             // restored when the using block ends.
