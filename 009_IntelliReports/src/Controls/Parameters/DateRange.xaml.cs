@@ -85,9 +85,8 @@ namespace IntelliReports.Controls.Parameters
             // never written into it.
             if (control?.Range == null) return;
 
-            // A cleared date is written as the short date of DateTime.MinValue rather than as
-            // empty text, so Range's StartText is never left empty by this callback.
-            control.Range.StartText = (e.NewValue as DateTime? ?? System.DateTime.MinValue).Date.ToShortDateString();
+            // A cleared date is written as empty text, not as the short date of DateTime.MinValue.
+            control.Range.StartText = (e.NewValue as DateTime?)?.Date.ToShortDateString() ?? string.Empty;
         }
 
         /// <summary>
@@ -100,9 +99,8 @@ namespace IntelliReports.Controls.Parameters
             var control = sender as DateRange;
             if (control?.Range == null) return;
 
-            // Same as the start callback: a null end date becomes the short date of
-            // DateTime.MinValue.
-            control.Range.EndText = (e.NewValue as DateTime? ?? System.DateTime.MinValue).Date.ToShortDateString();
+            // As in the start callback, a null end date is written as empty text.
+            control.Range.EndText = (e.NewValue as DateTime?)?.Date.ToShortDateString() ?? string.Empty;
         }
 
         /// <summary>
