@@ -89,7 +89,7 @@ namespace IntelliReports.Controls.Parameters
                             int.TryParse(comboBoxStart.Text, out intResult);
                         }
 
-                        value = intResult;
+                        value = comboBoxStart.Text == string.Empty ? null : (int?)intResult;
                     }
 
                     SetValue(StartValueProperty, value);
@@ -174,7 +174,7 @@ namespace IntelliReports.Controls.Parameters
                             int.TryParse(comboBoxEnd.Text, out intResult);
                         }
 
-                        value = intResult;
+                        value = comboBoxEnd.Text == string.Empty ? null : (int?)intResult;
                     }
 
                     SetValue(EndValueProperty, value);
