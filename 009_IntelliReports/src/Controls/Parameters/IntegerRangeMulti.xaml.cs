@@ -49,7 +49,7 @@ namespace IntelliReports.Controls.Parameters
                     else
                     {
                         // its editable so the value could be a text string
-                        if (!value.HasValue && !IntegerRangeMultiParam.ClearingParameter ||
+                        if (!value.HasValue && !IntegerRangeMultiParam.ClearingParameter && !string.IsNullOrEmpty(comboBoxStart.Text) ||
                             value.HasValue && comboBoxStart.Text != string.Empty &&
                             comboBoxStart.SelectedItem != null &&
                             ((StringItem)comboBoxStart.SelectedItem)?.DisplayValue != comboBoxStart.Text)
@@ -99,7 +99,7 @@ namespace IntelliReports.Controls.Parameters
                     {
                         // Same rule as StartValue: on an editable list combo the typed text can
                         // override the incoming value, and unparsable text becomes 0.
-                        if (!value.HasValue && !IntegerRangeMultiParam.ClearingParameter ||
+                        if (!value.HasValue && !IntegerRangeMultiParam.ClearingParameter && !string.IsNullOrEmpty(comboBoxEnd.Text) ||
                             value.HasValue && comboBoxEnd.Text != string.Empty &&
                             comboBoxEnd.SelectedItem != null &&
                             ((StringItem)comboBoxEnd.SelectedItem)?.DisplayValue != comboBoxEnd.Text)
@@ -220,11 +220,11 @@ namespace IntelliReports.Controls.Parameters
             string s = StartValue?.ToString();
             string r = EndValue?.ToString();
 
-            // The order check runs only when both bounds are expected. It compares the text forms
-            // of the values, not the numbers. On failure only the end value is cleared.
+            // The order check runs only when both bounds are expected. It compares the numeric
+            // values. On failure only the end value is cleared.
             if (!NoStartValue && !NoEndValue)
             {
-                if ((string.Compare(s, r, StringComparison.OrdinalIgnoreCase) > 0))
+                if (StartValue > EndValue)
                 {
                     _ = WpfMessageBox.Show("The starting value cannot be greater than the ending value", "Validation Problem", MessageBoxButton.OK, MessageBoxImage.Warning);
                     EndValue = null;
@@ -317,7 +317,8 @@ namespace IntelliReports.Controls.Parameters
 
             if (!nosCheck && !neCheck)
             {
-                if ((string.Compare(s, r, StringComparison.OrdinalIgnoreCase) > 0))
+                bool bothInts = int.TryParse(s, out int startNum) & int.TryParse(r, out int endNum);
+                if (bothInts ? startNum > endNum : (string.Compare(s, r, StringComparison.OrdinalIgnoreCase) > 0))
                 {
                     _ = WpfMessageBox.Show("The starting value cannot be greater than the ending value", "Validation Problem", MessageBoxButton.OK, MessageBoxImage.Warning);
                     return;
