@@ -49,8 +49,8 @@ public partial class IntegerSingle : ReportParameterControlBase
             // is a limited value
             bool newItem = Int32.TryParse(comboBoxValue.Text, out int newValue);
             // When nothing is stored but text is present, the parsed text is used. Text that does
-            // not parse as Int32, such as "-" or "1.5", yields 0.
-            if (!valueProperty.HasValue && comboBoxValue.Text != string.Empty)
+            // not parse as Int32, such as "-" or "1.5", leaves no value.
+            if (!valueProperty.HasValue && comboBoxValue.Text != string.Empty && newItem)
                 valueProperty = newValue;
 
             if (valueProperty.HasValue)
@@ -234,7 +234,8 @@ public partial class IntegerSingle : ReportParameterControlBase
     private void comboBoxValue_PreviewTextInput(object sender, TextCompositionEventArgs e)
     {
         // The pattern admits digits, '.' and '-', so input like "1.5" or "--" gets through. The
-        // getter and setter parse such text with TryParse, which yields 0.
+        // setter parses such text with TryParse, which yields 0; with nothing stored, the getter
+        // leaves no value.
         e.Handled = !IsTextAllowed(e.Text);
     }
     private void comboBoxValue_TextBoxPasting(object sender, DataObjectPastingEventArgs e)
