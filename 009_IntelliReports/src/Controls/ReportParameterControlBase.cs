@@ -17,7 +17,7 @@ namespace IntelliReports.Controls
         /// Editing and navigation keys that every key filter lets through, even in the numbers-only
         /// filter.
         /// </summary>
-        private static readonly Key[] BackDownTabKeys = [Key.Back, Key.Tab, Key.Delete];
+        private static readonly Key[] BackDownTabKeys = [Key.Back, Key.Down, Key.Tab, Key.Delete];
         /// <summary>
         /// Decimal point and minus keys, from both the main keyboard and the keypad, that the
         /// numeric filter lets through as well as the digits.
@@ -188,7 +188,7 @@ namespace IntelliReports.Controls
         }
 
         /// <summary>
-        /// Returns true for letters, digits, keypad and Oem keys, and for Back, Tab and Delete,
+        /// Returns true for letters, digits, keypad and Oem keys, and for Back, Down, Tab and Delete,
         /// except the keys in OemQuotesAndSevenKeys. A false result leads IntegerRange to mark the
         /// key as handled, so the combo box never sees it.
         /// </summary>
