@@ -372,7 +372,7 @@ public class ReportController
                             {
                                 // Collects the command lines so they can be sorted and stored in
                                 // CogJPGCmd on the running report.
-                                jpgCmdStrList.Add((string)ddep1);
+                                jpgCmdStrList.Add(ddep1.Value);
                                 cmdString = ddep1.Value;
                             }
 
@@ -383,7 +383,7 @@ public class ReportController
 
                             // Finds the first .jpg whose file name starts with this report's
                             // number prefix. -1 means no image exists yet.
-                            int resFileNbr = Array.FindIndex(jpgFiles, s => s.Split('\\').Last().StartsWith(nbrString));
+                            int resFileNbr = Array.FindIndex(jpgFiles, s => Path.GetFileNameWithoutExtension(s).Split('_')[0] == nbrString);
 
                             // Each stale image is rebuilt by a separate IntelliReports.Exe started
                             // with the report's stored command line. This loop does not wait for
