@@ -804,10 +804,16 @@ namespace IntelliReports.Modules
 
                 try
                 {
-                    // The handler subscribes to a static event each time a report loads, and
-                    // nothing in this class removes it. The handler reads this instance's
+                    // The handler subscribes to a static event once per instance and is removed
+                    // when the window closes. The handler reads this instance's
                     // StimReport and CustomMargins when a print happens.
+                    StiOptions.Engine.GlobalEvents.ReportPrinting -= StimReport_Printing;
                     StiOptions.Engine.GlobalEvents.ReportPrinting += StimReport_Printing;
+                    if (WpfWindow != null)
+                    {
+                        WpfWindow.Closed -= WpfWindow_Closed;
+                        WpfWindow.Closed += WpfWindow_Closed;
+                    }
                     // The report loads only after the file path is fixed above. If no ReportDetail
                     // row matched, ReportFilePath stays empty and Load throws, which is caught
                     // below.
@@ -863,14 +869,14 @@ namespace IntelliReports.Modules
                     var left = reportMargins?.Left;
                     var right = reportMargins?.Right;
 
-                    // DefaultMargins keeps the margins from the report file as invariant-culture
-                    // strings. RestoreDefaultMargins and failed applies copy them back into
-                    // CustomMargins.
-                    DefaultMargins = new ReportSavedMargins(left?.ToString(CultureInfo.InvariantCulture),
-                        right?.ToString(CultureInfo.InvariantCulture), bottom?.ToString(CultureInfo.InvariantCulture), top?.ToString(CultureInfo.InvariantCulture));
+                    // DefaultMargins keeps the margins from the report file as current-culture
+                    // strings, the form ReadSavedMargins, the margin boxes and ApplyMargins use.
+                    // RestoreDefaultMargins and failed applies copy them back into CustomMargins.
+                    DefaultMargins = new ReportSavedMargins(left?.ToString(CultureInfo.CurrentCulture),
+                        right?.ToString(CultureInfo.CurrentCulture), bottom?.ToString(CultureInfo.CurrentCulture), top?.ToString(CultureInfo.CurrentCulture));
 
-                    CustomMargins = new ReportSavedMargins(left?.ToString(CultureInfo.InvariantCulture),
-                        right?.ToString(CultureInfo.InvariantCulture), bottom?.ToString(CultureInfo.InvariantCulture), top?.ToString(CultureInfo.InvariantCulture))
+                    CustomMargins = new ReportSavedMargins(left?.ToString(CultureInfo.CurrentCulture),
+                        right?.ToString(CultureInfo.CurrentCulture), bottom?.ToString(CultureInfo.CurrentCulture), top?.ToString(CultureInfo.CurrentCulture))
                     {
                         IsLandscape = p.Equals(StiPageOrientation.Landscape)
                     };
@@ -1093,6 +1099,10 @@ namespace IntelliReports.Modules
         #endregion
 
         #region StiReport Event Handlers
+        private void WpfWindow_Closed(object? sender, EventArgs e)
+        {
+            StiOptions.Engine.GlobalEvents.ReportPrinting -= StimReport_Printing;
+        }
         /// <summary>
         /// Runs for every report printed in the process, because it is hooked on the global
         /// ReportPrinting event rather than on this report. It acts only when CustomMargins exists
