@@ -47,10 +47,9 @@ namespace IntelliReports.Modules
 		{
 			_dateRangeControl.Range.NoStartCheck = _dateRangeControl.NoStartValue;
 			_dateRangeControl.Range.NoEndCheck = _dateRangeControl.NoEndValue;
-			// A missing date becomes DateTime.MinValue here, so StartText is never empty;
-			// GetValueStrings uses ?. instead and leaves it null.
-			_dateRangeControl.Range.StartText = _dateRangeControl.StartValue.GetValueOrDefault().ToString("MM/dd/yyyy").Trim();
-			_dateRangeControl.Range.EndText = _dateRangeControl.EndValue.GetValueOrDefault().ToString("MM/dd/yyyy").Trim();
+			// A missing date leaves StartText or EndText null here, as GetValueStrings does.
+			_dateRangeControl.Range.StartText = _dateRangeControl.StartValue?.ToString("MM/dd/yyyy").Trim();
+			_dateRangeControl.Range.EndText = _dateRangeControl.EndValue?.ToString("MM/dd/yyyy").Trim();
 			return _dateRangeControl.Range;
 		}
 
@@ -128,11 +127,11 @@ namespace IntelliReports.Modules
 					_dateRangeControl.NoEndValue = parameterValue.NoEndCheck;
 					if (!_dateRangeControl.NoStartValue)
                     {
-                        _dateRangeControl.StartValue = parameterValue.StartText != null ? ConvertDatetime.ToDateTime(parameterValue.StartText.Trim()) : null;
+                        _dateRangeControl.StartValue = !string.IsNullOrEmpty(parameterValue.StartText?.Trim()) ? ConvertDatetime.ToDateTime(parameterValue.StartText.Trim()) : null;
                     }
                     if (!_dateRangeControl.NoEndValue)
                     {
-                        _dateRangeControl.EndValue = parameterValue.EndText != null ? ConvertDatetime.ToDateTime(parameterValue.EndText.Trim()) : null;
+                        _dateRangeControl.EndValue = !string.IsNullOrEmpty(parameterValue.EndText?.Trim()) ? ConvertDatetime.ToDateTime(parameterValue.EndText.Trim()) : null;
                     }
 				}
 			}
