@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Data;
+using System.Globalization;
 using System.Linq;
 using System.Windows;
 using System.Windows.Controls;
@@ -59,10 +60,9 @@ namespace IntelliReports.Modules
             RangeParameterItem rangeParameterItem =
                 new RangeParameterItem();
 
-            // A null ParameterValue becomes DateTime.MinValue here, so an empty prompt still
-            // yields the text "01/01/0001" rather than an empty string. The "/" in the custom
+            // A null ParameterValue yields an empty string. The "/" in the custom
             // format is replaced by the current culture's date separator.
-            rangeParameterItem.StartText = _dateSingleControl.ParameterValue.GetValueOrDefault().ToString("MM/dd/yyyy").Trim();
+            rangeParameterItem.StartText = _dateSingleControl.ParameterValue.HasValue ? _dateSingleControl.ParameterValue.GetValueOrDefault().ToString("MM/dd/yyyy").Trim() : string.Empty;
 
             return rangeParameterItem;
         }
@@ -94,7 +94,7 @@ namespace IntelliReports.Modules
                         _dateSingleControl.SaveParameter = true;
                         // Every saved row overwrites the control, so when several rows are passed
                         // only the last one takes effect.
-                        _dateSingleControl.ParameterValue = rangeParameterItem.StartText?.Trim() is { } _svDs1 ? ConvertDatetime.ToDateTime(_svDs1.Trim()) : (DateTime?)null;
+                        _dateSingleControl.ParameterValue = rangeParameterItem.StartText?.Trim() is { Length: > 0 } _svDs1 ? ConvertDatetime.ToDateTime(_svDs1.Trim()) : (DateTime?)null;
                     }
                 }
             }
@@ -145,9 +145,9 @@ namespace IntelliReports.Modules
                     if (!string.IsNullOrEmpty(startDate?.Trim()))
                     {
                         // The date was just formatted from a DateTime, so this parse re-reads that
-                        // text under the current culture. When the prompt is blank, validation is
+                        // text with the same format under the current culture. When the prompt is blank, validation is
                         // skipped entirely.
-                        if (!DateTime.TryParse(startDate?.Trim(), out var dt))
+                        if (!DateTime.TryParseExact(startDate?.Trim(), "MM/dd/yyyy", CultureInfo.CurrentCulture, DateTimeStyles.None, out var dt))
                         {
                             WpfMessageBox.Show(windowOwner,
                                 $"The value for {ReportParameter.PromptText} is not a valid Date/Time/DateTime. Please fix and try again",
@@ -196,7 +196,7 @@ namespace IntelliReports.Modules
                                 }
                                 else
                                 {
-                                    if (string.IsNullOrEmpty(ReportParameter.SpParamList[spName][paramOrder]))
+                                    if (!ReportParameter.SpParamList[spName].TryGetValue(paramOrder, out var existingSpValue) || string.IsNullOrEmpty(existingSpValue))
                                     {
                                         ReportParameter.SpParamList[spName][paramOrder] =
                                             ReportController.ResolveDataType(ReportParameter.DataType,
