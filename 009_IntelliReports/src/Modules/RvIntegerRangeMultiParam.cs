@@ -240,7 +240,7 @@ namespace IntelliReports.Modules
                         {
                             if (!string.IsNullOrEmpty(parameterItem.EndText?.Trim()))
                             {
-                                if (string.Compare(parameterItem.StartText?.Trim(), parameterItem.EndText?.Trim(), StringComparison.OrdinalIgnoreCase) > 0)
+                                if (CompareRangeValues(parameterItem.StartText?.Trim(), parameterItem.EndText?.Trim()) > 0)
                                 {
                                     WpfMessageBox.Show(windowOwner, "A starting value is greater than an ending value for " + ReportParameter.PromptText +
                                         "[" + count.ToString() + "]. Please fix and try again", "Parameter Validation", MessageBoxButton.OK, MessageBoxImage.Warning);
@@ -505,6 +505,17 @@ namespace IntelliReports.Modules
                 }
             }
             return true;
+        }
+
+        private int CompareRangeValues(string start, string end)
+        {
+            decimal startNumber, endNumber;
+            if ((ReportParameter.DataType == ReportParameterDefinition.DataTypeKind.IntegerParameter ||
+                 ReportParameter.DataType == ReportParameterDefinition.DataTypeKind.NumberParameter ||
+                 ReportParameter.DataType == ReportParameterDefinition.DataTypeKind.CurrencyParameter) &&
+                decimal.TryParse(start, out startNumber) && decimal.TryParse(end, out endNumber))
+                return startNumber.CompareTo(endNumber);
+            return string.Compare(start, end, StringComparison.OrdinalIgnoreCase);
         }
 
         public override void ClearParameterData()
