@@ -137,10 +137,11 @@ namespace IntelliReports.Modules
                                 if (string.IsNullOrEmpty(this.ReportParameter.ListSqlStatement))
                                 {
                                     this._integerRangeControl.Range.StartText = dValues[i]?.Trim();
-                                    // A value that does not parse as an int leaves 0 as the start,
-                                    // while the start text keeps the original input.
+                                    // An empty value leaves the start open; other text that does not
+                                    // parse as an int leaves 0 as the start, while the start text
+                                    // keeps the original input.
                                     int.TryParse(dValues[i]?.Trim(), out int iValue);
-                                    this._integerRangeControl.StartValue = iValue;
+                                    this._integerRangeControl.StartValue = this._integerRangeControl.NoStartValue ? null : iValue;
                                 }
                                 else if (this.ReportParameter.IsComboEditable)
                                 {
@@ -215,10 +216,10 @@ namespace IntelliReports.Modules
                         this._integerRangeControl.NoEndValue = row.NoEndCheck;
 
                         int.TryParse(row.StartText?.Trim(), out int iStart);
-                        this._integerRangeControl.StartValue = iStart;
+                        this._integerRangeControl.StartValue = string.IsNullOrEmpty(row.StartText?.Trim()) ? null : iStart;
 
                         int.TryParse(row.EndText?.Trim(), out int iEnd);
-                        this._integerRangeControl.EndValue = iEnd;
+                        this._integerRangeControl.EndValue = string.IsNullOrEmpty(row.EndText?.Trim()) ? null : iEnd;
                     }
                     else if (this.ReportParameter.IsComboEditable)
                     {
@@ -475,10 +476,12 @@ namespace IntelliReports.Modules
                         if (!string.IsNullOrEmpty(this._integerRangeControl.StartValue?.ToString()?.Trim()) &&
                             !string.IsNullOrEmpty(this._integerRangeControl.EndValue?.ToString()?.Trim()))
                         {
-                            // The order check compares the two values as text, ordinal and
-                            // case-insensitive, not as numbers; for example 9 against 10 compares
-                            // "9" with "10" and counts 9 as greater, so this range is rejected.
-                            if (string.Compare(this._integerRangeControl.StartValue?.ToString()?.Trim(),
+                            // The order check compares the two values as numbers; values that are
+                            // not whole numbers are compared as text, ordinal and case-insensitive.
+                            if (int.TryParse(this._integerRangeControl.StartValue?.ToString()?.Trim(), out int iStartCmp) &&
+                                int.TryParse(this._integerRangeControl.EndValue?.ToString()?.Trim(), out int iEndCmp)
+                                    ? iStartCmp > iEndCmp
+                                    : string.Compare(this._integerRangeControl.StartValue?.ToString()?.Trim(),
                                                this._integerRangeControl.EndValue?.ToString()?.Trim(),
                                                StringComparison.OrdinalIgnoreCase) > 0)
                             {
