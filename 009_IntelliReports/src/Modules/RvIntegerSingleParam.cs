@@ -192,7 +192,7 @@ public class RvIntegerSingleParam: ReportViewerParameter
                                 // An empty slot takes the value. A filled one gets ", value"
                                 // added, e.g. "5" becomes "5, 5" when the same procedure and
                                 // ordinal appear twice.
-                                if (string.IsNullOrEmpty(ReportParameter.SpParamList[spName][pOrdinal]))
+                                if (ReportParameter.SpParamList[spName].ContainsKey(pOrdinal) == false || string.IsNullOrEmpty(ReportParameter.SpParamList[spName][pOrdinal]))
                                     ReportParameter.SpParamList[spName][pOrdinal] = ReportController.ResolveDataType(ReportParameter.DataType, txtValue1 ?? string.Empty) ?? "";
                                 else
                                     ReportParameter.SpParamList[spName][pOrdinal] += $", {ReportController.ResolveDataType(ReportParameter.DataType, txtValue1 ?? string.Empty)}";
