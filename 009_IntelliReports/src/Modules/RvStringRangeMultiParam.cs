@@ -237,7 +237,11 @@ namespace IntelliReports.Modules
                         {
                             if (!string.IsNullOrEmpty(theParameterItem.EndText?.Trim()))
                             {
-                                if (string.Compare(theParameterItem.StartText?.Trim(), theParameterItem.EndText?.Trim(), StringComparison.OrdinalIgnoreCase) > 0)
+                                bool isNumericType = (ReportParameter.DataType == ReportParameterDefinition.DataTypeKind.NumberParameter) ||
+                                    (ReportParameter.DataType == ReportParameterDefinition.DataTypeKind.CurrencyParameter);
+                                if (isNumericType
+                                    ? (decimal.Parse(theParameterItem.StartText.Trim()) > decimal.Parse(theParameterItem.EndText.Trim()))
+                                    : (string.Compare(theParameterItem.StartText?.Trim(), theParameterItem.EndText?.Trim(), StringComparison.OrdinalIgnoreCase) > 0))
                                 {
                                     WpfMessageBox.Show(windowOwner,
                                         $"A starting value is greater than an ending value for {ReportParameter.PromptText}[{countParamInstances.ToString()}]. Please fix and try again", "Parameter Validation", icon: MessageBoxImage.Warning);
