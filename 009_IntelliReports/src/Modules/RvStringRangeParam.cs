@@ -392,15 +392,18 @@ public class RvStringRangeParam : ReportViewerParameter
                 }
 
                 // The order check is only done when both sides are filled in. The comparison is
-                // ordinal and ignores case, so "apple" and "APPLE" count as equal. Numbers are
-                // compared as text, so "10" comes before "9" and a 9..10 range is rejected.
+                // ordinal and ignores case, so "apple" and "APPLE" count as equal. Number and
+                // currency values are compared by their numeric value instead.
                 if (_stringRangeControl?.NoStartValue == false && _stringRangeControl?.NoEndValue == false)
                 {
                     if (!string.IsNullOrEmpty(_stringRangeControl.StartValue?.Trim()))
                     {
                         if (!string.IsNullOrEmpty(_stringRangeControl.EndValue?.Trim()))
                         {
-                            if (string.Compare(_stringRangeControl.StartValue?.Trim(), _stringRangeControl.EndValue?.Trim(),
+                            if ((ReportParameter.DataType == ReportParameterDefinition.DataTypeKind.NumberParameter ||
+                                 ReportParameter.DataType == ReportParameterDefinition.DataTypeKind.CurrencyParameter)
+                                    ? decimal.Parse(_stringRangeControl.StartValue!.Trim()) > decimal.Parse(_stringRangeControl.EndValue!.Trim())
+                                    : string.Compare(_stringRangeControl.StartValue?.Trim(), _stringRangeControl.EndValue?.Trim(),
                                     StringComparison.OrdinalIgnoreCase) > 0)
                             {
                                 WpfMessageBox.Show(windowOwner, "The starting value is greater than the ending value for " +
@@ -443,7 +446,7 @@ public class RvStringRangeParam : ReportViewerParameter
                             {
                                 ReportParameter.SpParamList.Add(spParam, new Dictionary<int, string> { { paramOrder, ReportController.ResolveDataType(ReportParameter.DataType, strStartValue ?? string.Empty) + ", " + ReportController.ResolveDataType(ReportParameter.DataType, strEndValue ?? string.Empty) } });
                             }
-                            else if (string.IsNullOrEmpty(ReportParameter.SpParamList[spParam][paramOrder]))
+                            else if (!ReportParameter.SpParamList[spParam].TryGetValue(paramOrder, out var existingSpValue) || string.IsNullOrEmpty(existingSpValue))
                             {
                                 ReportParameter.SpParamList[spParam][paramOrder] = ReportController.ResolveDataType(ReportParameter.DataType, strStartValue ?? string.Empty) + ", " + ReportController.ResolveDataType(ReportParameter.DataType, strEndValue ?? string.Empty);
                             }
@@ -907,7 +910,7 @@ public class RvStringRangeParam : ReportViewerParameter
             if (param.StartsWith(ReportParameter.ParamName + "=", StringComparison.CurrentCultureIgnoreCase))
             {
                 // Everything after the first "=" is the value. It is upper-cased before use, so it
-                // reaches the control in capitals.
+                // reaches the control in capitals unless a restricted list supplies its own key.
                 var paramValue = param.Substring(param.IndexOf("=", StringComparison.Ordinal) + 1)?.Trim().ToUpper();
                 if (!string.IsNullOrEmpty(paramValue?.Trim()))
                 {
@@ -955,6 +958,11 @@ public class RvStringRangeParam : ReportViewerParameter
                                     // value is not on the list so exit
                                     break;
                                 }
+
+                                if (!string.IsNullOrEmpty(firstValue))
+                                    firstValue = _stringRangeControl.ParameterComboItems.First(ll => ll.KeyValue?.Trim().ToUpper() == firstValue?.Trim().ToUpper()).KeyValue?.Trim();
+                                if (!string.IsNullOrEmpty(secondValue))
+                                    secondValue = _stringRangeControl.ParameterComboItems.First(ll => ll.KeyValue?.Trim().ToUpper() == secondValue?.Trim().ToUpper()).KeyValue?.Trim();
                             }
                         }
 
@@ -1010,6 +1018,8 @@ public class RvStringRangeParam : ReportViewerParameter
                                     // value is not on the list so exit
                                     break;
                                 }
+
+                                paramValue = _stringRangeControl.ParameterComboItems.First(ll => ll.KeyValue?.Trim().ToUpper() == paramValue?.Trim().ToUpper()).KeyValue?.Trim() ?? paramValue;
                             }
                         }
 
