@@ -244,7 +244,7 @@ public class RvStringSingleParam : ReportViewerParameter
                 {
                     if(_stringSingleControl.ParameterComboItems is not null && _stringSingleControl.ParameterComboItems.Any())
                     {
-                        theDisplayValue = _stringSingleControl.ParameterComboItems.First(ll => ll.KeyValue?.Trim() == _stringSingleControl.ParameterValue?.Trim()).DisplayValue;
+                        theDisplayValue = _stringSingleControl.ParameterComboItems.First(ll => string.Equals(ll.KeyValue?.Trim(), _stringSingleControl.ParameterValue?.Trim(), StringComparison.OrdinalIgnoreCase)).DisplayValue;
                     }
                 }
 
