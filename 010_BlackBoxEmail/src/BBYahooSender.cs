@@ -60,31 +60,36 @@ internal class BBYahooSender : Providers.BBSmtpSender
 		var credential = await new AuthorizationCodeInstalledApp(flow, codeReceiver)
 			.AuthorizeAsync("user", CancellationToken.None)
 			.ConfigureAwait(false);
+		await credential.GetAccessTokenForRequestAsync(cancellationToken: cancellationToken).ConfigureAwait(false);
 
 		// Modified is set whenever the flow stores, deletes or clears data, such as a new or
-		// refreshed token. Otherwise Username and AuthenticationData stay as they were.
-		if (dataStore.Modified)
+		// refreshed token. Otherwise AuthenticationData stays as it was. The saved data does not
+		// hold the address, so an empty Username is read again for the SMTP login below.
+		if (dataStore.Modified || string.IsNullOrEmpty(Username))
 		{
 			using var httpClient = new HttpClient();
 			var httpRequest = new HttpRequestMessage(HttpMethod.Get, $"https://api.login.yahoo.com/openid/v1/userinfo");
 			httpRequest.Headers.Add("Authorization", $"Bearer {credential.Token.AccessToken}");
 			var responseString = await (await httpClient.SendAsync(httpRequest, cancellationToken)).Content.ReadAsStringAsync(cancellationToken);
 
-			var infoDict = JsonSerializer.Deserialize<Dictionary<string, string>>(responseString);
+			var infoDict = JsonSerializer.Deserialize<Dictionary<string, JsonElement>>(responseString);
 			if (infoDict != null)
 			{
 				// The indexer throws KeyNotFoundException if the response has no "email" key.
-				Username = infoDict["email"];
+				Username = infoDict["email"].ToString();
 			}
 
-			AuthenticationData = dataStore.ToXmlBytes();
-			Reauthenticated = true;
+			if (dataStore.Modified)
+			{
+				AuthenticationData = dataStore.ToXmlBytes();
+				Reauthenticated = true;
+			}
 		}
 
 		// With Auto on port 587, MailKit upgrades the connection with STARTTLS when the server
 		// offers it.
 		await CogSmtpClient.ConnectAsync("smtp.mail.yahoo.com", 587, SecureSocketOptions.Auto, cancellationToken);
-		var oauth2 = new SaslMechanismOAuthBearer(credential.UserId, credential.Token.AccessToken);
+		var oauth2 = new SaslMechanismOAuthBearer(Username, credential.Token.AccessToken);
 		await CogSmtpClient.AuthenticateAsync(oauth2, cancellationToken);
 	}
 }
