@@ -795,10 +795,13 @@ public static class AppSettings
 
         foreach (PropertyInfo prop in AppSettingsPropertyInfo)
         {
-            // Matching is by name, ignoring case, and the first matching row wins. A property with
-            // no row keeps its current value, which is either its initializer or whatever was
-            // loaded before.
-            GaltezaSettings? galtezaSetting = settingsTable.Rows.FirstOrDefault(rw => string.Equals(rw.SettingsName, prop.Name, StringComparison.OrdinalIgnoreCase));
+            // Matching is by name, ignoring case. The row of the property's own scope (this user
+            // for a GaltezaUserSetting, else 0) wins; failing that, the first row with the name. A
+            // property with no row keeps its current value, which is either its initializer or
+            // whatever was loaded before.
+            int rowUserId = prop.IsDefined(typeof(GaltezaUserSetting), true) ? userId : 0;
+            GaltezaSettings? galtezaSetting = settingsTable.Rows.FirstOrDefault(rw => rw.UserId == rowUserId && string.Equals(rw.SettingsName, prop.Name, StringComparison.OrdinalIgnoreCase))
+                ?? settingsTable.Rows.FirstOrDefault(rw => string.Equals(rw.SettingsName, prop.Name, StringComparison.OrdinalIgnoreCase));
             if (galtezaSetting != null)
             {
                 SetPropertyFromString(prop, galtezaSetting.SettingsValue);
@@ -817,8 +820,8 @@ public static class AppSettings
             PortalInterfaceCalls = wahooConnection,
         };
 
-        // Both shared rows and the user's rows are read, so an existing row of either kind is
-        // updated in place instead of duplicated.
+        // Both shared rows and the user's rows are read, so an existing row in a property's own
+        // scope is updated in place instead of duplicated.
         await settingsTable.PrepareWahooQueryAndReadResults($"SELECT * FROM {nameof(GaltezaSettings)} WHERE UserId IN (0, {userId})");
         foreach (PropertyInfo prop in AppSettingsPropertyInfo)
         {
@@ -829,8 +832,9 @@ public static class AppSettings
                 continue;
             }
             // Get setting in GaltezaSettings table, or create a new one
-            GaltezaSettings? settingRow = settingsTable.Rows.FirstOrDefault(rw => string.Equals(rw.SettingsName, prop.Name, StringComparison.OrdinalIgnoreCase));
-            // No row carries this property's name for the shared scope or this user.
+            int rowUserId = prop.IsDefined(typeof(GaltezaUserSetting), true) ? userId : 0;
+            GaltezaSettings? settingRow = settingsTable.Rows.FirstOrDefault(rw => rw.UserId == rowUserId && string.Equals(rw.SettingsName, prop.Name, StringComparison.OrdinalIgnoreCase));
+            // No row carries this property's name for the property's own scope.
             if (settingRow == null)
             {
                 // A property with no GaltezaSettingsEnumId cannot be given a new row and is
@@ -840,10 +844,10 @@ public static class AppSettings
                 {
                     continue;
                 }
-                // When no row matches by name, a row with the same EnumId is reused before a new
+                // When no row in the scope matches by name, one with the same EnumId is reused before a new
                 // one is made. Its key is reset to 0 and its name, EnumId and UserId are
                 // overwritten, so the row follows the property's current name.
-                settingRow = settingsTable.Rows.FirstOrDefault(rw => rw.EnumId == enumId) ?? settingsTable.NewRow(true);
+                settingRow = settingsTable.Rows.FirstOrDefault(rw => rw.UserId == rowUserId && rw.EnumId == enumId) ?? settingsTable.NewRow(true);
                 // A key of 0 marks the row for insert when the table is updated.
                 settingRow.GaltezaSettingsPk = 0;
                 settingRow.SettingsName = prop.Name;
