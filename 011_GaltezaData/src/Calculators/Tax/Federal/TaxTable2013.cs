@@ -203,64 +203,64 @@ public sealed class TaxTable2013 : ITaxTable
 		{
 			TaxFilingStatus = FilingStatus.WidowerWithDependentChild,
 			Minimum = 0.00M,
-			Maximum = 8450.00M,
+			Maximum = 8300.00M,
 			Base = 0.00M,
 			Percentage = 0.00M,
 		},
 		new TaxTableEntry
 		{
 			TaxFilingStatus = FilingStatus.WidowerWithDependentChild,
-			Minimum = 8450.00M,
-			Maximum = 26600.00M,
+			Minimum = 8300.00M,
+			Maximum = 26150.00M,
 			Base = 0.00M,
 			Percentage = 10.00M,
 		},
 		new TaxTableEntry
 		{
 			TaxFilingStatus = FilingStatus.WidowerWithDependentChild,
-			Minimum = 26600.00M,
-			Maximum = 82250.00M,
-			Base = 1845.00M,
+			Minimum = 26150.00M,
+			Maximum = 80800.00M,
+			Base = 1785.00M,
 			Percentage = 15.00M,
 		},
 		new TaxTableEntry
 		{
 			TaxFilingStatus = FilingStatus.WidowerWithDependentChild,
-			Minimum = 82250.00M,
-			Maximum = 157300.00M,
-			Base = 10312.50M,
+			Minimum = 80800.00M,
+			Maximum = 154700.00M,
+			Base = 9982.50M,
 			Percentage = 25.00M,
 		},
 		new TaxTableEntry
 		{
 			TaxFilingStatus = FilingStatus.WidowerWithDependentChild,
-			Minimum = 157300.00M,
-			Maximum = 235300.00M,
-			Base = 29387.50M,
+			Minimum = 154700.00M,
+			Maximum = 231350.00M,
+			Base = 28457.50M,
 			Percentage = 28.00M,
 		},
 		new TaxTableEntry
 		{
 			TaxFilingStatus = FilingStatus.WidowerWithDependentChild,
-			Minimum = 235300.00M,
-			Maximum = 413550.00M,
-			Base = 51577.50M,
+			Minimum = 231350.00M,
+			Maximum = 406650.00M,
+			Base = 49919.50M,
 			Percentage = 33.00M,
 		},
 		new TaxTableEntry
 		{
 			TaxFilingStatus = FilingStatus.WidowerWithDependentChild,
-			Minimum = 413550.00M,
-			Maximum = 466050.00M,
-			Base = 111324.00M,
+			Minimum = 406650.00M,
+			Maximum = 458300.00M,
+			Base = 107768.50M,
 			Percentage = 35.00M,
 		},
 		new TaxTableEntry
 		{
 			TaxFilingStatus = FilingStatus.WidowerWithDependentChild,
-			Minimum = 466050.00M,
+			Minimum = 458300.00M,
 			Maximum = decimal.MaxValue,
-			Base = 129996.50M,
+			Base = 125846.00M,
 			Percentage = 39.60M,
 		},
 		new TaxTableEntry()

@@ -65,8 +65,8 @@ public sealed class TaxTable2014 : ITaxTable
 		{
 			// Annual brackets with contiguous edges; Base is the tax accumulated below Minimum.
 			// Example: 10% of (11,325 − 2,250) = 907.50, which is the third Single row's Base. A
-			// value exactly on a boundary matches two rows. The MarriedFilingJoint rows here match
-			// the 2013 WidowerWithDependentChild rows. The Single, MarriedFilingSeperate and
+			// value exactly on a boundary matches two rows. The WidowerWithDependentChild rows
+			// match the MarriedFilingJoint rows. The Single, MarriedFilingSeperate and
 			// HeadOfHousehold rows are identical to one another.
 			TaxFilingStatus = FilingStatus.Single,
 			Minimum = 0.00M,
