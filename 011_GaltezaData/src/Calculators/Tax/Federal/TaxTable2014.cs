@@ -102,14 +102,14 @@ public sealed class TaxTable2014 : ITaxTable
 		{
 			TaxFilingStatus = FilingStatus.Single,
 			Minimum = 91600.00M,
-			Maximum = 188450.00M,
+			Maximum = 188600.00M,
 			Base = 18193.75M,
 			Percentage = 28.00M,
 		},
 		new TaxTableEntry
 		{
 			TaxFilingStatus = FilingStatus.Single,
-			Minimum = 188450.00M,
+			Minimum = 188600.00M,
 			Maximum = 407350.00M,
 			Base = 45353.75M,
 			Percentage = 33.00M,
@@ -151,7 +151,7 @@ public sealed class TaxTable2014 : ITaxTable
 			TaxFilingStatus = FilingStatus.MarriedFilingJoint,
 			Minimum = 26600.00M,
 			Maximum = 82250.00M,
-			Base = 1845.00M,
+			Base = 1815.00M,
 			Percentage = 15.00M,
 		},
 		new TaxTableEntry()
@@ -159,7 +159,7 @@ public sealed class TaxTable2014 : ITaxTable
 			TaxFilingStatus = FilingStatus.MarriedFilingJoint,
 			Minimum = 82250.00M,
 			Maximum = 157300.00M,
-			Base = 10312.50M,
+			Base = 10162.50M,
 			Percentage = 25.00M,
 		},
 		new TaxTableEntry()
@@ -167,7 +167,7 @@ public sealed class TaxTable2014 : ITaxTable
 			TaxFilingStatus = FilingStatus.MarriedFilingJoint,
 			Minimum = 157300.00M,
 			Maximum = 235300.00M,
-			Base = 29387.50M,
+			Base = 28925.00M,
 			Percentage = 28.00M,
 		},
 		new TaxTableEntry()
@@ -175,7 +175,7 @@ public sealed class TaxTable2014 : ITaxTable
 			TaxFilingStatus = FilingStatus.MarriedFilingJoint,
 			Minimum = 235300.00M,
 			Maximum = 413550.00M,
-			Base = 51577.50M,
+			Base = 50765.00M,
 			Percentage = 33.00M,
 		},
 		new TaxTableEntry()
@@ -183,7 +183,7 @@ public sealed class TaxTable2014 : ITaxTable
 			TaxFilingStatus = FilingStatus.MarriedFilingJoint,
 			Minimum = 413550.00M,
 			Maximum = 466050.00M,
-			Base = 111324.00M,
+			Base = 109587.50M,
 			Percentage = 35.00M,
 		},
 		new TaxTableEntry()
@@ -191,7 +191,7 @@ public sealed class TaxTable2014 : ITaxTable
 			TaxFilingStatus = FilingStatus.MarriedFilingJoint,
 			Minimum = 466050.00M,
 			Maximum = decimal.MaxValue,
-			Base = 129996.50M,
+			Base = 127962.50M,
 			Percentage = 39.60M,
 		},
 		new TaxTableEntry
@@ -215,7 +215,7 @@ public sealed class TaxTable2014 : ITaxTable
 			TaxFilingStatus = FilingStatus.WidowerWithDependentChild,
 			Minimum = 26600.00M,
 			Maximum = 82250.00M,
-			Base = 1845.00M,
+			Base = 1815.00M,
 			Percentage = 15.00M,
 		},
 		new TaxTableEntry
@@ -223,7 +223,7 @@ public sealed class TaxTable2014 : ITaxTable
 			TaxFilingStatus = FilingStatus.WidowerWithDependentChild,
 			Minimum = 82250.00M,
 			Maximum = 157300.00M,
-			Base = 10312.50M,
+			Base = 10162.50M,
 			Percentage = 25.00M,
 		},
 		new TaxTableEntry
@@ -231,7 +231,7 @@ public sealed class TaxTable2014 : ITaxTable
 			TaxFilingStatus = FilingStatus.WidowerWithDependentChild,
 			Minimum = 157300.00M,
 			Maximum = 235300.00M,
-			Base = 29387.50M,
+			Base = 28925.00M,
 			Percentage = 28.00M,
 		},
 		new TaxTableEntry
@@ -239,7 +239,7 @@ public sealed class TaxTable2014 : ITaxTable
 			TaxFilingStatus = FilingStatus.WidowerWithDependentChild,
 			Minimum = 235300.00M,
 			Maximum = 413550.00M,
-			Base = 51577.50M,
+			Base = 50765.00M,
 			Percentage = 33.00M,
 		},
 		new TaxTableEntry
@@ -247,7 +247,7 @@ public sealed class TaxTable2014 : ITaxTable
 			TaxFilingStatus = FilingStatus.WidowerWithDependentChild,
 			Minimum = 413550.00M,
 			Maximum = 466050.00M,
-			Base = 111324.00M,
+			Base = 109587.50M,
 			Percentage = 35.00M,
 		},
 		new TaxTableEntry
@@ -255,7 +255,7 @@ public sealed class TaxTable2014 : ITaxTable
 			TaxFilingStatus = FilingStatus.WidowerWithDependentChild,
 			Minimum = 466050.00M,
 			Maximum = decimal.MaxValue,
-			Base = 129996.50M,
+			Base = 127962.50M,
 			Percentage = 39.60M,
 		},
 		new TaxTableEntry()
@@ -294,14 +294,14 @@ public sealed class TaxTable2014 : ITaxTable
 		{
 			TaxFilingStatus = FilingStatus.MarriedFilingSeperate,
 			Minimum = 91600.00M,
-			Maximum = 188450.00M,
+			Maximum = 188600.00M,
 			Base = 18193.75M,
 			Percentage = 28.00M,
 		},
 		new TaxTableEntry()
 		{
 			TaxFilingStatus = FilingStatus.MarriedFilingSeperate,
-			Minimum = 188450.00M,
+			Minimum = 188600.00M,
 			Maximum = 407350.00M,
 			Base = 45353.75M,
 			Percentage = 33.00M,
@@ -358,14 +358,14 @@ public sealed class TaxTable2014 : ITaxTable
 		{
 			TaxFilingStatus = FilingStatus.HeadOfHousehold,
 			Minimum = 91600.00M,
-			Maximum = 188450.00M,
+			Maximum = 188600.00M,
 			Base = 18193.75M,
 			Percentage = 28.00M,
 		},
 		new TaxTableEntry()
 		{
 			TaxFilingStatus = FilingStatus.HeadOfHousehold,
-			Minimum = 188450.00M,
+			Minimum = 188600.00M,
 			Maximum = 407350.00M,
 			Base = 45353.75M,
 			Percentage = 33.00M,
