@@ -269,19 +269,19 @@ namespace Galteza.Data.Calculators.Tax.Federal
         };
 
         /// <summary>
-        /// 51791.50 + (421900 - 240000) * 33% = 111919.50.
+        /// 51791.50 + (421900 - 240000) * 33% = 111818.50.
         /// </summary>
         TaxTableEntry _2016Bracket15 = new TaxTableEntry
         {
             TaxFilingStatus = FilingStatus.MarriedFilingJoint,
             Minimum = 421900m,
             Maximum = 475500m,
-            Base = 111919.50m,
+            Base = 111818.50m,
             Percentage = 35
         };
 
         /// <summary>
-        /// 111919.50 + (475500 - 421900) * 35% = 130578.50.
+        /// 111818.50 + (475500 - 421900) * 35% = 130578.50.
         /// </summary>
         TaxTableEntry _2016Bracket16 = new TaxTableEntry
         {
@@ -355,7 +355,7 @@ namespace Galteza.Data.Calculators.Tax.Federal
             TaxFilingStatus = FilingStatus.WidowerWithDependentChild,
             Minimum = 421900m,
             Maximum = 475500m,
-            Base = 111919.50m,
+            Base = 111818.50m,
             Percentage = 35
         };
 
