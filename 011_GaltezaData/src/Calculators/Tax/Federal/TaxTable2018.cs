@@ -128,10 +128,10 @@ public sealed class TaxTable2018 : ITaxTable
             yield return new AllowanceValue { PayrollFrequency = PayrollFrequency.BiWeekly, Value = 159.60M, FilingStatus = FilingStatus.Single };    // B
             // 4150 / 24 = 172.92, rounded to 172.90.
             yield return new AllowanceValue { PayrollFrequency = PayrollFrequency.SemiMonthly, Value = 172.90M, FilingStatus = FilingStatus.Single }; // D
-            yield return new AllowanceValue { PayrollFrequency = PayrollFrequency.Monthly, Value = 337.50M, FilingStatus = FilingStatus.Single };     // C
+            yield return new AllowanceValue { PayrollFrequency = PayrollFrequency.Monthly, Value = 345.83M, FilingStatus = FilingStatus.Single };     // C
             // 4150 / 4 = 1037.50 exactly.
             yield return new AllowanceValue { PayrollFrequency = PayrollFrequency.Quarterly, Value = 1037.50M, FilingStatus = FilingStatus.Single };  // E
-            yield return new AllowanceValue { PayrollFrequency = PayrollFrequency.Annually, Value = 4050.00M, FilingStatus = FilingStatus.Single };   // F
+            yield return new AllowanceValue { PayrollFrequency = PayrollFrequency.Annually, Value = 4150.00M, FilingStatus = FilingStatus.Single };   // F
             // This value uses 260 working days: 4150 / 260 = 15.96, rounded to 16.00.
             yield return new AllowanceValue { PayrollFrequency = PayrollFrequency.Daily, Value = 16.00M, FilingStatus = FilingStatus.Single };        // G
 
