@@ -37,7 +37,7 @@ public sealed class TaxTable2019 : ITaxTable
     /// </summary>
     public decimal FutaEmployerPercentage => 0.6M;
     public decimal FutaWageBase => 7000M;
-    public decimal ElectionWorkerFicaMinWages => 1850M;
+    public decimal ElectionWorkerFicaMinWages => 1800M;
     public decimal ElectionWorkerFederalMinWages => 600M;
     /// <summary>
     /// This is a fraction, unlike the whole-number percentages above: 0.22 of 1,000 in supplemental
