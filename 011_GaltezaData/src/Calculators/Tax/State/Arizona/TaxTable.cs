@@ -16,9 +16,9 @@ namespace Galteza.Data.Calculators.Tax.State.Arizona
 				return new List<StateOrProvince>
 				{
 					StateOrProvince.CA,
-					StateOrProvince.ID,
-					StateOrProvince.NV,
-					StateOrProvince.UT,
+					StateOrProvince.IN,
+					StateOrProvince.OR,
+					StateOrProvince.VA,
 				};
 			}
 		}
