@@ -118,13 +118,13 @@ public class TaxCalculatorTests
     }
 
     [Fact]
-    public void Kentucky_2018_BandsThenExemptionCredit()
+    public void Kentucky_2018_FlatRateThenExemptionCredit()
     {
         var calculator = (IStateTaxCalculator)TaxTables.GetForState(StateOrProvince.KY, 2018);
 
-        // 40,000 - 2,530 = 37,470: 3,000 x 2% + 1,000 x 3% + 1,000 x 4% + 3,000 x 5% = 280, and the
-        // 29,470 left x 5.8% = 1,709.26; 1,989.26 less the 10 credit = 1,979.26.
-        Assert.Equal(1979.26m, calculator.Calculate(new StateTaxCalcParams
+        // 40,000 - 2,530 = 37,470, all at the flat 2018 rate: 37,470 x 5% = 1,873.50; less the 10
+        // credit = 1,863.50.
+        Assert.Equal(1863.50m, calculator.Calculate(new StateTaxCalcParams
         {
             GrossWages = 40000m,
             PersonalAllowances = 1,

@@ -30,8 +30,8 @@ public class TaxTable2018 : TaxTable
     protected override decimal Exemption => 10M;
 
     /// <summary>
-    /// Identical to the 2017 brackets. The two years differ only in StandardDeduction, SuiWageBase
-    /// and ReciprocalStates, so edit both files if rates change for both years.
+    /// Same tranche amounts as the 2017 brackets, but every tranche uses the flat 5% rate for 2018,
+    /// so edit both files if tranche amounts change for both years.
     /// </summary>
     protected override IEnumerable<TaxableWithholding> Brackets
     {
@@ -40,19 +40,19 @@ public class TaxTable2018 : TaxTable
             yield return new()
             {
                 Amount = 3000.00M,
-                Percentage = 0.02M,
+                Percentage = 0.05M,
             };
 
             yield return new()
             {
                 Amount = 1000.00M,
-                Percentage = 0.03M,
+                Percentage = 0.05M,
             };
 
             yield return new()
             {
                 Amount = 1000.00M,
-                Percentage = 0.04M,
+                Percentage = 0.05M,
             };
 
             yield return new()
@@ -64,13 +64,13 @@ public class TaxTable2018 : TaxTable
             yield return new()
             {
                 Amount = 67000.00M,
-                Percentage = 0.058M,
+                Percentage = 0.05M,
             };
 
             yield return new()
             {
                 Amount = 75000.00M,
-                Percentage = 0.060M,
+                Percentage = 0.05M,
             };
         }
     }
