@@ -44,7 +44,7 @@ namespace Galteza.Data.Calculators.Tax.State.Maryland
 		{
 			get
 			{
-				yield return new Maryland_TaxLocation { MarylandLocation = MarylandLocation.Allegany, MarylandTaxPercentage = MarylandPercentage.ThreePointZeroFive_Local, Rate = 0.0350M };
+				yield return new Maryland_TaxLocation { MarylandLocation = MarylandLocation.Allegany, MarylandTaxPercentage = MarylandPercentage.ThreePointZeroFive_Local, Rate = 0.0305M };
 				// Rate 0.0250 is the tier's local percentage written as a fraction. The tier links
 				// the location to its bracket rows, while Rate carries the local figure on its
 				// own, so moving a location to another tier needs both values changed.
@@ -59,7 +59,7 @@ namespace Galteza.Data.Calculators.Tax.State.Maryland
 				yield return new Maryland_TaxLocation { MarylandLocation = MarylandLocation.Cecil, MarylandTaxPercentage = MarylandPercentage.TwoPointEighty_Local, Rate = 0.0280M };
 				yield return new Maryland_TaxLocation { MarylandLocation = MarylandLocation.Charles, MarylandTaxPercentage = MarylandPercentage.ThreePointZeroFive_Local, Rate = 0.0305M };
 				yield return new Maryland_TaxLocation { MarylandLocation = MarylandLocation.Delaware, MarylandTaxPercentage = MarylandPercentage.Delaware, Rate = 0.05M };
-				yield return new Maryland_TaxLocation { MarylandLocation = MarylandLocation.Dorchester, MarylandTaxPercentage = MarylandPercentage.TwoPointSixtyFive_Local, Rate = 0.00M };
+				yield return new Maryland_TaxLocation { MarylandLocation = MarylandLocation.Dorchester, MarylandTaxPercentage = MarylandPercentage.TwoPointSixtyFive_Local, Rate = 0.0265M };
 				yield return new Maryland_TaxLocation { MarylandLocation = MarylandLocation.Frederick, MarylandTaxPercentage = MarylandPercentage.OnePointSeventyFive_Local_And_NonResidents, Rate = 0.0175M };
 				yield return new Maryland_TaxLocation { MarylandLocation = MarylandLocation.Garrett, MarylandTaxPercentage = MarylandPercentage.TwoPointSixtyFive_Local, Rate = 0.0265M };
 				yield return new Maryland_TaxLocation { MarylandLocation = MarylandLocation.Harford, MarylandTaxPercentage = MarylandPercentage.ThreePointTen_Local, Rate = 0.0310M };
@@ -97,20 +97,20 @@ namespace Galteza.Data.Calculators.Tax.State.Maryland
 				yield return new TaxableWithholding { MarylandPercentage = MarylandPercentage.Delaware, FilingStatus = FilingStatus.Single, MinWage = 0.00M, MaxWage = 100000.00M, TaxBase = 0.00M, TaxRate = 0.032M };
 				#endregion
 
-				#region INDIVIDUAL: Delaware, Single, 100000.00, 125000.00, 4800.00, 0.0320
-				yield return new TaxableWithholding { MarylandPercentage = MarylandPercentage.Delaware, FilingStatus = FilingStatus.Single, MinWage = 100000.00M, MaxWage = 125000.00M, TaxBase = 4800.00M, TaxRate = 0.032M };
+				#region INDIVIDUAL: Delaware, Single, 100000.00, 125000.00, 3200.00, 0.0320
+				yield return new TaxableWithholding { MarylandPercentage = MarylandPercentage.Delaware, FilingStatus = FilingStatus.Single, MinWage = 100000.00M, MaxWage = 125000.00M, TaxBase = 3200.00M, TaxRate = 0.032M };
 				#endregion
 
-				#region INDIVIDUAL: Delaware, Single, 125000.00, 150000.00, 5600.00, 0.0320
-				yield return new TaxableWithholding { MarylandPercentage = MarylandPercentage.Delaware, FilingStatus = FilingStatus.Single, MinWage = 125000.00M, MaxWage = 150000.00M, TaxBase = 5600.00M, TaxRate = 0.032M };
+				#region INDIVIDUAL: Delaware, Single, 125000.00, 150000.00, 4000.00, 0.0320
+				yield return new TaxableWithholding { MarylandPercentage = MarylandPercentage.Delaware, FilingStatus = FilingStatus.Single, MinWage = 125000.00M, MaxWage = 150000.00M, TaxBase = 4000.00M, TaxRate = 0.032M };
 				#endregion
 
-				#region INDIVIDUAL: Delaware, Single, 150000.00, 250000.00, 7200.00, 0.0320
-				yield return new TaxableWithholding { MarylandPercentage = MarylandPercentage.Delaware, FilingStatus = FilingStatus.Single, MinWage = 150000.00M, MaxWage = 250000.00M, TaxBase = 7200.00M, TaxRate = 0.032M };
+				#region INDIVIDUAL: Delaware, Single, 150000.00, 250000.00, 4800.00, 0.0320
+				yield return new TaxableWithholding { MarylandPercentage = MarylandPercentage.Delaware, FilingStatus = FilingStatus.Single, MinWage = 150000.00M, MaxWage = 250000.00M, TaxBase = 4800.00M, TaxRate = 0.032M };
 				#endregion
 
-				#region INDIVIDUAL: Delaware, Single,  >250000.00, null, 9600.00, 0.0320
-				yield return new TaxableWithholding { MarylandPercentage = MarylandPercentage.Delaware, FilingStatus = FilingStatus.Single, MinWage = 250000.00M, MaxWage = decimal.MaxValue, TaxBase = 9600.00M, TaxRate = 0.032M };
+				#region INDIVIDUAL: Delaware, Single,  >250000.00, null, 8000.00, 0.0320
+				yield return new TaxableWithholding { MarylandPercentage = MarylandPercentage.Delaware, FilingStatus = FilingStatus.Single, MinWage = 250000.00M, MaxWage = decimal.MaxValue, TaxBase = 8000.00M, TaxRate = 0.032M };
 				#endregion
 
 				#region INDIVIDUAL: Delaware, Married Filing Separately, 0.00, 100000.00, 0.00, 0.0320
@@ -120,20 +120,20 @@ namespace Galteza.Data.Calculators.Tax.State.Maryland
 				yield return new TaxableWithholding { MarylandPercentage = MarylandPercentage.Delaware, FilingStatus = FilingStatus.MarriedFilingSeperate, MinWage = 0.00M, MaxWage = 100000.00M, TaxBase = 0.00M, TaxRate = 0.032M };
 				#endregion
 
-				#region INDIVIDUAL: Delaware, Married Filing Separately, 100000.00, 125000.00, 4800.00, 0.0320
-				yield return new TaxableWithholding { MarylandPercentage = MarylandPercentage.Delaware, FilingStatus = FilingStatus.MarriedFilingSeperate, MinWage = 100000.00M, MaxWage = 125000.00M, TaxBase = 4800.00M, TaxRate = 0.032M };
+				#region INDIVIDUAL: Delaware, Married Filing Separately, 100000.00, 125000.00, 3200.00, 0.0320
+				yield return new TaxableWithholding { MarylandPercentage = MarylandPercentage.Delaware, FilingStatus = FilingStatus.MarriedFilingSeperate, MinWage = 100000.00M, MaxWage = 125000.00M, TaxBase = 3200.00M, TaxRate = 0.032M };
 				#endregion
 
-				#region INDIVIDUAL: Delaware, Married Filing Separately, 125000.00, 150000.00, 5600.00, 0.0320
-				yield return new TaxableWithholding { MarylandPercentage = MarylandPercentage.Delaware, FilingStatus = FilingStatus.MarriedFilingSeperate, MinWage = 125000.00M, MaxWage = 150000.00M, TaxBase = 5600.00M, TaxRate = 0.032M };
+				#region INDIVIDUAL: Delaware, Married Filing Separately, 125000.00, 150000.00, 4000.00, 0.0320
+				yield return new TaxableWithholding { MarylandPercentage = MarylandPercentage.Delaware, FilingStatus = FilingStatus.MarriedFilingSeperate, MinWage = 125000.00M, MaxWage = 150000.00M, TaxBase = 4000.00M, TaxRate = 0.032M };
 				#endregion
 
-				#region INDIVIDUAL: Delaware, Married Filing Separately, 150000.00, 250000.00, 7200.00, 0.0320
-				yield return new TaxableWithholding { MarylandPercentage = MarylandPercentage.Delaware, FilingStatus = FilingStatus.MarriedFilingSeperate, MinWage = 150000.00M, MaxWage = 250000.00M, TaxBase = 7200.00M, TaxRate = 0.032M };
+				#region INDIVIDUAL: Delaware, Married Filing Separately, 150000.00, 250000.00, 4800.00, 0.0320
+				yield return new TaxableWithholding { MarylandPercentage = MarylandPercentage.Delaware, FilingStatus = FilingStatus.MarriedFilingSeperate, MinWage = 150000.00M, MaxWage = 250000.00M, TaxBase = 4800.00M, TaxRate = 0.032M };
 				#endregion
 
-				#region INDIVIDUAL: Delaware, Married Filing Separately,  >250000.00, null, 9600.00, 0.0320
-				yield return new TaxableWithholding { MarylandPercentage = MarylandPercentage.Delaware, FilingStatus = FilingStatus.MarriedFilingSeperate, MinWage = 250000.00M, MaxWage = decimal.MaxValue, TaxBase = 9600.00M, TaxRate = 0.032M };
+				#region INDIVIDUAL: Delaware, Married Filing Separately,  >250000.00, null, 8000.00, 0.0320
+				yield return new TaxableWithholding { MarylandPercentage = MarylandPercentage.Delaware, FilingStatus = FilingStatus.MarriedFilingSeperate, MinWage = 250000.00M, MaxWage = decimal.MaxValue, TaxBase = 8000.00M, TaxRate = 0.032M };
 				#endregion
 
 				#region INDIVIDUAL: Delaware, Married Filing Jointly, 0.00, 150000.00, 0.00, 0.0320
