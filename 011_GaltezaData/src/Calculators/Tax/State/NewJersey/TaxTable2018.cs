@@ -90,7 +90,7 @@ namespace Galteza.Data.Calculators.Tax.State.NewJersey
                 // above 5,000,000.
                 yield return new TaxableWithholding
                 {
-                    Rate = Rate.E,
+                    Rate = Rate.A,
                     TaxBase = 478_180.00m,
                     StartingAmount = 5_000_000.00m,
                     MaximumWage = decimal.MaxValue,
@@ -168,7 +168,7 @@ namespace Galteza.Data.Calculators.Tax.State.NewJersey
                 // 476,100 = 30,600 + 4,500,000 × 9.9%.
                 yield return new TaxableWithholding
                 {
-                    Rate = Rate.E,
+                    Rate = Rate.B,
                     TaxBase = 476_100.00m,
                     StartingAmount = 5_000_000.00m,
                     MaximumWage = decimal.MaxValue,
@@ -245,7 +245,7 @@ namespace Galteza.Data.Calculators.Tax.State.NewJersey
                 // 475,030 = 29,530 + 4,500,000 × 9.9%.
                 yield return new TaxableWithholding
                 {
-                    Rate = Rate.E,
+                    Rate = Rate.C,
                     TaxBase = 475_030.00m,
                     StartingAmount = 5_000_000.00m,
                     MaximumWage = decimal.MaxValue,
@@ -321,7 +321,7 @@ namespace Galteza.Data.Calculators.Tax.State.NewJersey
                 // 474,900 = 29,400 + 4,500,000 × 9.9%.
                 yield return new TaxableWithholding
                 {
-                    Rate = Rate.E,
+                    Rate = Rate.D,
                     TaxBase = 474_900.00m,
                     StartingAmount = 5_000_000.00m,
                     MaximumWage = decimal.MaxValue,
