@@ -124,7 +124,7 @@ namespace Galteza.Data.Calculators.Tax.State.Virginia
         public override int Year { get { return 2018; } }
         public override IEnumerable<StateOrProvince> ReciprocalStates
         {
-            get { return new List<StateOrProvince>() { StateOrProvince.MD, StateOrProvince.PA, StateOrProvince.VA, StateOrProvince.WV, StateOrProvince.DC }; }
+            get { return new List<StateOrProvince>() { StateOrProvince.KY, StateOrProvince.MD, StateOrProvince.PA, StateOrProvince.WV, StateOrProvince.DC }; }
         }
         public override decimal SuiWageBase { get { return 8000m; } }
         public override decimal StandardDeduction { get { return 3000m; } }
