@@ -29,7 +29,7 @@ public partial class Depend : WahooRecord
     public string EmpNbr { get; set; } = string.Empty;
     [ObservableProperty]
     bool activeFlag = true;
-    [ObservableProperty, WahooIgnore]
+    [ObservableProperty][property: WahooIgnore]
     bool coveredAllYear;
     
     /// <summary>
@@ -55,84 +55,84 @@ public partial class Depend : WahooRecord
     /// The month ticks are not persisted. CoveredMonths is the stored form, and SetCoveredMonths
     /// reads it back into the ticks.
     /// </summary>
-    [ObservableProperty, WahooIgnore]
+    [ObservableProperty][property: WahooIgnore]
     bool jan;
 
     partial void OnJanChanged(bool value)
     {
         CoveredMonths = ReplaceCoveredMonthsString(value, $"{nameof(Jan)},", CoveredMonths);
     }
-    [ObservableProperty, WahooIgnore]
+    [ObservableProperty][property: WahooIgnore]
     bool feb;
 
     partial void OnFebChanged(bool value)
     {
         CoveredMonths = ReplaceCoveredMonthsString(value, $"{nameof(Feb)},", CoveredMonths);
     }
-    [ObservableProperty, WahooIgnore]
+    [ObservableProperty][property: WahooIgnore]
     bool mar;
 
     partial void OnMarChanged(bool value)
     {
         CoveredMonths = ReplaceCoveredMonthsString(value, $"{nameof(Mar)},", CoveredMonths);
     }
-    [ObservableProperty, WahooIgnore]
+    [ObservableProperty][property: WahooIgnore]
     bool apr;
 
     partial void OnAprChanged(bool value)
     {
         CoveredMonths = ReplaceCoveredMonthsString(value, $"{nameof(Apr)},", CoveredMonths);
     }
-    [ObservableProperty, WahooIgnore]
+    [ObservableProperty][property: WahooIgnore]
     bool may;
 
     partial void OnMayChanged(bool value)
     {
         CoveredMonths = ReplaceCoveredMonthsString(value, $"{nameof(May)},", CoveredMonths);
     }
-    [ObservableProperty, WahooIgnore]
+    [ObservableProperty][property: WahooIgnore]
     bool jun;
 
     partial void OnJunChanged(bool value)
     {
         CoveredMonths = ReplaceCoveredMonthsString(value, $"{nameof(Jun)},", CoveredMonths);
     }
-    [ObservableProperty, WahooIgnore]
+    [ObservableProperty][property: WahooIgnore]
     bool jul;
 
     partial void OnJulChanged(bool value)
     {
         CoveredMonths = ReplaceCoveredMonthsString(value, $"{nameof(Jul)},", CoveredMonths);
     }
-    [ObservableProperty, WahooIgnore]
+    [ObservableProperty][property: WahooIgnore]
     bool aug;
 
     partial void OnAugChanged(bool value)
     {
         CoveredMonths = ReplaceCoveredMonthsString(value, $"{nameof(Aug)},", CoveredMonths);
     }
-    [ObservableProperty, WahooIgnore]
+    [ObservableProperty][property: WahooIgnore]
     bool sep;
 
     partial void OnSepChanged(bool value)
     {
         CoveredMonths = ReplaceCoveredMonthsString(value, $"{nameof(Sep)},", CoveredMonths);
     }
-    [ObservableProperty, WahooIgnore]
+    [ObservableProperty][property: WahooIgnore]
     bool oct;
 
     partial void OnOctChanged(bool value)
     {
         CoveredMonths = ReplaceCoveredMonthsString(value, $"{nameof(Oct)},", CoveredMonths);
     }
-    [ObservableProperty, WahooIgnore]
+    [ObservableProperty][property: WahooIgnore]
     bool nov;
 
     partial void OnNovChanged(bool value)
     {
         CoveredMonths = ReplaceCoveredMonthsString(value, $"{nameof(Nov)},", CoveredMonths);
     }
-    [ObservableProperty, WahooIgnore]
+    [ObservableProperty][property: WahooIgnore]
     bool dec;
 
     partial void OnDecChanged(bool value)
