@@ -27,10 +27,10 @@ namespace Galteza.Data.Tables
             {
                 if (string.IsNullOrEmpty(FullName))
                     return string.Empty;
-                // Only the second word is used, so "Ann Marie Lee" gives "Marie" and a single-word
+                // Only the last word is used, so "Ann Marie Lee" gives "Lee" and a single-word
                 // name gives an empty last name.
                 var parts = FullName.Split(' ');
-                return parts.Length > 1 ? parts[1] : string.Empty;
+                return parts.Length > 1 ? parts[parts.Length - 1] : string.Empty;
             }
         }
 
