@@ -70,19 +70,13 @@ namespace Galteza.Data.Tables
 
         partial void OnPriceEachChanged(decimal? value)
         {
-            int neg = -1;
-
             // A null price leaves Amount as it was.
             if (value == null)
             {
                 return;
             }
-            // Only the local value is made positive, so Amount uses the absolute price while
-            // PriceEach keeps its sign. For example, -2.50 times 4 gives Amount 10.00.
-            if (value < 0)
-            {
-                value = value * neg;
-            }
+            // The price keeps its sign, as when the quantity is edited. For example, -2.50 times 4
+            // gives Amount -10.00.
             Amount = value * Quantity;
         }
 
