@@ -241,9 +241,9 @@ public partial class PRTAX : WahooRecord
     [WahooIgnore]
     public decimal? TaxableFica => QTDFicaWages - QTDExemptTax;
     /// <summary>
-    /// Subtracts the same QTDExemptTax as TaxableFica and follows the same null rule: 3000.00 less
+    /// Subtracts QTDMedExemptTax and follows the same null rule as TaxableFica: 3000.00 less
     /// 150.00 gives 2850.00.
     /// </summary>
     [WahooIgnore]
-    public decimal? TaxableMedicare => QTDMedWages - QTDExemptTax;
+    public decimal? TaxableMedicare => QTDMedWages - QTDMedExemptTax;
 }
