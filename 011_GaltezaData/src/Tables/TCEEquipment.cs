@@ -71,14 +71,14 @@ namespace Galteza.Data.Tables
             // Rewrites the message in place as code:text+number, e.g. code " EX1 ", text "Too
             // long", number 12 gives "EX1:Too long12". Passing the same object twice adds the
             // prefix twice.
-            err.Message = EquCode.Trim() + ":" + err.Message + err.MessageNumber.ToString();
+            err.Message = EquCode?.Trim() + ":" + err.Message + err.MessageNumber.ToString();
             // With no parent the message goes nowhere, but the flag below is still set.
             Parent?.NewError(err);
             HasErrors = true;
         }
         public void NewWarning(MessageInfo err)
         {
-            err.Message = EquCode.Trim() + ":" + err.Message + err.MessageNumber.ToString();
+            err.Message = EquCode?.Trim() + ":" + err.Message + err.MessageNumber.ToString();
             Parent?.NewWarning(err);
             HasWarnings = true;
         }
