@@ -134,6 +134,10 @@ public partial class TimeCardEntry : WahooRecord
         set
         {
             SetProperty(ref _approvedDate, value);
+            OnPropertyChanged(nameof(Hours));
+            OnPropertyChanged(nameof(Overtime));
+            OnPropertyChanged(nameof(Comptime));
+            OnPropertyChanged(nameof(AdditionalRate));
             // Assigning the date also fires after Rejected clears it, which is why Rejected sets
             // its status first and the null here changes nothing.
             if (ApprovedDate != null)
