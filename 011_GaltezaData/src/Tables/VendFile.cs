@@ -311,7 +311,7 @@ namespace Galteza.Data.Tables
         /// have no notification of their own.
         /// </summary>
         [ObservableProperty]
-        [NotifyPropertyChangedFor(nameof(VendorTaxIdType), nameof(TaxTypeEditMask))]
+        [NotifyPropertyChangedFor(nameof(VendorTaxIdType), nameof(TaxTypeEditMask), nameof(TaxTypeFormatMask))]
         private int _taxIdType;
 
         [ObservableProperty]
