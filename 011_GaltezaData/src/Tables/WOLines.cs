@@ -58,13 +58,13 @@ namespace Galteza.Data.Tables
         /// WahooIgnore keeps the bill-of-materials table out of the stored columns; it is held only
         /// for binding and change notification.
         /// </summary>
-        [ObservableProperty] [WahooIgnore]
+        [ObservableProperty] [property: WahooIgnore]
         private WahooTable<EquWOLineBOM> _EquWOLineBOMTable;
 
         /// <summary>
         /// Kept out of storage like the table above; EquPmId is the stored reference.
         /// </summary>
-        [ObservableProperty] [WahooIgnore]
+        [ObservableProperty] [property: WahooIgnore]
         private EquPm? _SelectedEquPm;
 
         /// <summary>
