@@ -139,22 +139,18 @@ namespace DravelorReportViewer.Views.ParameterControls
         }
 
         /// <summary>
-        /// Removes the ListBox's selected item first. With nothing selected, the row whose X button
-        /// was clicked is used instead, through its DataContext.
+        /// Removes the row whose X button was clicked, through its DataContext. Otherwise it
+        /// removes the ListBox's selected item when there is one.
         /// </summary>
         private void delbtn_Click(object sender, RoutedEventArgs e)
         {
-            
-            if (SelectedParameterItem != null)  //try for custom event first
+            // try for the dataitem from the listbox
+            var butt = e.Source as Button;
+            var itm = butt?.DataContext as CrystalRangeParameterItem;
+            if (itm != null)
+                CrystalParameterItemList.Remove(itm);
+            else if (SelectedParameterItem != null)
                 CrystalParameterItemList.Remove(SelectedParameterItem);
-            else
-            {
-                // try for the dataitem from the listbox
-               var butt = e.Source as Button;
-               var itm = butt?.DataContext as CrystalRangeParameterItem;
-               if (itm != null)
-                    CrystalParameterItemList.Remove(itm);
-            }
         }
 
         /// <summary>
