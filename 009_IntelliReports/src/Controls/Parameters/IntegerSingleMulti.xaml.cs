@@ -45,8 +45,8 @@ public partial class IntegerSingleMulti : ReportParameterControlBase
             // is a limited value
             bool newItem = Int32.TryParse(ComboBoxValue.Text, out int newValue);
             // Nothing stored but text present: the parsed text is used, and text that does not
-            // parse gives 0.
-            if (!valueProperty.HasValue && ComboBoxValue.Text != string.Empty)
+            // parse leaves no value.
+            if (!valueProperty.HasValue && ComboBoxValue.Text != string.Empty && newItem)
                 valueProperty = newValue;
 
             if (valueProperty.HasValue)
