@@ -297,9 +297,9 @@ public partial class StringRangeMulti
         var end = EndValue;
 
         // The comparison is ordinal and ignores case. "Zeta" against "alpha" compares 'z' with
-        // 'a', so the range is rejected and only the end is cleared.
-        if (!NoStartValue && !NoEndValue &&
-            string.Compare(start, end, StringComparison.OrdinalIgnoreCase) > 0)
+        // 'a', so the range is rejected and only the end is cleared. Number and currency values
+        // are compared by their numeric value instead.
+        if (!NoStartValue && !NoEndValue && StartAfterEnd(start, end))
         {
             WpfMessageBox.Show("The starting value cannot be greater than the ending value",
                 "Validation Problem",
@@ -391,7 +391,7 @@ public partial class StringRangeMulti
             end = "No End";
         }
 
-        if (!nostart && !noend && string.Compare(start, end, StringComparison.OrdinalIgnoreCase) > 0)
+        if (!nostart && !noend && StartAfterEnd(start, end))
         {
             WpfMessageBox.Show("The starting value cannot be greater than the ending value",
                 "Validation Problem",
@@ -403,6 +403,16 @@ public partial class StringRangeMulti
         rangeItem.DisplayText = $"[  {start}  Thru  {end}  ]";
         ParameterItemList.Add(rangeItem);
     }
+
+    /// <summary>
+    /// True when start sorts after end: by numeric value for number and currency parameters whose
+    /// texts both parse, otherwise as text (ordinal, ignoring case).
+    /// </summary>
+    private bool StartAfterEnd(string start, string end) =>
+        StringRangeMultiParam?.ReportParameter.DataType is ReportParameterDefinition.DataTypeKind.NumberParameter or ReportParameterDefinition.DataTypeKind.CurrencyParameter
+        && decimal.TryParse(start, out var startNumber) && decimal.TryParse(end, out var endNumber)
+            ? startNumber > endNumber
+            : string.Compare(start, end, StringComparison.OrdinalIgnoreCase) > 0;
 
     /// <summary>
     /// Only required parameters get the highlight color on the title. Others keep the default.
