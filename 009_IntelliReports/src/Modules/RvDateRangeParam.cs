@@ -244,7 +244,7 @@ namespace IntelliReports.Modules
 						// out.
 						ReportParameter.SpParamList.Add(spParamName, new Dictionary<int, string> { { spParamOrder, ReportController.ResolveDataType(ReportParameter.DataType, startingDateStr ?? string.Empty) + ", " + ReportController.ResolveDataType(ReportParameter.DataType, endingDateStr ?? string.Empty) } });
 					}
-					else if (string.IsNullOrEmpty(ReportParameter.SpParamList[spParamName][spParamOrder]))
+					else if (!ReportParameter.SpParamList[spParamName].TryGetValue(spParamOrder, out var existingSpValue) || string.IsNullOrEmpty(existingSpValue))
 					{
 						ReportParameter.SpParamList[spParamName][spParamOrder] = ReportController.ResolveDataType(ReportParameter.DataType, startingDateStr ?? string.Empty) + ", " + ReportController.ResolveDataType(ReportParameter.DataType, endingDateStr ?? string.Empty);
 					}
