@@ -188,12 +188,12 @@ namespace IntelliReports.Modules
 			    || ReportParameter.DataType == ReportParameterDefinition.DataTypeKind.TimeParameter
 				|| ReportParameter.DataType == ReportParameterDefinition.DataTypeKind.DateTimeParameter)
 			{
-				// The strings come from formatting a DateTime, so these checks only fail if that
-				// format cannot be parsed back under the current culture.
+				// The strings come from formatting a DateTime, so these checks re-read them with the
+				// same format under the current culture.
 				if (!string.IsNullOrEmpty(startingDateStr?.Trim()))
 				{
 					DateTime dt;
-					if (!DateTime.TryParse(startingDateStr, out dt))
+					if (!DateTime.TryParseExact(startingDateStr, "MM/dd/yyyy", System.Globalization.CultureInfo.CurrentCulture, System.Globalization.DateTimeStyles.None, out dt))
 					{
 						WpfMessageBox.Show(windowOwner, "The starting value for " + ReportParameter.PromptText + " is not a valid Date/Time/DateTime. Please fix and try again", "Parameter Validation", MessageBoxButton.OK, MessageBoxImage.Warning, 0);
 						return false;
@@ -202,7 +202,7 @@ namespace IntelliReports.Modules
 				if (!string.IsNullOrEmpty(endingDateStr?.Trim()))
 				{
 					DateTime dt;
-					if (!DateTime.TryParse(endingDateStr, out dt))
+					if (!DateTime.TryParseExact(endingDateStr, "MM/dd/yyyy", System.Globalization.CultureInfo.CurrentCulture, System.Globalization.DateTimeStyles.None, out dt))
 					{
 						WpfMessageBox.Show(windowOwner, "The ending value for " + ReportParameter.PromptText + " is not a valid Date/Time/DateTime. Please fix and try again", "Parameter Validation", MessageBoxButton.OK, MessageBoxImage.Warning, 0);
 						return false;
