@@ -528,7 +528,7 @@ namespace IntelliReports.Modules
                                 }
                                 else
                                 {
-                                    if (string.IsNullOrEmpty(this.ReportParameter.SpParamList[spName][spOrder]))
+                                    if (!this.ReportParameter.SpParamList[spName].TryGetValue(spOrder, out var existingSpValue) || string.IsNullOrEmpty(existingSpValue))
                                     {
                                         this.ReportParameter.SpParamList[spName][spOrder]
                                             = $"{ReportController.ResolveDataType(this.ReportParameter.DataType, strStartValue ?? string.Empty)}, {ReportController.ResolveDataType(this.ReportParameter.DataType, strEndValue ?? string.Empty)}";
