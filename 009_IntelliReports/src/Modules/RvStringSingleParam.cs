@@ -212,7 +212,7 @@ public class RvStringSingleParam : ReportViewerParameter
                         else
                         {
                             // Add the 1/0 to the list to the dict
-                            if (string.IsNullOrEmpty(ReportParameter.SpParamList[sp][order]))
+                            if (!ReportParameter.SpParamList[sp].TryGetValue(order, out var existingSpValue) || string.IsNullOrEmpty(existingSpValue))
                             {
                                 ReportParameter.SpParamList[sp][order] =
                                     ReportController.ResolveDataType(ReportParameter.DataType, theValue) ?? "";
