@@ -147,7 +147,7 @@ namespace IntelliReports.Modules
                                 {
                                     this._integerRangeControl.Range.StartText = dValues[i]?.Trim();
                                     int.TryParse(dValues[i]?.Trim(), out int iValue);
-                                    this._integerRangeControl.StartValue = iValue;
+                                    this._integerRangeControl.StartValue = this._integerRangeControl.NoStartValue ? null : iValue;
                                 }
                                 else if (this._integerRangeControl.ParameterComboItems != null)
                                 {
@@ -171,13 +171,13 @@ namespace IntelliReports.Modules
                                 {
                                     this._integerRangeControl.Range.EndText = dValues[i]?.Trim();
                                     int.TryParse(dValues[i]?.Trim(), out int iValue);
-                                    this._integerRangeControl.EndValue = iValue;
+                                    this._integerRangeControl.EndValue = this._integerRangeControl.NoEndValue ? null : iValue;
                                 }
                                 else if (this.ReportParameter.IsComboEditable)
                                 {
                                     this._integerRangeControl.Range.EndText = dValues[i]?.Trim();
                                     int.TryParse(dValues[i]?.Trim(), out int iValue);
-                                    this._integerRangeControl.EndValue = iValue;
+                                    this._integerRangeControl.EndValue = this._integerRangeControl.NoEndValue ? null : iValue;
                                 }
                                 else if (this._integerRangeControl.ParameterComboItems != null)
                                 {
@@ -229,10 +229,10 @@ namespace IntelliReports.Modules
                         this._integerRangeControl.NoEndValue = row.NoEndCheck;
 
                         int.TryParse(row.StartText?.Trim(), out int iStart);
-                        this._integerRangeControl.StartValue = iStart;
+                        this._integerRangeControl.StartValue = string.IsNullOrEmpty(row.StartText?.Trim()) ? null : iStart;
 
                         int.TryParse(row.EndText?.Trim(), out int iEnd);
-                        this._integerRangeControl.EndValue = iEnd;
+                        this._integerRangeControl.EndValue = string.IsNullOrEmpty(row.EndText?.Trim()) ? null : iEnd;
                     }
                     else
                     {
@@ -296,9 +296,9 @@ namespace IntelliReports.Modules
                             this._integerRangeControl.Range.StartText = row.StartText?.Trim();
                             this._integerRangeControl.Range.EndText = row.EndText?.Trim();
                             int.TryParse(row.StartText?.Trim(), out int iStart);
-                            this._integerRangeControl.StartValue = iStart;
+                            this._integerRangeControl.StartValue = string.IsNullOrEmpty(row.StartText?.Trim()) ? null : iStart;
                             int.TryParse(row.EndText?.Trim(), out int iEnd);
-                            this._integerRangeControl.EndValue = iEnd;
+                            this._integerRangeControl.EndValue = string.IsNullOrEmpty(row.EndText?.Trim()) ? null : iEnd;
                         }
                     }
                 }
