@@ -27,6 +27,25 @@ public class TaxCalculatorTests
     }
 
     [Fact]
+    public void FederalWithholding_2018_MonthlySingleUses2018Allowance()
+    {
+        // 5,000 - 345.83 (2018 monthly allowance, 4,150 / 12) = 4,654.17, x 12 = 55,850.04 a year.
+        Assert.Equal(55850.04m, new AnnualizedIncomeCalculator().Calculate(2018, 5000m, PayrollFrequency.Monthly, 1, false, FilingStatus.Single));
+    }
+
+    [Fact]
+    public void FederalWithholding_MarriedAndWidowerBasesAreTheLowerBandsTax()
+    {
+        var calculator = new FederalWithholdingCalculator();
+
+        // 2014 MFJ 26,600-82,250 row: 10% of (26,600 - 8,450) = 1,815, + 15% of 23,400 = 5,325.
+        Assert.Equal(5325.00m, calculator.Calculate(2014, 50000m, FilingStatus.MarriedFilingJoint));
+
+        // 2013 widower rows mirror 2013 MFJ: 26,150-80,800 row, 1,785 + 15% of 23,850 = 5,362.50.
+        Assert.Equal(5362.50m, calculator.Calculate(2013, 50000m, FilingStatus.WidowerWithDependentChild));
+    }
+
+    [Fact]
     public void Fica_2018_CapsSocialSecurityAtWageBase()
     {
         var result = new FicaCalculator().Calculate(2018, 130000m);
@@ -131,6 +150,16 @@ public class TaxCalculatorTests
             PayPeriodFrequency = PayrollFrequency.Annually,
             FilingStatus = FilingStatus.Single
         }));
+    }
+
+    [Fact]
+    public void NewJersey_2018_EachRateHasOneTopBandAbove5Million()
+    {
+        var table = new Galteza.Data.Calculators.Tax.State.NewJersey.TaxTable2018();
+
+        // 6,000,000 - 1,000 = 5,999,000: the 5,000,000 row's base + 999,000 x 15.6% = 155,844.
+        Assert.Equal(634024.00m, table.Calculate(6000000m, PayrollFrequency.Annually, Rate.A, 1));
+        Assert.Equal(631714.00m, table.Calculate(6000000m, PayrollFrequency.Annually, Rate.E, 1));
     }
 
     [Fact]
