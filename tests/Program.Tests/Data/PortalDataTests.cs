@@ -88,6 +88,31 @@ public class PortalDataTests : IClassFixture<CogPortalFixture>
     }
 
     [Fact]
+    public async Task AppSettings_UserSaveAfterSharedSave_KeepsUserSettingToThatUser()
+    {
+        using var conn = await ConnectAsync();
+        var delimiter = AppSettings.UsrAccountDelimiterChar;
+        try
+        {
+            AppSettings.UsrAccountDelimiterChar = '-';
+            await AppSettings.SaveSettings(0, conn);
+
+            AppSettings.UsrAccountDelimiterChar = '*';
+            await AppSettings.SaveSettings(11, conn);
+            Assert.Equal('*', AppSettings.UsrAccountDelimiterChar);
+
+            await AppSettings.LoadSettings(0, conn);
+            Assert.Equal('-', AppSettings.UsrAccountDelimiterChar);
+        }
+        finally
+        {
+            AppSettings.UsrAccountDelimiterChar = delimiter;
+            // The other tests expect no shared rows for the per-user settings.
+            await conn.ExecuteNonQueryAsync("DELETE FROM GaltezaSettings WHERE UserId = 11 OR (UserId = 0 AND SettingsName LIKE 'Usr%')");
+        }
+    }
+
+    [Fact]
     public async Task NamedPair_SetGetSectionRemove()
     {
         using var conn = await ConnectAsync();
