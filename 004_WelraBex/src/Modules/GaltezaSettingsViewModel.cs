@@ -1050,7 +1050,9 @@ public partial class GaltezaSettingsViewModel : GaltezaBaseViewModel
                     !string.Equals(pInfo.Name, "SysFiscalMonthStartDate", 
                                    StringComparison.OrdinalIgnoreCase))
                 {
-                    var appSetting = _appSettingsTable.Rows.FirstOrDefault(rw => string.Equals(rw.SettingsName, pInfo.Name, StringComparison.OrdinalIgnoreCase));
+                    // The user's own row comes before the shared row, as in AppSettings.LoadSettings.
+                    var appSetting = _appSettingsTable.Rows.FirstOrDefault(rw => rw.UserId == StaticData.GaltezaUserId && string.Equals(rw.SettingsName, pInfo.Name, StringComparison.OrdinalIgnoreCase))
+                        ?? _appSettingsTable.Rows.FirstOrDefault(rw => string.Equals(rw.SettingsName, pInfo.Name, StringComparison.OrdinalIgnoreCase));
 
                     //some properties might not exist in default yet. We're not going to make the user
                     //generate everything to use. It will get generated if the other phrases calls it
@@ -1171,7 +1173,9 @@ public partial class GaltezaSettingsViewModel : GaltezaBaseViewModel
                 !string.Equals(pInfo.Name, "SysFiscalYearStartMonthNumber", 
                                StringComparison.OrdinalIgnoreCase))
             {
-                var dataBaseRow = _appSettingsTable.Rows.FirstOrDefault(rw => string.Equals(rw.SettingsName, pInfo.Name, StringComparison.OrdinalIgnoreCase));
+                // The same row the load above read, so a user's own value is not written to the shared row.
+                var dataBaseRow = _appSettingsTable.Rows.FirstOrDefault(rw => rw.UserId == StaticData.GaltezaUserId && string.Equals(rw.SettingsName, pInfo.Name, StringComparison.OrdinalIgnoreCase))
+                    ?? _appSettingsTable.Rows.FirstOrDefault(rw => string.Equals(rw.SettingsName, pInfo.Name, StringComparison.OrdinalIgnoreCase));
 
                 //some properties might not exist in default yet. We're not going to make the user
                 //generate everything to use. It will get generated if the other phrases calls it
