@@ -242,3 +242,57 @@ public class AcaMonthlyOfferEfileTests : IClassFixture<CogPortalFixture>
         }
     }
 }
+
+/// <summary>
+/// The 1095-C e-file of an employee on a self-insured plan, whose covered dependent is named on it.
+/// </summary>
+[Collection("AppSettings")]
+public class AcaCoveredDependentEfileTests : IClassFixture<CogPortalFixture>
+{
+    private readonly CogPortalFixture _portal;
+
+    public AcaCoveredDependentEfileTests(CogPortalFixture portal) => _portal = portal;
+
+    [Fact]
+    public async Task Efile_1095C_names_a_covered_dependent_by_her_surname_when_her_first_name_has_two_words()
+    {
+        using var conn = _portal.Connect();
+        foreach (var table in AcaFormsTests.Tables)
+            await conn.ExecuteNonQueryAsync("CREATE TABLE " + table);
+        await conn.ExecuteNonQueryAsync("INSERT INTO PrFile VALUES " +
+            "(1, '100', 'Ann', 'Lee', '1 Main St', NULL, 'Elm', 'MI', '48000', '123-45-6789', 'H', 0, 1, 1)");
+        await conn.ExecuteNonQueryAsync("INSERT INTO Depend VALUES (1, 'Mary Jo', 'Lee', '234-56-7890', '2010-05-01', '100', 'Jan,Feb,')");
+        await conn.ExecuteNonQueryAsync("INSERT INTO HealthcarePlans VALUES (1, 'County plan', '01', '1E', 1, 'A')");
+        await conn.ExecuteParameterizedNonQueryAsync(
+            "INSERT INTO IrsHealthDetails (EmpNbr, OfferCode, MonthlyShareAmt, SafeHarborCode, MonthCode) VALUES (@p0, @p1, @p2, @p3, @p4)",
+            ["100", "1E", 95m, "2C", HealthcareTaxReportingViewModel.GetMonthCodeFromIndex(0)]);
+
+        var restoreSettings = AcaFormsTests.SetEmployer();
+        var folder = Directory.CreateTempSubdirectory("aca-efile-").FullName;
+        AppContext.SetData(WpfDialogShim.ChosenFolderKey, folder);
+        try
+        {
+            var vm = new HealthCareReportViewModel(NullLogger<HealthCareReportViewModel>.Instance)
+            {
+                WahooConnection = conn, MainViewModel = await AcaFormsTests.OpenReportingAsync(conn), SelectedForm = 5, SelectedReportYear = 2025,
+                TccNumber = "ab12c",
+            };
+            await vm.LoadEmployeesCommand.ExecuteAsync(null);
+            vm.SelectedEmployees = new ObservableCollection<object> { Assert.Single(vm.EmployeeTable.Rows) };
+
+            ShownMessages.Capture = [];
+            await vm.CreateFileCommand.ExecuteAsync(null);
+            Assert.Equal(["Efile creation complete"], ShownMessages.Capture);
+
+            var form = XDocument.Load(Assert.Single(Directory.GetFiles(folder, "1094C_Request_AB12C_*Z.xml")));
+            var covered = Assert.Single(form.Descendants(), e => e.Name.LocalName == "CoveredIndividualGrp");
+            Assert.Equal("Lee", covered.Descendants().First(e => e.Name.LocalName == "PersonLastNm").Value);
+        }
+        finally
+        {
+            AppContext.SetData(WpfDialogShim.ChosenFolderKey, null);
+            Directory.Delete(folder, true);
+            restoreSettings();
+        }
+    }
+}
