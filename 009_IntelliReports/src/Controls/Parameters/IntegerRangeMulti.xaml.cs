@@ -275,20 +275,19 @@ namespace IntelliReports.Controls.Parameters
 
         private void delbtn_Click(object sender, RoutedEventArgs e)
         {
-            // A selected row takes precedence over the row whose Remove button was clicked.
-            // Clicking Remove can therefore delete a different row than the one clicked.
-            if (SelectedParameterItem != null)
-            {
-                _ = ParameterItemList.Remove(SelectedParameterItem);
-                return;
-            }
-
-            // With nothing selected, the item is taken from the clicked button's DataContext,
-            // which the row template sets to its RangeParameterItem.
+            // The row whose Remove button was clicked goes first, taken from the button's
+            // DataContext, which the row template sets to its RangeParameterItem.
             RangeParameterItem ri = (e.Source as Button)?.DataContext as RangeParameterItem;
             if (ri != null)
             {
                 _ = ParameterItemList.Remove(ri);
+                return;
+            }
+
+            // Otherwise the selected row is removed.
+            if (SelectedParameterItem != null)
+            {
+                _ = ParameterItemList.Remove(SelectedParameterItem);
             }
         }
         #endregion Button Click Routines

@@ -259,20 +259,15 @@ public partial class IntegerSingleMulti : ReportParameterControlBase
 
     private void delbtn_Click(object sender, RoutedEventArgs e)
     {
-        // The selected list row takes priority over the row whose '-' button was clicked. Clicking
-        // '-' while another row is selected removes the selected row.
-        if (SelectedParameterItem != null)
+        // The row whose '-' button was clicked goes first: the button's DataContext is the row's
+        // RangeParameterItem from the item template. Otherwise the selected row is removed.
+        if ((e.Source as Button)?.DataContext is RangeParameterItem rangeParameter)
+        {
+            ParameterItemList.Remove(rangeParameter);
+        }
+        else if (SelectedParameterItem != null)
         {
             ParameterItemList.Remove(SelectedParameterItem);
-        }
-        else
-        {
-            // With no selection, the button's DataContext is the row's RangeParameterItem from the
-            // item template.
-            if ((e.Source as Button)?.DataContext is RangeParameterItem rangeParameter)
-            {
-                ParameterItemList.Remove(rangeParameter);
-            }
         }
     }
 

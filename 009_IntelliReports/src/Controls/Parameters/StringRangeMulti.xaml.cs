@@ -349,22 +349,19 @@ public partial class StringRangeMulti
     }
 
     /// <summary>
-    /// A selected row is removed first. With no selection, the row whose Remove button was clicked
-    /// is found through its DataContext.
+    /// The row whose Remove button was clicked, found through its DataContext, is removed first;
+    /// otherwise the selected row.
     /// </summary>
     private void delbtn_Click(object sender, RoutedEventArgs e)
     {
-        if (SelectedParameterItem != null)
+        var rituatParameterItem = (e.Source as Button)?.DataContext as RangeParameterItem;
+        if (rituatParameterItem != null)
+        {
+            ParameterItemList.Remove(rituatParameterItem);
+        }
+        else if (SelectedParameterItem != null)
         {
             ParameterItemList.Remove(SelectedParameterItem);
-        }
-        else
-        {
-            var rituatParameterItem = (e.Source as Button)?.DataContext as RangeParameterItem;
-            if (rituatParameterItem != null)
-            {
-                ParameterItemList.Remove(rituatParameterItem);
-            }
         }
     }
 

@@ -212,17 +212,14 @@ namespace IntelliReports.Controls.Parameters
 
         private void delbtn_Click(object sender, RoutedEventArgs e)
         {
-            // A selected row takes precedence over the row whose Remove button was clicked.
-            if (SelectedParameterItem != null)
+            // The row whose Remove button was clicked goes before a selected row.
+            if ((e.Source as System.Windows.Controls.Button)?.DataContext is RangeParameterItem rangeParameterItem)
+            {
+                ParameterItemList.Remove(rangeParameterItem);
+            }
+            else if (SelectedParameterItem != null)
             {
                 ParameterItemList.Remove(SelectedParameterItem);
-            }
-            else
-            {
-                if ((e.Source as System.Windows.Controls.Button)?.DataContext is RangeParameterItem rangeParameterItem)
-                {
-                    ParameterItemList.Remove(rangeParameterItem);
-                }
             }
         }
 
