@@ -47,10 +47,9 @@ namespace IntelliReports.Modules
 		{
 			_dateRangeControl.Range.NoStartCheck = _dateRangeControl.NoStartValue;
 			_dateRangeControl.Range.NoEndCheck = _dateRangeControl.NoEndValue;
-			// A missing date becomes DateTime.MinValue here, so StartText is never empty;
-			// GetValueStrings uses ?. instead and leaves it null.
-			_dateRangeControl.Range.StartText = _dateRangeControl.StartValue.GetValueOrDefault().ToString("MM/dd/yyyy").Trim();
-			_dateRangeControl.Range.EndText = _dateRangeControl.EndValue.GetValueOrDefault().ToString("MM/dd/yyyy").Trim();
+			// A missing date leaves StartText or EndText null here, as GetValueStrings does.
+			_dateRangeControl.Range.StartText = _dateRangeControl.StartValue?.ToString("MM/dd/yyyy").Trim();
+			_dateRangeControl.Range.EndText = _dateRangeControl.EndValue?.ToString("MM/dd/yyyy").Trim();
 			return _dateRangeControl.Range;
 		}
 
@@ -128,11 +127,11 @@ namespace IntelliReports.Modules
 					_dateRangeControl.NoEndValue = parameterValue.NoEndCheck;
 					if (!_dateRangeControl.NoStartValue)
                     {
-                        _dateRangeControl.StartValue = parameterValue.StartText != null ? ConvertDatetime.ToDateTime(parameterValue.StartText.Trim()) : null;
+                        _dateRangeControl.StartValue = !string.IsNullOrEmpty(parameterValue.StartText?.Trim()) ? ConvertDatetime.ToDateTime(parameterValue.StartText.Trim()) : null;
                     }
                     if (!_dateRangeControl.NoEndValue)
                     {
-                        _dateRangeControl.EndValue = parameterValue.EndText != null ? ConvertDatetime.ToDateTime(parameterValue.EndText.Trim()) : null;
+                        _dateRangeControl.EndValue = !string.IsNullOrEmpty(parameterValue.EndText?.Trim()) ? ConvertDatetime.ToDateTime(parameterValue.EndText.Trim()) : null;
                     }
 				}
 			}
@@ -189,12 +188,12 @@ namespace IntelliReports.Modules
 			    || ReportParameter.DataType == ReportParameterDefinition.DataTypeKind.TimeParameter
 				|| ReportParameter.DataType == ReportParameterDefinition.DataTypeKind.DateTimeParameter)
 			{
-				// The strings come from formatting a DateTime, so these checks only fail if that
-				// format cannot be parsed back under the current culture.
+				// The strings come from formatting a DateTime, so these checks re-read them with the
+				// same format under the current culture.
 				if (!string.IsNullOrEmpty(startingDateStr?.Trim()))
 				{
 					DateTime dt;
-					if (!DateTime.TryParse(startingDateStr, out dt))
+					if (!DateTime.TryParseExact(startingDateStr, "MM/dd/yyyy", System.Globalization.CultureInfo.CurrentCulture, System.Globalization.DateTimeStyles.None, out dt))
 					{
 						WpfMessageBox.Show(windowOwner, "The starting value for " + ReportParameter.PromptText + " is not a valid Date/Time/DateTime. Please fix and try again", "Parameter Validation", MessageBoxButton.OK, MessageBoxImage.Warning, 0);
 						return false;
@@ -203,7 +202,7 @@ namespace IntelliReports.Modules
 				if (!string.IsNullOrEmpty(endingDateStr?.Trim()))
 				{
 					DateTime dt;
-					if (!DateTime.TryParse(endingDateStr, out dt))
+					if (!DateTime.TryParseExact(endingDateStr, "MM/dd/yyyy", System.Globalization.CultureInfo.CurrentCulture, System.Globalization.DateTimeStyles.None, out dt))
 					{
 						WpfMessageBox.Show(windowOwner, "The ending value for " + ReportParameter.PromptText + " is not a valid Date/Time/DateTime. Please fix and try again", "Parameter Validation", MessageBoxButton.OK, MessageBoxImage.Warning, 0);
 						return false;
@@ -245,7 +244,7 @@ namespace IntelliReports.Modules
 						// out.
 						ReportParameter.SpParamList.Add(spParamName, new Dictionary<int, string> { { spParamOrder, ReportController.ResolveDataType(ReportParameter.DataType, startingDateStr ?? string.Empty) + ", " + ReportController.ResolveDataType(ReportParameter.DataType, endingDateStr ?? string.Empty) } });
 					}
-					else if (string.IsNullOrEmpty(ReportParameter.SpParamList[spParamName][spParamOrder]))
+					else if (!ReportParameter.SpParamList[spParamName].TryGetValue(spParamOrder, out var existingSpValue) || string.IsNullOrEmpty(existingSpValue))
 					{
 						ReportParameter.SpParamList[spParamName][spParamOrder] = ReportController.ResolveDataType(ReportParameter.DataType, startingDateStr ?? string.Empty) + ", " + ReportController.ResolveDataType(ReportParameter.DataType, endingDateStr ?? string.Empty);
 					}

@@ -137,16 +137,17 @@ namespace IntelliReports.Modules
                                 if (string.IsNullOrEmpty(this.ReportParameter.ListSqlStatement))
                                 {
                                     this._integerRangeControl.Range.StartText = dValues[i]?.Trim();
-                                    // A value that does not parse as an int leaves 0 as the start,
-                                    // while the start text keeps the original input.
+                                    // An empty value leaves the start open; other text that does not
+                                    // parse as an int leaves 0 as the start, while the start text
+                                    // keeps the original input.
                                     int.TryParse(dValues[i]?.Trim(), out int iValue);
-                                    this._integerRangeControl.StartValue = iValue;
+                                    this._integerRangeControl.StartValue = this._integerRangeControl.NoStartValue ? null : iValue;
                                 }
                                 else if (this.ReportParameter.IsComboEditable)
                                 {
                                     this._integerRangeControl.Range.StartText = dValues[i]?.Trim();
                                     int.TryParse(dValues[i]?.Trim(), out int iValue);
-                                    this._integerRangeControl.StartValue = iValue;
+                                    this._integerRangeControl.StartValue = this._integerRangeControl.NoStartValue ? null : iValue;
                                 }
                                 else if (this._integerRangeControl.ParameterComboItems != null)
                                 {
@@ -170,13 +171,13 @@ namespace IntelliReports.Modules
                                 {
                                     this._integerRangeControl.Range.EndText = dValues[i]?.Trim();
                                     int.TryParse(dValues[i]?.Trim(), out int iValue);
-                                    this._integerRangeControl.EndValue = iValue;
+                                    this._integerRangeControl.EndValue = this._integerRangeControl.NoEndValue ? null : iValue;
                                 }
                                 else if (this.ReportParameter.IsComboEditable)
                                 {
                                     this._integerRangeControl.Range.EndText = dValues[i]?.Trim();
                                     int.TryParse(dValues[i]?.Trim(), out int iValue);
-                                    this._integerRangeControl.EndValue = iValue;
+                                    this._integerRangeControl.EndValue = this._integerRangeControl.NoEndValue ? null : iValue;
                                 }
                                 else if (this._integerRangeControl.ParameterComboItems != null)
                                 {
@@ -215,10 +216,10 @@ namespace IntelliReports.Modules
                         this._integerRangeControl.NoEndValue = row.NoEndCheck;
 
                         int.TryParse(row.StartText?.Trim(), out int iStart);
-                        this._integerRangeControl.StartValue = iStart;
+                        this._integerRangeControl.StartValue = string.IsNullOrEmpty(row.StartText?.Trim()) ? null : iStart;
 
                         int.TryParse(row.EndText?.Trim(), out int iEnd);
-                        this._integerRangeControl.EndValue = iEnd;
+                        this._integerRangeControl.EndValue = string.IsNullOrEmpty(row.EndText?.Trim()) ? null : iEnd;
                     }
                     else if (this.ReportParameter.IsComboEditable)
                     {
@@ -228,10 +229,10 @@ namespace IntelliReports.Modules
                         this._integerRangeControl.NoEndValue = row.NoEndCheck;
 
                         int.TryParse(row.StartText?.Trim(), out int iStart);
-                        this._integerRangeControl.StartValue = iStart;
+                        this._integerRangeControl.StartValue = string.IsNullOrEmpty(row.StartText?.Trim()) ? null : iStart;
 
                         int.TryParse(row.EndText?.Trim(), out int iEnd);
-                        this._integerRangeControl.EndValue = iEnd;
+                        this._integerRangeControl.EndValue = string.IsNullOrEmpty(row.EndText?.Trim()) ? null : iEnd;
                     }
                     else
                     {
@@ -295,9 +296,9 @@ namespace IntelliReports.Modules
                             this._integerRangeControl.Range.StartText = row.StartText?.Trim();
                             this._integerRangeControl.Range.EndText = row.EndText?.Trim();
                             int.TryParse(row.StartText?.Trim(), out int iStart);
-                            this._integerRangeControl.StartValue = iStart;
+                            this._integerRangeControl.StartValue = string.IsNullOrEmpty(row.StartText?.Trim()) ? null : iStart;
                             int.TryParse(row.EndText?.Trim(), out int iEnd);
-                            this._integerRangeControl.EndValue = iEnd;
+                            this._integerRangeControl.EndValue = string.IsNullOrEmpty(row.EndText?.Trim()) ? null : iEnd;
                         }
                     }
                 }
@@ -475,10 +476,12 @@ namespace IntelliReports.Modules
                         if (!string.IsNullOrEmpty(this._integerRangeControl.StartValue?.ToString()?.Trim()) &&
                             !string.IsNullOrEmpty(this._integerRangeControl.EndValue?.ToString()?.Trim()))
                         {
-                            // The order check compares the two values as text, ordinal and
-                            // case-insensitive, not as numbers; for example 9 against 10 compares
-                            // "9" with "10" and counts 9 as greater, so this range is rejected.
-                            if (string.Compare(this._integerRangeControl.StartValue?.ToString()?.Trim(),
+                            // The order check compares the two values as numbers; values that are
+                            // not whole numbers are compared as text, ordinal and case-insensitive.
+                            if (int.TryParse(this._integerRangeControl.StartValue?.ToString()?.Trim(), out int iStartCmp) &&
+                                int.TryParse(this._integerRangeControl.EndValue?.ToString()?.Trim(), out int iEndCmp)
+                                    ? iStartCmp > iEndCmp
+                                    : string.Compare(this._integerRangeControl.StartValue?.ToString()?.Trim(),
                                                this._integerRangeControl.EndValue?.ToString()?.Trim(),
                                                StringComparison.OrdinalIgnoreCase) > 0)
                             {
@@ -525,7 +528,7 @@ namespace IntelliReports.Modules
                                 }
                                 else
                                 {
-                                    if (string.IsNullOrEmpty(this.ReportParameter.SpParamList[spName][spOrder]))
+                                    if (!this.ReportParameter.SpParamList[spName].TryGetValue(spOrder, out var existingSpValue) || string.IsNullOrEmpty(existingSpValue))
                                     {
                                         this.ReportParameter.SpParamList[spName][spOrder]
                                             = $"{ReportController.ResolveDataType(this.ReportParameter.DataType, strStartValue ?? string.Empty)}, {ReportController.ResolveDataType(this.ReportParameter.DataType, strEndValue ?? string.Empty)}";

@@ -212,7 +212,7 @@ public class RvStringSingleParam : ReportViewerParameter
                         else
                         {
                             // Add the 1/0 to the list to the dict
-                            if (string.IsNullOrEmpty(ReportParameter.SpParamList[sp][order]))
+                            if (!ReportParameter.SpParamList[sp].TryGetValue(order, out var existingSpValue) || string.IsNullOrEmpty(existingSpValue))
                             {
                                 ReportParameter.SpParamList[sp][order] =
                                     ReportController.ResolveDataType(ReportParameter.DataType, theValue) ?? "";
@@ -244,7 +244,7 @@ public class RvStringSingleParam : ReportViewerParameter
                 {
                     if(_stringSingleControl.ParameterComboItems is not null && _stringSingleControl.ParameterComboItems.Any())
                     {
-                        theDisplayValue = _stringSingleControl.ParameterComboItems.First(ll => ll.KeyValue?.Trim() == _stringSingleControl.ParameterValue?.Trim()).DisplayValue;
+                        theDisplayValue = _stringSingleControl.ParameterComboItems.First(ll => string.Equals(ll.KeyValue?.Trim(), _stringSingleControl.ParameterValue?.Trim(), StringComparison.OrdinalIgnoreCase)).DisplayValue;
                     }
                 }
 
