@@ -67,11 +67,13 @@ public class AcaFormsTests : IClassFixture<CogPortalFixture>
         using var conn = _portal.Connect();
         foreach (var table in Tables)
             await conn.ExecuteNonQueryAsync("CREATE TABLE " + table);
-        // Ann is reported on a 1095-C, Bob only on a 1095-B; both are on the county plan.
+        // Ann is reported on a 1095-C, Bob only on a 1095-B; both are on the county's self-insured plan, which covers
+        // Ann's daughter, whose first name has two words.
         await conn.ExecuteNonQueryAsync("INSERT INTO PrFile VALUES " +
             "(1, '100', 'Ann', 'Lee', '1 Main St', NULL, 'Elm', 'MI', '48000-1234', '123-45-6789', 'H', 0, 1, 1), " +
             "(2, '200', 'Bob', 'Ray', '2 Oak St', NULL, 'Elm', 'MI', '48000', '987-65-4321', 'H', 1, 0, 1)");
-        await conn.ExecuteNonQueryAsync("INSERT INTO HealthcarePlans VALUES (1, 'County plan', '01', '1E', 0, 'A')");
+        await conn.ExecuteNonQueryAsync("INSERT INTO Depend VALUES (1, 'Mary Jo', 'Lee', '234-56-7890', '2010-05-01', '100', 'Jan,Feb,')");
+        await conn.ExecuteNonQueryAsync("INSERT INTO HealthcarePlans VALUES (1, 'County plan', '01', '1E', 1, 'A')");
         for (var month = 0; month < 12; month++)
             await conn.ExecuteParameterizedNonQueryAsync(
                 "INSERT INTO IrsHealthDetails (EmpNbr, OfferCode, MonthlyShareAmt, SafeHarborCode, MonthCode) VALUES (@p0, @p1, @p2, @p3, @p4)",
@@ -107,6 +109,8 @@ public class AcaFormsTests : IClassFixture<CogPortalFixture>
             Assert.Equal(("Ann", "Lee", "123456789", "01", "2025"),
                 (Field(record, "PersonFirstNm"), Field(record, "PersonLastNm"), Field(record, "SSN"), Field(record, "StartMonthNumberCd"), Field(record, "TaxYr")));
             Assert.Contains("1E", Field(record, "EmployeeOfferAndCoverageGrp"));
+            // The covered dependent is named by her surname.
+            Assert.Equal("Lee", Field(Assert.Single(record.Descendants(), e => e.Name.LocalName == "CoveredIndividualGrp"), "PersonLastNm"));
 
             var header = XDocument.Load(manifest);
             Assert.Equal(("1", "2025", "381234567"), (Field(header, "TotalPayeeRecordCnt"), Field(header, "PaymentYr"), Field(header, "EIN")));
@@ -238,60 +242,6 @@ public class AcaMonthlyOfferEfileTests : IClassFixture<CogPortalFixture>
             AppContext.SetData(WpfDialogShim.ChosenFolderKey, null);
             Directory.Delete(folder, true);
             Directory.Delete(correctionFolder, true);
-            restoreSettings();
-        }
-    }
-}
-
-/// <summary>
-/// The 1095-C e-file of an employee on a self-insured plan, whose covered dependent is named on it.
-/// </summary>
-[Collection("AppSettings")]
-public class AcaCoveredDependentEfileTests : IClassFixture<CogPortalFixture>
-{
-    private readonly CogPortalFixture _portal;
-
-    public AcaCoveredDependentEfileTests(CogPortalFixture portal) => _portal = portal;
-
-    [Fact]
-    public async Task Efile_1095C_names_a_covered_dependent_by_her_surname_when_her_first_name_has_two_words()
-    {
-        using var conn = _portal.Connect();
-        foreach (var table in AcaFormsTests.Tables)
-            await conn.ExecuteNonQueryAsync("CREATE TABLE " + table);
-        await conn.ExecuteNonQueryAsync("INSERT INTO PrFile VALUES " +
-            "(1, '100', 'Ann', 'Lee', '1 Main St', NULL, 'Elm', 'MI', '48000', '123-45-6789', 'H', 0, 1, 1)");
-        await conn.ExecuteNonQueryAsync("INSERT INTO Depend VALUES (1, 'Mary Jo', 'Lee', '234-56-7890', '2010-05-01', '100', 'Jan,Feb,')");
-        await conn.ExecuteNonQueryAsync("INSERT INTO HealthcarePlans VALUES (1, 'County plan', '01', '1E', 1, 'A')");
-        await conn.ExecuteParameterizedNonQueryAsync(
-            "INSERT INTO IrsHealthDetails (EmpNbr, OfferCode, MonthlyShareAmt, SafeHarborCode, MonthCode) VALUES (@p0, @p1, @p2, @p3, @p4)",
-            ["100", "1E", 95m, "2C", HealthcareTaxReportingViewModel.GetMonthCodeFromIndex(0)]);
-
-        var restoreSettings = AcaFormsTests.SetEmployer();
-        var folder = Directory.CreateTempSubdirectory("aca-efile-").FullName;
-        AppContext.SetData(WpfDialogShim.ChosenFolderKey, folder);
-        try
-        {
-            var vm = new HealthCareReportViewModel(NullLogger<HealthCareReportViewModel>.Instance)
-            {
-                WahooConnection = conn, MainViewModel = await AcaFormsTests.OpenReportingAsync(conn), SelectedForm = 5, SelectedReportYear = 2025,
-                TccNumber = "ab12c",
-            };
-            await vm.LoadEmployeesCommand.ExecuteAsync(null);
-            vm.SelectedEmployees = new ObservableCollection<object> { Assert.Single(vm.EmployeeTable.Rows) };
-
-            ShownMessages.Capture = [];
-            await vm.CreateFileCommand.ExecuteAsync(null);
-            Assert.Equal(["Efile creation complete"], ShownMessages.Capture);
-
-            var form = XDocument.Load(Assert.Single(Directory.GetFiles(folder, "1094C_Request_AB12C_*Z.xml")));
-            var covered = Assert.Single(form.Descendants(), e => e.Name.LocalName == "CoveredIndividualGrp");
-            Assert.Equal("Lee", covered.Descendants().First(e => e.Name.LocalName == "PersonLastNm").Value);
-        }
-        finally
-        {
-            AppContext.SetData(WpfDialogShim.ChosenFolderKey, null);
-            Directory.Delete(folder, true);
             restoreSettings();
         }
     }
