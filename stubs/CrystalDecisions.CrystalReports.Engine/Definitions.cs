@@ -1,5 +1,5 @@
 // Stand-in for the report definition classes of the Crystal Reports assembly
-// CrystalDecisions.CrystalReports.Engine, written from the callers in 008_DravelorReportViewer.
+// CrystalDecisions.CrystalReports.Engine, written from the callers in DravelorReportViewer.
 using System.Collections.ObjectModel;
 using System.Drawing.Printing;
 using CrystalDecisions.Shared;

@@ -1,5 +1,5 @@
 // Stand-in for ReportDocument of the Crystal Reports assembly CrystalDecisions.CrystalReports.Engine,
-// written from the callers in 008_DravelorReportViewer. The report engine (reading .rpt files,
+// written from the callers in DravelorReportViewer. The report engine (reading .rpt files,
 // rendering and printing pages) is not here: a loaded report has no parameters, tables, objects or
 // pages, so the viewer's code runs through its paths and shows an empty report.
 using System;

@@ -1,5 +1,5 @@
 // Stand-in for the logon classes of the Crystal Reports assembly CrystalDecisions.Shared, written
-// from the callers in 008_DravelorReportViewer: the server, database and credentials a report
+// from the callers in DravelorReportViewer: the server, database and credentials a report
 // table reads with.
 using System;
 using System.Collections.ObjectModel;

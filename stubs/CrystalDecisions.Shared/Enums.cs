@@ -1,5 +1,5 @@
 // Stand-in for the enums of the Crystal Reports assembly CrystalDecisions.Shared, written from the
-// callers in 008_DravelorReportViewer (members they name only).
+// callers in DravelorReportViewer (members they name only).
 namespace CrystalDecisions.Shared;
 
 public enum ParameterValueKind

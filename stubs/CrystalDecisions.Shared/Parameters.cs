@@ -1,5 +1,5 @@
 // Stand-in for the parameter classes of the Crystal Reports assembly CrystalDecisions.Shared,
-// written from the callers in 008_DravelorReportViewer: a report's prompts, their default values
+// written from the callers in DravelorReportViewer: a report's prompts, their default values
 // and the values the viewer sets before running it.
 using System.Collections.ObjectModel;
 

@@ -1,5 +1,5 @@
 // Stand-in for the print settings of the Crystal Reports assembly CrystalDecisions.Shared, written
-// from the callers in 008_DravelorReportViewer.
+// from the callers in DravelorReportViewer.
 namespace CrystalDecisions.Shared;
 
 /// <summary>

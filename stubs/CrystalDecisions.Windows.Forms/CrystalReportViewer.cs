@@ -1,5 +1,5 @@
 // Stand-in for CrystalReportViewer of the Crystal Reports assembly CrystalDecisions.Windows.Forms,
-// written from the callers in 008_DravelorReportViewer. It draws no pages (the report engine is not
+// written from the callers in DravelorReportViewer. It draws no pages (the report engine is not
 // here); it keeps the viewer's state (source, page, zoom, panel) and raises Navigate on page moves.
 using System;
 using System.Windows.Forms;
