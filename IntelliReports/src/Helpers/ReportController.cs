@@ -146,11 +146,11 @@ public class ReportController
         string origFileName = segments[segments.Length - 1]; // file name is the last segment
 
         // ToList takes a snapshot, so the Where does not enumerate the live variable collection.
-        IEnumerable<StiVariable> dbgds = reportToParse.Dictionary.Variables.ToList().Where(lb => lb.Name.Equals("DrillDownExe"));
-        StiVariable? ddep = dbgds.FirstOrDefault();
-        if (ddep != null)
+        IEnumerable<StiVariable> drillDownExeVariables = reportToParse.Dictionary.Variables.ToList().Where(lb => lb.Name.Equals("DrillDownExe"));
+        StiVariable? drillDownExe = drillDownExeVariables.FirstOrDefault();
+        if (drillDownExe != null)
         {
-            ddep.Value = Assembly.GetEntryAssembly()?.Location;
+            drillDownExe.Value = Assembly.GetEntryAssembly()?.Location;
         }
 
          // Assumes the first component on the first page is a container. If it is not, or the
@@ -365,15 +365,15 @@ public class ReportController
                             //Open the report to grab the variable CogJPGCmd. This should have been added during publish.
                             var tmpRpt = new StiReport();
                             tmpRpt.Load(mrFilePath);
-                            var dbgds1 = tmpRpt.Dictionary.Variables.Cast<StiVariable>()
+                            var jpgCmdVariables = tmpRpt.Dictionary.Variables.Cast<StiVariable>()
                                 .Where(lb => lb.Name.Equals("CogJPGCmd"));
-                            StiVariable? ddep1 = dbgds1.FirstOrDefault();
-                            if (ddep1 != null)
+                            StiVariable? jpgCmdVariable = jpgCmdVariables.FirstOrDefault();
+                            if (jpgCmdVariable != null)
                             {
                                 // Collects the command lines so they can be sorted and stored in
                                 // CogJPGCmd on the running report.
-                                jpgCmdStrList.Add(ddep1.Value);
-                                cmdString = ddep1.Value;
+                                jpgCmdStrList.Add(jpgCmdVariable.Value);
+                                cmdString = jpgCmdVariable.Value;
                             }
 
                             // A report without a CogJPGCmd value is not an image report and is
@@ -424,10 +424,10 @@ public class ReportController
                     var report = new StiReport();
                     report.Load(mrFilePath);
 
-                    if (ddep != null)  //just skip this if we are in jpg mode
+                    if (drillDownExe != null)  //just skip this if we are in jpg mode
                     {
                         string exeLine = Assembly.GetEntryAssembly()?.Location + Environment.NewLine;
-                        ddep.Value = exeLine;
+                        drillDownExe.Value = exeLine;
                         retText += exeLine;
                     }
 
@@ -447,11 +447,11 @@ public class ReportController
         
         if (selectedReportNbr != "000")
         {
-            if (ddep != null)
+            if (drillDownExe != null)
             {
-                ddep.Value = Assembly.GetEntryAssembly()?.Location;
+                drillDownExe.Value = Assembly.GetEntryAssembly()?.Location;
                 // Adds a second DrillDownExe entry with the path of the running executable.
-                reportToParse.Dictionary.Variables.Add("DrillDownExe", ddep.Value);
+                reportToParse.Dictionary.Variables.Add("DrillDownExe", drillDownExe.Value);
             }
 
             if (origFileName.Contains("Dravelor JPG"))
@@ -504,12 +504,12 @@ public class ReportController
                         {
                             // For "v_Region", this looks up "l_Region", ignoring case, and gives
                             // it the design-time literal value.
-                            StiVariable? litDs = reportToParse.Dictionary.Variables.Cast<StiVariable>()
+                            StiVariable? literalVariable = reportToParse.Dictionary.Variables.Cast<StiVariable>()
                                 .Where(lb => lb.Name.Equals(String.Concat("l_".AsSpan(), prm.Name.AsSpan(2)), StringComparison.OrdinalIgnoreCase))
                                 .FirstOrDefault();  //change the value of "l_<same name>" to the user's selection
-                            if (litDs != null && itemDic.TryGetValue("designlitvalue", out string designv))
+                            if (literalVariable != null && itemDic.TryGetValue("designlitvalue", out string designv))
                             {
-                                litDs.Value = designv;
+                                literalVariable.Value = designv;
                             }
                         }
                     }
@@ -736,7 +736,7 @@ public class ReportController
     {
         // The wait cursor stays until the method returns, because the using declaration disposes
         // it at the end of the method.
-        using var _busySubStackedCursor = new OverrideCursor(Cursors.Wait);
+        using var waitCursor = new OverrideCursor(Cursors.Wait);
 
         DataSet reportDataSet= new DataSet();
         string sqlds = string.Empty;
