@@ -93,30 +93,30 @@ namespace IntelliReports.Model
         {
             // Only the first comma-separated part names the table and the ordering column, as
             // "table.column:label". Each later part adds a further selected column.
-            var string1 = tableString.Split(',');
-            var string2 = string1[0].Split('.');
-            var result1 = "";
-            var result2 = "";
+            var parts = tableString.Split(',');
+            var tableAndColumn = parts[0].Split('.');
+            var orderColumn = "";
+            var selectColumns = "";
             // Without a dot there is no ordering column, which leaves the select list and the
             // order by clause empty.
-            if (string2.GetLength(0) > 1)
+            if (tableAndColumn.GetLength(0) > 1)
             {
-                var lookString = string2[1].Split(':');
-                result2 = lookString[0];
-                result1 = lookString[0];
+                var columnAndLabel = tableAndColumn[1].Split(':');
+                selectColumns = columnAndLabel[0];
+                orderColumn = columnAndLabel[0];
             }
 
-            if (string1.GetLength(0) > 1)
-                for (var joints = 1; joints < string1.GetLength(0); joints++)
+            if (parts.GetLength(0) > 1)
+                for (var partIndex = 1; partIndex < parts.GetLength(0); partIndex++)
                 {
-                    var string3 = string1[joints].Split(':');
-                    if (result2 != "") result2 += ", ";
-                    result2 += string3[0];
+                    var columnAndLabel = parts[partIndex].Split(':');
+                    if (selectColumns != "") selectColumns += ", ";
+                    selectColumns += columnAndLabel[0];
                 }
 
             // With "dbo.Cust.Name:x,City:y" this gives "select Cust, City from dbo order by Cust",
             // because only the first two dot-separated pieces are used.
-            var theSql = "select " + result2 + " from " + string2[0] + " order by " + result1;
+            var theSql = "select " + selectColumns + " from " + tableAndColumn[0] + " order by " + orderColumn;
             return theSql;
         }
 
@@ -162,11 +162,11 @@ namespace IntelliReports.Model
 
         protected static void SetAllUserParamsVariable(StiReport theRptDocument, string strSelectedString, string strParamName)
         {
-            var theAllUserParamsVar2 =
+            var allUserParamsVariable =
                 theRptDocument.Dictionary.Variables.ToList()
                     .Where(lb => lb.Name.Equals("AllUserParams"))
                     .FirstOrDefault();
-            if (theAllUserParamsVar2 != null)
+            if (allUserParamsVariable != null)
             {
                 // A leading "Enter " prompt is removed by taking up to 99 characters from index 5,
                 // which keeps the space that follows the word.
@@ -181,14 +181,14 @@ namespace IntelliReports.Model
                 {
                     // The first value is stored on its own and later non-empty values go on new
                     // lines. An empty value is stored only while the list is still empty.
-                    if (string.IsNullOrEmpty(theAllUserParamsVar2.Value))
+                    if (string.IsNullOrEmpty(allUserParamsVariable.Value))
                     {
-                        theAllUserParamsVar2.Value = strSelectedString;
+                        allUserParamsVariable.Value = strSelectedString;
                     }
                     else
                     {
                         if (!string.IsNullOrEmpty(strSelectedString))
-                            theAllUserParamsVar2.Value = theAllUserParamsVar2.Value + Environment.NewLine +
+                            allUserParamsVariable.Value = allUserParamsVariable.Value + Environment.NewLine +
                                                          strSelectedString;
                     }
                 }
