@@ -38,7 +38,7 @@ namespace DravelorReportViewer.ViewModel
 		private readonly object _windowOwner;
 		private readonly int _reportId;
 		private readonly string _reportParameters;
-		private readonly string _passedbname;
+		private readonly string _passedDbName;
 		private readonly bool _immediatelyRunReport;
 		private readonly bool _printOnly;
 		private readonly bool _useSpecialPrint;
@@ -191,7 +191,7 @@ namespace DravelorReportViewer.ViewModel
 
 		public ReportViewerViewModel(IShowWindowService winService, object windowOwner, int reportId,
 			string reportParameters, bool immediatelyRunReport, bool printOnly, bool useSpecialPrint,
-			bool showGroupTree, IReportView rptView, string passeddbname, bool noParameterPrint) : this()
+			bool showGroupTree, IReportView rptView, string passedDbName, bool noParameterPrint) : this()
 		{
 			_winService = winService;
 			_windowOwner = windowOwner;
@@ -203,8 +203,8 @@ namespace DravelorReportViewer.ViewModel
 			IsShowGroupTreeChecked = showGroupTree;
 			NoParams = noParameterPrint;
 			_reportView = rptView;
-			_passedbname = passeddbname;
-			GlobalStorage.PassedDatabaseName = _passedbname;
+			_passedDbName = passedDbName;
+			GlobalStorage.PassedDatabaseName = _passedDbName;
 			_gConnectionString = new SqlConnectionStringBuilder(GlobalStorage.GetConnectionString());
 		}
 
@@ -435,16 +435,16 @@ namespace DravelorReportViewer.ViewModel
 						{
 							// The trailing "!" marker is removed so the message shows only the
 							// prompt itself.
-							var kq = rvParam.CrystalParameter.PromptText;
-							if (kq.EndsWith("!"))
-								kq = kq.Substring(0, kq.Length - 1);
+							var promptText = rvParam.CrystalParameter.PromptText;
+							if (promptText.EndsWith("!"))
+								promptText = promptText.Substring(0, promptText.Length - 1);
 							if (rvParam.CrystalParameter.EnableAllowMultipleValue)
 								MessageBoxService.ShowWithResult(_windowOwner,
-									"Entry required for " + kq +
+									"Entry required for " + promptText +
 									"\n(remember to hit add on multiple item parameters.)", "Parameter Validation",
 									MsgBoxButton.OK, MsgBoxImage.Exclamation);
 							else
-								MessageBoxService.ShowWithResult(_windowOwner, "Entry required for " + kq,
+								MessageBoxService.ShowWithResult(_windowOwner, "Entry required for " + promptText,
 									"Parameter Validation",
 									MsgBoxButton.OK, MsgBoxImage.Exclamation);
 							CanReportBeDisplayed = false;
@@ -487,16 +487,16 @@ namespace DravelorReportViewer.ViewModel
 							rp = "";
 						if ((rangeparams.Count == 0) || ((rangeparams.Count == 1) && (rp == "")))
 						{
-							var kq = rvParam.CrystalParameter.PromptText;
-							if (kq.EndsWith("!"))
-								kq = kq.Substring(0, kq.Length - 1);
+							var promptText = rvParam.CrystalParameter.PromptText;
+							if (promptText.EndsWith("!"))
+								promptText = promptText.Substring(0, promptText.Length - 1);
 							if (rvParam.CrystalParameter.EnableAllowMultipleValue)
 								MessageBoxService.ShowWithResult(_windowOwner,
-									"Entry required for " + kq +
+									"Entry required for " + promptText +
 									"\n(remember to hit add on multiple item parameters.)", "",
 									MsgBoxButton.OK, MsgBoxImage.Exclamation);
 							else
-								MessageBoxService.ShowWithResult(_windowOwner, "Entry required for " + kq, "",
+								MessageBoxService.ShowWithResult(_windowOwner, "Entry required for " + promptText, "",
 									MsgBoxButton.OK,
 									MsgBoxImage.Exclamation);
 							return;
@@ -525,11 +525,11 @@ namespace DravelorReportViewer.ViewModel
 					var sText = string.Empty;
 					foreach (var rvParam in RvParamterList)
 					{
-						var kq = rvParam.CrystalParameter.PromptText;
-						if (kq == null) continue;
-						if (kq.EndsWith("!"))
-							kq = kq.Substring(0, kq.Length - 1);
-						sText += kq + @"\par\n ";
+						var promptText = rvParam.CrystalParameter.PromptText;
+						if (promptText == null) continue;
+						if (promptText.EndsWith("!"))
+							promptText = promptText.Substring(0, promptText.Length - 1);
+						sText += promptText + @"\par\n ";
 						var values = rvParam.GetValueStrings();
 						sText = values.Aggregate(sText, (current, aStr) => current + ("              " + aStr + @"\par\n "));
 					}
@@ -668,14 +668,14 @@ namespace DravelorReportViewer.ViewModel
 			var pg = _tmpCrystalReport.PrintOptions.PageMargins;
 			// Crystal page margins are in twips, at 1440 per inch. For example, a 0.5 inch margin
 			// becomes 720.
-			var s1 = Convert.ToDouble(CustomMargins.TopMargin) * 1440;
-			pg.topMargin = Convert.ToInt32(s1);
-			s1 = Convert.ToDouble(CustomMargins.BottomMargin) * 1440;
-			pg.bottomMargin = Convert.ToInt32(s1);
-			s1 = Convert.ToDouble(CustomMargins.RightMargin) * 1440;
-			pg.rightMargin = Convert.ToInt32(s1);
-			s1 = Convert.ToDouble(CustomMargins.LeftMargin) * 1440;
-			pg.leftMargin = Convert.ToInt32(s1);
+			var twips = Convert.ToDouble(CustomMargins.TopMargin) * 1440;
+			pg.topMargin = Convert.ToInt32(twips);
+			twips = Convert.ToDouble(CustomMargins.BottomMargin) * 1440;
+			pg.bottomMargin = Convert.ToInt32(twips);
+			twips = Convert.ToDouble(CustomMargins.RightMargin) * 1440;
+			pg.rightMargin = Convert.ToInt32(twips);
+			twips = Convert.ToDouble(CustomMargins.LeftMargin) * 1440;
+			pg.leftMargin = Convert.ToInt32(twips);
 			try
 			{
 				_tmpCrystalReport.PrintOptions.ApplyPageMargins(pg);
@@ -868,9 +868,9 @@ namespace DravelorReportViewer.ViewModel
 					};
 					// A database name passed in takes the place of the catalog from the stored
 					// connection string.
-					if (!string.IsNullOrEmpty(_passedbname))
+					if (!string.IsNullOrEmpty(_passedDbName))
 					{
-						_connectionInfo.DatabaseName = _passedbname;
+						_connectionInfo.DatabaseName = _passedDbName;
 					}
 					// A user id starting with "!win!" (in any case) selects Windows integrated
 					// security, so no user id or password is passed.
@@ -913,23 +913,23 @@ namespace DravelorReportViewer.ViewModel
 					// These lines turn twips back into inches. For example, 720 * 100 / 1440 = 50,
 					// and 50 / 100 = 0.5. The results are stored as current-culture strings, as the
 					// margin boxes show them and the user types them.
-					var tmp = _tmpCrystalReport.PrintOptions.PageMargins.topMargin * 100 / 1440.0;
-					var tmp1 = _tmpCrystalReport.PrintOptions.PageMargins.bottomMargin * 100 / 1440.0;
-					var tmp2 = _tmpCrystalReport.PrintOptions.PageMargins.leftMargin * 100 / 1440.0;
-					var tmp3 = _tmpCrystalReport.PrintOptions.PageMargins.rightMargin * 100 / 1440.0;
-					tmp /= 100.0;
-					tmp1 /= 100.0;
-					tmp2 /= 100.0;
-					tmp3 /= 100.0;
-					DefaultMargins = new ReportSavedMargins(tmp2.ToString(CultureInfo.CurrentCulture),
-						tmp3.ToString(CultureInfo.CurrentCulture), tmp1.ToString(CultureInfo.CurrentCulture),
-						tmp.ToString(CultureInfo.CurrentCulture))
+					var topInches = _tmpCrystalReport.PrintOptions.PageMargins.topMargin * 100 / 1440.0;
+					var bottomInches = _tmpCrystalReport.PrintOptions.PageMargins.bottomMargin * 100 / 1440.0;
+					var leftInches = _tmpCrystalReport.PrintOptions.PageMargins.leftMargin * 100 / 1440.0;
+					var rightInches = _tmpCrystalReport.PrintOptions.PageMargins.rightMargin * 100 / 1440.0;
+					topInches /= 100.0;
+					bottomInches /= 100.0;
+					leftInches /= 100.0;
+					rightInches /= 100.0;
+					DefaultMargins = new ReportSavedMargins(leftInches.ToString(CultureInfo.CurrentCulture),
+						rightInches.ToString(CultureInfo.CurrentCulture), bottomInches.ToString(CultureInfo.CurrentCulture),
+						topInches.ToString(CultureInfo.CurrentCulture))
 					{
 						IsLandscape = _tmpCrystalReport.PrintOptions.PaperOrientation == PaperOrientation.Landscape
 					};
-					CustomMargins = new ReportSavedMargins(tmp2.ToString(CultureInfo.CurrentCulture),
-						tmp3.ToString(CultureInfo.CurrentCulture), tmp1.ToString(CultureInfo.CurrentCulture),
-						tmp.ToString(CultureInfo.CurrentCulture))
+					CustomMargins = new ReportSavedMargins(leftInches.ToString(CultureInfo.CurrentCulture),
+						rightInches.ToString(CultureInfo.CurrentCulture), bottomInches.ToString(CultureInfo.CurrentCulture),
+						topInches.ToString(CultureInfo.CurrentCulture))
 					{
 						IsLandscape = _tmpCrystalReport.PrintOptions.PaperOrientation == PaperOrientation.Landscape
 					};
