@@ -451,8 +451,8 @@ namespace DravelorReportViewer.ViewModel
                 cp.CurrentValues.Clear();
                 // This uses the raw nullable value, not the 3000 fallback, so an empty date passes
                 // null to the procedure.
-                var sproValue = new ParameterDiscreteValue { Value = _dateSingleControl.ParameterValue };
-                cp.CurrentValues.Add(sproValue);
+                var procedureValue = new ParameterDiscreteValue { Value = _dateSingleControl.ParameterValue };
+                cp.CurrentValues.Add(procedureValue);
             }
             return true;
         }

@@ -15,10 +15,10 @@ namespace DravelorReportViewer.Views
 
         private void btnSave_Click(object sender, RoutedEventArgs e)
         {
-            var viemModel = DataContext as ReportViewerViewModel;
+            var viewModel = DataContext as ReportViewerViewModel;
             // Without a view model the password is dropped, yet the dialog still returns true.
-            if (viemModel != null)
-                viemModel.ImagePasswordBoxPassText = imagepwd.Password;
+            if (viewModel != null)
+                viewModel.ImagePasswordBoxPassText = imagepwd.Password;
             // Setting DialogResult already closes a modal dialog; Close covers a non-modal one.
             this.DialogResult = true;
             this.Close();
@@ -35,8 +35,8 @@ namespace DravelorReportViewer.Views
         {
             // The caller passes the view model through Tag; it becomes DataContext only once the
             // window has loaded.
-            var viemModel = Tag as ReportViewerViewModel;
-            this.DataContext = viemModel;
+            var viewModel = Tag as ReportViewerViewModel;
+            this.DataContext = viewModel;
             imagepwd.Focus();
         }
     }

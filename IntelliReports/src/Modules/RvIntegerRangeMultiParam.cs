@@ -543,22 +543,22 @@ namespace IntelliReports.Modules
             foreach (var parameterItem in _integerRangeMultiControl.ParameterItemList)
             {
                 count++;
-                var savedParameterDatail = savedParamDetailTable.NewRow();
-                savedParameterDatail.Count = count;
-                savedParameterDatail.ParameterName = ReportParameter.ParamName ?? string.Empty;
+                var savedParameterDetail = savedParamDetailTable.NewRow();
+                savedParameterDetail.Count = count;
+                savedParameterDetail.ParameterName = ReportParameter.ParamName ?? string.Empty;
 
-                savedParameterDatail.NoStartCheck = parameterItem.NoStartCheck;
-                savedParameterDatail.NoEndCheck = parameterItem.NoEndCheck;
+                savedParameterDetail.NoStartCheck = parameterItem.NoStartCheck;
+                savedParameterDetail.NoEndCheck = parameterItem.NoEndCheck;
 
                 if (!parameterItem.NoStartCheck)
-                    savedParameterDatail.StartText = parameterItem.StartText ?? string.Empty;
+                    savedParameterDetail.StartText = parameterItem.StartText ?? string.Empty;
                 else
-                    savedParameterDatail.StartText = string.Empty;
+                    savedParameterDetail.StartText = string.Empty;
                 if (!parameterItem.NoEndCheck)
-                    savedParameterDatail.EndText = parameterItem.EndText ?? string.Empty;
+                    savedParameterDetail.EndText = parameterItem.EndText ?? string.Empty;
                 else
-                    savedParameterDatail.EndText = string.Empty;
-                savedParameterDatail.SavedParamHeaderId = parameterHeaderId;
+                    savedParameterDetail.EndText = string.Empty;
+                savedParameterDetail.SavedParamHeaderId = parameterHeaderId;
             }
         }
 

@@ -181,8 +181,8 @@ namespace DravelorReportViewer.Views.ParameterControls
         /// </summary>
         private void delbtn_Click(object sender, RoutedEventArgs e)
         {
-            var bbtn = e.Source as Button;
-            if (bbtn?.DataContext is CrystalRangeParameterItem item)
+            var button = e.Source as Button;
+            if (button?.DataContext is CrystalRangeParameterItem item)
                 CrystalParameterItemList.Remove(item);
             else if (SelectedParameterItem != null)
                 CrystalParameterItemList.Remove(SelectedParameterItem);

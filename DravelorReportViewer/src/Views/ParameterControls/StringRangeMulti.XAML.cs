@@ -145,8 +145,8 @@ namespace DravelorReportViewer.Views.ParameterControls
         private void delbtn_Click(object sender, RoutedEventArgs e)
         {
             // try for the dataitem from the listbox
-            var butt = e.Source as Button;
-            var itm = butt?.DataContext as CrystalRangeParameterItem;
+            var button = e.Source as Button;
+            var itm = button?.DataContext as CrystalRangeParameterItem;
             if (itm != null)
                 CrystalParameterItemList.Remove(itm);
             else if (SelectedParameterItem != null)

@@ -354,10 +354,10 @@ public partial class StringRangeMulti
     /// </summary>
     private void delbtn_Click(object sender, RoutedEventArgs e)
     {
-        var rituatParameterItem = (e.Source as Button)?.DataContext as RangeParameterItem;
-        if (rituatParameterItem != null)
+        var clickedItem = (e.Source as Button)?.DataContext as RangeParameterItem;
+        if (clickedItem != null)
         {
-            ParameterItemList.Remove(rituatParameterItem);
+            ParameterItemList.Remove(clickedItem);
         }
         else if (SelectedParameterItem != null)
         {
