@@ -391,12 +391,10 @@ namespace DravelorReportViewer.ViewModel
         /// </summary>
         public override CrystalRangeParameterItem GetParameterData()
         {
-            var crpi = new CrystalRangeParameterItem
+            return new CrystalRangeParameterItem
             {
                 StartText = _dateSingleControl.ParameterValue.GetValueOrDefault().ToString(CultureInfo.InvariantCulture)
             };
-
-            return crpi;
         }
 
         public override void SetParameterData(CrystalRangeParameterItem paramData)

@@ -891,8 +891,7 @@ namespace DravelorReportViewer.ViewModel
 					}
 					catch (Exception ex)
 					{
-						var err = ex;
-						ExceptionLogger.LogException<ReportViewerViewModel>(err);
+						ExceptionLogger.LogException<ReportViewerViewModel>(ex);
 						_tmpCrystalReport = null;
 						ShowWait = false;
 						return;
@@ -1128,10 +1127,9 @@ namespace DravelorReportViewer.ViewModel
 				}
 				catch (Exception ex)
 				{
-					var err = ex;
 					ExceptionLogger.LogException(MessageBoxService, _windowOwner,
 						"There was a problem loading the selected report." + Environment.NewLine + "The problem is:" +
-						Environment.NewLine + err.Message + Environment.NewLine + err.InnerException?.Message,
+						Environment.NewLine + ex.Message + Environment.NewLine + ex.InnerException?.Message,
 						"Problem loading report");
 				}
 			}

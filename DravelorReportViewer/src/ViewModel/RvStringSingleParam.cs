@@ -48,11 +48,10 @@ namespace DravelorReportViewer.ViewModel
         {
             // Only StartText is set; the end text and the no-start and no-end checks keep their
             // defaults.
-            CrystalRangeParameterItem p = new CrystalRangeParameterItem
+            return new CrystalRangeParameterItem
             {
                 StartText = _stringSingleControl.ParameterValue
             };
-            return p;
         }
 
         public override bool SaveCheck

@@ -964,7 +964,6 @@ public class ReportController
                             {
                                 // Each parameter's own AND/OR joins it to everything collected
                                 // before it. When nothing came before, its operator is not used.
-                                var indOper=rp.ParamAddToOperator;
                                 if (string.IsNullOrEmpty(wherecriteriaAll))
                                 {
                                     wherecriteriaAll = wherecrit;
@@ -973,7 +972,7 @@ public class ReportController
                                 {
                                     // No brackets are added, so SQL precedence decides how a mix
                                     // of AND and OR is grouped.
-                                    wherecriteriaAll+=$" {indOper} {wherecrit}";
+                                    wherecriteriaAll+=$" {rp.ParamAddToOperator} {wherecrit}";
                                 }
                             }
                         }
@@ -1220,7 +1219,7 @@ public class ReportController
     {
         // Exclude turns each operator into its opposite, e.g. "<" becomes ">=", so excluded rows
         // are exactly those the include form would select.
-        string retString = compareOperator switch
+        return compareOperator switch
         {
             ReportParameterDefinition.CompareOperator.LessThan => includeOrExclude == ReportParameterDefinition.IncludeOrExclude.Include ? "<" : ">=",
             ReportParameterDefinition.CompareOperator.LessThanOrEqualTo => includeOrExclude == ReportParameterDefinition.IncludeOrExclude.Include ? "<=" : ">",
@@ -1230,7 +1229,6 @@ public class ReportController
             ReportParameterDefinition.CompareOperator.GreaterThan => includeOrExclude == ReportParameterDefinition.IncludeOrExclude.Include ? ">" : "<=",
             _ => includeOrExclude == ReportParameterDefinition.IncludeOrExclude.Include ? "=" : "<>"
         };
-        return retString;
     }
 
     public static string ResolveParamIncludeOrExcludeForSet(ReportParameterDefinition.IncludeOrExclude includeOrExclude)
@@ -1283,7 +1281,7 @@ public class ReportController
 
     public static string ResolveDataType(ReportParameterDefinition.DataTypeKind dataType, string parameterValue)
     {
-        string retValue = dataType switch {
+        return dataType switch {
             // An empty value is returned as is, as for the numeric kinds (its first character
             // can't be read).
             ReportParameterDefinition.DataTypeKind.BooleanParameter => string.IsNullOrEmpty(parameterValue) ? parameterValue : Char.ToLowerInvariant(parameterValue[0]) is '1' or 't' ? "1" : "0",
@@ -1297,7 +1295,6 @@ public class ReportController
             ReportParameterDefinition.DataTypeKind.TimeParameter => "'" + parameterValue?.Replace("'", "''") + "'",
             _ => throw new ArgumentOutOfRangeException(nameof(dataType), dataType, null)
         };
-        return retValue;
     }
 
     // A numeric value is written as is; anything that is not a number is written as a quoted literal

@@ -116,8 +116,7 @@ namespace IntelliReports.Model
 
             // With "dbo.Cust.Name:x,City:y" this gives "select Cust, City from dbo order by Cust",
             // because only the first two dot-separated pieces are used.
-            var theSql = "select " + selectColumns + " from " + tableAndColumn[0] + " order by " + orderColumn;
-            return theSql;
+            return "select " + selectColumns + " from " + tableAndColumn[0] + " order by " + orderColumn;
         }
 
         protected static void FillCombosFromSql(
@@ -129,10 +128,9 @@ namespace IntelliReports.Model
         {
             try
             {
-                var theSqlLocal = theSql;
                 var cnn = new SqlConnection(connectionString);
                 cnn.Open();
-                var reader = new SqlCommand(theSqlLocal, cnn).ExecuteReader();
+                var reader = new SqlCommand(theSql, cnn).ExecuteReader();
                 while (reader.Read())
                 {
                     var result = "";
@@ -204,10 +202,9 @@ namespace IntelliReports.Model
         {
             try
             {
-                var theSqlLocal = theSql;
                 var cnn = new SqlConnection(connectionString);
                 cnn.Open();
-                SqlDataReader reader = new SqlCommand(theSqlLocal, cnn).ExecuteReader();
+                SqlDataReader reader = new SqlCommand(theSql, cnn).ExecuteReader();
                 while (reader.Read())
                 {
                     var result = string.Empty;

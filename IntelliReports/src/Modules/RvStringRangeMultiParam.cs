@@ -45,9 +45,7 @@ namespace IntelliReports.Modules
 
         public override RangeParameterItem GetParameterData()
         {
-            RangeParameterItem theRangeParameterItem = new RangeParameterItem();
-
-            return theRangeParameterItem;
+            return new RangeParameterItem();
         }
 
         public override void LoadParameter(List<RangeParameterItem> parameterValues)

@@ -42,8 +42,7 @@ public class RvStringSingleMultiParam : ReportViewerParameter
 
     public override RangeParameterItem GetParameterData()
     {
-        var parms = new RangeParameterItem();
-        return parms;
+        return new RangeParameterItem();
     }
     public override void LoadParameter(List<RangeParameterItem>? parameterValues)
     {
