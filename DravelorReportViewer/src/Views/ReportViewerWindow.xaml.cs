@@ -389,10 +389,10 @@ namespace DravelorReportViewer.Views
             switch (tabIndex)
             {
                 case ViewModel.ReportViewerViewModel.TabPageIndex.Parameters:
-                    MyRibbon.SelectedIndex = 0;
+                    MyRibbon.SelectedIndex = (int)ViewModel.ReportViewerViewModel.TabPageIndex.Parameters;
                     break;
                 case ViewModel.ReportViewerViewModel.TabPageIndex.Report:
-                    MyRibbon.SelectedIndex = 1;
+                    MyRibbon.SelectedIndex = (int)ViewModel.ReportViewerViewModel.TabPageIndex.Report;
                     break;
                 case ViewModel.ReportViewerViewModel.TabPageIndex.Margins:
                     break;
@@ -417,7 +417,7 @@ namespace DravelorReportViewer.Views
 
             switch (e.NewValue)
             {
-                case 0:
+                case (int)ViewModel.ReportViewerViewModel.TabPageIndex.Parameters:
                     paramhelpersection.Visibility = Visibility.Visible;
                     if (popup != null) popup.IsOpen = false;
                     reportpagenumbersection.Visibility = Visibility.Collapsed;
@@ -427,12 +427,12 @@ namespace DravelorReportViewer.Views
                     // has to confirm loading again.
                     _currentViewModel.ReportLoaded = false;
                     break;
-                case 1:
+                case (int)ViewModel.ReportViewerViewModel.TabPageIndex.Report:
                     // If the report cannot be shown, the selection falls back to Parameters, which
                     // re-enters this handler with index 0.
                     if (!_currentViewModel.CanReportBeDisplayed)
                     {
-                        MyRibbon.SelectedIndex = 0;
+                        MyRibbon.SelectedIndex = (int)ViewModel.ReportViewerViewModel.TabPageIndex.Parameters;
                         return;
                     }
                     paramhelpersection.Visibility = Visibility.Collapsed;
