@@ -26,7 +26,7 @@ namespace DravelorReportViewer.ViewModel
 {
 	public class ReportViewerViewModel : BindableBase
 	{
-		public List<ReportViewerParameter> RvParamterList = new List<ReportViewerParameter>();
+		public List<ReportViewerParameter> RvParameterList = new List<ReportViewerParameter>();
 
 		private DataTable _graphicsTable;
 		private string _gOrigParamString = "";
@@ -283,7 +283,7 @@ namespace DravelorReportViewer.ViewModel
 				// Passed-in parameters are cleared so they do not mix with the saved values being
 				// loaded.
 				CurrentReportDetail.PassedParams.Clear();
-				foreach (var rvParam in RvParamterList)
+				foreach (var rvParam in RvParameterList)
 				{
 					rvParam.ClearParameterData();
 					rvParam.LoadParameter(
@@ -295,7 +295,7 @@ namespace DravelorReportViewer.ViewModel
 
 		private async Task SaveParameterSetAsync(object param)
 		{
-			if (RvParamterList.Any(pr => pr.SaveCheck))
+			if (RvParameterList.Any(pr => pr.SaveCheck))
 			{
 				var result =
 					_winService.ShowDialog<SaveReportParameters>(_windowOwner, this);
@@ -325,7 +325,7 @@ namespace DravelorReportViewer.ViewModel
 						"SavedParameterDetail");
 					// Only parameters marked with SaveCheck go into the set. The check above makes
 					// sure at least one is marked.
-					foreach (var paramitem in RvParamterList)
+					foreach (var paramitem in RvParameterList)
 						if (paramitem.SaveCheck)
 							paramitem.SaveParameter(newSavedParam.ParameterDetails,
 								newSavedParam.SavedParamHeaderId);
@@ -345,7 +345,7 @@ namespace DravelorReportViewer.ViewModel
 		private Task ResetParametersAsync(object param)
 		{
 			CurrentReportDetail.PassedParams.Clear();
-			foreach (var rvParam in RvParamterList)
+			foreach (var rvParam in RvParameterList)
 			{
 				rvParam.ClearParameterData();
 			}
@@ -399,7 +399,7 @@ namespace DravelorReportViewer.ViewModel
 			CanReportBeDisplayed = true;
 			using (new OverrideCursor(Cursors.Wait))
 			{
-				foreach (var rvParam in RvParamterList)
+				foreach (var rvParam in RvParameterList)
 				{
 					// A parameter with no prompt text has no required marker, so the only check is
 					// whether its value can be applied.
@@ -468,7 +468,7 @@ namespace DravelorReportViewer.ViewModel
 				// below then writes all parameter values to the report again, optional ones
 				// included.
 				_tmpCrystalReport.Refresh();
-				foreach (var rvParam in RvParamterList)
+				foreach (var rvParam in RvParameterList)
 				{
 					if (rvParam.CrystalParameter.PromptText == null)
 					{
@@ -523,7 +523,7 @@ namespace DravelorReportViewer.ViewModel
 					else
 						ffd.Text = _gOrigParamString;
 					var sText = string.Empty;
-					foreach (var rvParam in RvParamterList)
+					foreach (var rvParam in RvParameterList)
 					{
 						var promptText = rvParam.CrystalParameter.PromptText;
 						if (promptText == null) continue;
@@ -995,7 +995,7 @@ namespace DravelorReportViewer.ViewModel
 					{
 					}
 
-					RvParamterList = new List<ReportViewerParameter>();
+					RvParameterList = new List<ReportViewerParameter>();
 					var theCount = 0;
 					foreach (ParameterField paramF in _tmpCrystalReport.ParameterFields)
 					{
@@ -1035,7 +1035,7 @@ namespace DravelorReportViewer.ViewModel
 										};
 										rvParam.LoadParameter(null);
 										rvParam.LoadDatabaseValues(_gConnectionString.ConnectionString);
-										RvParamterList.Add(rvParam);
+										RvParameterList.Add(rvParam);
 										rvParam.CheckForPassedInParameters(CurrentReportDetail.PassedParams);
 									}
 									else
@@ -1047,7 +1047,7 @@ namespace DravelorReportViewer.ViewModel
 										};
 										rvParam.LoadParameter(null);
 										rvParam.LoadDatabaseValues(_gConnectionString.ConnectionString);
-										RvParamterList.Add(rvParam);
+										RvParameterList.Add(rvParam);
 										rvParam.CheckForPassedInParameters(CurrentReportDetail.PassedParams);
 									}
 								}
@@ -1062,7 +1062,7 @@ namespace DravelorReportViewer.ViewModel
 										};
 										rvParam.LoadParameter(null);
 										rvParam.LoadDatabaseValues(_gConnectionString.ConnectionString);
-										RvParamterList.Add(rvParam);
+										RvParameterList.Add(rvParam);
 										rvParam.CheckForPassedInParameters(CurrentReportDetail.PassedParams);
 									}
 									else
@@ -1074,7 +1074,7 @@ namespace DravelorReportViewer.ViewModel
 										};
 										rvParam.LoadParameter(null);
 										rvParam.LoadDatabaseValues(_gConnectionString.ConnectionString);
-										RvParamterList.Add(rvParam);
+										RvParameterList.Add(rvParam);
 										rvParam.CheckForPassedInParameters(CurrentReportDetail.PassedParams);
 									}
 								}
@@ -1092,7 +1092,7 @@ namespace DravelorReportViewer.ViewModel
 									};
 									rvParam.LoadParameter(null);
 									rvParam.LoadDatabaseValues(_gConnectionString.ConnectionString);
-									RvParamterList.Add(rvParam);
+									RvParameterList.Add(rvParam);
 									rvParam.CheckForPassedInParameters(CurrentReportDetail.PassedParams);
 								}
 								else
@@ -1104,7 +1104,7 @@ namespace DravelorReportViewer.ViewModel
 									};
 									rvParam.LoadParameter(null);
 									rvParam.LoadDatabaseValues(_gConnectionString.ConnectionString);
-									RvParamterList.Add(rvParam);
+									RvParameterList.Add(rvParam);
 									rvParam.CheckForPassedInParameters(CurrentReportDetail.PassedParams);
 								}
 
@@ -1114,7 +1114,7 @@ namespace DravelorReportViewer.ViewModel
 
 					// Controls are shown in the same order the parameters were added, which
 					// follows the report's own parameter order.
-					foreach (var rvp in RvParamterList)
+					foreach (var rvp in RvParameterList)
 					{
 						rvp.LoadCrystalParameter();
 						rvp.Show(ref _parameterList);

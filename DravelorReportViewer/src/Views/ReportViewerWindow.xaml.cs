@@ -144,13 +144,13 @@ namespace DravelorReportViewer.Views
             using (new OverrideCursor(Cursors.Wait))
             {
                 await _currentViewModel.LoadData(Tag);
-                if (_currentViewModel.CurrentReportDetail?.ImmediateExec == true || _currentViewModel.RvParamterList.Count == 0)
+                if (_currentViewModel.CurrentReportDetail?.ImmediateExec == true || _currentViewModel.RvParameterList.Count == 0)
                 {
                     SetReportTab(ViewModel.ReportViewerViewModel.TabPageIndex.Report);
                 }
                 else
                 {
-                    _currentViewModel.RvParamterList[0].SetFocus();
+                    _currentViewModel.RvParameterList[0].SetFocus();
                 }
             }
         }

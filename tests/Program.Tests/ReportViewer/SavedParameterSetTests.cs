@@ -133,8 +133,8 @@ public class SavedParameterSetTests : IClassFixture<CogPortalFixture>
     private static async Task<int> SaveSet(ReportViewerViewModel vm, ISqlInterfaceCalls conn, int userId, string name, bool shared, params ReportViewerParameter[] marked)
     {
         GlobalStorage.Instance.GlobalUser = new Users { UserId = userId };
-        vm.RvParamterList.Clear();
-        vm.RvParamterList.AddRange(marked.Length > 0 ? marked : [MarkedRangeParameter.Create("Year", new CrystalRangeParameterItem { StartText = "2024", EndText = "2024" })]);
+        vm.RvParameterList.Clear();
+        vm.RvParameterList.AddRange(marked.Length > 0 ? marked : [MarkedRangeParameter.Create("Year", new CrystalRangeParameterItem { StartText = "2024", EndText = "2024" })]);
         vm.SavedParameterName = name;
         await vm.SaveParameterSet.ExecuteAsync(null);
         if (shared)
