@@ -7,7 +7,7 @@ using WahooORM;
 using WelraBex.Common;
 using Xunit;
 
-namespace Program.Tests.Leftovers;
+namespace Program.Tests.GeneralLedger;
 
 /// <summary>
 /// GL posting (GeneralLedgerPost → CogPostBaseViewModel.CommitJournal → PostJournal): a balanced journal's
