@@ -5,7 +5,7 @@ using WahooORM;
 using WelraBex.Modules.Payroll;
 using Xunit;
 
-namespace Program.Tests.PayrollFixes;
+namespace Program.Tests.Payroll;
 
 /// <summary>
 /// Renumbering payroll checks (RenumberPrChecksViewModel.RenumberChecks): the payroll's checks and deduction checks

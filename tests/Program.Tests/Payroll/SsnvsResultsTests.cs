@@ -2,7 +2,7 @@ using Galteza.Data.Tables;
 using WelraBex.Modules.Payroll;
 using Xunit;
 
-namespace Program.Tests.PayrollFixes;
+namespace Program.Tests.Payroll;
 
 /// <summary>
 /// Reading back an SSNVS results file (SSNVSViewModel.ReadSSNVSResults → SSNVSResults.FromString): each
