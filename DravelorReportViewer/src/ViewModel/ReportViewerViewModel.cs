@@ -301,13 +301,10 @@ namespace DravelorReportViewer.ViewModel
 					_winService.ShowDialog<SaveReportParameters>(_windowOwner, this);
 				if (result.GetValueOrDefault(false))
 				{
-					var spn = SavedParameterName;
-					var uid = GlobalData.GlobalUser.UserId;
-					var rpid = CurrentReportDetail.ReportId;
 					var newSavedParam = SavedParameterList.NewRow();
-					newSavedParam.Name = spn;
-					newSavedParam.ReportId = rpid;
-					newSavedParam.UserId = uid;
+					newSavedParam.Name = SavedParameterName;
+					newSavedParam.ReportId = CurrentReportDetail.ReportId;
+					newSavedParam.UserId = GlobalData.GlobalUser.UserId;
 					newSavedParam.IsShared = false;
 					newSavedParam.CanDelete = true;
 					newSavedParam.CanShare = true;

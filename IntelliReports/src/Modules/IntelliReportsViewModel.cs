@@ -275,14 +275,10 @@ namespace IntelliReports.Modules
                 {
                     try
                     {
-                        var n = SavedParameterName;
-                        var u = StaticData.GaltezaUserId;
-                        var r = CurrentReportDetail.ReportId;
-
                         var newSavedParam = SavedParameterList.NewRow();
-                        newSavedParam.Name = n;
-                        newSavedParam.ReportId = r;
-                        newSavedParam.UserId = u;
+                        newSavedParam.Name = SavedParameterName;
+                        newSavedParam.ReportId = CurrentReportDetail.ReportId;
+                        newSavedParam.UserId = StaticData.GaltezaUserId;
                         newSavedParam.IsShared = false;
                         newSavedParam.CanDelete = true;
                         newSavedParam.CanShare = true;
