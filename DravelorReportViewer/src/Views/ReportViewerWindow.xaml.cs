@@ -37,7 +37,7 @@ namespace DravelorReportViewer.Views
         private readonly bool _showGroupTree ;
         private readonly bool _noParameterPrint;
         private readonly ViewModel.ReportViewerViewModel _currentViewModel;
-        const int MyFOpts = 1583;
+        const int AllowedExportFormatFlags = 1583;
         private readonly System.Windows.Threading.DispatcherTimer _dispatcherTimer;
         private int _totalPages;
 
@@ -109,7 +109,7 @@ namespace DravelorReportViewer.Views
                 { CloseWindow = Close, MessageBoxService = basicMessageBoxService };
                 InitializeComponent();
                 // This must follow InitializeComponent, because crViewer is created there.
-                crViewer.AllowedExportFormats = MyFOpts;
+                crViewer.AllowedExportFormats = AllowedExportFormatFlags;
                 DataContext = _currentViewModel;
                 ShowHelpButton = false;
                 // The timer polls every 500 ms for the report to finish loading. It is started
