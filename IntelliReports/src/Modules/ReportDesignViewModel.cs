@@ -223,7 +223,7 @@ namespace IntelliReports.Modules
                 // exception is logged and shown and the report list stays unchanged.
                 dt.ReadXml(GaltezaLocalFilePaths.GlobalSettingsReportDataFilePath);
 
-                var customReportDetailDatatable = dt.Tables["ReportDetail"];
+                var reportDetailDataTable = dt.Tables["ReportDetail"];
 
                 // The custom file is optional; its rows are merged into the standard table only
                 // when both files hold a ReportDetail table.
@@ -232,20 +232,20 @@ namespace IntelliReports.Modules
                     var dtCustom = new DataSet("ReportDataCustom");
                     dtCustom.ReadXml(GaltezaLocalFilePaths.GlobalSettingsReportDataCustomFilePath);
 
-                    var customTable2 = dtCustom.Tables["ReportDetail"];
+                    var customReportDetailDataTable = dtCustom.Tables["ReportDetail"];
 
-                    if (customReportDetailDatatable != null && customTable2 != null)
+                    if (reportDetailDataTable != null && customReportDetailDataTable != null)
                     {
-                        customReportDetailDatatable.Merge(customTable2);
+                        reportDetailDataTable.Merge(customReportDetailDataTable);
                         // Accepting changes marks merged rows as unchanged so they read as
                         // ordinary loaded data.
-                        customReportDetailDatatable.AcceptChanges();
+                        reportDetailDataTable.AcceptChanges();
                     }
                 }
 
-                if (customReportDetailDatatable != null)
+                if (reportDetailDataTable != null)
                 {
-                    ReportDetailTable = new ObservableCollection<ReportDetail>(Galteza.Data.Extensions.CollectionExtensions.EnumerateRows<ReportDetail>(customReportDetailDatatable));
+                    ReportDetailTable = new ObservableCollection<ReportDetail>(Galteza.Data.Extensions.CollectionExtensions.EnumerateRows<ReportDetail>(reportDetailDataTable));
                 }
             }
             catch (Exception ex)
