@@ -217,8 +217,8 @@ namespace IntelliReports.Controls.Parameters
                 NoEndValue = false;
                 return;
             }
-            string s = StartValue?.ToString();
-            string r = EndValue?.ToString();
+            string startText = StartValue?.ToString();
+            string endText = EndValue?.ToString();
 
             // The order check runs only when both bounds are expected. It compares the numeric
             // values. On failure only the end value is cleared.
@@ -234,13 +234,13 @@ namespace IntelliReports.Controls.Parameters
 
             // These run after the order check, so a missing bound is reported only once the order
             // test has passed or been skipped.
-            if (string.IsNullOrEmpty(s) && !NoStartValue)
+            if (string.IsNullOrEmpty(startText) && !NoStartValue)
             {
                 _ = WpfMessageBox.Show("You must specify a starting value", "Validation Problem", MessageBoxButton.OK, MessageBoxImage.Warning);
                 return;
             }
 
-            if (string.IsNullOrEmpty(r) && !NoEndValue)
+            if (string.IsNullOrEmpty(endText) && !NoEndValue)
             {
                 _ = WpfMessageBox.Show("You must specify an ending value", "Validation Problem", MessageBoxButton.OK, MessageBoxImage.Warning);
                 return;
@@ -248,8 +248,8 @@ namespace IntelliReports.Controls.Parameters
 
             RangeParameterItem ri = new RangeParameterItem
             {
-                EndText = r,
-                StartText = s,
+                EndText = endText,
+                StartText = startText,
                 NoStartCheck = NoStartValue,
                 NoEndCheck = NoEndValue
             };

@@ -325,14 +325,14 @@ public partial class StringRangeMulti
         }
 
         // The raw texts are stored with the No Value flags, and ItemAdd builds the display labels.
-        var RangeItem = new RangeParameterItem
+        var rangeItem = new RangeParameterItem
         {
             EndText = end,
             StartText = start,
             NoStartCheck = NoStartValue,
             NoEndCheck = NoEndValue
         };
-        ItemAdd(RangeItem);
+        ItemAdd(rangeItem);
 
         // The combos are blanked before the values are reset. The setters replace an empty value
         // with the current combo text, so clearing in the other order would restore the old entry.
