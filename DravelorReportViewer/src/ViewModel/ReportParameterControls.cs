@@ -307,10 +307,9 @@ namespace DravelorReportViewer.ViewModel
         {
             try
             {
-                var cmdText = theSql;
                 var conn = new SqlConnection(connectionString);
                 conn.Open();
-                var cmd = new SqlCommand(cmdText, conn);
+                var cmd = new SqlCommand(theSql, conn);
 
                 var dr = cmd.ExecuteReader();
 
