@@ -1,5 +1,5 @@
 // Members of the payables post screen that no first-commit file defines, written from their
-// callers in PayablesPostViewModel.2.cs and .5.cs.
+// callers in PayablesPostViewModel.CommandsAndJournal.cs and .CreateNewJournal.cs.
 using Galteza.Data.Common;
 using WahooORM;
 
