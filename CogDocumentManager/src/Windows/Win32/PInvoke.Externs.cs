@@ -1,5 +1,6 @@
 // Completes the generated Win32 interop (CsWin32 output; the generator is not served here):
-// the native entry points the friendly overloads in PInvoke.cs and PInvoke.2-.4.cs forward to.
+// the native entry points the friendly overloads in PInvoke.cs, PInvoke.AccountsAndDomains.cs,
+// PInvoke.ServersAndWorkstations.cs and PInvoke.WebDavProvisioningAndJobs.cs forward to.
 #nullable disable
 
 namespace Windows.Win32 {
