@@ -3,6 +3,7 @@ using Galteza.Data;
 using CommunityToolkit.Mvvm.Input;
 using WelraBex.Common.Pdf;
 using Galteza.Data.CustomData;
+using Galteza.Data.Enums;
 using CogUiFramework.CogUiBase;
 using CogUiFramework.CogUiBase.WpfMessageBox;
 using Microsoft.Extensions.Logging;
@@ -86,7 +87,7 @@ public partial class Form1099ViewModel : GaltezaBaseViewModel
                         {
                             // FormType 0 marks a MISC entry and 1 an NEC entry; only the first
                             // matching row per vendor and year is counted.
-                            var irs = _1099Entries.Rows.FirstOrDefault(rw => rw.VendFileId == vendor.VendFileId && rw.Year == SelectedYear && rw.FormType == 0);
+                            var irs = _1099Entries.Rows.FirstOrDefault(rw => rw.VendFileId == vendor.VendFileId && rw.Year == SelectedYear && rw.FormType == (int)Irs1099Type.Misc);
                             if (irs == null)
                             {
                                 // Stops at the first vendor without an entry, so the user only
@@ -116,7 +117,7 @@ public partial class Form1099ViewModel : GaltezaBaseViewModel
                     {
                         foreach (VendorWithTotal vendor in SelectedNecVendors)
                         {
-                            var irs = _1099Entries.Rows.FirstOrDefault(rw => rw.VendFileId == vendor.VendFileId && rw.Year == SelectedYear && rw.FormType == 1);
+                            var irs = _1099Entries.Rows.FirstOrDefault(rw => rw.VendFileId == vendor.VendFileId && rw.Year == SelectedYear && rw.FormType == (int)Irs1099Type.Nec);
                             if (irs == null)
                             {
                                 WpfMessageBox.Show(this.WpfWindow, $"The 1099 NEC entry for Vendor {vendor.VndCode} is missing. " +

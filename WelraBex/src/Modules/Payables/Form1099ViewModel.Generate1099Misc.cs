@@ -3,6 +3,7 @@ using CommunityToolkit.Mvvm.Input;
 using Microsoft.Extensions.Logging;
 using Galteza.Data;
 using Galteza.Data.CustomData;
+using Galteza.Data.Enums;
 using Galteza.Data.Extensions;
 using Galteza.Data.Tables;
 using WelraBex.Common;
@@ -36,7 +37,7 @@ public partial class Form1099ViewModel : GaltezaBaseViewModel
             // FormType 0 is the MISC entry, and only the first matching row for this vendor and
             // SelectedYear is used; the lookup runs for every year, so older years also need a
             // saved entry even though the text drawn there comes from settings and the vendor.
-            var rowVendor = _1099Entries.Rows.FirstOrDefault(rw => rw.VendFileId == vendor.VendFileId && rw.Year == SelectedYear && rw.FormType == 0);
+            var rowVendor = _1099Entries.Rows.FirstOrDefault(rw => rw.VendFileId == vendor.VendFileId && rw.Year == SelectedYear && rw.FormType == (int)Irs1099Type.Misc);
             if (rowVendor == null)
             {
                 WpfMessageBox.Show(WpfWindow, $"The 1099 MISC entry for Vendor {vendor.VndCode} is missing. You must create 1099 MISC entries for all selected MISC vendors in {SelectedYear}",

@@ -3,6 +3,7 @@ using CogUiFramework.CogUiBase.WpfMessageBox;
 using Microsoft.Extensions.Logging;
 using Galteza.Data;
 using Galteza.Data.CustomData;
+using Galteza.Data.Enums;
 using Galteza.Data.Extensions;
 using WelraBex.Common;
 using WelraBex.Common.Pdf;
@@ -31,7 +32,7 @@ namespace WelraBex.Modules.Payables
 
                 // Only FormType 1 rows for this vendor and the selected year count as the NEC
                 // entry; the first match is used if there are several.
-                var nec_rw = _1099Entries.Rows.FirstOrDefault(rw => rw.VendFileId == vendor.VendFileId && rw.Year == SelectedYear && rw.FormType == 1);
+                var nec_rw = _1099Entries.Rows.FirstOrDefault(rw => rw.VendFileId == vendor.VendFileId && rw.Year == SelectedYear && rw.FormType == (int)Irs1099Type.Nec);
 
                 if (nec_rw == null)
                 {

@@ -8,6 +8,7 @@ using CommunityToolkit.Mvvm.Input;
 using Microsoft.Extensions.Logging;
 using Galteza.Data;
 using Galteza.Data.CustomData;
+using Galteza.Data.Enums;
 using Galteza.Data.Extensions;
 using WelraBex.Common;
 
@@ -104,7 +105,7 @@ public partial class Form1099ViewModel : GaltezaBaseViewModel
 
 						// FormType 0 marks the MISC figures for a vendor; a vendor without such a
 						// row is left out of the file, not reported.
-						var fd = _1099Entries.Rows.FirstOrDefault(fd => fd.VendFileId == vend.VendFileId && fd.FormType == 0);
+						var fd = _1099Entries.Rows.FirstOrDefault(fd => fd.VendFileId == vend.VendFileId && fd.FormType == (int)Irs1099Type.Misc);
 						if (fd is null)
 						{
 							continue;
@@ -229,7 +230,7 @@ public partial class Form1099ViewModel : GaltezaBaseViewModel
 
 						// FormType 1 marks the NEC figures for a vendor; vendors without one are
 						// skipped.
-						var fd = _1099Entries.Rows.FirstOrDefault(fd => fd.VendFileId == vend.VendFileId && fd.FormType == 1);
+						var fd = _1099Entries.Rows.FirstOrDefault(fd => fd.VendFileId == vend.VendFileId && fd.FormType == (int)Irs1099Type.Nec);
 						if (fd == null)
 						{
 							continue;
