@@ -38,8 +38,8 @@ public partial class Form1099ViewModel : GaltezaBaseViewModel
             this.ShowBusy($"Generating 1099 Forms to Print");
             // formType must match an Irs1099Type member name. Any other value makes Enum.Parse
             // throw, which is reported through the catch block.
-            var Form1099TypeInt = (int)Enum.Parse(typeof(Irs1099Type), formType);
-            var sqlRead = $"SELECT * FROM {nameof(Irs1099)} WHERE Year = {SelectedYear} AND FormType = {Form1099TypeInt}";
+            var formTypeInt = (int)Enum.Parse(typeof(Irs1099Type), formType);
+            var sqlRead = $"SELECT * FROM {nameof(Irs1099)} WHERE Year = {SelectedYear} AND FormType = {formTypeInt}";
             await _1099Entries.PrepareWahooQueryAndReadResults(sqlRead);
             
             // Printing runs off the UI thread so the busy indicator can keep updating.
@@ -65,8 +65,8 @@ public partial class Form1099ViewModel : GaltezaBaseViewModel
         try
         {
             this.ShowBusy($"Generating 1099 Forms to Print");
-            var Form1099TypeInt = (int)Enum.Parse(typeof(Irs1099Type), formType);
-            var sqlRead = $"SELECT * FROM {nameof(Irs1099)} WHERE Year = {SelectedYear} AND FormType = {Form1099TypeInt}";
+            var formTypeInt = (int)Enum.Parse(typeof(Irs1099Type), formType);
+            var sqlRead = $"SELECT * FROM {nameof(Irs1099)} WHERE Year = {SelectedYear} AND FormType = {formTypeInt}";
             await _1099Entries.PrepareWahooQueryAndReadResults(sqlRead);
             
             await Task.Run(() => Print1099Overlay(formType));
@@ -95,11 +95,11 @@ public partial class Form1099ViewModel : GaltezaBaseViewModel
                 return;
             }
             this.ShowBusy($"Recalculating 1099 {formType} entries");
-            var Form1099TypeInt = (int)Enum.Parse(typeof(Irs1099Type), formType);
-            var sqlRead = $"SELECT * FROM {nameof(Irs1099)} WHERE Year = {SelectedYear} AND FormType = {Form1099TypeInt}";
+            var formTypeInt = (int)Enum.Parse(typeof(Irs1099Type), formType);
+            var sqlRead = $"SELECT * FROM {nameof(Irs1099)} WHERE Year = {SelectedYear} AND FormType = {formTypeInt}";
             await _1099Entries.PrepareWahooQueryAndReadResults(sqlRead);
             
-            switch (Form1099TypeInt)
+            switch (formTypeInt)
             {
                 case (int)Irs1099Type.Misc:
                     // An empty selection writes nothing, yet the success message below is still
@@ -110,7 +110,7 @@ public partial class Form1099ViewModel : GaltezaBaseViewModel
                         foreach (VendorWithTotal vendor in SelectedMiscVendors)
                         {
                             var exist1099 = _1099Entries.Rows.FirstOrDefault(rw =>
-                                ((rw.FormType == Form1099TypeInt)
+                                ((rw.FormType == formTypeInt)
                                  && (rw.Year == SelectedYear)
                                  && (rw.VendFileId == vendor.VendFileId)));
                             if (exist1099 != null)
@@ -137,13 +137,13 @@ public partial class Form1099ViewModel : GaltezaBaseViewModel
                             }
                             var newEntry = _1099Entries.NewRow(true);
                             newEntry.UserModified = false;
-                            newEntry.FormType = Form1099TypeInt;
+                            newEntry.FormType = formTypeInt;
                             newEntry.Corrected = false;
                             newEntry.Void = false;
                             newEntry.VendFileId = vendor.VendFileId;
                             // SelectedYear was already checked for null above, so in practice this
                             // always uses the selected year.
-                            newEntry.Year = SelectedYear != null ? (int)SelectedYear : DateTime.Now.Year;
+                            newEntry.Year = SelectedYear ?? DateTime.Now.Year;
                             newEntry.PayerName = AppSettings.OrgLegalName ?? string.Empty;
                             newEntry.PayerStreetAddr = AppSettings.OrgAddressLine1 ?? string.Empty;
                             newEntry.PayerSuiteNo = AppSettings.OrgAddressLine2;
@@ -239,7 +239,7 @@ public partial class Form1099ViewModel : GaltezaBaseViewModel
                         foreach (VendorWithTotal vendor in SelectedNecVendors)
                         {
                             var exist1099 = _1099Entries.Rows.FirstOrDefault(rw =>
-                                ((rw.FormType == Form1099TypeInt)
+                                ((rw.FormType == formTypeInt)
                                  && (rw.Year == SelectedYear)
                                  && (rw.VendFileId == vendor.VendFileId)));
                             if (exist1099 != null)
@@ -259,11 +259,11 @@ public partial class Form1099ViewModel : GaltezaBaseViewModel
                             }
                             var newEntry = _1099Entries.NewRow(true);
                             newEntry.UserModified = false;
-                            newEntry.FormType = Form1099TypeInt;
+                            newEntry.FormType = formTypeInt;
                             newEntry.Corrected = false;
                             newEntry.Void = false;
                             newEntry.VendFileId = vendor.VendFileId;
-                            newEntry.Year = SelectedYear != null ? (int)SelectedYear : DateTime.Now.Year;
+                            newEntry.Year = SelectedYear ?? DateTime.Now.Year;
                             newEntry.PayerName = AppSettings.OrgLegalName ?? string.Empty;
                             newEntry.PayerStreetAddr = AppSettings.OrgAddressLine1 ?? string.Empty;
                             newEntry.PayerSuiteNo = AppSettings.OrgAddressLine2;
