@@ -139,12 +139,12 @@ public partial class HealthCareReportViewModel : GaltezaBaseViewModel
             // The cast throws if the selection holds anything other than PrFile. The ?. on EmpNbr
             // below never sees null unless a null entry is in the list.
             var employee = (PrFile)emp;
-            var validate1User = ValidateEmployee(employee);
-            if (!string.IsNullOrEmpty(validate1User))
+            var validationError = ValidateEmployee(employee);
+            if (!string.IsNullOrEmpty(validationError))
             {
                 HideBusy();
                 WpfMessageBox.Show(WpfWindow,
-                    $"Employee {employee?.EmpNbr} has an error in a required field for the ACA. {Environment.NewLine} The error is {validate1User} {Environment.NewLine} Please fix this error before generating the ACA forms.",
+                    $"Employee {employee?.EmpNbr} has an error in a required field for the ACA. {Environment.NewLine} The error is {validationError} {Environment.NewLine} Please fix this error before generating the ACA forms.",
                     "ACA Data Error", MessageBoxButton.OK, MessageBoxImage.Error);
                 return;
             }
