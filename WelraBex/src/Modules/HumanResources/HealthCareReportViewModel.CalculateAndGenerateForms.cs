@@ -122,11 +122,11 @@ public partial class HealthCareReportViewModel : GaltezaBaseViewModel
                     // its count fields by 3. For idx 0 this gives c2_3, f2_4 and f2_5; for idx 11
                     // (December) it gives c2_25, f2_37 and f2_38.
                     var offerFieldNameOffset = idx * 2;
-                    var fielddNameSuffix = 3 + offerFieldNameOffset;
-                    f1094C.PdfFieldMapping.Add($"c2_{fielddNameSuffix}[0]", certification[idx]);
+                    var fieldNameSuffix = 3 + offerFieldNameOffset;
+                    f1094C.PdfFieldMapping.Add($"c2_{fieldNameSuffix}[0]", certification[idx]);
                     // The [0] and [1] boxes are always set to opposite values, so exactly one box
                     // of each month's pair is checked.
-                    f1094C.PdfFieldMapping.Add($"c2_{fielddNameSuffix}[1]", !certification[idx]);
+                    f1094C.PdfFieldMapping.Add($"c2_{fieldNameSuffix}[1]", !certification[idx]);
 
                     var thisRowsFieldNameOffset = idx * 3;
                     var thisRowsFieldNameSuffix = 4 + thisRowsFieldNameOffset;
@@ -321,7 +321,7 @@ public partial class HealthCareReportViewModel : GaltezaBaseViewModel
     /// </summary>
     public bool GenerateAcaEfile(string tccNum, Form109495BTrnsmtUpstreamType bForm = null, Form109495CTransmittalUpstreamType cForm = null)
     {
-        var transmisionId = Guid.NewGuid().ToString();
+        var transmissionId = Guid.NewGuid().ToString();
         var timeStamp = DateTime.UtcNow;
         // Drops the sub-second part of the timestamp, so the manifest time and the file name share
         // one whole-second value. For example, 12:34:56.789 becomes 12:34:56.000, which means the
@@ -368,7 +368,7 @@ public partial class HealthCareReportViewModel : GaltezaBaseViewModel
         var empTransmitter = new TransmitterACAUIBusinessHeaderType();
         empTransmitter.ACABusinessHeader = new ACABulkBusinessHeaderRequestType();
         // The transmission id is built as a GUID, then ":SYS12:", the TCC, and "::T".
-        empTransmitter.ACABusinessHeader.UniqueTransmissionId = (transmisionId + ":SYS12:" + tccNum + "::T");
+        empTransmitter.ACABusinessHeader.UniqueTransmissionId = (transmissionId + ":SYS12:" + tccNum + "::T");
         empTransmitter.ACABusinessHeader.Timestamp = timeStamp;
 
         empTransmitter.ACATransmitterManifestReqDtl = new ACATrnsmtManifestReqDtlType();
