@@ -1740,14 +1740,14 @@ namespace WelraBex.Modules.HumanResources
                 for (int j = 0; j < correctedRecords.Count(); j++)
                 {
                     Form1095Record record = correctedRecords[j];
-                    List<Form1095CoveredIndividual> covereed = new List<Form1095CoveredIndividual>();
+                    List<Form1095CoveredIndividual> coveredIndividuals = new List<Form1095CoveredIndividual>();
                     if (record.CoveredIndividuals != null)
                     {
                         // Covered individuals with no covered months and no all-year flag are
                         // dropped before counting and writing.
-                        covereed = record.CoveredIndividuals.Where(wh => wh.IsAnnual || wh.IsJan || wh.IsFeb || wh.IsMar || wh.IsApr || wh.IsMay || wh.IsJun || wh.IsJul || wh.IsAug || wh.IsSep || wh.IsOct || wh.IsNov || wh.IsDec).ToList();
+                        coveredIndividuals = record.CoveredIndividuals.Where(wh => wh.IsAnnual || wh.IsJan || wh.IsFeb || wh.IsMar || wh.IsApr || wh.IsMay || wh.IsJun || wh.IsJul || wh.IsAug || wh.IsSep || wh.IsOct || wh.IsNov || wh.IsDec).ToList();
                     }
-                    int coveredIndividualsCount = covereed.Count();
+                    int coveredIndividualsCount = coveredIndividuals.Count();
                     string[]? splitTestIdRecord = (!string.IsNullOrEmpty(record.Original1095C?.TestScenarioId)) ? record.Original1095C.TestScenarioId.Split("-") : null;
                     string[]? splitZip = record.ZipCode?.Split("-");
 
@@ -1965,25 +1965,25 @@ namespace WelraBex.Modules.HumanResources
                             {
                                 CoveredIndividualName = new OtherCompletePersonNameType1
                                 {
-                                    PersonFirstNm = covereed[k].FirstName,
-                                    PersonLastNm = covereed[k].LastName
+                                    PersonFirstNm = coveredIndividuals[k].FirstName,
+                                    PersonLastNm = coveredIndividuals[k].LastName
                                 },
-                                PersonNameControlTxt = GenerateNameControlString(covereed[k].LastName),
+                                PersonNameControlTxt = GenerateNameControlString(coveredIndividuals[k].LastName),
                             };
-                            if (!string.IsNullOrEmpty(covereed[k].Ssn))
+                            if (!string.IsNullOrEmpty(coveredIndividuals[k].Ssn))
                             {
                                 correction1095C.Form1094CUpstreamDetail[i].Form1095CUpstreamDetail![j].CoveredIndividualGrp[k].TINRequestTypeCdSpecified = true;
                                 correction1095C.Form1094CUpstreamDetail[i].Form1095CUpstreamDetail![j].CoveredIndividualGrp[k].TINRequestTypeCd = TINRequestTypeCodeType.INDIVIDUAL_TIN;
-                                correction1095C.Form1094CUpstreamDetail[i].Form1095CUpstreamDetail![j].CoveredIndividualGrp[k].Item = covereed[k].Ssn!.FixSsn();
+                                correction1095C.Form1094CUpstreamDetail[i].Form1095CUpstreamDetail![j].CoveredIndividualGrp[k].Item = coveredIndividuals[k].Ssn!.FixSsn();
                             }
                             else
                             {
                                 correction1095C.Form1094CUpstreamDetail[i].Form1095CUpstreamDetail![j].CoveredIndividualGrp[k].TINRequestTypeCdSpecified = false;
-                                correction1095C.Form1094CUpstreamDetail[i].Form1095CUpstreamDetail![j].CoveredIndividualGrp[k].Item = covereed[k].Dob;
+                                correction1095C.Form1094CUpstreamDetail[i].Form1095CUpstreamDetail![j].CoveredIndividualGrp[k].Item = coveredIndividuals[k].Dob;
                             }
                             // All twelve months checked counts as all year, so a single all-year
                             // indicator is written.
-                            if ((covereed[k].IsJan && covereed[k].IsFeb && covereed[k].IsMar && covereed[k].IsApr && covereed[k].IsMay && covereed[k].IsJun && covereed[k].IsJul && covereed[k].IsAug && covereed[k].IsSep && covereed[k].IsOct && covereed[k].IsNov && covereed[k].IsDec) || covereed[k].IsAnnual)
+                            if ((coveredIndividuals[k].IsJan && coveredIndividuals[k].IsFeb && coveredIndividuals[k].IsMar && coveredIndividuals[k].IsApr && coveredIndividuals[k].IsMay && coveredIndividuals[k].IsJun && coveredIndividuals[k].IsJul && coveredIndividuals[k].IsAug && coveredIndividuals[k].IsSep && coveredIndividuals[k].IsOct && coveredIndividuals[k].IsNov && coveredIndividuals[k].IsDec) || coveredIndividuals[k].IsAnnual)
                             {
                                 correction1095C.Form1094CUpstreamDetail[i].Form1095CUpstreamDetail![j].CoveredIndividualGrp[k].Item1 = DigitBooleanType.Item1;
                             }
@@ -1994,29 +1994,29 @@ namespace WelraBex.Modules.HumanResources
                                 correction1095C.Form1094CUpstreamDetail[i].Form1095CUpstreamDetail![j].CoveredIndividualGrp[k].Item1 = new MonthIndGrpType
                                 {
                                     JanuaryInd = DigitBooleanType.Item1,
-                                    JanuaryIndSpecified = covereed[k].IsJan,
+                                    JanuaryIndSpecified = coveredIndividuals[k].IsJan,
                                     FebruaryInd = DigitBooleanType.Item1,
-                                    FebruaryIndSpecified = covereed[k].IsFeb,
+                                    FebruaryIndSpecified = coveredIndividuals[k].IsFeb,
                                     MarchInd = DigitBooleanType.Item1,
-                                    MarchIndSpecified = covereed[k].IsMar,
+                                    MarchIndSpecified = coveredIndividuals[k].IsMar,
                                     AprilInd = DigitBooleanType.Item1,
-                                    AprilIndSpecified = covereed[k].IsApr,
+                                    AprilIndSpecified = coveredIndividuals[k].IsApr,
                                     MayInd = DigitBooleanType.Item1,
-                                    MayIndSpecified = covereed[k].IsMay,
+                                    MayIndSpecified = coveredIndividuals[k].IsMay,
                                     JuneInd = DigitBooleanType.Item1,
-                                    JuneIndSpecified = covereed[k].IsJun,
+                                    JuneIndSpecified = coveredIndividuals[k].IsJun,
                                     JulyInd = DigitBooleanType.Item1,
-                                    JulyIndSpecified = covereed[k].IsJul,
+                                    JulyIndSpecified = coveredIndividuals[k].IsJul,
                                     AugustInd = DigitBooleanType.Item1,
-                                    AugustIndSpecified = covereed[k].IsAug,
+                                    AugustIndSpecified = coveredIndividuals[k].IsAug,
                                     SeptemberInd = DigitBooleanType.Item1,
-                                    SeptemberIndSpecified = covereed[k].IsSep,
+                                    SeptemberIndSpecified = coveredIndividuals[k].IsSep,
                                     OctoberInd = DigitBooleanType.Item1,
-                                    OctoberIndSpecified = covereed[k].IsOct,
+                                    OctoberIndSpecified = coveredIndividuals[k].IsOct,
                                     NovemberInd = DigitBooleanType.Item1,
-                                    NovemberIndSpecified = covereed[k].IsNov,
+                                    NovemberIndSpecified = coveredIndividuals[k].IsNov,
                                     DecemberInd = DigitBooleanType.Item1,
-                                    DecemberIndSpecified = covereed[k].IsDec,
+                                    DecemberIndSpecified = coveredIndividuals[k].IsDec,
                                 };
                             }
                         }
