@@ -181,7 +181,7 @@ namespace DravelorReportViewer.Helpers
 
             if (collection.Count > 0)
             {
-                collection.Insert(0, (TY)Activator.CreateInstance(typeof(TY)));
+                collection.Insert(0, new TY());
             }
         }
 
