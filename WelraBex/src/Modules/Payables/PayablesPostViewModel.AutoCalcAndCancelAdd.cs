@@ -23,8 +23,7 @@ namespace WelraBex.Modules.Payables
         [RelayCommand]
         public async Task AutoCalcDistributionsAsync()
         {
-            var currentItem = CurrentItem;
-            if (currentItem is not PayablesPostInvoice apInvoice) return;
+            if (CurrentItem is not PayablesPostInvoice apInvoice) return;
 
             await PaymentTransactions.RefreshTable();
             if (PaymentTransactions.Rows.Any(an => an.SOEControlNbr / 100 == apInvoice.BaseSoeControlNbr))

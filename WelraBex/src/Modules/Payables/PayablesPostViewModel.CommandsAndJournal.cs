@@ -431,8 +431,7 @@ public partial class PayablesPostViewModel : CogPostBaseViewModel
         OnPropertyChanged(nameof(DocManagementButtonEnabled));
         // The document indicator is refreshed for every selection change, including a change to no
         // item.
-        bool doc = await CheckIfDocumentExists("AP", DocumentRefTypes.Unknown, newValue?.DocumentLink);
-        IsDocAvailable = doc;
+        IsDocAvailable = await CheckIfDocumentExists("AP", DocumentRefTypes.Unknown, newValue?.DocumentLink);
         await base.OnCurrentItemChangedAsync(oldValue, newValue);
     }
 

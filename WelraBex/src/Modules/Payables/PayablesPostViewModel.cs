@@ -101,8 +101,7 @@ namespace WelraBex.Modules.Payables
         public PayablesPostViewModel()
         {
             // Retired accounts are left out and only the listed account types can be chosen.
-            var filterSettings = new FilterSettings { ExcludeRetired = true, ValidAccountTypes = "RELAXF" };
-            FilteredSettings = filterSettings;
+            FilteredSettings = new FilterSettings { ExcludeRetired = true, ValidAccountTypes = "RELAXF" };
 
             ShowDocManagementButton = StaticData.SysGaltezaDocumentsEnabled;
             IsJournalLoaded = false;
