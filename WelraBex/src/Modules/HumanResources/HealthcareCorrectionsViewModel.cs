@@ -1284,12 +1284,12 @@ namespace WelraBex.Modules.HumanResources
                                     },
                                     PersonNameControlTxt = FormatString(covered?.LastName ?? covered?.FirstName, "- ", 4, false).ToUpper(),
                                 };
-                                EmployerCoveredIndividualType covid = correction1095B.Form1094BUpstreamDetail[i].Form1095BUpstreamDetail[j].CoveredIndividualGrp![k];
-                                covid.TINRequestTypeCdSpecified = !string.IsNullOrEmpty(covered?.Ssn);
-                                covid.TINRequestTypeCd = TINRequestTypeCodeType.INDIVIDUAL_TIN;
+                                EmployerCoveredIndividualType coveredGrp = correction1095B.Form1094BUpstreamDetail[i].Form1095BUpstreamDetail[j].CoveredIndividualGrp![k];
+                                coveredGrp.TINRequestTypeCdSpecified = !string.IsNullOrEmpty(covered?.Ssn);
+                                coveredGrp.TINRequestTypeCd = TINRequestTypeCodeType.INDIVIDUAL_TIN;
                                 // SSN when entered; otherwise the date of birth fills the same
                                 // choice element.
-                                covid.Item = string.IsNullOrEmpty(covered?.Ssn) ? covered?.Dob : (object)covered.Ssn!.FixSsn();
+                                coveredGrp.Item = string.IsNullOrEmpty(covered?.Ssn) ? covered?.Dob : (object)covered.Ssn!.FixSsn();
                                 if (covered != null)
                                 {
                                     if (covered.IsAnnual)
