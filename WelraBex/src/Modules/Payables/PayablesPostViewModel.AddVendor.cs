@@ -35,7 +35,7 @@ namespace WelraBex.Modules.Payables
                 VendFile? vendCache = (CurrentItem as PayablesPostInvoice)?.SelectedVendor;
                 POHeader? poCache = (CurrentItem as PayablesPostInvoice)?.SelectedPurchaseOrder;
                 var recCache = CurrentItem?.WahooModified;
-                GaltezaWindowService.CogShowDialog<VendorWindow>(WpfWindow, vendor?.VndCode, 15);
+                GaltezaWindowService.CogShowDialog<VendorWindow>(WpfWindow, vendor?.VndCode, (int)MenuId.VendorMaintenance);
 
 
                 // Purchase orders are refreshed after vendors so that filtering on vendor change

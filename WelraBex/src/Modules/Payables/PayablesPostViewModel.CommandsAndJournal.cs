@@ -42,7 +42,7 @@ public partial class PayablesPostViewModel : CogPostBaseViewModel
             //log Equipment's form id to the form_result table which is 177 from tblForms.
 
 
-            GaltezaWindowService.CogShowDialog<WorkOrderWindow>(WpfWindow, woLine?.WONbr, 177);
+            GaltezaWindowService.CogShowDialog<WorkOrderWindow>(WpfWindow, woLine?.WONbr, (int)MenuId.WorkOrders);
             // The table is reloaded after the dialog closes so edits made in the other window show
             // here.
             await WorkOrderLinesTable.RefreshTable();
@@ -74,7 +74,7 @@ public partial class PayablesPostViewModel : CogPostBaseViewModel
                     MessageBoxImage.Error);
                 return;
             }
-            GaltezaWindowService.CogShowDialog<JobTypesWindow>(WpfWindow, jobType?.JobTypeCode, 6);
+            GaltezaWindowService.CogShowDialog<JobTypesWindow>(WpfWindow, jobType?.JobTypeCode, (int)MenuId.JobTypesMaintenance);
             // Job types are reloaded after the dialog so new or changed codes are available.
             await JobTypesTable.RefreshTable();
         }
@@ -110,7 +110,7 @@ public partial class PayablesPostViewModel : CogPostBaseViewModel
             //than null, even if it doesn't return a value. We don't want to cause
             //the table to refresh if the cancel button is clicked. Also, we have to
             //log PurchaseOrders's form id to the form_result table which is 51 from tblForms.
-            GaltezaWindowService.CogShowDialog<PurchaseOrdersWindow>(WpfWindow, purchaseOrder?.PONumber, 51);
+            GaltezaWindowService.CogShowDialog<PurchaseOrdersWindow>(WpfWindow, purchaseOrder?.PONumber, (int)MenuId.PurchaseOrderPost);
             // Purchase orders are reloaded after the dialog closes so changes made there appear in
             // this table.
             await PurchaseOrderTable.RefreshTable();
