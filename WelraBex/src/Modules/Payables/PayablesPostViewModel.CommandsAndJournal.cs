@@ -153,7 +153,7 @@ public partial class PayablesPostViewModel : CogPostBaseViewModel
         await base.OnPrintReportAsync();
     }
 
-    // Left out of the build: the first commit's repeat of AutoCalcDistributionsAsync; the built copy is .4's, and this one calls GenerateInvoiceDistributions, which exists nowhere in the program.
+    // Left out of the build: a repeat of AutoCalcDistributionsAsync; the built copy is in .AutoCalcAndCancelAdd.cs, and this one calls GenerateInvoiceDistributions, which exists nowhere in the program.
 #if FIRST_COMMIT_REPEAT
     //starting = v0.4.9
     [RelayCommand]

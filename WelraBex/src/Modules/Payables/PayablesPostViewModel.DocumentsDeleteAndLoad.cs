@@ -10,7 +10,7 @@ using Galteza.Data.CustomData;
 using Galteza.Data.Extensions;
 using Galteza.Data.Tables;
 using WelraBex.Common;
-// Left out of the build: the first commit's usings for the repeated commands below; these namespaces and types exist nowhere in the program.
+// Left out of the build: the usings for the repeated commands below; these namespaces and types exist nowhere in the program.
 #if FIRST_COMMIT_REPEAT
 using WelraBex.Modules.Post;
 #endif
@@ -288,7 +288,7 @@ public partial class PayablesPostViewModel : CogPostBaseViewModel
         await base.OnDeleteAllAsync();
     }
 
-    // Left out of the build: the first commit's repeat of these 12 commands; the built copies are in .cs, .2 and .4, and these name members that exist nowhere in the program.
+    // Left out of the build: a repeat of these 12 commands; the built copies are in PayablesPostViewModel.cs, .CommandsAndJournal.cs and .AutoCalcAndCancelAdd.cs, and these name members that exist nowhere in the program.
 #if FIRST_COMMIT_REPEAT
     [RelayCommand]
     private void AddInvoiceLine()
