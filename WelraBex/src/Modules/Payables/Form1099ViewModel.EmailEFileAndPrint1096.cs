@@ -600,7 +600,7 @@ public partial class Form1099ViewModel : GaltezaBaseViewModel
                 doc.PageSettings.Margins.All = 0f;
                 // The random file name keeps repeated prints from overwriting a file the viewer
                 // may still have open. The file is never deleted here.
-                string strCsvFile = Path.Combine(GaltezaLocalFilePaths.LocalAppDataTempPath,
+                string tempPdfFile = Path.Combine(GaltezaLocalFilePaths.LocalAppDataTempPath,
                     Path.GetFileNameWithoutExtension(Path.GetRandomFileName()) + ".pdf");
                 using PdfLoadedDocument document = new(pdfFile, true);
                 // If the first page cannot be imported, nothing is saved or shown and the command
@@ -627,10 +627,10 @@ public partial class Form1099ViewModel : GaltezaBaseViewModel
                     }
                 }
 
-                doc.Save(strCsvFile);
+                doc.Save(tempPdfFile);
                 document.Close();
                 doc.Close();
-                StartCogPdfViewer viewer = new StartCogPdfViewer(strCsvFile, null, "1096.pdf");
+                StartCogPdfViewer viewer = new StartCogPdfViewer(tempPdfFile, null, "1096.pdf");
                 viewer.DisplayPdf();
             });
         }
@@ -702,7 +702,7 @@ public partial class Form1099ViewModel : GaltezaBaseViewModel
                 using PdfDocument doc = new();
                 doc.PageSettings.Size = PdfPageSize.Letter;
                 doc.PageSettings.Margins.All = 0f;
-                string strCsvFile = Path.Combine(GaltezaLocalFilePaths.LocalAppDataTempPath,
+                string tempPdfFile = Path.Combine(GaltezaLocalFilePaths.LocalAppDataTempPath,
                     Path.GetFileNameWithoutExtension(Path.GetRandomFileName()) + ".pdf");
                 PdfPage page;
                 // The template choice only affects the overlay offsets. With the generic template,
@@ -732,9 +732,9 @@ public partial class Form1099ViewModel : GaltezaBaseViewModel
                 
                 // Saved to a random temp name for the same reason as the 1096 print. A
                 // Generate1096 failure returns before this, so no viewer opens.
-                doc.Save(strCsvFile);
+                doc.Save(tempPdfFile);
                 doc.Close();
-                StartCogPdfViewer viewer = new StartCogPdfViewer(strCsvFile, null, "1096Overlay.pdf");
+                StartCogPdfViewer viewer = new StartCogPdfViewer(tempPdfFile, null, "1096Overlay.pdf");
                 viewer.DisplayPdf();
             });
         }
