@@ -248,10 +248,10 @@ namespace WelraBex.Modules.GeneralLedger
             {
                 return results;
             }
-            var primaryLevel7s = glAcctsData.AccountTable.Rows.Where(wh => wh.Act51LineId == lineid).ToList();
+            var mappedAccounts = glAcctsData.AccountTable.Rows.Where(wh => wh.Act51LineId == lineid).ToList();
 
             List<GLAccts> level7s = [];
-            foreach (var glAcct in primaryLevel7s)
+            foreach (var glAcct in mappedAccounts)
             {
                 // The same list is reused for each mapped account, so it must be cleared or
                 // earlier children would be counted again.
@@ -331,11 +331,11 @@ namespace WelraBex.Modules.GeneralLedger
                 // Each line item starts at the current row, which becomes its header; the incoming
                 // headerindex value is overwritten and never read.
                 headerindex = currindex;
-                var primaryLevel7match = glAcctsData.AccountTable.Rows.Where(wh => wh.Act51LineId == act51line.Act51LineItemId).ToList();
+                var mappedAccounts = glAcctsData.AccountTable.Rows.Where(wh => wh.Act51LineId == act51line.Act51LineItemId).ToList();
 
                 // With no account mapped to the line, the header shows a literal 0 and takes one
                 // row, with no grouping or formula.
-                if (primaryLevel7match.Count == 0)
+                if (mappedAccounts.Count == 0)
                 {
                     currsheet[$"C{headerindex}"].Text = act51line.Act51LineDisplay;
                     currsheet[$"E{headerindex}"].Value2 = 0;
@@ -345,7 +345,7 @@ namespace WelraBex.Modules.GeneralLedger
                 else
                 {
                     currindex++;
-                    foreach (var glAcct in primaryLevel7match)
+                    foreach (var glAcct in mappedAccounts)
                     {
                         level7s.Clear();
                         if (glAcct.AcctLevel == 7)
