@@ -711,15 +711,13 @@ namespace WelraBex.Modules.HumanResources
 
                 foreach (var hrs in _healthcareReportSummaryList.Rows)
                 {
-                    ObservableCollection<HealthcareReportSummaryDepend> hrs1 = hrsDependents.Rows
+                    hrs.HealthcareReportSummaryDependentsList = hrsDependents.Rows
                         .Where(wh => wh.HealthcareSummaryId == hrs.SummaryId)
                         .ToObservableCollection<HealthcareReportSummaryDepend>();
-                    hrs.HealthcareReportSummaryDependentsList = hrs1;
 
-                    ObservableCollection<HealthcareReportSummaryMonthlyDetail> hrs2 = hrsMonthlyDetail.Rows
+                    hrs.HealthcareReportSummaryMonthlyDetailList = hrsMonthlyDetail.Rows
                         .Where(wh => wh.HRSSummaryId == hrs.SummaryId)
                         .ToObservableCollection<HealthcareReportSummaryMonthlyDetail>();
-                    hrs.HealthcareReportSummaryMonthlyDetailList = hrs2;
                 }
 
                 HideBusy(false);
