@@ -245,7 +245,7 @@ public partial class HealthCareReportViewModel : GaltezaBaseViewModel
         try
         {
             // 1094C Transmittal - only one
-            if (SelectedForm == 3) // 3 is the 1094C Transmittal.
+            if (SelectedForm == ReportingFormType.Report1094C)
             {
                 // The 1094C transmittal is a single form for the employer, so the method returns
                 // without looping over employees. A null result adds nothing.
@@ -263,7 +263,7 @@ public partial class HealthCareReportViewModel : GaltezaBaseViewModel
             foreach (var emp in empList)
             {
                 // Employees whose generator returns null get no entry in AcaPdfFormList.
-                if (SelectedForm == 1) // 1 is the 1095B Transmittal.
+                if (SelectedForm == ReportingFormType.Report1095B)
                 {
                     var fullFile = await Generate1095BPdfReport(emp, wahooConnection, PdfFormType.F1095B, formyear);
                     if (fullFile != null)
@@ -339,7 +339,7 @@ public partial class HealthCareReportViewModel : GaltezaBaseViewModel
         // SelectedForm 4 or -1 selects the B filing, and 5 or -2 selects the C filing. If both
         // apply, the C name overwrites the B name. If neither applies, the name starts with
         // "_Request_".
-        if (bForm != null && (SelectedForm == 4 || SelectedForm == -1))
+        if (bForm != null && (SelectedForm == ReportingFormType.Form1095B || SelectedForm == -1))
         {
             fileName = "1094B";
             // Counts only non-null 1095 detail records across all 1094 groups. This count becomes
@@ -351,7 +351,7 @@ public partial class HealthCareReportViewModel : GaltezaBaseViewModel
             }
         }
 
-        if (cForm != null && (SelectedForm == 5 || SelectedForm == -2))
+        if (cForm != null && (SelectedForm == ReportingFormType.Form1094C_FormatEcoveredIndividuals || SelectedForm == -2))
         {
             fileName = "1094C";
             foreach (var form in cForm.Form1094CUpstreamDetail)
@@ -419,14 +419,14 @@ public partial class HealthCareReportViewModel : GaltezaBaseViewModel
         var requestWriter = new StreamWriter(Path.Combine(FolderBrowserDialog?.FolderName ?? string.Empty, fileName));
 
         /* The following sets up the correct xml serializer with the correct object type before serializing */
-        if (bForm != null && (SelectedForm == 4 || SelectedForm == -1))
+        if (bForm != null && (SelectedForm == ReportingFormType.Form1095B || SelectedForm == -1))
         {
             empTransmitter.ACATransmitterManifestReqDtl.FormTypeCd = FormNameType.Item10941095B;
             empTransmitter.ACATransmitterManifestReqDtl.SoftwareId = "SOFTWARE_ID_1095B";
             var bSerializer = new XmlSerializer(bForm.GetType());
             bSerializer.Serialize(requestWriter, bForm);
         }
-        else if (cForm != null && (SelectedForm == 5 || SelectedForm == -2))
+        else if (cForm != null && (SelectedForm == ReportingFormType.Form1094C_FormatEcoveredIndividuals || SelectedForm == -2))
         {
             empTransmitter.ACATransmitterManifestReqDtl.FormTypeCd = FormNameType.Item10941095C;
             empTransmitter.ACATransmitterManifestReqDtl.SoftwareId = "SOFTWARE_ID_1095C";

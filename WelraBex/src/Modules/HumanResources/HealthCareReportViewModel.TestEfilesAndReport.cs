@@ -623,12 +623,12 @@ namespace WelraBex.Modules.HumanResources
             // for SelectedForm of 4 or 5 simple call the method with the Tcc responsible for uploading the matching
             // efiles
 
-            else if (SelectedForm == 4)
+            else if (SelectedForm == ReportingFormType.Form1095B)
             {
                 GenerateAcaEfile(customerTcc, guiForm109495BTrnsmtUpstreamType1095BTransmit, null);
             }
 
-            else if (SelectedForm == 5)
+            else if (SelectedForm == ReportingFormType.Form1094C_FormatEcoveredIndividuals)
             {
                GenerateAcaEfile(customerTcc, null, guiForm109495CTransmittalUpstreamType1095CTransmit);
                // The one second pause separates the two consecutive file generations for form 5,

@@ -51,7 +51,7 @@ public partial class HealthCareReportViewModel : GaltezaBaseViewModel
     /// 1094-C).
     /// </summary>
     public bool IsPrintActive => SelectedForm == 1 || SelectedForm == 2 || SelectedForm == 3;
-    public bool Is1094C => SelectedForm == 3 || SelectedForm == 5;
+    public bool Is1094C => SelectedForm == ReportingFormType.Report1094C || SelectedForm == ReportingFormType.Form1094C_FormatEcoveredIndividuals;
     public bool IsEfile => SelectedForm > 3;
 
     protected readonly ILogger<HealthCareReportViewModel> _logger;
@@ -241,7 +241,7 @@ public partial class HealthCareReportViewModel : GaltezaBaseViewModel
             {
                 switch (SelectedForm)
                 {
-                    case 4:
+                    case ReportingFormType.Form1095B:
                         // If OrgState does not parse, stateVal keeps the default StateType value
                         // and the form is still produced.
                         Enum.TryParse(AppSettings.OrgState, out StateType stateVal);
@@ -268,7 +268,7 @@ public partial class HealthCareReportViewModel : GaltezaBaseViewModel
                         GenerateAcaEfile(TccNumber.ToUpper(), form, null);
 
                         break;
-                    case 5:
+                    case ReportingFormType.Form1094C_FormatEcoveredIndividuals:
                         Enum.TryParse(AppSettings.OrgState, out StateType stateVal2);
                         var adminContactName = (AppSettings.OrgContactName ?? string.Empty).Split(' ');
                         string adminFirstName = adminContactName.Length > 0 ? adminContactName[0] : string.Empty;
