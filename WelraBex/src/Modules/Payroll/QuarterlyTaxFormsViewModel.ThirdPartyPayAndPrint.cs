@@ -163,7 +163,7 @@ public partial class QuarterlyTaxFormsViewModel : GaltezaBaseViewModel
         }
     }
     
-    // Left out of the build: another copy of the window's load and close: the built overrides in QuarterlyTaxFormsViewModel.10.cs load the quarters, employees and deductions; this one calls GetFilledQtyYearTableAsync, PreparingOnClosing and ClosingCancelCheck, which exist nowhere in this program.
+    // Left out of the build: another copy of the window's load and close: the built overrides in QuarterlyTaxFormsViewModel.LoadAndClose.cs load the quarters, employees and deductions; this one calls GetFilledQtyYearTableAsync, PreparingOnClosing and ClosingCancelCheck, which exist nowhere in this program.
 #if FIRST_COMMIT_REPEAT
     public override async Task OnLoadedAsync(object? passed)
     {
