@@ -321,7 +321,7 @@ public partial class W2FormsViewModel : GaltezaBaseViewModel
     // IrsTransmissionWindow and _systemSettings, and its Modify, Print and Calculate call UpdateW2BoxesAsync,
     // SaveEmployeeRecords, PrintSelectedW2FormsAsync and CalculateW2ForFormsAsync, none of which exist in this
     // program; the window's buttons (SSA login, Modify, Print, Calculate W2s) run the copies in W2FormsViewModel.cs
-    // and .2.cs.
+    // and W2FormsViewModel.CalculateW2.cs.
 #if FIRST_COMMIT_REPEAT
 #region IRS EFile
     [RelayCommand]
