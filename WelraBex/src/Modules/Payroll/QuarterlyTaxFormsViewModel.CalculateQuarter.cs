@@ -189,13 +189,13 @@ public partial class QuarterlyTaxFormsViewModel : GaltezaBaseViewModel
                     record.QTDMedWages = socialSecurityPay ?? 0;
                     record.QTDBenefitWages = 0;
 
-                    var fedPay = thirdPartyPays.Sum(sm => sm.FICAWH);
-                    var medPay = thirdPartyPays.Sum(sm => sm.MedWH);
-                    var fedWagePay = thirdPartyPays.Sum(sm => sm.FedWH);
+                    var ficaWithheld = thirdPartyPays.Sum(sm => sm.FICAWH);
+                    var medicareWithheld = thirdPartyPays.Sum(sm => sm.MedWH);
+                    var fedWithheld = thirdPartyPays.Sum(sm => sm.FedWH);
 
-                    record.QTDFedTax = fedWagePay ?? 0;
-                    record.QTDMedTax = medPay ?? 0;
-                    record.QTDFicaTax = fedPay ?? 0;
+                    record.QTDFedTax = fedWithheld ?? 0;
+                    record.QTDMedTax = medicareWithheld ?? 0;
+                    record.QTDFicaTax = ficaWithheld ?? 0;
                     record.QTDExemptTax = 0;
                     record.QTDDeferredTax = 0;
                     record.QTDState1WagesTips= record.QTDFedWages;
@@ -248,13 +248,13 @@ public partial class QuarterlyTaxFormsViewModel : GaltezaBaseViewModel
 
                     record.YTDBenefitWages = 0;
 
-                    fedPay = ytdThirdPartyPays.Sum(sm => sm.FICAWH);
-                    medPay = ytdThirdPartyPays.Sum(sm => sm.MedWH);
-                    fedWagePay = ytdThirdPartyPays.Sum(sm => sm.FedWH);
+                    ficaWithheld = ytdThirdPartyPays.Sum(sm => sm.FICAWH);
+                    medicareWithheld = ytdThirdPartyPays.Sum(sm => sm.MedWH);
+                    fedWithheld = ytdThirdPartyPays.Sum(sm => sm.FedWH);
 
-                    record.YTDFedTax = fedWagePay ?? 0;
-                    record.YTDMedTax = medPay ?? 0;
-                    record.YTDFicaTax = fedPay ?? 0;
+                    record.YTDFedTax = fedWithheld ?? 0;
+                    record.YTDMedTax = medicareWithheld ?? 0;
+                    record.YTDFicaTax = ficaWithheld ?? 0;
                     record.YTDExemptTax = 0;
                     record.YTDDeferredTax = 0;
                     record.YTDState1WagesTips= record.YTDFedWages;
@@ -427,10 +427,10 @@ public partial class QuarterlyTaxFormsViewModel : GaltezaBaseViewModel
                     // remaining wages are taxed. Example at a 0.062 rate: 62.00 withheld implies
                     // 1,000 of wages. With 1,200 net wages, the adjusted FICA is 200 × 0.062 =
                     // 12.40.
-                    var daysChangedWages = (record.QTDFicaTax / _qtrFicaEmployeeRate) ?? 0;
-                    var qtdOrigMedWages = (record.QTDFicaWages - record.QTDExemptTax) - daysChangedWages;
+                    var withheldWages = (record.QTDFicaTax / _qtrFicaEmployeeRate) ?? 0;
+                    var unwithheldWages = (record.QTDFicaWages - record.QTDExemptTax) - withheldWages;
 
-                    var newQtrFica = qtdOrigMedWages * _qtrFicaEmployeeRate;
+                    var newQtrFica = unwithheldWages * _qtrFicaEmployeeRate;
 
                     record.AdjustedFica = newQtrFica ?? 0;
 
@@ -449,10 +449,10 @@ public partial class QuarterlyTaxFormsViewModel : GaltezaBaseViewModel
 
                 if (Math.Abs((record.ExpectedMedicare ?? 0) - (record.QTDMedTax ?? 0)) > 0.08M)
                 {
-                    var daysChangedWages = (record.QTDMedTax / _qtrMedRate) ?? 0;
-                    var qtdOrigMedWages = (record.QTDMedWages - record.QTDExemptTax) - daysChangedWages;
+                    var withheldWages = (record.QTDMedTax / _qtrMedRate) ?? 0;
+                    var unwithheldWages = (record.QTDMedWages - record.QTDExemptTax) - withheldWages;
 
-                    var newQtrMed = qtdOrigMedWages * _qtrMedRate;
+                    var newQtrMed = unwithheldWages * _qtrMedRate;
 
                     record.AdjustedMedicare = newQtrMed ?? 0;
 

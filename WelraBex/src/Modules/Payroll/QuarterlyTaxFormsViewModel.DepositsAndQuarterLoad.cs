@@ -252,7 +252,7 @@ public partial class QuarterlyTaxFormsViewModel : GaltezaBaseViewModel
     {
         // Tax tables return rates as percentages, so dividing by 100 turns 7.65 into 0.0765 before
         // they are multiplied by wages.
-        var sharedValue = 100;
+        var percentDivisor = 100;
         try
         {
             // The semaphore keeps a second quarter change from reloading the tables and rates
@@ -321,10 +321,10 @@ public partial class QuarterlyTaxFormsViewModel : GaltezaBaseViewModel
             _qtrFicaMax = TaxTables.GetFicaMax(endOfQuarter) ?? 0;
             // A missing rate becomes zero, which makes every sick pay tax amount zero rather than
             // failing.
-            _qtrFicaEmployeeRate = TaxTables.GetFicaEmployeeRate(endOfQuarter) / sharedValue ?? 0;
-            _qtrFicaEmployerRate = TaxTables.GetFicaEmployerRate(endOfQuarter) / sharedValue ?? 0;
-            _qtrMedRate = TaxTables.GetMedicareRate(endOfQuarter) / sharedValue ?? 0;
-            _additionalMedRate = TaxTables.GetAdditionalMedicareRate(endOfQuarter) / sharedValue ?? 0;
+            _qtrFicaEmployeeRate = TaxTables.GetFicaEmployeeRate(endOfQuarter) / percentDivisor ?? 0;
+            _qtrFicaEmployerRate = TaxTables.GetFicaEmployerRate(endOfQuarter) / percentDivisor ?? 0;
+            _qtrMedRate = TaxTables.GetMedicareRate(endOfQuarter) / percentDivisor ?? 0;
+            _additionalMedRate = TaxTables.GetAdditionalMedicareRate(endOfQuarter) / percentDivisor ?? 0;
             _additionalMedWageBase = TaxTables.GetAdditionalMedicareWageBase(endOfQuarter) ?? 0;
 
             OnPropertyChanged(nameof(TotalIrsPayments));

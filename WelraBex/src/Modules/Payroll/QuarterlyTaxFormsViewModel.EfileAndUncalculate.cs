@@ -265,7 +265,7 @@ namespace WelraBex.Modules.Payroll
                         // rows of (5000 gross, 1000 benefit) and (2000, 0) report 6000.
                         var curremp = emp.First();
                         //find file
-                        var late = _employees.Rows.FirstOrDefault(fd => string.Equals(fd.EmpNbr, emp.First().EmpNbr, StringComparison.CurrentCulture));
+                        var employeeRecord = _employees.Rows.FirstOrDefault(fd => string.Equals(fd.EmpNbr, emp.First().EmpNbr, StringComparison.CurrentCulture));
                         // Each month flag is 1 when GLTransPaidPRs holds a paid payroll for this
                         // EmpNbr in that calendar month, and 0 otherwise. Only the first row's
                         // EmpNbr is looked up, so pay under another EmpNbr that shares the SSN is
@@ -300,7 +300,7 @@ namespace WelraBex.Modules.Payroll
                         };
                         // The seasonal flag comes from the matching employee record. If there is
                         // no match, or the flag is not set, the line is marked "N".
-                        empdatarecord.SeasonalIndicator = (late?.SeasonalFlag == true) ? "Y" : "N";
+                        empdatarecord.SeasonalIndicator = (employeeRecord?.SeasonalFlag == true) ? "Y" : "N";
                         empdatarecord.OwnerOfficerIndicator = "N";
                         empdatarecord.AdjustmentCode = 0;
                         empdatarecord.ObligationGrossWages = 0.00M;

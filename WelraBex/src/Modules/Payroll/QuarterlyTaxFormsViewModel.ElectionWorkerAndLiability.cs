@@ -236,7 +236,7 @@ public partial class QuarterlyTaxFormsViewModel : GaltezaBaseViewModel
     async Task<SynchronizedObservableCollection<DatedAmount>> CreateLiabilityByDay(
         PrTaxData qtrTaxData, List<string> matchEmps, List<PRTAX> calcRecords, DateTime quarterStartDate, DateTime yearStartDate)
     {
-        var retval = new SynchronizedObservableCollection<DatedAmount>();
+        var liabilityRows = new SynchronizedObservableCollection<DatedAmount>();
         foreach (var emp in matchEmps)
         {
             var currentEmpCalcRecord = calcRecords.FirstOrDefault(fd => fd.EmpNbr.Equals(emp, System.StringComparison.OrdinalIgnoreCase));
@@ -266,28 +266,28 @@ public partial class QuarterlyTaxFormsViewModel : GaltezaBaseViewModel
                         localWithholdAmt += localWithhold.DedAmt;
                 }
                 
-                var retMe = new DatedAmount();
+                var liabilityRow = new DatedAmount();
                 // The check date is turned into text and parsed again with the current culture. A
                 // value that does not parse throws FormatException.
-                retMe.ListKey = DateTime.Parse($"{earnPrTaxGroup.ChkDate}");
-                retMe.PrYear = SelectedQtrYearToCalculate?.PrYear ?? 0;
-                retMe.PrQtr = SelectedQtrYearToCalculate?.PrQuarter ?? 0;
+                liabilityRow.ListKey = DateTime.Parse($"{earnPrTaxGroup.ChkDate}");
+                liabilityRow.PrYear = SelectedQtrYearToCalculate?.PrYear ?? 0;
+                liabilityRow.PrQtr = SelectedQtrYearToCalculate?.PrQuarter ?? 0;
                 var fedWithhold = earnPrTaxGroup.PrTaxData?.Deductions.FirstOrDefault(f =>
                     f.EmpNbr.Equals(currentEmpCalcRecord.EmpNbr, System.StringComparison.OrdinalIgnoreCase) && f.CalcType == 1);
-                retMe.EmpNbr = currentEmpCalcRecord.EmpNbr;
-                retMe.LastName = currentEmpCalcRecord.LastName;
-                retMe.FirstName = currentEmpCalcRecord.FirstName;
+                liabilityRow.EmpNbr = currentEmpCalcRecord.EmpNbr;
+                liabilityRow.LastName = currentEmpCalcRecord.LastName;
+                liabilityRow.FirstName = currentEmpCalcRecord.FirstName;
                 // Month1Amt starts from the employee's federal withholding (calc type 1) on this
                 // payroll. The quarter's FICA tax is then added to it.
-                retMe.Month1Amt = fedWithhold?.DedAmt ?? 0;
-                retMe.ElectionWorker = true;
-                retMe.FicaTax = currentEmpCalcRecord.QTDFicaTax ?? 0;
-                retMe.Month1Amt += retMe.FicaTax;
+                liabilityRow.Month1Amt = fedWithhold?.DedAmt ?? 0;
+                liabilityRow.ElectionWorker = true;
+                liabilityRow.FicaTax = currentEmpCalcRecord.QTDFicaTax ?? 0;
+                liabilityRow.Month1Amt += liabilityRow.FicaTax;
                 // FicaTax ends up as the quarterly FICA tax plus Medicare tax. Month1Amt took only
                 // the FICA part before this line.
-                retMe.FicaTax += currentEmpCalcRecord.QTDMedTax ?? 0;
-                retMe.StateWithhold = stateWHold?.DedAmt ?? 0;
-                retMe.LocalWithhold = localWithholdAmt;
+                liabilityRow.FicaTax += currentEmpCalcRecord.QTDMedTax ?? 0;
+                liabilityRow.StateWithhold = stateWHold?.DedAmt ?? 0;
+                liabilityRow.LocalWithhold = localWithholdAmt;
 
                 var deds = earnPrTaxGroup.PrTaxData.Deductions.Where(fd =>
                     fd.EmpNbr.Equals(emp, System.StringComparison.OrdinalIgnoreCase)).ToList();
@@ -324,32 +324,32 @@ public partial class QuarterlyTaxFormsViewModel : GaltezaBaseViewModel
                                       0;
                     // A deduction on this payroll with calc type 28 resets the debt-repay total to
                     // zero.
-                    var decatorTwo =
+                    var hasCalcType28Deduction =
                         earnPrTaxGroup.PrTaxData.Deductions.Any(fd => _deductionTypes.Rows.Any(ld =>
                             fd.DedCode.Equals(ld.DedCode) && (ld.CalcType ?? 0) == 28));
-                    if (decatorTwo)
+                    if (hasCalcType28Deduction)
                         debtsRepayYtd = 0;
                 }
 
-                retMe.Amount = earnPrTaxGroup.TotCurrGrossPay ;
+                liabilityRow.Amount = earnPrTaxGroup.TotCurrGrossPay ;
                 
                 // SSandMed carries the quarter's social-security wages from the calculated record,
                 // not this paycheck's own amount.
-                retMe.SSandMed = currentEmpCalcRecord.QTDFicaWages??0;
-                retMe.EIC = 0;
+                liabilityRow.SSandMed = currentEmpCalcRecord.QTDFicaWages??0;
+                liabilityRow.EIC = 0;
                 // The day's liability is dated by the check date and holds this check's federal
                 // income tax withheld (calc type 1) plus its FICA and Medicare tax (2 and 18) with
                 // the employer's matching share, which is what CalculateQtrAsync sums by DaAmount.
-                retMe.DaDate = retMe.ListKey;
-                retMe.DaAmount = deds.Where(d => d.CalcType == 1).Sum(d => d.DedAmt) + deds.Where(d => d.CalcType is 2 or 18).Sum(d => d.DedAmt) * 2;
+                liabilityRow.DaDate = liabilityRow.ListKey;
+                liabilityRow.DaAmount = deds.Where(d => d.CalcType == 1).Sum(d => d.DedAmt) + deds.Where(d => d.CalcType is 2 or 18).Sum(d => d.DedAmt) * 2;
                 // Paychecks with no positive gross pay, social-security wages or Month1Amt are
                 // left out of the list.
-                if (retMe.Amount > 0 || retMe.SSandMed > 0 || retMe.Month1Amt > 0)
-                    retval.Add(retMe);
+                if (liabilityRow.Amount > 0 || liabilityRow.SSandMed > 0 || liabilityRow.Month1Amt > 0)
+                    liabilityRows.Add(liabilityRow);
                 
             }
         }
 
-        return retval;
+        return liabilityRows;
     }
 }
