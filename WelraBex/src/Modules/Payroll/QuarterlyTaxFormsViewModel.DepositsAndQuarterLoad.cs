@@ -40,7 +40,7 @@ public partial class QuarterlyTaxFormsViewModel : GaltezaBaseViewModel
                 {
                     // Calc types 1, 2 and 18 always count toward the deposit; any other deduction
                     // counts only for employees listed as FICA or Medicare match employees.
-                    if (dh.CalcType is 1 or 2 or 18)
+                    if (dh.CalcType is DeductionTypes.Fit or DeductionTypes.Ss or DeductionTypes.Med)
                     {
                         // A post calculation adjustment replaces the amount when present; a row
                         // with neither adds zero.

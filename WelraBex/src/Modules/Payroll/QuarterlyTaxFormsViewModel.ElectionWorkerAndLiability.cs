@@ -183,7 +183,7 @@ public partial class QuarterlyTaxFormsViewModel : GaltezaBaseViewModel
         // Calc type 1 marks a federal-wage deduction. If the employee has none, federal wages are
         // zeroed even above the base. This runs after the threshold logic, so it always overrides
         // it.
-        var fedWageTypes = _deductionTypes.Rows.Where(t2 => empdeds.Any(t1 => t2.DedCode.Equals(t1.DedCode))).Where(wh => wh.CalcType == 1).ToList();
+        var fedWageTypes = _deductionTypes.Rows.Where(t2 => empdeds.Any(t1 => t2.DedCode.Equals(t1.DedCode))).Where(wh => wh.CalcType == DeductionTypes.Fit).ToList();
         if (fedWageTypes.Count == 0)
         {
             calculatedTaxRecord.QTDFedWages = 0;
@@ -192,7 +192,7 @@ public partial class QuarterlyTaxFormsViewModel : GaltezaBaseViewModel
 
         // Calc type 2 has the same effect for social-security wages. Tips wages are left as they
         // are.
-        var ficaWageTypes = _deductionTypes.Rows.Where(t2 => empdeds.Any(t1 => t2.DedCode.Equals(t1.DedCode))).Where(wh => wh.CalcType == 2).ToList();
+        var ficaWageTypes = _deductionTypes.Rows.Where(t2 => empdeds.Any(t1 => t2.DedCode.Equals(t1.DedCode))).Where(wh => wh.CalcType == DeductionTypes.Ss).ToList();
         if (ficaWageTypes.Count == 0)
         {
             calculatedTaxRecord.QTDFicaWages = 0;
@@ -200,7 +200,7 @@ public partial class QuarterlyTaxFormsViewModel : GaltezaBaseViewModel
         }
 
         // Calc type 18 has the same effect for Medicare wages, both regular and additional.
-        var medWageTypes = _deductionTypes.Rows.Where(t2 => empdeds.Any(t1 => t2.DedCode.Equals(t1.DedCode))).Where(wh => wh.CalcType == 18).ToList();
+        var medWageTypes = _deductionTypes.Rows.Where(t2 => empdeds.Any(t1 => t2.DedCode.Equals(t1.DedCode))).Where(wh => wh.CalcType == DeductionTypes.Med).ToList();
         if (medWageTypes.Count == 0)
         {
             calculatedTaxRecord.QTDMedWages = 0;
@@ -273,7 +273,7 @@ public partial class QuarterlyTaxFormsViewModel : GaltezaBaseViewModel
                 liabilityRow.PrYear = SelectedQtrYearToCalculate?.PrYear ?? 0;
                 liabilityRow.PrQtr = SelectedQtrYearToCalculate?.PrQuarter ?? 0;
                 var fedWithhold = earnPrTaxGroup.PrTaxData?.Deductions.FirstOrDefault(f =>
-                    f.EmpNbr.Equals(currentEmpCalcRecord.EmpNbr, System.StringComparison.OrdinalIgnoreCase) && f.CalcType == 1);
+                    f.EmpNbr.Equals(currentEmpCalcRecord.EmpNbr, System.StringComparison.OrdinalIgnoreCase) && f.CalcType == DeductionTypes.Fit);
                 liabilityRow.EmpNbr = currentEmpCalcRecord.EmpNbr;
                 liabilityRow.LastName = currentEmpCalcRecord.LastName;
                 liabilityRow.FirstName = currentEmpCalcRecord.FirstName;
@@ -341,7 +341,7 @@ public partial class QuarterlyTaxFormsViewModel : GaltezaBaseViewModel
                 // income tax withheld (calc type 1) plus its FICA and Medicare tax (2 and 18) with
                 // the employer's matching share, which is what CalculateQtrAsync sums by DaAmount.
                 liabilityRow.DaDate = liabilityRow.ListKey;
-                liabilityRow.DaAmount = deds.Where(d => d.CalcType == 1).Sum(d => d.DedAmt) + deds.Where(d => d.CalcType is 2 or 18).Sum(d => d.DedAmt) * 2;
+                liabilityRow.DaAmount = deds.Where(d => d.CalcType == DeductionTypes.Fit).Sum(d => d.DedAmt) + deds.Where(d => d.CalcType is DeductionTypes.Ss or DeductionTypes.Med).Sum(d => d.DedAmt) * 2;
                 // Paychecks with no positive gross pay, social-security wages or Month1Amt are
                 // left out of the list.
                 if (liabilityRow.Amount > 0 || liabilityRow.SSandMed > 0 || liabilityRow.Month1Amt > 0)

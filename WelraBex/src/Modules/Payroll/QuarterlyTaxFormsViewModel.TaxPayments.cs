@@ -60,14 +60,14 @@ namespace WelraBex.Modules.Payroll
                         // FICA wages are counted only if at least one of the employee's deduction
                         // codes has CalcType 2. Otherwise the row carries no social security
                         // earnings.
-                        if (_deductionTypes.Rows.Where(t2 => { return empdeds.Any(t1 => { return t2.DedCode.Equals(t1.DedCode); }); }).Where(wh => { return wh.CalcType == 2; }).ToList().Count == 0)
+                        if (_deductionTypes.Rows.Where(t2 => { return empdeds.Any(t1 => { return t2.DedCode.Equals(t1.DedCode); }); }).Where(wh => { return wh.CalcType == DeductionTypes.Ss; }).ToList().Count == 0)
                         {
                             //CalcType 2 is SS Emp Taxable. If there are no SSEmp records, FICA will be 0
                             fica = false;
                         }
 
                         // Medicare wages likewise require a deduction code with CalcType 18.
-                        if (_deductionTypes.Rows.Where(t2 => { return empdeds.Any(t1 => { return t2.DedCode.Equals(t1.DedCode); }); }).Where(wh => { return wh.CalcType == 18; }).ToList().Count == 0)
+                        if (_deductionTypes.Rows.Where(t2 => { return empdeds.Any(t1 => { return t2.DedCode.Equals(t1.DedCode); }); }).Where(wh => { return wh.CalcType == DeductionTypes.Med; }).ToList().Count == 0)
                         {
                             //CalcType 18 is SSMed Emp Taxable. If there are no SSMed records, Med will be 0
                             med = false;
@@ -112,7 +112,7 @@ namespace WelraBex.Modules.Payroll
                             empPayrollEarnings.MedicareEarnings += ((rowwages + rowdepCare) + rowssTips - mytotal);
                         }
 
-                        var federalWhDeds = empDedHist?.Where(wh => { return wh.CalcType == 1; }).Sum(s => { return s.PostCalcAdjustment ?? s.Amount; }) ?? 0;
+                        var federalWhDeds = empDedHist?.Where(wh => { return wh.CalcType == DeductionTypes.Fit; }).Sum(s => { return s.PostCalcAdjustment ?? s.Amount; }) ?? 0;
                         empPayrollEarnings.FedWithholding += federalWhDeds;
 
                         empEarningsAndLiabilites.Add(empPayrollEarnings);

@@ -149,7 +149,7 @@ public partial class W2FormsViewModel : GaltezaBaseViewModel
             // A gap of more than 2 in either direction between expected and withheld Social
             // Security tax flags an anomaly; e.g. wages plus tips of 50,000 at a rate of 0.062
             // expect 3,100, so 3,102 withheld passes and 3,103 is flagged.
-            if (Math.Abs(rw.ExpectedFicaWithhold.GetValueOrDefault() - rw.SocSecWithheld) > 2)
+            if (Math.Abs(rw.ExpectedFicaWithhold.GetValueOrDefault() - rw.SocSecWithheld) > WithholdingVariance)
             {
                 rw.HasAnomaly = true;
                 rw.AnomalyList.Add(new TaxAnomaly("Social Security withholding does not match expected withholding.",
@@ -158,7 +158,7 @@ public partial class W2FormsViewModel : GaltezaBaseViewModel
 
             // Same 2-unit tolerance for Medicare; within it the row keeps whatever the Social
             // Security check set and the loop moves on.
-            if (Math.Abs(rw.ExpectedMediWithhold.GetValueOrDefault() - rw.MedicareWithheld) <= 2) continue;
+            if (Math.Abs(rw.ExpectedMediWithhold.GetValueOrDefault() - rw.MedicareWithheld) <= WithholdingVariance) continue;
 
             rw.HasAnomaly = true;
             rw.AnomalyList.Add(new TaxAnomaly("Medicare withholding does not match expected withholding.", rw.MedicareWithheld,
