@@ -138,13 +138,12 @@ public partial class W2FormsViewModel : GaltezaBaseViewModel
         var medRate = SafeConvertStringToDecimal(_iniFile?.IniReadValue("GLOBAL", "MEDI FICA Rate"));
         foreach (var rw in CalculatedW2RecordsTable.Rows)
         {
-            var r = rw;
             // Social Security tips count toward expected withholding alongside wages; Medicare
             // uses its own wage total only.
             var preSsWages = rw.SocSecWages + rw.SocSecTips;
-            r.ExpectedFicaWithhold = preSsWages * ssRate;
+            rw.ExpectedFicaWithhold = preSsWages * ssRate;
 
-            r.ExpectedMediWithhold = rw.MedicareWages * medRate;
+            rw.ExpectedMediWithhold = rw.MedicareWages * medRate;
 
             // A gap of more than 2 in either direction between expected and withheld Social
             // Security tax flags an anomaly; e.g. wages plus tips of 50,000 at a rate of 0.062
