@@ -168,7 +168,7 @@ public partial class ImportMyWorkViewModel : GaltezaBaseViewModel
                 {
                     TimeCardItems = []
                 };
-                var entereddated = false;
+                var hasImportedOrApproved = false;
                 var sumhours = 0M;
                 // Imported items add to the hour total but are left out of the list, so the hour
                 // check still covers the whole day.
@@ -176,15 +176,15 @@ public partial class ImportMyWorkViewModel : GaltezaBaseViewModel
                 {
                     if (d.ImportedDate != null)
                     {
-                        entereddated = true;
+                        hasImportedOrApproved = true;
                         sumhours += d.Hours ?? 0;
                     }
                     else
                     {
                         // An employee counts when any item is imported or approved; one with only
                         // unapproved, unimported items is left out.
-                        if (d.ApprovedDate != null && !entereddated)
-                            entereddated = true;
+                        if (d.ApprovedDate != null && !hasImportedOrApproved)
+                            hasImportedOrApproved = true;
                         if (d.Employee?.ActiveStatus == "I")
                         {
                             MessageInfo msgInfo = new("Employee is inactive ",
@@ -197,7 +197,7 @@ public partial class ImportMyWorkViewModel : GaltezaBaseViewModel
                 }
                 // An employee with only imported items gets no row, because the row needs at least
                 // one item not yet imported.
-                if (entereddated && emp_TimeCardList.TimeCardItems.Count > 0)
+                if (hasImportedOrApproved && emp_TimeCardList.TimeCardItems.Count > 0)
                 {
                     emp_TimeCardList.EmpNbr = emp_TimeCardList.TimeCardItems[0].Employee?.EmpNbr;
                     emp_TimeCardList.Name = emp_TimeCardList.TimeCardItems[0].Employee?.FullName;
@@ -208,17 +208,17 @@ public partial class ImportMyWorkViewModel : GaltezaBaseViewModel
                     // than". Both warnings go on the first item only.
                     if (sumhours < emp_TimeCardList.HoursperDay)
                     {
-                        var eta = emp_TimeCardList.TimeCardItems[0];
+                        var firstItem = emp_TimeCardList.TimeCardItems[0];
                         MessageInfo msgInfo = new("Missing timecard hours ",
-                              eta.TimeCardItemId, MessageInfo.MessageCode.MessageCode102);
-                        eta.NewWarning(msgInfo);
+                              firstItem.TimeCardItemId, MessageInfo.MessageCode.MessageCode102);
+                        firstItem.NewWarning(msgInfo);
                     }
                     if (sumhours > emp_TimeCardList.HoursperDay)
                     {
-                        var eta = emp_TimeCardList.TimeCardItems[0];
+                        var firstItem = emp_TimeCardList.TimeCardItems[0];
                         MessageInfo msgInfo = new("Entered hours are more than hours per day ",
-                        eta.TimeCardItemId, MessageInfo.MessageCode.MessageCode102);
-                        eta.NewWarning(msgInfo);
+                        firstItem.TimeCardItemId, MessageInfo.MessageCode.MessageCode102);
+                        firstItem.NewWarning(msgInfo);
                     }
                     EmpTimeCardList.Add(emp_TimeCardList);
                 }

@@ -41,10 +41,10 @@ namespace WelraBex.Modules.Payroll
                 // A null PIN skips both checks and the file is written with no employer PIN.
                 if (SsaEmployerPin != null)
                 {
-                    string sep = SsaEmployerPin.Value.ToString("D6");
+                    string pinDigits = SsaEmployerPin.Value.ToString("D6");
                     // A short number is padded with leading zeros; a negative or longer one fails
                     // here, so the PIN must format to exactly six digit characters.
-                    if (sep.Length != 6 || sep.Any(a => !char.IsDigit(a)))
+                    if (pinDigits.Length != 6 || pinDigits.Any(a => !char.IsDigit(a)))
                     {
                         WpfMessageBox.Show(WpfWindow, "The Employer PIN must be exactly six digits.", "Employer PIN Not Six Digits", MessageBoxButton.OK, MessageBoxImage.Warning);
                         return;

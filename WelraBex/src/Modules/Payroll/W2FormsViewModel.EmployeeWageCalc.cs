@@ -37,9 +37,9 @@ public partial class W2FormsViewModel : GaltezaBaseViewModel {
         listedDeductions = listedDeductions.Where(d => string.Equals(d.EmpNbr, w2Wage.EmpNbr, StringComparison.OrdinalIgnoreCase)).ToList();
         TaxPrDeductions deductions = _taxData?.DeductionTotals.FirstOrDefault(t => string.Equals(t.EmpNbr, w2Wage.EmpNbr, StringComparison.Ordinal));
         var socSecTips = w2Wage.EarningsByPayroll?.Sum(s => s.SocSecTips) ?? 0;
-        var allTips = w2Wage.EarningsByPayroll?.Sum(s => s.AllocTips) ?? 0;
-        var depCar = w2Wage.EarningsByPayroll?.Sum(s => s.DepCare) ?? 0;
-        var w9Tips = _taxData?.EmployeeNonTaxableEarnings.FirstOrDefault(w => string.Equals(w.EmpNbr, w2Wage.EmpNbr, StringComparison.Ordinal))?.EarningsByPayroll?.Sum(adtp => adtp.AllocTips) ?? 0;
+        var allocTips = w2Wage.EarningsByPayroll?.Sum(s => s.AllocTips) ?? 0;
+        var dependentCare = w2Wage.EarningsByPayroll?.Sum(s => s.DepCare) ?? 0;
+        var nonTaxableAllocTips = _taxData?.EmployeeNonTaxableEarnings.FirstOrDefault(w => string.Equals(w.EmpNbr, w2Wage.EmpNbr, StringComparison.Ordinal))?.EarningsByPayroll?.Sum(adtp => adtp.AllocTips) ?? 0;
 
         var w2Rec = W2Records.NewRow(true);
         w2Rec.EmpNbr = w2Wage.EmpNbr;
@@ -50,16 +50,16 @@ public partial class W2FormsViewModel : GaltezaBaseViewModel {
         w2Rec.SocSecWages = w2Rec.WagesTipsOther - socSecTips;
         w2Rec.MedicareWages = w2Rec.WagesTipsOther;
         w2Rec.SocSecTips = socSecTips;
-        w2Rec.AllocatedTips = allTips + w9Tips;
-        w2Rec.DependentCareBene = depCar;
+        w2Rec.AllocatedTips = allocTips + nonTaxableAllocTips;
+        w2Rec.DependentCareBene = dependentCare;
         var empPlans = listedDeductions.Where(deduct => deduct.W2Box == (int)W2BoxLocation.DependentCare).ToList();
         w2Rec.DependentCareBene += empPlans.Sum(s => s.TotAmount ?? 0);
         // Exempt pay, dependent care and allocated tips come off all three wage boxes; only
         // deferred pay, on the next lines, comes off box 1 alone. Example: 50,000 earnings, 2,000
         // exempt, 1,000 deferred gives 48,000 in boxes 3 and 5 and 47,000 in box 1.
-        w2Rec.SocSecWages = w2Rec.SocSecWages - (deductions?.Exempt ?? 0) - (deductions?.DependentCare ?? 0) - allTips;
-        w2Rec.MedicareWages = w2Rec.MedicareWages - (deductions?.Exempt ?? 0) - (deductions?.DependentCare ?? 0) - allTips;
-        w2Rec.WagesTipsOther = w2Rec.WagesTipsOther - (deductions?.Exempt ?? 0) - (deductions?.DependentCare ?? 0) - allTips;
+        w2Rec.SocSecWages = w2Rec.SocSecWages - (deductions?.Exempt ?? 0) - (deductions?.DependentCare ?? 0) - allocTips;
+        w2Rec.MedicareWages = w2Rec.MedicareWages - (deductions?.Exempt ?? 0) - (deductions?.DependentCare ?? 0) - allocTips;
+        w2Rec.WagesTipsOther = w2Rec.WagesTipsOther - (deductions?.Exempt ?? 0) - (deductions?.DependentCare ?? 0) - allocTips;
         w2Rec.WagesTipsOther = w2Rec.WagesTipsOther - (deductions?.Deferred ?? 0);
         w2Rec.FIT = deductions?.FedWithhold ?? 0;
         w2Rec.SocSecWithheld = deductions?.Fica ?? 0;
