@@ -6,7 +6,7 @@ namespace WelraBex.Modules.Payroll;
 public partial class EmpCompPackageViewModel
 {
     /// <summary>
-    /// Last step of the window reload (.6 RefereshWindowData): the employee's bank, benefit and
+    /// Last step of the window reload (RefreshWindowData): the employee's bank, benefit and
     /// deduction lists were replaced, so the bindings that read them are told to read again.
     /// </summary>
     private Task WipScheduleService(PrFile param)
@@ -20,7 +20,7 @@ public partial class EmpCompPackageViewModel
     }
 
     /// <summary>
-    /// Ends the package save (.7 QuickSavePackageAsync) once the tables are written and the record
+    /// Ends the package save (QuickSavePackageAsync) once the tables are written and the record
     /// reloaded: the window goes back to editing, and stays on the saved employee when asked.
     /// The success message was already shown by the package save.
     /// </summary>

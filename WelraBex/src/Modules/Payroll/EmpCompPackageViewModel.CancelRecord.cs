@@ -92,7 +92,7 @@ public partial class EmpCompPackageViewModel : CogMaintBaseViewModel<PrFile>
 
             // Totals are recalculated last, after the pending entry has been removed and the
             // record restored.
-            await RefereshWindowData(param);
+            await RefreshWindowData(param);
         }
         catch (Exception ex)
         {

@@ -29,7 +29,7 @@ namespace WelraBex.Modules.Payroll
         /// year-to-date totals from history and reports any failure in a message box instead of
         /// throwing.
         /// </summary>
-        private async Task RefereshWindowData(PrFile param)
+        private async Task RefreshWindowData(PrFile param)
         {
             // Skips the reload when any selected child row is still new, so a reload does not run
             // over a row that has not been saved yet.

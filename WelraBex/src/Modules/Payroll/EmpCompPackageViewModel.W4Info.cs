@@ -19,7 +19,7 @@ namespace WelraBex.Modules.Payroll;
 /// </summary>
 public partial class EmpCompPackageViewModel : CogMaintBaseViewModel<PrFile>
 {
-    // Left out of the build: overrides a LoadDataForAllTabsAsync the base lacks, with a query and list setters that exist nowhere (RefereshWindowData reloads).
+    // Left out of the build: overrides a LoadDataForAllTabsAsync the base lacks, with a query and list setters that exist nowhere (RefreshWindowData reloads).
 #if FIRST_COMMIT_REPEAT
     /// <summary>
     /// Reloads the employee record and every subtable in one query; returns false on any failure so
