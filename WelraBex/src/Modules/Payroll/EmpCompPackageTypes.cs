@@ -9,7 +9,7 @@ public partial class EmpCompPackageViewModel
     /// Last step of the window reload (RefreshWindowData): the employee's bank, benefit and
     /// deduction lists were replaced, so the bindings that read them are told to read again.
     /// </summary>
-    private Task WipScheduleService(PrFile param)
+    private Task NotifyRecordReloadedAsync(PrFile param)
     {
         if (ReferenceEquals(param, CurrentItem))
         {

@@ -165,7 +165,7 @@ namespace WelraBex.Modules.Payroll
                 SelectedPrBenefit = CurrentItem?.BenefitsList?.FirstOrDefault();
                 SelectedPrDed = CurrentItem?.DedsList?.FirstOrDefault();
 
-                await WipScheduleService(param);
+                await NotifyRecordReloadedAsync(param);
             }
             catch(Exception e)
             {
