@@ -315,14 +315,14 @@ public partial class ImportMyWorkViewModel : GaltezaBaseViewModel
 		// Pads the employee number with zeros and keeps the last 8 characters, so numeric ids sort
 		// correctly as text: "42" becomes "00000042". Entries with no employee number use
 		// "ZZZZZZZZZ" so they sort after every numbered employee.
-		string one = "00000000000" + glt.EmpNbr;
-		if (string.IsNullOrEmpty(glt.EmpNbr)) one = "ZZZZZZZZZ";
+		string empKey = "00000000000" + glt.EmpNbr;
+		if (string.IsNullOrEmpty(glt.EmpNbr)) empKey = "ZZZZZZZZZ";
 		// The control number is formatted to 10 digits and then padded again, so the last 10
 		// characters are always the zero-filled number. An input of 7 gives "0000000007", making
 		// the key "00000042" + "0000000007". Convert.ToInt32 throws if SOEControlNbr is not
 		// numeric.
-		string two = "00000000000" + Convert.ToInt32(glt.SOEControlNbr).ToString("D10");
-		return one[^8..] + two[^10..];
+		string controlKey = "00000000000" + Convert.ToInt32(glt.SOEControlNbr).ToString("D10");
+		return empKey[^8..] + controlKey[^10..];
 	}
 
 	/// <summary>

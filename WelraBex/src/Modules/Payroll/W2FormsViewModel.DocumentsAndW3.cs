@@ -38,10 +38,10 @@ public partial class W2FormsViewModel : GaltezaBaseViewModel
 
             // CategoryId 17 here must match the CategoryId sent with each new link, or existing
             // links will not be found for replacement.
-            var selector = "SELECT RefType1, RefInt1, RefType2, RefInt2, DocumentFileId FROM DocumentLinks " +
+            var query = "SELECT RefType1, RefInt1, RefType2, RefInt2, DocumentFileId FROM DocumentLinks " +
                            $"WHERE CategoryId={17} " +
                            $"AND RefInt2={SelectedW2YearToCalculate}";
-            await docLinksTable.PrepareWahooQueryAndReadResults(selector);
+            await docLinksTable.PrepareWahooQueryAndReadResults(query);
 
             var groupedForms = formList.GroupBy(gb => gb.EmployeeNumber);
             foreach (var group in groupedForms)
