@@ -388,7 +388,7 @@ public partial class W2FormsViewModel : GaltezaBaseViewModel
                 var stateGroup = dr.States.GroupBy(gr => gr.Code).Select(sl => new CodeAmount(sl.First().Code, sl.Sum(sm => sm.Amount1))).ToList();
                 foreach (var stateRecord in stateGroup)
                 {
-                    var lookup = DeductionTypes.Rows.FirstOrDefault(wh => wh.CalcType.GetValueOrDefault() == 3 && string.Equals(wh.W2TaxID, stateRecord.Code, StringComparison.OrdinalIgnoreCase));
+                    var lookup = DeductionTypes.Rows.FirstOrDefault(wh => wh.CalcType.GetValueOrDefault() == CalcTypes.ctStateTax && string.Equals(wh.W2TaxID, stateRecord.Code, StringComparison.OrdinalIgnoreCase));
                     stateRecord.CodeValue = lookup == null ? string.Empty : lookup.ShortName2; //-- Employer State ID
                 }
 
@@ -425,7 +425,7 @@ public partial class W2FormsViewModel : GaltezaBaseViewModel
                 var localGroup = dr.Local.GroupBy(gr => gr.Code).Select(sl => new CodeAmount(sl.First().Code, sl.Sum(sm => sm.Amount1))).ToList();
                 foreach (var localRecord in localGroup)
                 {
-                    var lookup = DeductionTypes.Rows.FirstOrDefault(wh => wh.CalcType.GetValueOrDefault() == 4 && string.Equals(wh.PRSParam1Title, localRecord.Code, StringComparison.OrdinalIgnoreCase));
+                    var lookup = DeductionTypes.Rows.FirstOrDefault(wh => wh.CalcType.GetValueOrDefault() == CalcTypes.ctLocalTax && string.Equals(wh.PRSParam1Title, localRecord.Code, StringComparison.OrdinalIgnoreCase));
                     localRecord.CodeValue = lookup == null ? string.Empty : lookup.PRSParam1Title; //-- Employer local name
                 }
 

@@ -102,7 +102,7 @@ public partial class W2FormsViewModel : GaltezaBaseViewModel {
         // With no state deductions, each calc type 3 deduction type still gets a zero entry so the
         // state rows appear.
         if (w2Rec.States.Count == 0) {
-            foreach (var deduct in DeductionTypes.Rows.Where(w => w.W2TaxID != null && !w.W2TaxID.Equals(string.Empty)).Where(wh => wh.CalcType == 3).ToList()) {
+            foreach (var deduct in DeductionTypes.Rows.Where(w => w.W2TaxID != null && !w.W2TaxID.Equals(string.Empty)).Where(wh => wh.CalcType == CalcTypes.ctStateTax).ToList()) {
                 w2Rec.States.Add(new CodeAmount(deduct.W2TaxID, 0m, 0m, deduct.ShortName2 ?? string.Empty));
             }
         }
@@ -110,7 +110,7 @@ public partial class W2FormsViewModel : GaltezaBaseViewModel {
         var local = listedDeductions.Where(deduct => deduct.LocalTaxFlag);
         w2Rec.Local = local.GroupBy(gr => gr.TaxId).Select(sl => new CodeAmount(sl.First().TaxId, sl.Sum(sm => sm.TotAmount ?? 0))).ToList();
         if (w2Rec.Local.Count == 0) {
-            foreach (var deduct in DeductionTypes.Rows.Where(w => w.W2TaxID != null && !w.W2TaxID.Equals(string.Empty)).Where(wh => wh.CalcType == 4).ToList()) {
+            foreach (var deduct in DeductionTypes.Rows.Where(w => w.W2TaxID != null && !w.W2TaxID.Equals(string.Empty)).Where(wh => wh.CalcType == CalcTypes.ctLocalTax).ToList()) {
                 w2Rec.Local.Add(new CodeAmount(deduct.ShortName2!, 0m));
             }
         }
