@@ -33,9 +33,7 @@ public class PayrollCalculator
             "V"   //vacation last year
         };
 
-        var wahooConn = await StaticData.CreateWahooConnection();
-
-        var conn = wahooConn as ISqlInterfaceCalls;
+        var conn = await StaticData.CreateWahooConnection();
         
         int environment = 332;
 
@@ -92,9 +90,7 @@ public class PayrollCalculator
             {
                 // Every prdeds code needs a matching dedtypes row. Otherwise DeductionInfo stays
                 // null, and the CalcType and CalcOrder lookups below dereference it.
-                var ddd = DeductionTypesTable.Rows.FirstOrDefault(ded => ded.DedCode.Equals(prded.DedCode));
-
-                prded.DeductionInfo = ddd;
+                prded.DeductionInfo = DeductionTypesTable.Rows.FirstOrDefault(ded => ded.DedCode.Equals(prded.DedCode));
             }
         }
 
