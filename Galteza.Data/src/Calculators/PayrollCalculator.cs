@@ -13,7 +13,7 @@ public class PayrollCalculator
 
     public async Task CalculatePayroll()
     {
-        var tablesToOpen = new List<String>
+        var codesToCalculate = new List<String>
         {
             "F",  //Federal income tax
             "S",   //State income tax
@@ -43,13 +43,13 @@ public class PayrollCalculator
 
         // Only codes in this list are marked for calculation, and CalculateDeductions skips all
         // others. Only the first dedtypes row matching each code is marked.
-        foreach (var res in tablesToOpen)
+        foreach (var dedCode in codesToCalculate)
         {
-            var code = DeductionTypesTable.Rows.FirstOrDefault(code => code.DedCode.Equals(res));
+            var dedType = DeductionTypesTable.Rows.FirstOrDefault(ded => ded.DedCode.Equals(dedCode));
 
-            if (code != null)
+            if (dedType != null)
             {
-                code.IsSelectedForCalc = true;
+                dedType.IsSelectedForCalc = true;
             }
         }
 
@@ -104,10 +104,10 @@ public class PayrollCalculator
 
             // CalcType 1, 3, 2 and 18 identify the federal, state, FICA and Medicare rows. Only
             // the first row of each type is used.
-            var empFedDeduction = empDeductions?.FirstOrDefault(fedded => fedded.DeductionInfo.CalcType.Equals(1));
-            var empStateDeduction = empDeductions?.FirstOrDefault(fedded => fedded.DeductionInfo.CalcType.Equals(3));
-            var empFicaDeduction = empDeductions?.FirstOrDefault(fedded => fedded.DeductionInfo.CalcType.Equals(2));
-            var empMedicareDeduction = empDeductions?.FirstOrDefault(fedded => fedded.DeductionInfo.CalcType.Equals(18));
+            var empFedDeduction = empDeductions?.FirstOrDefault(ded => ded.DeductionInfo.CalcType.Equals(1));
+            var empStateDeduction = empDeductions?.FirstOrDefault(ded => ded.DeductionInfo.CalcType.Equals(3));
+            var empFicaDeduction = empDeductions?.FirstOrDefault(ded => ded.DeductionInfo.CalcType.Equals(2));
+            var empMedicareDeduction = empDeductions?.FirstOrDefault(ded => ded.DeductionInfo.CalcType.Equals(18));
 
             // An employee is skipped if any of the four tax rows is absent. That includes anyone
             // not found in prfile, since empDeductions is then null.
@@ -122,7 +122,7 @@ public class PayrollCalculator
             // AnnualNbrPays is truncated to an int, and a missing value becomes 0.
             var payPeriod = PayrollFrequencies.AnnualizedPayPeriods((int)employee.AnnualNbrPays.GetValueOrDefault());
 
-            var anincomecalculator = new AnnualizedIncomeCalculator();
+            var annualizedIncomeCalculator = new AnnualizedIncomeCalculator();
 
             var grossamount = record.GrossAmount;
 
@@ -147,7 +147,7 @@ public class PayrollCalculator
             // Enum.Parse throws when the state text is not a StateOrProvince name.
             var state = (StateOrProvince)Enum.Parse(typeof(StateOrProvince), employee.State);
 
-            var annualizedIncome = anincomecalculator.Calculate(taxYear, federalTaxableWages, payPeriod,
+            var annualizedIncome = annualizedIncomeCalculator.Calculate(taxYear, federalTaxableWages, payPeriod,
                 fedAllowances, false, filingStatus);
             var annualFedTax = new FederalWithholdingCalculator().Calculate(taxYear, annualizedIncome, filingStatus);
             // A negative annual tax is clamped to zero before it is spread back over the pay
@@ -279,9 +279,9 @@ public class PayrollCalculator
     private decimal CalculateStateTax(StateOrProvince state, int year, StateTaxCalcParams calcParams)
     {
         // A state with no IStateTaxCalculator gets 0 state tax.
-        var calcspecific = TaxTables.GetForState(state, year) as IStateTaxCalculator;
+        var stateCalculator = TaxTables.GetForState(state, year) as IStateTaxCalculator;
 
-        return calcspecific?.Calculate(calcParams) ?? 0;
+        return stateCalculator?.Calculate(calcParams) ?? 0;
     }
 
     public class PayrollData
