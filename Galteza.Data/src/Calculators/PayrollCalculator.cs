@@ -104,8 +104,8 @@ public class PayrollCalculator
 
             // CalcType 1, 3, 2 and 18 identify the federal, state, FICA and Medicare rows. Only
             // the first row of each type is used.
-            var empFedDeduction = empDeductions?.FirstOrDefault(ded => ded.DeductionInfo.CalcType.Equals(1));
-            var empStateDeduction = empDeductions?.FirstOrDefault(ded => ded.DeductionInfo.CalcType.Equals(3));
+            var empFedDeduction = empDeductions?.FirstOrDefault(ded => ded.DeductionInfo.CalcType.Equals(CalcTypes.ctFederalTax));
+            var empStateDeduction = empDeductions?.FirstOrDefault(ded => ded.DeductionInfo.CalcType.Equals(CalcTypes.ctStateTax));
             var empFicaDeduction = empDeductions?.FirstOrDefault(ded => ded.DeductionInfo.CalcType.Equals(2));
             var empMedicareDeduction = empDeductions?.FirstOrDefault(ded => ded.DeductionInfo.CalcType.Equals(18));
 

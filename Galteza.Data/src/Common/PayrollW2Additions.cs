@@ -10,7 +10,7 @@ namespace Galteza.Data.Tables
         private bool HasW2TaxId => !string.IsNullOrEmpty(W2TaxID);
 
         /// <summary>Federal withholding type (CalcType 1): keeps box 1 wages.</summary>
-        public bool ItemDefExclude => HasW2TaxId && CalcType == 1;
+        public bool ItemDefExclude => HasW2TaxId && CalcType == CalcTypes.ctFederalTax;
 
         /// <summary>Social security (FICA) type (CalcType 2): keeps box 3 wages.</summary>
         public bool ItemDef401KHealth => HasW2TaxId && CalcType == 2;
@@ -19,9 +19,9 @@ namespace Galteza.Data.Tables
         public bool ItemDef401KTaxor22 => HasW2TaxId && CalcType == 18;
 
         /// <summary>State withholding type (CalcType 3).</summary>
-        public bool TaxState => HasW2TaxId && CalcType == 3;
+        public bool TaxState => HasW2TaxId && CalcType == CalcTypes.ctStateTax;
 
         /// <summary>Local withholding type (CalcType 4).</summary>
-        public bool TaxLocal => HasW2TaxId && CalcType == 4;
+        public bool TaxLocal => HasW2TaxId && CalcType == CalcTypes.ctLocalTax;
     }
 }
