@@ -1,5 +1,6 @@
 using CommunityToolkit.Mvvm.ComponentModel;
 using Galteza.Data.CustomData;
+using Galteza.Data.Enums;
 using System;
 using System.Linq;
 using WahooORM;
@@ -255,24 +256,24 @@ public partial class TimeCardEntry : WahooRecord
     public string WorkOrderEquipmentNumber { get; set; }
 
     public bool IsAccountType =>
-        EntryType == 1;
+        EntryType == (int)TemplateTypes.Account;
 
     public bool IsDirectEquipmentType =>
-        EntryType == 3;
+        EntryType == (int)TemplateTypes.DirectEquipment;
 
     public bool IsWorkOrderType =>
-        EntryType == 2;
+        EntryType == (int)TemplateTypes.WorkOrder;
   
     public bool IsPersonalType =>
-        EntryType == 4;
+        EntryType == (int)TemplateTypes.Personal;
 
     public bool IsDirectInventoryType =>
-        EntryType == 5;
+        EntryType == (int)TemplateTypes.DirectInventory;
 
     [ObservableProperty]
     Inventor _directInventoryRecord;
 
-    public string PersonalCode => (EntryType == 4) ?
+    public string PersonalCode => (EntryType == (int)TemplateTypes.Personal) ?
         (Acc_EntryData?.Trim() ?? string.Empty) :
         string.Empty;
 
@@ -285,7 +286,7 @@ public partial class TimeCardEntry : WahooRecord
                 // Acc_EntryData holds a hex string; the high 32 bits are the work order number. A
                 // non-hex, null or overlong value throws and yields 0 rather than failing the
                 // binding.
-                return EntryType == 2 ?
+                return EntryType == (int)TemplateTypes.WorkOrder ?
                  (int)((Convert.ToUInt64(Acc_EntryData, 16) & 0xFFFFFFFF00000000) >> 32) :
                  0;
             }
@@ -300,7 +301,7 @@ public partial class TimeCardEntry : WahooRecord
             try
             {
                 // The low 32 bits are the line; "0000000500000003" gives order 5, line 3.
-                return EntryType == 2 ?
+                return EntryType == (int)TemplateTypes.WorkOrder ?
                 (int)(Convert.ToUInt64(Acc_EntryData, 16) & 0x00000000FFFFFFFF) :
                 0;
             }
@@ -312,19 +313,19 @@ public partial class TimeCardEntry : WahooRecord
     /// Unlike the other decoders this one has no try, so non-numeric entry data for an account
     /// entry throws from the getter.
     /// </summary>
-    public int? TemplateId => EntryType == 1 ?
+    public int? TemplateId => EntryType == (int)TemplateTypes.Account ?
         (!string.IsNullOrEmpty(Acc_EntryData) ? Convert.ToInt32(Acc_EntryData.Trim()) : 0) :
         0;
 
-    public string EquipmentNbr => (EntryType == 3) ? (Acc_EntryData?.Trim() ?? string.Empty) : string.Empty;
+    public string EquipmentNbr => (EntryType == (int)TemplateTypes.DirectEquipment) ? (Acc_EntryData?.Trim() ?? string.Empty) : string.Empty;
 
-    public string InventoryCode => (EntryType == 5) ? (Acc_EntryData?.Trim() ?? string.Empty) : string.Empty;
+    public string InventoryCode => (EntryType == (int)TemplateTypes.DirectInventory) ? (Acc_EntryData?.Trim() ?? string.Empty) : string.Empty;
     /// <summary>
     /// Mileage applies only to equipment (3) and work order (2) entries.
     /// </summary>
     public int MeterReading => 
-        EntryType == 3 || 
-        EntryType == 2 ? 
+        EntryType == (int)TemplateTypes.DirectEquipment || 
+        EntryType == (int)TemplateTypes.WorkOrder ? 
         (Acc_Mileage ?? 0) : 
         0;
 
