@@ -33,23 +33,23 @@ namespace Galteza.Data.Tables
         [PrimaryKey]
         public int Id { get; set; }
 
-        int? acn;
+        int? _parent;
         public int? parent
         {
-            get { return acn; }
-            set { SetProperty(ref acn, value); }
+            get { return _parent; }
+            set { SetProperty(ref _parent, value); }
         }
 
         [ObservableProperty]
         private string _displayName = "Select New Name";
 
-        string aco;
+        string _displayAccount;
         [WahooIgnore]
         public string DisplayAccount
         {
-            get { return aco; }
+            get { return _displayAccount; }
             // HasAccount and CanAdd depend on the account, so they are raised here as well.
-            set { this.SetExternalProperty(ref aco, value); OnPropertyChanged("HasAccount"); OnPropertyChanged("CanAdd"); }
+            set { this.SetExternalProperty(ref _displayAccount, value); OnPropertyChanged("HasAccount"); OnPropertyChanged("CanAdd"); }
         }
 
         [ObservableProperty]
