@@ -117,11 +117,11 @@ namespace Galteza.Data.CustomData
                 RefType2 = (reader.ReadByte() != 1) ? reader.ReadByte() : null;
                 RefInt2 = (reader.ReadByte() != 1) ? reader.ReadInt32() : null;
                 LinkDescription = (reader.ReadByte() == 1) ? string.Empty : reader.ReadString();
-                var temp = (reader.ReadByte() == 1) ? 0L : reader.ReadInt64();
+                var effDateTicks = (reader.ReadByte() == 1) ? 0L : reader.ReadInt64();
                 // Only positive ticks set EffDate; otherwise the previous EffDate is kept.
-                if (temp > 0)
+                if (effDateTicks > 0)
                 {
-                    EffDate = new DateTime(temp);
+                    EffDate = new DateTime(effDateTicks);
                 }
                 Command = (DocumentCommands)((reader.ReadByte() == 1) ? 0 : reader.ReadInt32());
             }

@@ -73,7 +73,7 @@ public static class Extensions2
     public static int GetCheckSum(this int pinNum)
     {
         var pinLength = Math.Abs(pinNum).ToString().Length;
-        var arry = new int[pinLength];
+        var digitValues = new int[pinLength];
 
         for (var i = 0; i < pinLength; i++)
         {
@@ -93,10 +93,10 @@ public static class Extensions2
 
             // The array is filled from the right because digits are peeled off with % 10. Only the
             // sum is used, so position does not change the result.
-            arry[pinLength - (1 + i)] = returnNum;
+            digitValues[pinLength - (1 + i)] = returnNum;
             pinNum = pinNum / 10;
         }
 
-        return arry.Sum();
+        return digitValues.Sum();
     }
 }

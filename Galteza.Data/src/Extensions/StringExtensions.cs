@@ -69,19 +69,19 @@ public static class StringExtensions
 	    return string.Empty;
 	}
 
-	var tmp = input;
+	var zipCode = input;
 	// Dashes and spaces are stripped only from inputs longer than five characters, then a dash
 	// goes after the fifth: "12345 6789" becomes "12345-6789".
 	if (input.Length > 5) {
-	    tmp = input.Replace("-", string.Empty);
-	    tmp = tmp.Replace(" ", string.Empty);
+	    zipCode = input.Replace("-", string.Empty);
+	    zipCode = zipCode.Replace(" ", string.Empty);
 	}
 
-	if (tmp.Length > 5) {
-	    tmp = $"{tmp[..5]}-{tmp[5..]}";
+	if (zipCode.Length > 5) {
+	    zipCode = $"{zipCode[..5]}-{zipCode[5..]}";
 	}
 
-	return tmp;
+	return zipCode;
     }
     
     public static string TrimAndPadLeft(this string? input, int length, char paddingChar = ' ') =>
