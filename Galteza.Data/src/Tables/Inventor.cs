@@ -15,9 +15,6 @@ namespace Galteza.Data.Tables
         {
             get
             {
-                // Numerator for the divide case. It is an int, so the result is still decimal when
-                // divided by the decimal factor.
-                int t = 1;
                 // If no mathematical operator then default to Units = AlternateUnits
                 if (string.IsNullOrEmpty(AltUnitsMorD))
                 {
@@ -43,7 +40,7 @@ namespace Galteza.Data.Tables
                         // Divide shows the reciprocal of the factor to four places. For example, a
                         // factor of 8 gives "Units = 0.1250 AlternateUnits". A null or zero factor
                         // prints 0.0000 instead of dividing by zero.
-                        return $"{Units} = {(AltUnitsFactor.GetValueOrDefault() == 0 ? 0m : t / AltUnitsFactor):F4} {AlternateUnits}";
+                        return $"{Units} = {(AltUnitsFactor.GetValueOrDefault() == 0 ? 0m : 1 / AltUnitsFactor):F4} {AlternateUnits}";
                     }
 
                     // Multiply shows the factor as stored. For example, a factor of 12 gives
