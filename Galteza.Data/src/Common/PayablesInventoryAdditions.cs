@@ -1,5 +1,4 @@
-// Data-model names the payables and inventory screens (004 Modules/Payables, Modules/Inventory) use
-// that no first-commit file defines.
+// Data-model names the payables and inventory screens (004 Modules/Payables, Modules/Inventory) use.
 namespace Galteza.Data.Enums
 {
     /// <summary>

@@ -1,5 +1,5 @@
-// Members the main program (004) calls that exist nowhere in the tree; added here, in a file of
-// their own, so 004's shared code can build on them.
+// Members the main program (004) calls: a guard for values written into SQL text, and a
+// DataTable's rows as a collection the screens can bind to.
 using System.Data;
 using Galteza.Data.Extensions;
 
