@@ -24,8 +24,7 @@ public class CogSqlDataSet {
 		if (Data.Position >= Data.Length) {
 			return null;
 		}
-		var o = (object[])_ser.ReadObject(ref Data);
-		return o;
+		return (object[])_ser.ReadObject(ref Data);
 	}
 
 	public virtual void Add(ref object[] data) {
