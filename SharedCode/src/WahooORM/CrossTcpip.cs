@@ -21,7 +21,7 @@ namespace WahooORM
     {
         #region Internal Variables
 
-        internal List<IPAddress>? RemoteHostName;
+        internal List<IPAddress>? RemoteHostAddresses;
         internal IPEndPoint? LocalEndPoint;
         internal IPEndPoint? RemoteEndPoint;
 
@@ -44,7 +44,7 @@ namespace WahooORM
         /// </summary>
         public CrossTcpip()
         {
-            RemoteHostName = null;
+            RemoteHostAddresses = null;
             LocalEndPoint = null;
             RemoteEndPoint = null;
             TcpClientConnection = new TcpClient
@@ -106,16 +106,16 @@ namespace WahooORM
                 throw new WahooConnectionException($"Specified host name not passed. {host}");
             }
 
-            if (!GetHostName(host, out RemoteHostName))
+            if (!ResolveHostAddresses(host, out RemoteHostAddresses))
             {
                 throw new WahooConnectionException($"Specified host name not found. {host}");
             }
 
             try
             {
-                if (RemoteHostName is not null && Port != 0)
+                if (RemoteHostAddresses is not null && Port != 0)
                 {
-                    await TcpClientConnection.ConnectAsync(RemoteHostName
+                    await TcpClientConnection.ConnectAsync(RemoteHostAddresses
                         .Where(ipaddr => ipaddr.AddressFamily.Equals(AddressFamily.InterNetwork)).ToArray(), Port).ConfigureAwait(false);
                     LocalEndPoint = TcpClientConnection?.Client.LocalEndPoint as IPEndPoint;
                     RemoteEndPoint = TcpClientConnection?.Client.RemoteEndPoint as IPEndPoint;
@@ -273,15 +273,15 @@ namespace WahooORM
 
                 if (encrypt)
                 {
-                    await using var tmpms = Crypto.EncryptMemoryStream(packetData);
-                    if (tmpms.Length > 0)
+                    await using var encryptedPacket = Crypto.EncryptMemoryStream(packetData);
+                    if (encryptedPacket.Length > 0)
                     {
                         pStatus |= PacketStatus.Encrypted;
-                        tmpms.Position = 0;
+                        encryptedPacket.Position = 0;
                         packetData.Position = 0;
-                        tmpms.ReleaseUnused();
-                        await tmpms.CopyToAsync(packetData).ConfigureAwait(false);
-                        await tmpms.FlushAsync().ConfigureAwait(false);
+                        encryptedPacket.ReleaseUnused();
+                        await encryptedPacket.CopyToAsync(packetData).ConfigureAwait(false);
+                        await encryptedPacket.FlushAsync().ConfigureAwait(false);
                     }
                     else
                     {
@@ -386,9 +386,9 @@ namespace WahooORM
         /// Attempt to find the host names valid ip addresses.
         /// </summary>
         /// <param name="pIpAddressOrDnsHost"></param>
-        /// <param name="hostName"></param>
+        /// <param name="hostAddresses"></param>
         /// <returns></returns>
-        private static bool GetHostName(string pIpAddressOrDnsHost, out List<IPAddress>? hostName)
+        private static bool ResolveHostAddresses(string pIpAddressOrDnsHost, out List<IPAddress>? hostAddresses)
         {
             var addresses = new List<IPAddress>();
             bool rc;
@@ -422,7 +422,7 @@ namespace WahooORM
             }
             finally
             {
-                hostName = addresses;
+                hostAddresses = addresses;
             }
 
             return rc;
