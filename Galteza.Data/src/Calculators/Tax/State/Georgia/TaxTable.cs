@@ -44,25 +44,25 @@ namespace Galteza.Data.Calculators.Tax.State.Georgia
             // The deductions are annual amounts, so the pay must be annualized before they are
             // subtracted. The result is deannualized back to the pay period at the end.
             decimal annualizedGrossPay = PayrollFrequencies.CalculateAnnualized(frequency, grossWages);
-            decimal amount_1 = annualizedGrossPay;
-            amount_1 -= this.GetStandardDeduction(filingStatus);
-            amount_1 -= this.GetPersonalAllowance(filingStatus, personalAllowances);
-            amount_1 -= this.GetDependentAllowance(filingStatus, dependentAllowances);
+            decimal taxableWages = annualizedGrossPay;
+            taxableWages -= this.GetStandardDeduction(filingStatus);
+            taxableWages -= this.GetPersonalAllowance(filingStatus, personalAllowances);
+            taxableWages -= this.GetDependentAllowance(filingStatus, dependentAllowances);
 
             // If deductions reach or exceed pay, the result is zero rather than a negative
             // withholding. This also keeps the bracket lookup from seeing negative wages.
-            if (amount_1 <= 0.00m)
+            if (taxableWages <= 0.00m)
             {
                 return 0.00m;
             }
 
-            TaxableWithholding withholding_1 = this.GetTaxWithholding(filingStatus, amount_1);
+            TaxableWithholding bracket = this.GetTaxWithholding(filingStatus, taxableWages);
             // Example: annual 30000, Single, one allowance, no dependents. 30000 − 2300 − 2700 =
             // 25000, which falls in the top bracket. The tax is 230 + (25000 − 7000) × 0.06 = 1310
             // per year.
-            decimal amount_4 = withholding_1.TaxBase + (amount_1 - withholding_1.StartingAmount) * withholding_1.TaxRate;
+            decimal annualTax = bracket.TaxBase + (taxableWages - bracket.StartingAmount) * bracket.TaxRate;
 
-            return PayrollFrequencies.CalculateDeannualized(frequency, amount_4);
+            return PayrollFrequencies.CalculateDeannualized(frequency, annualTax);
         }
 
         internal virtual decimal GetStandardDeduction(FilingStatus filingStatus)
