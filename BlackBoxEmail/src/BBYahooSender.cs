@@ -39,9 +39,9 @@ internal class BBYahooSender : Providers.BBSmtpSender
 	/// </summary>
 	public BBYahooSender(object authData) : base(null)
 	{
-		if (authData is byte[] bytes1)
+		if (authData is byte[] tokenData)
 		{
-			AuthenticationData = bytes1;
+			AuthenticationData = tokenData;
 		}
 	}
 

@@ -26,9 +26,9 @@ public class BBGmailSender : BlackBoxSender
 
 	public BBGmailSender(object authData)
 	{
-		if (authData is byte[] authData1)
+		if (authData is byte[] tokenData)
 		{
-			AuthenticationData = authData1;
+			AuthenticationData = tokenData;
 		}
 	}
 

@@ -23,9 +23,9 @@ public class BBGraphSender : BlackBoxSender
 
 	public BBGraphSender(object authData)
 	{
-		if (authData is byte[] authData1)
+		if (authData is byte[] tokenData)
 		{
-			AuthenticationData = authData1;
+			AuthenticationData = tokenData;
 		}
 	}
 
