@@ -1,6 +1,7 @@
 using CommunityToolkit.Mvvm.ComponentModel;
 using CommunityToolkit.Mvvm.Input;
 using Galteza.Data.Common;
+using Galteza.Data.Enums;
 using System;
 using System.Collections.Generic;
 using WahooORM;
@@ -73,7 +74,7 @@ namespace Galteza.Data.Tables
             {
                 // Only type 1 templates take children; a node at level MaxTemplateTreeLevels or
                 // one tied to an account never does.
-                if (TemplateType != 1) return false;                           // off template
+                if (TemplateType != (int)TemplateTypes.Items) return false;                           // off template
                 if (TreeLevel == MaxTemplateTreeLevels) return false;           // >  max tree levels
                 return AccountID == null || AccountID == 0 ? true : false;      // > assigned to account
             }
@@ -82,14 +83,14 @@ namespace Galteza.Data.Tables
         [WahooIgnore]
         public bool CanDelete => CanEdit && parent != -1 ? true : false;
         [WahooIgnore]
-        public bool CanEdit => TemplateType == 1 ? true : false;
+        public bool CanEdit => TemplateType == (int)TemplateTypes.Items ? true : false;
 
         [ObservableProperty]
         [NotifyPropertyChangedFor(nameof(IsRetired))]
         private int _status;
 
         [WahooIgnore]
-        public bool IsRetired => Status == 0 ? true : false;
+        public bool IsRetired => Status == (int)TreeFilterStatus.Inactive ? true : false;
 
         [ObservableProperty]
         private int? _jobTypeId;
@@ -148,7 +149,7 @@ namespace Galteza.Data.Tables
         public void UpdateRelatives()
         {
             // update parent status
-            if (Status == 1)
+            if (Status == (int)TreeFilterStatus.Active)
             {
                 UpdateParent();
                 // update children if this node did not change the children
@@ -158,7 +159,7 @@ namespace Galteza.Data.Tables
                 }
             }
             // update children status
-            if (Status == 0)
+            if (Status == (int)TreeFilterStatus.Inactive)
             {
                 UpdateChildren();
             }
@@ -182,7 +183,7 @@ namespace Galteza.Data.Tables
             // ChildChanged is set before Status and cleared after it, so the parent's own change
             // handler sees the flag while it runs.
             prt.ChildChanged = true;
-            prt.Status = 1;
+            prt.Status = (int)TreeFilterStatus.Active;
             prt.ChildChanged = false;
         }
     }
