@@ -154,7 +154,7 @@ public partial class PayablesPostViewModel : CogPostBaseViewModel
     }
 
     // Left out of the build: a repeat of AutoCalcDistributionsAsync; the built copy is in .AutoCalcAndCancelAdd.cs, and this one calls GenerateInvoiceDistributions, which exists nowhere in the program.
-#if FIRST_COMMIT_REPEAT
+#if REPEATED_COPY
     //starting = v0.4.9
     [RelayCommand]
     public async Task AutoCalcDistributionsAsync()

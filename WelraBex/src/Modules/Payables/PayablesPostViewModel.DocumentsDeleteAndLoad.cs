@@ -11,19 +11,19 @@ using Galteza.Data.Extensions;
 using Galteza.Data.Tables;
 using WelraBex.Common;
 // Left out of the build: the usings for the repeated commands below; these namespaces and types exist nowhere in the program.
-#if FIRST_COMMIT_REPEAT
+#if REPEATED_COPY
 using WelraBex.Modules.Post;
 #endif
 using Application = System.Windows.Application;
 using Clipboard = System.Windows.Clipboard;
 using static WelraBex.Common.StaticCode;
-#if FIRST_COMMIT_REPEAT
+#if REPEATED_COPY
 using static Galteza.Data.Common.CommonCodeLogic;
 #endif
 using MenuId = Galteza.Data.Tables.MenuId;
 using System.Windows;
 using WahooORM;
-#if FIRST_COMMIT_REPEAT
+#if REPEATED_COPY
 using Wahoo = WahooORM.Wahoo;
 #endif
 
@@ -289,7 +289,7 @@ public partial class PayablesPostViewModel : CogPostBaseViewModel
     }
 
     // Left out of the build: a repeat of these 12 commands; the built copies are in PayablesPostViewModel.cs, .CommandsAndJournal.cs and .AutoCalcAndCancelAdd.cs, and these name members that exist nowhere in the program.
-#if FIRST_COMMIT_REPEAT
+#if REPEATED_COPY
     [RelayCommand]
     private void AddInvoiceLine()
     {

@@ -7,7 +7,7 @@ using Galteza.Data.Tables;
 using WelraBex.Common;
 using Syncfusion.UI.Xaml.Grid;
 // Left out of the build with LoadDataForAllTabsAsync below: the namespace exists nowhere.
-#if FIRST_COMMIT_REPEAT
+#if REPEATED_COPY
 using WahooORM.Dapper;
 #endif
 
@@ -20,7 +20,7 @@ namespace WelraBex.Modules.Payroll;
 public partial class EmpCompPackageViewModel : CogMaintBaseViewModel<PrFile>
 {
     // Left out of the build: overrides a LoadDataForAllTabsAsync the base lacks, with a query and list setters that exist nowhere (RefreshWindowData reloads).
-#if FIRST_COMMIT_REPEAT
+#if REPEATED_COPY
     /// <summary>
     /// Reloads the employee record and every subtable in one query; returns false on any failure so
     /// the caller can treat the load as unsuccessful.

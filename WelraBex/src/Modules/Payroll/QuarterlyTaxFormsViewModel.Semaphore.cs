@@ -20,7 +20,7 @@ namespace WelraBex.Modules.Payroll
         /// </summary>
         private static readonly SemaphoreSlim sem = new(1, 1);
         // Left out of the build: a hand-written repeat of CalculateQtrCommand, which [RelayCommand] on CalculateQtrAsync generates.
-#if FIRST_COMMIT_REPEAT
+#if REPEATED_COPY
         /// <summary>
         /// Created lazily on first access and reused after that.
         /// </summary>

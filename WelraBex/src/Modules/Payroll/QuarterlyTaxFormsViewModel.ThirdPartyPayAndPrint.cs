@@ -164,7 +164,7 @@ public partial class QuarterlyTaxFormsViewModel : GaltezaBaseViewModel
     }
     
     // Left out of the build: another copy of the window's load and close: the built overrides in QuarterlyTaxFormsViewModel.LoadAndClose.cs load the quarters, employees and deductions; this one calls GetFilledQtyYearTableAsync, PreparingOnClosing and ClosingCancelCheck, which exist nowhere in this program.
-#if FIRST_COMMIT_REPEAT
+#if REPEATED_COPY
     public override async Task OnLoadedAsync(object? passed)
     {
         QtrYearList = await GetFilledQtyYearTableAsync(CurrentFiscalYear);
@@ -259,7 +259,7 @@ public partial class QuarterlyTaxFormsViewModel : GaltezaBaseViewModel
     
     /// <summary>
     // Left out of the build: repeats of properties QuarterlyTaxFormsViewModel.cs declares (built there, with their starting values).
-#if FIRST_COMMIT_REPEAT
+#if REPEATED_COPY
     /// CanUncalculate is re-raised on every change of the current record so bindings to it refresh.
     /// </summary>
     [ObservableProperty]
@@ -318,7 +318,7 @@ public partial class QuarterlyTaxFormsViewModel : GaltezaBaseViewModel
         }
     }
     // Left out of the build: repeats of properties QuarterlyTaxFormsViewModel.cs declares, and hand-written repeats of the commands [RelayCommand] generates on the methods they name.
-#if FIRST_COMMIT_REPEAT
+#if REPEATED_COPY
     [ObservableProperty] 
     private bool _hasEfile;
     

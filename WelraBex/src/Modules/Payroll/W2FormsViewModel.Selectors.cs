@@ -9,7 +9,7 @@ namespace WelraBex.Modules.Payroll;
 public partial class W2FormsViewModel : GaltezaBaseViewModel
 {
   // Left out of the build: hand-written repeats of commands [RelayCommand] generates on CreateW2ElectronicFileAsync, SaveChangesAsync and BackAsync.
-#if FIRST_COMMIT_REPEAT
+#if REPEATED_COPY
   /// <summary>
   /// The command is created on first access and the same instance is returned afterwards.
   /// </summary>

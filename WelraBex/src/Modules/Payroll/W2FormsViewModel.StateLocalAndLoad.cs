@@ -137,7 +137,7 @@ public partial class W2FormsViewModel : GaltezaBaseViewModel
 
 #region Observable Properties
     // Left out of the build: repeats of the properties W2FormsViewModel.cs declares (built there, with their starting values).
-#if FIRST_COMMIT_REPEAT
+#if REPEATED_COPY
     [ObservableProperty]
     [NotifyPropertyChangedFor(nameof(CanModifyRecord))]
     private PRW2? _currentItem;
@@ -322,7 +322,7 @@ public partial class W2FormsViewModel : GaltezaBaseViewModel
     // SaveEmployeeRecords, PrintSelectedW2FormsAsync and CalculateW2ForFormsAsync, none of which exist in this
     // program; the window's buttons (SSA login, Modify, Print, Calculate W2s) run the copies in W2FormsViewModel.cs
     // and W2FormsViewModel.CalculateW2.cs.
-#if FIRST_COMMIT_REPEAT
+#if REPEATED_COPY
 #region IRS EFile
     [RelayCommand]
     public void IrsLogin()
