@@ -1,4 +1,3 @@
-// Named by PurchaseOrdersViewModel; no first-commit file defines it.
 namespace WelraBex.Modules.Inventory;
 
 /// <summary>

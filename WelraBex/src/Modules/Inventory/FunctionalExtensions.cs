@@ -1,4 +1,3 @@
-// Named by RestockInventoryCalcViewModel; no first-commit file defines it.
 using System.Collections;
 
 namespace WelraBex.Modules.Inventory;

@@ -1,4 +1,3 @@
-// Named by PrintBarcodesViewModel; no first-commit file defines it.
 namespace WelraBex.Modules.Inventory;
 
 /// <summary>

@@ -1,5 +1,4 @@
-// The attached behaviour Irs1099EntryWindow.xaml names (behaviors:ControlBehaviors.Lostfocus); no
-// first-commit file defines it.
+// The attached behaviour Irs1099EntryWindow.xaml names (behaviors:ControlBehaviors.Lostfocus).
 using System.Windows;
 using System.Windows.Input;
 

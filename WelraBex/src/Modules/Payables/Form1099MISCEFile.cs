@@ -1,6 +1,5 @@
 // The 1099-MISC row of the IRS e-file CSV (the column order of Form1099ViewModel.MiscHeader), the
-// MISC twin of Form1099NECEFile; its enums give both files' coded columns. No first-commit file
-// defines it.
+// MISC twin of Form1099NECEFile; its enums give both files' coded columns.
 using System.Linq;
 using Galteza.Data.CustomData;
 // Its columns are cleaned and formatted as the NEC row's are (FormatField, FormatDecimal).

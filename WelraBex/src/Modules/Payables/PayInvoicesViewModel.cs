@@ -1,5 +1,4 @@
-// Pay Invoices (menu 16): no first-commit file defines this view model; it is written from its
-// callers. ClearControlLocks names APPay as Pay Invoices' table ("Delete From APPay" unlocks Pay
+// Pay Invoices (menu 16). ClearControlLocks names APPay as Pay Invoices' table ("Delete From APPay" unlocks Pay
 // Invoices) and checks the window is open; payables post reads APPrepay as prepayments. Here the
 // user stages posted AP invoices that have no payment yet into APPay, or takes them out again,
 // and pays the staged ones: the AP payment journal that UnpayInvoices deletes, VoidApChecks

@@ -1,4 +1,3 @@
-// Pay Invoices window (menu 16): no first-commit file defines it; written for PayInvoicesViewModel.
 using CogUiFramework.CogUiBase.CogWindow;
 
 namespace WelraBex.Modules.Payables;

@@ -1,4 +1,4 @@
-// Names the payables screens use that no first-commit file defines.
+// Names the payables screens use.
 using Galteza.Data.Enums;
 
 namespace WelraBex.Modules.Payables;

@@ -1,5 +1,5 @@
 // One distribution line of an AP invoice on the payables post screen (PayablesPostInvoice.
-// Distributions); no first-commit file defines it. Its transaction loading and writing back
+// Distributions). Its transaction loading and writing back
 // (LoadFromTransaction/UpdateTransaction) copy the line to and from its DST Post row.
 using CommunityToolkit.Mvvm.ComponentModel;
 using Galteza.Data.Tables;
