@@ -587,7 +587,7 @@ namespace WelraBex.Modules.GeneralLedger
                 // row sits under a header that sums it. A header left at 0 adds nothing.
                 balanceSheet[$"D{rownum}"].Formula = $"=SUM(D{beginassetrange}:D{rownum - 1})/2";
                 balanceSheet[$"D{rownum}"].CellStyle.Font.Bold = true;
-                int tara = rownum;
+                int assetTotalRow = rownum;
 
                 rownum++;
 
@@ -670,7 +670,7 @@ namespace WelraBex.Modules.GeneralLedger
                 balanceSheet[$"D{rownum}"].Formula = $"=SUM(D{beginassetrange}:D{rownum - 1})/2";
                 balanceSheet[$"D{rownum}"].CellStyle.Font.Bold = true;
 
-                int tarl = rownum;
+                int liabilityTotalRow = rownum;
 
                 rownum++;
 
@@ -752,12 +752,12 @@ namespace WelraBex.Modules.GeneralLedger
                 balanceSheet[$"D{rownum}"].Formula = $"=SUM(D{beginassetrange}:D{rownum - 1})/2";
                 balanceSheet[$"D{rownum}"].CellStyle.Font.Bold = true;
 
-                int tare = rownum;
+                int equityTotalRow = rownum;
                 rownum += 2;
                 balanceSheet[$"C{rownum}"].Text = "Balance Sheet Difference";
                 // The three totals are added, not subtracted. The cell reads zero only when
                 // liabilities and equity carry the opposite sign to assets in the ledger amounts.
-                balanceSheet[$"D{rownum}"].Formula = $"=D{tara}+D{tarl}+D{tare}";
+                balanceSheet[$"D{rownum}"].Formula = $"=D{assetTotalRow}+D{liabilityTotalRow}+D{equityTotalRow}";
                 balanceSheet[$"C{rownum}:D{rownum}"].CellStyle.Font.Bold = true;
                 balanceSheet[$"D5:D{balanceSheet.Rows.Length}"].NumberFormat = "_(* #,##0.00_);_(* (#,##0.00);_(* \"-\"??_);_(@_)"; // Analytical Accounting Format
                 balanceSheet.UsedRange.AutofitColumns();
@@ -817,12 +817,12 @@ namespace WelraBex.Modules.GeneralLedger
                 profitlossSheet[$"A1:D3"].CellStyle.Font.Size = 12;
                 var top = glAcctsData?.AccountTable.Rows
                     .FirstOrDefault(fd => fd.AutoIncrementID == SelectedFinancial.Fund?.AccountLink);
-                var afts = new List<GLAccts>();
-                // Fills afts with the accounts under the fund's top account, in the order that
+                var fundAccounts = new List<GLAccts>();
+                // Fills fundAccounts with the accounts under the fund's top account, in the order that
                 // sets the report's row order.
-                glAcctsData?.GetLevelChildren(top, AppSettings.SysNumberOfAccountLevelsUsed, ref afts, false);
+                glAcctsData?.GetLevelChildren(top, AppSettings.SysNumberOfAccountLevelsUsed, ref fundAccounts, false);
                 begindetrows = rownum;
-                foreach (var curracct in afts)
+                foreach (var curracct in fundAccounts)
                 {
                     if (curracct != null)
                     {
@@ -868,7 +868,7 @@ namespace WelraBex.Modules.GeneralLedger
                 profitlossSheet[$"A{rownum}:D{rownum}"].CellStyle.Font.Size = 12;
                 rownum++;
                 begindetrows = rownum;
-                foreach (var curracct in afts)
+                foreach (var curracct in fundAccounts)
                 {
                     if (curracct != null)
                     {
@@ -933,108 +933,108 @@ namespace WelraBex.Modules.GeneralLedger
         /// </summary>
         public static List<decimal> MonthlyTrends(FdBudget row, int month)
         {
-            var accauncial1 = new List<decimal>();
+            var trends = new List<decimal>();
             switch (month)
             {
                 case 1:
-                    accauncial1.Add(row.T1.GetValueOrDefault());
-                    accauncial1.Add(row.T13.GetValueOrDefault());
-                    accauncial1.Add(row.T25.GetValueOrDefault());
-                    accauncial1.Add(row.T37.GetValueOrDefault());
-                    accauncial1.Add(row.T49.GetValueOrDefault());
-                    accauncial1.Add(row.T61.GetValueOrDefault());
+                    trends.Add(row.T1.GetValueOrDefault());
+                    trends.Add(row.T13.GetValueOrDefault());
+                    trends.Add(row.T25.GetValueOrDefault());
+                    trends.Add(row.T37.GetValueOrDefault());
+                    trends.Add(row.T49.GetValueOrDefault());
+                    trends.Add(row.T61.GetValueOrDefault());
                     break;
                 case 2:
-                    accauncial1.Add(row.T2.GetValueOrDefault());
-                    accauncial1.Add(row.T14.GetValueOrDefault());
-                    accauncial1.Add(row.T26.GetValueOrDefault());
-                    accauncial1.Add(row.T38.GetValueOrDefault());
-                    accauncial1.Add(row.T50.GetValueOrDefault());
-                    accauncial1.Add(row.T62.GetValueOrDefault());
+                    trends.Add(row.T2.GetValueOrDefault());
+                    trends.Add(row.T14.GetValueOrDefault());
+                    trends.Add(row.T26.GetValueOrDefault());
+                    trends.Add(row.T38.GetValueOrDefault());
+                    trends.Add(row.T50.GetValueOrDefault());
+                    trends.Add(row.T62.GetValueOrDefault());
                     break;
                 case 3:
-                    accauncial1.Add(row.T3.GetValueOrDefault());
-                    accauncial1.Add(row.T15.GetValueOrDefault());
-                    accauncial1.Add(row.T27.GetValueOrDefault());
-                    accauncial1.Add(row.T39.GetValueOrDefault());
-                    accauncial1.Add(row.T51.GetValueOrDefault());
-                    accauncial1.Add(row.T63.GetValueOrDefault());
+                    trends.Add(row.T3.GetValueOrDefault());
+                    trends.Add(row.T15.GetValueOrDefault());
+                    trends.Add(row.T27.GetValueOrDefault());
+                    trends.Add(row.T39.GetValueOrDefault());
+                    trends.Add(row.T51.GetValueOrDefault());
+                    trends.Add(row.T63.GetValueOrDefault());
                     break;
                 case 4:
-                    accauncial1.Add(row.T4.GetValueOrDefault());
-                    accauncial1.Add(row.T16.GetValueOrDefault());
-                    accauncial1.Add(row.T28.GetValueOrDefault());
-                    accauncial1.Add(row.T40.GetValueOrDefault());
-                    accauncial1.Add(row.T52.GetValueOrDefault());
-                    accauncial1.Add(row.T64.GetValueOrDefault());
+                    trends.Add(row.T4.GetValueOrDefault());
+                    trends.Add(row.T16.GetValueOrDefault());
+                    trends.Add(row.T28.GetValueOrDefault());
+                    trends.Add(row.T40.GetValueOrDefault());
+                    trends.Add(row.T52.GetValueOrDefault());
+                    trends.Add(row.T64.GetValueOrDefault());
                     break;
                 case 5:
-                    accauncial1.Add(row.T5.GetValueOrDefault());
-                    accauncial1.Add(row.T17.GetValueOrDefault());
-                    accauncial1.Add(row.T29.GetValueOrDefault());
-                    accauncial1.Add(row.T41.GetValueOrDefault());
-                    accauncial1.Add(row.T53.GetValueOrDefault());
-                    accauncial1.Add(row.T65.GetValueOrDefault());
+                    trends.Add(row.T5.GetValueOrDefault());
+                    trends.Add(row.T17.GetValueOrDefault());
+                    trends.Add(row.T29.GetValueOrDefault());
+                    trends.Add(row.T41.GetValueOrDefault());
+                    trends.Add(row.T53.GetValueOrDefault());
+                    trends.Add(row.T65.GetValueOrDefault());
                     break;
                 case 6:
-                    accauncial1.Add(row.T6.GetValueOrDefault());
-                    accauncial1.Add(row.T18.GetValueOrDefault());
-                    accauncial1.Add(row.T30.GetValueOrDefault());
-                    accauncial1.Add(row.T42.GetValueOrDefault());
-                    accauncial1.Add(row.T54.GetValueOrDefault());
-                    accauncial1.Add(row.T66.GetValueOrDefault());
+                    trends.Add(row.T6.GetValueOrDefault());
+                    trends.Add(row.T18.GetValueOrDefault());
+                    trends.Add(row.T30.GetValueOrDefault());
+                    trends.Add(row.T42.GetValueOrDefault());
+                    trends.Add(row.T54.GetValueOrDefault());
+                    trends.Add(row.T66.GetValueOrDefault());
                     break;
                 case 7:
-                    accauncial1.Add(row.T7.GetValueOrDefault());
-                    accauncial1.Add(row.T19.GetValueOrDefault());
-                    accauncial1.Add(row.T31.GetValueOrDefault());
-                    accauncial1.Add(row.T43.GetValueOrDefault());
-                    accauncial1.Add(row.T55.GetValueOrDefault());
-                    accauncial1.Add(row.T67.GetValueOrDefault());
+                    trends.Add(row.T7.GetValueOrDefault());
+                    trends.Add(row.T19.GetValueOrDefault());
+                    trends.Add(row.T31.GetValueOrDefault());
+                    trends.Add(row.T43.GetValueOrDefault());
+                    trends.Add(row.T55.GetValueOrDefault());
+                    trends.Add(row.T67.GetValueOrDefault());
                     break;
                 case 8:
-                    accauncial1.Add(row.T8.GetValueOrDefault());
-                    accauncial1.Add(row.T20.GetValueOrDefault());
-                    accauncial1.Add(row.T32.GetValueOrDefault());
-                    accauncial1.Add(row.T44.GetValueOrDefault());
-                    accauncial1.Add(row.T56.GetValueOrDefault());
-                    accauncial1.Add(row.T68.GetValueOrDefault());
+                    trends.Add(row.T8.GetValueOrDefault());
+                    trends.Add(row.T20.GetValueOrDefault());
+                    trends.Add(row.T32.GetValueOrDefault());
+                    trends.Add(row.T44.GetValueOrDefault());
+                    trends.Add(row.T56.GetValueOrDefault());
+                    trends.Add(row.T68.GetValueOrDefault());
                     break;
                 case 9:
-                    accauncial1.Add(row.T9.GetValueOrDefault());
-                    accauncial1.Add(row.T21.GetValueOrDefault());
-                    accauncial1.Add(row.T33.GetValueOrDefault());
-                    accauncial1.Add(row.T45.GetValueOrDefault());
-                    accauncial1.Add(row.T57.GetValueOrDefault());
-                    accauncial1.Add(row.T69.GetValueOrDefault());
+                    trends.Add(row.T9.GetValueOrDefault());
+                    trends.Add(row.T21.GetValueOrDefault());
+                    trends.Add(row.T33.GetValueOrDefault());
+                    trends.Add(row.T45.GetValueOrDefault());
+                    trends.Add(row.T57.GetValueOrDefault());
+                    trends.Add(row.T69.GetValueOrDefault());
                     break;
                 case 10:
-                    accauncial1.Add(row.T10.GetValueOrDefault());
-                    accauncial1.Add(row.T22.GetValueOrDefault());
-                    accauncial1.Add(row.T34.GetValueOrDefault());
-                    accauncial1.Add(row.T46.GetValueOrDefault());
-                    accauncial1.Add(row.T58.GetValueOrDefault());
-                    accauncial1.Add(row.T70.GetValueOrDefault());
+                    trends.Add(row.T10.GetValueOrDefault());
+                    trends.Add(row.T22.GetValueOrDefault());
+                    trends.Add(row.T34.GetValueOrDefault());
+                    trends.Add(row.T46.GetValueOrDefault());
+                    trends.Add(row.T58.GetValueOrDefault());
+                    trends.Add(row.T70.GetValueOrDefault());
                     break;
                 case 11:
-                    accauncial1.Add(row.T11.GetValueOrDefault());
-                    accauncial1.Add(row.T23.GetValueOrDefault());
-                    accauncial1.Add(row.T35.GetValueOrDefault());
-                    accauncial1.Add(row.T47.GetValueOrDefault());
-                    accauncial1.Add(row.T59.GetValueOrDefault());
-                    accauncial1.Add(row.T71.GetValueOrDefault());
+                    trends.Add(row.T11.GetValueOrDefault());
+                    trends.Add(row.T23.GetValueOrDefault());
+                    trends.Add(row.T35.GetValueOrDefault());
+                    trends.Add(row.T47.GetValueOrDefault());
+                    trends.Add(row.T59.GetValueOrDefault());
+                    trends.Add(row.T71.GetValueOrDefault());
                     break;
                 case 12:
-                    accauncial1.Add(row.T12.GetValueOrDefault());
-                    accauncial1.Add(row.T24.GetValueOrDefault());
-                    accauncial1.Add(row.T36.GetValueOrDefault());
-                    accauncial1.Add(row.T48.GetValueOrDefault());
-                    accauncial1.Add(row.T60.GetValueOrDefault());
-                    accauncial1.Add(row.T72.GetValueOrDefault());
+                    trends.Add(row.T12.GetValueOrDefault());
+                    trends.Add(row.T24.GetValueOrDefault());
+                    trends.Add(row.T36.GetValueOrDefault());
+                    trends.Add(row.T48.GetValueOrDefault());
+                    trends.Add(row.T60.GetValueOrDefault());
+                    trends.Add(row.T72.GetValueOrDefault());
                     break;
 
             }
-            return accauncial1;
+            return trends;
         }
 
         private void CreateMonthSpreadsheet(WahooTable<GltDistributionsListView> gltview,
@@ -1064,7 +1064,7 @@ namespace WelraBex.Modules.GeneralLedger
 
                 // Month is the calendar month from the grouped query. The query covers only one
                 // fiscal year, so each calendar month appears at most once per account.
-                var monthlyazure = gltview?.Rows?.Where(wh => wh.Month == currentmonth);
+                var monthRows = gltview?.Rows?.Where(wh => wh.Month == currentmonth);
 
                 var monthsheet = pWorkBook.Worksheets[$"M{month}"];
                 monthsheet.Clear();
@@ -1102,24 +1102,24 @@ namespace WelraBex.Modules.GeneralLedger
                     {
                         string compstring;
                         compstring = row.GlAcctId.ToString() + row.Account?.AcctLevel + row.DisplayType;
-                        decimal? amt = monthlyazure?.Where(wh => string.Equals(wh.LevelKey, compstring, StringComparison.CurrentCulture)).Sum(sm => sm.Amount);
+                        decimal? amt = monthRows?.Where(wh => string.Equals(wh.LevelKey, compstring, StringComparison.CurrentCulture)).Sum(sm => sm.Amount);
                         var adjsum = adjrows?.Where(wh => !wh.IsExpense && wh.GlAcctId == row.GlAcctId && wh.EffDate <= EndDate).Sum(am => am.BudgetAmt);
                         monthsheet[$"A{rownum}"].Text = row.DisplayAccount?.Substring(4);
                         monthsheet[$"B{rownum}"].Text = row.Name;
-                        var accauncial = MonthlyTrends(row, currentmonth);
+                        var trends = MonthlyTrends(row, currentmonth);
                         // The monthly budget is the sixth trend value, taken as a percent of the
                         // yearly budget in column C on the same row of 'Budget Details'. For
                         // example, a trend of 8.5 and a yearly budget of 12000 give 1020. The
                         // reference is by row number, so this sheet's row layout (start at row 5,
                         // one blank row, the total, then the "Expense" heading) must stay
                         // identical to the Budget Details sheet.
-                        monthsheet[$"C{rownum}"].Formula = $"=({accauncial[5]} *'Budget Details'!C{rownum})/100";
+                        monthsheet[$"C{rownum}"].Formula = $"=({trends[5]} *'Budget Details'!C{rownum})/100";
                         if (adjsum != 0)
                         {
                             // The adjustment is scaled by the same monthly percent as the budget.
                             // The adjustment sum includes every adjustment up to EndDate, not only
                             // those in this month.
-                            monthsheet[$"D{rownum}"].Formula = $"=({accauncial[5]}*{adjsum})/100";
+                            monthsheet[$"D{rownum}"].Formula = $"=({trends[5]}*{adjsum})/100";
                         }
                         if (amt != null)
                             monthsheet[$"E{rownum}"].Value2 = amt;
@@ -1152,18 +1152,18 @@ namespace WelraBex.Modules.GeneralLedger
                     {
                         string compstring;
                         compstring = row.GlAcctId.ToString() + row.Account?.AcctLevel + row.DisplayType;
-                        decimal? amt = monthlyazure?.Where(wh => string.Equals(wh.LevelKey, compstring, StringComparison.CurrentCulture)).Sum(sm => sm.Amount);
+                        decimal? amt = monthRows?.Where(wh => string.Equals(wh.LevelKey, compstring, StringComparison.CurrentCulture)).Sum(sm => sm.Amount);
                         var adjsum = adjrows?.Where(wh => wh.IsExpense && wh.GlAcctId == row.GlAcctId && wh.EffDate <= EndDate).Sum(am => am.BudgetAmt);
                         monthsheet[$"A{rownum}"].Text = row.DisplayAccount?.Substring(4);
                         monthsheet[$"B{rownum}"].Text = row.Name;
-                        var accauncial = MonthlyTrends(row, currentmonth);
+                        var trends = MonthlyTrends(row, currentmonth);
                         // The row reference into 'Budget Details' depends on the expense section
                         // starting at the same row on both sheets. This holds because both sheets
                         // write the same revenue rows, blank row, total and heading before it.
-                        monthsheet[$"C{rownum}"].Formula = $"=({accauncial[5]} *'Budget Details'!C{rownum})/100";
+                        monthsheet[$"C{rownum}"].Formula = $"=({trends[5]} *'Budget Details'!C{rownum})/100";
                         if (adjsum != 0)
                         {
-                            monthsheet[$"D{rownum}"].Formula = $"=({accauncial[5]}*{adjsum})/100";
+                            monthsheet[$"D{rownum}"].Formula = $"=({trends[5]}*{adjsum})/100";
                         }
                         if (amt != null)
                             monthsheet[$"E{rownum}"].Value2 = amt;
