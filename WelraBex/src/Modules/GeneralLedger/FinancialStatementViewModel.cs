@@ -1165,107 +1165,107 @@ public partial class FinancialStatementViewModel(ILogger<FinancialStatementViewM
 	/// </summary>
 	public static List<decimal> MonthlyTrends(FdBudget row, int month)
 	{
-        List<decimal> months = new List<decimal>();
+        List<decimal> trends = new List<decimal>();
         switch (month)
         {
 			case 1:
-				months.Add(row.T1 ?? 0);
-				months.Add(row.T13 ?? 0);
-                months.Add(row.T25 ?? 0);
-                months.Add(row.T37 ?? 0);
-				months.Add(row.T49 ?? 0);
-                months.Add(row.T61 ?? 0);
+				trends.Add(row.T1 ?? 0);
+				trends.Add(row.T13 ?? 0);
+                trends.Add(row.T25 ?? 0);
+                trends.Add(row.T37 ?? 0);
+				trends.Add(row.T49 ?? 0);
+                trends.Add(row.T61 ?? 0);
                 break;
 			case 2:
-				months.Add(row.T2 ?? 0);
-                months.Add(row.T14 ?? 0);
-                months.Add(row.T26 ?? 0);
-                months.Add(row.T38 ?? 0);
-                months.Add(row.T50 ?? 0);
-                months.Add(row.T62 ?? 0);
+				trends.Add(row.T2 ?? 0);
+                trends.Add(row.T14 ?? 0);
+                trends.Add(row.T26 ?? 0);
+                trends.Add(row.T38 ?? 0);
+                trends.Add(row.T50 ?? 0);
+                trends.Add(row.T62 ?? 0);
                 break;
 			case 3:
-				months.Add(row.T3 ?? 0);
-                months.Add(row.T15 ?? 0);
-                months.Add(row.T27 ?? 0);
-                months.Add(row.T39 ?? 0);
-                months.Add(row.T51 ?? 0);
-                months.Add(row.T63 ?? 0);
+				trends.Add(row.T3 ?? 0);
+                trends.Add(row.T15 ?? 0);
+                trends.Add(row.T27 ?? 0);
+                trends.Add(row.T39 ?? 0);
+                trends.Add(row.T51 ?? 0);
+                trends.Add(row.T63 ?? 0);
                 break;
 			case 4:
-				months.Add(row.T4 ?? 0);
-                months.Add(row.T16 ?? 0);
-                months.Add(row.T28 ?? 0);
-                months.Add(row.T40 ?? 0);
-                months.Add(row.T52 ?? 0);
-                months.Add(row.T64 ?? 0);
+				trends.Add(row.T4 ?? 0);
+                trends.Add(row.T16 ?? 0);
+                trends.Add(row.T28 ?? 0);
+                trends.Add(row.T40 ?? 0);
+                trends.Add(row.T52 ?? 0);
+                trends.Add(row.T64 ?? 0);
                 break;
 			case 5:
-				months.Add(row.T5 ?? 0);
-                months.Add(row.T17 ?? 0);
-                months.Add(row.T29 ?? 0);
-                months.Add(row.T41 ?? 0);
-                months.Add(row.T53 ?? 0);
-                months.Add(row.T65 ?? 0);
+				trends.Add(row.T5 ?? 0);
+                trends.Add(row.T17 ?? 0);
+                trends.Add(row.T29 ?? 0);
+                trends.Add(row.T41 ?? 0);
+                trends.Add(row.T53 ?? 0);
+                trends.Add(row.T65 ?? 0);
                 break;
 			case 6:
-				months.Add(row.T6 ?? 0);
-                months.Add(row.T18 ?? 0);
-                months.Add(row.T30 ?? 0);
-                months.Add(row.T42 ?? 0);
-                months.Add(row.T54 ?? 0);
-                months.Add(row.T66 ?? 0);
+				trends.Add(row.T6 ?? 0);
+                trends.Add(row.T18 ?? 0);
+                trends.Add(row.T30 ?? 0);
+                trends.Add(row.T42 ?? 0);
+                trends.Add(row.T54 ?? 0);
+                trends.Add(row.T66 ?? 0);
                 break;
 			case 7:
-                months.Add(row.T7 ?? 0);
-                months.Add(row.T19 ?? 0);
-                months.Add(row.T31 ?? 0);
-                months.Add(row.T43 ?? 0);
-                months.Add(row.T55 ?? 0);
-                months.Add(row.T67 ?? 0);
+                trends.Add(row.T7 ?? 0);
+                trends.Add(row.T19 ?? 0);
+                trends.Add(row.T31 ?? 0);
+                trends.Add(row.T43 ?? 0);
+                trends.Add(row.T55 ?? 0);
+                trends.Add(row.T67 ?? 0);
                 break;
 			case 8:
-				months.Add(row.T8 ?? 0);
-                months.Add(row.T20 ?? 0);
-                months.Add(row.T32 ?? 0);
-                months.Add(row.T44 ?? 0);
-                months.Add(row.T56 ?? 0);
-                months.Add(row.T68 ?? 0);
+				trends.Add(row.T8 ?? 0);
+                trends.Add(row.T20 ?? 0);
+                trends.Add(row.T32 ?? 0);
+                trends.Add(row.T44 ?? 0);
+                trends.Add(row.T56 ?? 0);
+                trends.Add(row.T68 ?? 0);
                 break;
 			case 9:
-                months.Add(row.T9 ?? 0);
-                months.Add(row.T21 ?? 0);
-                months.Add(row.T33 ?? 0);
-                months.Add(row.T45 ?? 0);
-                months.Add(row.T57 ?? 0);
-                months.Add(row.T69 ?? 0);
+                trends.Add(row.T9 ?? 0);
+                trends.Add(row.T21 ?? 0);
+                trends.Add(row.T33 ?? 0);
+                trends.Add(row.T45 ?? 0);
+                trends.Add(row.T57 ?? 0);
+                trends.Add(row.T69 ?? 0);
                 break;
 			case 10:
-                months.Add(row.T10 ?? 0);
-                months.Add(row.T22 ?? 0);
-                months.Add(row.T34 ?? 0);
-                months.Add(row.T46 ?? 0);
-                months.Add(row.T58 ?? 0);
-                months.Add(row.T70 ?? 0);
+                trends.Add(row.T10 ?? 0);
+                trends.Add(row.T22 ?? 0);
+                trends.Add(row.T34 ?? 0);
+                trends.Add(row.T46 ?? 0);
+                trends.Add(row.T58 ?? 0);
+                trends.Add(row.T70 ?? 0);
                 break;
 			case 11:
-				months.Add(row.T11 ?? 0);
-                months.Add(row.T23 ?? 0);
-                months.Add(row.T35 ?? 0);
-                months.Add(row.T47 ?? 0);
-                months.Add(row.T59 ?? 0);
-                months.Add(row.T71 ?? 0);
+				trends.Add(row.T11 ?? 0);
+                trends.Add(row.T23 ?? 0);
+                trends.Add(row.T35 ?? 0);
+                trends.Add(row.T47 ?? 0);
+                trends.Add(row.T59 ?? 0);
+                trends.Add(row.T71 ?? 0);
                 break;
 			case 12:
-				months.Add(row.T12 ?? 0);
-                months.Add(row.T24 ?? 0);
-                months.Add(row.T36 ?? 0);
-                months.Add(row.T48 ?? 0);
-                months.Add(row.T60 ?? 0);
-                months.Add(row.T72 ?? 0);
+				trends.Add(row.T12 ?? 0);
+                trends.Add(row.T24 ?? 0);
+                trends.Add(row.T36 ?? 0);
+                trends.Add(row.T48 ?? 0);
+                trends.Add(row.T60 ?? 0);
+                trends.Add(row.T72 ?? 0);
                 break;
 		}
-		return months; 
+		return trends; 
 	}
 
 	/// <summary>
@@ -1337,14 +1337,14 @@ public partial class FinancialStatementViewModel(ILogger<FinancialStatementViewM
 						var displayaccount = GetAccountDisplay(row.Account);
 						sheet[$"A{rowcounter}"].Text = displayaccount;
 						sheet[$"B{rowcounter}"].Text = row.Name;						
-						var twolist = MonthlyTrends(row, i);
+						var trends = MonthlyTrends(row, i);
 						// Monthly budget = trend percent × the annual budget in the same row of
 						// Budget Details ÷ 100. For example, 8.5 × 12,000 / 100 = 1,020.
-						sheet[$"C{rowcounter}"].Formula = $"=({twolist[5]} *'Budget Details'!C{rowcounter})/100";
+						sheet[$"C{rowcounter}"].Formula = $"=({trends[5]} *'Budget Details'!C{rowcounter})/100";
 						if (adjlines != 0)
 						{
 							// The adjustment is spread by the same total trend percent.
-							sheet[$"D{rowcounter}"].Formula = $"=({twolist[5]}*{adjlines})/100";
+							sheet[$"D{rowcounter}"].Formula = $"=({trends[5]}*{adjlines})/100";
 						}
 						if (amount is not null)
 						{
@@ -1361,7 +1361,7 @@ public partial class FinancialStatementViewModel(ILogger<FinancialStatementViewM
 							sheet["J2"].Text = "Actual";
 							sheet["K2"].Text = "Trend";
 							//labor actual=budget trend*budget amount
-							sheet[$"K{rowcounter}"].Value2 = twolist[0] / 100;
+							sheet[$"K{rowcounter}"].Value2 = trends[0] / 100;
 							sheet[$"I{rowcounter}"].Formula = $"=(K{rowcounter}*{row.LaborAmt.GetValueOrDefault()})";
 							sheet["F1"].Text = "Equipment";
 							sheet["F1:H1"].Merge();
@@ -1369,7 +1369,7 @@ public partial class FinancialStatementViewModel(ILogger<FinancialStatementViewM
 							sheet["G2"].Text = "Actual";
 							sheet["H2"].Text = "Trend";
 							//equipment actual=budget trend*budget amount
-							sheet[$"H{rowcounter}"].Value2 = twolist[1] / 100;
+							sheet[$"H{rowcounter}"].Value2 = trends[1] / 100;
 							sheet[$"F{rowcounter}"].Formula = $"=(H{rowcounter}*{row.EquipAmt.GetValueOrDefault()})";
 							sheet["L1"].Text = "Material";
 							sheet["L1:N1"].Merge();
@@ -1377,7 +1377,7 @@ public partial class FinancialStatementViewModel(ILogger<FinancialStatementViewM
 							sheet["M2"].Text = "Actual";
 							sheet["N2"].Text = "Trend";
 							//material actual=budget trend*budget amount
-							sheet[$"N{rowcounter}"].Value2 = twolist[2] / 100;
+							sheet[$"N{rowcounter}"].Value2 = trends[2] / 100;
 							sheet[$"L{rowcounter}"].Formula = $"=(N{rowcounter}*{row.MatAmt.GetValueOrDefault()})";
 							sheet["O1"].Text = "Voucher";
 							sheet["O1:Q1"].Merge();
@@ -1385,7 +1385,7 @@ public partial class FinancialStatementViewModel(ILogger<FinancialStatementViewM
 							sheet["P2"].Text = "Actual";
 							sheet["Q2"].Text = "Trend";
 							//voucher actual=budget trend*budget amount
-							sheet[$"Q{rowcounter}"].Value2 = twolist[3] / 100;
+							sheet[$"Q{rowcounter}"].Value2 = trends[3] / 100;
 							sheet[$"O{rowcounter}"].Formula = $"=(Q{rowcounter}*{row.VchAmt.GetValueOrDefault()})";
 							sheet["R1"].Text = "Miscellaneous";
 							sheet["R1:T1"].Merge();
@@ -1393,7 +1393,7 @@ public partial class FinancialStatementViewModel(ILogger<FinancialStatementViewM
 							sheet["S2"].Text = "Actual";
 							sheet["T2"].Text = "Trend";
 							//miscellaneous actual=budget trend*budget amount
-							sheet[$"T{rowcounter}"].Value2 = twolist[4] / 100;
+							sheet[$"T{rowcounter}"].Value2 = trends[4] / 100;
 							sheet[$"R{rowcounter}"].Formula = $"=(T{rowcounter}*{row.MiscAmt.GetValueOrDefault()})";
 						}
 						rowcounter++;
@@ -1444,11 +1444,11 @@ public partial class FinancialStatementViewModel(ILogger<FinancialStatementViewM
 						var displayaccount = GetAccountDisplay(row.Account);
 						sheet[$"A{rowcounter}"].Text = displayaccount;
 						sheet[$"B{rowcounter}"].Text = row.Name;						
-						var twolist = MonthlyTrends(row, i);
-						sheet[$"C{rowcounter}"].Formula = $"=({twolist[5]} *'Budget Details'!C{rowcounter})/100";
+						var trends = MonthlyTrends(row, i);
+						sheet[$"C{rowcounter}"].Formula = $"=({trends[5]} *'Budget Details'!C{rowcounter})/100";
 						if (adjlines != 0)
 						{
-							sheet[$"D{rowcounter}"].Formula = $"=({twolist[5]}*{adjlines})/100";
+							sheet[$"D{rowcounter}"].Formula = $"=({trends[5]}*{adjlines})/100";
 						}
 						if (amount is not null)
 						{
@@ -1475,7 +1475,7 @@ public partial class FinancialStatementViewModel(ILogger<FinancialStatementViewM
 							sheet["J2"].Text = "Actual";
 							sheet["K2"].Text = "Trend";
 							//labor actual=budget trend*budget amount
-							sheet[$"K{rowcounter}"].Value2 = twolist[0] / 100;
+							sheet[$"K{rowcounter}"].Value2 = trends[0] / 100;
 							sheet[$"I{rowcounter}"].Formula = $"=(K{rowcounter}*{row.LaborAmt.GetValueOrDefault()})";
 							sheet["F1"].Text = "Equipment";
 							sheet["F1:H1"].Merge();
@@ -1483,7 +1483,7 @@ public partial class FinancialStatementViewModel(ILogger<FinancialStatementViewM
 							sheet["G2"].Text = "Actual";
 							sheet["H2"].Text = "Trend";
 							//equipment actual=budget trend*budget amount
-							sheet[$"H{rowcounter}"].Value2 = twolist[1] / 100;
+							sheet[$"H{rowcounter}"].Value2 = trends[1] / 100;
 							sheet[$"F{rowcounter}"].Formula = $"=(H{rowcounter}*{row.EquipAmt.GetValueOrDefault()})";
 							sheet["L1"].Text = "Material";
 							sheet["L1:N1"].Merge();
@@ -1491,7 +1491,7 @@ public partial class FinancialStatementViewModel(ILogger<FinancialStatementViewM
 							sheet["M2"].Text = "Actual";
 							sheet["N2"].Text = "Trend";
 							//material actual=budget trend*budget amount
-							sheet[$"N{rowcounter}"].Value2 = twolist[2] / 100;
+							sheet[$"N{rowcounter}"].Value2 = trends[2] / 100;
 							sheet[$"L{rowcounter}"].Formula = $"=(N{rowcounter}*{row.MatAmt.GetValueOrDefault()})";
 							sheet["O1"].Text = "Voucher";
 							sheet["O1:Q1"].Merge();
@@ -1499,7 +1499,7 @@ public partial class FinancialStatementViewModel(ILogger<FinancialStatementViewM
 							sheet["P2"].Text = "Actual";
 							sheet["Q2"].Text = "Trend";
 							//voucher actual=budget trend*budget amount
-							sheet[$"Q{rowcounter}"].Value2 = twolist[3] / 100;
+							sheet[$"Q{rowcounter}"].Value2 = trends[3] / 100;
 							sheet[$"O{rowcounter}"].Formula = $"=(Q{rowcounter}*{row.VchAmt.GetValueOrDefault()})";
 							sheet["R1"].Text = "Miscellaneous";
 							sheet["R1:T1"].Merge();
@@ -1507,7 +1507,7 @@ public partial class FinancialStatementViewModel(ILogger<FinancialStatementViewM
 							sheet["S2"].Text = "Actual";
 							sheet["T2"].Text = "Trend";
 							//miscellaneous actual=budget trend*budget amount
-							sheet[$"T{rowcounter}"].Value2 = twolist[4] / 100;
+							sheet[$"T{rowcounter}"].Value2 = trends[4] / 100;
 							sheet[$"R{rowcounter}"].Formula = $"=(T{rowcounter}*{row.MiscAmt.GetValueOrDefault()})";
 						}
 						rowcounter++;
