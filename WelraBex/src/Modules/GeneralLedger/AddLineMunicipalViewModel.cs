@@ -328,9 +328,9 @@ namespace WelraBex.Modules.GeneralLedger
             if (acc.AcctLevel == 7)
                 return acc.AcctType?.ToUpper() == childrenAcctType;
 
-            var xaccs = new List<GLAccts>();
-            glAcctsData?.GetLevelChildren(acc, 7, ref xaccs);
-            return xaccs.FirstOrDefault(fd => fd?.AcctType?.ToUpper() == childrenAcctType) != null;
+            var level7Accounts = new List<GLAccts>();
+            glAcctsData?.GetLevelChildren(acc, 7, ref level7Accounts);
+            return level7Accounts.FirstOrDefault(fd => fd?.AcctType?.ToUpper() == childrenAcctType) != null;
         }
 
         public async Task CreateBudgetLine(bool isexpense)
@@ -406,11 +406,11 @@ namespace WelraBex.Modules.GeneralLedger
 
             // Sum over nullable decimals skips nulls, but the whole chain is null when Cbvm or
             // fdbs is null; GetValueOrDefault turns that case into 0.
-            decimal sumnn = sumadjustments.GetValueOrDefault();
+            decimal adjustmentTotal = sumadjustments.GetValueOrDefault();
 
             if (SelectedBudgetLine != null)
             {
-                SelectedBudgetLine.TotalWithAdj = sumnn + (SelectedBudgetLine.BudgetAmt ?? 0);
+                SelectedBudgetLine.TotalWithAdj = adjustmentTotal + (SelectedBudgetLine.BudgetAmt ?? 0);
 
                 // Lifted decimal addition: if NewAdjustment or its BudgetAmt is null,
                 // NewTotal.BudgetAmt becomes null rather than the running total. The zero-to-null
