@@ -640,8 +640,8 @@ public partial class FinancialEditViewModel : GaltezaBaseViewModel
             {
                 foreach (var glac in pgla.ChildAccountList)
                 {
-                    var tpsb = IsAnyType(glac, pAccttype);
-                    if (tpsb) return tpsb;
+                    var hasType = IsAnyType(glac, pAccttype);
+                    if (hasType) return hasType;
                 }
             }
             return false;
