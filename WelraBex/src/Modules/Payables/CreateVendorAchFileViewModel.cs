@@ -252,7 +252,7 @@ public partial class CreateVendorAchFileViewModel : GaltezaBaseViewModel
     {
         // Multiplying by this negates the total of the selected payments to build the offsetting
         // entry.
-        var lbCst = -1;
+        var offsetSign = -1;
 
         var lbResult = VerifyVendorAchSettings(selectedBankAccountInfo);
         if (!lbResult) return null;
@@ -368,7 +368,7 @@ public partial class CreateVendorAchFileViewModel : GaltezaBaseViewModel
                 {
                     var ent = new AchTrans
                     {
-                        GroupedAmount = SelectedTransForAch.Sum(rw => ((AchTrans)rw).GroupedAmount) * lbCst
+                        GroupedAmount = SelectedTransForAch.Sum(rw => ((AchTrans)rw).GroupedAmount) * offsetSign
                     };
                     achTranList.Add(ent);
                 }
