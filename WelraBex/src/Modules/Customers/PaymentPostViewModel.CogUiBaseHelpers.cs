@@ -658,16 +658,16 @@ Where DueAmt <> 0 and EffDate <= '{EffDate?.ToString("yyyyMMdd", CultureInfo.Inv
                     return false;
                 }
 
-                var pp0 = CurrentItem as PaymentPostReceipt;
-                var invoice = pp0 is not null
+                var currentReceipt = CurrentItem as PaymentPostReceipt;
+                var invoice = currentReceipt is not null
                     ? r.AssociatedInvoices.FirstOrDefault(fd =>
                         (!fd.IsPrepayment || fd.PrepayReceiptNbr == receiptForValidation.VoucherNbr) &&
                         string.Equals(fd.CustomerCode, item?.CustomerCode, StringComparison.OrdinalIgnoreCase))
                     : null;
                 // Only another copy of the receipt being saved (same receipt number) is replaced;
                 // the receipt itself and other receipts of the customer stay.
-                if (invoice is not null && pp0 is not null && r != pp0 &&
-                    string.Equals(r.VoucherNbr, pp0.VoucherNbr, StringComparison.OrdinalIgnoreCase))
+                if (invoice is not null && currentReceipt is not null && r != currentReceipt &&
+                    string.Equals(r.VoucherNbr, currentReceipt.VoucherNbr, StringComparison.OrdinalIgnoreCase))
                 {
                     r.Wahoo_LastModified = DateTime.Now;
                     r.WahooModified = WahooRecordStatus.Deleted;
