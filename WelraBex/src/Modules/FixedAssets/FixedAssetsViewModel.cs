@@ -194,32 +194,32 @@ public partial class FixedAssetsViewModel : CogMaintBaseViewModel<FixedAss>
     private bool ValidateRecord(FixedAss param)
     {
         if (param == null) return false;
-        var tmp = true;
+        var isValid = true;
         if (string.IsNullOrEmpty(param.Code))
         {
             _invalidFields += "Code";
-            tmp = false;
+            isValid = false;
         }
 
         if (param.CreditAccountId is null or 0)
         {
             if (_invalidFields?.Length > 0) _invalidFields += ", ";
             _invalidFields += "Credit account number";
-            tmp = false;
+            isValid = false;
         }
 
         if (param.DebitAccountId is null or 0)
         {
             if (_invalidFields?.Length > 0) _invalidFields += ", ";
             _invalidFields += "Debit account number";
-            tmp = false;
+            isValid = false;
         }
 
         if (param.DeprType == null)
         {
             if (_invalidFields?.Length > 0) _invalidFields += ", ";
             _invalidFields += "Depreciation type";
-            tmp = false;
+            isValid = false;
         }
 
         // Life years are required only when a depreciation type other than 0 is chosen. New assets
@@ -228,10 +228,10 @@ public partial class FixedAssetsViewModel : CogMaintBaseViewModel<FixedAss>
         {
             if (_invalidFields?.Length > 0) _invalidFields += ", ";
             _invalidFields += "Life years";
-            tmp = false;
+            isValid = false;
         }
 
-        return tmp;
+        return isValid;
     }
 
     /// <summary>
