@@ -66,11 +66,11 @@ namespace WelraBex.Modules.Inventory
             if (lblsize == 4) // 4x6 label
             {
                 // 11dots per 3mm, multiply by character count, then centered (1200-that)/2
-                var xx = ((invCode.Length * 11) + 45) * 3;
+                var barcodeX = ((invCode.Length * 11) + 45) * 3;
                 // The barcode start is centred on the 1200 dot width; for an 8 character code the
-                // width is (8*11+45)*3 = 399 dots, so xx = (1200-399)/2 = 400. A code over about
-                // 32 characters would make xx negative, but the 20 character cap prevents that.
-                xx = (1200 - xx) / 2;
+                // width is (8*11+45)*3 = 399 dots, so barcodeX = (1200-399)/2 = 400. A code over about
+                // 32 characters would make barcodeX negative, but the 20 character cap prevents that.
+                barcodeX = (1200 - barcodeX) / 2;
                 var strLblBuild = "^XA~TA000~JSN^LT0^MNW^MTT^PON^PMN^LH0,0^JMA^PR3,3~SD23^JUS^LRN^CI0^XZ^XA^MMT^PW1200^LL0600^LS0^FO0,32^GFA,06912," +
                     "06912,00036,:Z64:eJztWEuO6yAQxMiLiJWPYGUVcQovOBjrdwovEaec/gCODTSezPKlNUkcq12q6W8Rpb72td+YvuEz3fCJQWk/8HFOzduAToxKhwHOssBLdjExehNlQrNz" +
                     "2+yGfHYdd9FnmiZ4CQ7wPPAJOgr/mNuID34KXPAVlIRDsYG3pR8gjA3jRNPzAS6YL+Dj5p6PBRyFODZ2U4+xoeBM/SqKjINB0nvHxzkK0AZXauvjIAZQ6eMsFBeOTS9ChKM4xr" +
@@ -82,7 +82,7 @@ namespace WelraBex.Modules.Inventory
                     "aOQT9Zfd3B6az7QsPG/4bN1+SSz7Rpc3q86MuhBe1RxKZs2ThHucz4N1mZyj1k+VfqGTwkIK+h2/eQHqQRjs5YLH8enwZZPOQCwYpHDvAgn9z3hEU5Tx6uyyKXTBQ5onXF6" +
                     "NvGfJBFf1isOjTAv5k1xaPp8XrBOWbEIfNLIkST0w6Ji9jLO7NKhXZCsIFex/AbxmYanL4PKJQzWhFPl4N4zzThWHO+LWDtsoFwoYZLPLHMhszBXR+Ni8ItPMvEXn2w3FDRQ" +
                     "Gvt87Wtf+9r/bD+l/FSM:DF0F^BY3,3,186^FT" +
-                    xx +
+                    barcodeX +
                     ",500^BCN,,N,N^FD>:I" + invCode + "C^FS" +
                     "^FO25,536^FB1175,1,,C^A0N,42,40^FH\\^FD" + invMfg + "^FS" +
                     "^FT302,75^A0N,50,50^FH\\^FD" + invCode + "^FS" +
@@ -108,20 +108,20 @@ namespace WelraBex.Modules.Inventory
             else // 2x4 label
             {
                 // 11dots per 3mm, multiply by character count, then centered (900-that)/2
-                var xx = ((invCode.Length * 11) + 45) * 3;
+                var barcodeX = ((invCode.Length * 11) + 45) * 3;
                 // Centred start on the 900 dot width; for an 8 character code this is (900-399)/2
                 // = 250.
-                xx = (900 - xx) / 2; // start point
+                barcodeX = (900 - barcodeX) / 2; // start point
                 // The 2x4 fields use inverted orientation, so the position is mirrored from the
                 // right edge: 900-250 = 650 for the same 8 character code.
-                xx = 900 - xx; // rotate
+                barcodeX = 900 - barcodeX; // rotate
                 var strLblBuild = "^XA~TA000~JSN^LT0^MNW^MTT^PON^PMN^LH0,0^JMA^PR3,3~SD23^JUS^LRN^CI0^XZ" +
                     "^XA^MMT^PW900^LL0300^LS0" +
                     "^FO768,192^GFA,01536,01536,00016,:Z64:eJztkk1ugzAQhQcT1ciqyhFieRX5BN3BIjfpQTJqFmGXK7CMfIg2vUl" +
                     "U9QBdZoFwx+YnNiGtuuuiL1Lg+fH5wQDAv/6EytgmzdTfh3aV2jz0m8TmeLGp3dr9MaDtm90dw/xot6fIb5KP0J8KfI/yBTyN9pE8LY6FrfcJjlen1p0PntvEuuNwA7nFF4B" +
                     "s9Nx2x/KSA0jFYPQQyedVhjifr/IWgCmhen/Oo1mmTX6m9gp6Pm34Z5jzFmommQp83N46mnh6Ap8Puy/8P3O5UkyCkP5yHr/J5b5rhz5f7qL2u8K9F0Xt2ue8wAjnrwgZOt4I7" +
                     "5dDsvb9KXktNaHGzy95gCtVmNGmZrJajmeKaIHTvFNG7RXRuj5E6+seZ1JJx5t6FqcNsq59kpdDvXL097y7d4NRO/16IT02M6hv4OD2ZQFdRu303UlWs5vt1H8Qh5CnuQftlBt" +
-                    "h2PzsOunn25N3Elf5VKsf8t/oC4V4bwo=:C9C0^BY3,3,99^FT" + xx + ",72^BCI,,N,N^FD>:I" + invCode + "C^FS" +
+                    "h2PzsOunn25N3Elf5VKsf8t/oC4V4bwo=:C9C0^BY3,3,99^FT" + barcodeX + ",72^BCI,,N,N^FD>:I" + invCode + "C^FS" +
                     "^FT742,246^A0I,42,40^FH\\^FD" + invCode + "^FS" +
                     "^FT135,273^A0I,25,26^FH\\^FD" + invDate + "^FS" +
                     "^FT240,240^A0I,25,28^FH\\^FD" + invBinLoc + "^FS" +
