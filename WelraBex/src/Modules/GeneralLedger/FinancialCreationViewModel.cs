@@ -716,14 +716,14 @@ namespace WelraBex.Modules.GeneralLedger
                 lookupfinancials.Fund = Fsvm?.SelectedFund.Fund;
                 // Last year's financials are found by fund number, ignoring case, and by the
                 // calendar year of the start date. Only entries with IsCreated set count.
-                var temp = Fsvm?.FinancialList.FirstOrDefault(fd => fd.IsCreated 
+                var lastYearFinancial = Fsvm?.FinancialList.FirstOrDefault(fd => fd.IsCreated 
                                                                     && string.Equals(fd?.Fund?.FundNumber, lookupfinancials?.Fund?.FundNumber, StringComparison.InvariantCultureIgnoreCase) && fd?.FiscalYear.Year == lookupfinancials?.FiscalYear.Year);
                 ShowLastYear = true;
-                if (temp == null)
+                if (lastYearFinancial == null)
                     ShowLastYear = false;
                 else
                 {
-                    fdbslastyear = new FinancialData(WahooConnection, temp.FinancialId);
+                    fdbslastyear = new FinancialData(WahooConnection, lastYearFinancial.FinancialId);
                     await fdbslastyear.LoadFinancialData(glAcctData);
                 }
 
