@@ -625,14 +625,14 @@ public partial class CorsViewModel : GaltezaBaseViewModel
             {
                 // PercentSpread is a whole percentage, so it is divided by 100 before it is
                 // applied. For example, an amount of 2,500.00 at 12.5 gives 2,500.00 × 0.125 =
-                // 312.50. A null Amount or PercentSpread makes temp null, which GetValueOrDefault
+                // 312.50. A null Amount or PercentSpread makes spreadAmount null, which GetValueOrDefault
                 // turns into 0.
-                var temp = glTrans.Amount * (PercentSpread / percentSpread);
+                var spreadAmount = glTrans.Amount * (PercentSpread / percentSpread);
                 // The value is rounded to cents with midpoints away from zero, so 0.125 becomes
                 // 0.13 and -0.125 becomes -0.13. Each debit is rounded on its own line and the
                 // credit is the sum of these rounded values, so the journal stays balanced to the
                 // cent.
-                var yearSpread = Math.Round(temp.GetValueOrDefault(), 2, MidpointRounding.AwayFromZero);
+                var yearSpread = Math.Round(spreadAmount.GetValueOrDefault(), 2, MidpointRounding.AwayFromZero);
 
                 //don't want zero entries
                 if (yearSpread == 0) continue;
