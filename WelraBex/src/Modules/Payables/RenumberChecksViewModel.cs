@@ -281,8 +281,8 @@ public partial class RenumberChecksViewModel : GaltezaBaseViewModel
             foreach (var selectedCheck in selectedChecks)
             {
                 // get the journal so we can add a new transaction to it.
-                var tmpTrans = journalList.FirstOrDefault(rw => rw.JrnlNbr == selectedCheck.JrnlNbr);
-                if (tmpTrans is null)
+                var checkJournal = journalList.FirstOrDefault(rw => rw.JrnlNbr == selectedCheck.JrnlNbr);
+                if (checkJournal is null)
                 {
                     WpfMessageBox.Show(
                         WpfWindow, 
@@ -296,7 +296,7 @@ public partial class RenumberChecksViewModel : GaltezaBaseViewModel
                 
                 // Matching on the check number picks up every row of this check in the journal,
                 // including its DSC rows, not just the PAY row.
-                foreach (var trans in tmpTrans.JournalTransactions.Rows.Where(rw => string.Equals(rw.CheckNbr, selectedCheck.CheckNbr, StringComparison.OrdinalIgnoreCase)).ToList())
+                foreach (var trans in checkJournal.JournalTransactions.Rows.Where(rw => string.Equals(rw.CheckNbr, selectedCheck.CheckNbr, StringComparison.OrdinalIgnoreCase)).ToList())
                 {
                     if (trans.CheckNbr is null)
                     {
@@ -327,7 +327,7 @@ public partial class RenumberChecksViewModel : GaltezaBaseViewModel
                         if (soeType is "PAY" or "DSC")
                         {
                             // create a new gl transaction to record the previous gl entries were changed.
-                            var newModTrans = tmpTrans.JournalTransactions.NewRow(true);
+                            var newModTrans = checkJournal.JournalTransactions.NewRow(true);
                             var idHolder = newModTrans.TransactionId;
                             ObjectCopier.CopyObject(trans, newModTrans);
                             // Clearing the original data and marking the row as modified is what
@@ -336,7 +336,7 @@ public partial class RenumberChecksViewModel : GaltezaBaseViewModel
                             newModTrans.SOEType = string.Equals(trans.SOEType.ToUpper(), "PAY") ? "REN" : "DSC";
                             // The pre-increment bumps the counter past the current maximum line
                             // number and gives this row the new value.
-                            newModTrans.JrnlLine = ++tmpTrans.MaxJrnlLine;
+                            newModTrans.JrnlLine = ++checkJournal.MaxJrnlLine;
                             // A zero amount keeps the journal's totals unchanged; the row only
                             // records the old check and stub numbers.
                             newModTrans.Amount = 0;
