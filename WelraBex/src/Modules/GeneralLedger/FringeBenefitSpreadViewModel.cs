@@ -156,8 +156,7 @@ public partial class FringeBenefitSpreadViewModel : GaltezaBaseViewModel
         }
         
         // Split comma separated list  
-        string[] excludeArray = preppedString.Split(',');
-        return excludeArray;
+        return preppedString.Split(',');
     }
 
     private async Task LoadGlTrans()

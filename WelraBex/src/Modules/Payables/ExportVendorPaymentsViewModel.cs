@@ -726,8 +726,7 @@ public partial class ExportVendorPaymentsViewModel : GaltezaBaseViewModel
         var heightRatio = boundsHeight / actualHeight;
         var widthRatio = boundsWidth / actualWidth;
         var ratio = Math.Min(heightRatio, widthRatio);
-        var newSize = new System.Drawing.SizeF(actualWidth * ratio, actualHeight * ratio);
-        return newSize;
+        return new System.Drawing.SizeF(actualWidth * ratio, actualHeight * ratio);
     }
 
     private async Task<string> GenerateVendorCheckPdf(
