@@ -1089,7 +1089,7 @@ public partial class FixedAssetsCalculationViewModel : GaltezaBaseViewModel
         //now for taking it to 150 percent
         //multiply the monthlyRate by 1.5 
         if (record.DeprType == 7)
-            monthlyRate *= (decimal)1.5;
+            monthlyRate *= 1.5m;
 
 
         decimal thisCumulativeDepreciation = record.CapitalAmount ?? 0;
