@@ -63,7 +63,7 @@ namespace WelraBex.Modules.Inventory
 
             // All fields are placed in a fixed dot grid on a 1200 dot wide label, so changing a
             // maximum length may make text overlap neighbouring fields.
-            if (lblsize == 4) // 4x6 label
+            if (lblsize == (int)ZebraLabelSize.Large) // 4x6 label
             {
                 // 11dots per 3mm, multiply by character count, then centered (1200-that)/2
                 var barcodeX = ((invCode.Length * 11) + 45) * 3;
