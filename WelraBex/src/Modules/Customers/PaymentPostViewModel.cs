@@ -760,13 +760,13 @@ public partial class PaymentPostViewModel : CogPostBaseViewModel
 
     private void UpdateCreditBalance(Galteza.Data.Tables.Customers? customer)
     {
-        const int x = -1;
+        const int creditSign = -1;
         // Credit balances are stored as negative amounts, so negating the sum gives a positive
         // credit. For example, rows of -20 and -5 give 25. The customer's prepayments are then
         // added on top.
         CreditBalanceForCustomer = CreditBalancesTable.Rows
             .Where(wh => string.Equals(customer?.CustomerCode, wh.CustomerCode, StringComparison.OrdinalIgnoreCase))
-            .Sum(s => s.DueAmount) * x;
+            .Sum(s => s.DueAmount) * creditSign;
         CreditBalanceForCustomer += OpenInvoicesForCustomer.SelectMany(sm => (sm.InvoiceLines ?? []))
             .Where(wh => wh.IsPrepayment).Sum(s => s.AmountApplied);
 
