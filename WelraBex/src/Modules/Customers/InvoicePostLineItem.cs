@@ -97,7 +97,7 @@ namespace WelraBex.Modules.Customers
         {
             if (qty != null && priceEach != null)
             {
-                Amount = (decimal)Math.Round((decimal)qty * (decimal)priceEach, 2, MidpointRounding.AwayFromZero);
+                Amount = Math.Round((decimal)qty * (decimal)priceEach, 2, MidpointRounding.AwayFromZero);
             }
             else if (priceEach != null)
             {
