@@ -229,7 +229,7 @@ public partial class FinancialStatementViewModel(ILogger<FinancialStatementViewM
 			pandlsheet.EnableSheetCalculations();
 
 			budgetsheet["A4"].Text = "Revenue";
-			((IExtendedFormat)budgetsheet["A4"].CellStyle).Font.Bold = true;
+			budgetsheet["A4"].CellStyle.Font.Bold = true;
 			budgetsheet["C3"].Text = "Budget";
 			budgetsheet["C3:E3"].Merge();
 			budgetsheet["C4"].Text = "Budget";
@@ -268,10 +268,10 @@ public partial class FinancialStatementViewModel(ILogger<FinancialStatementViewM
 				budgetsheet["Q1:R1"].Merge();
 				budgetsheet["Q2"].Text = "Dollar";
 				budgetsheet["R2"].Text = "Percent";
-				((IExtendedFormat)budgetsheet["C1:R2"].CellStyle).HorizontalAlignment = ExcelHAlign.HAlignCenterAcrossSelection;
-				((IExtendedFormat)budgetsheet["C1:R2"].CellStyle).VerticalAlignment = ExcelVAlign.VAlignCenter;
-				((IExtendedFormat)budgetsheet["A1:R2"].CellStyle).Font.Bold = true;
-				((IExtendedFormat)budgetsheet["C2:R2"].CellStyle).Borders[ExcelBordersIndex.EdgeBottom].LineStyle = ExcelLineStyle.Double;
+				budgetsheet["C1:R2"].CellStyle.HorizontalAlignment = ExcelHAlign.HAlignCenterAcrossSelection;
+				budgetsheet["C1:R2"].CellStyle.VerticalAlignment = ExcelVAlign.VAlignCenter;
+				budgetsheet["A1:R2"].CellStyle.Font.Bold = true;
+				budgetsheet["C2:R2"].CellStyle.Borders[ExcelBordersIndex.EdgeBottom].LineStyle = ExcelLineStyle.Double;
 			}
 			else
 	        {
@@ -279,20 +279,20 @@ public partial class FinancialStatementViewModel(ILogger<FinancialStatementViewM
 				budgetsheet["F3:G3"].Merge();
 				budgetsheet["F4"].Text = "Dollar";
 				budgetsheet["G4"].Text = "Percent";
-				((IExtendedFormat)budgetsheet["C3:G4"].CellStyle).HorizontalAlignment = ExcelHAlign.HAlignCenterAcrossSelection;
-				((IExtendedFormat)budgetsheet["C3:G4"].CellStyle).VerticalAlignment = ExcelVAlign.VAlignCenter;
-				((IExtendedFormat)budgetsheet["C3:G4"].CellStyle).Font.Bold = true;
-				((IExtendedFormat)budgetsheet["C4:G4"].CellStyle).Borders[ExcelBordersIndex.EdgeBottom].LineStyle = ExcelLineStyle.Medium;
+				budgetsheet["C3:G4"].CellStyle.HorizontalAlignment = ExcelHAlign.HAlignCenterAcrossSelection;
+				budgetsheet["C3:G4"].CellStyle.VerticalAlignment = ExcelVAlign.VAlignCenter;
+				budgetsheet["C3:G4"].CellStyle.Font.Bold = true;
+				budgetsheet["C4:G4"].CellStyle.Borders[ExcelBordersIndex.EdgeBottom].LineStyle = ExcelLineStyle.Medium;
 			}
 			budgetsheet["A1"].Text = AppSettings.OrgName;
-			((IExtendedFormat)budgetsheet["A1"].CellStyle).Font.Bold = true;
+			budgetsheet["A1"].CellStyle.Font.Bold = true;
 			budgetsheet["A1:G1"].Merge();
 			IRange cell = budgetsheet["A2"];
 			cell.Text = $"Budget Detail for Fund {SelectedFinancial.Fund?.FundNumber} for Fiscal Year {SelectedFinancial.FiscalYearInt}";
-			((IExtendedFormat)budgetsheet["A2"].CellStyle).Font.Bold = true;
+			budgetsheet["A2"].CellStyle.Font.Bold = true;
 			budgetsheet["A2:G2"].Merge();
-			((IExtendedFormat)budgetsheet["A1:G2"].CellStyle).HorizontalAlignment = ExcelHAlign.HAlignCenterAcrossSelection;
-			((IExtendedFormat)budgetsheet["A1:G2"].CellStyle).VerticalAlignment = ExcelVAlign.VAlignCenter;
+			budgetsheet["A1:G2"].CellStyle.HorizontalAlignment = ExcelHAlign.HAlignCenterAcrossSelection;
+			budgetsheet["A1:G2"].CellStyle.VerticalAlignment = ExcelVAlign.VAlignCenter;
 			// Only original budget lines become sheet rows; every line with IsOriginal false is
 			// treated as an adjustment and is summed into column D of the row with the same
 			// GlAcctId.
@@ -483,20 +483,20 @@ public partial class FinancialStatementViewModel(ILogger<FinancialStatementViewM
 			budgetsheet[$"F{rowctr}"].Formula = $"=E{rowctr}-(C{rowctr}+D{rowctr})";
 			budgetsheet[$"G{rowctr}"].Formula = $"=IF(C{rowctr}+D{rowctr}=0,,(E{rowctr}/(C{rowctr}+D{rowctr}))-1)";
 	        budgetsheet[$"G{rowctr}"].NumberFormat = "0.00%";
-	        ((IExtendedFormat)budgetsheet[$"B{rowctr}:G{rowctr}"].CellStyle).Font.Bold = true;
+	        budgetsheet[$"B{rowctr}:G{rowctr}"].CellStyle.Font.Bold = true;
 			rowctr++;
 			budgetsheet[$"A{rowctr}"].Text = "Expense";
-	        ((IExtendedFormat)budgetsheet[$"A{rowctr}"].CellStyle).Font.Bold = true;
+	        budgetsheet[$"A{rowctr}"].CellStyle.Font.Bold = true;
 			//add Fringe amount & rate displayed before the expense rows are added.
 			//this is for fringe for expenses only not revenue
 			if (IncludeFringRate)
 			{
 				budgetsheet[$"I{rowctr}"].Text = "Fringe Amount";
-				((IExtendedFormat)budgetsheet[$"I{rowctr}"].CellStyle).Font.Bold = true;
+				budgetsheet[$"I{rowctr}"].CellStyle.Font.Bold = true;
 				budgetsheet[$"J{rowctr}"].Text = "Fringe Rate:";
-				((IExtendedFormat)budgetsheet[$"J{rowctr}"].CellStyle).Font.Bold = true;
+				budgetsheet[$"J{rowctr}"].CellStyle.Font.Bold = true;
 				budgetsheet[$"K{rowctr}"].Value2 = FringeRate;
-				((IExtendedFormat)budgetsheet[$"K{rowctr}"].CellStyle).Font.Bold = true;
+				budgetsheet[$"K{rowctr}"].CellStyle.Font.Bold = true;
 			}
 			int fringerowctr = rowctr;
 			rowctr++;
@@ -581,7 +581,7 @@ public partial class FinancialStatementViewModel(ILogger<FinancialStatementViewM
 			budgetsheet[$"F{rowctr}"].Formula = $"=E{rowctr}-(C{rowctr}+D{rowctr})";
 			budgetsheet[$"G{rowctr}"].Formula = $"=IF(C{rowctr}+D{rowctr}=0,,(E{rowctr}/(C{rowctr}+D{rowctr}))-1)";
 	        budgetsheet[$"G{rowctr}"].NumberFormat = "0.00%";
-	        ((IExtendedFormat)budgetsheet[$"B{rowctr}:G{rowctr}"].CellStyle).Font.Bold = true;
+	        budgetsheet[$"B{rowctr}:G{rowctr}"].CellStyle.Font.Bold = true;
 	        // In detail mode, the category columns E..N are totalled as well, replacing the E..G
 	        // formulas written just above.
 	        if (SelectedFinancial.DetailMode)
@@ -614,9 +614,9 @@ public partial class FinancialStatementViewModel(ILogger<FinancialStatementViewM
 			cell.Text = $"Balance Sheet for Fund {SelectedFinancial.Fund?.FundNumber} for Fiscal Year {SelectedFinancial.FiscalYearInt}";
 			balsheet["A2:E2"].Merge();
 			balsheet["A3"].Text = "Assets";
-			((IExtendedFormat)balsheet["A1:E3"].CellStyle).HorizontalAlignment = ExcelHAlign.HAlignCenterAcrossSelection;
-			((IExtendedFormat)balsheet["A1:E3"].CellStyle).VerticalAlignment = ExcelVAlign.VAlignCenter;
-			((IExtendedFormat)balsheet["A1:E3"].CellStyle).Font.Bold = true;
+			balsheet["A1:E3"].CellStyle.HorizontalAlignment = ExcelHAlign.HAlignCenterAcrossSelection;
+			balsheet["A1:E3"].CellStyle.VerticalAlignment = ExcelVAlign.VAlignCenter;
+			balsheet["A1:E3"].CellStyle.Font.Bold = true;
 			// The cast assumes EndDate was filled by line 151 or 152.
 			var q = GetQueryStringForBalanceSheet(AppSettings.SysNumberOfAccountLevelsUsed, fiscalYear, (DateTime)EndDate);
 			var balancesheetbalances = new WahooTable<BalanceSheetLineItem>(WahooConnection)
@@ -981,10 +981,10 @@ public partial class FinancialStatementViewModel(ILogger<FinancialStatementViewM
 			pandlsheet["A2:D2"].Merge();
 			pandlsheet["A3"].Text = "Revenue";
 			pandlsheet["A3:D3"].Merge();
-			((IExtendedFormat)pandlsheet["A1:D3"].CellStyle).HorizontalAlignment = ExcelHAlign.HAlignCenterAcrossSelection;
-			((IExtendedFormat)pandlsheet["A1:D3"].CellStyle).VerticalAlignment = ExcelVAlign.VAlignCenter;
-			((IExtendedFormat)pandlsheet["A1:D3"].CellStyle).Font.Bold = true;
-			((IExtendedFormat)pandlsheet["A1:D3"].CellStyle).Font.Size = 12;
+			pandlsheet["A1:D3"].CellStyle.HorizontalAlignment = ExcelHAlign.HAlignCenterAcrossSelection;
+			pandlsheet["A1:D3"].CellStyle.VerticalAlignment = ExcelVAlign.VAlignCenter;
+			pandlsheet["A1:D3"].CellStyle.Font.Bold = true;
+			pandlsheet["A1:D3"].CellStyle.Font.Size = 12;
 			// The P&L is grouped by accounts at level 3 of this fund, meaning Acct3 is set and
 			// Acct4 is empty. Each group lists the postings that share Acct1..Acct3.
 			var levelone = glAcctsData?.AccountTable.Rows.Where(wh => !string.IsNullOrEmpty(wh.Acct3) && string.IsNullOrEmpty(wh.Acct4) && string.Equals(wh.Acct1, SelectedFinancial?.Fund?.FundNumber, StringComparison.OrdinalIgnoreCase)).ToList();
@@ -1043,8 +1043,8 @@ public partial class FinancialStatementViewModel(ILogger<FinancialStatementViewM
 			var rev_t = currentrow;
 			pandlsheet[$"B{currentrow}"].Text = "Total Revenue";
 			pandlsheet[$"D{currentrow}"].Formula = added;
-			((IExtendedFormat)pandlsheet[$"B{currentrow}:D{currentrow}"].CellStyle).Font.Bold = true;
-			((IExtendedFormat)pandlsheet[$"B{currentrow}:D{currentrow}"].CellStyle).Font.Size = 12;
+			pandlsheet[$"B{currentrow}:D{currentrow}"].CellStyle.Font.Bold = true;
+			pandlsheet[$"B{currentrow}:D{currentrow}"].CellStyle.Font.Size = 12;
 			currentrow++;
 			// The list and the string are reset so the expense total is built only from expense
 			// groups.
@@ -1053,10 +1053,10 @@ public partial class FinancialStatementViewModel(ILogger<FinancialStatementViewM
 			currentrow++;
 			pandlsheet[$"A{currentrow}"].Text = "Expenses";
 			pandlsheet[$"A{currentrow}:D{currentrow}"].Merge();
-			((IExtendedFormat)pandlsheet[$"A{currentrow}:D{currentrow}"].CellStyle).HorizontalAlignment = ExcelHAlign.HAlignCenterAcrossSelection;
-			((IExtendedFormat)pandlsheet[$"A{currentrow}:D{currentrow}"].CellStyle).VerticalAlignment = ExcelVAlign.VAlignCenter;
-			((IExtendedFormat)pandlsheet[$"A{currentrow}:D{currentrow}"].CellStyle).Font.Bold = true;
-			((IExtendedFormat)pandlsheet[$"A{currentrow}:D{currentrow}"].CellStyle).Font.Size = 12;
+			pandlsheet[$"A{currentrow}:D{currentrow}"].CellStyle.HorizontalAlignment = ExcelHAlign.HAlignCenterAcrossSelection;
+			pandlsheet[$"A{currentrow}:D{currentrow}"].CellStyle.VerticalAlignment = ExcelVAlign.VAlignCenter;
+			pandlsheet[$"A{currentrow}:D{currentrow}"].CellStyle.Font.Bold = true;
+			pandlsheet[$"A{currentrow}:D{currentrow}"].CellStyle.Font.Size = 12;
 			currentrow++;
 			level_used = currentrow;
 			if (levelone is not null)
@@ -1123,14 +1123,14 @@ public partial class FinancialStatementViewModel(ILogger<FinancialStatementViewM
 			var exp_t = currentrow;
 			pandlsheet[$"B{currentrow}"].Text = "Total Expenses";
 			pandlsheet[$"D{currentrow}"].Formula = added;
-			((IExtendedFormat)pandlsheet[$"B{currentrow}:D{currentrow}"].CellStyle).Font.Bold = true;
-			((IExtendedFormat)pandlsheet[$"B{currentrow}:D{currentrow}"].CellStyle).Font.Size = 12;
+			pandlsheet[$"B{currentrow}:D{currentrow}"].CellStyle.Font.Bold = true;
+			pandlsheet[$"B{currentrow}:D{currentrow}"].CellStyle.Font.Size = 12;
 			currentrow++;
 			pandlsheet[$"B{currentrow}"].Text = "Loss (Profit)";
 			// Revenue total plus expense total, shown under the label "Loss (Profit)".
 			pandlsheet[$"D{currentrow}"].Formula = $"=D{rev_t}+D{exp_t}";
-			((IExtendedFormat)pandlsheet[$"B{currentrow}:D{currentrow}"].CellStyle).Font.Bold = true;
-			((IExtendedFormat)pandlsheet[$"B{currentrow}:D{currentrow}"].CellStyle).Font.Size = 12;
+			pandlsheet[$"B{currentrow}:D{currentrow}"].CellStyle.Font.Bold = true;
+			pandlsheet[$"B{currentrow}:D{currentrow}"].CellStyle.Font.Size = 12;
 			pandlsheet[$"D4:D{pandlsheet.Rows.Length}"].NumberFormat = "_(* #,##0.00_);_(* (#,##0.00);_(* \"-\"??_);_(@_)";
 			pandlsheet.UsedRange.AutofitColumns();
 			// The whole workbook is protected once all sheets are built.
@@ -1308,20 +1308,20 @@ public partial class FinancialStatementViewModel(ILogger<FinancialStatementViewM
 			sheet["F4"].Text = "Dollar";
 			sheet["G4"].Text = "Percent";
 			sheet["A4"].Text = "Revenue";
-			((IExtendedFormat)sheet["A4"].CellStyle).Font.Bold = true;
-			((IExtendedFormat)sheet["C3:G4"].CellStyle).HorizontalAlignment = ExcelHAlign.HAlignCenterAcrossSelection;
-			((IExtendedFormat)sheet["C3:G4"].CellStyle).VerticalAlignment = ExcelVAlign.VAlignCenter;
-			((IExtendedFormat)sheet["B3:G4"].CellStyle).Font.Bold = true;
-			((IExtendedFormat)sheet["C4:G4"].CellStyle).Borders[ExcelBordersIndex.EdgeBottom].LineStyle = ExcelLineStyle.Medium;
+			sheet["A4"].CellStyle.Font.Bold = true;
+			sheet["C3:G4"].CellStyle.HorizontalAlignment = ExcelHAlign.HAlignCenterAcrossSelection;
+			sheet["C3:G4"].CellStyle.VerticalAlignment = ExcelVAlign.VAlignCenter;
+			sheet["B3:G4"].CellStyle.Font.Bold = true;
+			sheet["C4:G4"].CellStyle.Borders[ExcelBordersIndex.EdgeBottom].LineStyle = ExcelLineStyle.Medium;
 			sheet["A1"].Text = AppSettings.OrgName;
-			((IExtendedFormat)sheet["A1"].CellStyle).Font.Bold = true;
+			sheet["A1"].CellStyle.Font.Bold = true;
 			sheet["A1:G1"].Merge();
 			IRange cell = sheet["A2"];
 			cell.Text = $"Budget Detail for {SelectedFinancial?.Fund?.FundNumber} for Month {i} for Fiscal Year {SelectedFinancial?.FiscalYearInt}";
-			((IExtendedFormat)sheet["A2"].CellStyle).Font.Bold = true;
+			sheet["A2"].CellStyle.Font.Bold = true;
 			sheet["A2:G2"].Merge();
-			((IExtendedFormat)sheet["A1:G3"].CellStyle).HorizontalAlignment = ExcelHAlign.HAlignCenterAcrossSelection;
-			((IExtendedFormat)sheet["A1:G3"].CellStyle).VerticalAlignment = ExcelVAlign.VAlignCenter;
+			sheet["A1:G3"].CellStyle.HorizontalAlignment = ExcelHAlign.HAlignCenterAcrossSelection;
+			sheet["A1:G3"].CellStyle.VerticalAlignment = ExcelVAlign.VAlignCenter;
 			var rowcounter = 5;
 			var revtot = rowcounter;
 			if (budgetrows is not null)
@@ -1411,21 +1411,21 @@ public partial class FinancialStatementViewModel(ILogger<FinancialStatementViewM
 			sheet[$"F{rowcounter}"].Formula = $"=E{rowcounter}-(C{rowcounter}+D{rowcounter})";
 			sheet[$"G{rowcounter}"].Formula = $"=IF(C{rowcounter}+D{rowcounter}=0,,(E{rowcounter}/(C{rowcounter}+D{rowcounter}))-1)";
 			sheet[$"G{rowcounter}"].NumberFormat = "0.00%";
-			((IExtendedFormat)sheet[$"B{rowcounter}:G{rowcounter}"].CellStyle).Font.Bold = true;
+			sheet[$"B{rowcounter}:G{rowcounter}"].CellStyle.Font.Bold = true;
 			sheet[$"C5:F{sheet.Rows.Length}"].NumberFormat = "_(* #,##0.00_);_(* (#,##0.00);_(* \"-\"??_);_(@_)";
 			rowcounter++;
 			sheet[$"A{rowcounter}"].Text = "Expense";
-			((IExtendedFormat)sheet[$"A{rowcounter}"].CellStyle).Font.Bold = true;
+			sheet[$"A{rowcounter}"].CellStyle.Font.Bold = true;
 			//add Fringe amount & rate displayed before the expense rows are added.
 			//this is for fringe for expenses only not revenue
 			if (IncludeFringRate)
 			{
 				sheet[$"I{rowcounter}"].Text = "Fringe Amount";
-				((IExtendedFormat)sheet[$"I{rowcounter}"].CellStyle).Font.Bold = true;
+				sheet[$"I{rowcounter}"].CellStyle.Font.Bold = true;
 				sheet[$"J{rowcounter}"].Text = "Fringe Rate:";
-				((IExtendedFormat)sheet[$"J{rowcounter}"].CellStyle).Font.Bold = true;
+				sheet[$"J{rowcounter}"].CellStyle.Font.Bold = true;
 				sheet[$"K{rowcounter}"].Value2 = FringeRate;
-				((IExtendedFormat)sheet[$"K{rowcounter}"].CellStyle).Font.Bold = true;
+				sheet[$"K{rowcounter}"].CellStyle.Font.Bold = true;
 			}
 			var fringerowctr = rowcounter;
 			rowcounter++;
@@ -1522,7 +1522,7 @@ public partial class FinancialStatementViewModel(ILogger<FinancialStatementViewM
 			sheet[$"F{rowcounter}"].Formula = $"=E{rowcounter}-(C{rowcounter}+D{rowcounter})";
 			sheet[$"G{rowcounter}"].Formula = $"=IF(C{rowcounter}+D{rowcounter}=0,,(E{rowcounter}/(C{rowcounter}+D{rowcounter}))-1)";
 			sheet[$"G{rowcounter}"].NumberFormat = "0.00%";
-			((IExtendedFormat)sheet[$"B{rowcounter}:G{rowcounter}"].CellStyle).Font.Bold = true;
+			sheet[$"B{rowcounter}:G{rowcounter}"].CellStyle.Font.Bold = true;
 			sheet[$"C{expensestatrt}:F{sheet.Rows.Length}"].NumberFormat = "_(* #,##0.00_);_(* (#,##0.00);_(* \"-\"??_);_(@_)";
 			sheet[$"I{expensestatrt}:I{sheet.Rows.Length}"].NumberFormat = "_(* #,##0.00_);_(* (#,##0.00);_(* \"-\"??_);_(@_)";
 			sheet[$"E4:E{sheet.Rows.Length}"].Borders[ExcelBordersIndex.EdgeRight].LineStyle = ExcelLineStyle.Medium;
