@@ -717,18 +717,18 @@ namespace WelraBex.Modules.GeneralLedger
     /// </summary>
     private void SetTrendValues(Budget newrow)
     {
-        newrow.T1 = newrow.T2 = newrow.T3 = newrow.T4 = newrow.T5 = newrow.T6 = newrow.T7 = newrow.T8 = (decimal?)8.3333m;
-        newrow.T9 = newrow.T10 = newrow.T11 = newrow.T12 = (decimal?)8.3334m;
-        newrow.T13 = newrow.T14 = newrow.T15 = newrow.T16 = newrow.T17 = newrow.T18 = newrow.T19 = newrow.T20 = (decimal?)8.3333m;
-        newrow.T21 = newrow.T22 = newrow.T23 = newrow.T24 = (decimal?)8.3334m;
-        newrow.T25 = newrow.T26 = newrow.T27 = newrow.T28 = newrow.T29 = newrow.T30 = newrow.T31 = newrow.T32 = (decimal?)8.3333m;
-        newrow.T33 = newrow.T34 = newrow.T35 = newrow.T36 = (decimal?)8.3334m;
-        newrow.T37 = newrow.T38 = newrow.T39 = newrow.T40 = newrow.T41 = newrow.T42 = newrow.T43 = newrow.T44 = (decimal?)8.3333m;
-        newrow.T45 = newrow.T46 = newrow.T47 = newrow.T48 = (decimal?)8.3334m;
-        newrow.T49 = newrow.T50 = newrow.T51 = newrow.T52 = newrow.T53 = newrow.T54 = newrow.T55 = newrow.T56 = (decimal?)8.3333m;
-        newrow.T57 = newrow.T58 = newrow.T59 = newrow.T60 = (decimal?)8.3334m;
-        newrow.T61 = newrow.T62 = newrow.T63 = newrow.T64 = newrow.T65 = newrow.T66 = newrow.T67 = newrow.T68 = (decimal?)8.3333m;
-        newrow.T69 = newrow.T70 = newrow.T71 = newrow.T72 = (decimal?)8.3334m;
+        newrow.T1 = newrow.T2 = newrow.T3 = newrow.T4 = newrow.T5 = newrow.T6 = newrow.T7 = newrow.T8 = 8.3333m;
+        newrow.T9 = newrow.T10 = newrow.T11 = newrow.T12 = 8.3334m;
+        newrow.T13 = newrow.T14 = newrow.T15 = newrow.T16 = newrow.T17 = newrow.T18 = newrow.T19 = newrow.T20 = 8.3333m;
+        newrow.T21 = newrow.T22 = newrow.T23 = newrow.T24 = 8.3334m;
+        newrow.T25 = newrow.T26 = newrow.T27 = newrow.T28 = newrow.T29 = newrow.T30 = newrow.T31 = newrow.T32 = 8.3333m;
+        newrow.T33 = newrow.T34 = newrow.T35 = newrow.T36 = 8.3334m;
+        newrow.T37 = newrow.T38 = newrow.T39 = newrow.T40 = newrow.T41 = newrow.T42 = newrow.T43 = newrow.T44 = 8.3333m;
+        newrow.T45 = newrow.T46 = newrow.T47 = newrow.T48 = 8.3334m;
+        newrow.T49 = newrow.T50 = newrow.T51 = newrow.T52 = newrow.T53 = newrow.T54 = newrow.T55 = newrow.T56 = 8.3333m;
+        newrow.T57 = newrow.T58 = newrow.T59 = newrow.T60 = 8.3334m;
+        newrow.T61 = newrow.T62 = newrow.T63 = newrow.T64 = newrow.T65 = newrow.T66 = newrow.T67 = newrow.T68 = 8.3333m;
+        newrow.T69 = newrow.T70 = newrow.T71 = newrow.T72 = 8.3334m;
     }
 
     /// <summary>
