@@ -895,7 +895,7 @@ public partial class FixedAssetsCalculationViewModel : GaltezaBaseViewModel
         var remainingMonths = GetMonths(adjustedStartDate, maxEndDate);
         /* Straight calculation once per month */
 
-        var monthlyDeprAmount = Round((decimal)((record.CapitalAmount ?? 0) - (record.SalvValue ?? 0)) /
+        var monthlyDeprAmount = Round(((record.CapitalAmount ?? 0) - (record.SalvValue ?? 0)) /
                                       ((record.LifeYears ?? 0) * 12), 2, AwayFromZero);
         decimal thisCumulativeDepreciation = record.CapitalAmount ?? 0;
         thisCumulativeDepreciation = thisCumulativeDepreciation - cumulativeDepreciation;
@@ -998,7 +998,7 @@ public partial class FixedAssetsCalculationViewModel : GaltezaBaseViewModel
         /*([capitalized amount] - [salvage value]) THEN 12 periods * 10 remaining years 
         / sum of the years * 12 periods = 1st period depreciation*/
         var monthlyDeprAmount = Round(
-            numberOfRemainingYears * (decimal)((record.CapitalAmount ?? 0) - (record.SalvValue ?? 0)) /
+            numberOfRemainingYears * ((record.CapitalAmount ?? 0) - (record.SalvValue ?? 0)) /
             (numberOfYears * 12), 2,
             AwayFromZero);
 
@@ -1049,7 +1049,7 @@ public partial class FixedAssetsCalculationViewModel : GaltezaBaseViewModel
             if (monthsAlreadyCalced != 12) continue;
             monthsAlreadyCalced = 0;
             numberOfRemainingYears--;
-            monthlyDeprAmount = Round(numberOfRemainingYears * (decimal)((record.CapitalAmount ?? 0) - (record.SalvValue ?? 0)) /
+            monthlyDeprAmount = Round(numberOfRemainingYears * ((record.CapitalAmount ?? 0) - (record.SalvValue ?? 0)) /
                 (numberOfYears * 12), 2, AwayFromZero);
         }
 
