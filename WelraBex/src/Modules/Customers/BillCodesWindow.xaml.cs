@@ -31,7 +31,7 @@ public partial class BillCodesWindow
 
     protected override void OnClosed(EventArgs e)
     {
-        ((CogDataGrid)MainDataGrid).Dispose();
+        MainDataGrid.Dispose();
         base.OnClosed(e);
     }
 

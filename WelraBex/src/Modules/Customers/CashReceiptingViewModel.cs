@@ -179,7 +179,7 @@ public partial class CashReceiptingViewModel : CogMaintBaseViewModel<JournalForC
         }
         // Only accounts at the full configured depth can be posted to. A partial account at a
         // higher level is rejected.
-        if (((GLAccts)creditAccount).AcctLevel != numberOfAccountLevels)
+        if (creditAccount.AcctLevel != numberOfAccountLevels)
         {
             WpfMessageBox.Show(WpfWindow!, $"The credit account{additionalLineMessagePost} must have {numberOfAccountLevels} levels.",
                 "Partial credit account", MessageBoxButton.OK, MessageBoxImage.Warning);
@@ -195,7 +195,7 @@ public partial class CashReceiptingViewModel : CogMaintBaseViewModel<JournalForC
                 _ = WpfMessageBox.Show($"No valid debit account was selected{additionalLineMessage}.", "Invalid debit account", MessageBoxButton.OK, MessageBoxImage.Warning);
                 return false;
             }
-            if (((GLAccts)debitAccount).AcctLevel != numberOfAccountLevels)
+            if (debitAccount.AcctLevel != numberOfAccountLevels)
             {
                 WpfMessageBox.Show(WpfWindow!, $"The debit account{additionalLineMessagePost} must have {numberOfAccountLevels} levels.", "Partial debit account", MessageBoxButton.OK, MessageBoxImage.Warning);
                 return false;

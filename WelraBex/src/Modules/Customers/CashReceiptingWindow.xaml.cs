@@ -18,7 +18,7 @@ public partial class CashReceiptingWindow
     /// DataContext is set before InitializeComponent so the proxy's {Binding} resolves to this view
     /// model when the resources load.
     /// </summary>
-    public CashReceiptingWindow(CashReceiptingViewModel vm) : base((CogBaseWindowViewModel)vm)
+    public CashReceiptingWindow(CashReceiptingViewModel vm) : base(vm)
     {
         DataContext = vm;
         CashViewModel = vm;

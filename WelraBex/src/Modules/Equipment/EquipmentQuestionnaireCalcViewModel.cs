@@ -301,7 +301,7 @@ public partial class EquipmentQuestionnaireCalcViewModel : GaltezaBaseViewModel
                     newRow.PurchaseYear = DefaultPurchaseDate.Year;
                 }
 
-                newRow.ModelYear = (int?)(row.ModelYear ?? 0);
+                newRow.ModelYear = row.ModelYear ?? 0;
                 newRow.PurchasePrice = row.PurchasePrice ?? 0;
                 if (AddValueAdded)
                 {

@@ -27,8 +27,8 @@ namespace WelraBex.Modules.Equipment
         /// </summary>
         public void BeginDataGridInit()
         {
-            (ReadingsDataGrid.View as Syncfusion.Data.ISupportInitialize).BeginInit(true);
-            (ErrorsDataGrid.View as Syncfusion.Data.ISupportInitialize).BeginInit(true);
+            ReadingsDataGrid.View.BeginInit(true);
+            ErrorsDataGrid.View.BeginInit(true);
         }
         /// <summary>
         /// Resumes both views, then resets and refreshes column sizing so auto widths are
@@ -36,8 +36,8 @@ namespace WelraBex.Modules.Equipment
         /// </summary>
         public void EndDataGridInit()
         {
-            (ReadingsDataGrid.View as Syncfusion.Data.ISupportInitialize).EndInit();
-            (ErrorsDataGrid.View as Syncfusion.Data.ISupportInitialize).EndInit();
+            ReadingsDataGrid.View.EndInit();
+            ErrorsDataGrid.View.EndInit();
             ReadingsDataGrid.GridColumnSizer.ResetAutoCalculationforAllColumns();
             ReadingsDataGrid.GridColumnSizer.Refresh();
             ErrorsDataGrid.GridColumnSizer.ResetAutoCalculationforAllColumns();

@@ -281,8 +281,8 @@ public partial class UpdateStateRentalRateViewModel : GaltezaBaseViewModel
             }
             // The same file rate is proposed for both the regular and state rate; the user can
             // edit either before updating.
-            NewRegularRate = (decimal?)rate;
-            NewStateRate = (decimal?)rate;
+            NewRegularRate = rate;
+            NewStateRate = rate;
         }
     }
 

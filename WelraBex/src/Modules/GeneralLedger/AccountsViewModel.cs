@@ -100,14 +100,14 @@ public partial class AccountsViewModel : CogMaintBaseViewModel<GLAccts>
         };
 
         // Set account size relative to main window
-        if ( ((Window)window).Owner?.Content is FrameworkElement contentArea)
+        if ( window.Owner?.Content is FrameworkElement contentArea)
         {
-            ((FrameworkElement)window).Width = contentArea.ActualWidth - 60;
-            ((FrameworkElement)window).Height = contentArea.ActualHeight - 60;
+            window.Width = contentArea.ActualWidth - 60;
+            window.Height = contentArea.ActualHeight - 60;
         }
  
         //Update account properties
-        if (((Window)window).ShowDialog() == true && window.SelectedAccount != null)
+        if (window.ShowDialog() == true && window.SelectedAccount != null)
         {
             var selectedAccount = window.SelectedAccount;
             // The tree returns its own instance; the matching grid row is looked up by id so the
@@ -895,7 +895,7 @@ public partial class AccountsViewModel : CogMaintBaseViewModel<GLAccts>
 
             IsAdding = true;
 
-            ((WahooRecord)CurrentItem).WahooModified = WahooRecordStatus.Inserted;
+            CurrentItem.WahooModified = WahooRecordStatus.Inserted;
         }
         catch (Exception ex)
         {

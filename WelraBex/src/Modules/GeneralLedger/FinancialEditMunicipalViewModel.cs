@@ -317,7 +317,7 @@ public partial class FinancialEditMunicipalViewModel : GaltezaBaseViewModel
 
         if (SelectedMainTab == (int)FdDataTabIndex.Budget)
         {
-            var grid = ((FrameworkElement)WpfWindow).FindName("budgetgrid") as SfDataGrid;
+            var grid = WpfWindow.FindName("budgetgrid") as SfDataGrid;
 
             if (grid is not null)
             {

@@ -27,7 +27,7 @@ namespace WelraBex.Modules.GeneralLedger
         /// </summary>
         protected override void OnClosed(EventArgs e)
         {
-            ((SfDataGrid)BankRecTransGrid).Dispose();
+            BankRecTransGrid.Dispose();
             base.OnClosed(e);
         }
     }

@@ -1160,7 +1160,7 @@ public partial class ImportBarcodeViewModel : GaltezaBaseViewModel
             (barCodeTrans.WOLinesRecord.WONbr != barCodeTrans.RefValueOne
              || barCodeTrans.WOLinesRecord.WOLineNbr != barCodeTrans.WOLine))
         {
-            barCodeTrans.RefValueOne = (int)barCodeTrans.WOLinesRecord.WONbr;
+            barCodeTrans.RefValueOne = barCodeTrans.WOLinesRecord.WONbr;
             barCodeTrans.WOLine = barCodeTrans.WOLinesRecord.WOLineNbr;
             ValidateBarcodeTransAsync(barCodeTrans);
         }
@@ -2019,7 +2019,7 @@ public partial class ImportBarcodeViewModel : GaltezaBaseViewModel
         {
             case 0:
                 WelraBex.Common.InventoryOnHand? onhand =
-                    await CogMsdbHelpers.GetInventoryOnHand(WahooConnection, null, (int)bctrans.InvCodeId,
+                    await CogMsdbHelpers.GetInventoryOnHand(WahooConnection, null, bctrans.InvCodeId,
                         true, true, false, false).ConfigureAwait(false);
 
                 if (onhand != null)
@@ -2050,7 +2050,7 @@ public partial class ImportBarcodeViewModel : GaltezaBaseViewModel
 
             case 2:
                 onhand =
-                    await CogMsdbHelpers.GetInventoryOnHand(WahooConnection, null, (int)bctrans.InvCodeId,
+                    await CogMsdbHelpers.GetInventoryOnHand(WahooConnection, null, bctrans.InvCodeId,
                         true, true, false, false).ConfigureAwait(false);
 
                 if (onhand != null)

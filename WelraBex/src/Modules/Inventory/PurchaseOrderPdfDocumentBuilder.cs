@@ -1130,7 +1130,7 @@ public class PurchaseOrderPdfDocumentBuilder : PdfFormBuilderBase
 
         var height = (20 + (22 * AppSettings.SysPOApprove));
 
-        var height1 = 792 - (int) height;
+        var height1 = 792 - height;
 
         RectangleF rect1 = new(0, height1, 612, height);
 

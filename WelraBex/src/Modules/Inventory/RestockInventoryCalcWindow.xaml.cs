@@ -23,7 +23,7 @@ namespace WelraBex.Modules.Inventory
         public RestockInventoryCalcWindow(RestockInventoryCalcViewModel vm) : base(vm)
         {
             DataContext = vm;
-            RSIViewModel = vm as RestockInventoryCalcViewModel;
+            RSIViewModel = vm;
             InitializeComponent();
         }
         /// <summary>
