@@ -1164,11 +1164,11 @@ public partial class WorkOrderViewModel : CogMaintBaseViewModel<WoWSearchFields>
                 await equMeterTable.PrepareWahooQueryAndReadResults($"SELECT * FROM {nameof(EquMeter)} WHERE EquId = {param.EquId}");
                 // Meter type 2 is read as hours and type 1 as miles, matching MeterTypes.Hours and
                 // MeterTypes.Miles used when the readings are written back below.
-                wowmrw.CurrentHours = equMeterTable.Rows.FirstOrDefault(rw => rw.MeterType == 2)?.Value;
+                wowmrw.CurrentHours = equMeterTable.Rows.FirstOrDefault(rw => rw.MeterType == (int)MeterTypes.Hours)?.Value;
                 // With no task reading, the closing value defaults to the current meter value, so
                 // the dialog opens with a figure already filled in.
                 wowmrw.ClosingHours ??= wowmrw.CurrentHours == null ? null : wowmrw.CurrentHours;
-                wowmrw.CurrentMiles = equMeterTable.Rows.FirstOrDefault(rw => rw.MeterType == 1)?.Value;
+                wowmrw.CurrentMiles = equMeterTable.Rows.FirstOrDefault(rw => rw.MeterType == (int)MeterTypes.Miles)?.Value;
                 wowmrw.ClosingMiles ??= wowmrw.CurrentMiles == null ? null : wowmrw.CurrentMiles;
 
                 if (wowmrw.ShowDialog() != true) return false;

@@ -1858,7 +1858,7 @@ public partial class ImportBarcodeViewModel : GaltezaBaseViewModel
 
                         EquMeter? milemeter =
                             _equMeterTable.Rows.FirstOrDefault(fd =>
-                                fd.EquId == bctrans.EquipmentRecord.EquipmenId && fd.MeterType == 1);
+                                fd.EquId == bctrans.EquipmentRecord.EquipmenId && fd.MeterType == (int)MeterTypes.Miles);
 
                         if (milemeter != null)
                         {
@@ -1895,7 +1895,7 @@ public partial class ImportBarcodeViewModel : GaltezaBaseViewModel
                     {
                         EquMeter? hourmeter =
                             _equMeterTable.Rows.FirstOrDefault(fd =>
-                                fd.EquId == bctrans.EquipmentRecord.EquipmenId && fd.MeterType == 2);
+                                fd.EquId == bctrans.EquipmentRecord.EquipmenId && fd.MeterType == (int)MeterTypes.Hours);
 
                         if (hourmeter != null)
                         {
