@@ -108,7 +108,7 @@ namespace WelraBex.Modules.GeneralLedger
         [RelayCommand]
         private async Task AddNewLineAsync()
         {
-            if (Cbvm?.SelectedMainTab == 1)
+            if (Cbvm?.SelectedMainTab == (int)FdDataTabIndex.Adjustments)
             {
                 if (SelectedBudgetLine?.Account == null)
                 {
@@ -504,7 +504,7 @@ namespace WelraBex.Modules.GeneralLedger
                 SelectedBudgetLine = new FdBudget();
 
                 // Budget Line control mode
-                if (Cbvm.SelectedMainTab == 1)
+                if (Cbvm.SelectedMainTab == (int)FdDataTabIndex.Adjustments)
                 {
                     this.OnBudgetLine = false;
                     this.BoxText = "Please select a budget line to adjust.";
