@@ -124,24 +124,24 @@ namespace WelraBex.Modules.GeneralLedger
 
             foreach (var t in BudgetTable.Rows)
             {
-                var t1 = glAcctData?.GetGlAcctsFromId(t.GlAcctId);
-                if (t1 == null)
+                var account = glAcctData?.GetGlAcctsFromId(t.GlAcctId);
+                if (account == null)
                     continue;
 
                 // Only budget rows whose account leads to an expense (X) or revenue (R)
                 // bottom-level account get display fields filled.
-                if (!IsAnyType(t1, "X") && !IsAnyType(t1, "R"))
+                if (!IsAnyType(account, "X") && !IsAnyType(account, "R"))
                     continue;
 
-                t.DisplayAccount = t1.DisplayAccount;
-                t.Account = t1;
+                t.DisplayAccount = account.DisplayAccount;
+                t.Account = account;
 
-                t.Name = t1.AcctName;
+                t.Name = account.AcctName;
                 // An empty account name falls back to the nearest named ancestor, up to three
                 // levels up.
-                if (string.IsNullOrEmpty(t1.AcctName))
+                if (string.IsNullOrEmpty(account.AcctName))
                 {
-                    var p = t1.Parent;
+                    var p = account.Parent;
                     if (p != null)
                     {
                         if (!string.IsNullOrEmpty(p.AcctName))
