@@ -503,7 +503,7 @@ public partial class FinancialStatementViewModel(ILogger<FinancialStatementViewM
 			// First expense row. Month sheets reproduce the same row arithmetic, so both layouts
 			// reach the same first expense row number only while this sequence (blank, total,
 			// Expense header, then rows) is kept.
-			int expensestatrt = rowctr;
+			int expenseStartRow = rowctr;
 			foreach (var row in orginalbudgetlines)
 			{
 				if (row.IsExpense  && row.Account is not null)
@@ -575,9 +575,9 @@ public partial class FinancialStatementViewModel(ILogger<FinancialStatementViewM
 			//total rows for expense
 			rowctr++;
 			budgetsheet[$"B{rowctr}"].Text = "Expense Total: ";
-			budgetsheet[$"C{rowctr}"].Formula = "=SUM(C" + expensestatrt + ":C" + (rowctr - 1) + ")";
-			budgetsheet[$"D{rowctr}"].Formula = "=SUM(D" + expensestatrt + ":D" + (rowctr - 1) + ")";
-			budgetsheet[$"E{rowctr}"].Formula = "=SUM(E" + expensestatrt + ":E" + (rowctr - 1) + ")";
+			budgetsheet[$"C{rowctr}"].Formula = "=SUM(C" + expenseStartRow + ":C" + (rowctr - 1) + ")";
+			budgetsheet[$"D{rowctr}"].Formula = "=SUM(D" + expenseStartRow + ":D" + (rowctr - 1) + ")";
+			budgetsheet[$"E{rowctr}"].Formula = "=SUM(E" + expenseStartRow + ":E" + (rowctr - 1) + ")";
 			budgetsheet[$"F{rowctr}"].Formula = $"=E{rowctr}-(C{rowctr}+D{rowctr})";
 			budgetsheet[$"G{rowctr}"].Formula = $"=IF(C{rowctr}+D{rowctr}=0,,(E{rowctr}/(C{rowctr}+D{rowctr}))-1)";
 	        budgetsheet[$"G{rowctr}"].NumberFormat = "0.00%";
@@ -586,21 +586,21 @@ public partial class FinancialStatementViewModel(ILogger<FinancialStatementViewM
 	        // formulas written just above.
 	        if (SelectedFinancial.DetailMode)
 	        {
-				budgetsheet[$"E{rowctr}"].Formula = "=SUM(E" + expensestatrt + ":E" + (rowctr - 1) + ")";
-				budgetsheet[$"F{rowctr}"].Formula = "=SUM(F" + expensestatrt + ":F" + (rowctr - 1) + ")";
-				budgetsheet[$"G{rowctr}"].Formula = "=SUM(G" + expensestatrt + ":G" + (rowctr - 1) + ")";
-				budgetsheet[$"H{rowctr}"].Formula = "=SUM(H" + expensestatrt + ":H" + (rowctr - 1) + ")";
-				budgetsheet[$"I{rowctr}"].Formula = "=SUM(I" + expensestatrt + ":I" + (rowctr - 1) + ")";
-				budgetsheet[$"J{rowctr}"].Formula = "=SUM(J" + expensestatrt + ":J" + (rowctr - 1) + ")";
-				budgetsheet[$"K{rowctr}"].Formula = "=SUM(K" + expensestatrt + ":K" + (rowctr - 1) + ")";
-				budgetsheet[$"L{rowctr}"].Formula = "=SUM(L" + expensestatrt + ":L" + (rowctr - 1) + ")";
-				budgetsheet[$"M{rowctr}"].Formula = "=SUM(M" + expensestatrt + ":M" + (rowctr - 1) + ")";
-				budgetsheet[$"N{rowctr}"].Formula = "=SUM(N" + expensestatrt + ":N" + (rowctr - 1) + ")";
+				budgetsheet[$"E{rowctr}"].Formula = "=SUM(E" + expenseStartRow + ":E" + (rowctr - 1) + ")";
+				budgetsheet[$"F{rowctr}"].Formula = "=SUM(F" + expenseStartRow + ":F" + (rowctr - 1) + ")";
+				budgetsheet[$"G{rowctr}"].Formula = "=SUM(G" + expenseStartRow + ":G" + (rowctr - 1) + ")";
+				budgetsheet[$"H{rowctr}"].Formula = "=SUM(H" + expenseStartRow + ":H" + (rowctr - 1) + ")";
+				budgetsheet[$"I{rowctr}"].Formula = "=SUM(I" + expenseStartRow + ":I" + (rowctr - 1) + ")";
+				budgetsheet[$"J{rowctr}"].Formula = "=SUM(J" + expenseStartRow + ":J" + (rowctr - 1) + ")";
+				budgetsheet[$"K{rowctr}"].Formula = "=SUM(K" + expenseStartRow + ":K" + (rowctr - 1) + ")";
+				budgetsheet[$"L{rowctr}"].Formula = "=SUM(L" + expenseStartRow + ":L" + (rowctr - 1) + ")";
+				budgetsheet[$"M{rowctr}"].Formula = "=SUM(M" + expenseStartRow + ":M" + (rowctr - 1) + ")";
+				budgetsheet[$"N{rowctr}"].Formula = "=SUM(N" + expenseStartRow + ":N" + (rowctr - 1) + ")";
 			}
 			rowctr++;
 			// Formats are applied down to the sheet's last row, so cells written later in these
 			// columns are formatted too.
-			budgetsheet[$"I{expensestatrt}:I{budgetsheet.Rows.Length}"].NumberFormat = "_(* #,##0.00_);_(* (#,##0.00);_(* \"-\"??_);_(@_)";
+			budgetsheet[$"I{expenseStartRow}:I{budgetsheet.Rows.Length}"].NumberFormat = "_(* #,##0.00_);_(* (#,##0.00);_(* \"-\"??_);_(@_)";
 			budgetsheet[$"C4:F{budgetsheet.Rows.Length}"].NumberFormat = "_(* #,##0.00_);_(* (#,##0.00);_(* \"-\"??_);_(@_)";
 			budgetsheet[$"E2:E{budgetsheet.Rows.Length}"].Borders[ExcelBordersIndex.EdgeRight].LineStyle = ExcelLineStyle.Medium;
 			budgetsheet.UsedRange.AutofitColumns();
@@ -1429,7 +1429,7 @@ public partial class FinancialStatementViewModel(ILogger<FinancialStatementViewM
 			}
 			var fringerowctr = rowcounter;
 			rowcounter++;
-			var expensestatrt = rowcounter;
+			var expenseStartRow = rowcounter;
 			if (budgetrows is not null)
 			{
 				foreach (var row in budgetrows)
@@ -1516,15 +1516,15 @@ public partial class FinancialStatementViewModel(ILogger<FinancialStatementViewM
 				}
 			}
 			sheet[$"B{rowcounter.ToString()}"].Text = "Expense Total: ";
-			sheet[$"C{rowcounter.ToString()}"].Formula = "=SUM(C" + expensestatrt + ":C" + (rowcounter - 1) + ")";
-			sheet[$"D{rowcounter.ToString()}"].Formula = "=SUM(D" + expensestatrt + ":D" + (rowcounter - 1) + ")";
-			sheet[$"E{rowcounter.ToString()}"].Formula = "=SUM(E" + expensestatrt + ":E" + (rowcounter - 1) + ")";
+			sheet[$"C{rowcounter.ToString()}"].Formula = "=SUM(C" + expenseStartRow + ":C" + (rowcounter - 1) + ")";
+			sheet[$"D{rowcounter.ToString()}"].Formula = "=SUM(D" + expenseStartRow + ":D" + (rowcounter - 1) + ")";
+			sheet[$"E{rowcounter.ToString()}"].Formula = "=SUM(E" + expenseStartRow + ":E" + (rowcounter - 1) + ")";
 			sheet[$"F{rowcounter}"].Formula = $"=E{rowcounter}-(C{rowcounter}+D{rowcounter})";
 			sheet[$"G{rowcounter}"].Formula = $"=IF(C{rowcounter}+D{rowcounter}=0,,(E{rowcounter}/(C{rowcounter}+D{rowcounter}))-1)";
 			sheet[$"G{rowcounter}"].NumberFormat = "0.00%";
 			sheet[$"B{rowcounter}:G{rowcounter}"].CellStyle.Font.Bold = true;
-			sheet[$"C{expensestatrt}:F{sheet.Rows.Length}"].NumberFormat = "_(* #,##0.00_);_(* (#,##0.00);_(* \"-\"??_);_(@_)";
-			sheet[$"I{expensestatrt}:I{sheet.Rows.Length}"].NumberFormat = "_(* #,##0.00_);_(* (#,##0.00);_(* \"-\"??_);_(@_)";
+			sheet[$"C{expenseStartRow}:F{sheet.Rows.Length}"].NumberFormat = "_(* #,##0.00_);_(* (#,##0.00);_(* \"-\"??_);_(@_)";
+			sheet[$"I{expenseStartRow}:I{sheet.Rows.Length}"].NumberFormat = "_(* #,##0.00_);_(* (#,##0.00);_(* \"-\"??_);_(@_)";
 			sheet[$"E4:E{sheet.Rows.Length}"].Borders[ExcelBordersIndex.EdgeRight].LineStyle = ExcelLineStyle.Medium;
 			sheet.UsedRange.AutofitColumns();
 		}
