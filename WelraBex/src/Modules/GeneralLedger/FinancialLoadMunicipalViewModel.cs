@@ -142,7 +142,7 @@ namespace WelraBex.Modules.GeneralLedger
 
                         // Reloading turns the cleared fund back into a not-created placeholder
                         // row.
-                        await LoadGridDateAsync();
+                        await LoadGridDataAsync();
 
                         HideBusy();
 
@@ -197,17 +197,17 @@ namespace WelraBex.Modules.GeneralLedger
             financialIdInUse = SelectedFund.FinancialId;
 
             //Refresh the grid so the status is updated
-            await LoadGridDateAsync();
+            await LoadGridDataAsync();
         }
 
         void ResetGrid()
         {
-            // Starts the load on the UI context without blocking; LoadGridDateAsync handles its
+            // Starts the load on the UI context without blocking; LoadGridDataAsync handles its
             // own errors.
-            _ = LoadGridDateAsync();
+            _ = LoadGridDataAsync();
         }
 
-        async Task LoadGridDateAsync()
+        async Task LoadGridDataAsync()
         {
             try
             {
@@ -350,7 +350,7 @@ namespace WelraBex.Modules.GeneralLedger
                 }
 
                 //Load grid data
-                await LoadGridDateAsync();
+                await LoadGridDataAsync();
 
                 HideBusy();
             }

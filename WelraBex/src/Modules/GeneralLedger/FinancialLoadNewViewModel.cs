@@ -211,7 +211,7 @@ namespace WelraBex.Modules.GeneralLedger
             newFinancial.FiscalYear = (StaticData.SysFiscalYearStartDate ?? DateTime.Now).AddYears(1);
             // FiscalYearInt names the year in which the fiscal year ends. A start of 07/01/2024
             // ends 06/30/2025, so it is 2025. A start of 01/01/2024 ends 12/31/2024, so it stays
-            // 2024. The same rule appears below and in LoadGridDateAsync.
+            // 2024. The same rule appears below and in LoadGridDataAsync.
             if ((newFinancial.FiscalYear.AddYears(1).AddDays(-1)).Year > newFinancial.FiscalYear.Year)
             {
                 newFinancial.FiscalYearInt = newFinancial.FiscalYear.Year + 1;
@@ -651,7 +651,7 @@ namespace WelraBex.Modules.GeneralLedger
             // open.
             _financialIdInUse = param.FinancialId;
             // Reloads the list after opening the editor and keeps the current selection.
-            await LoadGridDateAsync();
+            await LoadGridDataAsync();
         }
 
         /// <summary>
@@ -659,7 +659,7 @@ namespace WelraBex.Modules.GeneralLedger
         /// fields. It restores the previous selection by id, because the rows are new objects after
         /// the reload.
         /// </summary>
-        private async Task LoadGridDateAsync()
+        private async Task LoadGridDataAsync()
         {
             // The id is captured before the reload replaces the row objects.
             int? holdSelectedFinancialId = SelectedFinancial?.FinancialId;
@@ -951,7 +951,7 @@ namespace WelraBex.Modules.GeneralLedger
                 {
                     await _glAcctData.LoadDataAsync(WahooConnection);
                 }
-                await LoadGridDateAsync();
+                await LoadGridDataAsync();
 
                 HideBusy(false);
             }

@@ -143,7 +143,7 @@ namespace WelraBex.Modules.GeneralLedger
                         await this.FinancialTable.UpdateAsync();
                         // Reload rebuilds the list so the cleared year reappears as an uncreated
                         // placeholder row.
-                        await LoadGridDateAsync();
+                        await LoadGridDataAsync();
                         HideBusy();
                         WpfMessageBox.Show(WpfWindow, " Financials cleared successfully.", "Financial cleared",
                             MessageBoxButton.OK, MessageBoxImage.Information);
@@ -216,13 +216,13 @@ namespace WelraBex.Modules.GeneralLedger
             // Recorded after opening so the clear command refuses to delete this budget while its
             // edit window is open.
             financialIdInUse = SelectedFund.FinancialId;
-            await LoadGridDateAsync();
+            await LoadGridDataAsync();
         }
 
         /// <summary>
         /// Loads the grid with data from the database.
         /// </summary>
-        private async Task LoadGridDateAsync()
+        private async Task LoadGridDataAsync()
         {
             try
             {
@@ -413,7 +413,7 @@ namespace WelraBex.Modules.GeneralLedger
                     return;
                 }
 
-                await LoadGridDateAsync();
+                await LoadGridDataAsync();
                 HideBusy();
             }
             catch (Exception ex)
