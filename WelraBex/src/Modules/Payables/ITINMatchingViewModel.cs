@@ -397,7 +397,7 @@ namespace WelraBex.Modules.Payables
                         continue;
                     }
 
-                    if (t.TaxIdType == 2)
+                    if (t.TaxIdType == (int)Galteza.Data.Enums.TaxIdTypes.Ssn)
                     {
                         t.TinType = "SSN";
                         // Type 2 is checked as an SSN. Every other type, including values outside
@@ -410,7 +410,7 @@ namespace WelraBex.Modules.Payables
                     }
                     else
                     {
-                        t.TinType = t.TaxIdType == 1 ? "EIN" : "Unknown";
+                        t.TinType = t.TaxIdType == (int)Galteza.Data.Enums.TaxIdTypes.Ein ? "EIN" : "Unknown";
                         if (Validators.IsValidEin(t.VndFederalIDNbr ?? string.Empty) is false)
                         {
                             t.ErrorMessage = "Invalid EIN";
