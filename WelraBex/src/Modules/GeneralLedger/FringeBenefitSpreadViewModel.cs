@@ -133,9 +133,7 @@ public partial class FringeBenefitSpreadViewModel : GaltezaBaseViewModel
                          $" AND Acct1 = '{creditAcct1.Replace("'", "''")}'" +
                          $" AND EffDate = '{effDate:s}'";
 
-        int? rt = await WahooConnection.ExecuteScalerAsync<int?>(sqlStmt);
-
-        return rt;
+        return await WahooConnection.ExecuteScalerAsync<int?>(sqlStmt);
     }
 
     /// <summary>
