@@ -69,8 +69,7 @@ public static partial class HelperFunctions
 
         // Year and quarter digit are joined with no separator, so May 2024 gives "20242"; the
         // empty arm is unreachable because Month is always 1 to 12.
-        string directory = $"{entryDate.Year}{quarter}";
-        return directory; 
+        return $"{entryDate.Year}{quarter}";
     }
 
     public static int? HasDuplicates(string originalFilename, DateTime fileDate, long fileSize, int pageCount, WahooTable<DocumentFile> metadataTable)

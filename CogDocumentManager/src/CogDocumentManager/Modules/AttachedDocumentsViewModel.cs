@@ -225,9 +225,8 @@ namespace CogDocumentManager.Modules
                             string filePath = document.FilePath;
                             if (string.IsNullOrEmpty(filePath))
                                 continue;
-                            string strTest = string.Empty;
                             fileId = (await _fileManager.AddDocumentManagerFileAsync(filePath,
-                                StaticData.GaltezaUserId, _scanDocDescription, strTest,
+                                StaticData.GaltezaUserId, _scanDocDescription, string.Empty,
                                 parentId, SelectedRecord.Soe!)!).FileId;
                         }
                         else

@@ -59,9 +59,8 @@ public partial class DocumentLinkForDisplay1 : DocumentLinks
         {
             // Alignment 50 pads on the left to at least 50 characters and never truncates. Trim
             // then removes that padding, so longer text comes back whole.
-            string temp = $"{EntryDate:MM/dd/yyyy} {DocumentFileId} {Description}";
-            string temp2 = $"{temp,50}".Trim();
-            return temp2;
+            string text = $"{EntryDate:MM/dd/yyyy} {DocumentFileId} {Description}";
+            return $"{text,50}".Trim();
         }
     }
 
