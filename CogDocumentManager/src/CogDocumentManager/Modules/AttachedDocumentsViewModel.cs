@@ -555,9 +555,9 @@ namespace CogDocumentManager.Modules
                 {
                     // The native driver UI handles its own cancel, so this token is never
                     // cancelled.
-                    var token = new CancellationTokenSource();
-                    var cts = token.Token;
-                    await DoScanAsync(null, cts);
+                    var tokenSource = new CancellationTokenSource();
+                    var token = tokenSource.Token;
+                    await DoScanAsync(null, token);
                 }
                 else
                 {
