@@ -142,7 +142,7 @@ namespace CogDocumentManager
 			}
 
 			ContextMenuStrip menu = new ContextMenuStrip();
-			_ = menu.Items.Add("Exit", null, astupidOnClick);
+			_ = menu.Items.Add("Exit", null, ExitMenuItem_Click);
 			ni.ContextMenuStrip = menu;
 
 			// Queued on the dispatcher so startup returns first and the async host start and shell
@@ -154,7 +154,7 @@ namespace CogDocumentManager
 			});
 		}
 
-		private void astupidOnClick(object sender, EventArgs e)
+		private void ExitMenuItem_Click(object sender, EventArgs e)
 		{
 			Shutdown();
 		}
