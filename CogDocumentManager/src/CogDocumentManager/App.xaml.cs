@@ -506,7 +506,7 @@ namespace CogDocumentManager
 										continue;
 									case DocumentCommands.ManageLinksHover:
 
-										bool isWindowOpen1 = false;
+										bool isManageLinksWindowOpen = false;
 
 										// Before we go put the link management window open, we need to check if its already open... 
 										Current.Dispatcher.Invoke(() =>
@@ -530,7 +530,7 @@ namespace CogDocumentManager
 															aWindow.Topmost = true;
 															aWindow.Topmost = false;
 
-															isWindowOpen1 = true;
+															isManageLinksWindowOpen = true;
 															return;
 														}
 													}
@@ -538,7 +538,7 @@ namespace CogDocumentManager
 											}
 										});
 
-										if (isWindowOpen1)
+										if (isManageLinksWindowOpen)
 										{
 											continue;
 										}
