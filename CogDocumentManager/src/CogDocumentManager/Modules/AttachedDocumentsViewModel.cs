@@ -335,28 +335,28 @@ namespace CogDocumentManager.Modules
         {
             if (SelectedRecord == null)
                 return;
-            var wh = App.GetIoC().GetService<AttachExistingDocumentsWindow>();
-            if (wh == null)
+            var existingDocsWindow = App.GetIoC().GetService<AttachExistingDocumentsWindow>();
+            if (existingDocsWindow == null)
                 return;
-            wh.Owner = WpfWindow;
-            wh.Tag = SelectedRecord.Soe;
-            wh.WindowStartupLocation = WindowStartupLocation.CenterOwner;
-            wh.SaveWindowPosition = false;
-            wh.ShowMinimizeButton = false;
-            if (wh.ShowDialog() != true)
+            existingDocsWindow.Owner = WpfWindow;
+            existingDocsWindow.Tag = SelectedRecord.Soe;
+            existingDocsWindow.WindowStartupLocation = WindowStartupLocation.CenterOwner;
+            existingDocsWindow.SaveWindowPosition = false;
+            existingDocsWindow.ShowMinimizeButton = false;
+            if (existingDocsWindow.ShowDialog() != true)
                 return;
-            if (wh.SelectedDocs == null)
+            if (existingDocsWindow.SelectedDocs == null)
                 return;
             ShowBusy("Adding files to document manager");
             DocumentsToAddList.Clear();
             // Only DisplayDocumentItem selections can be linked, and any other object is skipped.
-            foreach (object selectedDoc in wh.SelectedDocs)
+            foreach (object selectedDoc in existingDocsWindow.SelectedDocs)
             {
-                if (selectedDoc is not DisplayDocumentItem wp)
+                if (selectedDoc is not DisplayDocumentItem documentItem)
                     continue;
                 // A null path with a real file id marks a link to an existing file, so nothing is
                 // uploaded on save.
-                DocumentsToAddList.Add(new DocumentToAdd(null, wp.DisplayName, _defaultCategory, SelectedRecord.RefDate, wp.DocumentFileId));
+                DocumentsToAddList.Add(new DocumentToAdd(null, documentItem.DisplayName, _defaultCategory, SelectedRecord.RefDate, documentItem.DocumentFileId));
             }
 
             IsSettingCategory = true;
@@ -368,7 +368,7 @@ namespace CogDocumentManager.Modules
         {
             if (SelectedRecord == null)
                 return;
-            var sloadParms = new ScanLoadParameters
+            var scanParameters = new ScanLoadParameters
             {
                 OwnerRecord = SelectedRecord,
                 ParentDocumentId = parentDocId,
@@ -377,7 +377,7 @@ namespace CogDocumentManager.Modules
             };
             try
             {
-                GaltezaWindowService.CogShowDialog<ScanWindow>(WpfWindow, sloadParms);
+                GaltezaWindowService.CogShowDialog<ScanWindow>(WpfWindow, scanParameters);
             }
             catch (Exception e)
             {
