@@ -1223,8 +1223,8 @@ namespace CogDocumentManager.Modules
                         // appended after them.
                         scanningContext.SetUpWin32Worker();
 
-                        var devices2 = await _scanController.GetDeviceList(Driver.Twain);
-                        foreach (ScanDevice dev in devices2)
+                        var twainDevices = await _scanController.GetDeviceList(Driver.Twain);
+                        foreach (ScanDevice dev in twainDevices)
                         {
                             DeviceList.Add(dev);
                         }
