@@ -410,18 +410,18 @@ namespace CogDocumentManager.Modules
 
                         if (DocumentLinkTable.Rows.Any())
                         {
-                            var casestring = "";
+                            var fileIdList = "";
                             // The query is rebuilt and run again for each link, adding one more id
                             // each time. The last run, with every id in the list, is the one left
                             // in the table.
                             foreach (var link in DocumentLinkTable.Rows)
                             {
-                                if (!string.IsNullOrEmpty(casestring))
-                                    casestring = casestring + ",";
-                                casestring = casestring + $"{link.DocumentFileId}";
+                                if (!string.IsNullOrEmpty(fileIdList))
+                                    fileIdList = fileIdList + ",";
+                                fileIdList = fileIdList + $"{link.DocumentFileId}";
                                 var query = $"SELECT * FROM DocumentFile";
-                                if (!string.IsNullOrEmpty(casestring))
-                                    query = query + " where documentfileid in (" + casestring + ")";
+                                if (!string.IsNullOrEmpty(fileIdList))
+                                    query = query + " where documentfileid in (" + fileIdList + ")";
                                 else query = query + " where documentfileid=-1";
 
                                 await DocumentFileTable.PrepareWahooQueryAndReadResults(query);
