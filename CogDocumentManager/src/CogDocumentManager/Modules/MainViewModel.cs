@@ -145,9 +145,9 @@ namespace CogDocumentManager.Modules
         /// SelectedDocument. A parameter that is not a string leaves OnEdit set.
         /// </summary>
         [RelayCommand]
-        public async Task ReturnAsync(object saveparemeter)
+        public async Task ReturnAsync(object saveParameter)
         {
-            if (saveparemeter is not String s )
+            if (saveParameter is not String s )
                 return;
             OnEdit = false;
             // Uses a case-sensitive comparison, so "false" saves instead of cancelling.
