@@ -28,33 +28,33 @@ namespace WpfSqlPerformance
             // for some servers that do not appear in SqlDataSourceEnumerator
             // we also use SqlInfoEnumerator
 
-            SqlInfoEnumerator sif = new SqlInfoEnumerator();
-            var list = sif.EnumerateSqlServers();
+            SqlInfoEnumerator infoEnumerator = new SqlInfoEnumerator();
+            var list = infoEnumerator.EnumerateSqlServers();
             // Both sources are upper-cased so the equality check below matches them regardless of
             // case.
-            foreach (var srvrtype in list.Select(element => element.ToUpper()))
+            foreach (var serverAndInstance in list.Select(element => element.ToUpper()))
             {
-                if (srvrtype == "(LOCAL)")
+                if (serverAndInstance == "(LOCAL)")
                 {
                     continue; // ignore the (local) alias
                 }
 
                 // examine server instance
-                int index = srvrtype.IndexOf("\\", StringComparison.Ordinal);
-                var server = srvrtype;
+                int index = serverAndInstance.IndexOf("\\", StringComparison.Ordinal);
+                var server = serverAndInstance;
                 var instance = "";
                 // "HOST\SQLEXPRESS" splits into "HOST" and "SQLEXPRESS". A name with no backslash,
                 // or one that starts with it, is kept whole as the server, with an empty instance.
                 if (index > 0)
                 {
-                    server = srvrtype.Substring(0, index);
-                    instance = srvrtype.Substring(index + 1);
+                    server = serverAndInstance.Substring(0, index);
+                    instance = serverAndInstance.Substring(index + 1);
                 }
 
                 // A server already found by the first enumerator is not added a second time.
-                var finder = sqls.Find(sql => sql.ServerName == server && sql.InstanceName == instance);
+                var alreadyListed = sqls.Find(sql => sql.ServerName == server && sql.InstanceName == instance);
 
-                if (finder  != null) continue;
+                if (alreadyListed  != null) continue;
                 SqlNames sqlName = new SqlNames
                 {
                     ServerName = server,
