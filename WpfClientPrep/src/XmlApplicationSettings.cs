@@ -131,11 +131,11 @@ namespace WpfClientPrep
             try
             {
                 var ser = new XmlSerializer(typeof(XmlApplicationSettings));
-                var examplarFile = new FileInfo(_applicationPathLocation + "\\" + _fileName);
+                var settingsFile = new FileInfo(_applicationPathLocation + "\\" + _fileName);
 
-                if (examplarFile.Exists)
+                if (settingsFile.Exists)
                 {
-                    using (var fs = examplarFile.OpenRead())
+                    using (var fs = settingsFile.OpenRead())
                     {
                         // The deserialized copy filled its fields through the property setters.
                         // Copying the fields directly leaves this instance's change flag
