@@ -25,7 +25,7 @@ namespace WpfDatabasePrep
         public List<ComboItems> ServerNames { get; } = [];
         public XmlApplicationSettings AppSettings;
         private bool _isDatabaseAttached = false;
-        private string _tmpProductName;
+        private string _productName;
         private string _databaseName, _databaseUser;
         public ObservableCollection<string> ProgressMessages = new();
         private SynchronizedObservableCollection<SqlDatabaseName> _sqlDatabaseNamesList;
@@ -1106,7 +1106,7 @@ namespace WpfDatabasePrep
             _databaseName = AppSettings.DataBaseName;
             _databaseUser = AppSettings.DataBaseUser;
 
-            _tmpProductName = AppSettings.ProductName;
+            _productName = AppSettings.ProductName;
 
             // Set existing values.
             var iniFile = new IniFile(Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData), @"WelraBex\", "GALTEZA.ini"));
