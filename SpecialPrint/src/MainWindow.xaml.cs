@@ -17,25 +17,25 @@ public partial class MainWindow : Window
 	{
 		try
 		{
-			App Etcher = (App)Application.Current;
+			App CurrentApp = (App)Application.Current;
 			// Zero or negative copies prints nothing, though the window still closes in finally.
-			if (Etcher.Copies <= 0)
+			if (CurrentApp.Copies <= 0)
 				return;
-			PdfControl.Load(Etcher.PdfPath);
-			PdfControl.PrinterSettings.Duplex = Etcher.Duplex;
-			PdfControl.PrinterSettings.Copies = Etcher.Copies;
+			PdfControl.Load(CurrentApp.PdfPath);
+			PdfControl.PrinterSettings.Duplex = CurrentApp.Duplex;
+			PdfControl.PrinterSettings.Copies = CurrentApp.Copies;
 			// Null keeps the printer's own orientation; only an explicit false forces portrait.
-			PdfControl.PrinterSettings.PageOrientation = Etcher.Landscape switch
+			PdfControl.PrinterSettings.PageOrientation = CurrentApp.Landscape switch
 			{
 				null => PdfViewerPrintOrientation.Default,
 				false => PdfViewerPrintOrientation.Portrait,
 				_ => PdfViewerPrintOrientation.Landscape
 			};
-			PdfControl.PrinterSettings.DocumentName = Etcher.ReportName;
+			PdfControl.PrinterSettings.DocumentName = CurrentApp.ReportName;
 			PdfControl.PrinterSettings.PageSize = PdfViewerPrintSize.Default;
 			PdfControl.PrinterSettings.ShowPrintStatusDialog = true;
-			PdfControl.Print(Etcher.PrinterName);
-			MessageBox.Show(this, $"Finished printing {Etcher.ReportName}.", "Special Print", MessageBoxButton.OK, MessageBoxImage.Information);
+			PdfControl.Print(CurrentApp.PrinterName);
+			MessageBox.Show(this, $"Finished printing {CurrentApp.ReportName}.", "Special Print", MessageBoxButton.OK, MessageBoxImage.Information);
 		}
 		catch (Exception Catch)
 		{
