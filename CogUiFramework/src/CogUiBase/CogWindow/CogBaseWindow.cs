@@ -578,8 +578,8 @@ public partial class CogBaseWindow : ChromelessWindow
                     GetType().Name + "_" + (DataContext?.GetType().Name) + ".txt");
         }
         if (!SaveWindowPosition || string.IsNullOrEmpty(_windowLocationFile)) return;
-        double visibleX = SystemParameters.VirtualScreenWidth;
-        double visibleY = SystemParameters.VirtualScreenHeight;
+        double visibleWidth = SystemParameters.VirtualScreenWidth;
+        double visibleHeight = SystemParameters.VirtualScreenHeight;
         double visibleLeft = SystemParameters.VirtualScreenLeft;
         double visibleTop = SystemParameters.VirtualScreenTop;
         try
@@ -601,10 +601,10 @@ public partial class CogBaseWindow : ChromelessWindow
             if (Left < visibleLeft) Left = visibleLeft;
             // Clamps to the virtual screen. The right and bottom bounds use width and height only,
             // so on a desktop with a non-zero origin the clamp ignores that offset.
-            if (Left + Width > visibleX)
-                Left = visibleX - Width;
-            if (Top + Height > visibleY)
-                Top = visibleY - Height;
+            if (Left + Width > visibleWidth)
+                Left = visibleWidth - Width;
+            if (Top + Height > visibleHeight)
+                Top = visibleHeight - Height;
             if (Top < visibleTop) Top = visibleTop;
         }
         catch
