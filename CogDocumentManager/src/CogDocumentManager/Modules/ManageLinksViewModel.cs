@@ -488,13 +488,13 @@ public partial class ManageLinksViewModel : CogBaseWindowViewModel
                     if (link.RefType1 == (int)docRefTypeWithCode) {
                         // If the reference id is not found, the code and name become null instead
                         // of empty.
-                        var refCode = _referenceTable.Rows.FirstOrDefault(fd => fd.Id == link.RefInt1);
-                        link.ReferenceCode = refCode?.Code;
-                        link.ReferenceName = refCode?.Name;
+                        var reference = _referenceTable.Rows.FirstOrDefault(fd => fd.Id == link.RefInt1);
+                        link.ReferenceCode = reference?.Code;
+                        link.ReferenceName = reference?.Name;
                     } else if (link.RefType2 == (int)docRefTypeWithCode) {
-                        var refCode = _referenceTable.Rows.FirstOrDefault(fd => fd.Id == link.RefInt2);
-                        link.ReferenceCode = refCode?.Code;
-                        link.ReferenceName = refCode?.Name;
+                        var reference = _referenceTable.Rows.FirstOrDefault(fd => fd.Id == link.RefInt2);
+                        link.ReferenceCode = reference?.Code;
+                        link.ReferenceName = reference?.Name;
                     } else
                     {
                         // Links whose two slots both name other types show blank reference
