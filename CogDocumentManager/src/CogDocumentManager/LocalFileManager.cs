@@ -455,15 +455,15 @@ namespace CogDocumentManager
                 {
                     // The document is written to a temporary file under a random name, so that
                     // parallel views do not collide.
-                    var folderPath = Path.Combine(
+                    var pdfPath = Path.Combine(
                         GaltezaLocalFilePaths.LocalAppDataTempPath,
                         Path.GetFileNameWithoutExtension(Path.GetRandomFileName()) + ".pdf");
-                    results.LoadedDocument.Save(folderPath);
+                    results.LoadedDocument.Save(pdfPath);
 
                     // Falls back to the id plus ".pdf" when there is no original file name. For
                     // example, id 42 becomes "42.pdf".
-                    string id = results.DisplayTitle ?? results.FileId.ToString() + ".pdf";
-                    var startCog = new StartCogPdfViewer(folderPath, null, id);
+                    string title = results.DisplayTitle ?? results.FileId.ToString() + ".pdf";
+                    var startCog = new StartCogPdfViewer(pdfPath, null, title);
                     startCog.DisplayPdf();
                 }
             }
