@@ -247,25 +247,25 @@ public partial class AttachExistingDocumentsViewModel : CogBaseWindowViewModel
         {
             // The command parameter is the SortOptions index as text: 0 name, 1 file date, 2 entry
             // date, 3 size.
-            var intVal = SafeConverters.SafeConvertStringToInt(field);
+            var optionIndex = SafeConverters.SafeConvertStringToInt(field);
 
             // The binding has already set the clicked entry, so a chosen option (the active one
             // too) sorts now. An entry that is off clears the grid's sort indicator and leaves
             // DisplayDocumentFiles in its current order.
-            if (!SortOptions[intVal])
+            if (!SortOptions[optionIndex])
             {
                 var dataGrid = (WpfWindow as AttachExistingDocumentsWindow)?.DocumentsDataGrid;
                 
                 dataGrid?.SortColumnDescriptions.Clear();
             }
             else
-                SortDocuments(intVal, IsSortAscending, true);
+                SortDocuments(optionIndex, IsSortAscending, true);
 
             // The clicked entry is left as the binding set it, and every other option is turned
             // off, so only one sort is active at a time.
             for (var i = 0; i < SortOptions.Count; i++)
             {
-                if (i != intVal)
+                if (i != optionIndex)
                     SortOptions[i] = false;
             }
         }
@@ -533,10 +533,10 @@ public partial class AttachExistingDocumentsViewModel : CogBaseWindowViewModel
             // Only the newest 15 rows are shown at first, since the query orders by EntryDate
             // descending. For example, 40 stored documents show 15 here, and the full set appears
             // only after a search. With fewer than 15, all rows are shown.
-            var num = DocumentFileTable.Rows.Count >= 15 ? 15 : DocumentFileTable.Rows.Count;
+            var shownCount = DocumentFileTable.Rows.Count >= 15 ? 15 : DocumentFileTable.Rows.Count;
 
             DisplayDocumentFiles.Clear();
-            for (var i = 0; i < num; i++)
+            for (var i = 0; i < shownCount; i++)
             {
                 DisplayDocumentFiles.Add(DocumentFileTable.Rows[i]);
             }
