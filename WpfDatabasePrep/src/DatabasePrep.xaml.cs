@@ -342,10 +342,10 @@ namespace WpfDatabasePrep
 
                 // Add users & roles for each database
 
-                foreach (var databases in _sqlDatabaseNamesList)
+                foreach (var database in _sqlDatabaseNamesList)
                 {
                     //Remove unwanted users.
-                    ProgressMessages.Add($"Removing unwanted users from {databases.DatabaseName}.");
+                    ProgressMessages.Add($"Removing unwanted users from {database.DatabaseName}.");
                     Application.Current.Dispatcher.Invoke(() => ProgressList.ItemsSource = ProgressMessages);
                     DoEvents();
 
@@ -354,7 +354,7 @@ namespace WpfDatabasePrep
                     for (var i = 1; i <= 10; i++)
                     {
                         string usernameToDelete = $"CogUser{i}";
-                        if (DeleteUser(conString.ConnectionString, usernameToDelete, databases.DatabaseName) == false)
+                        if (DeleteUser(conString.ConnectionString, usernameToDelete, database.DatabaseName) == false)
                         {
                             MessageBox.Show($"Database user {usernameToDelete} could not be removed.", " Unable To Remove Database User ", MessageBoxButton.OK, MessageBoxImage.Error);
                             ProgressMessages.Add($"Database user {usernameToDelete} could not be removed.");
@@ -363,27 +363,27 @@ namespace WpfDatabasePrep
                     }
 
                     // Add users.
-                    ProgressMessages.Add($"Adding users to {databases.DatabaseName}.");
+                    ProgressMessages.Add($"Adding users to {database.DatabaseName}.");
                     Application.Current.Dispatcher.Invoke(() => ProgressList.ItemsSource = ProgressMessages);
                     DoEvents();
 
                     // CreateSqlUsers re-creates a user that already exists, so running the
                     // preparation again on a prepared database still succeeds.
-                    if (CreateSqlUsers("CogAdmin", "CogAdmin", conString.ConnectionString, databases.DatabaseName) == false)
+                    if (CreateSqlUsers("CogAdmin", "CogAdmin", conString.ConnectionString, database.DatabaseName) == false)
                     {
                         MessageBox.Show("Database user CogAdmin could not be added.", " Unable To Add Database User ", MessageBoxButton.OK, MessageBoxImage.Error);
                         ProgressMessages.Add("Database user CogAdmin could not be created.");
                         return;
                     }
 
-                    if (CreateSqlUsers("WebUser", "WebUser", conString.ConnectionString, databases.DatabaseName) == false)
+                    if (CreateSqlUsers("WebUser", "WebUser", conString.ConnectionString, database.DatabaseName) == false)
                     {
                         MessageBox.Show("Database user 'WebUser' could not be added.", " Unable To Add Database User ", MessageBoxButton.OK, MessageBoxImage.Error);
                         ProgressMessages.Add("Database user 'WebUser' could not be created.");
                         return;
                     }
 
-                    if (CreateSqlUsers(_databaseUser, _databaseUser, conString.ConnectionString, databases.DatabaseName) == false)
+                    if (CreateSqlUsers(_databaseUser, _databaseUser, conString.ConnectionString, database.DatabaseName) == false)
                     {
                         MessageBox.Show($"Database user {_databaseUser} could not be added.", " Unable To Add Database User ", MessageBoxButton.OK, MessageBoxImage.Error);
                         ProgressMessages.Add($"Database user {_databaseUser} could not be created.");
@@ -391,70 +391,70 @@ namespace WpfDatabasePrep
                     }
 
                     // Add database roles.
-                    if (CreateSqlUserRoles("db_datareader", "WebUser", conString.ConnectionString, databases.DatabaseName) == false)
+                    if (CreateSqlUserRoles("db_datareader", "WebUser", conString.ConnectionString, database.DatabaseName) == false)
                     {
                         MessageBox.Show("Database role 'db_datareader' could not be assigned to WebUser.", " Unable To Add Database Role ", MessageBoxButton.OK, MessageBoxImage.Error);
                         ProgressMessages.Add("ServDatabaseer role 'db_datareader' could not be assigned to WebUser.");
                         return;
                     }
 
-                    if (CreateSqlUserRoles("db_backupoperator", "WebUser", conString.ConnectionString, databases.DatabaseName) == false)
+                    if (CreateSqlUserRoles("db_backupoperator", "WebUser", conString.ConnectionString, database.DatabaseName) == false)
                     {
                         MessageBox.Show("Database role 'db_backupoperator' could not be assigned to WebUser.", " Unable To Add Database Role ", MessageBoxButton.OK, MessageBoxImage.Error);
                         ProgressMessages.Add("Server role 'db_backupoperator' could not be assigned to WebUser.");
                         return;
                     }
 
-                    if (CreateSqlUserRoles("db_datawriter", "WebUser", conString.ConnectionString, databases.DatabaseName) == false)
+                    if (CreateSqlUserRoles("db_datawriter", "WebUser", conString.ConnectionString, database.DatabaseName) == false)
                     {
                         MessageBox.Show("Database role 'db_datawriter' could not be assigned to WebUser.", " Unable To Add Database Role ", MessageBoxButton.OK, MessageBoxImage.Error);
                         ProgressMessages.Add("Database role 'db_datawriter' could not be assigned to WebUser.");
                         return;
                     }
 
-                    if (CreateSqlUserRoles("db_datareader", _databaseUser, conString.ConnectionString, databases.DatabaseName) == false)
+                    if (CreateSqlUserRoles("db_datareader", _databaseUser, conString.ConnectionString, database.DatabaseName) == false)
                     {
                         MessageBox.Show($"Database role 'db_datareader' could not be assigned to {_databaseUser}.", " Unable To Add Database Role ", MessageBoxButton.OK, MessageBoxImage.Error);
                         ProgressMessages.Add($"Database role 'db_datareader' could not be assigned to {_databaseUser}.");
                         return;
                     }
 
-                    if (CreateSqlUserRoles("db_backupoperator", _databaseUser, conString.ConnectionString, databases.DatabaseName) == false)
+                    if (CreateSqlUserRoles("db_backupoperator", _databaseUser, conString.ConnectionString, database.DatabaseName) == false)
                     {
                         MessageBox.Show($"Database role 'db_backupoperator' could not be assigned to {_databaseUser}.", " Unable To Add Database Role ", MessageBoxButton.OK, MessageBoxImage.Error);
                         ProgressMessages.Add($"Database role 'db_backupoperator' could not be assigned to {_databaseUser}.");
                         return;
                     }
 
-                    if (CreateSqlUserRoles("db_datawriter", _databaseUser, conString.ConnectionString, databases.DatabaseName) == false)
+                    if (CreateSqlUserRoles("db_datawriter", _databaseUser, conString.ConnectionString, database.DatabaseName) == false)
                     {
                         MessageBox.Show($"Database role 'db_datawriter' could not be assigned to {_databaseUser}.", " Unable To Add Database Role ", MessageBoxButton.OK, MessageBoxImage.Error);
                         ProgressMessages.Add($"Database role 'db_datawriter' could not be assigned to {_databaseUser}.");
                         return;
                     }
 
-                    if (CreateSqlUserRoles("db_owner", "CogAdmin", conString.ConnectionString, databases.DatabaseName) == false)
+                    if (CreateSqlUserRoles("db_owner", "CogAdmin", conString.ConnectionString, database.DatabaseName) == false)
                     {
                         MessageBox.Show("Database role 'db_owner' could not be assigned to CogAdmin.", " Unable To Add Database Role ", MessageBoxButton.OK, MessageBoxImage.Error);
                         ProgressMessages.Add("Database role 'db_owner' could not be assigned to CogAdmin.");
                         return;
                     }
 
-                    if (CreateSqlUserRoles("db_backupoperator", "CogAdmin", conString.ConnectionString, databases.DatabaseName) == false)
+                    if (CreateSqlUserRoles("db_backupoperator", "CogAdmin", conString.ConnectionString, database.DatabaseName) == false)
                     {
                         MessageBox.Show("Database role 'db_backupoperator' could not be assigned to CogAdmin.", " Unable To Add Database Role ", MessageBoxButton.OK, MessageBoxImage.Error);
                         ProgressMessages.Add("Database role 'db_backupoperator' could not be assigned to CogAdmin.");
                         return;
                     }
 
-                    if (CreateSqlUserRoles("db_datareader", "CogAdmin", conString.ConnectionString, databases.DatabaseName) == false)
+                    if (CreateSqlUserRoles("db_datareader", "CogAdmin", conString.ConnectionString, database.DatabaseName) == false)
                     {
                         MessageBox.Show("Database role 'db_datareader' could not be assigned to CogAdmin.", " Unable To Add Database Role ", MessageBoxButton.OK, MessageBoxImage.Error);
                         ProgressMessages.Add("Database role 'db_datareader' could not be assigned to CogAdmin.");
                         return;
                     }
 
-                    if (CreateSqlUserRoles("db_datawriter", "CogAdmin", conString.ConnectionString, databases.DatabaseName) == false)
+                    if (CreateSqlUserRoles("db_datawriter", "CogAdmin", conString.ConnectionString, database.DatabaseName) == false)
                     {
                         MessageBox.Show("Database role 'db_datawriter' could not be assigned to CogAdmin.", " Unable To Add Database Role ", MessageBoxButton.OK, MessageBoxImage.Error);
                         ProgressMessages.Add("Database role 'db_datawriter' could not be assigned to CogAdmin.");
