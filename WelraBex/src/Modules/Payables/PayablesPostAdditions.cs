@@ -1,4 +1,4 @@
-// Members of the payables post screen that no first-commit file defines, written from their
+// Members of the payables post screen that its other files use, written from their
 // callers in PayablesPostViewModel.CommandsAndJournal.cs and .CreateNewJournal.cs.
 using Galteza.Data.Common;
 using WahooORM;
