@@ -265,20 +265,17 @@ public partial class MetLifeFileViewModel : GaltezaBaseViewModel
             // passes any non-empty value through unchanged.
             List<string> validStatuses = ["S", "M", "H"];
 
-            const string tag1 = AbsenceApprovalId1;
-            const string tag2 = AbsenceApprovalId2;
-
             // An employee whose SSN, with dashes removed, equals the first approver id gets the
             // two approvers swapped. That employee is never listed as their own first approver.
-            if (string.Equals(FormatSsn(row.SSN), tag1, StringComparison.OrdinalIgnoreCase))
+            if (string.Equals(FormatSsn(row.SSN), AbsenceApprovalId1, StringComparison.OrdinalIgnoreCase))
             {
-                row.PrimarySupervisorNbr = tag2;
-                row.SecondarySupervisorNbr = tag1;
+                row.PrimarySupervisorNbr = AbsenceApprovalId2;
+                row.SecondarySupervisorNbr = AbsenceApprovalId1;
             }
             else
             {
-                row.PrimarySupervisorNbr = tag1;
-                row.SecondarySupervisorNbr = tag2;
+                row.PrimarySupervisorNbr = AbsenceApprovalId1;
+                row.SecondarySupervisorNbr = AbsenceApprovalId2;
             }
 
             var employeeDetail = new MetLifeEmployeeDetailRecord
