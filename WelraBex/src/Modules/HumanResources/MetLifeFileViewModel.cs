@@ -68,7 +68,7 @@ public partial class MetLifeFileViewModel : GaltezaBaseViewModel
     /// This date is used as the coverage start when an employee has no STD or LTD effective date,
     /// and as the earliest absence management start.
     /// </summary>
-    private readonly DateOnly _dateBeganMedLife = new(2024, 2, 1);
+    private readonly DateOnly _dateBeganMetLife = new(2024, 2, 1);
 
     public MetLifeFileViewModel(ILogger<MetLifeFileViewModel>? logger) : this() => _logger = logger;
 
@@ -304,13 +304,13 @@ public partial class MetLifeFileViewModel : GaltezaBaseViewModel
                 SalaryEffDate = row.DateOfLastRaise is null ? GetDate(row.DateOfHire) : GetDate(row.DateOfLastRaise),
                 WeeklyScheduledWorkHours = GetScheduledHours(row.IsFullTime == true),
                 StdCoverage = "ST",
-                StdCoverageStartDate = GetDate(row.StdEffectiveDate) ?? _dateBeganMedLife,
+                StdCoverageStartDate = GetDate(row.StdEffectiveDate) ?? _dateBeganMetLife,
                 StdCoverageStopDate = GetDate(row.StdTerminationDate),
                 StdReportNumber = 321255,
                 StdSubCode = 21,
                 StdSubPoint = "0001",
                 LtdCoverage = "LT",
-                LtdCoverageStartDate = GetDate(row.LtdEffectiveDate) ?? _dateBeganMedLife,
+                LtdCoverageStartDate = GetDate(row.LtdEffectiveDate) ?? _dateBeganMetLife,
                 LtdCoverageStopDate = GetDate(row.LtdTerminationDate),
                 LtdReportNumber = 262885,
                 LtdSubCode = 21,
@@ -318,7 +318,7 @@ public partial class MetLifeFileViewModel : GaltezaBaseViewModel
                 JobStatusCode = row.IsFullTime == true ? "F" : "P",
                 HoursWorkedInPast12Months = GetHoursWorked(row.EmpNbr),
                 AbsenceManagementCoverage = "AM",
-                AbsenceManagementCoverageStartDate = GetAbsenceManagementStartDate(_dateBeganMedLife, GetDate(row.DateOfHire)),
+                AbsenceManagementCoverageStartDate = GetAbsenceManagementStartDate(_dateBeganMetLife, GetDate(row.DateOfHire)),
                 AbsenceManagementCoverageStopDate = GetDate(row.TerminationDate),
                 AbsenceManagementReportNumber = 321254,
                 AbsenceManagementSubCode = 21,
