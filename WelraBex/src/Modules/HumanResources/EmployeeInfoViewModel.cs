@@ -765,9 +765,9 @@ namespace WelraBex.Modules.HumanResources
                     bool userCanDelete;
                     // Document rights come from the payroll documents menu entry. Its edit and
                     // delete flags are passed on to the document window.
-                    var resultTrue = SecurityRepository.GetUserSecurityRightsForMenuItem(out userCanEdit, out userCanDelete, MenuId.PayrollDocuments);
+                    var canOpenDocuments = SecurityRepository.GetUserSecurityRightsForMenuItem(out userCanEdit, out userCanDelete, MenuId.PayrollDocuments);
 
-                    if (!resultTrue)
+                    if (!canOpenDocuments)
                     {
                         WpfMessageBox.Show(WpfWindow!,
                             "You do not have permission to open Document Management for Payroll." + Environment.NewLine +
@@ -1199,10 +1199,10 @@ namespace WelraBex.Modules.HumanResources
             bool userCanEdit;
             bool userCanDelete;
 
-            var resultFalse = SecurityRepository.GetUserSecurityRightsForMenuItem(out userCanEdit, out userCanDelete, MenuId.EmpPackage);
+            var canOpenCompPackage = SecurityRepository.GetUserSecurityRightsForMenuItem(out userCanEdit, out userCanDelete, MenuId.EmpPackage);
             // Only the success result of the EmpPackage lookup is used; its edit and delete rights
             // are ignored.
-            CanOpenCompPackage = resultFalse;
+            CanOpenCompPackage = canOpenCompPackage;
 
             // The tables are configured before OnRefreshAsync reads through them.
             WahooTableConfiguration(DepartmentsTable);
