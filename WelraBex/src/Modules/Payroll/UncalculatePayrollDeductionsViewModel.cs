@@ -162,17 +162,17 @@ namespace WelraBex.Modules.Payroll
                 // row throws one of the exceptions below, which the outer catch logs, reports, and
                 // answers by unlocking. The data is not restored, because the commit has already
                 // happened.
-                var scan = await WahooConnection.ExecuteScalerAsync<int?>($"SELECT Distinct(JrnlNbr) FROM {GLTrans.TableName_Secure} WHERE SOE = 'PR' AND SOEControlNbr IS NULL AND Flag4 = {CurrentItem.PayrollID}");
-                if (scan is not null)
-                    throw new PrUncalculationException(scan);
+                var leftoverPrJournalNbr = await WahooConnection.ExecuteScalerAsync<int?>($"SELECT Distinct(JrnlNbr) FROM {GLTrans.TableName_Secure} WHERE SOE = 'PR' AND SOEControlNbr IS NULL AND Flag4 = {CurrentItem.PayrollID}");
+                if (leftoverPrJournalNbr is not null)
+                    throw new PrUncalculationException(leftoverPrJournalNbr);
 
-                var scan2 = await WahooConnection.ExecuteScalerAsync<int?>($"SELECT Distinct(JrnlNbr) FROM {GLTrans.TableName_Secure} WHERE SOE = 'PRC' AND Flag4 = {CurrentItem.PayrollID}");
-                if (scan2 is not null)
-                    throw new PrcUncalculationException(scan2);
+                var leftoverPrcJournalNbr = await WahooConnection.ExecuteScalerAsync<int?>($"SELECT Distinct(JrnlNbr) FROM {GLTrans.TableName_Secure} WHERE SOE = 'PRC' AND Flag4 = {CurrentItem.PayrollID}");
+                if (leftoverPrcJournalNbr is not null)
+                    throw new PrcUncalculationException(leftoverPrcJournalNbr);
 
-                var scan3 = await WahooConnection.ExecuteScalerAsync<int?>($"SELECT Distinct(JrnlNbr) FROM {DedHist.TableName_Secure} WHERE PayrollID = {CurrentItem.PayrollID}");
-                if (scan3 is not null)
-                    throw new DedHistUncalculationException(scan3);
+                var leftoverDedHistJournalNbr = await WahooConnection.ExecuteScalerAsync<int?>($"SELECT Distinct(JrnlNbr) FROM {DedHist.TableName_Secure} WHERE PayrollID = {CurrentItem.PayrollID}");
+                if (leftoverDedHistJournalNbr is not null)
+                    throw new DedHistUncalculationException(leftoverDedHistJournalNbr);
 
                 // The journals are unlocked before the refresh, because the refresh replaces
                 // CurrentItem.
