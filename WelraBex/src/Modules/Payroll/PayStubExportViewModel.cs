@@ -724,13 +724,13 @@ namespace WelraBex.Modules.Payroll
                     // small rounding leftovers add no row.
                     if (trainingWages.GetValueOrDefault(0) > 0.1M)
                     {
-                        var train = new EarningsRecords
+                        var equipmentWagesRecord = new EarningsRecords
                         {
                             Type = "Incentive Equipment Wages (included above)",
                             CurrentAmount = equipmentWages,
                             YtdAmount = trainingWages,
                         };
-                        earningRecords.Add(train);
+                        earningRecords.Add(equipmentWagesRecord);
                     }
 
                     // Deductions group by DedCode the same way, with current values limited to
