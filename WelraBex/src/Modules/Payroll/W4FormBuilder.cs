@@ -638,23 +638,23 @@ public class W4FormBuilder : PdfFormBuilderBase
     {
         // SParam1 values Exempt1 to Exempt5 map to waiver options 0 to 4, in the index-plus-"true"
         // format. Any other value, including null, selects no waiver.
-        string exampt = string.Empty;
+        string waiverOption = string.Empty;
         switch (fed.SParam1)
         {
             case "Exempt1":
-                exampt = "00true";
+                waiverOption = "00true";
                 break;
             case "Exempt2":
-                exampt = "01true";
+                waiverOption = "01true";
                 break;
             case "Exempt3":
-                exampt = "02true";
+                waiverOption = "02true";
                 break;
             case "Exempt4":
-                exampt = "03true";
+                waiverOption = "03true";
                 break;
             case "Exempt5":
-                exampt = "04true";
+                waiverOption = "04true";
                 break;
         }
 
@@ -679,9 +679,9 @@ public class W4FormBuilder : PdfFormBuilderBase
 
         // The waiver field is added only when one of the five codes matched, so a non-exempt
         // employee leaves the radio group untouched.
-        if (!string.IsNullOrEmpty(exampt))
+        if (!string.IsNullOrEmpty(waiverOption))
         {
-            PdfFieldMapping.Add("Waiver", exampt);
+            PdfFieldMapping.Add("Waiver", waiverOption);
         }
     }
 
