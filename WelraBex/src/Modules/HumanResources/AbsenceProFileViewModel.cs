@@ -293,10 +293,10 @@ public partial class AbsenceProFileViewModel : GaltezaBaseViewModel
          return string.Empty;
 
       // Format [SSN] - 123-45-6789
-      string emplyeeSsn = ssn.Replace("-", string.Empty);
+      string employeeSsn = ssn.Replace("-", string.Empty);
       // Assumes at least nine characters after removing dashes; a shorter value throws and fails
       // the whole export.
-      return emplyeeSsn[..3] + "-" + emplyeeSsn.Substring(3, 2) + "-" + emplyeeSsn.Substring(5, 4);
+      return employeeSsn[..3] + "-" + employeeSsn.Substring(3, 2) + "-" + employeeSsn.Substring(5, 4);
    }
 
    private static string? FormatZip(string? zip)
