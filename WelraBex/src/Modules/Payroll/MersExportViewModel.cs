@@ -745,7 +745,7 @@ public partial class MersExportViewModel : GaltezaBaseViewModel
         {
             // Each loop pass builds one record per SSN group and adds it only if it has an SSN and
             // either has contributions or belongs to an active employee.
-            foreach (var eep in groupedEmployeeList)
+            foreach (var ssnGroup in groupedEmployeeList)
             {
                 MersRecord record = new();
 
@@ -756,7 +756,7 @@ public partial class MersExportViewModel : GaltezaBaseViewModel
                 var isActiveEmployee = false;
 
                 // Employee data set calculation
-                foreach (var emp in eep)
+                foreach (var emp in ssnGroup)
                 {
                     // Check to make sure the employee should be calculated.
                     if (joinedDeductionAndEmployeeList.Any(ee => ee.Employee.EmpNbr.Equals(emp.EmpNbr)))
