@@ -625,11 +625,11 @@ public partial class EmployeeEventsViewModel : GaltezaBaseViewModel
 
     public override async Task<bool> OnClosingAsync()
     {
-        var clean = await base.OnClosingAsync();
+        var canClose = await base.OnClosingAsync();
 
         // The selection is saved only when the base close succeeds. Otherwise the stored flags are
         // left as they were.
-        if (clean == true)
+        if (canClose == true)
         {
             EventSettingsFlags flags = EventSettingsFlags.None;
 
@@ -667,7 +667,7 @@ public partial class EmployeeEventsViewModel : GaltezaBaseViewModel
             }
         }
 
-        return clean;
+        return canClose;
     }
 
     #endregion
