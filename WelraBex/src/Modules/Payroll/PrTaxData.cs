@@ -228,13 +228,13 @@ namespace WelraBex.Modules.Payroll
                     // when those flags are set.
                     switch (eachDed.CalcType)
                     {
-                        case 1:
+                        case DeductionTypes.Fit:
                             // A post-calc adjustment replaces the calculated amount and is not
                             // added to it. For example, Amount 100 with adjustment 95 counts as
                             // 95, and an adjustment of 0 counts as 0.
                             calcDedTotal.FedWithhold += eachDed.PostCalcAdjustment ?? eachDed.Amount ?? 0;
                             break;
-                        case 2:
+                        case DeductionTypes.Ss:
                             calcDedTotal.Fica += eachDed.PostCalcAdjustment ?? eachDed.Amount ?? 0;
                             break;
                         case 3:
@@ -243,7 +243,7 @@ namespace WelraBex.Modules.Payroll
                         case 4:
                             calcDedTotal.LocalWithhold += eachDed.PostCalcAdjustment ?? eachDed.Amount ?? 0;
                             break;
-                        case 18: // Medicare
+                        case DeductionTypes.Med:
                             calcDedTotal.Medicare += eachDed.PostCalcAdjustment ?? eachDed.Amount ?? 0;
                             break;
                         case 39:
