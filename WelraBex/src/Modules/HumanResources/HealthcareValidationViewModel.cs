@@ -59,7 +59,7 @@ public partial class HealthcareValidationViewModel : GaltezaBaseViewModel
             }
             // SelectedForm is bound to the combo box SelectedIndex, so 0 means the first entry,
             // which counts as no form chosen.
-            if (SelectedForm == 0)
+            if (SelectedForm == ReportingFormType.NotSelected)
             {
                 WpfMessageBox.Show(WpfWindow, "Please select which form you plan to submit.", "No Form Selected", MessageBoxButton.OK, MessageBoxImage.Warning);
                 HideBusy(false);
