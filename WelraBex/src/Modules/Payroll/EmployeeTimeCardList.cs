@@ -79,7 +79,7 @@ public partial class EmployeeTimeCardList : ObservableObject
             decimal sum = 0;
             if (TimeCardItems != null)
                 foreach (var t in TimeCardItems)
-                    sum += t.Attachments?.Where(wh => wh.RefType == 1).Sum(sm => sm.Value) ?? 0;
+                    sum += t.Attachments?.Where(wh => wh.RefType == (int)TciAttachRef.Equipment).Sum(sm => sm.Value) ?? 0;
             return sum;
         }
     }

@@ -275,7 +275,7 @@ public static class TimecardRepository
         {
             // RefType 1 links to equipment; every other value is treated as inventory. A RefDataId
             // of 0 leaves the record unset.
-            if (attach.RefType == 1)
+            if (attach.RefType == (int)TciAttachRef.Equipment)
             {
                 if (attach.RefDataId != 0 && currentLoad.ViewEquipmentTable != null)
                     attach.EquipmentRecord = currentLoad.ViewEquipmentTable.Rows

@@ -296,7 +296,7 @@ public partial class UnimportTimecardViewModel : GaltezaBaseViewModel
                         {
                             // RefType 2 attachments are left imported and their postings kept; the
                             // loop below leaves them alone for the same reason.
-                            if (att.RefType != 2)
+                            if (att.RefType != (int)TciAttachRef.Inventory)
                             {
                                 GLTrans? attGlt = removeGlTransTable.Rows.FirstOrDefault(fd => fd.TimecardTransId == att.Tci_AttachmentId);
                                 if (attGlt != null)
@@ -325,7 +325,7 @@ public partial class UnimportTimecardViewModel : GaltezaBaseViewModel
                     foreach (var att in card.Attachments)
                     {
                         //Don't want to unimport costings
-                        if (att.RefType != 2)
+                        if (att.RefType != (int)TciAttachRef.Inventory)
                         {
                             att.Imported = false;
                         }    
