@@ -144,11 +144,11 @@ public partial class MissionSquareExportViewModel() : GaltezaBaseViewModel
             var sqlPayHist = $@"select * from {TableNames.DedHist} where PayrollID={SelectedPayrollId} and DedCode in {item}";
             await _deductionHistoryPostTaxTable.PrepareWahooQueryAndReadResults(sqlPayHist);
 
-            foreach (var emp in _deductionHistoryPostTaxTable.Rows.GroupBy(gb => gb.EmpNbr))
+            foreach (var employeeDeductions in _deductionHistoryPostTaxTable.Rows.GroupBy(gb => gb.EmpNbr))
             {
-                var emp1 = _employeeTable.Rows.FirstOrDefault(fd => string.Equals(fd.EmpNbr, emp.Key, StringComparison.OrdinalIgnoreCase));
+                var employee = _employeeTable.Rows.FirstOrDefault(fd => string.Equals(fd.EmpNbr, employeeDeductions.Key, StringComparison.OrdinalIgnoreCase));
 
-                foreach (var code in emp.GroupBy(gb => gb.DedCode))
+                foreach (var code in employeeDeductions.GroupBy(gb => gb.DedCode))
                 {
                     var ded = DeductionsTable.Rows.FirstOrDefault(fd => string.Equals(fd.DedCode, code.Key, StringComparison.OrdinalIgnoreCase));
                     // Only deductions linked to a nonzero plan id become records; a deduction
@@ -160,7 +160,7 @@ public partial class MissionSquareExportViewModel() : GaltezaBaseViewModel
                         var contribSet = new ContributionSet
                         {
                             ContributionAmount = code.Sum(sm => sm.Amount) ?? decimal.Zero,
-                            ParticipantName = emp1?.LastFirstFullName,
+                            ParticipantName = employee?.LastFirstFullName,
                             FundId = plan?.FundId,
                             LocationId = plan?.LocationId,
                             IcmarcPlanNumber = plan?.PlanNumber ?? 0,
@@ -178,12 +178,12 @@ public partial class MissionSquareExportViewModel() : GaltezaBaseViewModel
                             contribSet.LoanPayoffIndicator = string.Empty;
                         }
 
-                        var ssn1 = emp1?.SSN?.Replace("-", string.Empty);
+                        var ssnDigits = employee?.SSN?.Replace("-", string.Empty);
                         // The SSN is stored as an int after removing dashes, so a nine-digit SSN
                         // fits, but a missing employee or SSN converts to 0, and any leftover
                         // non-digit characters throw and end the whole calculation in the catch
                         // below.
-                        contribSet.ParticipantSsn = Convert.ToInt32(ssn1);
+                        contribSet.ParticipantSsn = Convert.ToInt32(ssnDigits);
                         contribSet.DedCode = ded?.DedCode;
                         CalculatedMsRecordList.Add(contribSet);
                     }
