@@ -251,11 +251,11 @@ public partial class BankCalculationViewModel : GaltezaBaseViewModel
 
           // When no pay types are listed, the filter stays empty and hours of every type are
           // counted.
-          string mtypes = string.Empty;
+          string payTypeFilter = string.Empty;
           if (!string.IsNullOrEmpty(paytypes))
           {
             paytypes = paytypes.Substring(1);
-            mtypes = $"and hrstype in ({paytypes})";
+            payTypeFilter = $"and hrstype in ({paytypes})";
           }
 
           if (bnktype.StartEarningsDate is null) return;
@@ -264,7 +264,7 @@ public partial class BankCalculationViewModel : GaltezaBaseViewModel
           // The window runs from the employee's DateParam1, or else the bank's start date, up to
           // the effective date. This is the same start used for the earned-to-date totals, so the
           // two can be compared.
-          await HoursByEmployeeTable.PrepareWahooQueryAndReadResults(@$"select glt.EmpNbr, sum(qty) as TotalHours from gltrans as glt left join prbanks as prb on glt.empnbr = prb.EmpNbr where soe='pr' and soetype='pr' and effdate between COALESCE(prb.DateParam1,'{((DateTime)bnktype.StartEarningsDate).ToString("yyyyMMdd", CultureInfo.InvariantCulture)}') and '{EffectiveDate.ToString("yyyyMMdd", CultureInfo.InvariantCulture)}' and prb.BankCode = '{bnktype.BankCode?.Replace("'", "''")}' {mtypes} group by glt.empnbr");
+          await HoursByEmployeeTable.PrepareWahooQueryAndReadResults(@$"select glt.EmpNbr, sum(qty) as TotalHours from gltrans as glt left join prbanks as prb on glt.empnbr = prb.EmpNbr where soe='pr' and soetype='pr' and effdate between COALESCE(prb.DateParam1,'{((DateTime)bnktype.StartEarningsDate).ToString("yyyyMMdd", CultureInfo.InvariantCulture)}') and '{EffectiveDate.ToString("yyyyMMdd", CultureInfo.InvariantCulture)}' and prb.BankCode = '{bnktype.BankCode?.Replace("'", "''")}' {payTypeFilter} group by glt.empnbr");
           HoursByEmployeeTable.Rows.SuppressChangeNotifications = false;
         }
 
