@@ -123,10 +123,10 @@ namespace WelraBex.Modules.Payroll
                     ret = false;
                 }
             }
-            var loe_dt = param?.LowEarningsEffDate;
-            var hie_dt = param?.HighEarningsEffDate;
+            var lowEarningsEffDate = param?.LowEarningsEffDate;
+            var highEarningsEffDate = param?.HighEarningsEffDate;
             // Checked only when both dates are set; either one alone passes.
-            if (loe_dt.HasValue && hie_dt.HasValue && loe_dt.Value > hie_dt.Value)
+            if (lowEarningsEffDate.HasValue && highEarningsEffDate.HasValue && lowEarningsEffDate.Value > highEarningsEffDate.Value)
             {
                 if (_invalidFields != "")
                 {
