@@ -196,8 +196,8 @@ namespace WelraBex.Modules.Payroll
             // The dates go into SQL in the invariant sortable (s) form, which the server reads
             // under any language. The end date keeps its time of day, so with a midnight end
             // date, rows later on that day are left out.
-            string selectiveSyntax = $"SELECT * FROM {nameof(PRThirdPartyPay)} Where EffDate >='{beginDate:s}' and EffDate <='{endDate:s}'";
-            await this.ThirdPartyPayTable.PrepareWahooQueryAndReadResults(selectiveSyntax);
+            string selectSql = $"SELECT * FROM {nameof(PRThirdPartyPay)} Where EffDate >='{beginDate:s}' and EffDate <='{endDate:s}'";
+            await this.ThirdPartyPayTable.PrepareWahooQueryAndReadResults(selectSql);
         }
 
         /// <summary>
@@ -213,8 +213,8 @@ namespace WelraBex.Modules.Payroll
             // The table gets a new instance on every load, so a reference to the old table held
             // elsewhere keeps the old rows. Rows are limited by their own EffDate, not by payroll.
             this.DeductionsTable = new WahooTable<DedHist>(wahooConnection) { UserId = StaticData.GaltezaUserId };
-            var selectiveSyntax = $"SELECT * FROM DedHist WHERE EffDate >= '{beginDate:s}' AND EffDate <= '{endDate:s}'";
-            await this.DeductionsTable.PrepareWahooQueryAndReadResults(selectiveSyntax);
+            var selectSql = $"SELECT * FROM DedHist WHERE EffDate >= '{beginDate:s}' AND EffDate <= '{endDate:s}'";
+            await this.DeductionsTable.PrepareWahooQueryAndReadResults(selectSql);
             this.DeductionTotals = [];
 
             // group all by emp nbr
