@@ -136,9 +136,9 @@ namespace WelraBex.Modules.Payroll
                     // The id field ends up at offset 83 through 96, which is where the results
                     // reader splits it on ':'; for example PrFileId 42 becomes "42:E" padded left
                     // to 14 characters.
-                    var test = item.PrFileId + ":E";
+                    var personIdField = item.PrFileId + ":E";
 
-                    sb.Append(test.TrimAndPadLeft(14));
+                    sb.Append(personIdField.TrimAndPadLeft(14));
 
                     sb.Append(suffix.TrimAndPadLeft(26));
 
@@ -200,9 +200,9 @@ namespace WelraBex.Modules.Payroll
 
                             // Dependents are keyed by SequenceNbr with ":D", and the reader looks
                             // them up in DependentsTable by that number.
-                            test = dep.SequenceNbr + ":D";
+                            personIdField = dep.SequenceNbr + ":D";
 
-                            sb.Append(test.TrimAndPadLeft(14));
+                            sb.Append(personIdField.TrimAndPadLeft(14));
 
                             sb.Append(suffix.TrimAndPadLeft(26));
 
