@@ -147,9 +147,9 @@ public partial class TheStandardExportViewModel : GaltezaBaseViewModel
 
                     // Pay and hours are totals over this payroll's paid transactions for the
                     // employee. Without rows both are 0.
-                    var prTemp = prTransactions.Rows.Where(prt => prt.EmpNbr == emp.EmpNbr).ToList();
-                    var amt = prTemp.Sum(qr => qr.Amount);
-                    var hrs = prTemp.Sum(qq => qq.Qty);
+                    var empTransactions = prTransactions.Rows.Where(prt => prt.EmpNbr == emp.EmpNbr).ToList();
+                    var amt = empTransactions.Sum(qr => qr.Amount);
+                    var hrs = empTransactions.Sum(qq => qq.Qty);
 
                     if (IsExportMoneyPurchase)
                     {
