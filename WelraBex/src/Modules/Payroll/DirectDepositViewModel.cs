@@ -803,8 +803,8 @@ public partial class DirectDepositViewModel : GaltezaBaseViewModel
             // the returned task is awaited.
             try
             {
-                var temp = await Application.Current.Dispatcher.InvokeAsync(() => GetPayrollDirectDepositData(value));
-                await temp;
+                var loadTask = await Application.Current.Dispatcher.InvokeAsync(() => GetPayrollDirectDepositData(value));
+                await loadTask;
             }
             catch (Exception ex)
             {
