@@ -1012,10 +1012,10 @@ public partial class MersExportViewModel : GaltezaBaseViewModel
                 for (int i = 0; i < splitLoads.Length; i++)
                 {
                     var item = splitLoads[i];
-                    var temp = DeductionsTable.Rows.FirstOrDefault(ded => ded.DedCode.Equals(item));
-                    if (temp is not null)
+                    var deduction = DeductionsTable.Rows.FirstOrDefault(ded => ded.DedCode.Equals(item));
+                    if (deduction is not null)
                     {
-                        temp.IsSelectedForCalc = true;
+                        deduction.IsSelectedForCalc = true;
                     }
                 }
             }
