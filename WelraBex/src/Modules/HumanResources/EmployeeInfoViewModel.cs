@@ -537,9 +537,9 @@ namespace WelraBex.Modules.HumanResources
                             // PrFileId is copied onto unsaved history rows after the employee row
                             // is written. Rows entered while the employee was still new then carry
                             // the id the employee has now.
-                            foreach (var temp in blankRows)
+                            foreach (var blankRow in blankRows)
                             {
-                                temp.PrFileId = param.PrFileId;
+                                blankRow.PrFileId = param.PrFileId;
                             }
                         }
                         await param.EmpHist.UpdateAsync(transId);
