@@ -456,8 +456,8 @@ public partial class MetLifeFileViewModel : GaltezaBaseViewModel
             return zip;
         }
 
-        var temp = zip.Replace("-", string.Empty);
-        return temp.Length == 9 ? temp : zip;
+        var digits = zip.Replace("-", string.Empty);
+        return digits.Length == 9 ? digits : zip;
     }
 
     public override async Task OnLoadedAsync(object? passed)
