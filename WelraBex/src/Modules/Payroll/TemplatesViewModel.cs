@@ -136,7 +136,7 @@ public partial class TemplatesViewModel : GaltezaBaseViewModel
             await _templatesTable.UpdateAsync();
             // Every row is marked unmodified after the write, so the unsaved changes checks on
             // close and tab change find nothing pending.
-            foreach (TCTemplates temp in _templatesTable.Rows) { temp.WahooModified = WahooRecordStatus.Unmodified; }
+            foreach (TCTemplates template in _templatesTable.Rows) { template.WahooModified = WahooRecordStatus.Unmodified; }
 
             // The shown tree is rebuilt for the tab in view: tab 0 gives 1, any other tab gives 0.
             if (WpfWindow is TemplateWindow templateWindow) {RebuildTemplateTree(Convert.ToInt32(templateWindow.TemplateTreesTabControl.SelectedIndex == 0));}
