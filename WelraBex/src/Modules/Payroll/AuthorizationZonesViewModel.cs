@@ -423,35 +423,35 @@ public partial class AuthorizationZonesViewModel(ILogger<AuthorizationZonesViewM
         var width = distance /1609;
         var height = distance2 / 1609;
 
-        string address = string.Empty;
-        string address2 = string.Empty;
+        string widthLabel = string.Empty;
+        string heightLabel = string.Empty;
 
         if (width < 1)
         {
             var feet = width * 5280;
             feet = Math.Round(feet, 2);
-            address = " W:" + feet.ToString() + " ft ";
+            widthLabel = " W:" + feet.ToString() + " ft ";
         }
         else
         {
             width = Math.Round(width, 2);
-            address = " W:" + width.ToString() + " mi ";
+            widthLabel = " W:" + width.ToString() + " mi ";
         }
         if (height < 1)
         {
             var feet = height * 5280;
             feet = Math.Round(feet, 2);
-            address2 = " H:" + feet.ToString() + " ft ";
+            heightLabel = " H:" + feet.ToString() + " ft ";
         }
         else
         {
             height = Math.Round(height, 2);
-            address2 = " H:" + height.ToString() + " mi ";
+            heightLabel = " H:" + height.ToString() + " mi ";
         }
 
         // The size is appended to whatever name the box already has, so calling this twice on the
         // same box repeats the suffix.
-        CurrentBox.DisplayName += address + address2;
+        CurrentBox.DisplayName += widthLabel + heightLabel;
         newRow.AzName = CurrentBox.DisplayName;
     }
 
