@@ -84,8 +84,8 @@ namespace WelraBex.Modules.Payroll
                 
                 // The row at RefTableType + 100 is the category all/none setting; when it is 0
                 // (none), a grandchild being checked also checks its parent.
-                var addToListValue = SelectedEmployee?.EmpRefList.Rows.FirstOrDefault(fd => fd.RefTableType == (Permission.RefTableType + 100));
-                if (addToListValue?.RefDataId == 0 && Parent?.Parent != null)
+                var categorySettingRow = SelectedEmployee?.EmpRefList.Rows.FirstOrDefault(fd => fd.RefTableType == (Permission.RefTableType + 100));
+                if (categorySettingRow?.RefDataId == 0 && Parent?.Parent != null)
                 {
                     // TemplateChildChanged stops the parent from pushing the check back down to
                     // all its children, which would re-enter this node.
