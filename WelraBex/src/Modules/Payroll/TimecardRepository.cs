@@ -72,17 +72,17 @@ public static class TimecardRepository
     public static string GetTemplateString(WahooTable<TCTemplates>? templateTable, int templateId)
     {
         var finalized = string.Empty;
-        var tcTmp = templateTable?.Rows.FirstOrDefault(fd => fd.Id.Equals(templateId));
+        var template = templateTable?.Rows.FirstOrDefault(fd => fd.Id.Equals(templateId));
         var iRecursive = 0;
-        while (tcTmp != null)
+        while (template != null)
         {
             // Each ancestor is prepended, so the root ends up first: leaf "Pump" under "Repairs"
             // gives "Repairs > Pump > " before trimming.
-            finalized = finalized.Insert(0, $"{tcTmp.DisplayName} > ");
+            finalized = finalized.Insert(0, $"{template.DisplayName} > ");
             // A parent of 0 marks the root of the chain.
-            if (tcTmp.parent == 0) break;
+            if (template.parent == 0) break;
             iRecursive++;
-            tcTmp = templateTable?.Rows.FirstOrDefault(fd => fd.Id.Equals(tcTmp.parent));
+            template = templateTable?.Rows.FirstOrDefault(fd => fd.Id.Equals(template.parent));
             // Should not go past 4; guards against endless loops on inconsistent data
             if (iRecursive > 4) break;
         }
