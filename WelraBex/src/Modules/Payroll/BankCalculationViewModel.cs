@@ -770,15 +770,15 @@ public partial class BankCalculationViewModel : GaltezaBaseViewModel
     // The hire anniversary is tested in both the low year and the high year, so a range across
     // year end works. For a range of Dec 1, 2023 to Jan 31, 2024 and a hire on Jan 15, the 2023
     // date fails but the 2024 date passes.
-    DateTime empanniversary = new (bnk.LowAnniversaryDate.GetValueOrDefault(DateTime.Today).Year, emp.DateOfHire.Value.Month, emp.DateOfHire.Value.Day);
-    DateTime empanniversary1 = new (bnk.HighAnniversaryDate.GetValueOrDefault(DateTime.Today).Year, emp.DateOfHire.Value.Month, emp.DateOfHire.Value.Day);
+    DateTime anniversaryInLowYear = new (bnk.LowAnniversaryDate.GetValueOrDefault(DateTime.Today).Year, emp.DateOfHire.Value.Month, emp.DateOfHire.Value.Day);
+    DateTime anniversaryInHighYear = new (bnk.HighAnniversaryDate.GetValueOrDefault(DateTime.Today).Year, emp.DateOfHire.Value.Month, emp.DateOfHire.Value.Day);
 
-    if (empanniversary >= loweranniversary && empanniversary <= higheranniversary)
+    if (anniversaryInLowYear >= loweranniversary && anniversaryInLowYear <= higheranniversary)
     {
       return true;
     }
 
-    return empanniversary1 >= loweranniversary && empanniversary1 <= higheranniversary;
+    return anniversaryInHighYear >= loweranniversary && anniversaryInHighYear <= higheranniversary;
   }
 
   /// <summary>
