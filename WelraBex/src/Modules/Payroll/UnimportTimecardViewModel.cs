@@ -584,15 +584,15 @@ public partial class UnimportTimecardViewModel : GaltezaBaseViewModel
                 }
             }
 
-            int glAccts = AppSettings.SysNumberOfAccountLevelsUsed;
+            int accountLevelsUsed = AppSettings.SysNumberOfAccountLevelsUsed;
             _glAccounts.Rows.SuppressChangeNotifications = true;
             // With zero account levels, no accounts load, and TimeClock cards get no
             // DisplayAccount.
-            if (glAccts != 0)
+            if (accountLevelsUsed != 0)
             {
                 // Only accounts with a value at the deepest level in use are loaded, and retired
                 // accounts are left out.
-                await _glAccounts.PrepareWahooQueryAndReadResults("select AutoIncrementID, Acct1, Acct2, Acct3, Acct4, Acct5, Acct6, Acct7, Acct8, AcctName, AcctContent, RetiredAccount from glaccts where isnull(RetiredAccount, 0) <> 1 and Acct" + glAccts + " is not null order by Acct1, Acct2, Acct3, Acct4, Acct5, Acct6, Acct7");
+                await _glAccounts.PrepareWahooQueryAndReadResults("select AutoIncrementID, Acct1, Acct2, Acct3, Acct4, Acct5, Acct6, Acct7, Acct8, AcctName, AcctContent, RetiredAccount from glaccts where isnull(RetiredAccount, 0) <> 1 and Acct" + accountLevelsUsed + " is not null order by Acct1, Acct2, Acct3, Acct4, Acct5, Acct6, Acct7");
             }
 
             _glAccounts.Rows.SuppressChangeNotifications = false;
