@@ -617,13 +617,13 @@ public partial class TimeCardPermissionsViewModel : GaltezaBaseViewModel
                 foreach (Tc_Permit equipPerm in equipPermissions)
                 {
                     Galteza.Data.Tables.Equipmen? equip = this._tcRepoData.ViewEquipmentTable?.Rows.FirstOrDefault(fd => fd.EquipmenId == equipPerm.RefDataId);
-                    var equipmentPerr = new PermissionsTreeNode(equipPerm);
+                    var equipmentNode = new PermissionsTreeNode(equipPerm);
                     if (equip is not null)
-                        equipmentPerr.DisplayName = $"{equip.Code} {equip.Name}";
-                    equipmentPerr.Parent = equipRoot;
-                    equipmentPerr.SelectedEmployee = this.SelectedEmployee;
-                    equipmentPerr.ItemImage = EquipmentIcon;
-                    equipRoot.Children.Add(equipmentPerr);
+                        equipmentNode.DisplayName = $"{equip.Code} {equip.Name}";
+                    equipmentNode.Parent = equipRoot;
+                    equipmentNode.SelectedEmployee = this.SelectedEmployee;
+                    equipmentNode.ItemImage = EquipmentIcon;
+                    equipRoot.Children.Add(equipmentNode);
                 }
             }
             equipRoot.Children = equipRoot.Children.OrderBy(ob => ob.DisplayName).ToObservableCollection();
