@@ -711,9 +711,9 @@ public partial class DirectDepositViewModel : GaltezaBaseViewModel
                 {
                     foreach (PrDeds x in tempBankAccounts)
                     {
-                        var tempBankAccount = x.SParam2;
-                        var accountType = tempBankAccount?.Substring(0, 1);
-                        tempBankAccount = tempBankAccount?.Substring(1);
+                        var routingNbr = x.SParam2;
+                        var accountType = routingNbr?.Substring(0, 1);
+                        routingNbr = routingNbr?.Substring(1);
                         // Prenotes use the prenote credit codes. The routing value's first letter
                         // chooses savings or checking, as it does for deposits.
                         TransactionCode transactionCode = string.Equals(accountType, "S") ? TransactionCode.SavingsPrenoteCredit : TransactionCode.CheckingPrenoteCredit;
@@ -724,7 +724,7 @@ public partial class DirectDepositViewModel : GaltezaBaseViewModel
                             EmployeeFirstName = emp.FirstName,
                             EmployeeLastName = emp.LastName,
                             AccountNumber = x.SParam1,
-                            RoutingNumber = tempBankAccount,
+                            RoutingNumber = routingNbr,
                             DeductionCode = x.DedCode,
                             TransactionCodeEnum = transactionCode
                         };
