@@ -709,9 +709,9 @@ public partial class DirectDepositViewModel : GaltezaBaseViewModel
                 List<PrDeds> tempBankAccounts = emp.PrDedsList.Rows.Where(dd => !string.IsNullOrEmpty(dd.SParam1) && !string.IsNullOrEmpty(dd.SParam2)).ToList();
                 if (tempBankAccounts.Count != 0)
                 {
-                    foreach (PrDeds x in tempBankAccounts)
+                    foreach (PrDeds bankDeduction in tempBankAccounts)
                     {
-                        var routingNbr = x.SParam2;
+                        var routingNbr = bankDeduction.SParam2;
                         var accountType = routingNbr?.Substring(0, 1);
                         routingNbr = routingNbr?.Substring(1);
                         // Prenotes use the prenote credit codes. The routing value's first letter
@@ -723,9 +723,9 @@ public partial class DirectDepositViewModel : GaltezaBaseViewModel
                             EmployeeNumber = emp.EmpNbr,
                             EmployeeFirstName = emp.FirstName,
                             EmployeeLastName = emp.LastName,
-                            AccountNumber = x.SParam1,
+                            AccountNumber = bankDeduction.SParam1,
                             RoutingNumber = routingNbr,
-                            DeductionCode = x.DedCode,
+                            DeductionCode = bankDeduction.DedCode,
                             TransactionCodeEnum = transactionCode
                         };
 
