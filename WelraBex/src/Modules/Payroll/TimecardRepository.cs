@@ -71,26 +71,26 @@ public static class TimecardRepository
     /// </summary>
     public static string GetTemplateString(WahooTable<TCTemplates>? templateTable, int templateId)
     {
-        var finalized = string.Empty;
+        var path = string.Empty;
         var template = templateTable?.Rows.FirstOrDefault(fd => fd.Id.Equals(templateId));
-        var iRecursive = 0;
+        var depth = 0;
         while (template != null)
         {
             // Each ancestor is prepended, so the root ends up first: leaf "Pump" under "Repairs"
             // gives "Repairs > Pump > " before trimming.
-            finalized = finalized.Insert(0, $"{template.DisplayName} > ");
+            path = path.Insert(0, $"{template.DisplayName} > ");
             // A parent of 0 marks the root of the chain.
             if (template.parent == 0) break;
-            iRecursive++;
+            depth++;
             template = templateTable?.Rows.FirstOrDefault(fd => fd.Id.Equals(template.parent));
             // Should not go past 4; guards against endless loops on inconsistent data
-            if (iRecursive > 4) break;
+            if (depth > 4) break;
         }
 
         // Removes the trailing space and '>' that the last insert leaves behind.
-        if (!string.IsNullOrEmpty(finalized))
-            return finalized.Remove(finalized.Length - 2, 2);
-        return finalized;
+        if (!string.IsNullOrEmpty(path))
+            return path.Remove(path.Length - 2, 2);
+        return path;
     }
 
     /// <summary>
