@@ -142,7 +142,7 @@ namespace CogDocumentManager
 			}
 
 			ContextMenuStrip menu = new ContextMenuStrip();
-			_ = menu.Items.Add("Exit", null, astupidOnClick);
+			_ = menu.Items.Add("Exit", null, ExitMenuItem_Click);
 			ni.ContextMenuStrip = menu;
 
 			// Queued on the dispatcher so startup returns first and the async host start and shell
@@ -154,7 +154,7 @@ namespace CogDocumentManager
 			});
 		}
 
-		private void astupidOnClick(object sender, EventArgs e)
+		private void ExitMenuItem_Click(object sender, EventArgs e)
 		{
 			Shutdown();
 		}
@@ -506,7 +506,7 @@ namespace CogDocumentManager
 										continue;
 									case DocumentCommands.ManageLinksHover:
 
-										bool isWindowOpen1 = false;
+										bool isManageLinksWindowOpen = false;
 
 										// Before we go put the link management window open, we need to check if its already open... 
 										Current.Dispatcher.Invoke(() =>
@@ -530,7 +530,7 @@ namespace CogDocumentManager
 															aWindow.Topmost = true;
 															aWindow.Topmost = false;
 
-															isWindowOpen1 = true;
+															isManageLinksWindowOpen = true;
 															return;
 														}
 													}
@@ -538,7 +538,7 @@ namespace CogDocumentManager
 											}
 										});
 
-										if (isWindowOpen1)
+										if (isManageLinksWindowOpen)
 										{
 											continue;
 										}

@@ -307,10 +307,9 @@ namespace DravelorReportViewer.ViewModel
         {
             try
             {
-                var cmdText = theSql;
                 var conn = new SqlConnection(connectionString);
                 conn.Open();
-                var cmd = new SqlCommand(cmdText, conn);
+                var cmd = new SqlCommand(theSql, conn);
 
                 var dr = cmd.ExecuteReader();
 
@@ -391,12 +390,10 @@ namespace DravelorReportViewer.ViewModel
         /// </summary>
         public override CrystalRangeParameterItem GetParameterData()
         {
-            var crpi = new CrystalRangeParameterItem
+            return new CrystalRangeParameterItem
             {
                 StartText = _dateSingleControl.ParameterValue.GetValueOrDefault().ToString(CultureInfo.InvariantCulture)
             };
-
-            return crpi;
         }
 
         public override void SetParameterData(CrystalRangeParameterItem paramData)
@@ -451,8 +448,8 @@ namespace DravelorReportViewer.ViewModel
                 cp.CurrentValues.Clear();
                 // This uses the raw nullable value, not the 3000 fallback, so an empty date passes
                 // null to the procedure.
-                var sproValue = new ParameterDiscreteValue { Value = _dateSingleControl.ParameterValue };
-                cp.CurrentValues.Add(sproValue);
+                var procedureValue = new ParameterDiscreteValue { Value = _dateSingleControl.ParameterValue };
+                cp.CurrentValues.Add(procedureValue);
             }
             return true;
         }

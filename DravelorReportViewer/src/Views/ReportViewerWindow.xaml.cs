@@ -37,7 +37,7 @@ namespace DravelorReportViewer.Views
         private readonly bool _showGroupTree ;
         private readonly bool _noParameterPrint;
         private readonly ViewModel.ReportViewerViewModel _currentViewModel;
-        const int MyFOpts = 1583;
+        const int AllowedExportFormatFlags = 1583;
         private readonly System.Windows.Threading.DispatcherTimer _dispatcherTimer;
         private int _totalPages;
 
@@ -109,7 +109,7 @@ namespace DravelorReportViewer.Views
                 { CloseWindow = Close, MessageBoxService = basicMessageBoxService };
                 InitializeComponent();
                 // This must follow InitializeComponent, because crViewer is created there.
-                crViewer.AllowedExportFormats = MyFOpts;
+                crViewer.AllowedExportFormats = AllowedExportFormatFlags;
                 DataContext = _currentViewModel;
                 ShowHelpButton = false;
                 // The timer polls every 500 ms for the report to finish loading. It is started
@@ -144,13 +144,13 @@ namespace DravelorReportViewer.Views
             using (new OverrideCursor(Cursors.Wait))
             {
                 await _currentViewModel.LoadData(Tag);
-                if (_currentViewModel.CurrentReportDetail?.ImmediateExec == true || _currentViewModel.RvParamterList.Count == 0)
+                if (_currentViewModel.CurrentReportDetail?.ImmediateExec == true || _currentViewModel.RvParameterList.Count == 0)
                 {
                     SetReportTab(ViewModel.ReportViewerViewModel.TabPageIndex.Report);
                 }
                 else
                 {
-                    _currentViewModel.RvParamterList[0].SetFocus();
+                    _currentViewModel.RvParameterList[0].SetFocus();
                 }
             }
         }
@@ -389,10 +389,10 @@ namespace DravelorReportViewer.Views
             switch (tabIndex)
             {
                 case ViewModel.ReportViewerViewModel.TabPageIndex.Parameters:
-                    MyRibbon.SelectedIndex = 0;
+                    MyRibbon.SelectedIndex = (int)ViewModel.ReportViewerViewModel.TabPageIndex.Parameters;
                     break;
                 case ViewModel.ReportViewerViewModel.TabPageIndex.Report:
-                    MyRibbon.SelectedIndex = 1;
+                    MyRibbon.SelectedIndex = (int)ViewModel.ReportViewerViewModel.TabPageIndex.Report;
                     break;
                 case ViewModel.ReportViewerViewModel.TabPageIndex.Margins:
                     break;
@@ -417,7 +417,7 @@ namespace DravelorReportViewer.Views
 
             switch (e.NewValue)
             {
-                case 0:
+                case (int)ViewModel.ReportViewerViewModel.TabPageIndex.Parameters:
                     paramhelpersection.Visibility = Visibility.Visible;
                     if (popup != null) popup.IsOpen = false;
                     reportpagenumbersection.Visibility = Visibility.Collapsed;
@@ -427,12 +427,12 @@ namespace DravelorReportViewer.Views
                     // has to confirm loading again.
                     _currentViewModel.ReportLoaded = false;
                     break;
-                case 1:
+                case (int)ViewModel.ReportViewerViewModel.TabPageIndex.Report:
                     // If the report cannot be shown, the selection falls back to Parameters, which
                     // re-enters this handler with index 0.
                     if (!_currentViewModel.CanReportBeDisplayed)
                     {
-                        MyRibbon.SelectedIndex = 0;
+                        MyRibbon.SelectedIndex = (int)ViewModel.ReportViewerViewModel.TabPageIndex.Parameters;
                         return;
                     }
                     paramhelpersection.Visibility = Visibility.Collapsed;

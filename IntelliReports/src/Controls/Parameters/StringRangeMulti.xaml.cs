@@ -325,14 +325,14 @@ public partial class StringRangeMulti
         }
 
         // The raw texts are stored with the No Value flags, and ItemAdd builds the display labels.
-        var RangeItem = new RangeParameterItem
+        var rangeItem = new RangeParameterItem
         {
             EndText = end,
             StartText = start,
             NoStartCheck = NoStartValue,
             NoEndCheck = NoEndValue
         };
-        ItemAdd(RangeItem);
+        ItemAdd(rangeItem);
 
         // The combos are blanked before the values are reset. The setters replace an empty value
         // with the current combo text, so clearing in the other order would restore the old entry.
@@ -354,10 +354,10 @@ public partial class StringRangeMulti
     /// </summary>
     private void delbtn_Click(object sender, RoutedEventArgs e)
     {
-        var rituatParameterItem = (e.Source as Button)?.DataContext as RangeParameterItem;
-        if (rituatParameterItem != null)
+        var clickedItem = (e.Source as Button)?.DataContext as RangeParameterItem;
+        if (clickedItem != null)
         {
-            ParameterItemList.Remove(rituatParameterItem);
+            ParameterItemList.Remove(clickedItem);
         }
         else if (SelectedParameterItem != null)
         {

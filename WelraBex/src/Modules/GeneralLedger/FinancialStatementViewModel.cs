@@ -229,7 +229,7 @@ public partial class FinancialStatementViewModel(ILogger<FinancialStatementViewM
 			pandlsheet.EnableSheetCalculations();
 
 			budgetsheet["A4"].Text = "Revenue";
-			((IExtendedFormat)budgetsheet["A4"].CellStyle).Font.Bold = true;
+			budgetsheet["A4"].CellStyle.Font.Bold = true;
 			budgetsheet["C3"].Text = "Budget";
 			budgetsheet["C3:E3"].Merge();
 			budgetsheet["C4"].Text = "Budget";
@@ -268,10 +268,10 @@ public partial class FinancialStatementViewModel(ILogger<FinancialStatementViewM
 				budgetsheet["Q1:R1"].Merge();
 				budgetsheet["Q2"].Text = "Dollar";
 				budgetsheet["R2"].Text = "Percent";
-				((IExtendedFormat)budgetsheet["C1:R2"].CellStyle).HorizontalAlignment = ExcelHAlign.HAlignCenterAcrossSelection;
-				((IExtendedFormat)budgetsheet["C1:R2"].CellStyle).VerticalAlignment = ExcelVAlign.VAlignCenter;
-				((IExtendedFormat)budgetsheet["A1:R2"].CellStyle).Font.Bold = true;
-				((IExtendedFormat)budgetsheet["C2:R2"].CellStyle).Borders[ExcelBordersIndex.EdgeBottom].LineStyle = ExcelLineStyle.Double;
+				budgetsheet["C1:R2"].CellStyle.HorizontalAlignment = ExcelHAlign.HAlignCenterAcrossSelection;
+				budgetsheet["C1:R2"].CellStyle.VerticalAlignment = ExcelVAlign.VAlignCenter;
+				budgetsheet["A1:R2"].CellStyle.Font.Bold = true;
+				budgetsheet["C2:R2"].CellStyle.Borders[ExcelBordersIndex.EdgeBottom].LineStyle = ExcelLineStyle.Double;
 			}
 			else
 	        {
@@ -279,20 +279,20 @@ public partial class FinancialStatementViewModel(ILogger<FinancialStatementViewM
 				budgetsheet["F3:G3"].Merge();
 				budgetsheet["F4"].Text = "Dollar";
 				budgetsheet["G4"].Text = "Percent";
-				((IExtendedFormat)budgetsheet["C3:G4"].CellStyle).HorizontalAlignment = ExcelHAlign.HAlignCenterAcrossSelection;
-				((IExtendedFormat)budgetsheet["C3:G4"].CellStyle).VerticalAlignment = ExcelVAlign.VAlignCenter;
-				((IExtendedFormat)budgetsheet["C3:G4"].CellStyle).Font.Bold = true;
-				((IExtendedFormat)budgetsheet["C4:G4"].CellStyle).Borders[ExcelBordersIndex.EdgeBottom].LineStyle = ExcelLineStyle.Medium;
+				budgetsheet["C3:G4"].CellStyle.HorizontalAlignment = ExcelHAlign.HAlignCenterAcrossSelection;
+				budgetsheet["C3:G4"].CellStyle.VerticalAlignment = ExcelVAlign.VAlignCenter;
+				budgetsheet["C3:G4"].CellStyle.Font.Bold = true;
+				budgetsheet["C4:G4"].CellStyle.Borders[ExcelBordersIndex.EdgeBottom].LineStyle = ExcelLineStyle.Medium;
 			}
 			budgetsheet["A1"].Text = AppSettings.OrgName;
-			((IExtendedFormat)budgetsheet["A1"].CellStyle).Font.Bold = true;
+			budgetsheet["A1"].CellStyle.Font.Bold = true;
 			budgetsheet["A1:G1"].Merge();
 			IRange cell = budgetsheet["A2"];
 			cell.Text = $"Budget Detail for Fund {SelectedFinancial.Fund?.FundNumber} for Fiscal Year {SelectedFinancial.FiscalYearInt}";
-			((IExtendedFormat)budgetsheet["A2"].CellStyle).Font.Bold = true;
+			budgetsheet["A2"].CellStyle.Font.Bold = true;
 			budgetsheet["A2:G2"].Merge();
-			((IExtendedFormat)budgetsheet["A1:G2"].CellStyle).HorizontalAlignment = ExcelHAlign.HAlignCenterAcrossSelection;
-			((IExtendedFormat)budgetsheet["A1:G2"].CellStyle).VerticalAlignment = ExcelVAlign.VAlignCenter;
+			budgetsheet["A1:G2"].CellStyle.HorizontalAlignment = ExcelHAlign.HAlignCenterAcrossSelection;
+			budgetsheet["A1:G2"].CellStyle.VerticalAlignment = ExcelVAlign.VAlignCenter;
 			// Only original budget lines become sheet rows; every line with IsOriginal false is
 			// treated as an adjustment and is summed into column D of the row with the same
 			// GlAcctId.
@@ -483,27 +483,27 @@ public partial class FinancialStatementViewModel(ILogger<FinancialStatementViewM
 			budgetsheet[$"F{rowctr}"].Formula = $"=E{rowctr}-(C{rowctr}+D{rowctr})";
 			budgetsheet[$"G{rowctr}"].Formula = $"=IF(C{rowctr}+D{rowctr}=0,,(E{rowctr}/(C{rowctr}+D{rowctr}))-1)";
 	        budgetsheet[$"G{rowctr}"].NumberFormat = "0.00%";
-	        ((IExtendedFormat)budgetsheet[$"B{rowctr}:G{rowctr}"].CellStyle).Font.Bold = true;
+	        budgetsheet[$"B{rowctr}:G{rowctr}"].CellStyle.Font.Bold = true;
 			rowctr++;
 			budgetsheet[$"A{rowctr}"].Text = "Expense";
-	        ((IExtendedFormat)budgetsheet[$"A{rowctr}"].CellStyle).Font.Bold = true;
+	        budgetsheet[$"A{rowctr}"].CellStyle.Font.Bold = true;
 			//add Fringe amount & rate displayed before the expense rows are added.
 			//this is for fringe for expenses only not revenue
 			if (IncludeFringRate)
 			{
 				budgetsheet[$"I{rowctr}"].Text = "Fringe Amount";
-				((IExtendedFormat)budgetsheet[$"I{rowctr}"].CellStyle).Font.Bold = true;
+				budgetsheet[$"I{rowctr}"].CellStyle.Font.Bold = true;
 				budgetsheet[$"J{rowctr}"].Text = "Fringe Rate:";
-				((IExtendedFormat)budgetsheet[$"J{rowctr}"].CellStyle).Font.Bold = true;
+				budgetsheet[$"J{rowctr}"].CellStyle.Font.Bold = true;
 				budgetsheet[$"K{rowctr}"].Value2 = FringeRate;
-				((IExtendedFormat)budgetsheet[$"K{rowctr}"].CellStyle).Font.Bold = true;
+				budgetsheet[$"K{rowctr}"].CellStyle.Font.Bold = true;
 			}
 			int fringerowctr = rowctr;
 			rowctr++;
 			// First expense row. Month sheets reproduce the same row arithmetic, so both layouts
 			// reach the same first expense row number only while this sequence (blank, total,
 			// Expense header, then rows) is kept.
-			int expensestatrt = rowctr;
+			int expenseStartRow = rowctr;
 			foreach (var row in orginalbudgetlines)
 			{
 				if (row.IsExpense  && row.Account is not null)
@@ -575,32 +575,32 @@ public partial class FinancialStatementViewModel(ILogger<FinancialStatementViewM
 			//total rows for expense
 			rowctr++;
 			budgetsheet[$"B{rowctr}"].Text = "Expense Total: ";
-			budgetsheet[$"C{rowctr}"].Formula = "=SUM(C" + expensestatrt + ":C" + (rowctr - 1) + ")";
-			budgetsheet[$"D{rowctr}"].Formula = "=SUM(D" + expensestatrt + ":D" + (rowctr - 1) + ")";
-			budgetsheet[$"E{rowctr}"].Formula = "=SUM(E" + expensestatrt + ":E" + (rowctr - 1) + ")";
+			budgetsheet[$"C{rowctr}"].Formula = "=SUM(C" + expenseStartRow + ":C" + (rowctr - 1) + ")";
+			budgetsheet[$"D{rowctr}"].Formula = "=SUM(D" + expenseStartRow + ":D" + (rowctr - 1) + ")";
+			budgetsheet[$"E{rowctr}"].Formula = "=SUM(E" + expenseStartRow + ":E" + (rowctr - 1) + ")";
 			budgetsheet[$"F{rowctr}"].Formula = $"=E{rowctr}-(C{rowctr}+D{rowctr})";
 			budgetsheet[$"G{rowctr}"].Formula = $"=IF(C{rowctr}+D{rowctr}=0,,(E{rowctr}/(C{rowctr}+D{rowctr}))-1)";
 	        budgetsheet[$"G{rowctr}"].NumberFormat = "0.00%";
-	        ((IExtendedFormat)budgetsheet[$"B{rowctr}:G{rowctr}"].CellStyle).Font.Bold = true;
+	        budgetsheet[$"B{rowctr}:G{rowctr}"].CellStyle.Font.Bold = true;
 	        // In detail mode, the category columns E..N are totalled as well, replacing the E..G
 	        // formulas written just above.
 	        if (SelectedFinancial.DetailMode)
 	        {
-				budgetsheet[$"E{rowctr}"].Formula = "=SUM(E" + expensestatrt + ":E" + (rowctr - 1) + ")";
-				budgetsheet[$"F{rowctr}"].Formula = "=SUM(F" + expensestatrt + ":F" + (rowctr - 1) + ")";
-				budgetsheet[$"G{rowctr}"].Formula = "=SUM(G" + expensestatrt + ":G" + (rowctr - 1) + ")";
-				budgetsheet[$"H{rowctr}"].Formula = "=SUM(H" + expensestatrt + ":H" + (rowctr - 1) + ")";
-				budgetsheet[$"I{rowctr}"].Formula = "=SUM(I" + expensestatrt + ":I" + (rowctr - 1) + ")";
-				budgetsheet[$"J{rowctr}"].Formula = "=SUM(J" + expensestatrt + ":J" + (rowctr - 1) + ")";
-				budgetsheet[$"K{rowctr}"].Formula = "=SUM(K" + expensestatrt + ":K" + (rowctr - 1) + ")";
-				budgetsheet[$"L{rowctr}"].Formula = "=SUM(L" + expensestatrt + ":L" + (rowctr - 1) + ")";
-				budgetsheet[$"M{rowctr}"].Formula = "=SUM(M" + expensestatrt + ":M" + (rowctr - 1) + ")";
-				budgetsheet[$"N{rowctr}"].Formula = "=SUM(N" + expensestatrt + ":N" + (rowctr - 1) + ")";
+				budgetsheet[$"E{rowctr}"].Formula = "=SUM(E" + expenseStartRow + ":E" + (rowctr - 1) + ")";
+				budgetsheet[$"F{rowctr}"].Formula = "=SUM(F" + expenseStartRow + ":F" + (rowctr - 1) + ")";
+				budgetsheet[$"G{rowctr}"].Formula = "=SUM(G" + expenseStartRow + ":G" + (rowctr - 1) + ")";
+				budgetsheet[$"H{rowctr}"].Formula = "=SUM(H" + expenseStartRow + ":H" + (rowctr - 1) + ")";
+				budgetsheet[$"I{rowctr}"].Formula = "=SUM(I" + expenseStartRow + ":I" + (rowctr - 1) + ")";
+				budgetsheet[$"J{rowctr}"].Formula = "=SUM(J" + expenseStartRow + ":J" + (rowctr - 1) + ")";
+				budgetsheet[$"K{rowctr}"].Formula = "=SUM(K" + expenseStartRow + ":K" + (rowctr - 1) + ")";
+				budgetsheet[$"L{rowctr}"].Formula = "=SUM(L" + expenseStartRow + ":L" + (rowctr - 1) + ")";
+				budgetsheet[$"M{rowctr}"].Formula = "=SUM(M" + expenseStartRow + ":M" + (rowctr - 1) + ")";
+				budgetsheet[$"N{rowctr}"].Formula = "=SUM(N" + expenseStartRow + ":N" + (rowctr - 1) + ")";
 			}
 			rowctr++;
 			// Formats are applied down to the sheet's last row, so cells written later in these
 			// columns are formatted too.
-			budgetsheet[$"I{expensestatrt}:I{budgetsheet.Rows.Length}"].NumberFormat = "_(* #,##0.00_);_(* (#,##0.00);_(* \"-\"??_);_(@_)";
+			budgetsheet[$"I{expenseStartRow}:I{budgetsheet.Rows.Length}"].NumberFormat = "_(* #,##0.00_);_(* (#,##0.00);_(* \"-\"??_);_(@_)";
 			budgetsheet[$"C4:F{budgetsheet.Rows.Length}"].NumberFormat = "_(* #,##0.00_);_(* (#,##0.00);_(* \"-\"??_);_(@_)";
 			budgetsheet[$"E2:E{budgetsheet.Rows.Length}"].Borders[ExcelBordersIndex.EdgeRight].LineStyle = ExcelLineStyle.Medium;
 			budgetsheet.UsedRange.AutofitColumns();
@@ -614,9 +614,9 @@ public partial class FinancialStatementViewModel(ILogger<FinancialStatementViewM
 			cell.Text = $"Balance Sheet for Fund {SelectedFinancial.Fund?.FundNumber} for Fiscal Year {SelectedFinancial.FiscalYearInt}";
 			balsheet["A2:E2"].Merge();
 			balsheet["A3"].Text = "Assets";
-			((IExtendedFormat)balsheet["A1:E3"].CellStyle).HorizontalAlignment = ExcelHAlign.HAlignCenterAcrossSelection;
-			((IExtendedFormat)balsheet["A1:E3"].CellStyle).VerticalAlignment = ExcelVAlign.VAlignCenter;
-			((IExtendedFormat)balsheet["A1:E3"].CellStyle).Font.Bold = true;
+			balsheet["A1:E3"].CellStyle.HorizontalAlignment = ExcelHAlign.HAlignCenterAcrossSelection;
+			balsheet["A1:E3"].CellStyle.VerticalAlignment = ExcelVAlign.VAlignCenter;
+			balsheet["A1:E3"].CellStyle.Font.Bold = true;
 			// The cast assumes EndDate was filled by line 151 or 152.
 			var q = GetQueryStringForBalanceSheet(AppSettings.SysNumberOfAccountLevelsUsed, fiscalYear, (DateTime)EndDate);
 			var balancesheetbalances = new WahooTable<BalanceSheetLineItem>(WahooConnection)
@@ -981,10 +981,10 @@ public partial class FinancialStatementViewModel(ILogger<FinancialStatementViewM
 			pandlsheet["A2:D2"].Merge();
 			pandlsheet["A3"].Text = "Revenue";
 			pandlsheet["A3:D3"].Merge();
-			((IExtendedFormat)pandlsheet["A1:D3"].CellStyle).HorizontalAlignment = ExcelHAlign.HAlignCenterAcrossSelection;
-			((IExtendedFormat)pandlsheet["A1:D3"].CellStyle).VerticalAlignment = ExcelVAlign.VAlignCenter;
-			((IExtendedFormat)pandlsheet["A1:D3"].CellStyle).Font.Bold = true;
-			((IExtendedFormat)pandlsheet["A1:D3"].CellStyle).Font.Size = 12;
+			pandlsheet["A1:D3"].CellStyle.HorizontalAlignment = ExcelHAlign.HAlignCenterAcrossSelection;
+			pandlsheet["A1:D3"].CellStyle.VerticalAlignment = ExcelVAlign.VAlignCenter;
+			pandlsheet["A1:D3"].CellStyle.Font.Bold = true;
+			pandlsheet["A1:D3"].CellStyle.Font.Size = 12;
 			// The P&L is grouped by accounts at level 3 of this fund, meaning Acct3 is set and
 			// Acct4 is empty. Each group lists the postings that share Acct1..Acct3.
 			var levelone = glAcctsData?.AccountTable.Rows.Where(wh => !string.IsNullOrEmpty(wh.Acct3) && string.IsNullOrEmpty(wh.Acct4) && string.Equals(wh.Acct1, SelectedFinancial?.Fund?.FundNumber, StringComparison.OrdinalIgnoreCase)).ToList();
@@ -1043,8 +1043,8 @@ public partial class FinancialStatementViewModel(ILogger<FinancialStatementViewM
 			var rev_t = currentrow;
 			pandlsheet[$"B{currentrow}"].Text = "Total Revenue";
 			pandlsheet[$"D{currentrow}"].Formula = added;
-			((IExtendedFormat)pandlsheet[$"B{currentrow}:D{currentrow}"].CellStyle).Font.Bold = true;
-			((IExtendedFormat)pandlsheet[$"B{currentrow}:D{currentrow}"].CellStyle).Font.Size = 12;
+			pandlsheet[$"B{currentrow}:D{currentrow}"].CellStyle.Font.Bold = true;
+			pandlsheet[$"B{currentrow}:D{currentrow}"].CellStyle.Font.Size = 12;
 			currentrow++;
 			// The list and the string are reset so the expense total is built only from expense
 			// groups.
@@ -1053,10 +1053,10 @@ public partial class FinancialStatementViewModel(ILogger<FinancialStatementViewM
 			currentrow++;
 			pandlsheet[$"A{currentrow}"].Text = "Expenses";
 			pandlsheet[$"A{currentrow}:D{currentrow}"].Merge();
-			((IExtendedFormat)pandlsheet[$"A{currentrow}:D{currentrow}"].CellStyle).HorizontalAlignment = ExcelHAlign.HAlignCenterAcrossSelection;
-			((IExtendedFormat)pandlsheet[$"A{currentrow}:D{currentrow}"].CellStyle).VerticalAlignment = ExcelVAlign.VAlignCenter;
-			((IExtendedFormat)pandlsheet[$"A{currentrow}:D{currentrow}"].CellStyle).Font.Bold = true;
-			((IExtendedFormat)pandlsheet[$"A{currentrow}:D{currentrow}"].CellStyle).Font.Size = 12;
+			pandlsheet[$"A{currentrow}:D{currentrow}"].CellStyle.HorizontalAlignment = ExcelHAlign.HAlignCenterAcrossSelection;
+			pandlsheet[$"A{currentrow}:D{currentrow}"].CellStyle.VerticalAlignment = ExcelVAlign.VAlignCenter;
+			pandlsheet[$"A{currentrow}:D{currentrow}"].CellStyle.Font.Bold = true;
+			pandlsheet[$"A{currentrow}:D{currentrow}"].CellStyle.Font.Size = 12;
 			currentrow++;
 			level_used = currentrow;
 			if (levelone is not null)
@@ -1123,14 +1123,14 @@ public partial class FinancialStatementViewModel(ILogger<FinancialStatementViewM
 			var exp_t = currentrow;
 			pandlsheet[$"B{currentrow}"].Text = "Total Expenses";
 			pandlsheet[$"D{currentrow}"].Formula = added;
-			((IExtendedFormat)pandlsheet[$"B{currentrow}:D{currentrow}"].CellStyle).Font.Bold = true;
-			((IExtendedFormat)pandlsheet[$"B{currentrow}:D{currentrow}"].CellStyle).Font.Size = 12;
+			pandlsheet[$"B{currentrow}:D{currentrow}"].CellStyle.Font.Bold = true;
+			pandlsheet[$"B{currentrow}:D{currentrow}"].CellStyle.Font.Size = 12;
 			currentrow++;
 			pandlsheet[$"B{currentrow}"].Text = "Loss (Profit)";
 			// Revenue total plus expense total, shown under the label "Loss (Profit)".
 			pandlsheet[$"D{currentrow}"].Formula = $"=D{rev_t}+D{exp_t}";
-			((IExtendedFormat)pandlsheet[$"B{currentrow}:D{currentrow}"].CellStyle).Font.Bold = true;
-			((IExtendedFormat)pandlsheet[$"B{currentrow}:D{currentrow}"].CellStyle).Font.Size = 12;
+			pandlsheet[$"B{currentrow}:D{currentrow}"].CellStyle.Font.Bold = true;
+			pandlsheet[$"B{currentrow}:D{currentrow}"].CellStyle.Font.Size = 12;
 			pandlsheet[$"D4:D{pandlsheet.Rows.Length}"].NumberFormat = "_(* #,##0.00_);_(* (#,##0.00);_(* \"-\"??_);_(@_)";
 			pandlsheet.UsedRange.AutofitColumns();
 			// The whole workbook is protected once all sheets are built.
@@ -1165,107 +1165,107 @@ public partial class FinancialStatementViewModel(ILogger<FinancialStatementViewM
 	/// </summary>
 	public static List<decimal> MonthlyTrends(FdBudget row, int month)
 	{
-        List<decimal> months = new List<decimal>();
+        List<decimal> trends = new List<decimal>();
         switch (month)
         {
 			case 1:
-				months.Add(row.T1 ?? 0);
-				months.Add(row.T13 ?? 0);
-                months.Add(row.T25 ?? 0);
-                months.Add(row.T37 ?? 0);
-				months.Add(row.T49 ?? 0);
-                months.Add(row.T61 ?? 0);
+				trends.Add(row.T1 ?? 0);
+				trends.Add(row.T13 ?? 0);
+                trends.Add(row.T25 ?? 0);
+                trends.Add(row.T37 ?? 0);
+				trends.Add(row.T49 ?? 0);
+                trends.Add(row.T61 ?? 0);
                 break;
 			case 2:
-				months.Add(row.T2 ?? 0);
-                months.Add(row.T14 ?? 0);
-                months.Add(row.T26 ?? 0);
-                months.Add(row.T38 ?? 0);
-                months.Add(row.T50 ?? 0);
-                months.Add(row.T62 ?? 0);
+				trends.Add(row.T2 ?? 0);
+                trends.Add(row.T14 ?? 0);
+                trends.Add(row.T26 ?? 0);
+                trends.Add(row.T38 ?? 0);
+                trends.Add(row.T50 ?? 0);
+                trends.Add(row.T62 ?? 0);
                 break;
 			case 3:
-				months.Add(row.T3 ?? 0);
-                months.Add(row.T15 ?? 0);
-                months.Add(row.T27 ?? 0);
-                months.Add(row.T39 ?? 0);
-                months.Add(row.T51 ?? 0);
-                months.Add(row.T63 ?? 0);
+				trends.Add(row.T3 ?? 0);
+                trends.Add(row.T15 ?? 0);
+                trends.Add(row.T27 ?? 0);
+                trends.Add(row.T39 ?? 0);
+                trends.Add(row.T51 ?? 0);
+                trends.Add(row.T63 ?? 0);
                 break;
 			case 4:
-				months.Add(row.T4 ?? 0);
-                months.Add(row.T16 ?? 0);
-                months.Add(row.T28 ?? 0);
-                months.Add(row.T40 ?? 0);
-                months.Add(row.T52 ?? 0);
-                months.Add(row.T64 ?? 0);
+				trends.Add(row.T4 ?? 0);
+                trends.Add(row.T16 ?? 0);
+                trends.Add(row.T28 ?? 0);
+                trends.Add(row.T40 ?? 0);
+                trends.Add(row.T52 ?? 0);
+                trends.Add(row.T64 ?? 0);
                 break;
 			case 5:
-				months.Add(row.T5 ?? 0);
-                months.Add(row.T17 ?? 0);
-                months.Add(row.T29 ?? 0);
-                months.Add(row.T41 ?? 0);
-                months.Add(row.T53 ?? 0);
-                months.Add(row.T65 ?? 0);
+				trends.Add(row.T5 ?? 0);
+                trends.Add(row.T17 ?? 0);
+                trends.Add(row.T29 ?? 0);
+                trends.Add(row.T41 ?? 0);
+                trends.Add(row.T53 ?? 0);
+                trends.Add(row.T65 ?? 0);
                 break;
 			case 6:
-				months.Add(row.T6 ?? 0);
-                months.Add(row.T18 ?? 0);
-                months.Add(row.T30 ?? 0);
-                months.Add(row.T42 ?? 0);
-                months.Add(row.T54 ?? 0);
-                months.Add(row.T66 ?? 0);
+				trends.Add(row.T6 ?? 0);
+                trends.Add(row.T18 ?? 0);
+                trends.Add(row.T30 ?? 0);
+                trends.Add(row.T42 ?? 0);
+                trends.Add(row.T54 ?? 0);
+                trends.Add(row.T66 ?? 0);
                 break;
 			case 7:
-                months.Add(row.T7 ?? 0);
-                months.Add(row.T19 ?? 0);
-                months.Add(row.T31 ?? 0);
-                months.Add(row.T43 ?? 0);
-                months.Add(row.T55 ?? 0);
-                months.Add(row.T67 ?? 0);
+                trends.Add(row.T7 ?? 0);
+                trends.Add(row.T19 ?? 0);
+                trends.Add(row.T31 ?? 0);
+                trends.Add(row.T43 ?? 0);
+                trends.Add(row.T55 ?? 0);
+                trends.Add(row.T67 ?? 0);
                 break;
 			case 8:
-				months.Add(row.T8 ?? 0);
-                months.Add(row.T20 ?? 0);
-                months.Add(row.T32 ?? 0);
-                months.Add(row.T44 ?? 0);
-                months.Add(row.T56 ?? 0);
-                months.Add(row.T68 ?? 0);
+				trends.Add(row.T8 ?? 0);
+                trends.Add(row.T20 ?? 0);
+                trends.Add(row.T32 ?? 0);
+                trends.Add(row.T44 ?? 0);
+                trends.Add(row.T56 ?? 0);
+                trends.Add(row.T68 ?? 0);
                 break;
 			case 9:
-                months.Add(row.T9 ?? 0);
-                months.Add(row.T21 ?? 0);
-                months.Add(row.T33 ?? 0);
-                months.Add(row.T45 ?? 0);
-                months.Add(row.T57 ?? 0);
-                months.Add(row.T69 ?? 0);
+                trends.Add(row.T9 ?? 0);
+                trends.Add(row.T21 ?? 0);
+                trends.Add(row.T33 ?? 0);
+                trends.Add(row.T45 ?? 0);
+                trends.Add(row.T57 ?? 0);
+                trends.Add(row.T69 ?? 0);
                 break;
 			case 10:
-                months.Add(row.T10 ?? 0);
-                months.Add(row.T22 ?? 0);
-                months.Add(row.T34 ?? 0);
-                months.Add(row.T46 ?? 0);
-                months.Add(row.T58 ?? 0);
-                months.Add(row.T70 ?? 0);
+                trends.Add(row.T10 ?? 0);
+                trends.Add(row.T22 ?? 0);
+                trends.Add(row.T34 ?? 0);
+                trends.Add(row.T46 ?? 0);
+                trends.Add(row.T58 ?? 0);
+                trends.Add(row.T70 ?? 0);
                 break;
 			case 11:
-				months.Add(row.T11 ?? 0);
-                months.Add(row.T23 ?? 0);
-                months.Add(row.T35 ?? 0);
-                months.Add(row.T47 ?? 0);
-                months.Add(row.T59 ?? 0);
-                months.Add(row.T71 ?? 0);
+				trends.Add(row.T11 ?? 0);
+                trends.Add(row.T23 ?? 0);
+                trends.Add(row.T35 ?? 0);
+                trends.Add(row.T47 ?? 0);
+                trends.Add(row.T59 ?? 0);
+                trends.Add(row.T71 ?? 0);
                 break;
 			case 12:
-				months.Add(row.T12 ?? 0);
-                months.Add(row.T24 ?? 0);
-                months.Add(row.T36 ?? 0);
-                months.Add(row.T48 ?? 0);
-                months.Add(row.T60 ?? 0);
-                months.Add(row.T72 ?? 0);
+				trends.Add(row.T12 ?? 0);
+                trends.Add(row.T24 ?? 0);
+                trends.Add(row.T36 ?? 0);
+                trends.Add(row.T48 ?? 0);
+                trends.Add(row.T60 ?? 0);
+                trends.Add(row.T72 ?? 0);
                 break;
 		}
-		return months; 
+		return trends; 
 	}
 
 	/// <summary>
@@ -1308,20 +1308,20 @@ public partial class FinancialStatementViewModel(ILogger<FinancialStatementViewM
 			sheet["F4"].Text = "Dollar";
 			sheet["G4"].Text = "Percent";
 			sheet["A4"].Text = "Revenue";
-			((IExtendedFormat)sheet["A4"].CellStyle).Font.Bold = true;
-			((IExtendedFormat)sheet["C3:G4"].CellStyle).HorizontalAlignment = ExcelHAlign.HAlignCenterAcrossSelection;
-			((IExtendedFormat)sheet["C3:G4"].CellStyle).VerticalAlignment = ExcelVAlign.VAlignCenter;
-			((IExtendedFormat)sheet["B3:G4"].CellStyle).Font.Bold = true;
-			((IExtendedFormat)sheet["C4:G4"].CellStyle).Borders[ExcelBordersIndex.EdgeBottom].LineStyle = ExcelLineStyle.Medium;
+			sheet["A4"].CellStyle.Font.Bold = true;
+			sheet["C3:G4"].CellStyle.HorizontalAlignment = ExcelHAlign.HAlignCenterAcrossSelection;
+			sheet["C3:G4"].CellStyle.VerticalAlignment = ExcelVAlign.VAlignCenter;
+			sheet["B3:G4"].CellStyle.Font.Bold = true;
+			sheet["C4:G4"].CellStyle.Borders[ExcelBordersIndex.EdgeBottom].LineStyle = ExcelLineStyle.Medium;
 			sheet["A1"].Text = AppSettings.OrgName;
-			((IExtendedFormat)sheet["A1"].CellStyle).Font.Bold = true;
+			sheet["A1"].CellStyle.Font.Bold = true;
 			sheet["A1:G1"].Merge();
 			IRange cell = sheet["A2"];
 			cell.Text = $"Budget Detail for {SelectedFinancial?.Fund?.FundNumber} for Month {i} for Fiscal Year {SelectedFinancial?.FiscalYearInt}";
-			((IExtendedFormat)sheet["A2"].CellStyle).Font.Bold = true;
+			sheet["A2"].CellStyle.Font.Bold = true;
 			sheet["A2:G2"].Merge();
-			((IExtendedFormat)sheet["A1:G3"].CellStyle).HorizontalAlignment = ExcelHAlign.HAlignCenterAcrossSelection;
-			((IExtendedFormat)sheet["A1:G3"].CellStyle).VerticalAlignment = ExcelVAlign.VAlignCenter;
+			sheet["A1:G3"].CellStyle.HorizontalAlignment = ExcelHAlign.HAlignCenterAcrossSelection;
+			sheet["A1:G3"].CellStyle.VerticalAlignment = ExcelVAlign.VAlignCenter;
 			var rowcounter = 5;
 			var revtot = rowcounter;
 			if (budgetrows is not null)
@@ -1337,14 +1337,14 @@ public partial class FinancialStatementViewModel(ILogger<FinancialStatementViewM
 						var displayaccount = GetAccountDisplay(row.Account);
 						sheet[$"A{rowcounter}"].Text = displayaccount;
 						sheet[$"B{rowcounter}"].Text = row.Name;						
-						var twolist = MonthlyTrends(row, i);
+						var trends = MonthlyTrends(row, i);
 						// Monthly budget = trend percent × the annual budget in the same row of
 						// Budget Details ÷ 100. For example, 8.5 × 12,000 / 100 = 1,020.
-						sheet[$"C{rowcounter}"].Formula = $"=({twolist[5]} *'Budget Details'!C{rowcounter})/100";
+						sheet[$"C{rowcounter}"].Formula = $"=({trends[5]} *'Budget Details'!C{rowcounter})/100";
 						if (adjlines != 0)
 						{
 							// The adjustment is spread by the same total trend percent.
-							sheet[$"D{rowcounter}"].Formula = $"=({twolist[5]}*{adjlines})/100";
+							sheet[$"D{rowcounter}"].Formula = $"=({trends[5]}*{adjlines})/100";
 						}
 						if (amount is not null)
 						{
@@ -1361,7 +1361,7 @@ public partial class FinancialStatementViewModel(ILogger<FinancialStatementViewM
 							sheet["J2"].Text = "Actual";
 							sheet["K2"].Text = "Trend";
 							//labor actual=budget trend*budget amount
-							sheet[$"K{rowcounter}"].Value2 = twolist[0] / 100;
+							sheet[$"K{rowcounter}"].Value2 = trends[0] / 100;
 							sheet[$"I{rowcounter}"].Formula = $"=(K{rowcounter}*{row.LaborAmt.GetValueOrDefault()})";
 							sheet["F1"].Text = "Equipment";
 							sheet["F1:H1"].Merge();
@@ -1369,7 +1369,7 @@ public partial class FinancialStatementViewModel(ILogger<FinancialStatementViewM
 							sheet["G2"].Text = "Actual";
 							sheet["H2"].Text = "Trend";
 							//equipment actual=budget trend*budget amount
-							sheet[$"H{rowcounter}"].Value2 = twolist[1] / 100;
+							sheet[$"H{rowcounter}"].Value2 = trends[1] / 100;
 							sheet[$"F{rowcounter}"].Formula = $"=(H{rowcounter}*{row.EquipAmt.GetValueOrDefault()})";
 							sheet["L1"].Text = "Material";
 							sheet["L1:N1"].Merge();
@@ -1377,7 +1377,7 @@ public partial class FinancialStatementViewModel(ILogger<FinancialStatementViewM
 							sheet["M2"].Text = "Actual";
 							sheet["N2"].Text = "Trend";
 							//material actual=budget trend*budget amount
-							sheet[$"N{rowcounter}"].Value2 = twolist[2] / 100;
+							sheet[$"N{rowcounter}"].Value2 = trends[2] / 100;
 							sheet[$"L{rowcounter}"].Formula = $"=(N{rowcounter}*{row.MatAmt.GetValueOrDefault()})";
 							sheet["O1"].Text = "Voucher";
 							sheet["O1:Q1"].Merge();
@@ -1385,7 +1385,7 @@ public partial class FinancialStatementViewModel(ILogger<FinancialStatementViewM
 							sheet["P2"].Text = "Actual";
 							sheet["Q2"].Text = "Trend";
 							//voucher actual=budget trend*budget amount
-							sheet[$"Q{rowcounter}"].Value2 = twolist[3] / 100;
+							sheet[$"Q{rowcounter}"].Value2 = trends[3] / 100;
 							sheet[$"O{rowcounter}"].Formula = $"=(Q{rowcounter}*{row.VchAmt.GetValueOrDefault()})";
 							sheet["R1"].Text = "Miscellaneous";
 							sheet["R1:T1"].Merge();
@@ -1393,7 +1393,7 @@ public partial class FinancialStatementViewModel(ILogger<FinancialStatementViewM
 							sheet["S2"].Text = "Actual";
 							sheet["T2"].Text = "Trend";
 							//miscellaneous actual=budget trend*budget amount
-							sheet[$"T{rowcounter}"].Value2 = twolist[4] / 100;
+							sheet[$"T{rowcounter}"].Value2 = trends[4] / 100;
 							sheet[$"R{rowcounter}"].Formula = $"=(T{rowcounter}*{row.MiscAmt.GetValueOrDefault()})";
 						}
 						rowcounter++;
@@ -1411,25 +1411,25 @@ public partial class FinancialStatementViewModel(ILogger<FinancialStatementViewM
 			sheet[$"F{rowcounter}"].Formula = $"=E{rowcounter}-(C{rowcounter}+D{rowcounter})";
 			sheet[$"G{rowcounter}"].Formula = $"=IF(C{rowcounter}+D{rowcounter}=0,,(E{rowcounter}/(C{rowcounter}+D{rowcounter}))-1)";
 			sheet[$"G{rowcounter}"].NumberFormat = "0.00%";
-			((IExtendedFormat)sheet[$"B{rowcounter}:G{rowcounter}"].CellStyle).Font.Bold = true;
+			sheet[$"B{rowcounter}:G{rowcounter}"].CellStyle.Font.Bold = true;
 			sheet[$"C5:F{sheet.Rows.Length}"].NumberFormat = "_(* #,##0.00_);_(* (#,##0.00);_(* \"-\"??_);_(@_)";
 			rowcounter++;
 			sheet[$"A{rowcounter}"].Text = "Expense";
-			((IExtendedFormat)sheet[$"A{rowcounter}"].CellStyle).Font.Bold = true;
+			sheet[$"A{rowcounter}"].CellStyle.Font.Bold = true;
 			//add Fringe amount & rate displayed before the expense rows are added.
 			//this is for fringe for expenses only not revenue
 			if (IncludeFringRate)
 			{
 				sheet[$"I{rowcounter}"].Text = "Fringe Amount";
-				((IExtendedFormat)sheet[$"I{rowcounter}"].CellStyle).Font.Bold = true;
+				sheet[$"I{rowcounter}"].CellStyle.Font.Bold = true;
 				sheet[$"J{rowcounter}"].Text = "Fringe Rate:";
-				((IExtendedFormat)sheet[$"J{rowcounter}"].CellStyle).Font.Bold = true;
+				sheet[$"J{rowcounter}"].CellStyle.Font.Bold = true;
 				sheet[$"K{rowcounter}"].Value2 = FringeRate;
-				((IExtendedFormat)sheet[$"K{rowcounter}"].CellStyle).Font.Bold = true;
+				sheet[$"K{rowcounter}"].CellStyle.Font.Bold = true;
 			}
 			var fringerowctr = rowcounter;
 			rowcounter++;
-			var expensestatrt = rowcounter;
+			var expenseStartRow = rowcounter;
 			if (budgetrows is not null)
 			{
 				foreach (var row in budgetrows)
@@ -1444,11 +1444,11 @@ public partial class FinancialStatementViewModel(ILogger<FinancialStatementViewM
 						var displayaccount = GetAccountDisplay(row.Account);
 						sheet[$"A{rowcounter}"].Text = displayaccount;
 						sheet[$"B{rowcounter}"].Text = row.Name;						
-						var twolist = MonthlyTrends(row, i);
-						sheet[$"C{rowcounter}"].Formula = $"=({twolist[5]} *'Budget Details'!C{rowcounter})/100";
+						var trends = MonthlyTrends(row, i);
+						sheet[$"C{rowcounter}"].Formula = $"=({trends[5]} *'Budget Details'!C{rowcounter})/100";
 						if (adjlines != 0)
 						{
-							sheet[$"D{rowcounter}"].Formula = $"=({twolist[5]}*{adjlines})/100";
+							sheet[$"D{rowcounter}"].Formula = $"=({trends[5]}*{adjlines})/100";
 						}
 						if (amount is not null)
 						{
@@ -1475,7 +1475,7 @@ public partial class FinancialStatementViewModel(ILogger<FinancialStatementViewM
 							sheet["J2"].Text = "Actual";
 							sheet["K2"].Text = "Trend";
 							//labor actual=budget trend*budget amount
-							sheet[$"K{rowcounter}"].Value2 = twolist[0] / 100;
+							sheet[$"K{rowcounter}"].Value2 = trends[0] / 100;
 							sheet[$"I{rowcounter}"].Formula = $"=(K{rowcounter}*{row.LaborAmt.GetValueOrDefault()})";
 							sheet["F1"].Text = "Equipment";
 							sheet["F1:H1"].Merge();
@@ -1483,7 +1483,7 @@ public partial class FinancialStatementViewModel(ILogger<FinancialStatementViewM
 							sheet["G2"].Text = "Actual";
 							sheet["H2"].Text = "Trend";
 							//equipment actual=budget trend*budget amount
-							sheet[$"H{rowcounter}"].Value2 = twolist[1] / 100;
+							sheet[$"H{rowcounter}"].Value2 = trends[1] / 100;
 							sheet[$"F{rowcounter}"].Formula = $"=(H{rowcounter}*{row.EquipAmt.GetValueOrDefault()})";
 							sheet["L1"].Text = "Material";
 							sheet["L1:N1"].Merge();
@@ -1491,7 +1491,7 @@ public partial class FinancialStatementViewModel(ILogger<FinancialStatementViewM
 							sheet["M2"].Text = "Actual";
 							sheet["N2"].Text = "Trend";
 							//material actual=budget trend*budget amount
-							sheet[$"N{rowcounter}"].Value2 = twolist[2] / 100;
+							sheet[$"N{rowcounter}"].Value2 = trends[2] / 100;
 							sheet[$"L{rowcounter}"].Formula = $"=(N{rowcounter}*{row.MatAmt.GetValueOrDefault()})";
 							sheet["O1"].Text = "Voucher";
 							sheet["O1:Q1"].Merge();
@@ -1499,7 +1499,7 @@ public partial class FinancialStatementViewModel(ILogger<FinancialStatementViewM
 							sheet["P2"].Text = "Actual";
 							sheet["Q2"].Text = "Trend";
 							//voucher actual=budget trend*budget amount
-							sheet[$"Q{rowcounter}"].Value2 = twolist[3] / 100;
+							sheet[$"Q{rowcounter}"].Value2 = trends[3] / 100;
 							sheet[$"O{rowcounter}"].Formula = $"=(Q{rowcounter}*{row.VchAmt.GetValueOrDefault()})";
 							sheet["R1"].Text = "Miscellaneous";
 							sheet["R1:T1"].Merge();
@@ -1507,7 +1507,7 @@ public partial class FinancialStatementViewModel(ILogger<FinancialStatementViewM
 							sheet["S2"].Text = "Actual";
 							sheet["T2"].Text = "Trend";
 							//miscellaneous actual=budget trend*budget amount
-							sheet[$"T{rowcounter}"].Value2 = twolist[4] / 100;
+							sheet[$"T{rowcounter}"].Value2 = trends[4] / 100;
 							sheet[$"R{rowcounter}"].Formula = $"=(T{rowcounter}*{row.MiscAmt.GetValueOrDefault()})";
 						}
 						rowcounter++;
@@ -1516,15 +1516,15 @@ public partial class FinancialStatementViewModel(ILogger<FinancialStatementViewM
 				}
 			}
 			sheet[$"B{rowcounter.ToString()}"].Text = "Expense Total: ";
-			sheet[$"C{rowcounter.ToString()}"].Formula = "=SUM(C" + expensestatrt + ":C" + (rowcounter - 1) + ")";
-			sheet[$"D{rowcounter.ToString()}"].Formula = "=SUM(D" + expensestatrt + ":D" + (rowcounter - 1) + ")";
-			sheet[$"E{rowcounter.ToString()}"].Formula = "=SUM(E" + expensestatrt + ":E" + (rowcounter - 1) + ")";
+			sheet[$"C{rowcounter.ToString()}"].Formula = "=SUM(C" + expenseStartRow + ":C" + (rowcounter - 1) + ")";
+			sheet[$"D{rowcounter.ToString()}"].Formula = "=SUM(D" + expenseStartRow + ":D" + (rowcounter - 1) + ")";
+			sheet[$"E{rowcounter.ToString()}"].Formula = "=SUM(E" + expenseStartRow + ":E" + (rowcounter - 1) + ")";
 			sheet[$"F{rowcounter}"].Formula = $"=E{rowcounter}-(C{rowcounter}+D{rowcounter})";
 			sheet[$"G{rowcounter}"].Formula = $"=IF(C{rowcounter}+D{rowcounter}=0,,(E{rowcounter}/(C{rowcounter}+D{rowcounter}))-1)";
 			sheet[$"G{rowcounter}"].NumberFormat = "0.00%";
-			((IExtendedFormat)sheet[$"B{rowcounter}:G{rowcounter}"].CellStyle).Font.Bold = true;
-			sheet[$"C{expensestatrt}:F{sheet.Rows.Length}"].NumberFormat = "_(* #,##0.00_);_(* (#,##0.00);_(* \"-\"??_);_(@_)";
-			sheet[$"I{expensestatrt}:I{sheet.Rows.Length}"].NumberFormat = "_(* #,##0.00_);_(* (#,##0.00);_(* \"-\"??_);_(@_)";
+			sheet[$"B{rowcounter}:G{rowcounter}"].CellStyle.Font.Bold = true;
+			sheet[$"C{expenseStartRow}:F{sheet.Rows.Length}"].NumberFormat = "_(* #,##0.00_);_(* (#,##0.00);_(* \"-\"??_);_(@_)";
+			sheet[$"I{expenseStartRow}:I{sheet.Rows.Length}"].NumberFormat = "_(* #,##0.00_);_(* (#,##0.00);_(* \"-\"??_);_(@_)";
 			sheet[$"E4:E{sheet.Rows.Length}"].Borders[ExcelBordersIndex.EdgeRight].LineStyle = ExcelLineStyle.Medium;
 			sheet.UsedRange.AutofitColumns();
 		}

@@ -51,7 +51,7 @@ public partial class HealthCareReportViewModel : GaltezaBaseViewModel
     /// 1094-C).
     /// </summary>
     public bool IsPrintActive => SelectedForm == 1 || SelectedForm == 2 || SelectedForm == 3;
-    public bool Is1094C => SelectedForm == 3 || SelectedForm == 5;
+    public bool Is1094C => SelectedForm == ReportingFormType.Report1094C || SelectedForm == ReportingFormType.Form1094C_FormatEcoveredIndividuals;
     public bool IsEfile => SelectedForm > 3;
 
     protected readonly ILogger<HealthCareReportViewModel> _logger;
@@ -139,12 +139,12 @@ public partial class HealthCareReportViewModel : GaltezaBaseViewModel
             // The cast throws if the selection holds anything other than PrFile. The ?. on EmpNbr
             // below never sees null unless a null entry is in the list.
             var employee = (PrFile)emp;
-            var validate1User = ValidateEmployee(employee);
-            if (!string.IsNullOrEmpty(validate1User))
+            var validationError = ValidateEmployee(employee);
+            if (!string.IsNullOrEmpty(validationError))
             {
                 HideBusy();
                 WpfMessageBox.Show(WpfWindow,
-                    $"Employee {employee?.EmpNbr} has an error in a required field for the ACA. {Environment.NewLine} The error is {validate1User} {Environment.NewLine} Please fix this error before generating the ACA forms.",
+                    $"Employee {employee?.EmpNbr} has an error in a required field for the ACA. {Environment.NewLine} The error is {validationError} {Environment.NewLine} Please fix this error before generating the ACA forms.",
                     "ACA Data Error", MessageBoxButton.OK, MessageBoxImage.Error);
                 return;
             }
@@ -241,7 +241,7 @@ public partial class HealthCareReportViewModel : GaltezaBaseViewModel
             {
                 switch (SelectedForm)
                 {
-                    case 4:
+                    case ReportingFormType.Form1095B:
                         // If OrgState does not parse, stateVal keeps the default StateType value
                         // and the form is still produced.
                         Enum.TryParse(AppSettings.OrgState, out StateType stateVal);
@@ -268,7 +268,7 @@ public partial class HealthCareReportViewModel : GaltezaBaseViewModel
                         GenerateAcaEfile(TccNumber.ToUpper(), form, null);
 
                         break;
-                    case 5:
+                    case ReportingFormType.Form1094C_FormatEcoveredIndividuals:
                         Enum.TryParse(AppSettings.OrgState, out StateType stateVal2);
                         var adminContactName = (AppSettings.OrgContactName ?? string.Empty).Split(' ');
                         string adminFirstName = adminContactName.Length > 0 ? adminContactName[0] : string.Empty;

@@ -68,7 +68,7 @@ public partial class MetLifeFileViewModel : GaltezaBaseViewModel
     /// This date is used as the coverage start when an employee has no STD or LTD effective date,
     /// and as the earliest absence management start.
     /// </summary>
-    private readonly DateOnly _dateBeganMedLife = new(2024, 2, 1);
+    private readonly DateOnly _dateBeganMetLife = new(2024, 2, 1);
 
     public MetLifeFileViewModel(ILogger<MetLifeFileViewModel>? logger) : this() => _logger = logger;
 
@@ -265,20 +265,17 @@ public partial class MetLifeFileViewModel : GaltezaBaseViewModel
             // passes any non-empty value through unchanged.
             List<string> validStatuses = ["S", "M", "H"];
 
-            const string tag1 = AbsenceApprovalId1;
-            const string tag2 = AbsenceApprovalId2;
-
             // An employee whose SSN, with dashes removed, equals the first approver id gets the
             // two approvers swapped. That employee is never listed as their own first approver.
-            if (string.Equals(FormatSsn(row.SSN), tag1, StringComparison.OrdinalIgnoreCase))
+            if (string.Equals(FormatSsn(row.SSN), AbsenceApprovalId1, StringComparison.OrdinalIgnoreCase))
             {
-                row.PrimarySupervisorNbr = tag2;
-                row.SecondarySupervisorNbr = tag1;
+                row.PrimarySupervisorNbr = AbsenceApprovalId2;
+                row.SecondarySupervisorNbr = AbsenceApprovalId1;
             }
             else
             {
-                row.PrimarySupervisorNbr = tag1;
-                row.SecondarySupervisorNbr = tag2;
+                row.PrimarySupervisorNbr = AbsenceApprovalId1;
+                row.SecondarySupervisorNbr = AbsenceApprovalId2;
             }
 
             var employeeDetail = new MetLifeEmployeeDetailRecord
@@ -307,13 +304,13 @@ public partial class MetLifeFileViewModel : GaltezaBaseViewModel
                 SalaryEffDate = row.DateOfLastRaise is null ? GetDate(row.DateOfHire) : GetDate(row.DateOfLastRaise),
                 WeeklyScheduledWorkHours = GetScheduledHours(row.IsFullTime == true),
                 StdCoverage = "ST",
-                StdCoverageStartDate = GetDate(row.StdEffectiveDate) ?? _dateBeganMedLife,
+                StdCoverageStartDate = GetDate(row.StdEffectiveDate) ?? _dateBeganMetLife,
                 StdCoverageStopDate = GetDate(row.StdTerminationDate),
                 StdReportNumber = 321255,
                 StdSubCode = 21,
                 StdSubPoint = "0001",
                 LtdCoverage = "LT",
-                LtdCoverageStartDate = GetDate(row.LtdEffectiveDate) ?? _dateBeganMedLife,
+                LtdCoverageStartDate = GetDate(row.LtdEffectiveDate) ?? _dateBeganMetLife,
                 LtdCoverageStopDate = GetDate(row.LtdTerminationDate),
                 LtdReportNumber = 262885,
                 LtdSubCode = 21,
@@ -321,7 +318,7 @@ public partial class MetLifeFileViewModel : GaltezaBaseViewModel
                 JobStatusCode = row.IsFullTime == true ? "F" : "P",
                 HoursWorkedInPast12Months = GetHoursWorked(row.EmpNbr),
                 AbsenceManagementCoverage = "AM",
-                AbsenceManagementCoverageStartDate = GetAbsenceManagementStartDate(_dateBeganMedLife, GetDate(row.DateOfHire)),
+                AbsenceManagementCoverageStartDate = GetAbsenceManagementStartDate(_dateBeganMetLife, GetDate(row.DateOfHire)),
                 AbsenceManagementCoverageStopDate = GetDate(row.TerminationDate),
                 AbsenceManagementReportNumber = 321254,
                 AbsenceManagementSubCode = 21,
@@ -459,8 +456,8 @@ public partial class MetLifeFileViewModel : GaltezaBaseViewModel
             return zip;
         }
 
-        var temp = zip.Replace("-", string.Empty);
-        return temp.Length == 9 ? temp : zip;
+        var digits = zip.Replace("-", string.Empty);
+        return digits.Length == 9 ? digits : zip;
     }
 
     public override async Task OnLoadedAsync(object? passed)

@@ -1160,7 +1160,7 @@ public partial class ImportBarcodeViewModel : GaltezaBaseViewModel
             (barCodeTrans.WOLinesRecord.WONbr != barCodeTrans.RefValueOne
              || barCodeTrans.WOLinesRecord.WOLineNbr != barCodeTrans.WOLine))
         {
-            barCodeTrans.RefValueOne = (int)barCodeTrans.WOLinesRecord.WONbr;
+            barCodeTrans.RefValueOne = barCodeTrans.WOLinesRecord.WONbr;
             barCodeTrans.WOLine = barCodeTrans.WOLinesRecord.WOLineNbr;
             ValidateBarcodeTransAsync(barCodeTrans);
         }
@@ -1858,7 +1858,7 @@ public partial class ImportBarcodeViewModel : GaltezaBaseViewModel
 
                         EquMeter? milemeter =
                             _equMeterTable.Rows.FirstOrDefault(fd =>
-                                fd.EquId == bctrans.EquipmentRecord.EquipmenId && fd.MeterType == 1);
+                                fd.EquId == bctrans.EquipmentRecord.EquipmenId && fd.MeterType == (int)MeterTypes.Miles);
 
                         if (milemeter != null)
                         {
@@ -1895,7 +1895,7 @@ public partial class ImportBarcodeViewModel : GaltezaBaseViewModel
                     {
                         EquMeter? hourmeter =
                             _equMeterTable.Rows.FirstOrDefault(fd =>
-                                fd.EquId == bctrans.EquipmentRecord.EquipmenId && fd.MeterType == 2);
+                                fd.EquId == bctrans.EquipmentRecord.EquipmenId && fd.MeterType == (int)MeterTypes.Hours);
 
                         if (hourmeter != null)
                         {
@@ -2019,7 +2019,7 @@ public partial class ImportBarcodeViewModel : GaltezaBaseViewModel
         {
             case 0:
                 WelraBex.Common.InventoryOnHand? onhand =
-                    await CogMsdbHelpers.GetInventoryOnHand(WahooConnection, null, (int)bctrans.InvCodeId,
+                    await CogMsdbHelpers.GetInventoryOnHand(WahooConnection, null, bctrans.InvCodeId,
                         true, true, false, false).ConfigureAwait(false);
 
                 if (onhand != null)
@@ -2050,7 +2050,7 @@ public partial class ImportBarcodeViewModel : GaltezaBaseViewModel
 
             case 2:
                 onhand =
-                    await CogMsdbHelpers.GetInventoryOnHand(WahooConnection, null, (int)bctrans.InvCodeId,
+                    await CogMsdbHelpers.GetInventoryOnHand(WahooConnection, null, bctrans.InvCodeId,
                         true, true, false, false).ConfigureAwait(false);
 
                 if (onhand != null)

@@ -251,11 +251,11 @@ public partial class BankCalculationViewModel : GaltezaBaseViewModel
 
           // When no pay types are listed, the filter stays empty and hours of every type are
           // counted.
-          string mtypes = string.Empty;
+          string payTypeFilter = string.Empty;
           if (!string.IsNullOrEmpty(paytypes))
           {
             paytypes = paytypes.Substring(1);
-            mtypes = $"and hrstype in ({paytypes})";
+            payTypeFilter = $"and hrstype in ({paytypes})";
           }
 
           if (bnktype.StartEarningsDate is null) return;
@@ -264,7 +264,7 @@ public partial class BankCalculationViewModel : GaltezaBaseViewModel
           // The window runs from the employee's DateParam1, or else the bank's start date, up to
           // the effective date. This is the same start used for the earned-to-date totals, so the
           // two can be compared.
-          await HoursByEmployeeTable.PrepareWahooQueryAndReadResults(@$"select glt.EmpNbr, sum(qty) as TotalHours from gltrans as glt left join prbanks as prb on glt.empnbr = prb.EmpNbr where soe='pr' and soetype='pr' and effdate between COALESCE(prb.DateParam1,'{((DateTime)bnktype.StartEarningsDate).ToString("yyyyMMdd", CultureInfo.InvariantCulture)}') and '{EffectiveDate.ToString("yyyyMMdd", CultureInfo.InvariantCulture)}' and prb.BankCode = '{bnktype.BankCode?.Replace("'", "''")}' {mtypes} group by glt.empnbr");
+          await HoursByEmployeeTable.PrepareWahooQueryAndReadResults(@$"select glt.EmpNbr, sum(qty) as TotalHours from gltrans as glt left join prbanks as prb on glt.empnbr = prb.EmpNbr where soe='pr' and soetype='pr' and effdate between COALESCE(prb.DateParam1,'{((DateTime)bnktype.StartEarningsDate).ToString("yyyyMMdd", CultureInfo.InvariantCulture)}') and '{EffectiveDate.ToString("yyyyMMdd", CultureInfo.InvariantCulture)}' and prb.BankCode = '{bnktype.BankCode?.Replace("'", "''")}' {payTypeFilter} group by glt.empnbr");
           HoursByEmployeeTable.Rows.SuppressChangeNotifications = false;
         }
 
@@ -770,15 +770,15 @@ public partial class BankCalculationViewModel : GaltezaBaseViewModel
     // The hire anniversary is tested in both the low year and the high year, so a range across
     // year end works. For a range of Dec 1, 2023 to Jan 31, 2024 and a hire on Jan 15, the 2023
     // date fails but the 2024 date passes.
-    DateTime empanniversary = new (bnk.LowAnniversaryDate.GetValueOrDefault(DateTime.Today).Year, emp.DateOfHire.Value.Month, emp.DateOfHire.Value.Day);
-    DateTime empanniversary1 = new (bnk.HighAnniversaryDate.GetValueOrDefault(DateTime.Today).Year, emp.DateOfHire.Value.Month, emp.DateOfHire.Value.Day);
+    DateTime anniversaryInLowYear = new (bnk.LowAnniversaryDate.GetValueOrDefault(DateTime.Today).Year, emp.DateOfHire.Value.Month, emp.DateOfHire.Value.Day);
+    DateTime anniversaryInHighYear = new (bnk.HighAnniversaryDate.GetValueOrDefault(DateTime.Today).Year, emp.DateOfHire.Value.Month, emp.DateOfHire.Value.Day);
 
-    if (empanniversary >= loweranniversary && empanniversary <= higheranniversary)
+    if (anniversaryInLowYear >= loweranniversary && anniversaryInLowYear <= higheranniversary)
     {
       return true;
     }
 
-    return empanniversary1 >= loweranniversary && empanniversary1 <= higheranniversary;
+    return anniversaryInHighYear >= loweranniversary && anniversaryInHighYear <= higheranniversary;
   }
 
   /// <summary>

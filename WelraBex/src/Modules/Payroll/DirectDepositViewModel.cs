@@ -709,11 +709,11 @@ public partial class DirectDepositViewModel : GaltezaBaseViewModel
                 List<PrDeds> tempBankAccounts = emp.PrDedsList.Rows.Where(dd => !string.IsNullOrEmpty(dd.SParam1) && !string.IsNullOrEmpty(dd.SParam2)).ToList();
                 if (tempBankAccounts.Count != 0)
                 {
-                    foreach (PrDeds x in tempBankAccounts)
+                    foreach (PrDeds bankDeduction in tempBankAccounts)
                     {
-                        var tempBankAccount = x.SParam2;
-                        var accountType = tempBankAccount?.Substring(0, 1);
-                        tempBankAccount = tempBankAccount?.Substring(1);
+                        var routingNbr = bankDeduction.SParam2;
+                        var accountType = routingNbr?.Substring(0, 1);
+                        routingNbr = routingNbr?.Substring(1);
                         // Prenotes use the prenote credit codes. The routing value's first letter
                         // chooses savings or checking, as it does for deposits.
                         TransactionCode transactionCode = string.Equals(accountType, "S") ? TransactionCode.SavingsPrenoteCredit : TransactionCode.CheckingPrenoteCredit;
@@ -723,9 +723,9 @@ public partial class DirectDepositViewModel : GaltezaBaseViewModel
                             EmployeeNumber = emp.EmpNbr,
                             EmployeeFirstName = emp.FirstName,
                             EmployeeLastName = emp.LastName,
-                            AccountNumber = x.SParam1,
-                            RoutingNumber = tempBankAccount,
-                            DeductionCode = x.DedCode,
+                            AccountNumber = bankDeduction.SParam1,
+                            RoutingNumber = routingNbr,
+                            DeductionCode = bankDeduction.DedCode,
                             TransactionCodeEnum = transactionCode
                         };
 
@@ -803,8 +803,8 @@ public partial class DirectDepositViewModel : GaltezaBaseViewModel
             // the returned task is awaited.
             try
             {
-                var temp = await Application.Current.Dispatcher.InvokeAsync(() => GetPayrollDirectDepositData(value));
-                await temp;
+                var loadTask = await Application.Current.Dispatcher.InvokeAsync(() => GetPayrollDirectDepositData(value));
+                await loadTask;
             }
             catch (Exception ex)
             {

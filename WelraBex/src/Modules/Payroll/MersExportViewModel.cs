@@ -745,7 +745,7 @@ public partial class MersExportViewModel : GaltezaBaseViewModel
         {
             // Each loop pass builds one record per SSN group and adds it only if it has an SSN and
             // either has contributions or belongs to an active employee.
-            foreach (var eep in groupedEmployeeList)
+            foreach (var ssnGroup in groupedEmployeeList)
             {
                 MersRecord record = new();
 
@@ -756,7 +756,7 @@ public partial class MersExportViewModel : GaltezaBaseViewModel
                 var isActiveEmployee = false;
 
                 // Employee data set calculation
-                foreach (var emp in eep)
+                foreach (var emp in ssnGroup)
                 {
                     // Check to make sure the employee should be calculated.
                     if (joinedDeductionAndEmployeeList.Any(ee => ee.Employee.EmpNbr.Equals(emp.EmpNbr)))
@@ -1012,10 +1012,10 @@ public partial class MersExportViewModel : GaltezaBaseViewModel
                 for (int i = 0; i < splitLoads.Length; i++)
                 {
                     var item = splitLoads[i];
-                    var temp = DeductionsTable.Rows.FirstOrDefault(ded => ded.DedCode.Equals(item));
-                    if (temp is not null)
+                    var deduction = DeductionsTable.Rows.FirstOrDefault(ded => ded.DedCode.Equals(item));
+                    if (deduction is not null)
                     {
-                        temp.IsSelectedForCalc = true;
+                        deduction.IsSelectedForCalc = true;
                     }
                 }
             }

@@ -196,8 +196,8 @@ namespace WelraBex.Modules.Payroll
             // The dates go into SQL in the invariant sortable (s) form, which the server reads
             // under any language. The end date keeps its time of day, so with a midnight end
             // date, rows later on that day are left out.
-            string selectiveSyntax = $"SELECT * FROM {nameof(PRThirdPartyPay)} Where EffDate >='{beginDate:s}' and EffDate <='{endDate:s}'";
-            await this.ThirdPartyPayTable.PrepareWahooQueryAndReadResults(selectiveSyntax);
+            string selectSql = $"SELECT * FROM {nameof(PRThirdPartyPay)} Where EffDate >='{beginDate:s}' and EffDate <='{endDate:s}'";
+            await this.ThirdPartyPayTable.PrepareWahooQueryAndReadResults(selectSql);
         }
 
         /// <summary>
@@ -213,8 +213,8 @@ namespace WelraBex.Modules.Payroll
             // The table gets a new instance on every load, so a reference to the old table held
             // elsewhere keeps the old rows. Rows are limited by their own EffDate, not by payroll.
             this.DeductionsTable = new WahooTable<DedHist>(wahooConnection) { UserId = StaticData.GaltezaUserId };
-            var selectiveSyntax = $"SELECT * FROM DedHist WHERE EffDate >= '{beginDate:s}' AND EffDate <= '{endDate:s}'";
-            await this.DeductionsTable.PrepareWahooQueryAndReadResults(selectiveSyntax);
+            var selectSql = $"SELECT * FROM DedHist WHERE EffDate >= '{beginDate:s}' AND EffDate <= '{endDate:s}'";
+            await this.DeductionsTable.PrepareWahooQueryAndReadResults(selectSql);
             this.DeductionTotals = [];
 
             // group all by emp nbr
@@ -228,13 +228,13 @@ namespace WelraBex.Modules.Payroll
                     // when those flags are set.
                     switch (eachDed.CalcType)
                     {
-                        case 1:
+                        case DeductionTypes.Fit:
                             // A post-calc adjustment replaces the calculated amount and is not
                             // added to it. For example, Amount 100 with adjustment 95 counts as
                             // 95, and an adjustment of 0 counts as 0.
                             calcDedTotal.FedWithhold += eachDed.PostCalcAdjustment ?? eachDed.Amount ?? 0;
                             break;
-                        case 2:
+                        case DeductionTypes.Ss:
                             calcDedTotal.Fica += eachDed.PostCalcAdjustment ?? eachDed.Amount ?? 0;
                             break;
                         case 3:
@@ -243,7 +243,7 @@ namespace WelraBex.Modules.Payroll
                         case 4:
                             calcDedTotal.LocalWithhold += eachDed.PostCalcAdjustment ?? eachDed.Amount ?? 0;
                             break;
-                        case 18: // Medicare
+                        case DeductionTypes.Med:
                             calcDedTotal.Medicare += eachDed.PostCalcAdjustment ?? eachDed.Amount ?? 0;
                             break;
                         case 39:
