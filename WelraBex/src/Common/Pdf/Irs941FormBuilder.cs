@@ -82,7 +82,7 @@ public class Irs941FormBuilder : PdfFormBuilderBase
     {
         // The tax tables return rates as percentages, so dividing by 100 turns them into
         // fractions. For example, 6.2 becomes 0.062.
-        var q = 100;
+        var percent = 100;
         var doc = new PdfDocument();
         doc.EnableMemoryOptimization = true;
         PdfFieldMapping = [];
@@ -145,10 +145,10 @@ public class Irs941FormBuilder : PdfFormBuilderBase
 
 
         /* === CALCULATE FORM FIELDS === */
-        var tsEmp = (TaxTables.GetFicaEmployeeRate(quarterenddate) / q).GetValueOrDefault();
-        var tsEr = (TaxTables.GetFicaEmployerRate(quarterenddate) / q).GetValueOrDefault(); // for employer matching section
-        var tsMed = (TaxTables.GetMedicareRate(quarterenddate) / q).GetValueOrDefault();
-        var tsAddlMed = (TaxTables.GetAdditionalMedicareRate(quarterenddate) / q).GetValueOrDefault();
+        var tsEmp = (TaxTables.GetFicaEmployeeRate(quarterenddate) / percent).GetValueOrDefault();
+        var tsEr = (TaxTables.GetFicaEmployerRate(quarterenddate) / percent).GetValueOrDefault(); // for employer matching section
+        var tsMed = (TaxTables.GetMedicareRate(quarterenddate) / percent).GetValueOrDefault();
+        var tsAddlMed = (TaxTables.GetAdditionalMedicareRate(quarterenddate) / percent).GetValueOrDefault();
 
         // Social security is charged at the employee and employer rates together. For example,
         // 10,000.00 of wages at 6.2 plus 6.2 percent gives 0.124 × 10,000.00 = 1,240.00.
@@ -194,13 +194,13 @@ public class Irs941FormBuilder : PdfFormBuilderBase
 
         // Index 0 is the first month of the quarter. The quarter start month is offset by i, so
         // for Q3, which starts in July (7), the months checked are 7, 8 and 9.
-        var thirdMonthsLiabilities = new decimal[3];
+        var monthLiabilities = new decimal[3];
         for (var i = 0; i < 3; i++)
         {
             // Entries with a null date, or a date outside the quarter's three months, are left out
             // of every month total. Only the month number is compared, not the year.
-            var thirdMonthLiabilities = taxInfo.LiabilityByDayList.Where(wh => wh.DaDate?.Month == (month1 + i)).ToList();
-            thirdMonthsLiabilities[i] = thirdMonthLiabilities.Sum(s => s.DaAmount.GetValueOrDefault());
+            var monthEntries = taxInfo.LiabilityByDayList.Where(wh => wh.DaDate?.Month == (month1 + i)).ToList();
+            monthLiabilities[i] = monthEntries.Sum(s => s.DaAmount.GetValueOrDefault());
         }
 
         // Every layout reads Ein[0] through Ein[8], so EmployerId must have at least nine
@@ -249,10 +249,10 @@ public class Irs941FormBuilder : PdfFormBuilderBase
             BalanceDue = amountOwed == null ? null : PdfFormBuilderBase.GetNumberValueFor941(amountOwed.GetValueOrDefault()),
             Overpayment = overpayment == null ? null : PdfFormBuilderBase.GetNumberValueFor941(overpayment.GetValueOrDefault()),
             SendRefund = taxInfo.SendRefund,
-            Month1Totals = PdfFormBuilderBase.GetNumberValueFor941(thirdMonthsLiabilities[0]),
-            Month2Totals = PdfFormBuilderBase.GetNumberValueFor941(thirdMonthsLiabilities[1]),
-            Month3Totals = PdfFormBuilderBase.GetNumberValueFor941(thirdMonthsLiabilities[2]),
-            MonthTotals = PdfFormBuilderBase.GetNumberValueFor941(thirdMonthsLiabilities.Sum()),
+            Month1Totals = PdfFormBuilderBase.GetNumberValueFor941(monthLiabilities[0]),
+            Month2Totals = PdfFormBuilderBase.GetNumberValueFor941(monthLiabilities[1]),
+            Month3Totals = PdfFormBuilderBase.GetNumberValueFor941(monthLiabilities[2]),
+            MonthTotals = PdfFormBuilderBase.GetNumberValueFor941(monthLiabilities.Sum()),
             UseScheduleB = useScheduleB,
             ContactName = AppSettings.OrgContactName,
             ContactTitle = AppSettings.OrgContactTitle,
@@ -405,7 +405,7 @@ public class Irs941FormBuilder : PdfFormBuilderBase
     /// </summary>
     private static decimal CalculateMonthlyTaxLiability(IEnumerable<PRSumTaxByDAY> dataList)
     {
-        decimal temp = 0;
+        decimal totalLiability = 0;
         foreach (var row in dataList)
         {
             // A sick-pay row charges the combined social security (0.124) and Medicare (0.029)
@@ -414,16 +414,16 @@ public class Irs941FormBuilder : PdfFormBuilderBase
             // 62.00 + 29.00 - 14.50 = 76.50.
             if (row.SickPay == true)
             {
-                temp = temp + Math.Round(((row.FicaWages - row.ExemptTax) * (decimal)0.124) - row.FicaTax + ((row.MedWages - row.MedExemptTax) * (decimal)0.029) - row.MedTax, 2);
+                totalLiability = totalLiability + Math.Round(((row.FicaWages - row.ExemptTax) * (decimal)0.124) - row.FicaTax + ((row.MedWages - row.MedExemptTax) * (decimal)0.029) - row.MedTax, 2);
             }
             else
             {
                 // Other rows add income tax, FICA, Medicare and the employer match as recorded.
-                temp = temp + Math.Round(row.FedTax + row.FicaTax + row.MedTax + row.FicaMedMatch, 2);
+                totalLiability = totalLiability + Math.Round(row.FedTax + row.FicaTax + row.MedTax + row.FicaMedMatch, 2);
             }
         }
 
-        return Math.Round(temp, 2);
+        return Math.Round(totalLiability, 2);
     }
 
     /// <summary>

@@ -36,12 +36,12 @@ namespace WelraBex.Common.Pdf
             //calculate the quarter number from the month
             quarter = (quarterBeginDate.Month + Offset) / MonthsInQtr;
             //take the Quarter value *3
-            int _qtr2 = quarter * MonthsInQtr;
+            int lastMonthOfQuarter = quarter * MonthsInQtr;
             //set first month of Quarter 
-            var firstMonthOfQuarter = new DateTime(quarterBeginDate.Year, _qtr2 - 2, 1);
+            var firstMonthOfQuarter = new DateTime(quarterBeginDate.Year, lastMonthOfQuarter - 2, 1);
             // First month number of the quarter; the three month buckets below are this value, +1
             // and +2, all within the same calendar year.
-            int _mth1 = firstMonthOfQuarter.Month;
+            int firstMonth = firstMonthOfQuarter.Month;
             var month2 = firstMonthOfQuarter.AddMonths(1);
             var month3 = firstMonthOfQuarter.AddMonths(2);
             string formPath = Galteza.Data.Common.GaltezaLocalFilePaths.FormsPath;
@@ -51,8 +51,8 @@ namespace WelraBex.Common.Pdf
             var form = pdfdoc.Form;
             // The employer ID must come back as exactly nine characters because each one fills its
             // own box below.
-            var tmpein = Galteza.Data.CustomData.Extensions2.FixSsn(Galteza.Data.AppSettings.OrgEmployerIdNumber);
-            if (tmpein == null || tmpein.Length != 9)
+            var ein = Galteza.Data.CustomData.Extensions2.FixSsn(Galteza.Data.AppSettings.OrgEmployerIdNumber);
+            if (ein == null || ein.Length != 9)
             {
                 return null;
             }
@@ -78,13 +78,13 @@ namespace WelraBex.Common.Pdf
             }
             // Index 0, 1 and 2 are the first, second and third month of the quarter; entries with
             // no date match no month and are dropped.
-            var liblist = new decimal[3];
+            var monthTotals = new decimal[3];
             var amountList = new List<DatedAmount>[3];
             for (int i = 0; i < 3; i++)
             {
-                amountList[i] = taxAmounts.LiabilityByDayList.Where(wh => wh.DaDate?.Month == _mth1 + i).ToList();
+                amountList[i] = taxAmounts.LiabilityByDayList.Where(wh => wh.DaDate?.Month == firstMonth + i).ToList();
                 // A missing amount counts as zero in the month total.
-                liblist[i] = amountList[i].Sum(s => s.DaAmount ?? 0m);
+                monthTotals[i] = amountList[i].Sum(s => s.DaAmount ?? 0m);
             }
             // Each month block starts at its own field number: 15, 79 and 143, with 64 fields per
             // block (31 days × 2 plus the month total pair).
@@ -107,35 +107,35 @@ namespace WelraBex.Common.Pdf
             }
             // Month totals go in the field pair that follows each month's day 31 pair, for example
             // 15 + 62 = 77 and 78.
-            var indecimalone = GetNumberValueFor941(liblist[0]);
-            var indecimaltwo = GetNumberValueFor941(liblist[1]);
-            var indecimalthree = GetNumberValueFor941(liblist[2]);
+            var firstMonthTotal = GetNumberValueFor941(monthTotals[0]);
+            var secondMonthTotal = GetNumberValueFor941(monthTotals[1]);
+            var thirdMonthTotal = GetNumberValueFor941(monthTotals[2]);
             // Quarter total of all three months, for example 1000.50 + 2000.25 + 0 = 3000.75 gives
             // "3000" and "75".
-            var indecimalthreetotal = GetNumberValueFor941(liblist.Sum());
-            PdfFieldMapping.Add("f1_77", indecimalone.Item1);
-            PdfFieldMapping.Add("f1_78", indecimalone.Item2);
+            var quarterTotal = GetNumberValueFor941(monthTotals.Sum());
+            PdfFieldMapping.Add("f1_77", firstMonthTotal.Item1);
+            PdfFieldMapping.Add("f1_78", firstMonthTotal.Item2);
 
-            PdfFieldMapping.Add("f1_141", indecimaltwo.Item1);
-            PdfFieldMapping.Add("f1_142", indecimaltwo.Item2);
+            PdfFieldMapping.Add("f1_141", secondMonthTotal.Item1);
+            PdfFieldMapping.Add("f1_142", secondMonthTotal.Item2);
 
-            PdfFieldMapping.Add("f1_205", indecimalthree.Item1);
-            PdfFieldMapping.Add("f1_206", indecimalthree.Item2);
-
-
-            PdfFieldMapping.Add("f1_207", indecimalthreetotal.Item1);
-            PdfFieldMapping.Add("f1_208", indecimalthreetotal.Item2);
+            PdfFieldMapping.Add("f1_205", thirdMonthTotal.Item1);
+            PdfFieldMapping.Add("f1_206", thirdMonthTotal.Item2);
 
 
-            PdfFieldMapping.Add("f1_01", tmpein[0].ToString());
-            PdfFieldMapping.Add("f1_02", tmpein[1].ToString());
-            PdfFieldMapping.Add("f1_03", tmpein[2].ToString());
-            PdfFieldMapping.Add("f1_04", tmpein[3].ToString());
-            PdfFieldMapping.Add("f1_05", tmpein[4].ToString());
-            PdfFieldMapping.Add("f1_06", tmpein[5].ToString());
-            PdfFieldMapping.Add("f1_07", tmpein[6].ToString());
-            PdfFieldMapping.Add("f1_08", tmpein[7].ToString());
-            PdfFieldMapping.Add("f1_09", tmpein[8].ToString());
+            PdfFieldMapping.Add("f1_207", quarterTotal.Item1);
+            PdfFieldMapping.Add("f1_208", quarterTotal.Item2);
+
+
+            PdfFieldMapping.Add("f1_01", ein[0].ToString());
+            PdfFieldMapping.Add("f1_02", ein[1].ToString());
+            PdfFieldMapping.Add("f1_03", ein[2].ToString());
+            PdfFieldMapping.Add("f1_04", ein[3].ToString());
+            PdfFieldMapping.Add("f1_05", ein[4].ToString());
+            PdfFieldMapping.Add("f1_06", ein[5].ToString());
+            PdfFieldMapping.Add("f1_07", ein[6].ToString());
+            PdfFieldMapping.Add("f1_08", ein[7].ToString());
+            PdfFieldMapping.Add("f1_09", ein[8].ToString());
             PdfFieldMapping.Add("f1_10", Galteza.Data.AppSettings.OrgName);
 
             // Each digit of the four-digit year is a separate field, so 2024 fills "2", "0", "2",
