@@ -798,13 +798,13 @@ public partial class App : Application
             {
                 // The manager is a singleton built with MemoryShareName and size 5000, so every
                 // instance writes to the same shared block.
-                var cip = galtezaScope.ServiceProvider.GetService(typeof(CogIpcManager)) as CogIpcManager;
-                if (cip != null)
+                var ipcManager = galtezaScope.ServiceProvider.GetService(typeof(CogIpcManager)) as CogIpcManager;
+                if (ipcManager != null)
                 {
                     var bytes = message.ToByteArray();
                     if (bytes != null)
                     {
-                        _ = cip.WriteIpcBytes(bytes, bytes.Length);
+                        _ = ipcManager.WriteIpcBytes(bytes, bytes.Length);
                     }
                 }
             }

@@ -262,8 +262,8 @@ public partial class CogMaintBaseViewModel<T> : GaltezaBaseViewModel where T : c
         if (CogMaintWin._searchWindow == null)
         {
             using var wahooFinanceScope = App.GetIoC().CreateScope();
-            var dummyScrop = wahooFinanceScope.ServiceProvider.GetService(typeof(CogMaintSearchWindow));
-            CogMaintWin._searchWindow = dummyScrop as CogMaintSearchWindow;
+            var searchWindow = wahooFinanceScope.ServiceProvider.GetService(typeof(CogMaintSearchWindow));
+            CogMaintWin._searchWindow = searchWindow as CogMaintSearchWindow;
 
             if (CogMaintWin._searchWindow == null) return;
             CogMaintWin._searchWindow.Title = "Search for " + CogMaintWin.Title;

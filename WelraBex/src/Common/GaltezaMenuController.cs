@@ -938,11 +938,11 @@ public static class GaltezaMenuController
         // The in-memory entry is removed before the database delete. A failed delete still leaves
         // it out of the menu until the menu is rebuilt.
         resultQuery.MenuItems.Remove(menuitem);
-        var mn = StaticCode.UserMenuList.FirstOrDefault(me => me.MenuIdentifier == menuitem.OriginalMenuItemParent);
-        var mnn = mn?.MenuItems.FirstOrDefault(mee => mee.MenuIdentifier == menuitem.MenuIdentifier);
+        var originalParent = StaticCode.UserMenuList.FirstOrDefault(me => me.MenuIdentifier == menuitem.OriginalMenuItemParent);
+        var originalEntry = originalParent?.MenuItems.FirstOrDefault(mee => mee.MenuIdentifier == menuitem.MenuIdentifier);
         // Clears the flag on the original entry, so the add-to-favourites option applies to it
         // again.
-        if (mnn != null) mnn.IsFavorite = false;
+        if (originalEntry != null) originalEntry.IsFavorite = false;
         var usersFavoriteMenuTable = new WahooTable<UsersFavoriteMenu>(wahooConnection);
         try
         {
@@ -1016,7 +1016,7 @@ public static class GaltezaMenuController
         try
         {
             await resQuery.PrepareWahooQueryAndReadResults($"{$"select * from {UsersFavoriteMenu.TableName} where UserIdentifier = {userId}"}");
-            var q = list.FirstOrDefault(fd => fd.MenuIdentifier == 89);
+            var favoritesMenu = list.FirstOrDefault(fd => fd.MenuIdentifier == 89);
             foreach (var item in resQuery.Rows)
             {
                 // Only the direct children of the remaining modules are searched. A saved
@@ -1029,13 +1029,13 @@ public static class GaltezaMenuController
                 // lets RemoveFavoritesAsync find the original again and clear its IsFavorite flag.
                 var favMenuItem = new MenuItem { DisplayName = allMenuItem.DisplayName, MenuCategory = allMenuItem.MenuCategory, MenuIdentifier = allMenuItem.MenuIdentifier, OriginalMenuItemParent = allMenuItem.ParentMenuItem, ShowAddFavorites = false, ShowRemoveFavorites = true, ExecuteCommandLine = string.Empty, CanChange = allMenuItem.CanChange, CanDelete = allMenuItem.CanDelete, UserSortOrder = item.UserSortOrder, MenuParentDescription = list.FirstOrDefault(men => men.MenuIdentifier == allMenuItem.ParentMenuItem)?.DisplayName, VideoUrl = allMenuItem.VideoUrl, HelpIndex = allMenuItem.HelpIndex };
                 allMenuItem.IsFavorite = true;
-                q?.MenuItems.Add(favMenuItem);
+                favoritesMenu?.MenuItems.Add(favMenuItem);
             }
 
             // add custom reports
             var customReport = new MenuItem { DisplayName = "Custom Reports", MenuCategory = 1, MenuIdentifier = 1000, OriginalMenuItemParent = 0, ShowAddFavorites = false, ShowRemoveFavorites = false, ExecuteCommandLine = string.Empty, CanChange = true, CanDelete = true, MenuParentDescription = "Favorites", HelpIndex = SafeConverters.SafeConvertStringToInt("26") };
-            q?.MenuItems.Add(customReport);
-            SortFavoriteMenuItems(ref q);
+            favoritesMenu?.MenuItems.Add(customReport);
+            SortFavoriteMenuItems(ref favoritesMenu);
 
             return list.ToWahooObservableCollection();
         }

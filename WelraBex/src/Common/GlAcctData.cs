@@ -426,8 +426,8 @@ public class GlAcctData
         GLAccts currentLevel7 = null;
         GLAccts currentLevel8 = null;
 
-        var fakeid = int.MaxValue;
-        fakeid--;
+        var placeholderId = int.MaxValue;
+        placeholderId--;
 
         var levelOnes = new ObservableCollection<GLAccts>();
 
@@ -514,7 +514,7 @@ public class GlAcctData
                     // No level-1 row exists for this Acct1, so a placeholder is inserted.
                     // currentLevel1 is cleared so the revisit treats the placeholder as the new
                     // branch start.
-                    var newacct = new GLAccts() { Acct1 = currentAcct.Acct1, AcctName = "Auto Added", AutoIncrementID = fakeid-- };
+                    var newacct = new GLAccts() { Acct1 = currentAcct.Acct1, AcctName = "Auto Added", AutoIncrementID = placeholderId-- };
                     accts.Insert(i, newacct);
                     i--;
                     currentLevel1 = null;
@@ -563,7 +563,7 @@ public class GlAcctData
                             }
                             // Placeholder parent for level 2. It takes the level-1 name, and
                             // continue restarts the loop at the inserted row.
-                            var newacct = new GLAccts() { Acct1 = currentLevel1.Acct1, Acct2 = currentAcct.Acct2, AcctName = currentLevel1.AcctName, AutoIncrementID = fakeid-- };
+                            var newacct = new GLAccts() { Acct1 = currentLevel1.Acct1, Acct2 = currentAcct.Acct2, AcctName = currentLevel1.AcctName, AutoIncrementID = placeholderId-- };
                             accts.Insert(i, newacct);
                             i--;
                             currentLevel2 = null;
@@ -607,7 +607,7 @@ public class GlAcctData
                             {
                                 currentAcct.Acct3 = "NULL";
                             }
-                            var newacct = new GLAccts() { Acct1 = currentLevel1.Acct1, Acct2 = currentLevel2?.Acct2, Acct3 = currentAcct.Acct3, AcctName = currentLevel2?.AcctName, AutoIncrementID = fakeid-- };
+                            var newacct = new GLAccts() { Acct1 = currentLevel1.Acct1, Acct2 = currentLevel2?.Acct2, Acct3 = currentAcct.Acct3, AcctName = currentLevel2?.AcctName, AutoIncrementID = placeholderId-- };
                             accts.Insert(i, newacct);
                             i--;
                             currentLevel3 = null;
@@ -657,7 +657,7 @@ public class GlAcctData
                                 Acct3 = currentLevel3?.Acct3,
                                 Acct4 = currentAcct.Acct4,
                                 AcctName = currentLevel3?.AcctName,
-                                AutoIncrementID = fakeid--
+                                AutoIncrementID = placeholderId--
                             };
                             accts.Insert(i, newacct);
                             i--;
@@ -708,7 +708,7 @@ public class GlAcctData
                                 Acct4 = currentLevel4?.Acct4,
                                 Acct5 = currentAcct.Acct5,
                                 AcctName = currentLevel4?.AcctName,
-                                AutoIncrementID = fakeid--
+                                AutoIncrementID = placeholderId--
                             };
                             accts.Insert(i, newacct);
                             i--;
@@ -759,7 +759,7 @@ public class GlAcctData
                                 Acct5 = currentLevel5?.Acct5,
                                 Acct6 = currentAcct.Acct6,
                                 AcctName = currentLevel5?.AcctName,
-                                AutoIncrementID = fakeid--
+                                AutoIncrementID = placeholderId--
                             };
                             accts.Insert(i, newacct);
                             i--;
@@ -810,7 +810,7 @@ public class GlAcctData
                                 Acct6 = currentLevel6?.Acct6,
                                 Acct7 = currentAcct.Acct7,
                                 AcctName = currentLevel6?.AcctName,
-                                AutoIncrementID = fakeid--
+                                AutoIncrementID = placeholderId--
                             };
                             accts.Insert(i, newacct);
                             i--;

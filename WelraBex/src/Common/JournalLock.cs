@@ -13,7 +13,7 @@ using WahooORM;
 public class JournalLock
 {
     public enum JournalLockingAction { MakePending, Lock, Unlock, ListLocks }
-    private ISqlInterfaceCalls _con;
+    private ISqlInterfaceCalls _wahooConnection;
     private Window _msgOwner;
     private MenuId _menuItem;
     private string? _soe;
@@ -21,7 +21,7 @@ public class JournalLock
     public int UserId;
     public JournalLock(ISqlInterfaceCalls wahooConnection, Window? messageOwner = null, MenuId menuItem = default)
     {
-        _con = wahooConnection;
+        _wahooConnection = wahooConnection;
         // The null-forgiving operator lets a null owner through, so message boxes may be shown
         // without an owner window.
         _msgOwner = messageOwner!;
@@ -44,7 +44,7 @@ public class JournalLock
             // Remembered so a later UnlockAsync with no arguments targets this journal.
             _soe = soe;
             _journalNbr = journalNbr;
-            using (WahooTable<JrnlLockResults> journalResultsTable = new(_con) { UserId = StaticData.GaltezaUserId })
+            using (WahooTable<JrnlLockResults> journalResultsTable = new(_wahooConnection) { UserId = StaticData.GaltezaUserId })
             {
                 var sql = $"EXEC GaltezaJournalLocking @Action={(int)JournalLockingAction.Lock}, " + $"@UserId={UserId}, @MenuId={(int)_menuItem}, @Soe='{EscapeSql(soe)}', @JournalNbr={journalNbr}, @MachineName='{EscapeSql(SecurityRepository.GetMachineName())}'";
                 await journalResultsTable.PrepareWahooQueryAndReadResults(sql);
@@ -100,7 +100,7 @@ public class JournalLock
         {
             _soe = soe;
             _journalNbr = journalNbr;
-            using (WahooTable<JrnlLockResults> journalResultsTable = new(_con) { UserId = StaticData.GaltezaUserId })
+            using (WahooTable<JrnlLockResults> journalResultsTable = new(_wahooConnection) { UserId = StaticData.GaltezaUserId })
             {
                 // Lets a caller pending or unlocking on behalf of another machine pass its name.
                 // Null or empty falls back to this machine.
@@ -149,7 +149,7 @@ public class JournalLock
             if (!string.IsNullOrEmpty(soe)) { _soe = soe; }
             if (journalNbr.HasValue) { _journalNbr = journalNbr.Value; }
 
-            using (WahooTable<JrnlLockResults> journalResultsTable = new(_con) { UserId = StaticData.GaltezaUserId })
+            using (WahooTable<JrnlLockResults> journalResultsTable = new(_wahooConnection) { UserId = StaticData.GaltezaUserId })
             {
                 if (string.IsNullOrEmpty(machineName)) { machineName = SecurityRepository.GetMachineName(); }
 
@@ -179,7 +179,7 @@ public class JournalLock
 
     public async Task<List<JournalLocks>> ListLocksAsync(bool currentUserOnly = true, string? soe = null, int? journalNbr = null, bool currentMachineOnly = false)
     {
-        using var journalLocksTable = new WahooTable<JournalLocks>(_con) { UserId = StaticData.GaltezaUserId };
+        using var journalLocksTable = new WahooTable<JournalLocks>(_wahooConnection) { UserId = StaticData.GaltezaUserId };
         // Only the filters asked for are added, so an omitted user, machine or journal number
         // leaves that parameter out of the call entirely. The soe filter is applied afterwards in
         // memory and ignores case.

@@ -175,9 +175,9 @@ public static class SecurityRepository
     {
         if (originalPassword == null) return string.Empty;
         var hashBytes = MD5.HashData(Encoding.Default.GetBytes(originalPassword));
-        var weirdBoString = BitConverter.ToString(hashBytes);
-        weirdBoString = weirdBoString.Replace("-", "");
-        return weirdBoString.ToLower();
+        var hexHash = BitConverter.ToString(hashBytes);
+        hexHash = hexHash.Replace("-", "");
+        return hexHash.ToLower();
     }
 
     public static void ChangeUserPassword(ref Users user, string? newPassword)

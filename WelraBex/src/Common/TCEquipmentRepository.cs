@@ -18,10 +18,10 @@ public static class TCEquipmentRepository
 
     public static async Task<WahooTable<WorkOrde>> GetAllWorkOrders(ISqlInterfaceCalls wahooConnection)
     {
-        var workorertable = new WahooTable<WorkOrde>(wahooConnection)
+        var workOrderTable = new WahooTable<WorkOrde>(wahooConnection)
             { UserId = StaticData.GaltezaUserId };
-        workorertable.Rows.SuppressChangeNotifications = true;
-        await workorertable.PrepareWahooQueryAndReadResults("select [WONbr],[WODate],[EquNbr],[DescriptionOfWork] from WorkOrde");
+        workOrderTable.Rows.SuppressChangeNotifications = true;
+        await workOrderTable.PrepareWahooQueryAndReadResults("select [WONbr],[WODate],[EquNbr],[DescriptionOfWork] from WorkOrde");
 
         var wolinestable = new WahooTable<WOLines>(wahooConnection)
             { UserId = StaticData.GaltezaUserId };
@@ -29,10 +29,10 @@ public static class TCEquipmentRepository
         await wolinestable.PrepareWahooQueryAndReadResults("select wol.wonbr as WONbr, wol.WOLineNbr as WOLineNbr, wol.Notes,wol.WOLinesId from WorkOrde as wo right join WOLines as wol on wo.WONbr=wol.WONbr");
 
         int j = 0;
-        WorkOrde[] sortedWorkorderTable = workorertable.Rows.OrderBy(t0 => t0.WONbr).ToArray();
+        WorkOrde[] sortedWorkorderTable = workOrderTable.Rows.OrderBy(t0 => t0.WONbr).ToArray();
         WOLines[] sortedWolinesTable = wolinestable.Rows.OrderBy(t0 => t0.WONbr).ToArray();
 
-        for (int i = 0; i < workorertable.Rows.Count; i++)
+        for (int i = 0; i < workOrderTable.Rows.Count; i++)
         {
             var wo = sortedWorkorderTable[i];
             wo.LinesList = new SynchronizedObservableCollection<WOLines>
@@ -51,7 +51,7 @@ public static class TCEquipmentRepository
             }
             wo.LinesList.SuppressChangeNotifications = false;
         }
-        workorertable.Rows.SuppressChangeNotifications = false;
-        return workorertable;
+        workOrderTable.Rows.SuppressChangeNotifications = false;
+        return workOrderTable;
     }
 }

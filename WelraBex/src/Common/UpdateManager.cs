@@ -212,9 +212,9 @@ public static partial class UpdateManager
 						fileName = Path.ChangeExtension(fileName, ".cogd");
 						break;
 					case ".config":
-						var tmp = Path.ChangeExtension(fileName, null);
-						fileName = Path.ChangeExtension(tmp,
-											Path.GetExtension(tmp).Equals(".exe", StringComparison.CurrentCultureIgnoreCase)
+						var nameWithoutConfig = Path.ChangeExtension(fileName, null);
+						fileName = Path.ChangeExtension(nameWithoutConfig,
+											Path.GetExtension(nameWithoutConfig).Equals(".exe", StringComparison.CurrentCultureIgnoreCase)
 												? ".coge.cogc"
 												: ".cogc");
 						break;
@@ -228,15 +228,15 @@ public static partial class UpdateManager
 			dtFileInfo.EndLoadData();
 
 			// Remove matching records
-			for (int anyLoop = 0; anyLoop < results.RemoteTable.Rows.Count; anyLoop++)
+			for (int remoteIndex = 0; remoteIndex < results.RemoteTable.Rows.Count; remoteIndex++)
 			{
 				// RemoteTable column 0 is FileName and column 1 is ModDate.
-				DataRow? matchRow = dtFileInfo.Rows.Find(results.RemoteTable.Rows[anyLoop][0]);
+				DataRow? matchRow = dtFileInfo.Rows.Find(results.RemoteTable.Rows[remoteIndex][0]);
 				if (matchRow != null)
 				{
 					var localTime = (DateTime)matchRow[1];
 					matchRow.Delete();
-					var remoteTime = (DateTime)results.RemoteTable.Rows[anyLoop][1];
+					var remoteTime = (DateTime)results.RemoteTable.Rows[remoteIndex][1];
 					// Fractions of a second are dropped, so 10:15:30.250 and 10:15:30.000 compare
 					// equal.
 					if (localTime.Date is var d) localTime = d.AddHours(localTime.Hour).AddMinutes(localTime.Minute).AddSeconds(localTime.Second);
@@ -245,8 +245,8 @@ public static partial class UpdateManager
 					{
 						// Removing the row shifts the next one into this index, so the counter
 						// steps back.
-						results.RemoteTable.Rows.RemoveAt(anyLoop);
-						anyLoop--;
+						results.RemoteTable.Rows.RemoveAt(remoteIndex);
+						remoteIndex--;
 					}
 					else
 					{
@@ -256,8 +256,8 @@ public static partial class UpdateManager
 						// is dropped, but 59 or 61 minutes is kept.
 						if (tsp.TotalHours.Equals(1))
 						{
-							results.RemoteTable.Rows.RemoveAt(anyLoop);
-							anyLoop--;
+							results.RemoteTable.Rows.RemoveAt(remoteIndex);
+							remoteIndex--;
 						}
 					}
 				}
