@@ -229,9 +229,9 @@ public partial class UpdaterViewModel : GaltezaBaseViewModel
                             LogMessage("------  Starting  Execution  ------");
                             MainProgressDescription = $"Applying SQL Update File: {Path.GetFileNameWithoutExtension(dbuPath)}";
 
-                            var cr = new StreamReader(dbuPath);
-                            var cmdString = cr.ReadToEnd();
-                            cr.Close();
+                            var scriptReader = new StreamReader(dbuPath);
+                            var cmdString = scriptReader.ReadToEnd();
+                            scriptReader.Close();
 
                             try
                             {
@@ -351,8 +351,8 @@ public partial class UpdaterViewModel : GaltezaBaseViewModel
                         break;
                     case ".cogc":
                         {
-                            var um = Path.ChangeExtension(localPath, null);
-                            localPath = Path.ChangeExtension(um, Path.GetExtension(um).Equals(".coge", StringComparison.CurrentCultureIgnoreCase) ? ".exe.config" : ".config");
+                            var nameWithoutConfig = Path.ChangeExtension(localPath, null);
+                            localPath = Path.ChangeExtension(nameWithoutConfig, Path.GetExtension(nameWithoutConfig).Equals(".coge", StringComparison.CurrentCultureIgnoreCase) ? ".exe.config" : ".config");
                         }
                         break;
                 }

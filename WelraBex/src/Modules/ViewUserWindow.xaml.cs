@@ -30,16 +30,16 @@ public partial class ViewUserWindow : CogBaseWindow
 
     private async void CogBaseWindow_Loaded(object sender, RoutedEventArgs e)
     {
-        WahooTable<UserGroups> ugs = null;
-        WahooTable<UserAndGroups> ugl = null;
+        WahooTable<UserGroups> groups = null;
+        WahooTable<UserAndGroups> memberships = null;
         string dbversion = string.Empty;
 
         // Task.Run puts the queries on a pool thread, so they do not run on the UI thread.
         var dbload = Task.Run(async () =>
         {
             var wahooconn = await StaticData.CreateWahooConnection();
-            ugs = await SecurityRepository.GetGroupsAsync(wahooconn);
-            ugl = await SecurityRepository.GetGroupsForUserAsync(wahooconn, StaticData.GaltezaUserId);
+            groups = await SecurityRepository.GetGroupsAsync(wahooconn);
+            memberships = await SecurityRepository.GetGroupsForUserAsync(wahooconn, StaticData.GaltezaUserId);
             dbversion = await wahooconn.ExecuteScalerAsync<string>("select @@version");
 
         });
@@ -55,18 +55,18 @@ public partial class ViewUserWindow : CogBaseWindow
             MessageBox.Show(ex.Message);
         }
 
-        string gn = string.Empty;
+        string groupNames = string.Empty;
 
-        if (ugl != null)
+        if (memberships != null)
         {
-            foreach (var ugrp in ugl.Rows)
+            foreach (var membership in memberships.Rows)
             {
-                // Memberships whose group id is missing from ugs are skipped. If ugs is null, no
+                // Memberships whose group id is missing from groups are skipped. If groups is null, no
                 // names are added.
-                var dgrp =ugs?.Rows.FirstOrDefault(lgrp => lgrp.UserGroupId == ugrp.FKUserGroupId);
-                if (dgrp != null)
+                var group =groups?.Rows.FirstOrDefault(lgrp => lgrp.UserGroupId == membership.FKUserGroupId);
+                if (group != null)
                 {
-                    gn += dgrp.Name + ",";
+                    groupNames += group.Name + ",";
                 }
             }
         }
@@ -74,7 +74,7 @@ public partial class ViewUserWindow : CogBaseWindow
         this.Dispatcher.InvokeAsync(() =>
         {
             // The loop leaves a trailing comma, so "A,B," becomes "A,B".
-            Grouptext.Text = gn.TrimEnd(',');
+            Grouptext.Text = groupNames.TrimEnd(',');
             // Connection shows blank unless the caller put a string in Tag.
             Connecttext.Text = this.Tag as string;
             SqlServerVersionText.Text = dbversion;

@@ -753,15 +753,15 @@ namespace WelraBex.Controls.AccountControls
                 }
                 else
                 {
-                    var tmpAcct = new List<string>();
+                    var accountSegments = new List<string>();
                     if (Settings.UseDelimiter)
                     {
                         // With a delimiter, "10 # 200" gives the segments "10" and "200" after
                         // trimming. Empty segments are kept, so "10##300" leaves level 2 empty.
-                        tmpAcct = ComboAccount.Text.Split(Settings.DelimeterChar).ToList();
-                        for (var i = 0; i < tmpAcct.Count; i++)
+                        accountSegments = ComboAccount.Text.Split(Settings.DelimeterChar).ToList();
+                        for (var i = 0; i < accountSegments.Count; i++)
                         {
-                            tmpAcct[i] = tmpAcct[i].Trim();
+                            accountSegments[i] = accountSegments[i].Trim();
                         }
                     }
                     else
@@ -769,12 +769,12 @@ namespace WelraBex.Controls.AccountControls
                         // Without a delimiter the text is cut by the fixed level widths. With
                         // widths 2 and 3, "01500" gives "01" and "500". A tail shorter than the
                         // next width is dropped.
-                        var tmpWho = ComboAccount.Text;
+                        var remainingText = ComboAccount.Text;
                         for (var i = 0; i < _accountLevelsUsed; i++)
                         {
-                            if (tmpWho.Length < _acctLengths[i]) break;
-                            tmpAcct.Add(tmpWho.Substring(0, _acctLengths[i]));
-                            tmpWho = tmpWho.Substring(_acctLengths[i]);
+                            if (remainingText.Length < _acctLengths[i]) break;
+                            accountSegments.Add(remainingText.Substring(0, _acctLengths[i]));
+                            remainingText = remainingText.Substring(_acctLengths[i]);
                         }
                     }
 
@@ -782,11 +782,11 @@ namespace WelraBex.Controls.AccountControls
 
                     // ResetAllInternals has just emptied _inputText, so every segment that is not
                     // empty counts as different here and is recorded in origInputText.
-                    for (var i = 0; i < tmpAcct.Count && i < _accountLevelsUsed; i++)
+                    for (var i = 0; i < accountSegments.Count && i < _accountLevelsUsed; i++)
                     {
-                        if (string.Compare(_inputText[i], tmpAcct[i].Trim(), StringComparison.OrdinalIgnoreCase) != 0)
+                        if (string.Compare(_inputText[i], accountSegments[i].Trim(), StringComparison.OrdinalIgnoreCase) != 0)
                         {
-                            _inputText[i] = tmpAcct[i].Trim();
+                            _inputText[i] = accountSegments[i].Trim();
                             if (_boxes[i] is { } box) box.Text = _inputText[i];
                             origInputText[i] = _inputText[i];
                         }
@@ -805,10 +805,10 @@ namespace WelraBex.Controls.AccountControls
                         // StartSearchLevel is 1-based. A value of 3 places the first typed segment
                         // at index 2.
                         startingLevel = Settings.StartSearchLevel - 1;
-                        for (var i = 0; i < tmpAcct.Count && (startingLevel + i) < _accountLevelsUsed; i++)
+                        for (var i = 0; i < accountSegments.Count && (startingLevel + i) < _accountLevelsUsed; i++)
                         {
-                            if (string.Compare(_inputText[startingLevel + i], tmpAcct[i].Trim(), StringComparison.OrdinalIgnoreCase) == 0) continue;
-                            _inputText[startingLevel + i] = tmpAcct[i].Trim();
+                            if (string.Compare(_inputText[startingLevel + i], accountSegments[i].Trim(), StringComparison.OrdinalIgnoreCase) == 0) continue;
+                            _inputText[startingLevel + i] = accountSegments[i].Trim();
                             if (_boxes[startingLevel + i] is not { } box) continue;
                             box.Text = _inputText[startingLevel + i];
                         }
@@ -1004,65 +1004,65 @@ namespace WelraBex.Controls.AccountControls
             if (!Settings.AccountListIndex.TryGetValue(id, out var dataRow))
             {
                 var dataRecordType = DataRecord?.GetType();
-                var tmpAcct = new GLAccts();
+                var recordAccount = new GLAccts();
                 if (dataRecordType is not null && !origId)
                 {
                     if (!string.IsNullOrEmpty(Acct1Path))
                     {
                         if (dataRecordType.GetProperty(Acct1Path) is { } pInfoAcct1)
-                            tmpAcct.Acct1 = (string)pInfoAcct1.GetValue(DataRecord) ?? string.Empty;
+                            recordAccount.Acct1 = (string)pInfoAcct1.GetValue(DataRecord) ?? string.Empty;
                     }
 
                     if (!string.IsNullOrEmpty(Acct2Path))
                     {
                         if (dataRecordType.GetProperty(Acct2Path) is { } pInfoAcct2)
-                            tmpAcct.Acct2 = (string)pInfoAcct2.GetValue(DataRecord);
+                            recordAccount.Acct2 = (string)pInfoAcct2.GetValue(DataRecord);
                     }
 
                     if (!string.IsNullOrEmpty(Acct3Path))
                     {
                         if (dataRecordType.GetProperty(Acct3Path) is { } pInfoAcct3)
-                            tmpAcct.Acct3 = (string)pInfoAcct3.GetValue(DataRecord);
+                            recordAccount.Acct3 = (string)pInfoAcct3.GetValue(DataRecord);
                     }
 
                     if (!string.IsNullOrEmpty(Acct4Path))
                     {
                         if (dataRecordType.GetProperty(Acct4Path) is { } pInfoAcct4)
-                            tmpAcct.Acct4 = (string)pInfoAcct4.GetValue(DataRecord);
+                            recordAccount.Acct4 = (string)pInfoAcct4.GetValue(DataRecord);
                     }
 
                     if (!string.IsNullOrEmpty(Acct5Path))
                     {
                         if (dataRecordType.GetProperty(Acct5Path) is { } pInfoAcct5)
-                            tmpAcct.Acct5 = (string)pInfoAcct5.GetValue(DataRecord);
+                            recordAccount.Acct5 = (string)pInfoAcct5.GetValue(DataRecord);
                     }
 
                     if (!string.IsNullOrEmpty(Acct6Path))
                     {
                         if (dataRecordType.GetProperty(Acct6Path) is { } pInfoAcct6)
-                            tmpAcct.Acct6 = (string)pInfoAcct6.GetValue(DataRecord);
+                            recordAccount.Acct6 = (string)pInfoAcct6.GetValue(DataRecord);
                     }
 
                     if (!string.IsNullOrEmpty(Acct7Path))
                     {
                         if (dataRecordType.GetProperty(Acct7Path) is { } pInfoAcct7)
-                            tmpAcct.Acct7 = (string)pInfoAcct7.GetValue(DataRecord);
+                            recordAccount.Acct7 = (string)pInfoAcct7.GetValue(DataRecord);
                     }
 
                     if (!string.IsNullOrEmpty(Acct8Path))
                     {
                         if (dataRecordType.GetProperty(Acct8Path) is { } pInfoAcct8)
-                            tmpAcct.Acct8 = (string)pInfoAcct8.GetValue(DataRecord);
+                            recordAccount.Acct8 = (string)pInfoAcct8.GetValue(DataRecord);
                     }
 
-                    _inputText[0] = tmpAcct.Acct1;
-                    _inputText[1] = tmpAcct.Acct2 ?? string.Empty;
-                    _inputText[2] = tmpAcct.Acct3 ?? string.Empty;
-                    _inputText[3] = tmpAcct.Acct4 ?? string.Empty;
-                    _inputText[4] = tmpAcct.Acct5 ?? string.Empty;
-                    _inputText[5] = tmpAcct.Acct6 ?? string.Empty;
-                    _inputText[6] = tmpAcct.Acct7 ?? string.Empty;
-                    _inputText[7] = tmpAcct.Acct8 ?? string.Empty;
+                    _inputText[0] = recordAccount.Acct1;
+                    _inputText[1] = recordAccount.Acct2 ?? string.Empty;
+                    _inputText[2] = recordAccount.Acct3 ?? string.Empty;
+                    _inputText[3] = recordAccount.Acct4 ?? string.Empty;
+                    _inputText[4] = recordAccount.Acct5 ?? string.Empty;
+                    _inputText[5] = recordAccount.Acct6 ?? string.Empty;
+                    _inputText[6] = recordAccount.Acct7 ?? string.Empty;
+                    _inputText[7] = recordAccount.Acct8 ?? string.Empty;
                 }
             }
             else
@@ -1495,9 +1495,9 @@ namespace WelraBex.Controls.AccountControls
             
             if (Settings?.UseDelimiter ?? false)
             {
-                var tmpAcct = search.Split(Settings.DelimeterChar);
+                var accountSegments = search.Split(Settings.DelimeterChar);
                 List<string> enteredAccounts = [];
-                foreach (var current in tmpAcct)
+                foreach (var current in accountSegments)
                 {
                     // Parsing stops at the first empty segment, so for "10##300" only "10" is used
                     // for matching.
@@ -1540,23 +1540,23 @@ namespace WelraBex.Controls.AccountControls
             else
             {
                 // fixed length
-                List<string> tmpAcct = [];
-                var tmpWho = search;
+                List<string> accountSegments = [];
+                var remainingText = search;
 
                 for (var i = 0; i < _accountLevelsUsed; i++)
                 {
                     // A tail shorter than the next width is ignored. With widths 2 and 3, "015" is
                     // matched on "01" only.
-                    if (tmpWho.Length < _acctLengths[i]) break;
-                    tmpAcct.Add(tmpWho.Substring(0, _acctLengths[i]));
-                    tmpWho = tmpWho.Substring(_acctLengths[i]);
+                    if (remainingText.Length < _acctLengths[i]) break;
+                    accountSegments.Add(remainingText.Substring(0, _acctLengths[i]));
+                    remainingText = remainingText.Substring(_acctLengths[i]);
                 }
 
-                if (tmpAcct.Count == 0) return true;
+                if (accountSegments.Count == 0) return true;
 
-                for (var i = 0; i < tmpAcct.Count; i++)
+                for (var i = 0; i < accountSegments.Count; i++)
                 {
-                    if (string.Compare(GetAccountLevelText(account, i), tmpAcct[i], StringComparison.OrdinalIgnoreCase) != 0) return false;
+                    if (string.Compare(GetAccountLevelText(account, i), accountSegments[i], StringComparison.OrdinalIgnoreCase) != 0) return false;
                 }
             }
 
@@ -1588,33 +1588,33 @@ namespace WelraBex.Controls.AccountControls
                 return;
             }
 
-            List<string> tmpAcct = new();
+            List<string> accountSegments = new();
             if (Settings.UseDelimiter)
             {
-                tmpAcct = ComboAccount.Text.Split(Settings.DelimeterChar).ToList();
-                for (var i = 0; i < tmpAcct.Count; i++)
+                accountSegments = ComboAccount.Text.Split(Settings.DelimeterChar).ToList();
+                for (var i = 0; i < accountSegments.Count; i++)
                 {
-                    tmpAcct[i] = tmpAcct[i].Trim();
+                    accountSegments[i] = accountSegments[i].Trim();
                 }
             }
             else
             {
-                var tmpWho = ComboAccount.Text;
+                var remainingText = ComboAccount.Text;
                 for (var i = 0; i < _accountLevelsUsed; i++)
                 {
-                    if (tmpWho.Length < _acctLengths[i]) break;
-                    tmpAcct.Add(tmpWho.Substring(0, _acctLengths[i]));
-                    tmpWho = tmpWho.Substring(_acctLengths[i]);
+                    if (remainingText.Length < _acctLengths[i]) break;
+                    accountSegments.Add(remainingText.Substring(0, _acctLengths[i]));
+                    remainingText = remainingText.Substring(_acctLengths[i]);
                 }
             }
 
             // Extra segments beyond the used levels are ignored. Only segments that actually
             // differ overwrite a box.
-            for (var i = 0; i < tmpAcct.Count && i < _accountLevelsUsed; i++)
+            for (var i = 0; i < accountSegments.Count && i < _accountLevelsUsed; i++)
             {
-                if (string.Compare(_inputText[i], tmpAcct[i].Trim(), StringComparison.OrdinalIgnoreCase) != 0)
+                if (string.Compare(_inputText[i], accountSegments[i].Trim(), StringComparison.OrdinalIgnoreCase) != 0)
                 {
-                    _inputText[i] = tmpAcct[i].Trim();
+                    _inputText[i] = accountSegments[i].Trim();
                     if (_boxes[i] is not { } box) continue;
                     box.Text = _inputText[i];
                 }
@@ -2000,17 +2000,17 @@ namespace WelraBex.Controls.AccountControls
                 // The combined box allows the sum of the used widths plus one delimiter between
                 // each pair of levels. With eight levels of 10 characters and a delimiter, that is
                 // 80 + 7 = 87.
-                var w = 0;
+                var maxLength = 0;
                 for (var i = 0; i < _accountLevelsUsed; i++)
                 {
-                    w += _acctLengths[i];
+                    maxLength += _acctLengths[i];
                 }
 
-                if (Settings.UseDelimiter) w += _accountLevelsUsed - 1;
+                if (Settings.UseDelimiter) maxLength += _accountLevelsUsed - 1;
                 // A non-positive total would leave the box unusable, so it is raised to 3
                 // characters.
-                if (w <= 0) w = 3;
-                ComboAccount.MaxLength = w;
+                if (maxLength <= 0) maxLength = 3;
+                ComboAccount.MaxLength = maxLength;
                 DropdownAcctWidth = ComboAccount.MaxLength * CharacterWidth;
 
                 // ColumnDefinitions[1] is assumed to hold the combined box. The column's maximum
@@ -2239,8 +2239,8 @@ namespace WelraBex.Controls.AccountControls
             {
                 if (string.IsNullOrEmpty(_inputText[i])) continue;
                 hasValue = true;
-                var tmpAcct = _glAcctArray[i];
-                if (tmpAcct != null) lastAccountid = tmpAcct.AutoIncrementID;
+                var levelAccount = _glAcctArray[i];
+                if (levelAccount != null) lastAccountid = levelAccount.AutoIncrementID;
             }
 
             LastAccountId = lastAccountid;

@@ -88,11 +88,11 @@ public partial class EditUserViewModel : GaltezaValidationViewModelBase
             WahooTableConfiguration(usertable);
             await usertable.PrepareWahooQueryAndReadResults($"select * from users where userid={user.UserId}");
 
-            var u = usertable.Rows.FirstOrDefault();
+            var userRow = usertable.Rows.FirstOrDefault();
             // Passing null to ChangeUserPassword is how the password is cleared. If the user row
             // is not found, the update then has nothing changed to save.
-            if (u is not null)
-                SecurityRepository.ChangeUserPassword(ref u, null);
+            if (userRow is not null)
+                SecurityRepository.ChangeUserPassword(ref userRow, null);
 
             _ = await usertable.UpdateAsync();
             _ = WpfMessageBox.Show(WpfWindow, $"The password for {user.UserName} was successfully cleared.", "WelraBex",
@@ -134,8 +134,8 @@ public partial class EditUserViewModel : GaltezaValidationViewModelBase
         // The array is fixed at 256 slots, the same width used when group masks are combined in
         // SetupPermissions. Copying the stored permissions first keeps overrides for menus this
         // loop does not touch.
-        var bp = new byte[256];
-        SelectedUser?.Permissions.CopyTo(bp, 0);
+        var permissions = new byte[256];
+        SelectedUser?.Permissions.CopyTo(permissions, 0);
 
         if (GlobalMenuList is not null)
         {
@@ -168,21 +168,21 @@ public partial class EditUserViewModel : GaltezaValidationViewModelBase
                         if (menu.GroupPermissionValue == menu.EffectivePermissionValue)
                             machinePermission = 0x00;
                         // MenuIdentifier is 1-based and the array is 0-based, so menu 1 lives in
-                        // bp[0]. An identifier above 256 would fall outside the array.
-                        bp[menu.MenuIdentifier - 1] = machinePermission;
+                        // permissions[0]. An identifier above 256 would fall outside the array.
+                        permissions[menu.MenuIdentifier - 1] = machinePermission;
                         byte reset = 0x00;
                         reset |= 0x01;
                         // The parent menu's own slot is set to 0x01 whenever any child is written.
                         // This happens once per qualifying child, so the parent byte ends up as
                         // 0x01 no matter how many children changed.
-                        bp[start.MenuIdentifier - 1] = reset;
+                        permissions[start.MenuIdentifier - 1] = reset;
                     }
                 }
             }
         }
 
         if (SelectedUser != null)
-            SelectedUser.Permissions = bp;
+            SelectedUser.Permissions = permissions;
 
         // Users are saved before group memberships, and the window closes only after both updates
         // finish.
@@ -465,14 +465,14 @@ public partial class EditUserViewModel : GaltezaValidationViewModelBase
             // The user's group rows must be loaded before SetupPermissions runs, because they
             // decide which group masks are combined. GlobalMenuList must also already exist, since
             // its items are what get filled in.
-            var x = await SecurityRepository
+            var userGroups = await SecurityRepository
                 .GetGroupsForUserAsync(WahooConnection, SelectedUser?.UserId);
 
             // If nothing comes back, the empty table created with the field is kept. Later group
             // edits then start from no memberships.
-            if (x is not null)
+            if (userGroups is not null)
             {
-                _chosenGroupsList = x;
+                _chosenGroupsList = userGroups;
             }
 
             SetupPermissions();

@@ -65,11 +65,11 @@ namespace WelraBex.Modules.Security
 
 		public LoginViewModel()
 		{
-			var cui = Assembly.GetExecutingAssembly();
+			var assembly = Assembly.GetExecutingAssembly();
 
-			var copyAssem = (AssemblyCopyrightAttribute?)cui.GetCustomAttributes(typeof(AssemblyCopyrightAttribute), false)[0];
+			var copyAssem = (AssemblyCopyrightAttribute?)assembly.GetCustomAttributes(typeof(AssemblyCopyrightAttribute), false)[0];
 			
-			_appVersion = cui.GetName().Version;
+			_appVersion = assembly.GetName().Version;
 
 			// Set copyright and version number pieces in on the form
 			CopyrightVersionText = copyAssem.Copyright

@@ -74,12 +74,12 @@ public class ServiceCallPdf: CogPdfForm
                     break;
                 // The key is spelled "Catagory" and has to match the form field name exactly.
                 case "Catagory":
-                    var catagory = string.Empty;
-                    if (!string.IsNullOrEmpty(serviceCall.Category1CategoriesName)) catagory += serviceCall.Category1CategoriesName;
+                    var categories = string.Empty;
+                    if (!string.IsNullOrEmpty(serviceCall.Category1CategoriesName)) categories += serviceCall.Category1CategoriesName;
                     // If category 1 is empty and category 2 is not, the text begins with ", ".
-                    if (!string.IsNullOrEmpty(serviceCall.Category2CategoriesName)) catagory += ", " + serviceCall.Category2CategoriesName;
-                    if (!string.IsNullOrEmpty(serviceCall.Category3CategoriesName)) catagory += ", " + serviceCall.Category3CategoriesName;
-                    pair.Value.PrintText = catagory;
+                    if (!string.IsNullOrEmpty(serviceCall.Category2CategoriesName)) categories += ", " + serviceCall.Category2CategoriesName;
+                    if (!string.IsNullOrEmpty(serviceCall.Category3CategoriesName)) categories += ", " + serviceCall.Category3CategoriesName;
+                    pair.Value.PrintText = categories;
                     pair.Value.FieldText = pair.Value.PrintText;
                     break;
                 case nameof(ServiceCallsView.Status):

@@ -243,32 +243,32 @@ public partial class PullDownItemsViewModel : GaltezaBaseViewModel
         // The non-short-circuit | evaluates both sides, but the effect is the same as ||. An
         // unchanged value or a new record needs no cascade, so it counts as success.
         if (newCode.Equals(oldCode) | isNewRecord) return true;
-        var strChangeString1 = "code";
-        var strChangeString2 = "Code";
+        var fieldName = "code";
+        var fieldCaption = "Code";
         switch (dataType)
         {
             case DataTypesToVerify.CallCategories:
             case DataTypesToVerify.Equspecs:
             case DataTypesToVerify.Ordinancedescrs:
             case DataTypesToVerify.Townships:
-                strChangeString1 = "id";
-                strChangeString2 = "Id";
+                fieldName = "id";
+                fieldCaption = "Id";
                 break;
             case DataTypesToVerify.Garagelocations:
             case DataTypesToVerify.WorkOrderReasons:
-                strChangeString1 = "value";
-                strChangeString2 = "Value";
+                fieldName = "value";
+                fieldCaption = "Value";
                 break;
         }
         var result = WpfMessageBox.Show(this.WpfWindow,
-            $"Changing the {strChangeString1} will also update all of the references to this {strChangeString1} " +
-            $"which could cause any pending transactions to use the old {strChangeString1}." + Environment.NewLine +
+            $"Changing the {fieldName} will also update all of the references to this {fieldName} " +
+            $"which could cause any pending transactions to use the old {fieldName}." + Environment.NewLine +
             "Are you sure you want to continue?",
-            $"{strChangeString2} was modified",
+            $"{fieldCaption} was modified",
             MessageBoxButton.YesNo, MessageBoxImage.Warning);
         if (result.Equals(MessageBoxResult.Yes))
         {
-            ShowBusy("Changing the " + strChangeString1);
+            ShowBusy("Changing the " + fieldName);
             // Single quotes are doubled so the values sit inside SQL string literals. For example,
             // O'Neil becomes O''Neil.
             var oldValue = oldCode.ToString()?.Replace("'", "''");
@@ -295,7 +295,7 @@ public partial class PullDownItemsViewModel : GaltezaBaseViewModel
             if (rtncode != 0)
             {
                 WpfMessageBox.Show(this.WpfWindow,
-                    $"There was an issue with changing the {strChangeString1}.", 
+                    $"There was an issue with changing the {fieldName}.", 
                     "Code not modified",
                     MessageBoxButton.OK, MessageBoxImage.Error);
                 HideBusy(false);

@@ -121,7 +121,7 @@ namespace WelraBex.Modules.Tools
 
         private void lvitemslist_DragOver(object sender, DragEventArgs e)
         {
-            var scr = WelraBex.Extensions.VisualTreeExtensions.GetVisualChild<ScrollViewer>(lvitemslist);
+            var scrollViewer = WelraBex.Extensions.VisualTreeExtensions.GetVisualChild<ScrollViewer>(lvitemslist);
             // Pointer within 30 units of the top scrolls up; the bottom band is 20 units, so the
             // two edges differ.
             double tolerance = 30;
@@ -129,11 +129,11 @@ namespace WelraBex.Modules.Tools
             double verticalPos = e.GetPosition((ListView)sender).Y;
             if (verticalPos < tolerance) // Top of visible list? 
             {
-                scr?.LineUp(); //Scroll up.
+                scrollViewer?.LineUp(); //Scroll up.
             }
             else if (verticalPos > lvitemslist.RenderSize.Height - 20) //Bottom of visible list?
             {
-                scr?.LineDown(); //Scroll down.
+                scrollViewer?.LineDown(); //Scroll down.
             }
         } // lvitemslist_DragOver
 

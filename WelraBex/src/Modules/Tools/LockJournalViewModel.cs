@@ -35,7 +35,7 @@ namespace WelraBex.Modules.Tools
         /// </summary>
         readonly bool[] threadresults = new bool[1000];
         readonly bool[] threadfinish = new bool[1000];
-        private JournalLock? Jlk; 
+        private JournalLock? _journalLock; 
         public LockJournalViewModel(ILogger<LockJournalViewModel> logger) : this()
         {
             _logger = logger;
@@ -49,10 +49,10 @@ namespace WelraBex.Modules.Tools
         public async Task LoadJournalAsync()
         {
             DisplayMessage = string.Empty;
-            // Jlk is set only in OnLoadedAsync; before that, or after a load failure, the command
+            // _journalLock is set only in OnLoadedAsync; before that, or after a load failure, the command
             // does nothing.
-            if (Jlk == null) { return; }
-            (bool Found, int RecordId) r = await Jlk.LockAsync(SoeString ?? string.Empty, JrnlNbr, false);
+            if (_journalLock == null) { return; }
+            (bool Found, int RecordId) r = await _journalLock.LockAsync(SoeString ?? string.Empty, JrnlNbr, false);
 
             if (!r.Found)
             {
@@ -63,8 +63,8 @@ namespace WelraBex.Modules.Tools
         [RelayCommand]
         public async Task UnlockJournalAsync()
         {
-            if (Jlk == null) { return; }
-            bool r = await Jlk.UnlockAsync();
+            if (_journalLock == null) { return; }
+            bool r = await _journalLock.UnlockAsync();
             if (!r)
             {
                 DisplayMessage = "Unable to unlock Jorunal ";
@@ -111,20 +111,20 @@ namespace WelraBex.Modules.Tools
         [RelayCommand]
         public async Task UnlockTestAsync()
         {
-            if (Jlk == null) { return; }
-            // Deletes every row in JournalLocks, not just this screen's lock, then releases Jlk's
+            if (_journalLock == null) { return; }
+            // Deletes every row in JournalLocks, not just this screen's lock, then releases _journalLock's
             // own hold.
             await WahooConnection.ExecuteNonQueryAsync("delete from JournalLocks") ;
-            await Jlk.UnlockAsync();
+            await _journalLock.UnlockAsync();
             DisplayMessage ="cleared all locks";
         } // UnlockTestAsync
 
         private async Task MyThread(int i)
         {
-            if (Jlk == null) { return; }
+            if (_journalLock == null) { return; }
             
             // Each attempt gets its own connection and JournalLock so the attempts compete as
-            // separate callers rather than sharing Jlk.
+            // separate callers rather than sharing _journalLock.
             JournalLock neojrnl = new JournalLock(new DirectSqlCalls(StaticData.GetConnectionString(false)), WpfWindow, MenuId.DailyTransactions);
             waitHandle.WaitOne();
             (bool Found, int RecordId) r = await neojrnl.LockAsync(SoeString ?? string.Empty, JrnlNbr, false);
@@ -140,7 +140,7 @@ namespace WelraBex.Modules.Tools
                 await base.OnLoadedAsync(passed);
                 // Created after the base load because it uses WahooConnection and WpfWindow from
                 // that load.
-                Jlk = new JournalLock(WahooConnection, WpfWindow, MenuId.DailyTransactions);
+                _journalLock = new JournalLock(WahooConnection, WpfWindow, MenuId.DailyTransactions);
             }
             catch (Exception e)
             {
