@@ -32,10 +32,9 @@ public sealed partial class BatchControl
             // Every debit entry (checking or savings, transaction codes ending in 7 or 8) counts
             // toward the debit total; Sum returns 0 when there are none and throws on Int32
             // overflow.
-            var s = _batch.Entries
+            return _batch.Entries
                           .Where(x => x.IsDebit)
                           .Sum(x => x.AmountValue);
-            return s;
         }
     }
 
@@ -45,10 +44,9 @@ public sealed partial class BatchControl
         {
             // Every credit entry (checking or savings, transaction codes ending in 2 or 3) counts
             // toward the credit total, with the same behaviour when there are none or on overflow.
-            var s = _batch.Entries
+            return _batch.Entries
                           .Where(x => !x.IsDebit)
                           .Sum(x => x.AmountValue);
-            return s;
         }
     }
 

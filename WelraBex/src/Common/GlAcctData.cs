@@ -965,8 +965,7 @@ public class GlAcctData
         var sql12 = $@"UPDATE Post SET {GetSetString(origAcctNumArray, newAcctNumArray, "Acct")} WHERE Acct1='{EscapeSql(origAcctNumArray[0])}'";
         sql12 += GetWhereString(origAcctNumArray, "Acct");
         sql12 += "; ";
-        var fullSql = sql + sql2 + sql3 + sql4 + sql5 + sql6 + sql7 + sql8 + sql9 + sql10 + sql11 + sql12;
-        return fullSql;
+        return sql + sql2 + sql3 + sql4 + sql5 + sql6 + sql7 + sql8 + sql9 + sql10 + sql11 + sql12;
     }
 
     /// <summary>

@@ -204,10 +204,8 @@ public static class SecurityRepository
         var newBytes = new byte[size];
         for (var indx = 0; indx < size; indx++)
         {
-            var tempbyte1 = perm1[indx];
-            var tempbyte2 = perm2[indx];
-            var permissionByte = tempbyte1;
-            permissionByte |= tempbyte2;
+            var permissionByte = perm1[indx];
+            permissionByte |= perm2[indx];
             newBytes[indx] = permissionByte;
         }
 

@@ -198,14 +198,12 @@ public static class CogMsdbHelpers
 
     public static async Task<int> GetNextSoeControlUpdateLocked(ISqlInterfaceCalls sql, string soe, int transaction = 0)
     {
-        var nextJrnlNum = await sql.ExecuteScalerAsync<int>($"dbo.GetNextSOEControlUpdateLocked '{SqlEscape(soe)}'", transaction);
-        return nextJrnlNum;
+        return await sql.ExecuteScalerAsync<int>($"dbo.GetNextSOEControlUpdateLocked '{SqlEscape(soe)}'", transaction);
     }
 
     public static async Task<int> GetNextJrnlNbrUpdateLocked(ISqlInterfaceCalls sql, string soe, int transaction = 0)
     {
-        var nextJrnlNum = await sql.ExecuteScalerAsync<int>($"dbo.GetNextJrnlNbrUpdateLocked '{SqlEscape(soe)}'", transaction);
-        return nextJrnlNum;
+        return await sql.ExecuteScalerAsync<int>($"dbo.GetNextJrnlNbrUpdateLocked '{SqlEscape(soe)}'", transaction);
     }
 
     public static void CreateCompTimeReversalEntries(ref GlTransJournal journal, PRTypes compTimePrType)

@@ -42,8 +42,6 @@ namespace WelraBex.Common.Pdf
             // First month number of the quarter; the three month buckets below are this value, +1
             // and +2, all within the same calendar year.
             int firstMonth = firstMonthOfQuarter.Month;
-            var month2 = firstMonthOfQuarter.AddMonths(1);
-            var month3 = firstMonthOfQuarter.AddMonths(2);
             string formPath = Galteza.Data.Common.GaltezaLocalFilePaths.FormsPath;
             var formType = PdfFormType.F941ScheduleB;
             // The blank form is loaded from the forms folder by its form type name plus ".pdf".
@@ -90,20 +88,17 @@ namespace WelraBex.Common.Pdf
             // block (31 days × 2 plus the month total pair).
             foreach (var item in amountList[0])
             {
-                month2 = item.DaDate.GetValueOrDefault();
                 // Two entries with the same day in one month would add the same field name twice
                 // and throw.
-                FillMonths(month2.Day, GetNumberValueFor941(item.DaAmount ?? 0m), 15);
+                FillMonths(item.DaDate.GetValueOrDefault().Day, GetNumberValueFor941(item.DaAmount ?? 0m), 15);
             }
             foreach (var item in amountList[1])
             {
-                month2 = item.DaDate.GetValueOrDefault();
-                FillMonths(month2.Day, GetNumberValueFor941(item.DaAmount ?? 0m), 79);
+                FillMonths(item.DaDate.GetValueOrDefault().Day, GetNumberValueFor941(item.DaAmount ?? 0m), 79);
             }
             foreach (var item in amountList[2])
             {
-                month2 = item.DaDate.GetValueOrDefault();
-                FillMonths(month2.Day, GetNumberValueFor941(item.DaAmount ?? 0m), 143);
+                FillMonths(item.DaDate.GetValueOrDefault().Day, GetNumberValueFor941(item.DaAmount ?? 0m), 143);
             }
             // Month totals go in the field pair that follows each month's day 31 pair, for example
             // 15 + 62 = 77 and 78.

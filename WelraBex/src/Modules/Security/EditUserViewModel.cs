@@ -418,8 +418,7 @@ public partial class EditUserViewModel : GaltezaValidationViewModelBase
 
                 // All on an empty child list returns true, so a menu with no items shows full
                 // control.
-                var hfc = start.MenuItems.All(vw => vw.CanView && vw.CanChange && vw.CanDelete);
-                start.HasFullControl = hfc;
+                start.HasFullControl = start.MenuItems.All(vw => vw.CanView && vw.CanChange && vw.CanDelete);
             }
         }
 
