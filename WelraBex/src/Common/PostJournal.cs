@@ -249,7 +249,7 @@ namespace WelraBex.Common
         public int VerifyPostJournalBalance()
         {
             var totalAmount = PostJournalTable.Rows.Sum(trans => trans.Amount);
-            if (totalAmount != (decimal) 0)
+            if (totalAmount != 0)
             {
                 // post journal not in balance
                 return 1;
@@ -263,7 +263,7 @@ namespace WelraBex.Common
                 });
             foreach (var fundItem in fundQuery)
             {
-                if (fundItem.Balance != (decimal) 0)
+                if (fundItem.Balance != 0)
                 {
                     // this fund is not in balance
                     return 2;
