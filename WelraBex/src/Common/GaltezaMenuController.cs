@@ -81,7 +81,7 @@ public static class GaltezaMenuController
             .OrderBy(ee => ee.DisplayName));
 
         // Favourites (identifier 89) is moved to the front whatever its name sorts to.
-        var mItem = list.FirstOrDefault(mn => mn.MenuIdentifier.Equals(89));
+        var mItem = list.FirstOrDefault(mn => mn.MenuIdentifier.Equals((int)MenuId.Favorites));
         if (mItem == null) return list;
         var index = list.IndexOf(mItem);
         list.RemoveAt(index);
@@ -902,7 +902,7 @@ public static class GaltezaMenuController
     public static async Task AddFavoritesAsync(MenuItem menuitem, ISqlInterfaceCalls wahooConnection)
     {
         // Favourites can only be added when the user's current menu has the Favourites module.
-        var resQuery = StaticCode.UserMenuList.FirstOrDefault(me => me.MenuIdentifier == 89);
+        var resQuery = StaticCode.UserMenuList.FirstOrDefault(me => me.MenuIdentifier == (int)MenuId.Favorites);
         if (resQuery == null) return;
         // The copy points at Favourites as its parent. It keeps the original parent in
         // OriginalMenuItemParent and takes its rights from the entry as it is now.
@@ -932,7 +932,7 @@ public static class GaltezaMenuController
     public static async Task RemoveFavoritesAsync(MenuItem menuitem, SynchronizedObservableCollection<MenuItem> postingMenuList, SynchronizedObservableCollection<MenuItem> maintenanceMenuList, SynchronizedObservableCollection<MenuItem> utilitiesMenuList, ISqlInterfaceCalls wahooConnection)
     {
         var customSList = StaticCode.UserMenuList;
-        var resultQuery = customSList.FirstOrDefault(me => me.MenuIdentifier == 89);
+        var resultQuery = customSList.FirstOrDefault(me => me.MenuIdentifier == (int)MenuId.Favorites);
         if (resultQuery == null) return;
         // The in-memory entry is removed before the database delete. A failed delete still leaves
         // it out of the menu until the menu is rebuilt.
@@ -1008,14 +1008,14 @@ public static class GaltezaMenuController
 
         // A module left with no permitted children is dropped. Favourites (89) is kept even when
         // empty, because saved favourites and Custom Reports are added to it below.
-        list.RemoveAll(mnu => mnu.MenuItems.Count == 0 && mnu.MenuIdentifier != 89);
+        list.RemoveAll(mnu => mnu.MenuItems.Count == 0 && mnu.MenuIdentifier != (int)MenuId.Favorites);
 
         var resQuery = new WahooTable<UsersFavoriteMenu>(connection);
         // ReSharper disable once UseAwaitUsing
         try
         {
             await resQuery.PrepareWahooQueryAndReadResults($"{$"select * from {UsersFavoriteMenu.TableName} where UserIdentifier = {userId}"}");
-            var favoritesMenu = list.FirstOrDefault(fd => fd.MenuIdentifier == 89);
+            var favoritesMenu = list.FirstOrDefault(fd => fd.MenuIdentifier == (int)MenuId.Favorites);
             foreach (var item in resQuery.Rows)
             {
                 // Only the direct children of the remaining modules are searched. A saved
@@ -1051,7 +1051,7 @@ public static class GaltezaMenuController
     public static SynchronizedObservableCollection<MenuItem> GetMenuListForSecurityAsync()
     {
         var customSList = GetList();
-        var resQuery = customSList.FirstOrDefault(fd => fd.MenuIdentifier == 89);
+        var resQuery = customSList.FirstOrDefault(fd => fd.MenuIdentifier == (int)MenuId.Favorites);
         if (resQuery != null) customSList.Remove(resQuery);
         return customSList;
     }

@@ -125,19 +125,19 @@ public partial class UpdaterViewModel : GaltezaBaseViewModel
     {
         switch (VersionResults.UpdateMode)
         {
-            case 0:
+            case UpdateCheckMode.Auto:
                 if (await DownloadFiles() == false)
                     return false;
                 break;
 
-            case 1:
+            case UpdateCheckMode.Single:
                 if (await DownloadFiles() == false)
                     return false;
                 LaunchInstaller();
                 break;
 
             case 2:
-            case 3:
+            case UpdateCheckMode.DBUpdate:
                 if (VersionResults.UpdateMode == 2 && await DownloadFiles() == false)
                     return false;
 
@@ -188,7 +188,7 @@ public partial class UpdaterViewModel : GaltezaBaseViewModel
 
                         var smoConnection = new ServerConnection(new SqlConnection(_connectionString));
                         smoConnection.InfoMessage += OnInfoMessage;
-                        if (VersionResults.UpdateMode != 3)
+                        if (VersionResults.UpdateMode != UpdateCheckMode.DBUpdate)
                         {
                             if (await NamedPairController.GetValue(UpdateNamedPairSectionName, "StartDate", WahooConnection) != null)
                             {
@@ -207,7 +207,7 @@ public partial class UpdaterViewModel : GaltezaBaseViewModel
                         _dbuTimer.Start();
                         foreach (var dbVersionInt in dbuVersionList)
                         {
-                            if (VersionResults.UpdateMode == 3 && dbVersionInt > 8121)
+                            if (VersionResults.UpdateMode == UpdateCheckMode.DBUpdate && dbVersionInt > 8121)
                                 break;
                             var dbuPath = Path.Combine(GaltezaLocalFilePaths.CommonAppDataPath, "DBUpdates",
                                 $"{dbVersionInt}.dbu");
@@ -303,7 +303,7 @@ public partial class UpdaterViewModel : GaltezaBaseViewModel
                     return false;
                 }
 
-               if(VersionResults.UpdateMode != 3)
+               if(VersionResults.UpdateMode != UpdateCheckMode.DBUpdate)
                     LaunchInstaller();
                 break;
 
@@ -388,7 +388,7 @@ public partial class UpdaterViewModel : GaltezaBaseViewModel
             _connectionString = StaticData.GetConnectionString(true);
             WahooConnection = new DirectSqlCalls(_connectionString);
             _urlPath = @"https://license.vendor.example/pfaupdates/" + (VersionResults.UpdateVersion?.GaltezaVersion ?? Assembly.GetExecutingAssembly().GetName().Version?.ToString());
-            if (VersionResults.UpdateMode == 3)
+            if (VersionResults.UpdateMode == UpdateCheckMode.DBUpdate)
             {
                 StaticData.ActivationCode = await LicenseController.GetLicenseKey();
                 await StaticCode.GetCurrentDatabaseVersion(WahooConnection);
@@ -405,7 +405,7 @@ public partial class UpdaterViewModel : GaltezaBaseViewModel
 
     private async Task StartUpdateProcess(ISqlInterfaceCalls wahooConnection)
     {
-        var allowed = VersionResults.UpdateMode == 3;
+        var allowed = VersionResults.UpdateMode == UpdateCheckMode.DBUpdate;
         
         if(!allowed)
             allowed = await LicenseHelpers.VerifyLicense(WpfWindow, wahooConnection, StaticData.ActivationCode);
