@@ -231,8 +231,6 @@ public partial class EmailProgressViewModel : GaltezaBaseViewModel
         var assemblyLocation = Assembly.GetExecutingAssembly().Location;
         var filename = Path.Combine(filePathForPdfAttachment, $"{serviceCall.ServiceCallId}.pdf");
 
-        var srvcall = serviceCall;
-
         var rounderdwnpath = Path.Combine(Path.GetDirectoryName(assemblyLocation) ?? string.Empty,
             "rounder-dwn.png");
         var rounderuppath= Path.Combine(Path.GetDirectoryName(assemblyLocation) ?? string.Empty,
@@ -264,10 +262,10 @@ public partial class EmailProgressViewModel : GaltezaBaseViewModel
         // The placeholders are swapped one after another, so substituted text containing a later
         // marker such as "!cn" would be replaced again.
         html2 = html2.Replace("!scnbr", serviceCall.ServiceCallId.ToString());
-        html2 = html2.Replace("!desc", srvcall.Description);
-        html2 = html2.Replace("!phnbr", srvcall.ServicePhoneNumber);
-        html2 = html2.Replace("!cn", srvcall.ContactName);
-        html2 = html2.Replace("!addr", Utils.MakeAddressBlock(srvcall.ServiceAddressLine1, srvcall.ServiceAddressLine2, srvcall.ServiceCity, srvcall.ServiceState, srvcall.ServiceZipCode));
+        html2 = html2.Replace("!desc", serviceCall.Description);
+        html2 = html2.Replace("!phnbr", serviceCall.ServicePhoneNumber);
+        html2 = html2.Replace("!cn", serviceCall.ContactName);
+        html2 = html2.Replace("!addr", Utils.MakeAddressBlock(serviceCall.ServiceAddressLine1, serviceCall.ServiceAddressLine2, serviceCall.ServiceCity, serviceCall.ServiceState, serviceCall.ServiceZipCode));
 
         emailBody.HtmlBody = html2;
 
