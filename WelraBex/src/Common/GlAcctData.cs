@@ -283,15 +283,15 @@ public class GlAcctData
     /// </summary>
     public GLAccts GetGlAcctsFromId(int? glindex)
     {
-        var trueid = glindex ?? 0;
-        if (trueid == 0)
+        var accountId = glindex ?? 0;
+        if (accountId == 0)
         {
             return null;
         }
 
         try
         {
-            return AccountIndex[trueid];
+            return AccountIndex[accountId];
 
         }
         catch
@@ -1433,11 +1433,11 @@ public class GlAcctData
                 continue;
             }
 
-            var testlist = new List<GLAccts>();
-            GetLevelChildren(acct, AppSettings.SysNumberOfAccountLevelsUsed, ref testlist, true);
-            if (testlist.Count > 0)
+            var levelChildren = new List<GLAccts>();
+            GetLevelChildren(acct, AppSettings.SysNumberOfAccountLevelsUsed, ref levelChildren, true);
+            if (levelChildren.Count > 0)
             {
-                return testlist[0];
+                return levelChildren[0];
             }
         }
 

@@ -345,7 +345,7 @@ namespace WelraBex.Modules.Tools
                     }
                 }
 
-                bool begining = !baseXmlText.Contains(" where ", StringComparison.OrdinalIgnoreCase);
+                bool needsWhere = !baseXmlText.Contains(" where ", StringComparison.OrdinalIgnoreCase);
                 string paramText = string.Empty;
                 if (excelXml.Parameters != null)
                     foreach (var p in excelXml.Parameters)
@@ -438,22 +438,22 @@ namespace WelraBex.Modules.Tools
                             }
                         }
 
-                        var t = p.ParameterSqlText ?? string.Empty;
-                        t = t.Replace("{lowvalue}", p.LowValue?.Replace("'", "''"), StringComparison.OrdinalIgnoreCase);
+                        var condition = p.ParameterSqlText ?? string.Empty;
+                        condition = condition.Replace("{lowvalue}", p.LowValue?.Replace("'", "''"), StringComparison.OrdinalIgnoreCase);
                         if (p.ParamEntryType == EntryType.Range)
-                            t = t.Replace("{highvalue}", p.HighValue?.Replace("'", "''"), StringComparison.OrdinalIgnoreCase);
-                        if (begining)
+                            condition = condition.Replace("{highvalue}", p.HighValue?.Replace("'", "''"), StringComparison.OrdinalIgnoreCase);
+                        if (needsWhere)
                         {
-                            t = " where " + t;
-                            paramText += t;
-                            begining = false;
+                            condition = " where " + condition;
+                            paramText += condition;
+                            needsWhere = false;
                         }
                         else
                         {
-                            t = (p.Operator
+                            condition = (p.Operator
                                 ? " or "
-                                : " and ") + t;
-                            paramText += t;
+                                : " and ") + condition;
+                            paramText += condition;
                         }
                     }
 

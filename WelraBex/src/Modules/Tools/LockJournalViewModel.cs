@@ -125,9 +125,9 @@ namespace WelraBex.Modules.Tools
             
             // Each attempt gets its own connection and JournalLock so the attempts compete as
             // separate callers rather than sharing _journalLock.
-            JournalLock neojrnl = new JournalLock(new DirectSqlCalls(StaticData.GetConnectionString(false)), WpfWindow, MenuId.DailyTransactions);
+            JournalLock attemptLock = new JournalLock(new DirectSqlCalls(StaticData.GetConnectionString(false)), WpfWindow, MenuId.DailyTransactions);
             waitHandle.WaitOne();
-            (bool Found, int RecordId) r = await neojrnl.LockAsync(SoeString ?? string.Empty, JrnlNbr, false);
+            (bool Found, int RecordId) r = await attemptLock.LockAsync(SoeString ?? string.Empty, JrnlNbr, false);
             threadresults[i] = r.Found;
             threadfinish[i] = true;
         } // MyThread

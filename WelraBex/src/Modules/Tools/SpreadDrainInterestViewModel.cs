@@ -232,14 +232,14 @@ public partial class SpreadDrainInterestViewModel : GaltezaBaseViewModel
                 // The balance is summed from the fiscal year start through the effective date as
                 // it stands at load time. Changing EffectiveDate later does not reload the
                 // balances.
-                var q = "select sum(amount) from gltrans where effdate>='" +
+                var bankBalanceQuery = "select sum(amount) from gltrans where effdate>='" +
                     (StaticData.SysFiscalYearStartDate ?? DateTime.Now).Date.ToString("yyyyMMdd", CultureInfo.InvariantCulture) +
                     "' and effdate <='" + (EffectiveDate ?? DateTime.Now).Date.ToString("yyyyMMdd", CultureInfo.InvariantCulture) + "'";
-                q = AddAccountLevelsToQueryWhereClause(q, drain.ResolvedBankAccount);
+                bankBalanceQuery = AddAccountLevelsToQueryWhereClause(bankBalanceQuery, drain.ResolvedBankAccount);
 
                 // A null sum, meaning no matching transactions, leaves BankAccountBalance at
                 // whatever it already held.
-                if (await WahooConnection.ExecuteScalerAsync<decimal?>(q) is { } amount)
+                if (await WahooConnection.ExecuteScalerAsync<decimal?>(bankBalanceQuery) is { } amount)
                     drain.BankAccountBalance = Math.Round(amount, 2, MidpointRounding.AwayFromZero);
 
                 FilteredDrainList.Add(drain);
