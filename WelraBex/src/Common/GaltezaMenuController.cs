@@ -1046,9 +1046,8 @@ public static class GaltezaMenuController
 
     /// <summary>
     /// This returns the full unfiltered menu without Favourites, for use in permission setup.
-    /// Despite its name it is synchronous.
     /// </summary>
-    public static SynchronizedObservableCollection<MenuItem> GetMenuListForSecurityAsync()
+    public static SynchronizedObservableCollection<MenuItem> GetMenuListForSecurity()
     {
         var customSList = GetList();
         var resQuery = customSList.FirstOrDefault(fd => fd.MenuIdentifier == (int)MenuId.Favorites);

@@ -15,7 +15,7 @@ namespace WelraBex.Common
 {
     public static class GaltezaReportController
     {
-        public static SynchronizedObservableCollection<ReportSections> GetReportListAsync()
+        public static SynchronizedObservableCollection<ReportSections> GetReportList()
         {
             var mainReportDataSet = new DataSet("ReportData");
             var customReportDataSet = new DataSet("ReportDataCustom");
@@ -137,7 +137,7 @@ namespace WelraBex.Common
 
         public static async Task<SynchronizedObservableCollection<ReportSections>> GetReportsForUser(ISqlInterfaceCalls wahooConnection)
         {
-            var userReportList = GetReportListAsync();
+            var userReportList = GetReportList();
             var permBitArray = await GetReportPermissionsArray(StaticData.GaltezaUserId, wahooConnection);
             SetupReportPermissions(userReportList, permBitArray);
             foreach (var section in userReportList)

@@ -172,8 +172,8 @@ public partial class EditGroupViewModel : GaltezaBaseViewModel
                 SelectedGroup = _wahooGroupsTable.Rows.FirstOrDefault();
 
                 // read the report list
-                ReportSectionList = GaltezaReportController.GetReportListAsync();
-                GlobalMenuList = GaltezaMenuController.GetMenuListForSecurityAsync();
+                ReportSectionList = GaltezaReportController.GetReportList();
+                GlobalMenuList = GaltezaMenuController.GetMenuListForSecurity();
                 // This must run after both lists are loaded, because it writes the group's masks
                 // into those lists.
                 SetupPermissions();

@@ -454,12 +454,12 @@ public partial class EditUserViewModel : GaltezaValidationViewModelBase
             //
             //  Get Report List
             //
-            ReportSectionList = GaltezaReportController.GetReportListAsync();
+            ReportSectionList = GaltezaReportController.GetReportList();
 
             //
             //  It is important that these steps happen in this order or the permissions
             //  may not be set correctly.
-            GlobalMenuList = GaltezaMenuController.GetMenuListForSecurityAsync();
+            GlobalMenuList = GaltezaMenuController.GetMenuListForSecurity();
 
             // The user's group rows must be loaded before SetupPermissions runs, because they
             // decide which group masks are combined. GlobalMenuList must also already exist, since
