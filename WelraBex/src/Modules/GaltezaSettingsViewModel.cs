@@ -874,7 +874,7 @@ public partial class GaltezaSettingsViewModel : GaltezaBaseViewModel
         {
             ShowBusy("Testing the email profile settings");
 
-            var oldSenderAddress = SelectedEmailProfile.FromAddress;
+            var recipientAddress = SelectedEmailProfile.FromAddress;
 
             var window = GaltezaWindowService.CogLoadWindow<EmailTestDialog>(WpfWindow);
 
@@ -888,14 +888,14 @@ public partial class GaltezaSettingsViewModel : GaltezaBaseViewModel
 
             bool? dialogResult = window?.ShowDialog();
 
-            // Despite its name, oldSenderAddress becomes the recipient when the dialog returns
+            // The recipient is the address entered in the dialog when it returns
             // true. A false result stops the test. With no dialog result, the profile's own From
             // address is used as the recipient.
             if (dialogResult.HasValue)
             {
                 if (dialogResult.Value)
                 {
-                    oldSenderAddress = ((EmailTestDialog)window!).RecipientAddress;
+                    recipientAddress = ((EmailTestDialog)window!).RecipientAddress;
                 }
                 else
                 {
@@ -904,7 +904,7 @@ public partial class GaltezaSettingsViewModel : GaltezaBaseViewModel
             }
 
             // With no recipient there is nothing to send to, so the test stops here.
-            if (string.IsNullOrEmpty(oldSenderAddress))
+            if (string.IsNullOrEmpty(recipientAddress))
             {
                 WpfMessageBox.Show(WpfWindow, "Please enter a recipient email address to send the test email to.", "Test Email Settings", icon: MessageBoxImage.Warning);
                 return;
@@ -921,7 +921,7 @@ public partial class GaltezaSettingsViewModel : GaltezaBaseViewModel
                               "accepts no liability for any damage caused by any virus transmitted by this email.";
 
             var sent = await EmailHelper.SendEmailAsync("Test email from WelraBex", bodyText,
-                                                         false, oldSenderAddress, null, SelectedEmailProfile, false,
+                                                         false, recipientAddress, null, SelectedEmailProfile, false,
                                                          GaltezaLocalFilePaths.GlobalSettingsEmailLogFilePath, ct);
 
             var sysMessage = sent

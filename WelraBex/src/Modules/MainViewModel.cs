@@ -162,17 +162,15 @@ public partial class MainViewModel : GaltezaBaseViewModel
 				return;
 			}
 
-			bool manualCheckForUpdates = false;
-			bool noUpdatesFound = false;
+			bool manualUpdateAvailable = false;
+			bool updateFound = false;
 			
 			if (StaticData.GaltezaUserIsAdmin && results.GaltezaVersions.Count > 0)
 			{
 				var checkForUpdates = await UpdateManager.CheckForDatabaseUpdates(WpfWindow, _logger, WahooConnection, results);
-				// The flags are named the other way round from what they hold: noUpdatesFound
-				// being true means an update was found, and it suppresses the "up to date"
-				// message.
-				noUpdatesFound = checkForUpdates.HasFlag(DbUpdateCheckResult.UpdateAvailable);
-				manualCheckForUpdates = (checkForUpdates & DbUpdateCheckResult.ManualUpdateAvailable) == DbUpdateCheckResult.ManualUpdateAvailable;
+				// An update found suppresses the "up to date" message.
+				updateFound = checkForUpdates.HasFlag(DbUpdateCheckResult.UpdateAvailable);
+				manualUpdateAvailable = (checkForUpdates & DbUpdateCheckResult.ManualUpdateAvailable) == DbUpdateCheckResult.ManualUpdateAvailable;
 
 				if (checkForUpdates.HasFlag(DbUpdateCheckResult.Installing))
 				{
@@ -181,7 +179,7 @@ public partial class MainViewModel : GaltezaBaseViewModel
 				}
 			}
 			
-			if (!manualCheckForUpdates)
+			if (!manualUpdateAvailable)
 			{
 				var progVersion = results.GaltezaVersions.FirstOrDefault(fd => fd.GaltezaDb == 8121);
 
@@ -189,7 +187,7 @@ public partial class MainViewModel : GaltezaBaseViewModel
 
 				if (!string.Equals(progVersion?.GaltezaVersion, executingName, StringComparison.OrdinalIgnoreCase))
 				{
-					noUpdatesFound = true;
+					updateFound = true;
 					var msgBoxResult = WpfMessageBox.Show(null, $"A new version of the WelraBex client is available.{Environment.NewLine}Would you like to update now?", "WelraBex", MessageBoxButton.YesNo, MessageBoxImage.Warning);
 
 					if (msgBoxResult == MessageBoxResult.Yes)
@@ -223,7 +221,7 @@ public partial class MainViewModel : GaltezaBaseViewModel
 				return;
 			}
 
-			if (!noUpdatesFound)
+			if (!updateFound)
 			{
 				WpfMessageBox.Show(WpfWindow, "WelraBex is up to date.", "WelraBex", MessageBoxButton.OK, MessageBoxImage.Information, MessageBoxResult.OK);
 			}
