@@ -29,7 +29,7 @@ public partial class ChangePasswordViewModel : GaltezaBaseViewModel
 
 	private WahooTable<Users> _usertable = new WahooTable<Users>();
 	private Users			  _currentUser;
-	private int				  _nbrpwdchars;
+	private int				  _minPasswordChars;
 
 	private readonly ILogger<ChangePasswordViewModel> _logger;
 
@@ -85,9 +85,9 @@ public partial class ChangePasswordViewModel : GaltezaBaseViewModel
 		{
 			// The minimum comes from AppSettings at load. With a minimum of 8, "abc1234" (7
 			// characters) is rejected.
-			if (this.NewPassword.Length < _nbrpwdchars)
+			if (this.NewPassword.Length < _minPasswordChars)
 			{
-				WpfMessageBox.Show(this.WpfWindow, $"The password needs to have at least {_nbrpwdchars.ToString()} characters." + Environment.NewLine + $"Please make sure the password has at least {_nbrpwdchars.ToString()} characters and try again.", "Password Length Invalid", MessageBoxButton.OK, MessageBoxImage.Warning);
+				WpfMessageBox.Show(this.WpfWindow, $"The password needs to have at least {_minPasswordChars.ToString()} characters." + Environment.NewLine + $"Please make sure the password has at least {_minPasswordChars.ToString()} characters and try again.", "Password Length Invalid", MessageBoxButton.OK, MessageBoxImage.Warning);
 				return;
 			}
 
@@ -139,7 +139,7 @@ public partial class ChangePasswordViewModel : GaltezaBaseViewModel
 				_usertable			  = new WahooTable<Users>(WahooConnection);
 				await _usertable.PrepareWahooQueryAndReadResults($"select * from users where userid={((int)param[0]).ToString()};");
 				_currentUser = _usertable.Rows.FirstOrDefault();
-				_nbrpwdchars = AppSettings.SysMinPasswordChars;
+				_minPasswordChars = AppSettings.SysMinPasswordChars;
 			}
 			else
 			{
