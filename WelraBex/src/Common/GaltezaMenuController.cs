@@ -3,7 +3,6 @@ using Galteza.Data.Tables;
 using WahooORM;
 using Galteza.Data.Common;
 using Galteza.Data.Controllers;
-using Galteza.Data.Converters;
 using Galteza.Data.Extensions;
 
 // ReSharper disable StringLiteralTypo
@@ -82,7 +81,7 @@ public static class GaltezaMenuController
             .OrderBy(ee => ee.DisplayName));
 
         // Favourites (identifier 89) is moved to the front whatever its name sorts to.
-        var mItem = list.FirstOrDefault(mn => mn.MenuIdentifier.Equals(89));
+        var mItem = list.FirstOrDefault(mn => mn.MenuIdentifier.Equals((int)MenuId.Favorites));
         if (mItem == null) return list;
         var index = list.IndexOf(mItem);
         list.RemoveAt(index);
@@ -903,7 +902,7 @@ public static class GaltezaMenuController
     public static async Task AddFavoritesAsync(MenuItem menuitem, ISqlInterfaceCalls wahooConnection)
     {
         // Favourites can only be added when the user's current menu has the Favourites module.
-        var resQuery = StaticCode.UserMenuList.FirstOrDefault(me => me.MenuIdentifier == 89);
+        var resQuery = StaticCode.UserMenuList.FirstOrDefault(me => me.MenuIdentifier == (int)MenuId.Favorites);
         if (resQuery == null) return;
         // The copy points at Favourites as its parent. It keeps the original parent in
         // OriginalMenuItemParent and takes its rights from the entry as it is now.
@@ -933,16 +932,16 @@ public static class GaltezaMenuController
     public static async Task RemoveFavoritesAsync(MenuItem menuitem, SynchronizedObservableCollection<MenuItem> postingMenuList, SynchronizedObservableCollection<MenuItem> maintenanceMenuList, SynchronizedObservableCollection<MenuItem> utilitiesMenuList, ISqlInterfaceCalls wahooConnection)
     {
         var customSList = StaticCode.UserMenuList;
-        var resultQuery = customSList.FirstOrDefault(me => me.MenuIdentifier == 89);
+        var resultQuery = customSList.FirstOrDefault(me => me.MenuIdentifier == (int)MenuId.Favorites);
         if (resultQuery == null) return;
         // The in-memory entry is removed before the database delete. A failed delete still leaves
         // it out of the menu until the menu is rebuilt.
         resultQuery.MenuItems.Remove(menuitem);
-        var mn = StaticCode.UserMenuList.FirstOrDefault(me => me.MenuIdentifier == menuitem.OriginalMenuItemParent);
-        var mnn = mn?.MenuItems.FirstOrDefault(mee => mee.MenuIdentifier == menuitem.MenuIdentifier);
+        var originalParent = StaticCode.UserMenuList.FirstOrDefault(me => me.MenuIdentifier == menuitem.OriginalMenuItemParent);
+        var originalEntry = originalParent?.MenuItems.FirstOrDefault(mee => mee.MenuIdentifier == menuitem.MenuIdentifier);
         // Clears the flag on the original entry, so the add-to-favourites option applies to it
         // again.
-        if (mnn != null) mnn.IsFavorite = false;
+        if (originalEntry != null) originalEntry.IsFavorite = false;
         var usersFavoriteMenuTable = new WahooTable<UsersFavoriteMenu>(wahooConnection);
         try
         {
@@ -1009,14 +1008,14 @@ public static class GaltezaMenuController
 
         // A module left with no permitted children is dropped. Favourites (89) is kept even when
         // empty, because saved favourites and Custom Reports are added to it below.
-        list.RemoveAll(mnu => mnu.MenuItems.Count == 0 && mnu.MenuIdentifier != 89);
+        list.RemoveAll(mnu => mnu.MenuItems.Count == 0 && mnu.MenuIdentifier != (int)MenuId.Favorites);
 
         var resQuery = new WahooTable<UsersFavoriteMenu>(connection);
         // ReSharper disable once UseAwaitUsing
         try
         {
             await resQuery.PrepareWahooQueryAndReadResults($"{$"select * from {UsersFavoriteMenu.TableName} where UserIdentifier = {userId}"}");
-            var q = list.FirstOrDefault(fd => fd.MenuIdentifier == 89);
+            var favoritesMenu = list.FirstOrDefault(fd => fd.MenuIdentifier == (int)MenuId.Favorites);
             foreach (var item in resQuery.Rows)
             {
                 // Only the direct children of the remaining modules are searched. A saved
@@ -1029,13 +1028,13 @@ public static class GaltezaMenuController
                 // lets RemoveFavoritesAsync find the original again and clear its IsFavorite flag.
                 var favMenuItem = new MenuItem { DisplayName = allMenuItem.DisplayName, MenuCategory = allMenuItem.MenuCategory, MenuIdentifier = allMenuItem.MenuIdentifier, OriginalMenuItemParent = allMenuItem.ParentMenuItem, ShowAddFavorites = false, ShowRemoveFavorites = true, ExecuteCommandLine = string.Empty, CanChange = allMenuItem.CanChange, CanDelete = allMenuItem.CanDelete, UserSortOrder = item.UserSortOrder, MenuParentDescription = list.FirstOrDefault(men => men.MenuIdentifier == allMenuItem.ParentMenuItem)?.DisplayName, VideoUrl = allMenuItem.VideoUrl, HelpIndex = allMenuItem.HelpIndex };
                 allMenuItem.IsFavorite = true;
-                q?.MenuItems.Add(favMenuItem);
+                favoritesMenu?.MenuItems.Add(favMenuItem);
             }
 
             // add custom reports
-            var customReport = new MenuItem { DisplayName = "Custom Reports", MenuCategory = 1, MenuIdentifier = 1000, OriginalMenuItemParent = 0, ShowAddFavorites = false, ShowRemoveFavorites = false, ExecuteCommandLine = string.Empty, CanChange = true, CanDelete = true, MenuParentDescription = "Favorites", HelpIndex = SafeConverters.SafeConvertStringToInt("26") };
-            q?.MenuItems.Add(customReport);
-            SortFavoriteMenuItems(ref q);
+            var customReport = new MenuItem { DisplayName = "Custom Reports", MenuCategory = 1, MenuIdentifier = 1000, OriginalMenuItemParent = 0, ShowAddFavorites = false, ShowRemoveFavorites = false, ExecuteCommandLine = string.Empty, CanChange = true, CanDelete = true, MenuParentDescription = "Favorites", HelpIndex = 26 };
+            favoritesMenu?.MenuItems.Add(customReport);
+            SortFavoriteMenuItems(ref favoritesMenu);
 
             return list.ToWahooObservableCollection();
         }
@@ -1047,12 +1046,11 @@ public static class GaltezaMenuController
 
     /// <summary>
     /// This returns the full unfiltered menu without Favourites, for use in permission setup.
-    /// Despite its name it is synchronous.
     /// </summary>
-    public static SynchronizedObservableCollection<MenuItem> GetMenuListForSecurityAsync()
+    public static SynchronizedObservableCollection<MenuItem> GetMenuListForSecurity()
     {
         var customSList = GetList();
-        var resQuery = customSList.FirstOrDefault(fd => fd.MenuIdentifier == 89);
+        var resQuery = customSList.FirstOrDefault(fd => fd.MenuIdentifier == (int)MenuId.Favorites);
         if (resQuery != null) customSList.Remove(resQuery);
         return customSList;
     }

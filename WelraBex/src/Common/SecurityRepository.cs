@@ -175,9 +175,9 @@ public static class SecurityRepository
     {
         if (originalPassword == null) return string.Empty;
         var hashBytes = MD5.HashData(Encoding.Default.GetBytes(originalPassword));
-        var weirdBoString = BitConverter.ToString(hashBytes);
-        weirdBoString = weirdBoString.Replace("-", "");
-        return weirdBoString.ToLower();
+        var hexHash = BitConverter.ToString(hashBytes);
+        hexHash = hexHash.Replace("-", "");
+        return hexHash.ToLower();
     }
 
     public static void ChangeUserPassword(ref Users user, string? newPassword)
@@ -204,10 +204,8 @@ public static class SecurityRepository
         var newBytes = new byte[size];
         for (var indx = 0; indx < size; indx++)
         {
-            var tempbyte1 = perm1[indx];
-            var tempbyte2 = perm2[indx];
-            var permissionByte = tempbyte1;
-            permissionByte |= tempbyte2;
+            var permissionByte = perm1[indx];
+            permissionByte |= perm2[indx];
             newBytes[indx] = permissionByte;
         }
 
