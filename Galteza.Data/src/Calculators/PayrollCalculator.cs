@@ -119,8 +119,8 @@ public class PayrollCalculator
                 continue;
             }
 
-            // AnnualNbrPays is truncated to an int, and a missing value becomes 0.
-            var payPeriod = PayrollFrequencies.AnnualizedPayPeriods((int)employee.AnnualNbrPays.GetValueOrDefault());
+            // A missing AnnualNbrPays becomes 0.
+            var payPeriod = PayrollFrequencies.AnnualizedPayPeriods(employee.AnnualNbrPays.GetValueOrDefault());
 
             var annualizedIncomeCalculator = new AnnualizedIncomeCalculator();
 
