@@ -1,4 +1,4 @@
-// Data-model names the payables and inventory screens (004 Modules/Payables, Modules/Inventory) use.
+// Data-model names the payables and inventory screens (WelraBex Modules/Payables, Modules/Inventory) use.
 namespace Galteza.Data.Enums
 {
     /// <summary>

@@ -1,4 +1,4 @@
-// Members the main program (004) calls: a guard for values written into SQL text, and a
+// Members the main program (WelraBex) calls: a guard for values written into SQL text, and a
 // DataTable's rows as a collection the screens can bind to.
 using System.Data;
 using Galteza.Data.Extensions;

@@ -4,7 +4,7 @@ using WahooORM;
 
 namespace Galteza.Data.Tables;
 
-// Members the MyWork timecard import (004 Modules/Payroll/ImportMyWorkViewModel*) reads on the
+// Members the MyWork timecard import (WelraBex Modules/Payroll/ImportMyWorkViewModel*) reads on the
 // tables; none of them is a column of its table.
 
 public partial class BnkTypes
