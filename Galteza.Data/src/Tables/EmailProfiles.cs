@@ -3,6 +3,7 @@ using System.IO;
 using System.Text;
 using System.Xml.Serialization;
 using CommunityToolkit.Mvvm.ComponentModel;
+using BlackBoxEmail;
 using BlackBoxEmail.Providers;
 using Galteza.Data.Common;
 using WahooORM;
@@ -80,9 +81,9 @@ public partial class EmailProfiles : WahooRecord
 
 	public void FillAuthData()
 	{
-		// Only provider 3 with options set gets its auth data from the SMTP settings; any other
+		// Only the SMTP provider with options set gets its auth data from the SMTP settings; any other
 		// provider, or no options, leaves AuthData as it is.
-		if (this.EmailProvider == 3 && this.SmtpOptions is not null)
+		if (this.EmailProvider == (int)EmailServiceProvider.Smtp && this.SmtpOptions is not null)
 		{
 			using (MemoryStream ms = new())
 			{
@@ -99,7 +100,7 @@ public partial class EmailProfiles : WahooRecord
 	{
 		// Only a new record gets default SMTP options, so a stored record never has blank options
 		// put over its saved settings.
-		if (this.IsNewRecord() && value == 3 && this.SmtpOptions is null)
+		if (this.IsNewRecord() && value == (int)EmailServiceProvider.Smtp && this.SmtpOptions is null)
 		{
 			this.SmtpOptions = new();
 		}
