@@ -64,19 +64,19 @@ namespace Galteza.Data.Tables
         /// Gets a value indicating whether W2 Box 12 is selected.
         /// </summary>
         public bool W2Box12Selected =>
-            W2BoxLocation == 1;
+            W2BoxLocation == (int)Enums.W2BoxLocation.Box12;
 
         /// <summary>
         /// Gets a value indicating whether W2 Box 14 is selected.
         /// </summary>
         public bool W2Box14Selected =>
-            W2BoxLocation == 2;
+            W2BoxLocation == (int)Enums.W2BoxLocation.Box14;
 
         /// <summary>
         /// Gets a value indicating whether W2 Box 10 is selected.
         /// </summary>
         public bool W2Box10Selected =>
-            W2BoxLocation == 3;
+            W2BoxLocation == (int)Enums.W2BoxLocation.DependentCare;
 
         /// <summary>
         /// Starts empty rather than null, unlike most string fields here, which start as null! and
