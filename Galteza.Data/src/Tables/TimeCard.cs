@@ -94,8 +94,8 @@ namespace Galteza.Data.Tables
         /// </summary>
         public void RemoveError(MessageInfo err)
         {
-            int x = ErrorList.IndexOf(err);
-            if (x != -1) ErrorList.RemoveAt(x);
+            int index = ErrorList.IndexOf(err);
+            if (index != -1) ErrorList.RemoveAt(index);
             if (!this.ErrorList.Any()) HasErrors = false;
         }
     }
