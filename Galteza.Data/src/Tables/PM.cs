@@ -55,10 +55,10 @@ public partial class PmTask : WahooRecord
     {
         get
         {
-            var iString = DisplayInterval;
+            var intervalText = DisplayInterval;
             // With no positive interval the bare Name is shown, never "Name ()".
-            if (string.IsNullOrEmpty(iString)) return Name;
-            return $"{Name} ({iString})";
+            if (string.IsNullOrEmpty(intervalText)) return Name;
+            return $"{Name} ({intervalText})";
         }
     }
 }
