@@ -61,9 +61,9 @@ public class CogSqlResults {
 		var count = (int)(ser.ReadObject(ref ms) ?? 0);
 		Schema.Clear();
 		for (var i = 0; i < count; i++) {
-			var y = new SqlColumn();
-			y.DeSerialize(ser, ref ms);
-			Schema.Add(y);
+			var column = new SqlColumn();
+			column.DeSerialize(ser, ref ms);
+			Schema.Add(column);
 		}
 	}
 
