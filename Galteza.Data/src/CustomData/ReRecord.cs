@@ -98,49 +98,49 @@ namespace Galteza.Data.CustomData
         /// <returns>A string that represents the current object.</returns>
         public override string ToString()
         {
-            var la_record = new StringBuilder(512);
-            la_record.Append(RecordIdentifier);
-            la_record.Append(TaxYear.ToString().TrimAndPadRight(4, ' '));
+            var builder = new StringBuilder(512);
+            builder.Append(RecordIdentifier);
+            builder.Append(TaxYear.ToString().TrimAndPadRight(4, ' '));
             // An agent indicator of 0, meaning no enum member, is written as a blank.
-            la_record.Append((AgentIndicatorCode == 0 ? string.Empty : ((int)AgentIndicatorCode).ToString()).TrimAndPadRight(1, ' '));
-            la_record.Append(EmployerAgentIdentificationNumber.ToString().TrimAndPadRight(9, ' '));
-            la_record.Append(AgentForEin.TrimAndPadRight(9, ' '));
-            la_record.Append(TerminatingBusinessIndicator ? "1" : "0");
-            la_record.Append(EstablishmentNumber.TrimAndPadRight(4, ' '));
+            builder.Append((AgentIndicatorCode == 0 ? string.Empty : ((int)AgentIndicatorCode).ToString()).TrimAndPadRight(1, ' '));
+            builder.Append(EmployerAgentIdentificationNumber.ToString().TrimAndPadRight(9, ' '));
+            builder.Append(AgentForEin.TrimAndPadRight(9, ' '));
+            builder.Append(TerminatingBusinessIndicator ? "1" : "0");
+            builder.Append(EstablishmentNumber.TrimAndPadRight(4, ' '));
             // An OtherEin of 0 is written as nine blanks instead of digits.
-            la_record.Append((OtherEin == 0 ? string.Empty : OtherEin.ToString()).TrimAndPadRight(9, ' '));
-            la_record.Append(EmployerName.TrimAndPadRight(57, ' '));
-            la_record.Append(LocationAddress.TrimAndPadRight(22, ' '));
-            la_record.Append(DeliveryAddress.TrimAndPadRight(22, ' '));
-            la_record.Append(City.TrimAndPadRight(22, ' '));
-            la_record.Append(StateAbbreviation.TrimAndPadRight(2, ' '));
-            la_record.Append(Extensions2.ZipBase(ZipCode).TrimAndPadRight(5, ' '));
-            la_record.Append(Extensions2.ZipExtension(ZipCodeExtension).TrimAndPadRight(4, ' '));
+            builder.Append((OtherEin == 0 ? string.Empty : OtherEin.ToString()).TrimAndPadRight(9, ' '));
+            builder.Append(EmployerName.TrimAndPadRight(57, ' '));
+            builder.Append(LocationAddress.TrimAndPadRight(22, ' '));
+            builder.Append(DeliveryAddress.TrimAndPadRight(22, ' '));
+            builder.Append(City.TrimAndPadRight(22, ' '));
+            builder.Append(StateAbbreviation.TrimAndPadRight(2, ' '));
+            builder.Append(Extensions2.ZipBase(ZipCode).TrimAndPadRight(5, ' '));
+            builder.Append(Extensions2.ZipExtension(ZipCodeExtension).TrimAndPadRight(4, ' '));
             // Kind of employer is left blank when the jurisdiction code is P. The field is one
             // character wide, so a longer member name is cut.
-            la_record.Append((TaxJurisdictionCode == TaxJurisdictionCodeEnum.P ? string.Empty : KindOfEmployer.ToString()).TrimAndPadRight(1, ' '));
-            la_record.Append(" ".PadLeft(4));
-            la_record.Append(ForeignStateProvince.TrimAndPadRight(23, ' '));
-            la_record.Append(ForeignPostalCode.TrimAndPadRight(15, ' '));
-            la_record.Append(CountryCode.TrimAndPadRight(2, ' '));
+            builder.Append((TaxJurisdictionCode == TaxJurisdictionCodeEnum.P ? string.Empty : KindOfEmployer.ToString()).TrimAndPadRight(1, ' '));
+            builder.Append(" ".PadLeft(4));
+            builder.Append(ForeignStateProvince.TrimAndPadRight(23, ' '));
+            builder.Append(ForeignPostalCode.TrimAndPadRight(15, ' '));
+            builder.Append(CountryCode.TrimAndPadRight(2, ' '));
             // The EmploymentCode member name is written here and cut to one character.
-            la_record.Append(EmploymentCode.ToString().TrimAndPadRight(1, ' '));
+            builder.Append(EmploymentCode.ToString().TrimAndPadRight(1, ' '));
             // A jurisdiction of Blank (0) is written as a space; otherwise the one-letter member
             // name is written.
-            la_record.Append((TaxJurisdictionCode == 0 ? string.Empty : TaxJurisdictionCode.ToString()).TrimAndPadRight(1, ' '));
-            la_record.Append(ThirdPartySickPayIndicator ? "1" : "0");
-            la_record.Append(EmployerContactName.TrimAndPadRight(27, ' '));
-            la_record.Append(EmployerContactPhoneNumber.TrimAndPadRight(15, ' '));
-            la_record.Append(EmployerContactPhoneExtension.ToString().TrimAndPadRight(5, ' '));
-            la_record.Append(EmployerContactFaxNumber.TrimAndPadRight(10, ' '));
-            la_record.Append(EmployerContactEmailInternetAddress.TrimAndPadRight(40, ' '));
+            builder.Append((TaxJurisdictionCode == 0 ? string.Empty : TaxJurisdictionCode.ToString()).TrimAndPadRight(1, ' '));
+            builder.Append(ThirdPartySickPayIndicator ? "1" : "0");
+            builder.Append(EmployerContactName.TrimAndPadRight(27, ' '));
+            builder.Append(EmployerContactPhoneNumber.TrimAndPadRight(15, ' '));
+            builder.Append(EmployerContactPhoneExtension.ToString().TrimAndPadRight(5, ' '));
+            builder.Append(EmployerContactFaxNumber.TrimAndPadRight(10, ' '));
+            builder.Append(EmployerContactEmailInternetAddress.TrimAndPadRight(40, ' '));
             // The PIN is written as "S-", the PIN as six digits, "-" and the checksum divided by 10,
             // then cut or padded to ten characters; with no PIN the field is ten blanks.
-            la_record.Append(EmployerPin.HasValue ? $"S-{EmployerPin:D6}-{EmployerPin.Value.GetCheckSum() / 10}".TrimAndPadRight(10, ' ') : " ".PadLeft(10));
+            builder.Append(EmployerPin.HasValue ? $"S-{EmployerPin:D6}-{EmployerPin.Value.GetCheckSum() / 10}".TrimAndPadRight(10, ' ') : " ".PadLeft(10));
             // The rest of the record is filled with spaces.
-            la_record.Append(" ".PadLeft(184));
-            la_record.AppendLine();
-            return la_record.ToString();
+            builder.Append(" ".PadLeft(184));
+            builder.AppendLine();
+            return builder.ToString();
         }
     }
 }
