@@ -33,9 +33,7 @@ namespace Galteza.Data.Calculators.Tax.State.Nebraska
             // the 25,780 band, giving 845.30 + 2,260 × 6.2% = 985.42 a year.
             decimal calculatedWithholding = taxable.TaxBase + (calculated - taxable.StartingAmount) * taxable.TaxRate;
             // Clamped at zero so the result is never a negative withholding.
-            decimal withholding = PayrollFrequencies.CalculateDeannualized(frequency, Math.Max(0, calculatedWithholding));
-
-            return withholding;
+            return PayrollFrequencies.CalculateDeannualized(frequency, Math.Max(0, calculatedWithholding));
         }
 
         internal virtual decimal GetPersonalAllowance(int personalAllowances = 1)
