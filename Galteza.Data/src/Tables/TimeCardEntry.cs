@@ -344,9 +344,9 @@ public partial class TimeCardEntry : WahooRecord
         if(Parent == null) return;
 
         // ToList copies the matches first so the parent's list can be changed while looping.
-        foreach (var ee in Parent.ErrorList.Where
+        foreach (var error in Parent.ErrorList.Where
             (ee => ee.MessageNumber == err && ee.TimeCardEntryId == timeCardEntryId).ToList())
-            Parent.RemoveError(ee);
+            Parent.RemoveError(error);
 
         // HasErrors clears only when no error of any code remains for this entry id.
         if (!Parent.ErrorList.Any(tt => tt.TimeCardEntryId == timeCardEntryId))
