@@ -23,7 +23,7 @@ namespace Galteza.Data.Tables
         [ObservableProperty] private string _vndCode = string.Empty;
         #endregion VndCode
 
-        [ObservableProperty] private int _paymentSource = 1;
+        [ObservableProperty] private int _paymentSource = (int)Common.PaymentSourceTypes.Check;
 
         /// <summary>
         /// This is computed from the two flags and is not a stored column.
