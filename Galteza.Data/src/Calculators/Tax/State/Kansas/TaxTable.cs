@@ -38,10 +38,10 @@ public abstract class TaxTable : TaxTableHeader
             return decimal.Zero;
         }
 
-        var wh = this.GetTaxWithholding(filingStatus, annualizedWages);
+        var bracket = this.GetTaxWithholding(filingStatus, annualizedWages);
         // For example, TaxBase 100, StartingAmount 5000, TaxRate 0.05 and wages of 7000 give 100 +
         // 2000 × 0.05 = 200 a year.
-        var incomeTax = wh.TaxBase + ((annualizedWages - wh.StartingAmount) * wh.TaxRate);
+        var incomeTax = bracket.TaxBase + ((annualizedWages - bracket.StartingAmount) * bracket.TaxRate);
 
         // Banker's rounding to whole units, so 12.5 becomes 12 and 13.5 becomes 14.
         return
