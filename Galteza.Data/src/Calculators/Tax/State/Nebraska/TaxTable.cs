@@ -24,14 +24,14 @@ namespace Galteza.Data.Calculators.Tax.State.Nebraska
                 throw new ArgumentOutOfRangeException("personalAllowances cannot be a negative number");
             }
 
-            decimal calculated = PayrollFrequencies.CalculateAnnualized(frequency, grossWages);
-            calculated -= GetPersonalAllowance(personalAllowances);
+            decimal annualizedWages = PayrollFrequencies.CalculateAnnualized(frequency, grossWages);
+            annualizedWages -= GetPersonalAllowance(personalAllowances);
 
-            TaxableWithholding taxable = GetTaxWithholding(filingStatus, calculated);
+            TaxableWithholding bracket = GetTaxWithholding(filingStatus, annualizedWages);
 
             // Example: 30,000 a year, single, one allowance of 1,960, leaves 28,040. That falls in
             // the 25,780 band, giving 845.30 + 2,260 × 6.2% = 985.42 a year.
-            decimal calculatedWithholding = taxable.TaxBase + (calculated - taxable.StartingAmount) * taxable.TaxRate;
+            decimal calculatedWithholding = bracket.TaxBase + (annualizedWages - bracket.StartingAmount) * bracket.TaxRate;
             // Clamped at zero so the result is never a negative withholding.
             return PayrollFrequencies.CalculateDeannualized(frequency, Math.Max(0, calculatedWithholding));
         }
