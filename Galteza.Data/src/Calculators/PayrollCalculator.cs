@@ -60,15 +60,15 @@ public class PayrollCalculator
 
         // Grouping by employee number yields one PayrollData per employee, however many ledger
         // rows they have.
-        var gltransGroups = gltransList.Rows.GroupBy(zz => zz.EmpNbr);
+        var gltransGroups = gltransList.Rows.GroupBy(trans => trans.EmpNbr);
 
 
         // This is a deferred query that runs in the loop below. Enumerating it a second time would
         // build new PayrollData objects and lose the CalculatedDeductions set on the first pass.
-        var payrollList = gltransGroups.Select(cl => new PayrollData
+        var payrollList = gltransGroups.Select(employeeTrans => new PayrollData
         {
-            GrossAmount = cl.Where(cc => cc.Taxable.GetValueOrDefault()).Sum(cc => cc.Amount.GetValueOrDefault()),
-            EmployeeNumber = cl.First().EmpNbr
+            GrossAmount = employeeTrans.Where(trans => trans.Taxable.GetValueOrDefault()).Sum(trans => trans.Amount.GetValueOrDefault()),
+            EmployeeNumber = employeeTrans.First().EmpNbr
         });
 
 
