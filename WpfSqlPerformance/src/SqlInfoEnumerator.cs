@@ -47,7 +47,7 @@ namespace WpfSqlPerformance
             try
             {
                 if (!Succeeded(SQLAllocHandle(SqlHandleEnv, IntPtr.Zero, out environment)) ||
-                    !Succeeded(SQLSetEnvAttr(environment, SqlAttrOdbcVersion, (IntPtr)SqlOvOdbc3, 0)) ||
+                    !Succeeded(SQLSetEnvAttr(environment, SqlAttrOdbcVersion, SqlOvOdbc3, 0)) ||
                     !Succeeded(SQLAllocHandle(SqlHandleDbc, environment, out connection)))
                 {
                     return [];

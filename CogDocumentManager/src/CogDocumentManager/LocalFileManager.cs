@@ -699,7 +699,7 @@ namespace CogDocumentManager
                             case Windows.Win32.Foundation.WIN32_ERROR.ERROR_CANCELLED:
                                 // Busy or cancelled results are retried once. Any nonzero result
                                 // from the retry is reported.
-                                if ((uint)PInvoke.WNetAddConnection2W(
+                                if (PInvoke.WNetAddConnection2W(
                                         in nr,
                                         DocManagerData.NetworkFileDirectoryPassword,
                                         DocManagerData.NetworkFileDirectoryUsername,

@@ -45,7 +45,7 @@ namespace DravelorReportViewer.Helpers
                     ps.PrinterName = "Microsoft Print to PDF";
                     // The relay program applies copies, duplex and collation from the original
                     // settings, so the PDF is produced once and plain.
-                    ps.Copies = (short)1;  // We do all the printing copies logic in the Special Print.
+                    ps.Copies = 1;  // We do all the printing copies logic in the Special Print.
                     ps.Duplex = Duplex.Default; // same here
                     ps.Collate = false; // and here
 

@@ -79,7 +79,7 @@ namespace IntelliReports.Modules
                 {
                     // A default that is only whitespace still reaches ConvertDatetime as an empty
                     // string after trimming.
-                    _dateSingleControl.ParameterValue = ReportParameter.DefaultValue?.Trim() is { } _dvDs1 ? ConvertDatetime.ToDateTime(_dvDs1.Trim()) : (DateTime?)null;
+                    _dateSingleControl.ParameterValue = ReportParameter.DefaultValue?.Trim() is { } _dvDs1 ? ConvertDatetime.ToDateTime(_dvDs1.Trim()) : null;
                 }
             }
             else
@@ -94,7 +94,7 @@ namespace IntelliReports.Modules
                         _dateSingleControl.SaveParameter = true;
                         // Every saved row overwrites the control, so when several rows are passed
                         // only the last one takes effect.
-                        _dateSingleControl.ParameterValue = rangeParameterItem.StartText?.Trim() is { Length: > 0 } _svDs1 ? ConvertDatetime.ToDateTime(_svDs1.Trim()) : (DateTime?)null;
+                        _dateSingleControl.ParameterValue = rangeParameterItem.StartText?.Trim() is { Length: > 0 } _svDs1 ? ConvertDatetime.ToDateTime(_svDs1.Trim()) : null;
                     }
                 }
             }

@@ -8,13 +8,13 @@ namespace CogDocumentManager.Enums;
 /// </summary>
 public enum ReferenceType : byte
 {
-    Invoice = (byte)DocumentRefTypes.Transaction,
-    Vendor = (byte)DocumentRefTypes.Vendor,
-    Payroll = (byte)DocumentRefTypes.Payroll,
-    Equipment = (byte)DocumentRefTypes.Equipment,
-    Inventory = (byte)DocumentRefTypes.Inventory,
-    PurchaseOrder = (byte)DocumentRefTypes.PoHeader,
-    WorkOrder = (byte)DocumentRefTypes.WorkOrder,
-    Customer = (byte)DocumentRefTypes.Customer,
-    CashRegisterJournal = (byte)DocumentRefTypes.Journal
+    Invoice = DocumentRefTypes.Transaction,
+    Vendor = DocumentRefTypes.Vendor,
+    Payroll = DocumentRefTypes.Payroll,
+    Equipment = DocumentRefTypes.Equipment,
+    Inventory = DocumentRefTypes.Inventory,
+    PurchaseOrder = DocumentRefTypes.PoHeader,
+    WorkOrder = DocumentRefTypes.WorkOrder,
+    Customer = DocumentRefTypes.Customer,
+    CashRegisterJournal = DocumentRefTypes.Journal
 }

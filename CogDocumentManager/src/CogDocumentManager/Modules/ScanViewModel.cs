@@ -303,7 +303,7 @@ namespace CogDocumentManager.Modules
         private bool _useNativeUi = false;
 
         [ObservableProperty]
-        private DocumentCategoryTypes? _selectedCategoryId = (DocumentCategoryTypes)0;
+        private DocumentCategoryTypes? _selectedCategoryId = DocumentCategoryTypes.Other;
 
         [ObservableProperty]
         private DateTime? _effDate;

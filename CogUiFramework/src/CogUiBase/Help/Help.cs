@@ -34,7 +34,7 @@ public static class Help
                 HtmlHelp(owner, file, HH_DISPLAY_INDEX, param ?? string.Empty);
                 break;
             case HelpNavigator.TopicId when int.TryParse(param, out var contextId):
-                HtmlHelp(owner, file, HH_HELP_CONTEXT, (IntPtr)contextId);
+                HtmlHelp(owner, file, HH_HELP_CONTEXT, contextId);
                 break;
             default:
                 HtmlHelp(owner, file, HH_DISPLAY_TOC, IntPtr.Zero);

@@ -57,7 +57,7 @@ namespace IntelliReports.Controls.Parameters
                 // item.
                 if (!retVal.HasValue || comboBoxStart.Text != string.Empty && (comboBoxStart.SelectedItem as StringItem)?.DisplayValue != comboBoxStart.Text)
                 {
-                    retVal = comboBoxStart.Text == string.Empty ? null : (int?)intResult;
+                    retVal = comboBoxStart.Text == string.Empty ? null : intResult;
                 }
 
                 return retVal;
@@ -89,7 +89,7 @@ namespace IntelliReports.Controls.Parameters
                             int.TryParse(comboBoxStart.Text, out intResult);
                         }
 
-                        value = comboBoxStart.Text == string.Empty ? null : (int?)intResult;
+                        value = comboBoxStart.Text == string.Empty ? null : intResult;
                     }
 
                     SetValue(StartValueProperty, value);
@@ -143,7 +143,7 @@ namespace IntelliReports.Controls.Parameters
                 int.TryParse(comboBoxEnd.Text, out var intResult);
                 if (!retVal.HasValue || comboBoxEnd.Text != string.Empty && (comboBoxEnd.SelectedItem as StringItem)?.DisplayValue != comboBoxEnd.Text)
                 {
-                    retVal = comboBoxEnd.Text == string.Empty ? null : (int?)intResult;
+                    retVal = comboBoxEnd.Text == string.Empty ? null : intResult;
                 }
 
                 return retVal;
@@ -174,7 +174,7 @@ namespace IntelliReports.Controls.Parameters
                             int.TryParse(comboBoxEnd.Text, out intResult);
                         }
 
-                        value = comboBoxEnd.Text == string.Empty ? null : (int?)intResult;
+                        value = comboBoxEnd.Text == string.Empty ? null : intResult;
                     }
 
                     SetValue(EndValueProperty, value);
