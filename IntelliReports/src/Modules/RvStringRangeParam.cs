@@ -192,11 +192,11 @@ public class RvStringRangeParam : ReportViewerParameter
                 }
                 else
                 {
-                    // bReject1 and bReject2 stay true while the row is acceptable. Each one is
+                    // startAccepted and endAccepted stay true while the row is acceptable. Each one is
                     // cleared when its side names a value that is not in the list, and then the
                     // whole row is dropped.
-                    bool bReject1 = true;
-                    bool bReject2 = true;
+                    bool startAccepted = true;
+                    bool endAccepted = true;
 
                     // A row with both sides blank is always accepted. This lets a saved "no start
                     // / no end" row restore its check boxes.
@@ -206,39 +206,39 @@ public class RvStringRangeParam : ReportViewerParameter
                         {
                             // Once one side has failed, the other side is not checked, because one
                             // failure is enough to drop the row.
-                            if (bReject1 && bReject2)
+                            if (startAccepted && endAccepted)
                             {
                                 if (!string.IsNullOrEmpty(row.StartText?.Trim()) &&
                                     !_stringRangeControl.ParameterComboItems.Any(ll => ll.KeyValue?.Trim() == row.StartText?.Trim()))
                                 {
-                                    bReject1 = false;
+                                    startAccepted = false;
                                 }
                             }
 
-                            if (bReject1 && bReject2)
+                            if (startAccepted && endAccepted)
                             {
                                 if (!string.IsNullOrEmpty(row.EndText?.Trim()) &&
                                     !_stringRangeControl.ParameterComboItems.Any(ll => ll.KeyValue?.Trim() == row.EndText?.Trim()))
                                 {
-                                    bReject2 = false;
+                                    endAccepted = false;
                                 }
                             }
                         }
                         else
                         {
-                            if (bReject1 && bReject2)
+                            if (startAccepted && endAccepted)
                             {
                                 if (!string.IsNullOrEmpty(row.StartText?.Trim()))
                                 {
-                                    bReject1 = false;
+                                    startAccepted = false;
                                 }
                             }
 
-                            if (bReject1 && bReject2)
+                            if (startAccepted && endAccepted)
                             {
                                 if (!string.IsNullOrEmpty(row.EndText?.Trim()))
                                 {
-                                    bReject2 = false;
+                                    endAccepted = false;
                                 }
                             }
                         }
@@ -246,7 +246,7 @@ public class RvStringRangeParam : ReportViewerParameter
 
                     // Accepted rows are copied field by field into the current Range and do not
                     // replace it, unlike the free-entry branch above.
-                    if (bReject1 && bReject2)
+                    if (startAccepted && endAccepted)
                     {
                         _stringRangeControl.SaveParameter = true;
                         _stringRangeControl.Range.NoStartCheck = row.NoStartCheck;
@@ -901,7 +901,7 @@ public class RvStringRangeParam : ReportViewerParameter
     /// </summary>
     public override bool CheckForPassedInParameters(IEnumerable<string> passedParams)
     {
-        bool bReject = false;
+        bool applied = false;
 
         foreach (string param in passedParams)
         {
@@ -967,7 +967,7 @@ public class RvStringRangeParam : ReportViewerParameter
                         }
 
                         // It passed, so flag it.
-                        bReject = true;
+                        applied = true;
 
                         // An empty side turns on its "no value" check, so "A," means from A with
                         // no end.
@@ -1024,7 +1024,7 @@ public class RvStringRangeParam : ReportViewerParameter
                         }
 
                         // It passed, so flag it.
-                        bReject = true;
+                        applied = true;
 
                         _stringRangeControl.NoStartValue = false;
                         _stringRangeControl.NoEndValue = false;
@@ -1039,12 +1039,12 @@ public class RvStringRangeParam : ReportViewerParameter
             }
         }
 
-        if (!bReject)
+        if (!applied)
         {
             ClearParameterData();
         }
 
-        return bReject;
+        return applied;
     }
 
     /// <summary>
