@@ -400,11 +400,11 @@ public class ReportController
                             else //There may be a jpg file in place with an older date than this report so, delete it and process the report
                                 //If we find a matching file, but it is more recent than the mrt file then ignore this report.
                             {
-                                DateTime mt = File.GetLastWriteTime(mrFilePath);
-                                DateTime jt = File.GetLastWriteTime(jpgFiles[resFileNbr]);
+                                DateTime reportWriteTime = File.GetLastWriteTime(mrFilePath);
+                                DateTime imageWriteTime = File.GetLastWriteTime(jpgFiles[resFileNbr]);
                                 // The image is rebuilt only when the .mrt was written after the
                                 // .jpg. Otherwise the existing image is kept.
-                                if (mt > jt)
+                                if (reportWriteTime > imageWriteTime)
                                 {
                                         // The old image is deleted before the child process
                                         // starts, so a failed rebuild leaves no image rather than
@@ -758,7 +758,7 @@ public class ReportController
                         continue;
 
                     //the parameters that apply to this table
-                    var plst = parameterList.Where(lb =>
+                    var tableParameters = parameterList.Where(lb =>
                             !string.IsNullOrEmpty(lb.TableName) && lb.TableName.Split(',')
                                 .Contains(tbl.TableName))
                         .ToList();
@@ -817,7 +817,7 @@ public class ReportController
                             }
                         }
 
-                        foreach (ReportParameterDefinition rp in plst)
+                        foreach (ReportParameterDefinition rp in tableParameters)
                         {
                             // Time values never contribute. Long values contribute only as Single
                             // entries, not as ranges. Multi entries are not passed to stored
@@ -906,7 +906,7 @@ public class ReportController
                         string wherecriteriaAll = tbl.SqlWhereStatement;
                         string? wherecriteriaLocal=tbl.SqlDesignWhereStatement;
 
-                        foreach (ReportParameterDefinition rp in plst) //iterate through parameters....
+                        foreach (ReportParameterDefinition rp in tableParameters) //iterate through parameters....
                         {
                             string wherecrit = string.Empty;
 

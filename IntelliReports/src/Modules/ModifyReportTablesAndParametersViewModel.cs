@@ -71,8 +71,8 @@ public partial class ModifyReportTablesAndParametersViewModel : CogBaseWindowVie
             // changed inside the loop. Only names starting with "p_" are cleared. Every definition
             // in ParameterVariableList is then re-added, so a parameter dropped from the list
             // disappears from the report.
-            var vl = ReportObject.Dictionary.Variables.ToList().Where(tt => tt.Name.StartsWith("p_"));
-            foreach (var item in vl)
+            var paramVariables = ReportObject.Dictionary.Variables.ToList().Where(tt => tt.Name.StartsWith("p_"));
+            foreach (var item in paramVariables)
             {
                 ReportObject.Dictionary.Variables.Remove(item);
             }
@@ -201,8 +201,8 @@ public partial class ModifyReportTablesAndParametersViewModel : CogBaseWindowVie
         {
             // Same snapshot-then-remove pattern as for parameters. Every variable starting with
             // "t_" is cleared and then rebuilt from TableVariableList.
-            var vl = ReportObject.Dictionary.Variables.ToList().Where(tt => tt.Name.StartsWith("t_"));
-            foreach (var item in vl)
+            var tableVariables = ReportObject.Dictionary.Variables.ToList().Where(tt => tt.Name.StartsWith("t_"));
+            foreach (var item in tableVariables)
             {
                 ReportObject.Dictionary.Variables.Remove(item);
             }

@@ -149,8 +149,8 @@ namespace IntelliReports.Modules
                             valueLoop = 0;
                             foreach (RangeParameterItem rangeValue in _integerSingleMultiControl.ParameterItemList)
                             {
-                                string iValue = string.Empty;
-                                iValue = rangeValue.StartText?.Trim() ?? string.Empty;
+                                string startText = string.Empty;
+                                startText = rangeValue.StartText?.Trim() ?? string.Empty;
                                 if (!string.IsNullOrEmpty(rangeValue.StartText?.Trim()))
                                 {
                                     valueLoop++;
@@ -179,13 +179,13 @@ namespace IntelliReports.Modules
                                 {
                                     if (valueLoop == 1)
                                     {
-                                        if (!string.IsNullOrEmpty(iValue))
-                                            filterLabel = ReportParameter.PromptText + ": (" + iValue;
+                                        if (!string.IsNullOrEmpty(startText))
+                                            filterLabel = ReportParameter.PromptText + ": (" + startText;
                                     }
                                     else
                                     {
-                                        if (!string.IsNullOrEmpty(iValue))
-                                            filterLabel = filterLabel + ", " + iValue;
+                                        if (!string.IsNullOrEmpty(startText))
+                                            filterLabel = filterLabel + ", " + startText;
                                     }
                                 }
                             }
@@ -275,16 +275,16 @@ namespace IntelliReports.Modules
             {
                 if (item.StartsWith(ReportParameter.ParamName + "=", StringComparison.CurrentCultureIgnoreCase))
                 {
-                    string iValue = item[(item.IndexOf('=') + 1)..]?.Trim().ToUpper();
-                    if (!string.IsNullOrEmpty(iValue?.Trim()))
+                    string passedValue = item[(item.IndexOf('=') + 1)..]?.Trim().ToUpper();
+                    if (!string.IsNullOrEmpty(passedValue?.Trim()))
                     {
                         foundValue = true;
                         RangeParameterItem value = new()
                         {
                             NoStartCheck = false,
                             NoEndCheck = false,
-                            StartText = iValue,
-                            DisplayText = "[  " + iValue + "  ]",
+                            StartText = passedValue,
+                            DisplayText = "[  " + passedValue + "  ]",
 
                         };
                        
