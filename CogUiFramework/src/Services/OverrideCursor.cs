@@ -18,7 +18,7 @@ namespace CogUiFramework.Services
         {
             // The stack is static and shared by every instance, so nested overrides must be
             // disposed in reverse order of creation for each restore to land on the right cursor.
-            SStack.Push(changeToCursor);
+            CursorStack.Push(changeToCursor);
 
             Application.Current.Dispatcher.Invoke(() =>
             {
@@ -31,10 +31,10 @@ namespace CogUiFramework.Services
         /// </summary>
         public void Dispose()
         {
-            SStack.Pop();
+            CursorStack.Pop();
             // An empty stack yields null, which clears the override and returns control of the
             // cursor to the elements themselves.
-            var cursor = SStack.Count > 0 ? SStack.Peek() : null;
+            var cursor = CursorStack.Count > 0 ? CursorStack.Peek() : null;
 
             // Mouse.OverrideCursor must be set on the UI thread, so the change is marshalled
             // through the application dispatcher.
@@ -45,6 +45,6 @@ namespace CogUiFramework.Services
             });
         }
 
-        private static readonly Stack<Cursor> SStack = new Stack<Cursor>();
+        private static readonly Stack<Cursor> CursorStack = new Stack<Cursor>();
     }
 }
