@@ -37,10 +37,10 @@ public partial class MainWindow : Window
 			PdfControl.Print(CurrentApp.PrinterName);
 			MessageBox.Show(this, $"Finished printing {CurrentApp.ReportName}.", "Special Print", MessageBoxButton.OK, MessageBoxImage.Information);
 		}
-		catch (Exception Catch)
+		catch (Exception Failure)
 		{
 			// Load or print failures are reported here instead of ending the process unhandled.
-			MessageBox.Show(this, Catch.Message, "Special Print Error", MessageBoxButton.OK, MessageBoxImage.Error);
+			MessageBox.Show(this, Failure.Message, "Special Print Error", MessageBoxButton.OK, MessageBoxImage.Error);
 		}
 		finally
 		{

@@ -160,8 +160,8 @@ namespace WpfClientPrep
                     database = dsnKey.GetValue("Database") as string;
                     description = dsnKey.GetValue("Description") as string;
                     server = dsnKey.GetValue("Server") as string;
-                    var iTrustedConnection = dsnKey.GetValue("Trusted_Connection") as string;
-                    trustedConnection = (iTrustedConnection == "Yes");
+                    var trustedConnectionValue = dsnKey.GetValue("Trusted_Connection") as string;
+                    trustedConnection = (trustedConnectionValue == "Yes");
 
                     // The driver comes from the same hive's list as the DSN, so a user DSN reads
                     // the current user's list.
@@ -204,8 +204,8 @@ namespace WpfClientPrep
                 database = dsnKey64.GetValue("Database") as string;
                 description = dsnKey64.GetValue("Description") as string;
                 server = dsnKey64.GetValue("Server") as string;
-                var iTrustedConnection = dsnKey64.GetValue("Trusted_Connection") as string;
-                trustedConnection = (iTrustedConnection == "Yes");
+                var trustedConnectionValue = dsnKey64.GetValue("Trusted_Connection") as string;
+                trustedConnection = (trustedConnectionValue == "Yes");
 
                 using (var dataSourcekey =
                     Registry.LocalMachine.OpenSubKey(

@@ -71,7 +71,7 @@ namespace WpfSqlPerformance
         {
             try
             {
-                var set = new List<string>();
+                var databaseNames = new List<string>();
                 // No InitialCatalog is set, so the query runs in the login's default database.
                 var connstr = new SqlConnectionStringBuilder()
                               {
@@ -84,10 +84,10 @@ namespace WpfSqlPerformance
                 var reader = cmd.ExecuteReader();
                 // Column 0 of sys.sysdatabases is the database name.
                 while (reader.Read())
-                    set.Add(reader.GetString(0));
+                    databaseNames.Add(reader.GetString(0));
 
                 conn.Close();
-                return set;
+                return databaseNames;
             }
             catch
             {
