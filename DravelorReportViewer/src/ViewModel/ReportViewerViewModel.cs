@@ -583,8 +583,8 @@ namespace DravelorReportViewer.ViewModel
 			}
 			else
 			{
-				var nvp3 = new NameValuePair2("Provider", _sqlProvider);
-				tableLogonInfo.ConnectionInfo.LogonProperties.Add(nvp3);
+				var providerPair = new NameValuePair2("Provider", _sqlProvider);
+				tableLogonInfo.ConnectionInfo.LogonProperties.Add(providerPair);
 			}
 
 			tableLogonInfo.ConnectionInfo.ServerName = _connectionInfo.ServerName;
@@ -899,8 +899,8 @@ namespace DravelorReportViewer.ViewModel
 						var pd = new ParamDescription {ParamDescriptionList = new List<string>()};
 						for (var j = 0; j < _tmpCrystalReport.DataDefinition.ParameterFields[i].DefaultValues.Count; j++)
 						{
-							var apf = _tmpCrystalReport.DataDefinition.ParameterFields[i].DefaultValues[j].Description;
-							pd.ParamDescriptionList.Add(apf);
+							var defaultDescription = _tmpCrystalReport.DataDefinition.ParameterFields[i].DefaultValues[j].Description;
+							pd.ParamDescriptionList.Add(defaultDescription);
 						}
 
 						paramDescriptions.Add(pd);
