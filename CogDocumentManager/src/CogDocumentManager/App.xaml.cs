@@ -118,8 +118,7 @@ namespace CogDocumentManager
 		public static IServiceProvider GetIoC()
 		{
 			// Throws if the current application is not this App type, since the cast is unchecked.
-			App app = (App)Current;
-			return app.AppHost.Services;
+			return ((App)Current).AppHost.Services;
 		}
 
 		/// <summary>

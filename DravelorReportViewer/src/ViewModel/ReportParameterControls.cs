@@ -487,8 +487,7 @@ namespace DravelorReportViewer.ViewModel
             // Convert.ToDateTime throws on text it cannot parse.
             foreach (var param in passedParams.Where(param => param.StartsWith(CrystalParameter.Name + "=", StringComparison.CurrentCultureIgnoreCase)))
             {
-                var theValue = param.Substring(param.IndexOf('=') + 1);
-                _dateSingleControl.ParameterValue = Convert.ToDateTime(theValue);
+                _dateSingleControl.ParameterValue = Convert.ToDateTime(param.Substring(param.IndexOf('=') + 1));
                 break;
             }
 

@@ -97,8 +97,7 @@ namespace DravelorReportViewer.ViewModel
             // Whatever the loop set last, the first combo item becomes the selected value.
             if (_stringSingleControl.ParameterComboItems.Count > 0)
             {
-                string s1 = _stringSingleControl.ParameterComboItems[0];
-                _stringSingleControl.ParameterValue = s1;
+                _stringSingleControl.ParameterValue = _stringSingleControl.ParameterComboItems[0];
             }
 
             // Passed-in values override the defaults; an empty StartText falls back to the first
@@ -327,8 +326,7 @@ namespace DravelorReportViewer.ViewModel
 
                 // Everything after the first '=' is kept, so the value may itself contain '='. If
                 // several entries match, the last one wins.
-                string bInputItem = s.Substring(s.IndexOf('=') + 1);
-                _stringSingleControl.ParameterValue = bInputItem;
+                _stringSingleControl.ParameterValue = s.Substring(s.IndexOf('=') + 1);
             }
         }
 
@@ -339,8 +337,7 @@ namespace DravelorReportViewer.ViewModel
         public override List<string> GetValueStrings()
         {
             List<string> stringList = new List<string>();
-            string s = _stringSingleControl.ParameterValue;
-            stringList.Add(s);
+            stringList.Add(_stringSingleControl.ParameterValue);
             return stringList;
         }
     }

@@ -35,8 +35,7 @@ namespace DravelorReportViewer.Views
         {
             // The caller passes the view model through Tag; it becomes DataContext only once the
             // window has loaded.
-            var viewModel = Tag as ReportViewerViewModel;
-            this.DataContext = viewModel;
+            this.DataContext = Tag as ReportViewerViewModel;
             imagepwd.Focus();
         }
     }

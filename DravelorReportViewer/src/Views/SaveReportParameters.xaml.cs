@@ -28,8 +28,7 @@ namespace DravelorReportViewer.Views
         private void Window_Loaded(object sender, RoutedEventArgs e)
         {
             // Tag must hold the ReportViewerViewModel. Anything else leaves DataContext null.
-            var rvm = Tag as ReportViewerViewModel;
-            DataContext = rvm;
+            DataContext = Tag as ReportViewerViewModel;
             savedparamsettxtbox.Focus();
         }
     }

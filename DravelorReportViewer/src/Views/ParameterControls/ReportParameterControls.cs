@@ -199,8 +199,7 @@ namespace DravelorReportViewer.Views.ParameterControls
         public void ItemAdd(CrystalRangeParameterItem rangeItem)
         {
             var valStart = rangeItem.StartText;
-            var valEnd = "[  " + valStart + "  ]";
-            rangeItem.DisplayText = valEnd;
+            rangeItem.DisplayText = "[  " + valStart + "  ]";
 
             CrystalParameterItemList.Add(rangeItem);
         }
