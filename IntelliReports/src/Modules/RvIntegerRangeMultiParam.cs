@@ -582,8 +582,8 @@ namespace IntelliReports.Modules
         public override bool CheckForPassedInParameters(IEnumerable<string> passedParams)
         {
             bool retValue = false;
-            string textS = string.Empty;
-            string textE = string.Empty;
+            string startDisplay = string.Empty;
+            string endDisplay = string.Empty;
             foreach (var eachPassedParam in passedParams)
             {
                 if (eachPassedParam.StartsWith(ReportParameter.ParamName + "=", StringComparison.CurrentCultureIgnoreCase))
@@ -619,14 +619,14 @@ namespace IntelliReports.Modules
                                 parameterItem.EndText = string.Empty;
 
                             if (!string.IsNullOrEmpty(parameterItem.StartText))
-                                textS = parameterItem.StartText;
+                                startDisplay = parameterItem.StartText;
                             else
-                                textS = "No Start";
+                                startDisplay = "No Start";
                             if (!string.IsNullOrEmpty(parameterItem.EndText))
-                                textE = parameterItem.EndText;
+                                endDisplay = parameterItem.EndText;
                             else
-                                textE = "No End";
-                            parameterItem.DisplayText = "[  " + textS + "  Thru  " + textE + "  ]";
+                                endDisplay = "No End";
+                            parameterItem.DisplayText = "[  " + startDisplay + "  Thru  " + endDisplay + "  ]";
                             _integerRangeMultiControl.ItemAdd(parameterItem);
                             break;
                         }
@@ -648,14 +648,14 @@ namespace IntelliReports.Modules
                             };
 
                             if (!string.IsNullOrEmpty(parameterItem.StartText))
-                                textS = parameterItem.StartText;
+                                startDisplay = parameterItem.StartText;
                             else
-                                textS = "No Start";
+                                startDisplay = "No Start";
                             if (!string.IsNullOrEmpty(parameterItem.EndText))
-                                textE = parameterItem.EndText;
+                                endDisplay = parameterItem.EndText;
                             else
-                                textE = "No End";
-                            parameterItem.DisplayText = "[  " + textS + "  Thru  " + textE + "  ]";
+                                endDisplay = "No End";
+                            parameterItem.DisplayText = "[  " + startDisplay + "  Thru  " + endDisplay + "  ]";
                             _integerRangeMultiControl.ItemAdd(parameterItem);
                             break;
                         }

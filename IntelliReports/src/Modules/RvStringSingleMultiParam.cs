@@ -102,11 +102,11 @@ public class RvStringSingleMultiParam : ReportViewerParameter
             {
                 ReportParameter.SpParamList.Clear();
                 ReportParameter.ParamWhereList.Clear();
-                var parms = 0;
+                var valueCount = 0;
 
                 foreach (var item in _stringSingleMultiControl.ParameterItemList)
                 {
-                    parms++;
+                    valueCount++;
 
                     if (ReportParameter.DataType == ReportParameterDefinition.DataTypeKind.CurrencyParameter)
                     {
@@ -114,7 +114,7 @@ public class RvStringSingleMultiParam : ReportViewerParameter
                         {
                             if (!decimal.TryParse(item.StartText?.Trim(), out _))
                             {
-                                WpfMessageBox.Show(windowOwner, @"The value for " + ReportParameter.PromptText + @"[" + parms + @"] is not a valid Currency. Please fix and try again",
+                                WpfMessageBox.Show(windowOwner, @"The value for " + ReportParameter.PromptText + @"[" + valueCount + @"] is not a valid Currency. Please fix and try again",
                                     "Parameter Validation", MessageBoxButton.OK, MessageBoxImage.Exclamation, MessageBoxResult.None);
                                 return false;
                             }
@@ -129,7 +129,7 @@ public class RvStringSingleMultiParam : ReportViewerParameter
                             {
                                 if (!bool.TryParse(item.StartText?.Trim(), out _))
                                 {
-                                    WpfMessageBox.Show(windowOwner, @"The value for " + ReportParameter.PromptText + @"[" + parms + @"] is not a valid Type. Please fix and try again",
+                                    WpfMessageBox.Show(windowOwner, @"The value for " + ReportParameter.PromptText + @"[" + valueCount + @"] is not a valid Type. Please fix and try again",
                                         "Parameter Validation", MessageBoxButton.OK, MessageBoxImage.Exclamation, MessageBoxResult.None);
                                     return false;
                                 }
@@ -142,7 +142,7 @@ public class RvStringSingleMultiParam : ReportViewerParameter
                         {
                             if (!int.TryParse(item.StartText?.Trim(), out _))
                             {
-                                WpfMessageBox.Show(windowOwner, @"the value for " + ReportParameter.PromptText + @"[" + parms + @"] is not a valid Number. Please fix and try again",
+                                WpfMessageBox.Show(windowOwner, @"the value for " + ReportParameter.PromptText + @"[" + valueCount + @"] is not a valid Number. Please fix and try again",
                                     "Parameter Validation", MessageBoxButton.OK, MessageBoxImage.Exclamation, MessageBoxResult.None);
                                 return false;
                             }
@@ -152,7 +152,7 @@ public class RvStringSingleMultiParam : ReportViewerParameter
 
                 var fieldCount = 0;
                 var parameterDisplayList = string.Empty;
-                var s = string.Empty;
+                var startText = string.Empty;
 
                 var fieldSplit = ReportParameter.FieldName?.Split(',');
 
@@ -169,17 +169,17 @@ public class RvStringSingleMultiParam : ReportViewerParameter
 
                         fieldCount += 1;
 
-                        parms = 0;
+                        valueCount = 0;
 
                         foreach (var item in _stringSingleMultiControl.ParameterItemList)
                         {
-                            s = string.Empty;
-                            s = item.StartText?.Trim() ?? string.Empty;
+                            startText = string.Empty;
+                            startText = item.StartText?.Trim() ?? string.Empty;
                             if (!string.IsNullOrEmpty(item.StartText?.Trim()))
                             {
-                                parms++;
+                                valueCount++;
 
-                                if (parms == 1)
+                                if (valueCount == 1)
                                 {
                                     if (!ReportParameter.ParamWhereList.ContainsKey(tableName))
                                     {
@@ -227,29 +227,29 @@ public class RvStringSingleMultiParam : ReportViewerParameter
 
                             if (fieldCount == 1)
                             {
-                                if (parms == 1)
+                                if (valueCount == 1)
                                 {
-                                    if (!string.IsNullOrEmpty(s))
+                                    if (!string.IsNullOrEmpty(startText))
                                     {
-                                        parameterDisplayList = ReportParameter.PromptText + @": (" + s;
+                                        parameterDisplayList = ReportParameter.PromptText + @": (" + startText;
                                     }
                                 }
                                 else
                                 {
-                                    if (!string.IsNullOrEmpty(s))
+                                    if (!string.IsNullOrEmpty(startText))
                                     {
-                                        parameterDisplayList = parameterDisplayList + @", " + s;
+                                        parameterDisplayList = parameterDisplayList + @", " + startText;
                                     }
                                 }
                             }
                         }
 
-                        if (parms > 0)
+                        if (valueCount > 0)
                         {
                             ReportParameter.ParamWhereList[tableName] += ")";
                         }
 
-                        if (fieldCount == 1 && parms > 0)
+                        if (fieldCount == 1 && valueCount > 0)
                         {
                             parameterDisplayList = parameterDisplayList + ")";
                         }
@@ -289,13 +289,13 @@ public class RvStringSingleMultiParam : ReportViewerParameter
     }
     public override void SaveParameter(WahooORM.WahooTable<Galteza.Data.Tables.SavedParameterDetail> savedParamDetailTable, int parameterHeaderId)
     {
-        var parms = 0;
+        var valueCount = 0;
 
         foreach (var item in _stringSingleMultiControl.ParameterItemList)
         {
-            parms++;
+            valueCount++;
             var row = savedParamDetailTable.NewRow(true);
-            row.Count = parms;
+            row.Count = valueCount;
             row.ParameterName = ReportParameter.ParamName ?? string.Empty;
             row.NoStartCheck = item.NoStartCheck;
             row.NoEndCheck = item.NoEndCheck;

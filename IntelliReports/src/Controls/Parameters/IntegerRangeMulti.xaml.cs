@@ -299,25 +299,25 @@ namespace IntelliReports.Controls.Parameters
         /// </summary>
         public void ItemAdd(RangeParameterItem rangeItem)
         {
-            string s = rangeItem.StartText;
-            string r = rangeItem.EndText;
+            string startText = rangeItem.StartText;
+            string endText = rangeItem.EndText;
             bool nosCheck = rangeItem.NoStartCheck;
             bool neCheck = rangeItem.NoEndCheck;
 
             if (nosCheck)
             {
-                s = "No Start";
+                startText = "No Start";
             }
 
             if (neCheck)
             {
-                r = "No End";
+                endText = "No End";
             }
 
             if (!nosCheck && !neCheck)
             {
-                bool bothInts = int.TryParse(s, out int startNum) & int.TryParse(r, out int endNum);
-                if (bothInts ? startNum > endNum : (string.Compare(s, r, StringComparison.OrdinalIgnoreCase) > 0))
+                bool bothInts = int.TryParse(startText, out int startNum) & int.TryParse(endText, out int endNum);
+                if (bothInts ? startNum > endNum : (string.Compare(startText, endText, StringComparison.OrdinalIgnoreCase) > 0))
                 {
                     _ = WpfMessageBox.Show("The starting value cannot be greater than the ending value", "Validation Problem", MessageBoxButton.OK, MessageBoxImage.Warning);
                     return;
@@ -326,7 +326,7 @@ namespace IntelliReports.Controls.Parameters
 
             // Start 5 and end 20 give "[  5  Thru  20  ]". With no start it becomes "[  No Start
             // Thru  20  ]".
-            string displayText = $"[  {s}  Thru  {r}  ]";
+            string displayText = $"[  {startText}  Thru  {endText}  ]";
             rangeItem.DisplayText = displayText;
             ParameterItemList.Add(rangeItem);
         }
