@@ -238,31 +238,31 @@ namespace IntelliReports.Modules
                     {
                         // For a fixed list a saved row is applied only if every non-empty side is
                         // still a list key; a key no longer in the list drops the whole row.
-                        bool bStart = true;
-                        bool bEnd = true;
+                        bool startAccepted = true;
+                        bool endAccepted = true;
 
                         // Check if data being loaded conforms to the current data in the parameter combo
                         if (!string.IsNullOrEmpty(row.StartText?.Trim()) || !string.IsNullOrEmpty(row.EndText?.Trim()))
                         {
                             if (this._integerRangeControl.ParameterComboItems != null)
                             {
-                                if (bStart && bEnd)
+                                if (startAccepted && endAccepted)
                                 {
                                     if (!string.IsNullOrEmpty(row.StartText?.Trim()))
                                     {
                                         if (!this._integerRangeControl.ParameterComboItems.Any(ll =>
                                                            ll.KeyValue?.Trim() == row.StartText?.Trim()))
-                                            bStart = false;
+                                            startAccepted = false;
                                     }
                                 }
 
-                                if (bStart && bEnd)
+                                if (startAccepted && endAccepted)
                                 {
                                     if (!string.IsNullOrEmpty(row.EndText?.Trim()))
                                     {
                                         if (!this._integerRangeControl.ParameterComboItems.Any(ll =>
                                                 ll.KeyValue?.Trim() == row.EndText?.Trim()))
-                                        bEnd = false;
+                                        endAccepted = false;
                                     }
                                 }
                             }
@@ -270,23 +270,23 @@ namespace IntelliReports.Modules
                             {
                                 // With no list loaded, any non-empty saved value is rejected,
                                 // since there is nothing to match it against.
-                                if (bStart && bEnd)
+                                if (startAccepted && endAccepted)
                                 {
                                     if (!string.IsNullOrEmpty(row.StartText?.Trim()))
-                                        bStart = false;
+                                        startAccepted = false;
                                 }
 
-                                if (bStart && bEnd)
+                                if (startAccepted && endAccepted)
                                 {
                                     if (!string.IsNullOrEmpty(row.EndText?.Trim()))
-                                        bEnd = false;
+                                        endAccepted = false;
                                 }
                             }
                         }
 
                         // When the check fails, the parameter stays as cleared at the top of this
                         // method.
-                        if (bStart && bEnd)
+                        if (startAccepted && endAccepted)
                         {
                             this._integerRangeControl.SaveParameter = true;
                             this._integerRangeControl.Range.NoStartCheck = row.NoStartCheck;
