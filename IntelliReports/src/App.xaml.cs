@@ -139,7 +139,7 @@ public partial class App
             }
 
             string serializedParameters = string.Empty;
-            bool switchToRun = true;
+            bool isStandalone = true;
             bool isDesignerMode = false;
             string dbName = null;
 
@@ -155,7 +155,7 @@ public partial class App
                 {
                     // Any argument starting with "RUN" cancels the standalone-shutdown path.
                     // GaltezaUserId 0 still forces that path further down.
-                    switchToRun = false;
+                    isStandalone = false;
                 }
 
                 if (strArg.StartsWith("DB=", StringComparison.CurrentCultureIgnoreCase))
@@ -216,7 +216,7 @@ public partial class App
                 if (strArg.StartsWith("DES", StringComparison.CurrentCultureIgnoreCase))
                 {
                     isDesignerMode = true;
-                    switchToRun = false;
+                    isStandalone = false;
                 }
 
                 // "uid" matches any argument starting with those letters. The value after '=' must
@@ -350,11 +350,11 @@ public partial class App
                 // A user id of 0 means no user was passed. This forces the standalone message
                 // whatever the other switches say.
                 case 0:
-                    switchToRun = true;
+                    isStandalone = true;
                     break;
             }
 
-            if (switchToRun)
+            if (isStandalone)
             {
                 _ = MessageBox.Show("IntelliReports is not designed to be used as a standalone application and will now close.", "Startup mode not supported", MessageBoxButton.OK, MessageBoxImage.Information);
                 Current.Shutdown();

@@ -654,11 +654,11 @@ namespace IntelliReports.Modules
             string defaultStart = string.Empty;
             string defaultEnd = string.Empty;
 
-            foreach (string clp in passedParams)
+            foreach (string passedParam in passedParams)
             {
-                if (clp.StartsWith($"{ReportParameter.ParamName}=", StringComparison.CurrentCultureIgnoreCase))
+                if (passedParam.StartsWith($"{ReportParameter.ParamName}=", StringComparison.CurrentCultureIgnoreCase))
                 {
-                    string parameterTemp = (clp[(clp.IndexOf("=") + 1)..])?.Trim().ToUpper();
+                    string parameterTemp = (passedParam[(passedParam.IndexOf("=") + 1)..])?.Trim().ToUpper();
                     if (!string.IsNullOrEmpty(parameterTemp?.Trim()))
                     {
                         string[] parameterList = parameterTemp.Split(',', StringSplitOptions.None);
