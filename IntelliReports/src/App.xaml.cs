@@ -307,17 +307,17 @@ public partial class App
                     }
                 }
 
-                string baseconn = myiniFile.IniReadValue("PROGRAMSETTINGS", "BaseConnectionString");
-                if (!string.IsNullOrEmpty(baseconn) && !string.IsNullOrEmpty(baseconn.Trim()))
+                string baseConnectionString = myiniFile.IniReadValue("PROGRAMSETTINGS", "BaseConnectionString");
+                if (!string.IsNullOrEmpty(baseConnectionString) && !string.IsNullOrEmpty(baseConnectionString.Trim()))
                 {
-                    var myOptionalParams = new SqlConnectionStringBuilder(baseconn);
-                    if (myOptionalParams.Keys != null)
+                    var baseParams = new SqlConnectionStringBuilder(baseConnectionString);
+                    if (baseParams.Keys != null)
                     {
-                        foreach (var key in myOptionalParams.Keys)
+                        foreach (var key in baseParams.Keys)
                         {
-                            if (key is string skey && myOptionalParams.ShouldSerialize(skey))
+                            if (key is string skey && baseParams.ShouldSerialize(skey))
                             {
-                                tbc[skey] = myOptionalParams[skey];
+                                tbc[skey] = baseParams[skey];
                             }
                         }
                     }
