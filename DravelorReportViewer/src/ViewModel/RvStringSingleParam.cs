@@ -158,7 +158,7 @@ namespace DravelorReportViewer.ViewModel
                         try
                         {
                             sql = "select paydate from payrollinfo where payrollid=@payrollid";
-                            string pdstring = "";
+                            string payDate = "";
                             using (SqlConnection conn = new SqlConnection(connectionString))
                             {
                                 conn.Open();
@@ -171,7 +171,7 @@ namespace DravelorReportViewer.ViewModel
                                         // When several rows match, the last row read wins.
                                         while (SDR.Read())
                                         {
-                                            pdstring = SDR[0].ToString().Trim();
+                                            payDate = SDR[0].ToString().Trim();
                                         }
                                     }
                                 }
@@ -179,7 +179,7 @@ namespace DravelorReportViewer.ViewModel
 
                             // pDV keeps no value when no row comes back or the paydate is blank;
                             // the field is still cleared and given pDV below.
-                            if (pdstring != "") pDV.Value = pdstring;
+                            if (payDate != "") pDV.Value = payDate;
                         }
                         catch
                         {
