@@ -453,14 +453,14 @@ namespace CogDocumentManager
 											{
 												foreach (var aWindow in Current.Windows.OfType<AttachedDocumentsWindow>())
 												{
-													if (aWindow.Tag is DocumentDataForIpc toolTipInfo)
+													if (aWindow.Tag is DocumentDataForIpc windowData)
 													{
 														// A window matches on case-insensitive Soe plus
 														// RefType1 and RefInt1; a match is brought forward
 														// instead of opening a duplicate.
-														if (string.Equals(dataLocal.Soe, toolTipInfo.Soe, StringComparison.OrdinalIgnoreCase) &&
-															dataLocal.RefType1 == toolTipInfo.RefType1 &&
-															dataLocal.RefInt1 == toolTipInfo.RefInt1)
+														if (string.Equals(dataLocal.Soe, windowData.Soe, StringComparison.OrdinalIgnoreCase) &&
+															dataLocal.RefType1 == windowData.RefType1 &&
+															dataLocal.RefInt1 == windowData.RefInt1)
 														{
 															if (aWindow.WindowState == WindowState.Minimized)
 															{
@@ -514,11 +514,11 @@ namespace CogDocumentManager
 											{
 												foreach (var aWindow in Current.Windows.OfType<ManageLinksWindow>())
 												{
-													if (aWindow.Tag is DocumentDataForIpc toolTipInfo)
+													if (aWindow.Tag is DocumentDataForIpc windowData)
 													{
-														if (string.Equals(dataLocal.Soe, toolTipInfo.Soe, StringComparison.OrdinalIgnoreCase) &&
-															dataLocal.RefType1 == toolTipInfo.RefType1 &&
-															dataLocal.RefInt1 == toolTipInfo.RefInt1)
+														if (string.Equals(dataLocal.Soe, windowData.Soe, StringComparison.OrdinalIgnoreCase) &&
+															dataLocal.RefType1 == windowData.RefType1 &&
+															dataLocal.RefInt1 == windowData.RefInt1)
 														{
 															if (aWindow.WindowState == WindowState.Minimized)
 															{

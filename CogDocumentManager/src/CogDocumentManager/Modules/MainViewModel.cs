@@ -356,25 +356,25 @@ namespace CogDocumentManager.Modules
             // cnt is always 1 when it is used here, so every window opens one headerheight down
             // and right of this window.
             int cnt = 0;
-            var pdata = new DocumentDataForIpc();
+            var windowData = new DocumentDataForIpc();
             // The record this window is showing.
-            pdata.RefType1 = (byte?)RefType;
-            pdata.RefInt1 = RefInt;
-            pdata.Soe = Soe;
+            windowData.RefType1 = (byte?)RefType;
+            windowData.RefInt1 = RefInt;
+            windowData.Soe = Soe;
             cnt %= 5;
             cnt++;
             // The window's position has to be read on the UI thread.
             await Application.Current.Dispatcher.InvokeAsync(() =>
             {
-                pdata.top = WpfWindow.Top;
-                pdata.left = WpfWindow.Left;
+                windowData.top = WpfWindow.Top;
+                windowData.left = WpfWindow.Left;
             });
 
-            pdata.top = headerheight * cnt + pdata.top;
-            pdata.left = headerheight * cnt + pdata.left;
+            windowData.top = headerheight * cnt + windowData.top;
+            windowData.left = headerheight * cnt + windowData.left;
             await Task.Run(() =>
             {
-                GaltezaWindowService.CogShowWindow<AttachedDocumentsWindow>(WpfWindow, pdata);
+                GaltezaWindowService.CogShowWindow<AttachedDocumentsWindow>(WpfWindow, windowData);
             });
         }
         /// <summary>
