@@ -48,9 +48,9 @@ namespace CogDocumentManager.Modules
             }
 
             var description = PassedInLinkDescription?.Replace("'", "''");
-            var q = $"UPDATE {nameof(DocumentLinks)} SET CategoryId={PassedInLinkCategoryId}, EffDate='{PassedInLinkEffDate!.Value.ToString("yyyyMMdd", CultureInfo.InvariantCulture)}', LinkDescription='{description}' WHERE DocumentLinksId={PassedInLinkId}";
+            var updateSql = $"UPDATE {nameof(DocumentLinks)} SET CategoryId={PassedInLinkCategoryId}, EffDate='{PassedInLinkEffDate!.Value.ToString("yyyyMMdd", CultureInfo.InvariantCulture)}', LinkDescription='{description}' WHERE DocumentLinksId={PassedInLinkId}";
 
-            await _wahooConnection.ExecuteNonQueryAsync(q);
+            await _wahooConnection.ExecuteNonQueryAsync(updateSql);
             WpfWindow.Close();
         }
 

@@ -45,10 +45,10 @@ public partial class DocumentLinkForDisplay : DocumentLinks
         get
         {
             // A null EntryDate formats as empty, leaving a leading space that Trim removes.
-            string fn = $"{(EntryDate):MM/dd/yyyy} {DocumentFileId} {Description}";
+            string text = $"{(EntryDate):MM/dd/yyyy} {DocumentFileId} {Description}";
             // Right-aligning to 50 only pads short text; Trim strips that padding again, so the
-            // result is never longer or shorter than fn trimmed.
-            return $"{fn,50}".Trim();
+            // result is never longer or shorter than text trimmed.
+            return $"{text,50}".Trim();
         }
     }
 
