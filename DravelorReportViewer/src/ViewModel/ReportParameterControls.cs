@@ -431,8 +431,8 @@ namespace DravelorReportViewer.ViewModel
         {
             CrystalParameter.CurrentValues.Clear();
             // An empty date is sent to the report as 1 Jan 3000.
-            var pdvaluemax = new ParameterDiscreteValue { Value = _dateSingleControl.ParameterValue ?? new DateTime(3000, 1, 1) };
-            CrystalParameter.CurrentValues.Add(pdvaluemax);
+            var dateValue = new ParameterDiscreteValue { Value = _dateSingleControl.ParameterValue ?? new DateTime(3000, 1, 1) };
+            CrystalParameter.CurrentValues.Add(dateValue);
 
             // check to see if the date value entered needs to be added to date only parameters
             // these are parameters used to filter in the sql store procedure, not crystal reports

@@ -309,16 +309,16 @@ namespace IntelliReports.Modules
         public override List<string> GetValueStrings()
         {
             List<string> vResult = [];
-            string tempString = string.Empty;
+            string startText = string.Empty;
 
             foreach (RangeParameterItem item in _integerSingleMultiControl.ParameterItemList)
             {
-                tempString = string.Empty;
-                tempString = item.StartText?.Trim();
+                startText = string.Empty;
+                startText = item.StartText?.Trim();
                 
-                if (!string.IsNullOrEmpty(tempString))
+                if (!string.IsNullOrEmpty(startText))
                 {
-                    vResult.Add(tempString);
+                    vResult.Add(startText);
                 }
             }
 

@@ -142,21 +142,21 @@ public class RvIntegerSingleParam: ReportViewerParameter
                 ReportParameter.SpParamList.Clear();
                 ReportParameter.ParamWhereList.Clear();
 
-                var txtValue1 = string.Empty;
+                var valueText = string.Empty;
 
-                // The "<NULL>" marker is removed so it counts as no value. In that case txtValue1
+                // The "<NULL>" marker is removed so it counts as no value. In that case valueText
                 // stays empty.
                 if(string.IsNullOrEmpty(_integerSingleControl.ParameterValue?.ToString())==false)
-                    txtValue1 = _integerSingleControl.ParameterValue?.ToString()?.Replace("<NULL>", string.Empty).Trim();
+                    valueText = _integerSingleControl.ParameterValue?.ToString()?.Replace("<NULL>", string.Empty).Trim();
 
                 if(ReportParameter.DataType == ReportParameterDefinition.DataTypeKind.IntegerParameter)
                 {
                     //[integer] parameter data type
-                    if(string.IsNullOrEmpty(txtValue1?.Trim()) == false)
+                    if(string.IsNullOrEmpty(valueText?.Trim()) == false)
                     {
                         // An empty value passes. Only non-empty text that int.TryParse rejects
                         // stops the update, and only for the IntegerParameter data type.
-                        if(!int.TryParse(txtValue1.Trim(), out _))
+                        if(!int.TryParse(valueText.Trim(), out _))
                         {
                             WpfMessageBox.Show(windowOwner, $"The value for {ReportParameter.PromptText} is not a valid Integer. Please fix and try again", "Parameter Validation", MessageBoxButton.OK, MessageBoxImage.Warning);
                             return false;
@@ -182,7 +182,7 @@ public class RvIntegerSingleParam: ReportViewerParameter
                             {
                                 var nItem = new Dictionary<int, string>
                                 {
-                                    {pOrdinal, ReportController.ResolveDataType(ReportParameter.DataType, txtValue1 ?? string.Empty) ?? "" }
+                                    {pOrdinal, ReportController.ResolveDataType(ReportParameter.DataType, valueText ?? string.Empty) ?? "" }
                                 };
 
                                 ReportParameter.SpParamList.Add(spName, nItem);
@@ -193,15 +193,15 @@ public class RvIntegerSingleParam: ReportViewerParameter
                                 // added, e.g. "5" becomes "5, 5" when the same procedure and
                                 // ordinal appear twice.
                                 if (ReportParameter.SpParamList[spName].ContainsKey(pOrdinal) == false || string.IsNullOrEmpty(ReportParameter.SpParamList[spName][pOrdinal]))
-                                    ReportParameter.SpParamList[spName][pOrdinal] = ReportController.ResolveDataType(ReportParameter.DataType, txtValue1 ?? string.Empty) ?? "";
+                                    ReportParameter.SpParamList[spName][pOrdinal] = ReportController.ResolveDataType(ReportParameter.DataType, valueText ?? string.Empty) ?? "";
                                 else
-                                    ReportParameter.SpParamList[spName][pOrdinal] += $", {ReportController.ResolveDataType(ReportParameter.DataType, txtValue1 ?? string.Empty)}";
+                                    ReportParameter.SpParamList[spName][pOrdinal] += $", {ReportController.ResolveDataType(ReportParameter.DataType, valueText ?? string.Empty)}";
                             }
                         }
                     }
                 }
 
-                // This uses the raw control value, not txtValue1, so the "<NULL>" removal above
+                // This uses the raw control value, not valueText, so the "<NULL>" removal above
                 // does not decide which branch runs.
                 if(string.IsNullOrEmpty(_integerSingleControl.ParameterValue?.ToString()?.Trim()) == false)
                 {
@@ -236,7 +236,7 @@ public class RvIntegerSingleParam: ReportViewerParameter
                     {
                         // WHERE filters are built only for p_ parameters that have both a value
                         // and at least one field.
-                        if(string.IsNullOrEmpty(txtValue1?.Trim()) == false && string.IsNullOrEmpty(ReportParameter.FieldName) == false)
+                        if(string.IsNullOrEmpty(valueText?.Trim()) == false && string.IsNullOrEmpty(ReportParameter.FieldName) == false)
                         {
                             //if we have fields then we need to update the WHERE clause builder
                             var nField = ReportParameter.FieldName?.Split(',');
@@ -247,14 +247,14 @@ public class RvIntegerSingleParam: ReportViewerParameter
                                     (string tblName, string fieldName) = ReportController.GetTableAndFieldValues(t);
                                     if (ReportParameter.ParamWhereList.ContainsKey(tblName) == false)
                                     {
-                                        ReportParameter.ParamWhereList.Add(tblName, $"{fieldName} {ReportController.ResolveParamIncludeOrExcludeWithCompareOperators(ReportParameter.ParamIncludeOrExclude, ReportParameter.ParamCompareOperator)} {ReportController.ResolveDataType(ReportParameter.DataType, txtValue1)}");
+                                        ReportParameter.ParamWhereList.Add(tblName, $"{fieldName} {ReportController.ResolveParamIncludeOrExcludeWithCompareOperators(ReportParameter.ParamIncludeOrExclude, ReportParameter.ParamCompareOperator)} {ReportController.ResolveDataType(ReportParameter.DataType, valueText)}");
                                     }
                                     else
                                     {
                                         if (string.IsNullOrEmpty(ReportParameter.ParamWhereList[tblName]))
-                                            ReportParameter.ParamWhereList[tblName] = $"{fieldName} {ReportController.ResolveParamIncludeOrExcludeWithCompareOperators(ReportParameter.ParamIncludeOrExclude, ReportParameter.ParamCompareOperator)} {ReportController.ResolveDataType(ReportParameter.DataType, txtValue1)}";
+                                            ReportParameter.ParamWhereList[tblName] = $"{fieldName} {ReportController.ResolveParamIncludeOrExcludeWithCompareOperators(ReportParameter.ParamIncludeOrExclude, ReportParameter.ParamCompareOperator)} {ReportController.ResolveDataType(ReportParameter.DataType, valueText)}";
                                         else
-                                            ReportParameter.ParamWhereList[tblName] += $" and {fieldName} {ReportController.ResolveParamIncludeOrExcludeWithCompareOperators(ReportParameter.ParamIncludeOrExclude, ReportParameter.ParamCompareOperator)} {ReportController.ResolveDataType(ReportParameter.DataType, txtValue1)}";
+                                            ReportParameter.ParamWhereList[tblName] += $" and {fieldName} {ReportController.ResolveParamIncludeOrExcludeWithCompareOperators(ReportParameter.ParamIncludeOrExclude, ReportParameter.ParamCompareOperator)} {ReportController.ResolveDataType(ReportParameter.DataType, valueText)}";
                                     }
                                 }
                             }
@@ -281,9 +281,9 @@ public class RvIntegerSingleParam: ReportViewerParameter
                     {
                         // A v_ variable gets the bare value, not the prompt text, because the
                         // report uses it as data.
-                        if(string.IsNullOrEmpty(txtValue1?.Trim()) == false)
+                        if(string.IsNullOrEmpty(valueText?.Trim()) == false)
                         {                            
-                            ((StiExpression)theRptDocument.Dictionary.Variables[ReportParameter.ParamName]).Value = txtValue1;
+                            ((StiExpression)theRptDocument.Dictionary.Variables[ReportParameter.ParamName]).Value = valueText;
                         }
                         else
                         {
@@ -307,9 +307,9 @@ public class RvIntegerSingleParam: ReportViewerParameter
                             // done.
                             if(lVariable != null)
                             {
-                                if (string.IsNullOrEmpty(txtValue1) == false)
+                                if (string.IsNullOrEmpty(valueText) == false)
                                 {
-                                    lVariable.Value = txtValue1;
+                                    lVariable.Value = valueText;
                                 }
                                 else
                                 {
