@@ -468,14 +468,14 @@ public class RvStringRangeParam : ReportViewerParameter
                         // The caption uses what the user sees. That is the typed text, the combo's
                         // text, or the list item's display text for the key, and not the key
                         // itself.
-                        var tmpParamStart = string.Empty;
+                        var startDisplay = string.Empty;
                         if (_stringRangeControl.IsFreeEntry)
                         {
-                            tmpParamStart = _stringRangeControl.StartValue?.Trim();
+                            startDisplay = _stringRangeControl.StartValue?.Trim();
                         }
                         else if (ReportParameter.IsComboEditable)
                         {
-                            tmpParamStart = _stringRangeControl.comboBoxStart.Text;
+                            startDisplay = _stringRangeControl.comboBoxStart.Text;
                         }
                         else
                         {
@@ -484,24 +484,24 @@ public class RvStringRangeParam : ReportViewerParameter
                             // keys out of a restricted list.
                             if (_stringRangeControl.ParameterComboItems!.Any())
                             {
-                                tmpParamStart = _stringRangeControl.ParameterComboItems!.First(ll => ll.KeyValue?.Trim() == _stringRangeControl.StartValue?.Trim()).DisplayValue;
+                                startDisplay = _stringRangeControl.ParameterComboItems!.First(ll => ll.KeyValue?.Trim() == _stringRangeControl.StartValue?.Trim()).DisplayValue;
                             }
                         }
 
-                        var tmpParamEnd = string.Empty;
+                        var endDisplay = string.Empty;
                         if (_stringRangeControl.IsFreeEntry)
                         {
-                            tmpParamEnd = _stringRangeControl.EndValue?.Trim();
+                            endDisplay = _stringRangeControl.EndValue?.Trim();
                         }
                         else if (ReportParameter.IsComboEditable)
                         {
-                            tmpParamEnd = _stringRangeControl.comboBoxEnd.Text;
+                            endDisplay = _stringRangeControl.comboBoxEnd.Text;
                         }
                         else
                         {
                             if (_stringRangeControl.ParameterComboItems != null && _stringRangeControl.ParameterComboItems.Any())
                             {
-                                tmpParamEnd = _stringRangeControl.ParameterComboItems!.First(ll => ll.KeyValue?.Trim() == _stringRangeControl.EndValue?.Trim()).DisplayValue;
+                                endDisplay = _stringRangeControl.ParameterComboItems!.First(ll => ll.KeyValue?.Trim() == _stringRangeControl.EndValue?.Trim()).DisplayValue;
                             }
                         }
 
@@ -559,14 +559,14 @@ public class RvStringRangeParam : ReportViewerParameter
                             }
 
                             // Update the various report variable to the new values
-                            if (!string.IsNullOrEmpty(tmpParamStart) && !string.IsNullOrEmpty(tmpParamEnd))
+                            if (!string.IsNullOrEmpty(startDisplay) && !string.IsNullOrEmpty(endDisplay))
                             {
                                 ((StiExpression)theRptDocument.Dictionary.Variables[ReportParameter.ParamName]).Value =
-                                    $"{ReportParameter.PromptText}: {tmpParamStart} - {tmpParamEnd}";
+                                    $"{ReportParameter.PromptText}: {startDisplay} - {endDisplay}";
 
                                 // The same caption also goes into the combined all-parameters
                                 // variable, keyed by this parameter's name.
-                                SetAllUserParamsVariable(theRptDocument, $"{ReportParameter.PromptText}: {tmpParamStart} - {tmpParamEnd}",
+                                SetAllUserParamsVariable(theRptDocument, $"{ReportParameter.PromptText}: {startDisplay} - {endDisplay}",
                                     ReportParameter.ParamName);
 
                             }
@@ -589,9 +589,9 @@ public class RvStringRangeParam : ReportViewerParameter
 
                             // For "v_" names the report variable gets the raw keys joined by a
                             // comma, while the combined caption still uses the display text.
-                            if (!string.IsNullOrEmpty(tmpParamStart) && !string.IsNullOrEmpty(tmpParamEnd))
+                            if (!string.IsNullOrEmpty(startDisplay) && !string.IsNullOrEmpty(endDisplay))
                             {
-                                SetAllUserParamsVariable(theRptDocument, $"{ReportParameter.PromptText}: {tmpParamStart} - {tmpParamEnd}",
+                                SetAllUserParamsVariable(theRptDocument, $"{ReportParameter.PromptText}: {startDisplay} - {endDisplay}",
                                                 ReportParameter.ParamName);
                             }
                         }
@@ -603,20 +603,20 @@ public class RvStringRangeParam : ReportViewerParameter
                     // and the caption ends with "<No End>".
                     if (!string.IsNullOrEmpty(_stringRangeControl.StartValue?.Trim()))
                     {
-                        var tmpStartValue = string.Empty;
+                        var startDisplay = string.Empty;
                         if (_stringRangeControl.IsFreeEntry)
                         {
-                            tmpStartValue = _stringRangeControl.StartValue?.Trim();
+                            startDisplay = _stringRangeControl.StartValue?.Trim();
                         }
                         else if (ReportParameter.IsComboEditable)
                         {
-                            tmpStartValue = _stringRangeControl.comboBoxStart.Text;
+                            startDisplay = _stringRangeControl.comboBoxStart.Text;
                         }
                         else
                         {
                             if (_stringRangeControl.ParameterComboItems != null && _stringRangeControl.ParameterComboItems.Any())
                             {
-                                tmpStartValue = _stringRangeControl.ParameterComboItems.First(ll => ll.KeyValue?.Trim() == _stringRangeControl.StartValue?.Trim()).DisplayValue;
+                                startDisplay = _stringRangeControl.ParameterComboItems.First(ll => ll.KeyValue?.Trim() == _stringRangeControl.StartValue?.Trim()).DisplayValue;
                             }
                         }
 
@@ -659,12 +659,12 @@ public class RvStringRangeParam : ReportViewerParameter
                             }
 
                             // Update the various report variable to the new values
-                            if (!string.IsNullOrEmpty(tmpStartValue))
+                            if (!string.IsNullOrEmpty(startDisplay))
                             {
                                 ((StiExpression)theRptDocument.Dictionary.Variables[ReportParameter.ParamName]).Value =
-                                    ReportParameter.PromptText + ": " + tmpStartValue + " - <No End>";
+                                    ReportParameter.PromptText + ": " + startDisplay + " - <No End>";
 
-                                SetAllUserParamsVariable(theRptDocument, ReportParameter.PromptText + ": " + tmpStartValue + " - <No End>",
+                                SetAllUserParamsVariable(theRptDocument, ReportParameter.PromptText + ": " + startDisplay + " - <No End>",
                                     ReportParameter.ParamName);
                             }
                             else
@@ -684,29 +684,29 @@ public class RvStringRangeParam : ReportViewerParameter
                                 ((StiExpression)theRptDocument.Dictionary.Variables[ReportParameter.ParamName]).Value = string.Empty;
                             }
 
-                            if (!string.IsNullOrEmpty(tmpStartValue))
+                            if (!string.IsNullOrEmpty(startDisplay))
                             {
-                                SetAllUserParamsVariable(theRptDocument, ReportParameter.PromptText + ": " + tmpStartValue + " - <No End>",
+                                SetAllUserParamsVariable(theRptDocument, ReportParameter.PromptText + ": " + startDisplay + " - <No End>",
                                     ReportParameter.ParamName);
                             }
                         }
                     }
                     else if (!string.IsNullOrEmpty(_stringRangeControl.EndValue?.Trim()))
                     {
-                        var tmpEndValue = string.Empty;
+                        var endDisplay = string.Empty;
                         if (_stringRangeControl.IsFreeEntry)
                         {
-                            tmpEndValue = _stringRangeControl.EndValue?.Trim();
+                            endDisplay = _stringRangeControl.EndValue?.Trim();
                         }
                         else if (ReportParameter.IsComboEditable)
                         {
-                            tmpEndValue = _stringRangeControl.comboBoxEnd.Text;
+                            endDisplay = _stringRangeControl.comboBoxEnd.Text;
                         }
                         else
                         {
                             if (_stringRangeControl.ParameterComboItems != null && _stringRangeControl.ParameterComboItems.Any())
                             {
-                                tmpEndValue = _stringRangeControl.ParameterComboItems.First(ll => ll.KeyValue?.Trim() == _stringRangeControl.EndValue?.Trim()).DisplayValue;
+                                endDisplay = _stringRangeControl.ParameterComboItems.First(ll => ll.KeyValue?.Trim() == _stringRangeControl.EndValue?.Trim()).DisplayValue;
                             }
                         }
 
@@ -747,12 +747,12 @@ public class RvStringRangeParam : ReportViewerParameter
                             }
 
                             // Update the various report variable to the new values
-                            if (!string.IsNullOrEmpty(tmpEndValue))
+                            if (!string.IsNullOrEmpty(endDisplay))
                             {
                                 ((StiExpression)theRptDocument.Dictionary.Variables[ReportParameter.ParamName]).Value =
-                                    ReportParameter.PromptText + ": <No Start> - " + tmpEndValue;
+                                    ReportParameter.PromptText + ": <No Start> - " + endDisplay;
 
-                                SetAllUserParamsVariable(theRptDocument, ReportParameter.PromptText + ": <No Start> - " + tmpEndValue,
+                                SetAllUserParamsVariable(theRptDocument, ReportParameter.PromptText + ": <No Start> - " + endDisplay,
                                     ReportParameter.ParamName);
                             }
                             else
@@ -772,9 +772,9 @@ public class RvStringRangeParam : ReportViewerParameter
                                 ((StiExpression)theRptDocument.Dictionary.Variables[ReportParameter.ParamName]).Value = string.Empty;
                             }
 
-                            if (!string.IsNullOrEmpty(tmpEndValue))
+                            if (!string.IsNullOrEmpty(endDisplay))
                             {
-                                SetAllUserParamsVariable(theRptDocument, ReportParameter.PromptText + ": <No Start> - " + tmpEndValue,
+                                SetAllUserParamsVariable(theRptDocument, ReportParameter.PromptText + ": <No Start> - " + endDisplay,
                                                 ReportParameter.ParamName);
                             }
                         }
