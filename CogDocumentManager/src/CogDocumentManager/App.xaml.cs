@@ -165,7 +165,7 @@ namespace CogDocumentManager
 		protected async Task<Window> CreateShell()
 		{
 			//Creates a named mutex so only a single instance of the application runs
-			_singleappmutex = new Mutex(true, "WelraBex-{4F4AF75C-BC78-4170-AED1-05CD3858D425}", out bool aNewSingleton);
+			_singleappmutex = new Mutex(true, GaltezaConstants.DocManagerMutexName, out bool aNewSingleton);
 
 			// Only the first process to create the named mutex continues; any later instance
 			// reports that one is already running and shuts down.
