@@ -15,6 +15,7 @@ using System.Windows.Media.Imaging;
 using CommunityToolkit.Mvvm.ComponentModel;
 using CommunityToolkit.Mvvm.Input;
 using CogUiFramework.CogUiBase.CogWindow;
+using CogUiFramework.CogUiBase.Help;
 using CogUiFramework.CogUiBase.WpfMessageBox;
 using CogUiFramework.Services;
 using Microsoft.Extensions.DependencyInjection;
@@ -1742,12 +1743,12 @@ namespace CogDocumentManager.Modules
             if (value)
             {
                 if (WpfWindow is AttachedDocumentsWindow w)
-                    w.HelpContextId = "790";
+                    w.HelpContextId = GaltezaHelp.CATEGORY_AND_DATE;
             }
             else
             {
                 if (WpfWindow is AttachedDocumentsWindow w)
-                    w.HelpContextId = "780";
+                    w.HelpContextId = GaltezaHelp.DOCUMENTS;
             }
         }
 
