@@ -3,7 +3,7 @@ namespace IntelliReports.Model
     /// <summary>
     /// One entered or saved parameter value: a single value in StartText, or a range from
     /// StartText to EndText with the open-ended flags, and the text shown in the value lists.
-    /// Same shape as the Crystal viewer's CrystalRangeParameterItem (008).
+    /// Same shape as the Crystal viewer's CrystalRangeParameterItem (DravelorReportViewer).
     /// </summary>
     public class RangeParameterItem
     {

@@ -12,7 +12,7 @@ namespace IntelliReports.Modules;
 public partial class IntelliReportsViewModel
 {
     /// <summary>
-    /// Fills the report's GRAPHICDATA table, which LoadTablesData leaves out, as 008 fills its
+    /// Fills the report's GRAPHICDATA table, which LoadTablesData leaves out, as DravelorReportViewer fills its
     /// graphicdata table: one row whose column ImageN holds the graphic of image category N (the
     /// columns the definition's select names; "*" or none for all seven). A password-protected
     /// graphic is used only when its password is entered; of several in one category the last
