@@ -118,8 +118,7 @@ namespace CogDocumentManager
 		public static IServiceProvider GetIoC()
 		{
 			// Throws if the current application is not this App type, since the cast is unchecked.
-			App app = (App)Current;
-			return app.AppHost.Services;
+			return ((App)Current).AppHost.Services;
 		}
 
 		/// <summary>
@@ -166,7 +165,7 @@ namespace CogDocumentManager
 		protected async Task<Window> CreateShell()
 		{
 			//Creates a named mutex so only a single instance of the application runs
-			_singleappmutex = new Mutex(true, "WelraBex-{4F4AF75C-BC78-4170-AED1-05CD3858D425}", out bool aNewSingleton);
+			_singleappmutex = new Mutex(true, GaltezaConstants.DocManagerMutexName, out bool aNewSingleton);
 
 			// Only the first process to create the named mutex continues; any later instance
 			// reports that one is already running and shuts down.
@@ -454,14 +453,14 @@ namespace CogDocumentManager
 											{
 												foreach (var aWindow in Current.Windows.OfType<AttachedDocumentsWindow>())
 												{
-													if (aWindow.Tag is DocumentDataForIpc toolTipInfo)
+													if (aWindow.Tag is DocumentDataForIpc windowData)
 													{
 														// A window matches on case-insensitive Soe plus
 														// RefType1 and RefInt1; a match is brought forward
 														// instead of opening a duplicate.
-														if (string.Equals(dataLocal.Soe, toolTipInfo.Soe, StringComparison.OrdinalIgnoreCase) &&
-															dataLocal.RefType1 == toolTipInfo.RefType1 &&
-															dataLocal.RefInt1 == toolTipInfo.RefInt1)
+														if (string.Equals(dataLocal.Soe, windowData.Soe, StringComparison.OrdinalIgnoreCase) &&
+															dataLocal.RefType1 == windowData.RefType1 &&
+															dataLocal.RefInt1 == windowData.RefInt1)
 														{
 															if (aWindow.WindowState == WindowState.Minimized)
 															{
@@ -515,11 +514,11 @@ namespace CogDocumentManager
 											{
 												foreach (var aWindow in Current.Windows.OfType<ManageLinksWindow>())
 												{
-													if (aWindow.Tag is DocumentDataForIpc toolTipInfo)
+													if (aWindow.Tag is DocumentDataForIpc windowData)
 													{
-														if (string.Equals(dataLocal.Soe, toolTipInfo.Soe, StringComparison.OrdinalIgnoreCase) &&
-															dataLocal.RefType1 == toolTipInfo.RefType1 &&
-															dataLocal.RefInt1 == toolTipInfo.RefInt1)
+														if (string.Equals(dataLocal.Soe, windowData.Soe, StringComparison.OrdinalIgnoreCase) &&
+															dataLocal.RefType1 == windowData.RefType1 &&
+															dataLocal.RefInt1 == windowData.RefInt1)
 														{
 															if (aWindow.WindowState == WindowState.Minimized)
 															{

@@ -431,8 +431,8 @@ namespace DravelorReportViewer.ViewModel
         {
             CrystalParameter.CurrentValues.Clear();
             // An empty date is sent to the report as 1 Jan 3000.
-            var pdvaluemax = new ParameterDiscreteValue { Value = _dateSingleControl.ParameterValue ?? new DateTime(3000, 1, 1) };
-            CrystalParameter.CurrentValues.Add(pdvaluemax);
+            var dateValue = new ParameterDiscreteValue { Value = _dateSingleControl.ParameterValue ?? new DateTime(3000, 1, 1) };
+            CrystalParameter.CurrentValues.Add(dateValue);
 
             // check to see if the date value entered needs to be added to date only parameters
             // these are parameters used to filter in the sql store procedure, not crystal reports
@@ -487,8 +487,7 @@ namespace DravelorReportViewer.ViewModel
             // Convert.ToDateTime throws on text it cannot parse.
             foreach (var param in passedParams.Where(param => param.StartsWith(CrystalParameter.Name + "=", StringComparison.CurrentCultureIgnoreCase)))
             {
-                var theValue = param.Substring(param.IndexOf('=') + 1);
-                _dateSingleControl.ParameterValue = Convert.ToDateTime(theValue);
+                _dateSingleControl.ParameterValue = Convert.ToDateTime(param.Substring(param.IndexOf('=') + 1));
                 break;
             }
 

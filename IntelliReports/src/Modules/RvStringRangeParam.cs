@@ -192,11 +192,11 @@ public class RvStringRangeParam : ReportViewerParameter
                 }
                 else
                 {
-                    // bReject1 and bReject2 stay true while the row is acceptable. Each one is
+                    // startAccepted and endAccepted stay true while the row is acceptable. Each one is
                     // cleared when its side names a value that is not in the list, and then the
                     // whole row is dropped.
-                    bool bReject1 = true;
-                    bool bReject2 = true;
+                    bool startAccepted = true;
+                    bool endAccepted = true;
 
                     // A row with both sides blank is always accepted. This lets a saved "no start
                     // / no end" row restore its check boxes.
@@ -206,39 +206,39 @@ public class RvStringRangeParam : ReportViewerParameter
                         {
                             // Once one side has failed, the other side is not checked, because one
                             // failure is enough to drop the row.
-                            if (bReject1 && bReject2)
+                            if (startAccepted && endAccepted)
                             {
                                 if (!string.IsNullOrEmpty(row.StartText?.Trim()) &&
                                     !_stringRangeControl.ParameterComboItems.Any(ll => ll.KeyValue?.Trim() == row.StartText?.Trim()))
                                 {
-                                    bReject1 = false;
+                                    startAccepted = false;
                                 }
                             }
 
-                            if (bReject1 && bReject2)
+                            if (startAccepted && endAccepted)
                             {
                                 if (!string.IsNullOrEmpty(row.EndText?.Trim()) &&
                                     !_stringRangeControl.ParameterComboItems.Any(ll => ll.KeyValue?.Trim() == row.EndText?.Trim()))
                                 {
-                                    bReject2 = false;
+                                    endAccepted = false;
                                 }
                             }
                         }
                         else
                         {
-                            if (bReject1 && bReject2)
+                            if (startAccepted && endAccepted)
                             {
                                 if (!string.IsNullOrEmpty(row.StartText?.Trim()))
                                 {
-                                    bReject1 = false;
+                                    startAccepted = false;
                                 }
                             }
 
-                            if (bReject1 && bReject2)
+                            if (startAccepted && endAccepted)
                             {
                                 if (!string.IsNullOrEmpty(row.EndText?.Trim()))
                                 {
-                                    bReject2 = false;
+                                    endAccepted = false;
                                 }
                             }
                         }
@@ -246,7 +246,7 @@ public class RvStringRangeParam : ReportViewerParameter
 
                     // Accepted rows are copied field by field into the current Range and do not
                     // replace it, unlike the free-entry branch above.
-                    if (bReject1 && bReject2)
+                    if (startAccepted && endAccepted)
                     {
                         _stringRangeControl.SaveParameter = true;
                         _stringRangeControl.Range.NoStartCheck = row.NoStartCheck;
@@ -468,14 +468,14 @@ public class RvStringRangeParam : ReportViewerParameter
                         // The caption uses what the user sees. That is the typed text, the combo's
                         // text, or the list item's display text for the key, and not the key
                         // itself.
-                        var tmpParamStart = string.Empty;
+                        var startDisplay = string.Empty;
                         if (_stringRangeControl.IsFreeEntry)
                         {
-                            tmpParamStart = _stringRangeControl.StartValue?.Trim();
+                            startDisplay = _stringRangeControl.StartValue?.Trim();
                         }
                         else if (ReportParameter.IsComboEditable)
                         {
-                            tmpParamStart = _stringRangeControl.comboBoxStart.Text;
+                            startDisplay = _stringRangeControl.comboBoxStart.Text;
                         }
                         else
                         {
@@ -484,24 +484,24 @@ public class RvStringRangeParam : ReportViewerParameter
                             // keys out of a restricted list.
                             if (_stringRangeControl.ParameterComboItems!.Any())
                             {
-                                tmpParamStart = _stringRangeControl.ParameterComboItems!.First(ll => ll.KeyValue?.Trim() == _stringRangeControl.StartValue?.Trim()).DisplayValue;
+                                startDisplay = _stringRangeControl.ParameterComboItems!.First(ll => ll.KeyValue?.Trim() == _stringRangeControl.StartValue?.Trim()).DisplayValue;
                             }
                         }
 
-                        var tmpParamEnd = string.Empty;
+                        var endDisplay = string.Empty;
                         if (_stringRangeControl.IsFreeEntry)
                         {
-                            tmpParamEnd = _stringRangeControl.EndValue?.Trim();
+                            endDisplay = _stringRangeControl.EndValue?.Trim();
                         }
                         else if (ReportParameter.IsComboEditable)
                         {
-                            tmpParamEnd = _stringRangeControl.comboBoxEnd.Text;
+                            endDisplay = _stringRangeControl.comboBoxEnd.Text;
                         }
                         else
                         {
                             if (_stringRangeControl.ParameterComboItems != null && _stringRangeControl.ParameterComboItems.Any())
                             {
-                                tmpParamEnd = _stringRangeControl.ParameterComboItems!.First(ll => ll.KeyValue?.Trim() == _stringRangeControl.EndValue?.Trim()).DisplayValue;
+                                endDisplay = _stringRangeControl.ParameterComboItems!.First(ll => ll.KeyValue?.Trim() == _stringRangeControl.EndValue?.Trim()).DisplayValue;
                             }
                         }
 
@@ -559,14 +559,14 @@ public class RvStringRangeParam : ReportViewerParameter
                             }
 
                             // Update the various report variable to the new values
-                            if (!string.IsNullOrEmpty(tmpParamStart) && !string.IsNullOrEmpty(tmpParamEnd))
+                            if (!string.IsNullOrEmpty(startDisplay) && !string.IsNullOrEmpty(endDisplay))
                             {
                                 ((StiExpression)theRptDocument.Dictionary.Variables[ReportParameter.ParamName]).Value =
-                                    $"{ReportParameter.PromptText}: {tmpParamStart} - {tmpParamEnd}";
+                                    $"{ReportParameter.PromptText}: {startDisplay} - {endDisplay}";
 
                                 // The same caption also goes into the combined all-parameters
                                 // variable, keyed by this parameter's name.
-                                SetAllUserParamsVariable(theRptDocument, $"{ReportParameter.PromptText}: {tmpParamStart} - {tmpParamEnd}",
+                                SetAllUserParamsVariable(theRptDocument, $"{ReportParameter.PromptText}: {startDisplay} - {endDisplay}",
                                     ReportParameter.ParamName);
 
                             }
@@ -589,9 +589,9 @@ public class RvStringRangeParam : ReportViewerParameter
 
                             // For "v_" names the report variable gets the raw keys joined by a
                             // comma, while the combined caption still uses the display text.
-                            if (!string.IsNullOrEmpty(tmpParamStart) && !string.IsNullOrEmpty(tmpParamEnd))
+                            if (!string.IsNullOrEmpty(startDisplay) && !string.IsNullOrEmpty(endDisplay))
                             {
-                                SetAllUserParamsVariable(theRptDocument, $"{ReportParameter.PromptText}: {tmpParamStart} - {tmpParamEnd}",
+                                SetAllUserParamsVariable(theRptDocument, $"{ReportParameter.PromptText}: {startDisplay} - {endDisplay}",
                                                 ReportParameter.ParamName);
                             }
                         }
@@ -603,20 +603,20 @@ public class RvStringRangeParam : ReportViewerParameter
                     // and the caption ends with "<No End>".
                     if (!string.IsNullOrEmpty(_stringRangeControl.StartValue?.Trim()))
                     {
-                        var tmpStartValue = string.Empty;
+                        var startDisplay = string.Empty;
                         if (_stringRangeControl.IsFreeEntry)
                         {
-                            tmpStartValue = _stringRangeControl.StartValue?.Trim();
+                            startDisplay = _stringRangeControl.StartValue?.Trim();
                         }
                         else if (ReportParameter.IsComboEditable)
                         {
-                            tmpStartValue = _stringRangeControl.comboBoxStart.Text;
+                            startDisplay = _stringRangeControl.comboBoxStart.Text;
                         }
                         else
                         {
                             if (_stringRangeControl.ParameterComboItems != null && _stringRangeControl.ParameterComboItems.Any())
                             {
-                                tmpStartValue = _stringRangeControl.ParameterComboItems.First(ll => ll.KeyValue?.Trim() == _stringRangeControl.StartValue?.Trim()).DisplayValue;
+                                startDisplay = _stringRangeControl.ParameterComboItems.First(ll => ll.KeyValue?.Trim() == _stringRangeControl.StartValue?.Trim()).DisplayValue;
                             }
                         }
 
@@ -659,12 +659,12 @@ public class RvStringRangeParam : ReportViewerParameter
                             }
 
                             // Update the various report variable to the new values
-                            if (!string.IsNullOrEmpty(tmpStartValue))
+                            if (!string.IsNullOrEmpty(startDisplay))
                             {
                                 ((StiExpression)theRptDocument.Dictionary.Variables[ReportParameter.ParamName]).Value =
-                                    ReportParameter.PromptText + ": " + tmpStartValue + " - <No End>";
+                                    ReportParameter.PromptText + ": " + startDisplay + " - <No End>";
 
-                                SetAllUserParamsVariable(theRptDocument, ReportParameter.PromptText + ": " + tmpStartValue + " - <No End>",
+                                SetAllUserParamsVariable(theRptDocument, ReportParameter.PromptText + ": " + startDisplay + " - <No End>",
                                     ReportParameter.ParamName);
                             }
                             else
@@ -684,29 +684,29 @@ public class RvStringRangeParam : ReportViewerParameter
                                 ((StiExpression)theRptDocument.Dictionary.Variables[ReportParameter.ParamName]).Value = string.Empty;
                             }
 
-                            if (!string.IsNullOrEmpty(tmpStartValue))
+                            if (!string.IsNullOrEmpty(startDisplay))
                             {
-                                SetAllUserParamsVariable(theRptDocument, ReportParameter.PromptText + ": " + tmpStartValue + " - <No End>",
+                                SetAllUserParamsVariable(theRptDocument, ReportParameter.PromptText + ": " + startDisplay + " - <No End>",
                                     ReportParameter.ParamName);
                             }
                         }
                     }
                     else if (!string.IsNullOrEmpty(_stringRangeControl.EndValue?.Trim()))
                     {
-                        var tmpEndValue = string.Empty;
+                        var endDisplay = string.Empty;
                         if (_stringRangeControl.IsFreeEntry)
                         {
-                            tmpEndValue = _stringRangeControl.EndValue?.Trim();
+                            endDisplay = _stringRangeControl.EndValue?.Trim();
                         }
                         else if (ReportParameter.IsComboEditable)
                         {
-                            tmpEndValue = _stringRangeControl.comboBoxEnd.Text;
+                            endDisplay = _stringRangeControl.comboBoxEnd.Text;
                         }
                         else
                         {
                             if (_stringRangeControl.ParameterComboItems != null && _stringRangeControl.ParameterComboItems.Any())
                             {
-                                tmpEndValue = _stringRangeControl.ParameterComboItems.First(ll => ll.KeyValue?.Trim() == _stringRangeControl.EndValue?.Trim()).DisplayValue;
+                                endDisplay = _stringRangeControl.ParameterComboItems.First(ll => ll.KeyValue?.Trim() == _stringRangeControl.EndValue?.Trim()).DisplayValue;
                             }
                         }
 
@@ -747,12 +747,12 @@ public class RvStringRangeParam : ReportViewerParameter
                             }
 
                             // Update the various report variable to the new values
-                            if (!string.IsNullOrEmpty(tmpEndValue))
+                            if (!string.IsNullOrEmpty(endDisplay))
                             {
                                 ((StiExpression)theRptDocument.Dictionary.Variables[ReportParameter.ParamName]).Value =
-                                    ReportParameter.PromptText + ": <No Start> - " + tmpEndValue;
+                                    ReportParameter.PromptText + ": <No Start> - " + endDisplay;
 
-                                SetAllUserParamsVariable(theRptDocument, ReportParameter.PromptText + ": <No Start> - " + tmpEndValue,
+                                SetAllUserParamsVariable(theRptDocument, ReportParameter.PromptText + ": <No Start> - " + endDisplay,
                                     ReportParameter.ParamName);
                             }
                             else
@@ -772,9 +772,9 @@ public class RvStringRangeParam : ReportViewerParameter
                                 ((StiExpression)theRptDocument.Dictionary.Variables[ReportParameter.ParamName]).Value = string.Empty;
                             }
 
-                            if (!string.IsNullOrEmpty(tmpEndValue))
+                            if (!string.IsNullOrEmpty(endDisplay))
                             {
-                                SetAllUserParamsVariable(theRptDocument, ReportParameter.PromptText + ": <No Start> - " + tmpEndValue,
+                                SetAllUserParamsVariable(theRptDocument, ReportParameter.PromptText + ": <No Start> - " + endDisplay,
                                                 ReportParameter.ParamName);
                             }
                         }
@@ -901,7 +901,7 @@ public class RvStringRangeParam : ReportViewerParameter
     /// </summary>
     public override bool CheckForPassedInParameters(IEnumerable<string> passedParams)
     {
-        bool bReject = false;
+        bool applied = false;
 
         foreach (string param in passedParams)
         {
@@ -967,7 +967,7 @@ public class RvStringRangeParam : ReportViewerParameter
                         }
 
                         // It passed, so flag it.
-                        bReject = true;
+                        applied = true;
 
                         // An empty side turns on its "no value" check, so "A," means from A with
                         // no end.
@@ -1024,7 +1024,7 @@ public class RvStringRangeParam : ReportViewerParameter
                         }
 
                         // It passed, so flag it.
-                        bReject = true;
+                        applied = true;
 
                         _stringRangeControl.NoStartValue = false;
                         _stringRangeControl.NoEndValue = false;
@@ -1039,12 +1039,12 @@ public class RvStringRangeParam : ReportViewerParameter
             }
         }
 
-        if (!bReject)
+        if (!applied)
         {
             ClearParameterData();
         }
 
-        return bReject;
+        return applied;
     }
 
     /// <summary>
