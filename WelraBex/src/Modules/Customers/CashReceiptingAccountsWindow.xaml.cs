@@ -11,7 +11,7 @@ namespace WelraBex.Modules.Customers
     /// </summary>
     public partial class CashReceiptingAccountsWindow : CogBaseWindow
     {
-        public CashReceiptingAccountsWindow() : base((CogBaseWindowViewModel?)null)
+        public CashReceiptingAccountsWindow() : base(null)
         {
             InitializeComponent();
         }

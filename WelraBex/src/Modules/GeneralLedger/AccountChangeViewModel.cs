@@ -584,9 +584,9 @@ namespace WelraBex.Modules.GeneralLedger
                     query += $"{(thisAccount?.MiscNumber is null ? "NULL" : thisAccount?.MiscNumber?.ToString(CultureInfo.InvariantCulture))}, ";
                     query += $"{(thisAccount?.RetiredAccount is null ? "0" : thisAccount?.RetiredAccount == true ? "1" : "0")}, ";
                     query += $"{(thisAccount?.RetiredDate is null ? "NULL" : $"'{thisAccount?.RetiredDate:s}'")}, ";
-                    query += $"{(thisAccount?.AccountLevel is null ? "NULL" : (object?)thisAccount?.AccountLevel)}, ";
-                    query += $"{(thisAccount?.Act51LineId is null ? "NULL" : (object?)thisAccount?.Act51LineId)}, ";
-                    query += $"{(thisAccount?.Act51Category is null ? "NULL" : (object?)thisAccount?.Act51Category)}";
+                    query += $"{(thisAccount?.AccountLevel is null ? "NULL" : thisAccount?.AccountLevel)}, ";
+                    query += $"{(thisAccount?.Act51LineId is null ? "NULL" : thisAccount?.Act51LineId)}, ";
+                    query += $"{(thisAccount?.Act51Category is null ? "NULL" : thisAccount?.Act51Category)}";
                     query += "); ";
                 }
 

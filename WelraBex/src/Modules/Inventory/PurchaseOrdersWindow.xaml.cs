@@ -15,7 +15,7 @@ public class PurchaseOrdersViewModelProxy : Freezable
 {
     public static readonly DependencyProperty ViewModelProperty = DependencyProperty.Register(
         "ViewModel", typeof(PurchaseOrdersViewModel), typeof(PurchaseOrdersViewModelProxy),
-        new UIPropertyMetadata((PropertyChangedCallback?)null));
+        new UIPropertyMetadata(null));
 
     /// <summary>
     /// Freezable requires this factory for cloning and freezing.

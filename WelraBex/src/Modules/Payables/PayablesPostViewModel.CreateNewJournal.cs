@@ -147,7 +147,7 @@ namespace WelraBex.Modules.Payables
                         // The fund suffix is taken from the first row only and applied to every
                         // distribution in the group, so all rows sharing a base are treated as one
                         // fund.
-                        int? fundSoeNbr = starter?.SOEControlNbr.HasValue == true ? (starter.SOEControlNbr.GetValueOrDefault() % 100) : (int?)null;
+                        int? fundSoeNbr = starter?.SOEControlNbr.HasValue == true ? (starter.SOEControlNbr.GetValueOrDefault() % 100) : null;
 
                         foreach (Post item in group)
                         {

@@ -64,7 +64,7 @@ namespace WelraBex.Modules.Payables
                         // effective date must still fall in an open period. A missing original
                         // value is treated as a failure, so a locked invoice cannot be moved into
                         // an open period by editing its date.
-                        if (!((WahooRecord) invoiceForValidate).WahooModified.HasFlag(WahooRecordStatus.Untracked) &&
+                        if (!invoiceForValidate.WahooModified.HasFlag(WahooRecordStatus.Untracked) &&
                             invoiceForValidate.ApTransByFund.Where(x => !x.IsNewRecord()).MinBy(x => x.EffDate) is { } modifiedTransaction &&
                             (PostingJournal.PostJournalTable.GetColumnOriginalValue(modifiedTransaction, nameof(modifiedTransaction.EffDate)) is not DateTime originalEffDate ||
                              StaticCode.ValidateEffDate(originalEffDate) is StaticCode.DateCheckResult.BeforeFiscalYear
@@ -81,7 +81,7 @@ namespace WelraBex.Modules.Payables
                             or StaticCode.DateCheckResult.BeforeLastReconciliation
                             or StaticCode.DateCheckResult.Error)
                         {
-                            if (((WahooRecord) invoiceForValidate).WahooModified.HasFlag(WahooRecordStatus.Untracked))
+                            if (invoiceForValidate.WahooModified.HasFlag(WahooRecordStatus.Untracked))
                             {
                                 WpfMessageBox.Show(WpfWindow, "You may not add a transaction with an effective date before your fiscal year start date.",
                                     "Before Fiscal Start Date", MessageBoxButton.OK, MessageBoxImage.Error);
@@ -290,7 +290,7 @@ namespace WelraBex.Modules.Payables
                         // The duplicate lookup runs only for a new invoice, or when the vendor or
                         // invoice number differs from what the payable lines already carry.
                         // Re-saving an unchanged invoice does not ask again.
-                        if (_showDuplicateInvoiceWarning && (((WahooRecord)invoiceForValidate).WahooModified.HasFlag(WahooRecordStatus.Untracked) ||
+                        if (_showDuplicateInvoiceWarning && (invoiceForValidate.WahooModified.HasFlag(WahooRecordStatus.Untracked) ||
                                                              invoiceForValidate.ApTransByFund.Any(x => x.InvoiceNbr != invoiceForValidate.InvoiceNbr ||
                                                                                                        x.VendorCode != invoiceForValidate.VendorCode)))
                         {

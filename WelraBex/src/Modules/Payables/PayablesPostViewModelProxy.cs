@@ -24,6 +24,6 @@ namespace WelraBex.Modules.Payables
         public static readonly DependencyProperty ViewModelProperty = DependencyProperty.Register("ViewModel",
             typeof(PayablesPostViewModel),
             typeof(PayablesPostViewModelProxy),
-            new UIPropertyMetadata((PropertyChangedCallback) null));
+            new UIPropertyMetadata(null));
     }
 }
