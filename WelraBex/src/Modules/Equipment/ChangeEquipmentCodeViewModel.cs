@@ -91,10 +91,10 @@ namespace WelraBex.Modules.Equipment
                 // SELECT makes that status the scalar read below. Both codes have their quotes
                 // doubled for the same reason as the duplicate check.
                 string sccmd = $"DECLARE @return_value int EXEC @return_value = [ChangeEquipmentCode] '{OrigEquItem.Code?.Replace("'", "''")}', '{NewEquCode.Replace("'", "''")}' SELECT 'Return Value'=@return_value";
-                var y = await WahooConnection.ExecuteScalerAsync<int?>(sccmd);
+                var returnValue = await WahooConnection.ExecuteScalerAsync<int?>(sccmd);
                 // Zero alone counts as success; any other value, including null, reports a
                 // failure.
-                if (y == 0)
+                if (returnValue == 0)
                     WpfMessageBox.Show(WpfWindow, "The equipment code has been updated successfully.", "Equipment Code Updated Successfully", MessageBoxButton.OK, MessageBoxImage.Information);
                 else
                     WpfMessageBox.Show(WpfWindow, "The equipment code change has failed.", "Update failed", MessageBoxButton.OK, MessageBoxImage.Information);
@@ -143,10 +143,10 @@ namespace WelraBex.Modules.Equipment
 
         public override async Task<bool> OnClosingAsync()
         {
-            var x = await base.OnClosingAsync();
+            var canClose = await base.OnClosingAsync();
             if (_exitApplication)
                 await Task.Run(() => ShutdownProgram(WpfWindow));
-            return x;
+            return canClose;
         }
 
         public override async Task OnLoadedAsync(object passed)
