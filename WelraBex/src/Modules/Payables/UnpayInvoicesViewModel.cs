@@ -76,17 +76,17 @@ namespace WelraBex.Modules.Payables
 
             // Check if the selected journal has any cleared payments in it.
             // If it has, payments will still need to be uncleared before the journal can be unpaid.
-            int clearedPaymets = journalToDelete.JournalTransactions.Count(x => x.CheckCleared != null);
+            int clearedPayments = journalToDelete.JournalTransactions.Count(x => x.CheckCleared != null);
             // Refuse while any check in the journal is cleared; deleting its rows would leave
             // reconciled payments with nothing behind them.
-            if (clearedPaymets > 0)
+            if (clearedPayments > 0)
             {
                 // The busy indicator may still be showing, so it is hidden before the warning
                 // appears.
                 HideBusy(true);
 
                 WpfMessageBox.Show(WpfWindow,
-                    $"The selected journal contains {clearedPaymets} payment(s) that have been cleared.{System.Environment.NewLine}All cleared payments within the selected journal need to be unreconciled before it can be unpaid.",
+                    $"The selected journal contains {clearedPayments} payment(s) that have been cleared.{System.Environment.NewLine}All cleared payments within the selected journal need to be unreconciled before it can be unpaid.",
                     "Unpay Invoices Error", MessageBoxButton.OK, MessageBoxImage.Warning);
                 return;
             }
