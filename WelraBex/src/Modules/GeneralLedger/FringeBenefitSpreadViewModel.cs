@@ -273,12 +273,12 @@ public partial class FringeBenefitSpreadViewModel : GaltezaBaseViewModel
                 }
             }
 
-            string? creditAcount = fringePairTable.Rows.FirstOrDefault(fd => fd.KeyName.Equals("CreditAcct"))?.NPValue;
-            if (creditAcount is not null)
+            string? creditAccount = fringePairTable.Rows.FirstOrDefault(fd => fd.KeyName.Equals("CreditAcct"))?.NPValue;
+            if (creditAccount is not null)
             {
                 // CreditAcct is stored as seven '+'-separated segments, Acct1 through Acct7. This
                 // matches the format written in SetFringeValues.
-                string[] acctSegments = creditAcount.Split('+');
+                string[] acctSegments = creditAccount.Split('+');
                 GLAccts loadAcct = new GLAccts();
 
                 // look for the account Id
