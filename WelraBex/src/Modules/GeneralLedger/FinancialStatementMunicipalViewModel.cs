@@ -608,14 +608,14 @@ namespace WelraBex.Modules.GeneralLedger
                         {
                             if (glAcctsData?.GetGlAcctsFromId(accountid.GlAcctId) != null)
                             {
-                                var liabilitieitem = liabilityItems?.FirstOrDefault(fd => fd.GlAcctId == accountid.GlAcctId);
-                                if (liabilitieitem != null)
+                                var liabilityItem = liabilityItems?.FirstOrDefault(fd => fd.GlAcctId == accountid.GlAcctId);
+                                if (liabilityItem != null)
                                 {
-                                    balanceSheet[$"B{rownum}"].Text = liabilitieitem.DisplayAccount;
-                                    balanceSheet[$"C{rownum}"].Text = liabilitieitem.Name;
-                                    balanceSheet[$"D{rownum}"].Value2 = liabilitieitem.Amount;
+                                    balanceSheet[$"B{rownum}"].Text = liabilityItem.DisplayAccount;
+                                    balanceSheet[$"C{rownum}"].Text = liabilityItem.Name;
+                                    balanceSheet[$"D{rownum}"].Value2 = liabilityItem.Amount;
                                     balanceSheet[$"B{rownum}:F{rownum}"].CellStyle.Font.Size = 10;
-                                    liabilitieitem.IsUsed = true;
+                                    liabilityItem.IsUsed = true;
                                     rownum++;
                                 }
                             }
