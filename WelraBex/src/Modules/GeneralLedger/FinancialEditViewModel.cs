@@ -171,10 +171,10 @@ public partial class FinancialEditViewModel : GaltezaBaseViewModel
         if (SelectedLine.LineItems == null) { return; }
         var pgla = glAcctsData?.GetGlAcctsFromId(acctId);
         var glString = pgla?.Acct1;
-        var finFunddNum = SelectedFinancial?.Fund?.FundNumber;
+        var fundNumber = SelectedFinancial?.Fund?.FundNumber;
         // Only accounts whose first segment matches the financial's fund number may be added to a
         // balance sheet line.
-        if (glString != finFunddNum)
+        if (glString != fundNumber)
         {
             WpfMessageBox.Show(WpfWindow!,
                 $" Account does not exists in current fund. {Environment.NewLine} Please select a different account.",
