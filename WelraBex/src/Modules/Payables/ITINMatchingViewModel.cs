@@ -143,15 +143,15 @@ namespace WelraBex.Modules.Payables
 
                             var manualNameFormatted = string.Empty;
                             var Allowedchars = "-& ";
-                            foreach (var la in manualName)
+                            foreach (var ch in manualName)
                             {
-                                if (char.IsLetter(la) || char.IsDigit(la) || Allowedchars.Contains(la))
+                                if (char.IsLetter(ch) || char.IsDigit(ch) || Allowedchars.Contains(ch))
                                 {
                                     // Letters, digits, '-' and '&' are always appended. A space is
                                     // appended only after a kept non-space character, so leading
                                     // and repeated spaces are dropped.
-                                    if (char.IsWhiteSpace(la) is false || (manualNameFormatted.Length > 0 && char.IsWhiteSpace(manualNameFormatted[^1]) is false))
-                                        manualNameFormatted += la;
+                                    if (char.IsWhiteSpace(ch) is false || (manualNameFormatted.Length > 0 && char.IsWhiteSpace(manualNameFormatted[^1]) is false))
+                                        manualNameFormatted += ch;
                                 }
 
                                 // Output names are capped at 40 kept characters. Characters
@@ -354,22 +354,22 @@ namespace WelraBex.Modules.Payables
                 foreach (var t in VendTable.Rows)
                 {
                     var split = Array.Empty<string>();
-                    var buisness = false;
+                    var isBusiness = false;
                     if (string.IsNullOrEmpty(t.Vnd1099Name) is false && t.IsBusiness1099Name is true)
                     {
-                        buisness = true;
+                        isBusiness = true;
                     }
                     else if (string.IsNullOrEmpty(t.Vnd1099Name) && t.IsBusinessName is true)
                     {
-                        buisness = true;
+                        isBusiness = true;
                     }
 
-                    if (buisness is false)
+                    if (isBusiness is false)
                     {
                         split = string.IsNullOrEmpty(t.Vnd1099Name) is false ? t.Vnd1099Name.Split(" ") : t.VndName?.Split(" ");
                     }
 
-                    if (buisness)
+                    if (isBusiness)
                     {
                         t.BuisnessType = "Business";
                         t.Use1099Name = string.IsNullOrEmpty(t.Vnd1099Name) is false ? t.Vnd1099Name : t.VndName;
