@@ -408,10 +408,10 @@ public partial class ExportVendorPaymentsViewModel : GaltezaBaseViewModel
             }
 
             // Only rows with a parseable address are kept, and one email goes out per vendor code.
-            var passAmt = payments.Where(wh => IsValidEmailAddress(wh.VndEmail)).GroupBy(t => t.VndCode ?? string.Empty);
+            var paymentsByVendor = payments.Where(wh => IsValidEmailAddress(wh.VndEmail)).GroupBy(t => t.VndCode ?? string.Empty);
             MaxProgress = payments.Count - rmCnt;
 
-            foreach (var paymentGroup in passAmt)
+            foreach (var paymentGroup in paymentsByVendor)
             {
                 ct.ThrowIfCancellationRequested();
                 var transactionsList = paymentGroup.ToList();
