@@ -490,10 +490,10 @@ Where DueAmt <> 0 and EffDate <= '{EffDate?.ToString("yyyyMMdd", CultureInfo.Inv
             }
         }
 
-        foreach (var ppt in OpenInvoices)
+        foreach (var invoice in OpenInvoices)
         {
-            ppt.InvoiceLines = ppt.InvoiceLines?.OrderBy(ob => ob.SOEControlNbr).ToObservableCollection();
-            ppt.CalculateTotals();
+            invoice.InvoiceLines = invoice.InvoiceLines?.OrderBy(ob => ob.SOEControlNbr).ToObservableCollection();
+            invoice.CalculateTotals();
         }
         
         
