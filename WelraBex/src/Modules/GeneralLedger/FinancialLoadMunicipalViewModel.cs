@@ -35,16 +35,16 @@ namespace WelraBex.Modules.GeneralLedger
         /// </summary>
         int financialIdInUse;
 
-        int? diq;
+        int? _selectedYear;
 
         public int? SelectedYear
         {
-            get => diq;
+            get => _selectedYear;
             // Setting the year starts a reload of the grid on the calling thread; the list
             // matches the new year once that load finishes.
             set
             {
-                SetProperty(ref diq, value, nameof(SelectedYear));
+                SetProperty(ref _selectedYear, value, nameof(SelectedYear));
                 ResetGrid();
             }
         }
@@ -67,7 +67,7 @@ namespace WelraBex.Modules.GeneralLedger
             YearTable = new WahooTable<ValidYears>();
             // Starts on the system fiscal year so the first grid load shows the current year; null
             // falls back to the calendar year when loading.
-            diq = StaticData.SysFiscalYearStartDate?.Year;
+            _selectedYear = StaticData.SysFiscalYearStartDate?.Year;
             _financialList = new SynchronizedObservableCollection<Financials>();
         }
 
@@ -217,11 +217,11 @@ namespace WelraBex.Modules.GeneralLedger
                 FinancialList?.Clear();
                 foreach (var fund in _fundsTable.Rows)
                 {
-                    var ga = await CogMsdbHelpers.ResolveAccountLink(fund.AccountLink, WahooConnection);
+                    var fundAccount = await CogMsdbHelpers.ResolveAccountLink(fund.AccountLink, WahooConnection);
 
-                    if (ga is not null)
+                    if (fundAccount is not null)
                     {
-                        fund.FundNumber = ga.Acct1;
+                        fund.FundNumber = fundAccount.Acct1;
                     }
                     // Year 2025 with a fiscal start month of 7 gives a start of 7/1/2025.
                     var year = SelectedYear ?? DateTime.Now.Year;
@@ -230,13 +230,13 @@ namespace WelraBex.Modules.GeneralLedger
 
                     // Matching is by calendar year of the start date only, so at most the first
                     // financial for that fund and year is shown.
-                    var fda = FinancialTable.Rows.FirstOrDefault(fd => fd.FundId == fund.FundId && fd.FiscalYear.Year == yeardate.Year);
+                    var existingFinancial = FinancialTable.Rows.FirstOrDefault(fd => fd.FundId == fund.FundId && fd.FiscalYear.Year == yeardate.Year);
 
-                    if (fda is not null)
+                    if (existingFinancial is not null)
                     {
-                        fda.Fund = fund;
-                        fda.IsCreated = true;
-                        FinancialList?.Add(fda);
+                        existingFinancial.Fund = fund;
+                        existingFinancial.IsCreated = true;
+                        FinancialList?.Add(existingFinancial);
                     }
                     else
                     {
