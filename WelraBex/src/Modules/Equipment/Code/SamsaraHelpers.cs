@@ -235,19 +235,19 @@ public static class SamsaraHelpers {
          }
          // Only the newest fault-code snapshot for each vehicle is used, and earlier snapshots in
          // the window are ignored. DateTime.Parse throws on a time string it cannot read.
-         var maxFaultF = vehicleData.FaultCodes?.MaxBy(rw => DateTime.Parse(rw.Time));
-         if (maxFaultF == null) {
+         var latestFaultCodes = vehicleData.FaultCodes?.MaxBy(rw => DateTime.Parse(rw.Time));
+         if (latestFaultCodes == null) {
             continue;
          }
          // The snapshot time becomes the date stored on every fault taken from it.
-         if (!DateTime.TryParse(maxFaultF.Time, out DateTime faultDate)) {
+         if (!DateTime.TryParse(latestFaultCodes.Time, out DateTime faultDate)) {
             continue;
          }
 
          // OBDII fault codes
-         var obdFaultF = maxFaultF.Obdii?.DiagnosticTroubleCodes;
-         if (obdFaultF != null) {
-            foreach (var fault in obdFaultF) {
+         var obdTroubleCodes = latestFaultCodes.Obdii?.DiagnosticTroubleCodes;
+         if (obdTroubleCodes != null) {
+            foreach (var fault in obdTroubleCodes) {
                // Confirmed faults
                if (fault.ConfirmedDtcs != null) {
                   foreach (var dtc in fault.ConfirmedDtcs) {
@@ -327,9 +327,9 @@ public static class SamsaraHelpers {
          }
 
          // J1939 fault codes
-         var j1939FaultF = maxFaultF.J1939?.DiagnosticTroubleCodes;
-         if (j1939FaultF != null) {
-            foreach (var fault in j1939FaultF) {
+         var j1939TroubleCodes = latestFaultCodes.J1939?.DiagnosticTroubleCodes;
+         if (j1939TroubleCodes != null) {
+            foreach (var fault in j1939TroubleCodes) {
                // For J1939, the source address name is stored as the code. Entries without it are
                // skipped.
                if (!string.IsNullOrEmpty(fault.SourceAddressName)) {
