@@ -143,10 +143,10 @@ public partial class PurchaseOrdersViewModel : CogMaintBaseViewModel<POHeader>
 		// example after deletes or an out-of-range number such as 99 on a 4-line PO. It also
 		// resyncs OldLine so the next move starts from the committed position.
 		var i = 1;
-		foreach (var ob in CurrentItem.POLine.Rows.OrderBy(ob => ob.POLineNumber).ToList())
+		foreach (var line in CurrentItem.POLine.Rows.OrderBy(ob => ob.POLineNumber).ToList())
 		{
-			ob.POLineNumber = i++;
-			ob.OldLine = ob.POLineNumber;
+			line.POLineNumber = i++;
+			line.OldLine = line.POLineNumber;
 		}
 	}
 
@@ -994,10 +994,10 @@ public partial class PurchaseOrdersViewModel : CogMaintBaseViewModel<POHeader>
 				poh.VendorRecord = VendTable.Rows.FirstOrDefault(fd => fd.VndCode.Equals(poh.VendorCode, StringComparison.OrdinalIgnoreCase));
 			});
 			// The id 0 rows are the blank "none" choice in the vendor and address pickers.
-			var vd = new VendFile() { VendFileId = 0 };
-			VendTable.Rows.Insert(0, vd);
-			var ad = new Address() { AddressId = 0 };
-			AddressTable.Rows.Insert(0, ad);
+			var blankVendor = new VendFile() { VendFileId = 0 };
+			VendTable.Rows.Insert(0, blankVendor);
+			var blankAddress = new Address() { AddressId = 0 };
+			AddressTable.Rows.Insert(0, blankAddress);
 			AddressTable.Rows.SuppressChangeNotifications = false;
 			PoHeaderTable.Rows.SuppressChangeNotifications = false;
 			VendTable.Rows.SuppressChangeNotifications = false;
@@ -1248,11 +1248,11 @@ public partial class PurchaseOrdersViewModel : CogMaintBaseViewModel<POHeader>
 				{
 					// Make sure the tabbing goes back to the search page and close down the window.
 					// Remove the new record when doing this.
-					var nr = CurrentItem;
+					var newRecord = CurrentItem;
 					CurrentItem = null;
-					if (nr != null)
+					if (newRecord != null)
 					{
-						PoHeaderTable.Rows.Remove(nr);
+						PoHeaderTable.Rows.Remove(newRecord);
 					}
 
 					stayOnRecord = false;
