@@ -1084,9 +1084,9 @@ public partial class FixedAssetsViewModel : CogMaintBaseViewModel<FixedAss>
                 if (_fixedAssetsTable.Rows.FirstOrDefault(fd =>
                         fd.Code.Equals(param.Code) && fd.FixedAssId != param.FixedAssId) == null)
                 {
-                    var fail = await _fixedAssetsTable.PortalInterfaceCalls.ExecuteScalerAsync(
+                    var existingCode = await _fixedAssetsTable.PortalInterfaceCalls.ExecuteScalerAsync(
                         $"SELECT Code From FixedAss WHERE Code='{param.Code.Replace("'", "''")}'");
-                    if (fail == null) dupKey = false;
+                    if (existingCode == null) dupKey = false;
                 }
 
                 if (dupKey)
