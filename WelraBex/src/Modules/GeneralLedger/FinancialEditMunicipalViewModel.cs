@@ -694,26 +694,26 @@ public partial class FinancialEditMunicipalViewModel : GaltezaBaseViewModel
 
         // The twelve monthly percentages are forced to total 100. Sum ignores null months, so a
         // null counts as 0 here.
-        var extra = arr.Sum();
+        var total = arr.Sum();
         var j1 = 11;
         // Months are zeroed from the last one backwards until the total is 100 or less. For
         // example, 10 in every month totals 120, so months 12 and 11 become 0 and the total drops
         // to 100.
-        while (extra > 100)
+        while (total > 100)
         {
             arr[j1] = 0;
             j1 -= 1;
-            extra = arr.Sum();
+            total = arr.Sum();
         }
 
         // if less than 100, adjust last non zero value
-        if (extra != 100)
+        if (total != 100)
         {
             if (j1 < 11)
                 j1 += 1;
             // Adding to a null month leaves it null, because lifted decimal addition with null
             // yields null.
-            arr[j1] += 100 - extra;
+            arr[j1] += 100 - total;
         }
 
         for (var j = 0; j < 12; j++)
@@ -1009,10 +1009,10 @@ public partial class FinancialEditMunicipalViewModel : GaltezaBaseViewModel
                 // compare against it.
                 foreach (var fund in funds.Rows)
                 {
-                    var tempgla = await CogMsdbHelpers.ResolveAccountLink(fund.AccountLink, WahooConnection);
+                    var fundAccount = await CogMsdbHelpers.ResolveAccountLink(fund.AccountLink, WahooConnection);
 
-                    if (tempgla != null)
-                        fund.FundNumber = tempgla.Acct1;
+                    if (fundAccount != null)
+                        fund.FundNumber = fundAccount.Acct1;
                 }
 
                 SelectedFinancial.Fund = funds.Rows.FirstOrDefault();
