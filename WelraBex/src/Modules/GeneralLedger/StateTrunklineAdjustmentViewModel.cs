@@ -119,9 +119,9 @@ namespace WelraBex.Modules.GeneralLedger
 
                 // Only keys matched below are used; unknown keys are ignored, and a later
                 // duplicate key overwrites an earlier one.
-                using var tmpNP = await NamedPairController.GetSection(NpSection, WahooConnection);
+                using var namedPairs = await NamedPairController.GetSection(NpSection, WahooConnection);
 
-                foreach (var np in tmpNP.Rows)
+                foreach (var np in namedPairs.Rows)
                 {
                     if (np.KeyName == "FiscalYear")
                     {
