@@ -214,7 +214,7 @@ namespace WelraBex.Modules.GeneralLedger
                 ShowBusy("Saving changes to Job Type.");
                 // The code as first read, used to allow a new record to keep a code that matches
                 // its own stored value.
-                var tmpOriginalAccount = param?.WahooOrigdata?[0] as string;
+                var originalCode = param?.WahooOrigdata?[0] as string;
                 if (param == null || !ValidateRecord(param))
                 {
                     HideBusy();
@@ -236,7 +236,7 @@ namespace WelraBex.Modules.GeneralLedger
                 {
                     if (await CheckIfItemExistsAsync(param.JobTypeCode, DataTypesToVerify.JobTypeCode, WahooConnection, WpfWindow, true, false))
                     {
-                        if (!param.JobTypeCode.Equals(tmpOriginalAccount, StringComparison.OrdinalIgnoreCase))
+                        if (!param.JobTypeCode.Equals(originalCode, StringComparison.OrdinalIgnoreCase))
                         {
                             WpfMessageBox.Show(WpfWindow, "There is already a job using the same code." + Environment.NewLine + "Please make sure that the job code is unique.",
                                 "Duplicate job code", icon: MessageBoxImage.Warning);
