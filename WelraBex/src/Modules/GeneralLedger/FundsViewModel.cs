@@ -355,7 +355,7 @@ namespace WelraBex.Modules.GeneralLedger
                 return false;
             }
 
-            var retVar = true;
+            var isValid = true;
             // The length limit applies only when AccountControlSet is loaded. With null settings
             // the lifted comparison is false, so the check is skipped.
             if (string.IsNullOrEmpty(param.FundNumber) || !param.FundNumber.IsValidCode() ||
@@ -364,7 +364,7 @@ namespace WelraBex.Modules.GeneralLedger
                 // Field names are collected for the save error message, and the caller clears the
                 // list after showing it.
                 _invalidFields += "Fund Number";
-                retVar = false;
+                isValid = false;
             }
 
             if (string.IsNullOrEmpty(param.Description))
@@ -375,10 +375,10 @@ namespace WelraBex.Modules.GeneralLedger
                 }
                     
                 _invalidFields += "Description";
-                retVar = false;
+                isValid = false;
             }
 
-            return retVar;
+            return isValid;
         }
         
         public override bool CheckIfWahooRecordHasPendingChanges(WahooRecord record)
