@@ -276,15 +276,15 @@ public partial class CallLogViewModel : CogMaintBaseViewModel<CallLog>
         {
             // The current road and segment are found again in the new lists. A road that was
             // removed while the dialog was open falls back to 0, and its segment is then cleared.
-            var ro = RoadNamesTable.Rows.FirstOrDefault(fd => fd.CogRoadID == holdRoadNameId);
-            CurrentItem.CallRoadNameID = ro?.CogRoadID ?? 0;
+            var road = RoadNamesTable.Rows.FirstOrDefault(fd => fd.CogRoadID == holdRoadNameId);
+            CurrentItem.CallRoadNameID = road?.CogRoadID ?? 0;
 
-            CurrentItem.RoadName = ro;
+            CurrentItem.RoadName = road;
 
             if (CurrentItem.CallRoadNameID > 0)
             {
-                var ser = ro?.RoadSegmentsTable?.Rows.FirstOrDefault(fd => fd.CogSegmentID == holdRoadSegmentId);
-                CurrentItem.CallRoadSegmentID = ser?.CogSegmentID ??0;
+                var segment = road?.RoadSegmentsTable?.Rows.FirstOrDefault(fd => fd.CogSegmentID == holdRoadSegmentId);
+                CurrentItem.CallRoadSegmentID = segment?.CogSegmentID ??0;
 
                 if(CurrentItem.CallRoadSegmentID > 0)
                     CurrentItem.WahooModified = state;
