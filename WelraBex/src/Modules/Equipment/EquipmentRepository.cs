@@ -41,14 +41,14 @@ namespace WelraBex.Modules.Equipment
                                 var index = line.IndexOf('=');
                                 var value = line.Substring(index + 1).Trim();
                                 var key = (lastStart ?? string.Empty).ToLower();
-                                decimal tempValue;
+                                decimal rate;
 
                                 // The surrounding double quotes are removed before the value is
                                 // parsed.
                                 if (value.StartsWith('\"') && value.EndsWith('\"'))
                                     value = value.Substring(1, value.Length - 1 - 1);
-                                tempValue = Convert.ToDecimal(value);
-                                rentalRates.Add(key, tempValue);
+                                rate = Convert.ToDecimal(value);
+                                rentalRates.Add(key, rate);
                             }
                         }
                     }
@@ -69,11 +69,11 @@ namespace WelraBex.Modules.Equipment
                                 vin = vals[0];
                             if (vals.Length > 1)
                                 amt = vals[1];
-                            decimal tempValue = 0.00M;
+                            decimal rate = 0.00M;
                             if (!string.IsNullOrEmpty(amt))
-                                tempValue = Convert.ToDecimal(amt);
+                                rate = Convert.ToDecimal(amt);
                             // A duplicate key throws, and so does an amount that is not a number.
-                            rentalRates.Add(vin, tempValue);
+                            rentalRates.Add(vin, rate);
                         }
                     }
                 }
@@ -112,11 +112,11 @@ namespace WelraBex.Modules.Equipment
                             vin = vals[0];
                         if (vals.Length > 1)
                             amt = vals[1];
-                        decimal tempValue = 0.00M;
+                        decimal rate = 0.00M;
                         if (!string.IsNullOrEmpty(amt))
-                            tempValue = Convert.ToDecimal(amt);
+                            rate = Convert.ToDecimal(amt);
                         // A key with no amount is stored as 0. A repeated key throws.
-                        rentalRates.Add(vin, tempValue);
+                        rentalRates.Add(vin, rate);
                     }
                 }
                 sr.Close();
