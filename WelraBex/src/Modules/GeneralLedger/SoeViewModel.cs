@@ -440,10 +440,9 @@ namespace WelraBex.Modules.GeneralLedger
 
                 foreach (var row in _soeRfTable.Rows)
                 {
-                    var rf = row;
                     // A null Required value is set to false on the loaded row. The row is then
                     // marked Existing so this default does not show up as an unsaved change.
-                    bool? isSetNullToFalse = rf.Required == null ? rf.Required = false : rf.Required;
+                    bool? isSetNullToFalse = row.Required == null ? row.Required = false : row.Required;
 
                     row.WahooModified = WahooRecordStatus.Existing;
                 }
@@ -570,8 +569,7 @@ namespace WelraBex.Modules.GeneralLedger
                 await soe.ReferenceTable.PrepareWahooQueryAndReadResults($"select * from {nameof(GLsoeRf)} where Soe='{soe.SOE?.Replace("'", "''")}'");
                 foreach (var field in soe.ReferenceTable.Rows)
                 {
-                    var rf = field;
-                    bool? isSetNullToFalse = rf.Required == null ? rf.Required = false : rf.Required;
+                    bool? isSetNullToFalse = field.Required == null ? field.Required = false : field.Required;
 
                     field.WahooModified = WahooRecordStatus.Existing;
                 }
