@@ -176,20 +176,20 @@ public class Form1099NECEFile
 
         str = str.Trim();
 
-        // This is a string rather than a StringBuilder, and sb[^1] reads the last kept character.
-        var sb = string.Empty;
+        // result[^1] reads the last kept character.
+        var result = string.Empty;
         foreach (var x in str)
         {
             // The second condition blocks a space while the result is empty or already ends in
             // whitespace. For example, "A  &  B" becomes "A & B".
             if ((char.IsLetter(x) || (allowNum && char.IsDigit(x)) || allowedSymbols.Contains(x)) &&
-                (!char.IsWhiteSpace(x) || (sb.Length > 0 && !char.IsWhiteSpace(sb[^1])))) sb += x;
+                (!char.IsWhiteSpace(x) || (result.Length > 0 && !char.IsWhiteSpace(result[^1])))) result += x;
 
             // The cut happens after sanitising, so the limit counts kept characters only. A
             // trailing space left by the cut is removed by the final Trim.
-            if (sb.Length == maxLength) break;
+            if (result.Length == maxLength) break;
         }
 
-        return sb.Trim();
+        return result.Trim();
     }
 }
