@@ -636,7 +636,7 @@ public partial class FinancialStatementViewModel(ILogger<FinancialStatementViewM
 			// Sheet layout comes from the financial's BalanceSheetTable. Its LineCategory values
 			// use the same A/L/F/E split as the ledger types above.
 			var sheetassetrows = fdbs.BalanceSheetTable.Rows.Where(wh => wh.LineCategory.ToUpper() == "A").ToList();
-			var sheetlialityrows = fdbs.BalanceSheetTable.Rows.Where(wh => wh.LineCategory.ToUpper() == "L").ToList();
+			var sheetliabilityrows = fdbs.BalanceSheetTable.Rows.Where(wh => wh.LineCategory.ToUpper() == "L").ToList();
 			var sheetfundbalancerows = fdbs.BalanceSheetTable.Rows.Where(wh => wh.LineCategory.ToUpper() == "F" || wh.LineCategory.ToUpper() == "E").ToList();
 			foreach (var sheet in sheetassetrows)
 			{
@@ -752,7 +752,7 @@ public partial class FinancialStatementViewModel(ILogger<FinancialStatementViewM
 			balsheet[$"A{currentrow}"].CellStyle.Font.Bold = true;
 			currentrow++;
 			balrowctr = currentrow;
-			foreach (var sheet in sheetlialityrows)
+			foreach (var sheet in sheetliabilityrows)
 			{
 				if (sheet.LineItems is not null)
 				{
