@@ -98,11 +98,11 @@ namespace WelraBex.Modules.GeneralLedger
                             // A higher-level account is accepted if at least one bottom-level
                             // child matches the same rule.
                             glAcctData.GetLevelChildren(acct, AppSettings.SysNumberOfAccountLevelsUsed, ref subs, false);
-                            foreach (var l in subs)
+                            foreach (var child in subs)
                             {
-                                if (l != null && (string.Equals(l.AcctType, line.LineCategory, StringComparison.OrdinalIgnoreCase) ||
-                                          (allowsExpenseOrFixedAsset && (string.Equals(l.AcctType, "E", StringComparison.OrdinalIgnoreCase) ||
-                                                                         string.Equals(l.AcctType, "F", StringComparison.OrdinalIgnoreCase)))))
+                                if (child != null && (string.Equals(child.AcctType, line.LineCategory, StringComparison.OrdinalIgnoreCase) ||
+                                          (allowsExpenseOrFixedAsset && (string.Equals(child.AcctType, "E", StringComparison.OrdinalIgnoreCase) ||
+                                                                         string.Equals(child.AcctType, "F", StringComparison.OrdinalIgnoreCase)))))
                                 {
                                     ok = true;
                                     break;
@@ -122,9 +122,9 @@ namespace WelraBex.Modules.GeneralLedger
                 nameof(Budget));
             BudgetTable.Rows.SuppressChangeNotifications = false;
 
-            foreach (var t in BudgetTable.Rows)
+            foreach (var budget in BudgetTable.Rows)
             {
-                var account = glAcctData?.GetGlAcctsFromId(t.GlAcctId);
+                var account = glAcctData?.GetGlAcctsFromId(budget.GlAcctId);
                 if (account == null)
                     continue;
 
@@ -133,10 +133,10 @@ namespace WelraBex.Modules.GeneralLedger
                 if (!IsAnyType(account, "X") && !IsAnyType(account, "R"))
                     continue;
 
-                t.DisplayAccount = account.DisplayAccount;
-                t.Account = account;
+                budget.DisplayAccount = account.DisplayAccount;
+                budget.Account = account;
 
-                t.Name = account.AcctName;
+                budget.Name = account.AcctName;
                 // An empty account name falls back to the nearest named ancestor, up to three
                 // levels up.
                 if (string.IsNullOrEmpty(account.AcctName))
@@ -145,19 +145,19 @@ namespace WelraBex.Modules.GeneralLedger
                     if (p != null)
                     {
                         if (!string.IsNullOrEmpty(p.AcctName))
-                            t.Name = p.AcctName;
+                            budget.Name = p.AcctName;
                         else
                         {
                             var gp = p.Parent;
                             if (gp != null)
                             {
                                 if (!string.IsNullOrEmpty(gp.AcctName))
-                                    t.Name = gp.AcctName;
+                                    budget.Name = gp.AcctName;
                                 else
                                 {
                                     var ggp = gp.Parent;
                                     if (ggp != null && !string.IsNullOrEmpty(ggp.AcctName))
-                                        t.Name = ggp.AcctName;
+                                        budget.Name = ggp.AcctName;
                                 }
                             }
                         }
@@ -166,7 +166,7 @@ namespace WelraBex.Modules.GeneralLedger
 
                 // DisplayType comes from the row's IsExpense flag, not from the account type
                 // checked above.
-                t.DisplayType = t.IsExpense ? "X" : "R";
+                budget.DisplayType = budget.IsExpense ? "X" : "R";
             }
         }
 
@@ -180,12 +180,12 @@ namespace WelraBex.Modules.GeneralLedger
                 // A disposed line has null LineItems and keeps its existing XML.
                 if (row.LineItems == null) continue;
 
-                var gl = row.LineItems.Select(glAcct => glAcct.GlAcctId).ToList();
+                var accountIds = row.LineItems.Select(glAcct => glAcct.GlAcctId).ToList();
                 System.Text.StringBuilder sb = new();
                 var xmlWriterSettings = new XmlWriterSettings { Async = true };
                 await using (var xw = XmlWriter.Create(sb, xmlWriterSettings))
                 {
-                    xs.Serialize(xw, gl);
+                    xs.Serialize(xw, accountIds);
                 }
 
                 // Trim removes surrounding whitespace from the serialized XML before it is stored.
