@@ -329,7 +329,7 @@ public partial class FinancialEditViewModel : GaltezaBaseViewModel
 
             // The order of the month boxes must match T1..T12 within each column group, because
             // ApplyTrendValue indexes them by position.
-            var ap = new string[] { M1 ?? string.Empty, M2 ?? string.Empty, M3 ?? string.Empty, M4 ?? string.Empty,
+            var monthTexts = new string[] { M1 ?? string.Empty, M2 ?? string.Empty, M3 ?? string.Empty, M4 ?? string.Empty,
                                     M5 ?? string.Empty, M6 ?? string.Empty, M7 ?? string.Empty, M8 ?? string.Empty,
                                     M9 ?? string.Empty, M10 ?? string.Empty, M11 ?? string.Empty, M12 ?? string.Empty};
 
@@ -349,17 +349,17 @@ public partial class FinancialEditViewModel : GaltezaBaseViewModel
                 switch (cell.Column.MappingName)
                 {
                     case "LaborAmt":
-                        ApplyTrendValue(row, 0, ap); break;
+                        ApplyTrendValue(row, 0, monthTexts); break;
                     case "EquipAmt":
-                        ApplyTrendValue(row, 12, ap); break;
+                        ApplyTrendValue(row, 12, monthTexts); break;
                     case "MatAmt":
-                        ApplyTrendValue(row, 24, ap); break;
+                        ApplyTrendValue(row, 24, monthTexts); break;
                     case "VchAmt":
-                        ApplyTrendValue(row, 36, ap); break;
+                        ApplyTrendValue(row, 36, monthTexts); break;
                     case "MiscAmt":
-                        ApplyTrendValue(row, 48, ap); break;
+                        ApplyTrendValue(row, 48, monthTexts); break;
                     case "BudgetAmt":
-                        ApplyTrendValue(row, 60, ap); break;
+                        ApplyTrendValue(row, 60, monthTexts); break;
                 }
             }
 
@@ -572,24 +572,24 @@ public partial class FinancialEditViewModel : GaltezaBaseViewModel
         if (columnName.ToUpper() == "LINENUM")
         {
             rowData.LineNumberToChange = true;
-            SynchronizedObservableCollection<FdBudget>? bl1 = null;
-            if (SelectedMainTab == 0) { bl1 = BudgetRevenueList; }
-            if (SelectedMainTab == 1) { bl1 = BudgetExpenseList; }
-            if (bl1 == null) return;
+            SynchronizedObservableCollection<FdBudget>? budgetLines = null;
+            if (SelectedMainTab == 0) { budgetLines = BudgetRevenueList; }
+            if (SelectedMainTab == 1) { budgetLines = BudgetExpenseList; }
+            if (budgetLines == null) return;
             // Rows are re-sorted so the edited row goes before its equal-numbered neighbour when
             // moved up, and after it when moved down. Lines are then renumbered 1..n with no gaps
             // or duplicates.
             if (rowData!.LineNum < rowData.OldLine)
-                bl1 = bl1.OrderBy(ob => ob.LineNum).ThenByDescending(tb => tb.LineNumberToChange)
+                budgetLines = budgetLines.OrderBy(ob => ob.LineNum).ThenByDescending(tb => tb.LineNumberToChange)
                     .ToWahooObservableCollection();
             else
-                bl1 = bl1.OrderBy(ob => ob.LineNum).ThenBy(tb => tb.LineNumberToChange)
+                budgetLines = budgetLines.OrderBy(ob => ob.LineNum).ThenBy(tb => tb.LineNumberToChange)
                     .ToWahooObservableCollection();
             var i = 1;
-            foreach (var b in bl1)
+            foreach (var budgetLine in budgetLines)
             {
-                b.LineNum = i++;
-                b.LineNumberToChange = false;
+                budgetLine.LineNum = i++;
+                budgetLine.LineNumberToChange = false;
             }
 
             // The renumbered order is put back into the bound list so the grid shows the new
