@@ -390,10 +390,10 @@ namespace WelraBex.Modules.GeneralLedger
                                                 row.IsOriginal = true;
                                                 row.IsExpense = budgetline.IsExpense;
                                                 row.LineNum = budgetline.LineNum;
-                                                var sm = fdbslastyear.BudgetTable.Rows
+                                                var adjustmentsTotal = fdbslastyear.BudgetTable.Rows
                                                     .Where(wh => wh.GlAcctId == budgetline.GlAcctId && !wh.IsOriginal)
                                                     .Sum(sm => sm.BudgetAmt);
-                                                row.BudgetAmt = budgetline.BudgetAmt + sm;
+                                                row.BudgetAmt = budgetline.BudgetAmt + adjustmentsTotal;
                                                 // For expense lines in detail mode, the amount is
                                                 // rebuilt from the five component amounts. This
                                                 // replaces the summed total above, so the added
