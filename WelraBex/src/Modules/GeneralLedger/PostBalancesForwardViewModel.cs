@@ -403,8 +403,8 @@ public partial class PostBalancesForwardViewModel : GaltezaBaseViewModel {
 			balanceForwardJournal._journalTable.Rows.Clear();
 			balanceForwardJournal.Description = BfJournalDescription;
 
-			foreach (var t in outstandingBalances.Rows.Where(wh => wh.Amount.GetValueOrDefault() != decimal.Zero)) {
-				MakeBalanceForward(balanceForwardJournal, t, NewYearEffDate.Date).AcctId = _glAcctData?.GetAccountId(t.Acct1, t.Acct2, t.Acct3, t.Acct4, t.Acct5, t.Acct6, t.Acct7, t.Acct8);
+			foreach (var balance in outstandingBalances.Rows.Where(wh => wh.Amount.GetValueOrDefault() != decimal.Zero)) {
+				MakeBalanceForward(balanceForwardJournal, balance, NewYearEffDate.Date).AcctId = _glAcctData?.GetAccountId(balance.Acct1, balance.Acct2, balance.Acct3, balance.Acct4, balance.Acct5, balance.Acct6, balance.Acct7, balance.Acct8);
 			}
 		}
 	}
