@@ -366,11 +366,11 @@ public partial class CreateVendorAchFileViewModel : GaltezaBaseViewModel
                 // into a debit against the company's own account.
                 if (selectedBankAccountInfo.IncludeCreditEntry.GetValueOrDefault())
                 {
-                    var ent = new AchTrans
+                    var offsetEntry = new AchTrans
                     {
                         GroupedAmount = SelectedTransForAch.Sum(rw => ((AchTrans)rw).GroupedAmount) * offsetSign
                     };
-                    achTranList.Add(ent);
+                    achTranList.Add(offsetEntry);
                 }
 
                 foreach (var tr in achTranList)
