@@ -151,9 +151,8 @@ public partial class Form1099ViewModel : GaltezaBaseViewModel
                 case "MISC":
                     if (SelectedMiscVendors != null)
                     {
-                        foreach (var v in SelectedMiscVendors.Cast<VendorWithTotal>())
+                        foreach (var vendor in SelectedMiscVendors.Cast<VendorWithTotal>())
                         {
-                            var vendor = v;
                             // A vendor with this flag at 0 gets neither a PDF nor an email.
                             if (vendor.Vnd1099PrintEmailFlag == 0)
                             {
@@ -240,9 +239,8 @@ public partial class Form1099ViewModel : GaltezaBaseViewModel
                 case "NEC":
                     if (SelectedNecVendors != null)
                     {
-                        foreach (var v in SelectedNecVendors.Cast<VendorWithTotal>())
+                        foreach (var vendor in SelectedNecVendors.Cast<VendorWithTotal>())
                         {
-                            var vendor = v;
                             if (vendor.Vnd1099PrintEmailFlag == 0)
                             {
                                 continue;
@@ -420,7 +418,7 @@ public partial class Form1099ViewModel : GaltezaBaseViewModel
                     // checked.
                     if (SelectedMiscVendors != null)
                     {
-                        foreach (var v in SelectedMiscVendors.Cast<VendorWithTotal>())
+                        foreach (var vendor in SelectedMiscVendors.Cast<VendorWithTotal>())
                         {
                             // Page 0 is imported again for each vendor, so the page count equals
                             // the number of vendors. For example, 12 vendors give a 12-page PDF.
@@ -429,7 +427,7 @@ public partial class Form1099ViewModel : GaltezaBaseViewModel
                                 importedPage.Section.PageSettings.Size = PdfPageSize.Letter;
                                 // A fill failure returns before anything is saved, so no temp PDF
                                 // or zip is produced.
-                                if (Generate1099Misc(importedPage, v, 0f, 0f) == false)
+                                if (Generate1099Misc(importedPage, vendor, 0f, 0f) == false)
                                 {
                                     return;
                                 }
@@ -441,12 +439,12 @@ public partial class Form1099ViewModel : GaltezaBaseViewModel
                 case "NEC":
                     if (SelectedNecVendors != null)
                     {
-                        foreach (var v in SelectedNecVendors.Cast<VendorWithTotal>())
+                        foreach (var vendor in SelectedNecVendors.Cast<VendorWithTotal>())
                         {
                             if (doc.ImportPage(docTemplate, 0) is not PdfPage importedPage) continue;
                             {
                                 importedPage.Section.PageSettings.Size = PdfPageSize.Letter;
-                                if (Generate1099Nec(importedPage, v, 0f, 0f) == false)
+                                if (Generate1099Nec(importedPage, vendor, 0f, 0f) == false)
                                 {
                                     return;
                                 }
