@@ -483,8 +483,7 @@ public partial class FixedAssetsViewModel : CogMaintBaseViewModel<FixedAss>
                 // Allows a difference of 0.3 percent. Example: a calculated start of 10,000
                 // accepts a stored value from 9,970 to 10,030.
                 var errorTolerance = Math.Abs(starting) * 0.003m;
-                var starting2= starting;
-                if (Math.Abs(starting2 - CurrentItem?.StartDepr ?? 0) > errorTolerance )
+                if (Math.Abs(starting - CurrentItem?.StartDepr ?? 0) > errorTolerance )
                 {
                     if (CurrentItem?.StartDepr != 0.00m)
                     {
