@@ -763,11 +763,11 @@ public partial class PayablesPostViewModel : CogPostBaseViewModel
                 // each fund's number is then filled from Acct1 of its linked account.
                 await _glAcctData.LoadDataAsync(WahooConnection!, false);
 
-                foreach (var fr in FundsTable.Rows)
+                foreach (var fund in FundsTable.Rows)
                 {
-                    var glAcct = _glAcctData.GetGlAcctsFromId(fr.AccountLink);
+                    var glAcct = _glAcctData.GetGlAcctsFromId(fund.AccountLink);
                     if (glAcct is not null)
-                        fr.FundNumber = glAcct.Acct1;
+                        fund.FundNumber = glAcct.Acct1;
                 }
             }
             
