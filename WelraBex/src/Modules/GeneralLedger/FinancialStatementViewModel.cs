@@ -618,19 +618,19 @@ public partial class FinancialStatementViewModel(ILogger<FinancialStatementViewM
 			balsheet["A1:E3"].CellStyle.VerticalAlignment = ExcelVAlign.VAlignCenter;
 			balsheet["A1:E3"].CellStyle.Font.Bold = true;
 			// The cast assumes EndDate was filled by line 151 or 152.
-			var q = GetQueryStringForBalanceSheet(AppSettings.SysNumberOfAccountLevelsUsed, fiscalYear, (DateTime)EndDate);
+			var balanceSheetQuery = GetQueryStringForBalanceSheet(AppSettings.SysNumberOfAccountLevelsUsed, fiscalYear, (DateTime)EndDate);
 			var balancesheetbalances = new WahooTable<BalanceSheetLineItem>(WahooConnection)
 			{
 				UserId = StaticData.GaltezaUserId
 			};
-			await balancesheetbalances.PrepareWahooQueryAndReadResults(q);
+			await balancesheetbalances.PrepareWahooQueryAndReadResults(balanceSheetQuery);
 			var bsassetsRows = balancesheetbalances.Rows.Where(wh => wh?.Type?.ToUpper() == "A").ToList();
 			var bsLiabilityRows = balancesheetbalances.Rows.Where(wh => wh?.Type?.ToUpper() == "L").ToList();
 			// Type F and type E both count as equity/fund balance.
 			var bsFundBalanceRows = balancesheetbalances.Rows.Where(wh => wh?.Type?.ToUpper() == "F" || wh?.Type?.ToUpper() == "E").ToList();
 			currentrow = 4;
 			int balrowctr = currentrow;
-			int asset_t_row = 0, liab_t_row = 0, fount_t_row = 0;
+			int asset_t_row = 0, liab_t_row = 0, fund_t_row = 0;
 			int unassignedbegin = 0;
 			decimal net_amount = 0;
 			// Sheet layout comes from the financial's BalanceSheetTable. Its LineCategory values
@@ -917,7 +917,7 @@ public partial class FinancialStatementViewModel(ILogger<FinancialStatementViewM
 				}
 
 			}
-			fount_t_row = currentrow;
+			fund_t_row = currentrow;
 			if (UseUnassignedAccounts)
 			{
 				balsheet[$"B{currentrow}"].Text = "Unassigned Equity/Funds";
@@ -940,7 +940,7 @@ public partial class FinancialStatementViewModel(ILogger<FinancialStatementViewM
 				{
 					balsheet[$"B{unassignedbegin}:F{currentrow - 1}"].Group(ExcelGroupBy.ByRows);
 					balsheet[$"B{unassignedbegin}:F{currentrow - 1}"].CollapseGroup(ExcelGroupBy.ByRows);
-					balsheet[$"D{fount_t_row}"].Formula = $"=SUM(D{unassignedbegin}:D{currentrow - 1})";
+					balsheet[$"D{fund_t_row}"].Formula = $"=SUM(D{unassignedbegin}:D{currentrow - 1})";
 				}
 			}
 			balsheet[$"D{currentrow}"].Borders[ExcelBordersIndex.EdgeTop].LineStyle = ExcelLineStyle.Dotted;
@@ -948,11 +948,11 @@ public partial class FinancialStatementViewModel(ILogger<FinancialStatementViewM
 			balsheet[$"C{currentrow}"].CellStyle.Font.Bold = true;
 			balsheet[$"D{currentrow}"].Formula = $"=SUM(D{balrowctr}:D{currentrow-1})/2";
 			balsheet[$"D{currentrow}"].CellStyle.Font.Bold = true;
-			fount_t_row = currentrow;
+			fund_t_row = currentrow;
 			currentrow += 2;
 			balsheet[$"C{currentrow}"].Text = "Balance Sheet Difference";
 			// Adds the three section totals into one cell.
-			balsheet[$"D{currentrow}"].Formula = $"=D{asset_t_row}+D{liab_t_row}+D{fount_t_row}";
+			balsheet[$"D{currentrow}"].Formula = $"=D{asset_t_row}+D{liab_t_row}+D{fund_t_row}";
 			balsheet[$"C{currentrow}:D{currentrow}"].CellStyle.Font.Bold = true;
 			balsheet[$"D4:D{balsheet.Rows.Length}"].NumberFormat = "_(* #,##0.00_);_(* (#,##0.00);_(* \"-\"??_);_(@_)";
 			balsheet.UsedRange.AutofitColumns();
