@@ -119,8 +119,7 @@ namespace WelraBex.Modules.GeneralLedger
                         return;
                 }
 
-                var windowparent = WpfWindow;
-                if (WpfMessageBox.Show(windowparent, $" It is a lot of work to setup a years financials.{Environment.NewLine} Are you determined to clear all the settings for fund {SelectedFund.Fund?.FundNumber} for year {SelectedFund.FiscalYear.ToShortDateString()}", "Confirm Fiscal Year Selected", MessageBoxButton.YesNo, MessageBoxImage.Question) == MessageBoxResult.Yes)
+                if (WpfMessageBox.Show(WpfWindow, $" It is a lot of work to setup a years financials.{Environment.NewLine} Are you determined to clear all the settings for fund {SelectedFund.Fund?.FundNumber} for year {SelectedFund.FiscalYear.ToShortDateString()}", "Confirm Fiscal Year Selected", MessageBoxButton.YesNo, MessageBoxImage.Question) == MessageBoxResult.Yes)
                 {
                     try
                     {
