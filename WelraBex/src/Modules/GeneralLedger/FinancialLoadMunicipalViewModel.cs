@@ -300,7 +300,7 @@ namespace WelraBex.Modules.GeneralLedger
 
                 foreach (var year in FinancialTable.Rows)
                 {
-                    var year2 = YearTable.Rows.FirstOrDefault(fd => fd.Year == year.FiscalYear.Year);
+                    var listedYear = YearTable.Rows.FirstOrDefault(fd => fd.Year == year.FiscalYear.Year);
                     // A fiscal year that ends in the next calendar year is labelled by its end
                     // year: a start of 7/1/2025 ends 6/30/2026 and shows 2026, while 1/1/2025
                     // stays 2025.
@@ -315,7 +315,7 @@ namespace WelraBex.Modules.GeneralLedger
                     
                     // Years that have financials but no GLTrans entries are added so they can
                     // still be picked.
-                    if (year2 is null)
+                    if (listedYear is null)
                     {
                         var vy = new ValidYears() { Year = year.FiscalYear.Year };
                         YearTable.Rows.Add(vy);
