@@ -501,12 +501,12 @@ Where DueAmt <> 0 and EffDate <= '{EffDate?.ToString("yyyyMMdd", CultureInfo.Inv
         // Notifications are suppressed during the bulk read and turned on again after it. If the
         // query throws, they stay off.
         CreditBalancesTable.Rows.SuppressChangeNotifications = true;
-        var query2 =
+        var creditBalancesQuery =
             "select * from (select MIN(InvoiceDate) AS InvoiceDate, MAX(InvoiceNbr) AS InvoiceNbr, CustomerCode, sum(Balance) as DueAmount, SOEControlNbr, ISNULL(Max(TransactionId), -1) as TransactionId, JobTypeCode, Acct1, Acct2, Acct3,Acct4, Acct5, Acct6,Acct7,Acct8 from (select MIN(InvoiceDate) AS InvoiceDate, MAX(InvoiceNbr) AS InvoiceNbr, CustomerCode, sum(Amount) as Balance, SOEControlNbr, MAX(case when soe='ARI' THEN TransactionId ELSE ISNULL(ReferenceId, -1) END) as TransactionId, JobTypeCode, Acct1, Acct2, Acct3, Acct4, Acct5, Acct6, Acct7, Acct8 from GLTrans where soe in ('ari', 'arp') and soetype = 'AR' Group by SOEControlNbr, CustomerCode, JobTypeCode, Acct1, Acct2, Acct3,Acct4, Acct5, Acct6,Acct7,Acct8) as j Group by SOEControlNbr, CustomerCode, JobTypeCode, Acct1, Acct2, Acct3,Acct4, Acct5, Acct6,Acct7,Acct8) as I " +
             "LEFT JOIN (SELECT CustomerCode, CustomerName FROM Customers) AS Cust on Cust.CustomerCode = I.CustomerCode " +
             "where DueAmount < 0 AND SOEControlNbr in (SELECT SOEControlNbr FROM gltrans WHERE SOE IN ('ARI', 'ARP') AND SOEType='AR' GROUP BY SOEControlNbr, CustomerCode HAVING SUM(Amount) < 0) " +
             "order by InvoiceDate, SOEControlNbr";
-        await CreditBalancesTable.PrepareWahooQueryAndReadResults(query2);
+        await CreditBalancesTable.PrepareWahooQueryAndReadResults(creditBalancesQuery);
         CreditBalancesTable.Rows.SuppressChangeNotifications = false;
         
         // Setting CurrentItem runs OnCurrentItemChangedAsync, which reapplies this receipt's
@@ -1156,9 +1156,9 @@ Where DueAmt <> 0 and EffDate <= '{EffDate?.ToString("yyyyMMdd", CultureInfo.Inv
             // against those funds need a cash override.
             foreach (var fund in fundsTable.Rows)
             {
-                var gl = _glAcctData?.GetGlAcctsFromId(fund.UndepositedFundsLink);
-                if (gl is not null)
-                    _bankAccountForFund.TryAdd(gl.Acct1, gl);
+                var undepositedFundsAccount = _glAcctData?.GetGlAcctsFromId(fund.UndepositedFundsLink);
+                if (undepositedFundsAccount is not null)
+                    _bankAccountForFund.TryAdd(undepositedFundsAccount.Acct1, undepositedFundsAccount);
             }
 
             await CustomersTable.PrepareWahooQueryAndReadResults(
