@@ -217,10 +217,10 @@ public partial class PositivePayViewModel : GaltezaBaseViewModel
 
             foreach (var acct in acctTable.Rows)
             {
-                var res = await CogMsdbHelpers.ResolveAccountLink(acct.AccountLink, WahooConnection);
-                if (res is not null)
+                var fundAccount = await CogMsdbHelpers.ResolveAccountLink(acct.AccountLink, WahooConnection);
+                if (fundAccount is not null)
                 {
-                    acct.FundNumber = res.Acct1;
+                    acct.FundNumber = fundAccount.Acct1;
                 }
 
                 // A missing link becomes 0, which is still passed to ResolveAccountLink; only a
