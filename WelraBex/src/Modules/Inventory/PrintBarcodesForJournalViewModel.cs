@@ -354,11 +354,11 @@ public partial class PrintBarcodesForJournalViewModel : GaltezaBaseViewModel
             WahooTableConfiguration(_inventoryTable);
 
             // set the lookup lists
-            const string jqs =
+            const string journalQuery =
                 "SELECT glt.JrnlNbr, EffDate, JrnlDescription FROM (SELECT DISTINCT JrnlNbr, EffDate FROM GLTrans WHERE SOE = 'INV' AND SOEType = 'RCV') AS glt LEFT JOIN (SELECT * FROM JrnlDscr WHERE SOE = 'INV') AS jd ON glt.JrnlNbr = jd.JrnlNbr ORDER BY glt.JrnlNbr DESC, glt.EffDate DESC";
 
             JournalToPrintTableList.Rows.SuppressChangeNotifications = true;
-            await JournalToPrintTableList.PrepareWahooQueryAndReadResults(jqs);
+            await JournalToPrintTableList.PrepareWahooQueryAndReadResults(journalQuery);
             JournalToPrintTableList.Rows.SuppressChangeNotifications = false;
 
             const string poQs =
