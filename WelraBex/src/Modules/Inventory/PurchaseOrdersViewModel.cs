@@ -493,8 +493,8 @@ public partial class PurchaseOrdersViewModel : CogMaintBaseViewModel<POHeader>
 				var destFile = Path.Combine(GaltezaLocalFilePaths.LocalAppDataTempPath, $"{Path.GetFileNameWithoutExtension(Path.GetRandomFileName())}.pdf");
 				if (await builder.BuildPurchaseOrderPdf(destFile, [CurrentItem]))
 				{
-					var sv = new StartCogPdfViewer(destFile, null, $"Purchase Order {CurrentItem.PONumber}.pdf");
-					sv.DisplayPdf();
+					var pdfViewer = new StartCogPdfViewer(destFile, null, $"Purchase Order {CurrentItem.PONumber}.pdf");
+					pdfViewer.DisplayPdf();
 				}
 			}
 			catch (Exception exception)
