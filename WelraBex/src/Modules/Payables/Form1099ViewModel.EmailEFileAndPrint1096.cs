@@ -154,7 +154,7 @@ public partial class Form1099ViewModel : GaltezaBaseViewModel
                         foreach (var vendor in SelectedMiscVendors.Cast<VendorWithTotal>())
                         {
                             // A vendor with this flag at 0 gets neither a PDF nor an email.
-                            if (vendor.Vnd1099PrintEmailFlag == 0)
+                            if (vendor.Vnd1099PrintEmailFlag == (int)EmailType.Print)
                             {
                                 continue;
                             }
@@ -241,7 +241,7 @@ public partial class Form1099ViewModel : GaltezaBaseViewModel
                     {
                         foreach (var vendor in SelectedNecVendors.Cast<VendorWithTotal>())
                         {
-                            if (vendor.Vnd1099PrintEmailFlag == 0)
+                            if (vendor.Vnd1099PrintEmailFlag == (int)EmailType.Print)
                             {
                                 continue;
                             }
