@@ -204,19 +204,19 @@ public partial class VoidApChecksViewModel : GaltezaBaseViewModel
             foreach (var payment in SelectedPayments!.Cast<VapcGlTrans>())
             {
                 // A payment whose journal was not loaded is passed over without error.
-                var jrnlTable = jrnlsList.FirstOrDefault(fd => fd._jrnlnbr == payment.JrnlNbr);
-                if (jrnlTable != null)
+                var paymentJournal = jrnlsList.FirstOrDefault(fd => fd._jrnlnbr == payment.JrnlNbr);
+                if (paymentJournal != null)
                 {
                     // Matches rows of the loaded journal by check number and vendor code, so a
                     // check split across funds yields one original row per fund, each reversed
                     // separately below.
-                    var originalPaymentsInJournal = jrnlTable._journalTable.Rows.Where(trans => trans.CheckNbr != null &&
+                    var originalPaymentsInJournal = paymentJournal._journalTable.Rows.Where(trans => trans.CheckNbr != null &&
                         trans.CheckNbr.Equals(payment.CheckNbr) &&
                         string.Equals(trans.VendorCode, payment.VendorCode)).ToList();
 
                     // CA and DSE rows are reduced to the first row for each distinct account
                     // combination; only the account codes of that row are used, never its amount.
-                    var originalRebatesInJournal = jrnlTable._journalTable.Rows.Where(trans => trans.SOEType?.Equals("CA") == true
+                    var originalRebatesInJournal = paymentJournal._journalTable.Rows.Where(trans => trans.SOEType?.Equals("CA") == true
                         || trans.SOEType?.Equals("DSE") == true).ToList()
                         .GroupBy(item => new
                         {
@@ -243,7 +243,7 @@ public partial class VoidApChecksViewModel : GaltezaBaseViewModel
                             switch (origPayment.SOEType)
                             {
                                 case "PAY":
-                                    var paymentVoidTrans = jrnlTable.NewTransaction();
+                                    var paymentVoidTrans = paymentJournal.NewTransaction();
                                     ObjectCopier.CopyObject(origPayment, paymentVoidTrans);
                                     paymentVoidTrans.TransactionId = 0;
                                     paymentVoidTrans.WahooModified = WahooRecordStatus.Added;
@@ -265,7 +265,7 @@ public partial class VoidApChecksViewModel : GaltezaBaseViewModel
                                                 $"for fund: {origPayment.Acct1}, in payment journal {origPayment.JrnlNbr} " + Environment.NewLine +
                                                 $"for check nbr: {origPayment.CheckNbr} and vendor code: {origPayment.VendorCode}.");
 
-                                    var rebateVoidTransCa = jrnlTable.NewTransaction();
+                                    var rebateVoidTransCa = paymentJournal.NewTransaction();
                                     ObjectCopier.CopyObject(origPayment, rebateVoidTransCa);
                                     rebateVoidTransCa.TransactionId = 0;
                                     rebateVoidTransCa.WahooModified = WahooRecordStatus.Added;
@@ -302,7 +302,7 @@ public partial class VoidApChecksViewModel : GaltezaBaseViewModel
                                     rebateVoidTransCa.EffDate = payment.VoidDate;
                                     break;
                                 case "DSC":
-                                    var discountVoidTrans = jrnlTable.NewTransaction();
+                                    var discountVoidTrans = paymentJournal.NewTransaction();
                                     ObjectCopier.CopyObject(origPayment, discountVoidTrans);
                                     discountVoidTrans.TransactionId = 0;
                                     discountVoidTrans.WahooModified = WahooRecordStatus.Added;
@@ -322,7 +322,7 @@ public partial class VoidApChecksViewModel : GaltezaBaseViewModel
                                             $"for fund: {origPayment.Acct1}, in payment journal {origPayment.JrnlNbr} " + Environment.NewLine +
                                             $"for check nbr: {origPayment.CheckNbr} and vendor code: {origPayment.VendorCode}.");
 
-                                    var rebateVoidTransDse = jrnlTable.NewTransaction();
+                                    var rebateVoidTransDse = paymentJournal.NewTransaction();
                                     ObjectCopier.CopyObject(origPayment, rebateVoidTransDse);
                                     rebateVoidTransDse.TransactionId = 0;
                                     rebateVoidTransDse.WahooModified = WahooRecordStatus.Added;
