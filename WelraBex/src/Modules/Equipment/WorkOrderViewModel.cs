@@ -1043,13 +1043,13 @@ public partial class WorkOrderViewModel : CogMaintBaseViewModel<WoWSearchFields>
                 if (inv != null) woLineBom.Inv = inv;
 
                 // Seat the parts into their respective tasks
-                var woLines = item.WOLine.Rows.FirstOrDefault(fd => fd.WOLinesId == woLineBom.WOLinesId);
-                if (woLines != null)
+                var woLine = item.WOLine.Rows.FirstOrDefault(fd => fd.WOLinesId == woLineBom.WOLinesId);
+                if (woLine != null)
                 {
-                    woLineBom.WoTask = woLines;
-                    woLines.EquWOLineBOMTable ??= [];
-                    woLines.EquWOLineBOMTable.Rows.SuppressChangeNotifications = true;
-                    woLines.EquWOLineBOMTable.Rows.Add(woLineBom);
+                    woLineBom.WoTask = woLine;
+                    woLine.EquWOLineBOMTable ??= [];
+                    woLine.EquWOLineBOMTable.Rows.SuppressChangeNotifications = true;
+                    woLine.EquWOLineBOMTable.Rows.Add(woLineBom);
                 }
             }
 
