@@ -273,13 +273,13 @@ public partial class ImportBarcodeViewModel : GaltezaBaseViewModel
                 }
             }
 
-            foreach (BarCodeTrans physical in _barcodeTable.Rows.Where(wh => wh.TransType == 4))
+            foreach (BarCodeTrans physical in _barcodeTable.Rows.Where(wh => wh.TransType == (int)BarCodeTransType.ScanMapping))
             {
                 ValidateBarcodeTransAsync(physical);
                 ScanMappingList!.Add(physical);
             }
 
-            foreach (BarCodeTrans physical in _barcodeTable.Rows.Where(wh => wh.TransType == 3))
+            foreach (BarCodeTrans physical in _barcodeTable.Rows.Where(wh => wh.TransType == (int)BarCodeTransType.MeterReading))
             {
                 ValidateBarcodeTransAsync(physical);
                 MeterReadingList!.Add(physical);
@@ -287,9 +287,9 @@ public partial class ImportBarcodeViewModel : GaltezaBaseViewModel
 
             // Receives must be listed before charges are validated. The charge check looks in
             // ReceivesList for pending receives of the same code.
-            foreach (BarCodeTrans bctrans in _barcodeTable.Rows.Where(wh => wh.TransType == 1))
+            foreach (BarCodeTrans bctrans in _barcodeTable.Rows.Where(wh => wh.TransType == (int)BarCodeTransType.Receive))
             {
-                if (bctrans.RefType == 3)
+                if (bctrans.RefType == (int)BarCodeReferenceType.PurchaseOrder)
                 {
                     var poheadertable = new WahooTable<POHeader>(WahooConnection);
                     this.WahooTableConfiguration(poheadertable);
@@ -317,7 +317,7 @@ public partial class ImportBarcodeViewModel : GaltezaBaseViewModel
                 ReceivesList!.Add(bctrans);
             }
 
-            foreach (BarCodeTrans physical in _barcodeTable.Rows.Where(wh => wh.TransType == 0))
+            foreach (BarCodeTrans physical in _barcodeTable.Rows.Where(wh => wh.TransType == (int)BarCodeTransType.Charge))
             {
                 ValidateBarcodeTransAsync(physical);
                 // The handler is removed before it is added so a record never carries two
@@ -328,7 +328,7 @@ public partial class ImportBarcodeViewModel : GaltezaBaseViewModel
                 ChargesList!.Add(physical);
             }
 
-            foreach (BarCodeTrans physical in _barcodeTable.Rows.Where(wh => wh.TransType == 2))
+            foreach (BarCodeTrans physical in _barcodeTable.Rows.Where(wh => wh.TransType == (int)BarCodeTransType.Physical))
             {
                 ValidateBarcodeTransAsync(physical);
                 PhysicalList!.Add(physical);
@@ -1146,7 +1146,7 @@ public partial class ImportBarcodeViewModel : GaltezaBaseViewModel
 
     private void BarCodeTrans_PropertyChanged(object? sender, PropertyChangedEventArgs e)
     {
-        if (!(sender is BarCodeTrans barCodeTrans && barCodeTrans.RefType == 2))
+        if (!(sender is BarCodeTrans barCodeTrans && barCodeTrans.RefType == (int)BarCodeReferenceType.WorkOrder))
         {
             return;
         }
@@ -1259,8 +1259,8 @@ public partial class ImportBarcodeViewModel : GaltezaBaseViewModel
 
         switch (bctrans.TransType)
         {
-            case 3: // Meter Reading
-            case 4: // Mapping
+            case (int)BarCodeTransType.MeterReading:
+            case (int)BarCodeTransType.ScanMapping:
                 break;
 
             default:
@@ -1284,7 +1284,7 @@ public partial class ImportBarcodeViewModel : GaltezaBaseViewModel
 
         switch (bctrans.TransType)
         {
-            case 0:
+            case (int)BarCodeTransType.Charge:
                 decimal qtyonhand = default;
                 decimal amountonhand = default;
                 bool otherentriescheck = false;
@@ -1403,7 +1403,7 @@ public partial class ImportBarcodeViewModel : GaltezaBaseViewModel
 
                 switch (bctrans.RefType)
                 {
-                    case 0:
+                    case (int)BarCodeReferenceType.Equipment:
                         GLAccts? lookupaccount;
 
                         if (bctrans.EquipmentRecord == null)
@@ -1471,7 +1471,7 @@ public partial class ImportBarcodeViewModel : GaltezaBaseViewModel
 
                         break;
 
-                    case 1:
+                    case (int)BarCodeReferenceType.Account:
                         {
                             bctrans.CanChangeEqu = false;
                             bctrans.GlAcctsRecord =
@@ -1616,7 +1616,7 @@ public partial class ImportBarcodeViewModel : GaltezaBaseViewModel
 
                 // RefType 3 ties a receive to a purchase order. The load routine sets
                 // PurchaseOrder only when the PO has a line for this inventory code.
-                if (bctrans.RefType == 3)
+                if (bctrans.RefType == (int)BarCodeReferenceType.PurchaseOrder)
                 {
                     if (bctrans.PurchaseOrder != null)
                     {
@@ -1716,7 +1716,7 @@ public partial class ImportBarcodeViewModel : GaltezaBaseViewModel
                 // Only one physical scan per inventory code is allowed. Every duplicate is
                 // flagged, not just the later ones.
                 BarCodeTrans? duplicatepid = _barcodeTable.Rows.FirstOrDefault(fd =>
-                    fd.TransType == 2 &&
+                    fd.TransType == (int)BarCodeTransType.Physical &&
                     fd.InvCodeId == bctrans.InvCodeId
                     && fd.BarCodeTransId != bctrans.BarCodeTransId);
                 if (duplicatepid != null)
@@ -1986,7 +1986,7 @@ public partial class ImportBarcodeViewModel : GaltezaBaseViewModel
 
         // Meter readings (type 3) reference equipment, not inventory. All other types need an
         // inventory record that isn't type "I", or they are marked as creation errors.
-        if (bctrans.TransType != 3)
+        if (bctrans.TransType != (int)BarCodeTransType.MeterReading)
         {
             Inventor? inv = _invTable?.Rows.FirstOrDefault(fd => fd.InventorId == bctrans.InvCodeId);
             if (inv != null)
@@ -2017,7 +2017,7 @@ public partial class ImportBarcodeViewModel : GaltezaBaseViewModel
 
         switch (bctrans.TransType)
         {
-            case 0:
+            case (int)BarCodeTransType.Charge:
                 WelraBex.Common.InventoryOnHand? onhand =
                     await CogMsdbHelpers.GetInventoryOnHand(WahooConnection, null, bctrans.InvCodeId,
                         true, true, false, false).ConfigureAwait(false);
@@ -2044,11 +2044,11 @@ public partial class ImportBarcodeViewModel : GaltezaBaseViewModel
 
                 break;
 
-            case 1:
+            case (int)BarCodeTransType.Receive:
                 bctrans.Transaction.SOEType = "RCV";
                 break;
 
-            case 2:
+            case (int)BarCodeTransType.Physical:
                 onhand =
                     await CogMsdbHelpers.GetInventoryOnHand(WahooConnection, null, bctrans.InvCodeId,
                         true, true, false, false).ConfigureAwait(false);
@@ -2074,10 +2074,10 @@ public partial class ImportBarcodeViewModel : GaltezaBaseViewModel
 
                 break;
 
-            case 3:
+            case (int)BarCodeTransType.MeterReading:
                 // Meter readings with RefType 2 find the equipment through the work order's
                 // equipment code. Other RefTypes use RefValueOne as the equipment id.
-                if (bctrans.RefType != 2)
+                if (bctrans.RefType != (int)BarCodeReferenceType.WorkOrder)
                 {
                     bctrans.EquipmentRecord = _equTable?.Rows.FirstOrDefault(fd =>
                         fd.EquipmenId == bctrans.RefValueOne);
