@@ -170,7 +170,7 @@ public partial class CustomersViewModel : CogMaintBaseViewModel<Galteza.Data.Tab
         var newRow = CurrentItem.CustomerContacts.NewRow(true);
         newRow.ContactLink = CurrentItem.CustomerID;
         // Type 2 marks a customer contact. The contact queries in this class select on Type=2.
-        newRow.Type = 2;
+        newRow.Type = (int)ContactTypes.Customer;
 
         if (WpfWindow is not CustomersWindow customersWindow)
         {

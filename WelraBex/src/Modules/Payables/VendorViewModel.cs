@@ -159,7 +159,7 @@ namespace WelraBex.Modules.Payables
             // Links the contact to this vendor. For an unsaved vendor, the link is set again at
             // save time.
             newrow.ContactLink = CurrentItem.VendFileId;
-            newrow.Type = 1;
+            newrow.Type = (int)ContactTypes.Vendor;
             if (WpfWindow is not VendorWindow vendorwin)
             {
                 return;
