@@ -166,9 +166,9 @@ public partial class PositivePayViewModel : GaltezaBaseViewModel
                 // A row survives only if it is an AP check (type 6) with a number not containing
                 // "EFTP" while AP is chosen, or a payroll check (type 1 or 3) while payroll is
                 // chosen; every other row is deleted.
-                if (!(UseAp && activity?.CheckType == 6 && activity.CheckNumber is not null &&
+                if (!(UseAp && activity?.CheckType == (int)BankRecTransactionTypes.VendorCheck && activity.CheckNumber is not null &&
                       !activity.CheckNumber.Contains("EFTP", StringComparison.OrdinalIgnoreCase)) &&
-                    (!(UsePayroll && activity?.CheckType is 1 or 3)))
+                    (!(UsePayroll && activity?.CheckType is (int)BankRecTransactionTypes.Paycheck or (int)BankRecTransactionTypes.DeductionCheck)))
                 {
                     _activityTable.DeleteRow(activity);
                     // DeleteRow shifts later rows down by one, so the index steps back to revisit
