@@ -541,7 +541,7 @@ public partial class CorsViewModel : GaltezaBaseViewModel
 
             // Only levels 5, 6 and 7 are accepted. These are the levels that the switch in
             // LoadGlTrans handles.
-            if (AcctLevelToSpread is null or < 5 or > 7)
+            if (AcctLevelToSpread is null or < (int)Fms.AcctLevelEnum.region or > (int)Fms.AcctLevelEnum.project)
             {
                 HideBusy(true);
                 WpfMessageBox.Show(WpfWindow, "Enter an Account Level to spread between 5 and 7.",
