@@ -63,8 +63,8 @@ public partial class FinancialEditMunicipalViewModel : GaltezaBaseViewModel
             {
                 if (SelectedLineItem.GlAcctId is not null)
                 {
-                    var sAcct = (int)SelectedLineItem.GlAcctId;
-                    ShowSelectedAcctId = SelectedAcctId = sAcct;
+                    var acctId = (int)SelectedLineItem.GlAcctId;
+                    ShowSelectedAcctId = SelectedAcctId = acctId;
                 }
             }
             else
