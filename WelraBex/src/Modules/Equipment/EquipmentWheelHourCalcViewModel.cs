@@ -235,12 +235,12 @@ public partial class EquipmentWheelHourCalcViewModel : GaltezaBaseViewModel
 
                 // Build a list of WHERE conditions for account segments
                 var whereConditionParameters = new List<string>();
-                for (var a = 1; a <= maxAcctLevel; a++)
+                for (var level = 1; level <= maxAcctLevel; level++)
                 {
                     // The equipment level segment is left out because the query matches it to the
                     // tire number through the join.
-                    if (a == equAcctLevel) continue;
-                    var acctSegmentValue = a switch
+                    if (level == equAcctLevel) continue;
+                    var acctSegmentValue = level switch
                     {
                         1 => defaultDeeAcct.Acct1,
                         2 => defaultDeeAcct.Acct2,
@@ -250,11 +250,11 @@ public partial class EquipmentWheelHourCalcViewModel : GaltezaBaseViewModel
                         6 => defaultDeeAcct.Acct6,
                         7 => defaultDeeAcct.Acct7,
                         8 => defaultDeeAcct.Acct8,
-                        _ => throw new IndexOutOfRangeException($"Attempted to get an account segment outside of the range 1-8 (requested Acct{a})")
+                        _ => throw new IndexOutOfRangeException($"Attempted to get an account segment outside of the range 1-8 (requested Acct{level})")
                     };
                     // A null segment needs IS NULL, since "= NULL" matches no row. Single quotes
                     // are doubled so segment values stay inside the SQL string literal.
-                    whereConditionParameters.Add($"Acct{a} {(acctSegmentValue == null ? "IS NULL" : $"= '{acctSegmentValue.Replace("'", "''")}'")}");
+                    whereConditionParameters.Add($"Acct{level} {(acctSegmentValue == null ? "IS NULL" : $"= '{acctSegmentValue.Replace("'", "''")}'")}");
                 }
 
                 // Get all tire expense from the effective date to the beginning of the fiscal year
