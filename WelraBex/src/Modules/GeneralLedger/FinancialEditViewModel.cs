@@ -881,10 +881,10 @@ public partial class FinancialEditViewModel : GaltezaBaseViewModel
             {
                 // A fund's number comes from its linked account's first segment. AddAccount and
                 // the budget filters compare against that number.
-                var slon = await CogMsdbHelpers.ResolveAccountLink(finDat.AccountLink, WahooConnection);
-                if (slon != null)
+                var fundAccount = await CogMsdbHelpers.ResolveAccountLink(finDat.AccountLink, WahooConnection);
+                if (fundAccount != null)
                 {
-                    finDat.FundNumber = slon.Acct1;
+                    finDat.FundNumber = fundAccount.Acct1;
                 }
             }
             SelectedFinancial.Fund = fundTable.Rows.FirstOrDefault();
