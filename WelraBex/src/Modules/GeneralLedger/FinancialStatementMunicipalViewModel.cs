@@ -249,13 +249,13 @@ namespace WelraBex.Modules.GeneralLedger
                 {
                     if (lvl7.Account != null && lvl7.Account.AcctLevel == 7)
                     {
-                        foreach (var setacctid in eltDistYtd.Rows.Where(wh => wh.GlAcctId == lvl7.GlAcctId).ToList())
+                        foreach (var distribution in eltDistYtd.Rows.Where(wh => wh.GlAcctId == lvl7.GlAcctId).ToList())
                         {
                             // The key is the budget line's GlAcctId, its level and its DisplayType
                             // run together. For example, id 42 at level 4 with type "X" gives
                             // "424X". The revenue and expense loops rebuild the same string to
                             // pick up the amounts.
-                            setacctid.LevelKey = $"{lvl7.GlAcctId}7{lvl7.DisplayType}";
+                            distribution.LevelKey = $"{lvl7.GlAcctId}7{lvl7.DisplayType}";
                         }
                     }
                 }
@@ -266,7 +266,7 @@ namespace WelraBex.Modules.GeneralLedger
                 {
                     if (lvl6.Account != null && lvl6.Account.AcctLevel == 6)
                     {
-                        foreach (var setacctid in eltDistYtd.Rows.Where(wh => string.Equals(wh.Acct1, lvl6.Account.Acct1, StringComparison.CurrentCulture)
+                        foreach (var distribution in eltDistYtd.Rows.Where(wh => string.Equals(wh.Acct1, lvl6.Account.Acct1, StringComparison.CurrentCulture)
                          && string.Equals(wh.Acct2, lvl6.Account.Acct2, StringComparison.CurrentCulture)
                          && string.Equals(wh.Acct3, lvl6.Account.Acct3, StringComparison.CurrentCulture)
                          && string.Equals(wh.Acct4, lvl6.Account.Acct4, StringComparison.CurrentCulture)
@@ -274,7 +274,7 @@ namespace WelraBex.Modules.GeneralLedger
                         && string.Equals(wh.Acct6, lvl6.Account.Acct6, StringComparison.CurrentCulture) && string.IsNullOrEmpty(wh.LevelKey)
                         && string.Equals(wh.AcctType, lvl6.DisplayType, StringComparison.CurrentCulture)).ToList())
                         {
-                            setacctid.LevelKey = $"{lvl6.GlAcctId}6{lvl6.DisplayType}";
+                            distribution.LevelKey = $"{lvl6.GlAcctId}6{lvl6.DisplayType}";
                         }
                     }
                 }
@@ -282,14 +282,14 @@ namespace WelraBex.Modules.GeneralLedger
                 {
                     if (lvl5.Account != null && lvl5.Account.AcctLevel == 5)
                     {
-                        foreach (var setacctid in eltDistYtd.Rows.Where(wh => string.Equals(wh.Acct1, lvl5.Account.Acct1, StringComparison.CurrentCulture)
+                        foreach (var distribution in eltDistYtd.Rows.Where(wh => string.Equals(wh.Acct1, lvl5.Account.Acct1, StringComparison.CurrentCulture)
                        && string.Equals(wh.Acct2, lvl5.Account.Acct2, StringComparison.CurrentCulture)
                        && string.Equals(wh.Acct3, lvl5.Account.Acct3, StringComparison.CurrentCulture)
                        && string.Equals(wh.Acct4, lvl5.Account.Acct4, StringComparison.CurrentCulture)
                        && string.Equals(wh.Acct5, lvl5.Account.Acct5, StringComparison.CurrentCulture) && string.IsNullOrEmpty(wh.LevelKey)
                        && string.Equals(wh.AcctType, lvl5.DisplayType, StringComparison.CurrentCulture)).ToList())
                         {
-                            setacctid.LevelKey = $"{lvl5.GlAcctId}5{lvl5.DisplayType}";
+                            distribution.LevelKey = $"{lvl5.GlAcctId}5{lvl5.DisplayType}";
                         }
                     }
                 }
@@ -297,13 +297,13 @@ namespace WelraBex.Modules.GeneralLedger
                 {
                     if (lvl4.Account != null && lvl4.Account.AcctLevel == 4)
                     {
-                        foreach (var setacctid in eltDistYtd.Rows.Where(wh => string.Equals(wh.Acct1, lvl4.Account.Acct1, StringComparison.CurrentCulture)
+                        foreach (var distribution in eltDistYtd.Rows.Where(wh => string.Equals(wh.Acct1, lvl4.Account.Acct1, StringComparison.CurrentCulture)
                         && string.Equals(wh.Acct2, lvl4.Account.Acct2, StringComparison.CurrentCulture)
                         && string.Equals(wh.Acct3, lvl4.Account.Acct3, StringComparison.CurrentCulture)
                         && string.Equals(wh.Acct4, lvl4.Account.Acct4, StringComparison.CurrentCulture) && string.IsNullOrEmpty(wh.LevelKey)
                         && string.Equals(wh.AcctType, lvl4.DisplayType, StringComparison.CurrentCulture)).ToList())
                         {
-                            setacctid.LevelKey = $"{lvl4.GlAcctId}4{lvl4.DisplayType}";
+                            distribution.LevelKey = $"{lvl4.GlAcctId}4{lvl4.DisplayType}";
                         }
                     }
                 }
@@ -311,12 +311,12 @@ namespace WelraBex.Modules.GeneralLedger
                 {
                     if (lvl3.Account != null && lvl3.Account.AcctLevel == 3)
                     {
-                        foreach (var setacctid in eltDistYtd.Rows.Where(wh => string.Equals(wh.Acct1, lvl3.Account.Acct1, StringComparison.CurrentCulture)
+                        foreach (var distribution in eltDistYtd.Rows.Where(wh => string.Equals(wh.Acct1, lvl3.Account.Acct1, StringComparison.CurrentCulture)
                         && string.Equals(wh.Acct2, lvl3.Account.Acct2, StringComparison.CurrentCulture)
                         && string.Equals(wh.Acct3, lvl3.Account.Acct3, StringComparison.CurrentCulture) && string.IsNullOrEmpty(wh.LevelKey)
                         && string.Equals(wh.AcctType, lvl3.DisplayType, StringComparison.CurrentCulture)).ToList())
                         {
-                            setacctid.LevelKey = $"{lvl3.GlAcctId}3{lvl3.DisplayType}";
+                            distribution.LevelKey = $"{lvl3.GlAcctId}3{lvl3.DisplayType}";
                         }
                     }
                 }
@@ -324,12 +324,12 @@ namespace WelraBex.Modules.GeneralLedger
                 {
                     if (lvl2.Account != null && lvl2.Account.AcctLevel == 2)
                     {
-                        foreach (var setacctid in eltDistYtd.Rows.Where(wh => string.Equals(wh.Acct1, lvl2.Account.Acct1, StringComparison.CurrentCulture)
+                        foreach (var distribution in eltDistYtd.Rows.Where(wh => string.Equals(wh.Acct1, lvl2.Account.Acct1, StringComparison.CurrentCulture)
                         && string.Equals(wh.Acct2, lvl2.Account.Acct2, StringComparison.CurrentCulture) &&
                            string.IsNullOrEmpty(wh.LevelKey)
                         && string.Equals(wh.AcctType, lvl2.DisplayType, StringComparison.CurrentCulture)).ToList())
                         {
-                            setacctid.LevelKey = $"{lvl2.GlAcctId}2{lvl2.DisplayType}";
+                            distribution.LevelKey = $"{lvl2.GlAcctId}2{lvl2.DisplayType}";
                         }
                     }
                 }
@@ -337,11 +337,11 @@ namespace WelraBex.Modules.GeneralLedger
                 {
                     if (lvl1.Account != null && lvl1.Account.AcctLevel == 1)
                     {
-                        foreach (var setacctid in eltDistYtd.Rows.Where(wh => string.Equals(wh.Acct1, lvl1.Account.Acct1, StringComparison.CurrentCulture) &&
+                        foreach (var distribution in eltDistYtd.Rows.Where(wh => string.Equals(wh.Acct1, lvl1.Account.Acct1, StringComparison.CurrentCulture) &&
                            string.IsNullOrEmpty(wh.LevelKey)
                         && string.Equals(wh.AcctType, lvl1.DisplayType, StringComparison.CurrentCulture)).ToList())
                         {
-                            setacctid.LevelKey = $"{lvl1.GlAcctId}1{lvl1.DisplayType}";
+                            distribution.LevelKey = $"{lvl1.GlAcctId}1{lvl1.DisplayType}";
                         }
                     }
                 }
@@ -1215,9 +1215,9 @@ namespace WelraBex.Modules.GeneralLedger
         {
             try
             {
-                var sname = GetSaveFileName(SelectedFinancial);
-                if (string.IsNullOrEmpty(sname)) return;
-                (WpfWindow as FinancialStatementMunicipalWindow)?.spreadsheet.SaveAs(sname);
+                var fileName = GetSaveFileName(SelectedFinancial);
+                if (string.IsNullOrEmpty(fileName)) return;
+                (WpfWindow as FinancialStatementMunicipalWindow)?.spreadsheet.SaveAs(fileName);
                 await GaltezaBaseViewModel.ShowSaveConfirmationAsync(WpfWindow, "Saved Successfully.", "Saved Successfully", MenuId.FinancialStatementMunicipal);
             }
             catch (System.IO.IOException)
