@@ -49,8 +49,8 @@ namespace WelraBex.Modules.GeneralLedger
 
         // A CheckCleared value on the grouped row means at least one line of the deposit is
         // reconciled, so the confirmation prompt adds a warning line.
-        string checkclearcheck = journaltodelete.CheckCleared.HasValue ? "The deposit contains transactions that are reconciled." + Environment.NewLine : string.Empty;
-        if (WpfMessageBox.Show(WpfWindow, $"{checkclearcheck}Are you sure you want to undo deposit {journaltodelete.JrnlNbr}?",
+        string reconciledWarning = journaltodelete.CheckCleared.HasValue ? "The deposit contains transactions that are reconciled." + Environment.NewLine : string.Empty;
+        if (WpfMessageBox.Show(WpfWindow, $"{reconciledWarning}Are you sure you want to undo deposit {journaltodelete.JrnlNbr}?",
                                "Undo deposits", MessageBoxButton.YesNo, MessageBoxImage.Information) == MessageBoxResult.Yes)
         {
 
