@@ -227,12 +227,12 @@ namespace WelraBex.Modules.GeneralLedger
                         }
 
                         // Check for valid partial accounts -- only full account numbers can be added to the budget.
-                        var checkpartialacctfull = glAcctsData?.GetGlAcctsFromId(SelectAcctId);
-                        if (checkpartialacctfull != null)
+                        var selectedAccount = glAcctsData?.GetGlAcctsFromId(SelectAcctId);
+                        if (selectedAccount != null)
                         {
                             // Only accounts at the configured deepest level count as full account
                             // numbers.
-                            if (checkpartialacctfull.AcctLevel != AppSettings.SysNumberOfAccountLevelsUsed)
+                            if (selectedAccount.AcctLevel != AppSettings.SysNumberOfAccountLevelsUsed)
                             {
                                 CogUiBase.WpfMessageBox.WpfMessageBox.Show(WpfWindow, " The selected account number is a partial account number.  Please select only full account numbers to add to the budget.  Unable to add account to the budget.", "Invalid Selected Account", System.Windows.MessageBoxButton.OK, MessageBoxImage.Error);
                                 WpfWindow.Close();
