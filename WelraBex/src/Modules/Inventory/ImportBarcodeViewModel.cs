@@ -1287,7 +1287,7 @@ public partial class ImportBarcodeViewModel : GaltezaBaseViewModel
             case (int)BarCodeTransType.Charge:
                 decimal qtyonhand = default;
                 decimal amountonhand = default;
-                bool otherentriescheck = false;
+                bool hasPendingReceives = false;
 
                 bctrans.Transaction.Units = bctrans.InventoryRecord?.Units;
 
@@ -1297,10 +1297,10 @@ public partial class ImportBarcodeViewModel : GaltezaBaseViewModel
                 if (ReceivesList!.Where(wh => wh.InvCodeId == bctrans.InvCodeId)
                     .Any())
                 {
-                    otherentriescheck = true;
+                    hasPendingReceives = true;
                 }
 
-                if (otherentriescheck)
+                if (hasPendingReceives)
                 {
                     bctrans.ErrorMessage += " There are pending receives for this code";
                     bctrans.HasErrors = true;
