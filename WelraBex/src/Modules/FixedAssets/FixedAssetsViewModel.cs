@@ -478,8 +478,8 @@ public partial class FixedAssetsViewModel : CogMaintBaseViewModel<FixedAss>
                 newValue is {StartDepr: not null, StartDepr: not 0.00m, DeprType: > 0 and < 8})
             {
 
-                var fadep = new FixedAssetsCalculationViewModel();
-                var starting = await fadep.CalculateStartingDepreciation(newValue.FixedAssId);
+                var depreciationCalc = new FixedAssetsCalculationViewModel();
+                var starting = await depreciationCalc.CalculateStartingDepreciation(newValue.FixedAssId);
                 // Allows a difference of 0.3 percent. Example: a calculated start of 10,000
                 // accepts a stored value from 9,970 to 10,030.
                 var errorTolerance = Math.Abs(starting) * 0.003m;
