@@ -146,7 +146,7 @@ public partial class RoadNamesViewModel : CogMaintBaseViewModel<RoadNames>
         // segments has unsaved changes.
         if (base.CheckIfWahooRecordHasPendingChanges(record)) return true;
 
-        return record is RoadNames woTemp && woTemp.RoadSegmentsTable is not null && woTemp.RoadSegmentsTable.HasChanges();
+        return record is RoadNames road && road.RoadSegmentsTable is not null && road.RoadSegmentsTable.HasChanges();
     }
 
     public override async Task OnAddAsync()
