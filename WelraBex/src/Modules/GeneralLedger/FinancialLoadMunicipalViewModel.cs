@@ -239,14 +239,14 @@ namespace WelraBex.Modules.GeneralLedger
                     }
                     else
                     {
-                        var fd = new Financials()
+                        var placeholder = new Financials()
                         {
                             Fund = fund,
                             FundId = fund.FundId,
                             IsCreated = false,
                             FiscalYear = yeardate
                         };
-                        FinancialList?.Add(fd);
+                        FinancialList?.Add(placeholder);
                     }
                 }
 
