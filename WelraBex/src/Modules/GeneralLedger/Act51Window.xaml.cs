@@ -39,10 +39,10 @@ namespace WelraBex.Modules.GeneralLedger
             {
                 // The null-conditional call means a window without a view model returns here
                 // without saving.
-                var pth = Act51VM?.GetSaveFileName();
+                var path = Act51VM?.GetSaveFileName();
                 // A null or empty path is taken as a cancelled dialog and shows no message.
-                if (pth == null || string.IsNullOrEmpty(pth)) { return; }
-                spreadsheet.SaveAs(pth);
+                if (path == null || string.IsNullOrEmpty(path)) { return; }
+                spreadsheet.SaveAs(path);
                 CogUiFramework.CogUiBase.WpfMessageBox.WpfMessageBox.Show(this, " Saved successfully", "Saved", MessageBoxButton.OK, MessageBoxImage.Information);
             }
             catch (Exception ex)
