@@ -263,9 +263,8 @@ public partial class ImportBarcodeViewModel : GaltezaBaseViewModel
             // Every record gets its GLTrans and inventory or equipment lookups first. The
             // validation passes below read InventoryRecord and Transaction, and they skip any
             // record whose creation failed.
-            foreach (BarCodeTrans dr in _barcodeTable.Rows)
+            foreach (BarCodeTrans bctrans in _barcodeTable.Rows)
             {
-                BarCodeTrans bctrans = dr;
                 await CreateGlTransAsync(bctrans);
                 if (bctrans.Transaction != null)
                 {
