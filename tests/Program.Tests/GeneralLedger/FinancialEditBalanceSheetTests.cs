@@ -121,7 +121,7 @@ public class FinancialAddLineTests : IClassFixture<CogPortalFixture>
             fdbs = new FinancialData(conn, 1),
         };
         await editor.fdbs.LoadFinancialData(chart);
-        editor.InitilizeBudget();
+        editor.InitializeBudget();
         var dialog = new FinancialAddLineViewModel(NullLogger<FinancialAddLineViewModel>.Instance, chart)
         {
             Cbvm = editor,

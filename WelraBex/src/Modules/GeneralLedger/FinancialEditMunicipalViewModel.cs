@@ -334,7 +334,7 @@ public partial class FinancialEditMunicipalViewModel : GaltezaBaseViewModel
 
         // Setup based on current tab
         if(SelectedMainTab == (int)FdDataTabIndex.Adjustments)
-            InitilizeBudget();
+            InitializeBudget();
 
         //Reset Account Selector Settings
         var settings = glAcctsData?.AccountCtrlSettings.Copy();
@@ -855,7 +855,7 @@ public partial class FinancialEditMunicipalViewModel : GaltezaBaseViewModel
     /// expense flag and then by the account segments after the first. Adjustments are sorted by
     /// effective date.
     /// </summary>
-    public void InitilizeBudget()
+    public void InitializeBudget()
     {
         try
         {
@@ -1047,7 +1047,7 @@ public partial class FinancialEditMunicipalViewModel : GaltezaBaseViewModel
                     FilteredLiabilitySettings.ValidFund = new(1) { SelectedFinancial.Fund?.FundNumber ?? string.Empty };
                     OnPropertyChanged(nameof(FilteredLiabilitySettings));
                 }
-                InitilizeBudget();
+                InitializeBudget();
 
                 // A fiscal year whose last day falls in the next calendar year is named for that
                 // year. For example, a start of July 1, 2023 ends June 30, 2024, so it is labelled

@@ -292,7 +292,7 @@ public partial class FinancialEditViewModel : GaltezaBaseViewModel
         if (SelectedMainTab == 2)
         {
             // New adjustments are shown only after the lists are rebuilt from the budget table.
-            InitilizeBudget();
+            InitializeBudget();
         }
 
         var tempSettings1 = glAcctsData?.AccountCtrlSettings.Copy();
@@ -915,7 +915,7 @@ public partial class FinancialEditViewModel : GaltezaBaseViewModel
                 FilteredLiabilitySettings.ValidFund = new List<string>(1) { SelectedFinancial.Fund?.FundNumber ?? string.Empty };
                 OnPropertyChanged(nameof(FilteredLiabilitySettings));
             }
-            InitilizeBudget();
+            InitializeBudget();
 
             //this is required to resolve a prob with the retrieved fiscal years
             //by default the dat will be set for the year year+1, instead its done here
@@ -966,7 +966,7 @@ public partial class FinancialEditViewModel : GaltezaBaseViewModel
         }
     }
 
-    public void InitilizeBudget()
+    public void InitializeBudget()
     {
         try
         {
