@@ -17,9 +17,9 @@ public static class CogBeaconTableService
         if (row is null)
         {
             var lastLine = table.Rows.Count > 0 ? table.Rows.Max(m => m.JrnlLine) : 0;
-            var journal = jrnlNbr != 0 ? jrnlNbr : table.Rows.FirstOrDefault()?.JrnlNbr ?? 0;
+            var rowJrnlNbr = jrnlNbr != 0 ? jrnlNbr : table.Rows.FirstOrDefault()?.JrnlNbr ?? 0;
             row = table.NewRow(true);
-            row.JrnlNbr = journal;
+            row.JrnlNbr = rowJrnlNbr;
             row.JrnlLine = lastLine + 1;
         }
 
