@@ -803,13 +803,13 @@ public partial class FixedAssetsViewModel : CogMaintBaseViewModel<FixedAss>
                 AccountControlSet = _glAcctData.AccountCtrlSettings;
             }
 
-            foreach (var itr in _fundsTable.Rows)
+            foreach (var fund in _fundsTable.Rows)
             {
                 // A fund's number is the Acct1 part of its linked GL account. Saving compares fund
                 // numbers with accounts' Acct1.
-                var acctRec = _glAcctData?.GetGlAcctsFromId(itr.AccountLink);
+                var acctRec = _glAcctData?.GetGlAcctsFromId(fund.AccountLink);
                 if (acctRec != null)
-                    itr.FundNumber = acctRec.Acct1;
+                    fund.FundNumber = acctRec.Acct1;
             }
 
             IsFiltered = !AppSettings.UsrShowInactiveItems;
