@@ -478,13 +478,12 @@ public partial class FixedAssetsViewModel : CogMaintBaseViewModel<FixedAss>
                 newValue is {StartDepr: not null, StartDepr: not 0.00m, DeprType: > 0 and < 8})
             {
 
-                var fadep = new FixedAssetsCalculationViewModel();
-                var starting = await fadep.CalculateStartingDepreciation(newValue.FixedAssId);
+                var depreciationCalc = new FixedAssetsCalculationViewModel();
+                var starting = await depreciationCalc.CalculateStartingDepreciation(newValue.FixedAssId);
                 // Allows a difference of 0.3 percent. Example: a calculated start of 10,000
                 // accepts a stored value from 9,970 to 10,030.
                 var errorTolerance = Math.Abs(starting) * 0.003m;
-                var starting2= starting;
-                if (Math.Abs(starting2 - CurrentItem?.StartDepr ?? 0) > errorTolerance )
+                if (Math.Abs(starting - CurrentItem?.StartDepr ?? 0) > errorTolerance )
                 {
                     if (CurrentItem?.StartDepr != 0.00m)
                     {
@@ -804,13 +803,13 @@ public partial class FixedAssetsViewModel : CogMaintBaseViewModel<FixedAss>
                 AccountControlSet = _glAcctData.AccountCtrlSettings;
             }
 
-            foreach (var itr in _fundsTable.Rows)
+            foreach (var fund in _fundsTable.Rows)
             {
                 // A fund's number is the Acct1 part of its linked GL account. Saving compares fund
                 // numbers with accounts' Acct1.
-                var acctRec = _glAcctData?.GetGlAcctsFromId(itr.AccountLink);
+                var acctRec = _glAcctData?.GetGlAcctsFromId(fund.AccountLink);
                 if (acctRec != null)
-                    itr.FundNumber = acctRec.Acct1;
+                    fund.FundNumber = acctRec.Acct1;
             }
 
             IsFiltered = !AppSettings.UsrShowInactiveItems;
@@ -1084,9 +1083,9 @@ public partial class FixedAssetsViewModel : CogMaintBaseViewModel<FixedAss>
                 if (_fixedAssetsTable.Rows.FirstOrDefault(fd =>
                         fd.Code.Equals(param.Code) && fd.FixedAssId != param.FixedAssId) == null)
                 {
-                    var fail = await _fixedAssetsTable.PortalInterfaceCalls.ExecuteScalerAsync(
+                    var existingCode = await _fixedAssetsTable.PortalInterfaceCalls.ExecuteScalerAsync(
                         $"SELECT Code From FixedAss WHERE Code='{param.Code.Replace("'", "''")}'");
-                    if (fail == null) dupKey = false;
+                    if (existingCode == null) dupKey = false;
                 }
 
                 if (dupKey)

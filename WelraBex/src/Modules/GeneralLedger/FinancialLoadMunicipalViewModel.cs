@@ -35,16 +35,16 @@ namespace WelraBex.Modules.GeneralLedger
         /// </summary>
         int financialIdInUse;
 
-        int? diq;
+        int? _selectedYear;
 
         public int? SelectedYear
         {
-            get => diq;
+            get => _selectedYear;
             // Setting the year starts a reload of the grid on the calling thread; the list
             // matches the new year once that load finishes.
             set
             {
-                SetProperty(ref diq, value, nameof(SelectedYear));
+                SetProperty(ref _selectedYear, value, nameof(SelectedYear));
                 ResetGrid();
             }
         }
@@ -67,7 +67,7 @@ namespace WelraBex.Modules.GeneralLedger
             YearTable = new WahooTable<ValidYears>();
             // Starts on the system fiscal year so the first grid load shows the current year; null
             // falls back to the calendar year when loading.
-            diq = StaticData.SysFiscalYearStartDate?.Year;
+            _selectedYear = StaticData.SysFiscalYearStartDate?.Year;
             _financialList = new SynchronizedObservableCollection<Financials>();
         }
 
@@ -119,8 +119,7 @@ namespace WelraBex.Modules.GeneralLedger
                         return;
                 }
 
-                var windowparent = WpfWindow;
-                if (WpfMessageBox.Show(windowparent, $" It is a lot of work to setup a years financials.{Environment.NewLine} Are you determined to clear all the settings for fund {SelectedFund.Fund?.FundNumber} for year {SelectedFund.FiscalYear.ToShortDateString()}", "Confirm Fiscal Year Selected", MessageBoxButton.YesNo, MessageBoxImage.Question) == MessageBoxResult.Yes)
+                if (WpfMessageBox.Show(WpfWindow, $" It is a lot of work to setup a years financials.{Environment.NewLine} Are you determined to clear all the settings for fund {SelectedFund.Fund?.FundNumber} for year {SelectedFund.FiscalYear.ToShortDateString()}", "Confirm Fiscal Year Selected", MessageBoxButton.YesNo, MessageBoxImage.Question) == MessageBoxResult.Yes)
                 {
                     try
                     {
@@ -217,11 +216,11 @@ namespace WelraBex.Modules.GeneralLedger
                 FinancialList?.Clear();
                 foreach (var fund in _fundsTable.Rows)
                 {
-                    var ga = await CogMsdbHelpers.ResolveAccountLink(fund.AccountLink, WahooConnection);
+                    var fundAccount = await CogMsdbHelpers.ResolveAccountLink(fund.AccountLink, WahooConnection);
 
-                    if (ga is not null)
+                    if (fundAccount is not null)
                     {
-                        fund.FundNumber = ga.Acct1;
+                        fund.FundNumber = fundAccount.Acct1;
                     }
                     // Year 2025 with a fiscal start month of 7 gives a start of 7/1/2025.
                     var year = SelectedYear ?? DateTime.Now.Year;
@@ -230,24 +229,24 @@ namespace WelraBex.Modules.GeneralLedger
 
                     // Matching is by calendar year of the start date only, so at most the first
                     // financial for that fund and year is shown.
-                    var fda = FinancialTable.Rows.FirstOrDefault(fd => fd.FundId == fund.FundId && fd.FiscalYear.Year == yeardate.Year);
+                    var existingFinancial = FinancialTable.Rows.FirstOrDefault(fd => fd.FundId == fund.FundId && fd.FiscalYear.Year == yeardate.Year);
 
-                    if (fda is not null)
+                    if (existingFinancial is not null)
                     {
-                        fda.Fund = fund;
-                        fda.IsCreated = true;
-                        FinancialList?.Add(fda);
+                        existingFinancial.Fund = fund;
+                        existingFinancial.IsCreated = true;
+                        FinancialList?.Add(existingFinancial);
                     }
                     else
                     {
-                        var fd = new Financials()
+                        var placeholder = new Financials()
                         {
                             Fund = fund,
                             FundId = fund.FundId,
                             IsCreated = false,
                             FiscalYear = yeardate
                         };
-                        FinancialList?.Add(fd);
+                        FinancialList?.Add(placeholder);
                     }
                 }
 
@@ -301,7 +300,7 @@ namespace WelraBex.Modules.GeneralLedger
 
                 foreach (var year in FinancialTable.Rows)
                 {
-                    var year2 = YearTable.Rows.FirstOrDefault(fd => fd.Year == year.FiscalYear.Year);
+                    var listedYear = YearTable.Rows.FirstOrDefault(fd => fd.Year == year.FiscalYear.Year);
                     // A fiscal year that ends in the next calendar year is labelled by its end
                     // year: a start of 7/1/2025 ends 6/30/2026 and shows 2026, while 1/1/2025
                     // stays 2025.
@@ -316,7 +315,7 @@ namespace WelraBex.Modules.GeneralLedger
                     
                     // Years that have financials but no GLTrans entries are added so they can
                     // still be picked.
-                    if (year2 is null)
+                    if (listedYear is null)
                     {
                         var vy = new ValidYears() { Year = year.FiscalYear.Year };
                         YearTable.Rows.Add(vy);
