@@ -820,10 +820,10 @@ public partial class CogMaintBaseViewModel<T> : GaltezaBaseViewModel where T : c
     {
         if (this.CogMaintWin != null)
         {
-            CogMaintWin.Dispatcher?.Invoke((Action)(() =>
+            CogMaintWin.Dispatcher?.Invoke(() =>
             {
                 (this.CogMaintWin.DataGridForSearch.View as Syncfusion.Data.ISupportInitialize)?.BeginInit(true);
-            }));	// Tell source collection that it is going to change
+            });	// Tell source collection that it is going to change
         }
     }
 
@@ -831,10 +831,10 @@ public partial class CogMaintBaseViewModel<T> : GaltezaBaseViewModel where T : c
     {
         if (this.CogMaintWin != null)
         {
-            CogMaintWin.Dispatcher?.Invoke((Action)(() =>
+            CogMaintWin.Dispatcher?.Invoke(() =>
             {
                 (this.CogMaintWin.DataGridForSearch.View as Syncfusion.Data.ISupportInitialize)?.EndInit();
-            }));	// Tell source collection that it is complete
+            });	// Tell source collection that it is complete
         }
     }
     

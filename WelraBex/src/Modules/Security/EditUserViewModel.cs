@@ -292,7 +292,7 @@ public partial class EditUserViewModel : GaltezaValidationViewModelBase
             {
                 var newGroup = _chosenGroupsList.NewRow(true);
                 newGroup.FKUserGroupId = group.UserGroupId;
-                if (SelectedUser != null) newGroup.FKUserId = (int)SelectedUser.UserId;
+                if (SelectedUser != null) newGroup.FKUserId = SelectedUser.UserId;
             }
         }
         else
