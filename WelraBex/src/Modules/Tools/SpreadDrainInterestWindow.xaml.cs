@@ -34,9 +34,9 @@ public partial class SpreadDrainInterestWindow : CogBaseWindow
         var recs = (sender as SfDataGrid)?.View.Records;
         _drainInterestViewModel?.FilteredDrainList.Clear();
         if (recs == null) return;
-        foreach (var planets in recs)
+        foreach (var record in recs)
         {
-            _drainInterestViewModel?.FilteredDrainList.Add((Drains)planets.Data);
+            _drainInterestViewModel?.FilteredDrainList.Add((Drains)record.Data);
         }
     }
 
