@@ -68,12 +68,12 @@ public static class GaltezaMenuController
         {
             // Copied into a local so that the lambda captures this item and not the loop variable.
             var mnItem = menuitem;
-            var sList = mn.Where(e => e.ParentMenuItem == mnItem.MenuIdentifier)
+            var childItems = mn.Where(e => e.ParentMenuItem == mnItem.MenuIdentifier)
                 .OrderBy(ee => ee.DisplayName);
             // Children are attached to every entry, not only to top-level ones, and are sorted by
             // display name. An entry whose ParentMenuItem is not the identifier of any remaining
             // entry does not appear anywhere in the tree built here.
-            menuitem.MenuItems = new SynchronizedObservableCollection<MenuItem>(sList);
+            menuitem.MenuItems = new SynchronizedObservableCollection<MenuItem>(childItems);
         }
 
         // Top-level modules are the entries with ParentMenuItem 0, sorted by name.
@@ -81,11 +81,11 @@ public static class GaltezaMenuController
             .OrderBy(ee => ee.DisplayName));
 
         // Favourites (identifier 89) is moved to the front whatever its name sorts to.
-        var mItem = list.FirstOrDefault(mn => mn.MenuIdentifier.Equals((int)MenuId.Favorites));
-        if (mItem == null) return list;
-        var index = list.IndexOf(mItem);
+        var favoritesMenu = list.FirstOrDefault(mn => mn.MenuIdentifier.Equals((int)MenuId.Favorites));
+        if (favoritesMenu == null) return list;
+        var index = list.IndexOf(favoritesMenu);
         list.RemoveAt(index);
-        list.Insert(0, mItem);
+        list.Insert(0, favoritesMenu);
         return list;
     }
 
@@ -902,12 +902,12 @@ public static class GaltezaMenuController
     public static async Task AddFavoritesAsync(MenuItem menuitem, ISqlInterfaceCalls wahooConnection)
     {
         // Favourites can only be added when the user's current menu has the Favourites module.
-        var resQuery = StaticCode.UserMenuList.FirstOrDefault(me => me.MenuIdentifier == (int)MenuId.Favorites);
-        if (resQuery == null) return;
+        var favoritesMenu = StaticCode.UserMenuList.FirstOrDefault(me => me.MenuIdentifier == (int)MenuId.Favorites);
+        if (favoritesMenu == null) return;
         // The copy points at Favourites as its parent. It keeps the original parent in
         // OriginalMenuItemParent and takes its rights from the entry as it is now.
-        var favMenuItem = new MenuItem { DisplayName = menuitem.DisplayName, MenuCategory = menuitem.MenuCategory, MenuIdentifier = menuitem.MenuIdentifier, OriginalMenuItemParent = menuitem.ParentMenuItem, ShowAddFavorites = false, ShowRemoveFavorites = true, ExecuteCommandLine = string.Empty, CanChange = menuitem.CanChange, CanDelete = menuitem.CanDelete, VideoUrl = menuitem.VideoUrl, HelpIndex = menuitem.HelpIndex, ParentMenuItem = resQuery.MenuIdentifier, MenuParentDescription = StaticCode.UserMenuList.FirstOrDefault(men => men.MenuIdentifier == menuitem.ParentMenuItem)?.DisplayName };
-        resQuery.MenuItems.Add(favMenuItem);
+        var favMenuItem = new MenuItem { DisplayName = menuitem.DisplayName, MenuCategory = menuitem.MenuCategory, MenuIdentifier = menuitem.MenuIdentifier, OriginalMenuItemParent = menuitem.ParentMenuItem, ShowAddFavorites = false, ShowRemoveFavorites = true, ExecuteCommandLine = string.Empty, CanChange = menuitem.CanChange, CanDelete = menuitem.CanDelete, VideoUrl = menuitem.VideoUrl, HelpIndex = menuitem.HelpIndex, ParentMenuItem = favoritesMenu.MenuIdentifier, MenuParentDescription = StaticCode.UserMenuList.FirstOrDefault(men => men.MenuIdentifier == menuitem.ParentMenuItem)?.DisplayName };
+        favoritesMenu.MenuItems.Add(favMenuItem);
         menuitem.IsFavorite = true;
         var usersFavoriteMenuTable = new WahooTable<UsersFavoriteMenu>(wahooConnection);
         try
@@ -921,7 +921,7 @@ public static class GaltezaMenuController
             await usersFavoriteMenuTable.UpdateAsync();
             // Sorting runs after the row is saved. If the save throws, the favourite stays in the
             // menu unsorted, and the table is still disposed in finally.
-            SortFavoriteMenuItems(ref resQuery);
+            SortFavoriteMenuItems(ref favoritesMenu);
         }
         finally
         {
@@ -931,12 +931,12 @@ public static class GaltezaMenuController
 
     public static async Task RemoveFavoritesAsync(MenuItem menuitem, SynchronizedObservableCollection<MenuItem> postingMenuList, SynchronizedObservableCollection<MenuItem> maintenanceMenuList, SynchronizedObservableCollection<MenuItem> utilitiesMenuList, ISqlInterfaceCalls wahooConnection)
     {
-        var customSList = StaticCode.UserMenuList;
-        var resultQuery = customSList.FirstOrDefault(me => me.MenuIdentifier == (int)MenuId.Favorites);
-        if (resultQuery == null) return;
+        var userMenuList = StaticCode.UserMenuList;
+        var favoritesMenu = userMenuList.FirstOrDefault(me => me.MenuIdentifier == (int)MenuId.Favorites);
+        if (favoritesMenu == null) return;
         // The in-memory entry is removed before the database delete. A failed delete still leaves
         // it out of the menu until the menu is rebuilt.
-        resultQuery.MenuItems.Remove(menuitem);
+        favoritesMenu.MenuItems.Remove(menuitem);
         var originalParent = StaticCode.UserMenuList.FirstOrDefault(me => me.MenuIdentifier == menuitem.OriginalMenuItemParent);
         var originalEntry = originalParent?.MenuItems.FirstOrDefault(mee => mee.MenuIdentifier == menuitem.MenuIdentifier);
         // Clears the flag on the original entry, so the add-to-favourites option applies to it
@@ -959,7 +959,7 @@ public static class GaltezaMenuController
             if (sqlMaintenanceFavItem != null) maintenanceMenuList.Remove(sqlMaintenanceFavItem);
             var sqlUtilitiesFavItem = utilitiesMenuList.FirstOrDefault(rt => rt.MenuIdentifier.Equals(sqlFavItem?.FavMenuItemIdentifier));
             if (sqlUtilitiesFavItem != null) utilitiesMenuList.Remove(sqlUtilitiesFavItem);
-            SortFavoriteMenuItems(ref resultQuery);
+            SortFavoriteMenuItems(ref favoritesMenu);
         }
         finally
         {
@@ -974,8 +974,8 @@ public static class GaltezaMenuController
     public static async Task<SynchronizedObservableCollection<MenuItem>> GetUserMenuListAsync(ISqlInterfaceCalls connection, byte[] permissions, int userId)
     {
         var inStringList = BuildMenuIdentifierStringList(permissions);
-        var customSList = GetList();
-        var list = customSList.ToList();
+        var menuList = GetList();
+        var list = menuList.ToList();
         // filter each query to only those allowed to the user
         var menuAll = list.FlattenHierarchy(_ => true, n => n.MenuItems).ToList();
         // Drops every entry whose identifier is not granted. The top-level modules kept in list
@@ -1010,13 +1010,13 @@ public static class GaltezaMenuController
         // empty, because saved favourites and Custom Reports are added to it below.
         list.RemoveAll(mnu => mnu.MenuItems.Count == 0 && mnu.MenuIdentifier != (int)MenuId.Favorites);
 
-        var resQuery = new WahooTable<UsersFavoriteMenu>(connection);
+        var usersFavoriteMenuTable = new WahooTable<UsersFavoriteMenu>(connection);
         // ReSharper disable once UseAwaitUsing
         try
         {
-            await resQuery.PrepareWahooQueryAndReadResults($"{$"select * from {UsersFavoriteMenu.TableName} where UserIdentifier = {userId}"}");
+            await usersFavoriteMenuTable.PrepareWahooQueryAndReadResults($"{$"select * from {UsersFavoriteMenu.TableName} where UserIdentifier = {userId}"}");
             var favoritesMenu = list.FirstOrDefault(fd => fd.MenuIdentifier == (int)MenuId.Favorites);
-            foreach (var item in resQuery.Rows)
+            foreach (var item in usersFavoriteMenuTable.Rows)
             {
                 // Only the direct children of the remaining modules are searched. A saved
                 // favourite whose entry was filtered out, or is no longer in the fixed list, is
@@ -1040,7 +1040,7 @@ public static class GaltezaMenuController
         }
         finally
         {
-            resQuery?.Dispose();
+            usersFavoriteMenuTable?.Dispose();
         }
     }
 
@@ -1049,10 +1049,10 @@ public static class GaltezaMenuController
     /// </summary>
     public static SynchronizedObservableCollection<MenuItem> GetMenuListForSecurity()
     {
-        var customSList = GetList();
-        var resQuery = customSList.FirstOrDefault(fd => fd.MenuIdentifier == (int)MenuId.Favorites);
-        if (resQuery != null) customSList.Remove(resQuery);
-        return customSList;
+        var menuList = GetList();
+        var favoritesMenu = menuList.FirstOrDefault(fd => fd.MenuIdentifier == (int)MenuId.Favorites);
+        if (favoritesMenu != null) menuList.Remove(favoritesMenu);
+        return menuList;
     }
 
     /// <summary>
