@@ -94,14 +94,14 @@ public class CogPdfFormFieldElement
             LineAlignment = PdfVerticalAlignment.Middle,
             ParagraphIndent = 0f,
         };
-        var testEle = new PdfTextElement { Brush = brush, StringFormat = sf, Font = field.Font };
+        var textElement = new PdfTextElement { Brush = brush, StringFormat = sf, Font = field.Font };
         LayoutFormat = new PdfLayoutFormat
         {
             Break = PdfLayoutBreakType.FitColumnsToPage,
             Layout = PdfLayoutType.OnePage,
             PaginateBounds = field.Bounds,
         };
-        Element2 = testEle;
+        Element2 = textElement;
         Name = field.Name;
         Location = field.Location;
         Bounds = field.Bounds;
