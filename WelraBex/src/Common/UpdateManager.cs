@@ -251,10 +251,10 @@ public static partial class UpdateManager
 					else
 					{
 						var ts = localTime.Subtract(remoteTime);
-						var tsp = ts.Duration();
+						var absoluteDifference = ts.Duration();
 						// A gap of exactly one hour counts as a match: 10:00:00 against 11:00:00
 						// is dropped, but 59 or 61 minutes is kept.
-						if (tsp.TotalHours.Equals(1))
+						if (absoluteDifference.TotalHours.Equals(1))
 						{
 							results.RemoteTable.Rows.RemoveAt(remoteIndex);
 							remoteIndex--;
