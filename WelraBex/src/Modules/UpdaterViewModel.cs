@@ -162,16 +162,16 @@ public partial class UpdaterViewModel : GaltezaBaseViewModel
                     var dbuVersionList = new List<int>();
                     for (var row = 0; row < VersionResults.RemoteTable.Rows.Count; row++)
                     {
-                        var dValue = VersionResults.RemoteTable.Rows[row][0];
+                        var updateFileName = VersionResults.RemoteTable.Rows[row][0];
 
-                        if (!int.TryParse(Path.GetFileNameWithoutExtension(dValue as string), out var dbVersionInt) || dbVersionInt <= StaticCode.CurrentDatabaseVersion)
+                        if (!int.TryParse(Path.GetFileNameWithoutExtension(updateFileName as string), out var dbVersionInt) || dbVersionInt <= StaticCode.CurrentDatabaseVersion)
                         {
                             VersionResults.RemoteTable.Rows.RemoveAt(row);
                             row--;
                         }
                         else
                         {
-                            VersionResults.RemoteTable.Rows[row][0] = Path.Combine("DBUpdates", dValue as string ?? string.Empty);
+                            VersionResults.RemoteTable.Rows[row][0] = Path.Combine("DBUpdates", updateFileName as string ?? string.Empty);
                             dbuVersionList.Add(dbVersionInt);
                         }
                     }
@@ -412,8 +412,8 @@ public partial class UpdaterViewModel : GaltezaBaseViewModel
 
         if (allowed)
         {
-            var res = await DoUpdates(wahooConnection);
-            if(res)
+            var updatesApplied = await DoUpdates(wahooConnection);
+            if(updatesApplied)
                 WpfMessageBox.Show(WpfWindow, "All updates were applied successfully.", ProgramTitle, MessageBoxButton.OK, MessageBoxImage.Information);
         }
         else
