@@ -1196,9 +1196,9 @@ public partial class MainViewModel : GaltezaBaseViewModel
 		foreach (var activeLock in activeLocks.Where(wh => wh.JrnlStatus == 1))
 		{
 			string message = $"You currently have {activeLock.Soe} journal {activeLock.JrnlNbr} loaded with an active status.{Environment.NewLine}Do you want to fix the status of this journal now?";
-			var val = WpfMessageBox.Show(WpfWindow, message, "Active journal loaded", MessageBoxButton.YesNo, MessageBoxImage.Warning);
+			var answer = WpfMessageBox.Show(WpfWindow, message, "Active journal loaded", MessageBoxButton.YesNo, MessageBoxImage.Warning);
 
-			if (val == MessageBoxResult.Yes)
+			if (answer == MessageBoxResult.Yes)
 			{
 				jl = new JournalLock(WahooConnection, WpfWindow, (MenuId)activeLock.MenuId);
 				bool success = (await jl.MakeJournalPendingAsync(activeLock.Soe, activeLock.JrnlNbr, null)).Item1;
