@@ -64,8 +64,8 @@ namespace WelraBex.Modules.Tools
         public async Task UnlockJournalAsync()
         {
             if (_journalLock == null) { return; }
-            bool r = await _journalLock.UnlockAsync();
-            if (!r)
+            bool unlocked = await _journalLock.UnlockAsync();
+            if (!unlocked)
             {
                 DisplayMessage = "Unable to unlock Jorunal ";
             }
