@@ -67,12 +67,12 @@ namespace WelraBex.Modules.Security
 		{
 			var assembly = Assembly.GetExecutingAssembly();
 
-			var copyAssem = (AssemblyCopyrightAttribute?)assembly.GetCustomAttributes(typeof(AssemblyCopyrightAttribute), false)[0];
+			var copyrightAttribute = (AssemblyCopyrightAttribute?)assembly.GetCustomAttributes(typeof(AssemblyCopyrightAttribute), false)[0];
 			
 			_appVersion = assembly.GetName().Version;
 
 			// Set copyright and version number pieces in on the form
-			CopyrightVersionText = copyAssem.Copyright
+			CopyrightVersionText = copyrightAttribute.Copyright
 				+ (_appVersion != null
 					?
 					$"{Environment.NewLine}Version {_appVersion.Major}.{_appVersion.Minor} (build {_appVersion.Build})"
