@@ -176,7 +176,7 @@ namespace WelraBex.Common
                     permlist.AddRange(gpermlist);
                 }
             }
-            var combinedBytes = SecurityRepository.CombinePermissionBytes(permlist, 75);
+            var combinedBytes = SecurityRepository.CombinePermissionBytes(permlist, SecurityRepository.ReportPermissionByteArraySize);
             return combinedBytes == null ? null : ArrayConverters.ByteArrayToBitArray(combinedBytes);
         }
 

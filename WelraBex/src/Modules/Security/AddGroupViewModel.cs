@@ -55,8 +55,8 @@ namespace WelraBex.Modules.Security
                     }
                     var newGroup = _groupsList.NewRow();
                     newGroup.Name = GroupName ?? string.Empty;
-                    newGroup.Mask = new byte[256];
-                    newGroup.ReportMask = new byte[75];
+                    newGroup.Mask = new byte[SecurityRepository.MenuItemPermissionByteArraySize];
+                    newGroup.ReportMask = new byte[SecurityRepository.ReportPermissionByteArraySize];
 
                     await _groupsList.UpdateAsync();
 

@@ -103,7 +103,7 @@ namespace WelraBex.Modules.Security
                         newUser.Lastname = LastName;
                     }
 
-                    newUser.Permissions = new byte[256];
+                    newUser.Permissions = new byte[SecurityRepository.MenuItemPermissionByteArraySize];
 
                     newUser.PasswordHash = string.Empty;
                     newUser.Enabled = true;

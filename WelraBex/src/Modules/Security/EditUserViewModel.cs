@@ -134,7 +134,7 @@ public partial class EditUserViewModel : GaltezaValidationViewModelBase
         // The array is fixed at 256 slots, the same width used when group masks are combined in
         // SetupPermissions. Copying the stored permissions first keeps overrides for menus this
         // loop does not touch.
-        var permissions = new byte[256];
+        var permissions = new byte[SecurityRepository.MenuItemPermissionByteArraySize];
         SelectedUser?.Permissions.CopyTo(permissions, 0);
 
         if (GlobalMenuList is not null)
@@ -350,8 +350,8 @@ public partial class EditUserViewModel : GaltezaValidationViewModelBase
         // Only groups listed in _chosenGroupsList count here. Groups whose row is missing from
         // GroupsList, or whose mask is null, add nothing. Menu masks are combined to 256 bytes and
         // report masks to 75.
-        var combined = SecurityRepository.CombinePermissionBytes(userPermissions, 256);
-        var combinedReportPermissions = SecurityRepository.CombinePermissionBytes(reportPermissions, 75);
+        var combined = SecurityRepository.CombinePermissionBytes(userPermissions, SecurityRepository.MenuItemPermissionByteArraySize);
+        var combinedReportPermissions = SecurityRepository.CombinePermissionBytes(reportPermissions, SecurityRepository.ReportPermissionByteArraySize);
         if (GlobalMenuList is not null)
         {
             foreach (var start in GlobalMenuList)

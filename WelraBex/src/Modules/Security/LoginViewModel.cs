@@ -587,7 +587,7 @@ namespace WelraBex.Modules.Security
 				var dflttable = groupTable.Rows.FirstOrDefault();
 				if (dflttable != null)
 				{
-					byte[] mask = new byte[256];
+					byte[] mask = new byte[SecurityRepository.MenuItemPermissionByteArraySize];
 					Array.Fill(mask, (byte)11);
 					if (!dflttable.Mask.SequenceEqual(mask))
 					{
