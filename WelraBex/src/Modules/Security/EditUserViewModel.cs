@@ -117,10 +117,10 @@ public partial class EditUserViewModel : GaltezaValidationViewModelBase
             // The directory login must belong to one user only, so any other user with the same
             // MappedUser blocks the save. Single quotes are doubled so that a name containing an
             // apostrophe still forms a valid SQL string.
-            var c = await WahooConnection.ExecuteScalerAsync<int?>(
+            var sameLoginCount = await WahooConnection.ExecuteScalerAsync<int?>(
                 "select count(userid) from users where mappeduser ='" + SelectedUser.MappedUser.Replace("'", "''") + "' and userid <> " +
                                                         SelectedUser.UserId);
-             if (c > 0)
+             if (sameLoginCount > 0)
              {
                  var win = WpfMessageBox.Show(WpfWindow,
                      "There is already another user that has the same Windows user id. Please change the Windows user id for this user before saving.", "Cannot save Windows user id",
