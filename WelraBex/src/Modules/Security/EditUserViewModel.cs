@@ -122,7 +122,7 @@ public partial class EditUserViewModel : GaltezaValidationViewModelBase
                                                         SelectedUser.UserId);
              if (sameLoginCount > 0)
              {
-                 var win = WpfMessageBox.Show(WpfWindow,
+                 WpfMessageBox.Show(WpfWindow,
                      "There is already another user that has the same Windows user id. Please change the Windows user id for this user before saving.", "Cannot save Windows user id",
                      MessageBoxButton.OK, MessageBoxImage.Error);
                  // Returning early skips the user and group table updates, so nothing is saved and
