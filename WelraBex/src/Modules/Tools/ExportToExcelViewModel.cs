@@ -377,22 +377,22 @@ namespace WelraBex.Modules.Tools
 				if (Schema == null || Schema.Error || !Schema.HasRows)
 				{ return; }
 				ShowBusy("Running Query");
-				CogSqlDataSet? dr;
+				CogSqlDataSet? batch;
 				do
 				{
 					// Results are pulled in batches until the reader reports Finished; a null
 					// batch ends reading early, keeping the rows already collected.
-					dr = await sqlCall.ReadAsync(Schema.ReadPort, 90000);
-					if (dr == null) { break; }
-					for (int rowId = 0; rowId < dr.RowCount; rowId++)
+					batch = await sqlCall.ReadAsync(Schema.ReadPort, 90000);
+					if (batch == null) { break; }
+					for (int rowId = 0; rowId < batch.RowCount; rowId++)
 					{
-						object[]? rowValues = dr.Read();
+						object[]? rowValues = batch.Read();
 						if (rowValues != null)
 						{
 							DataRows.Add(rowValues);
 						}
 					}
-				} while (!dr.Finished);
+				} while (!batch.Finished);
 			}
 			catch { }
 			HideBusy(false);
