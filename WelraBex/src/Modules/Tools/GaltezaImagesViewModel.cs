@@ -664,12 +664,12 @@ public partial class GaltezaImagesViewModel : GaltezaBaseViewModel
     private void SetThumbnailImage(IEnumerable<Graphics> obsImgData)
     {
         if (AvailableImageCategoryTable is null) return;
-        foreach (var emp in obsImgData)
+        foreach (var graphic in obsImgData)
         {
-            var imgData = AvailableImageCategoryTable.Rows.FirstOrDefault(ee => ee.GraphicID == emp.GraphicID);
+            var imgData = AvailableImageCategoryTable.Rows.FirstOrDefault(ee => ee.GraphicID == graphic.GraphicID);
             if (imgData is not null)
             {
-                emp.Thumbnail = imgData.Thumbnail;
+                graphic.Thumbnail = imgData.Thumbnail;
             }
         }
     }
