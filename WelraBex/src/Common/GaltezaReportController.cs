@@ -163,20 +163,20 @@ namespace WelraBex.Common
 
         public static async Task<BitArray?> GetReportPermissionsArray(int userId, ISqlInterfaceCalls connection)
         {
-            var permlist = new List<byte[]>();
+            var reportMasks = new List<byte[]>();
             var userandgroupstable = new WahooTable<UserAndGroups>(connection);
             await userandgroupstable.PrepareWahooQueryAndReadResults($"select * from userandgroups where fkuserid={userId}", 0).ConfigureAwait(false);
             foreach (var group in userandgroupstable.Rows)
             {
                 var usergroupstable = new WahooTable<UserGroups>(connection);
                 await usergroupstable.PrepareWahooQueryAndReadResults($"select * from usergroups where usergroupid={group.FKUserGroupId}", 0).ConfigureAwait(false);
-                var gpermlist = usergroupstable.Rows.Select(group => group.ReportMask);
-                if (gpermlist != null)
+                var groupReportMasks = usergroupstable.Rows.Select(group => group.ReportMask);
+                if (groupReportMasks != null)
                 {
-                    permlist.AddRange(gpermlist);
+                    reportMasks.AddRange(groupReportMasks);
                 }
             }
-            var combinedBytes = SecurityRepository.CombinePermissionBytes(permlist, SecurityRepository.ReportPermissionByteArraySize);
+            var combinedBytes = SecurityRepository.CombinePermissionBytes(reportMasks, SecurityRepository.ReportPermissionByteArraySize);
             return combinedBytes == null ? null : ArrayConverters.ByteArrayToBitArray(combinedBytes);
         }
 
