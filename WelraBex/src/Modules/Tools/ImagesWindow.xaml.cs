@@ -41,21 +41,21 @@ namespace WelraBex.Modules.Tools
                 
                 // Hit position is taken relative to lvitemslist, so the drop only targets rows of
                 // that list.
-                var vi = view!.GetItemAt(e.GetPosition(lvitemslist));
+                var targetItem = view!.GetItemAt(e.GetPosition(lvitemslist));
                 // A drop on empty space or on a non-Graphics row does nothing.
-                if (vi?.Content is not Galteza.Data.Tables.Graphics gx) { return; }
+                if (targetItem?.Content is not Galteza.Data.Tables.Graphics targetGraphic) { return; }
                 
-                Galteza.Data.Tables.Graphics? g = e.Data.GetData("myFormat") as Galteza.Data.Tables.Graphics;
-                if (g != null)
+                Galteza.Data.Tables.Graphics? draggedGraphic = e.Data.GetData("myFormat") as Galteza.Data.Tables.Graphics;
+                if (draggedGraphic != null)
                 {
                     // The target row takes the dragged image's ID, category and thumbnail before
                     // the view model stores the pairing.
-                    gx.GraphicID = g.GraphicID;
-                    gx.ImageCategory = g.ImageCategory;
-                    gx.Thumbnail = g.Thumbnail;
+                    targetGraphic.GraphicID = draggedGraphic.GraphicID;
+                    targetGraphic.ImageCategory = draggedGraphic.ImageCategory;
+                    targetGraphic.Thumbnail = draggedGraphic.Thumbnail;
                 }
 
-                if (ImagesViewModel != null) { await ImagesViewModel.AddNewImageToItem(gx); }
+                if (ImagesViewModel != null) { await ImagesViewModel.AddNewImageToItem(targetGraphic); }
             }
         } // lvitemslist_Drop
 
@@ -114,8 +114,8 @@ namespace WelraBex.Modules.Tools
 
             // The cast assumes every category row holds a Graphics object; any other item type
             // throws here.
-            Galteza.Data.Tables.Graphics gx = (Galteza.Data.Tables.Graphics)view!.ItemContainerGenerator.ItemFromContainer(listViewItem);
-            DataObject dragData = new DataObject("myFormat", gx);
+            Galteza.Data.Tables.Graphics draggedGraphic = (Galteza.Data.Tables.Graphics)view!.ItemContainerGenerator.ItemFromContainer(listViewItem);
+            DataObject dragData = new DataObject("myFormat", draggedGraphic);
             DragDrop.DoDragDrop(listViewItem, dragData, DragDropEffects.All);
         } // lvcategory_PreviewMouseMove
 
