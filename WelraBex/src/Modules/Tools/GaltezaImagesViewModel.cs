@@ -1050,12 +1050,12 @@ public partial class GaltezaImagesViewModel : GaltezaBaseViewModel
                 {
                     if (ImageDetailList is not null)
                     {
-                        foreach (var dd in _equipmentTable.Rows)
+                        foreach (var equipment in _equipmentTable.Rows)
                         {
                             ImageDetailList.Add(new Graphics
                             {
-                                Name = dd.Code + ": " + dd.Name, GraphicID = dd.ImageID.GetValueOrDefault(),
-                                Code = dd.Code
+                                Name = equipment.Code + ": " + equipment.Name, GraphicID = equipment.ImageID.GetValueOrDefault(),
+                                Code = equipment.Code
                             });
                         }
                     }
@@ -1077,12 +1077,12 @@ public partial class GaltezaImagesViewModel : GaltezaBaseViewModel
                     {
                         if (ImageDetailList is not null)
                         {
-                            foreach (var dd in inventoryCollection.Rows)
+                            foreach (var inventoryItem in inventoryCollection.Rows)
                             {
                                 ImageDetailList.Add(new Graphics
                                 {
-                                    Name = dd.Code + ": " + dd.Name, GraphicID = dd.ImageID.GetValueOrDefault(),
-                                    Code = dd.Code
+                                    Name = inventoryItem.Code + ": " + inventoryItem.Name, GraphicID = inventoryItem.ImageID.GetValueOrDefault(),
+                                    Code = inventoryItem.Code
                                 });
                             }
                         }
@@ -1105,11 +1105,11 @@ public partial class GaltezaImagesViewModel : GaltezaBaseViewModel
                 {
                     if (ImageDetailList is not null)
                     {
-                        foreach (var dd in _employeeTable.Rows)
+                        foreach (var employee in _employeeTable.Rows)
                         {
                             ImageDetailList.Add(new Graphics
                             {
-                                Name = $"{dd.EmpNbr}: {dd.FirstName} {dd.LastName}", GraphicID = dd.ImageID.GetValueOrDefault(), Code=dd.EmpNbr
+                                Name = $"{employee.EmpNbr}: {employee.FirstName} {employee.LastName}", GraphicID = employee.ImageID.GetValueOrDefault(), Code=employee.EmpNbr
                             });
                         }
                     }
