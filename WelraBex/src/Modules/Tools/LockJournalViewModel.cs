@@ -82,7 +82,7 @@ namespace WelraBex.Modules.Tools
                 threadfinish[currentIndex] = false;
                 // Each Task wraps an async lambda, so WaitAll sees it end at the first await; the
                 // loop below waits on threadfinish flags for real completion.
-                tasks[currentIndex] = new Task(async () => { try { await MyThread(currentIndex); } catch (Exception e) { _logger?.LogError(e, "Lock journal test attempt failed."); } finally { threadfinish[currentIndex] = true; } });
+                tasks[currentIndex] = new Task(async () => { try { await AttemptLockAsync(currentIndex); } catch (Exception e) { _logger?.LogError(e, "Lock journal test attempt failed."); } finally { threadfinish[currentIndex] = true; } });
                 tasks[currentIndex].Start();
             }
             // Released only after every task is started so the lock attempts overlap as much as
@@ -101,10 +101,10 @@ namespace WelraBex.Modules.Tools
                 await Task.Yield();
             } //while(!alldone)
             DisplayMessage = string.Empty;
-            int n = 0;
+            int attemptIndex = 0;
             // Lists each index whose lock attempt reported found, so more than one listed means
             // several callers got the same journal.
-            foreach (bool i in threadresults) { if (i) { DisplayMessage += $" thread {n} "; } n++; }
+            foreach (bool gotLock in threadresults) { if (gotLock) { DisplayMessage += $" thread {attemptIndex} "; } attemptIndex++; }
             DisplayMessage += " Finished";
         } // LockJournalTestAsync
 
@@ -119,7 +119,7 @@ namespace WelraBex.Modules.Tools
             DisplayMessage ="cleared all locks";
         } // UnlockTestAsync
 
-        private async Task MyThread(int i)
+        private async Task AttemptLockAsync(int i)
         {
             if (_journalLock == null) { return; }
             
@@ -127,10 +127,10 @@ namespace WelraBex.Modules.Tools
             // separate callers rather than sharing _journalLock.
             JournalLock attemptLock = new JournalLock(new DirectSqlCalls(StaticData.GetConnectionString(false)), WpfWindow, MenuId.DailyTransactions);
             waitHandle.WaitOne();
-            (bool Found, int RecordId) r = await attemptLock.LockAsync(SoeString ?? string.Empty, JrnlNbr, false);
-            threadresults[i] = r.Found;
+            (bool Found, int RecordId) lockResult = await attemptLock.LockAsync(SoeString ?? string.Empty, JrnlNbr, false);
+            threadresults[i] = lockResult.Found;
             threadfinish[i] = true;
-        } // MyThread
+        } // AttemptLockAsync
 
 
         public override async Task OnLoadedAsync(object? passed)
