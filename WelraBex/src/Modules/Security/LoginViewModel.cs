@@ -584,21 +584,21 @@ namespace WelraBex.Modules.Security
 
 				using var groupTable = new WahooTable<UserGroups>(WahooConnection);
 				await groupTable.PrepareWahooQueryAndReadResults("SELECT * FROM UserGroups WHERE Name='All Access'");
-				var dflttable = groupTable.Rows.FirstOrDefault();
-				if (dflttable != null)
+				var allAccessGroup = groupTable.Rows.FirstOrDefault();
+				if (allAccessGroup != null)
 				{
 					byte[] mask = new byte[SecurityRepository.MenuItemPermissionByteArraySize];
 					Array.Fill(mask, (byte)11);
-					if (!dflttable.Mask.SequenceEqual(mask))
+					if (!allAccessGroup.Mask.SequenceEqual(mask))
 					{
-						dflttable.Mask = mask;
+						allAccessGroup.Mask = mask;
 					}
 					
 					byte[] repMask = new byte[600];
 					Array.Fill(repMask, (byte)255);
-					if (!dflttable.ReportMask.SequenceEqual(repMask))
+					if (!allAccessGroup.ReportMask.SequenceEqual(repMask))
 					{
-						dflttable.ReportMask = repMask;
+						allAccessGroup.ReportMask = repMask;
 					}
 					
 					await groupTable.UpdateAsync();
