@@ -337,9 +337,9 @@ public partial class EditUserViewModel : GaltezaValidationViewModelBase
         //
         var userPermissions = new List<byte[]>();
         var reportPermissions = new List<byte[]>();
-        foreach (var grp in _chosenGroupsList.Rows)
+        foreach (var membership in _chosenGroupsList.Rows)
         {
-            var group = GroupsList.Rows.FirstOrDefault(gp => gp.UserGroupId == grp.FKUserGroupId);
+            var group = GroupsList.Rows.FirstOrDefault(gp => gp.UserGroupId == membership.FKUserGroupId);
             if (group != null)
             {
                 if (group.Mask != null) userPermissions.Add(group.Mask);
@@ -354,9 +354,9 @@ public partial class EditUserViewModel : GaltezaValidationViewModelBase
         var combinedReportPermissions = SecurityRepository.CombinePermissionBytes(reportPermissions, SecurityRepository.ReportPermissionByteArraySize);
         if (GlobalMenuList is not null)
         {
-            foreach (var start in GlobalMenuList)
+            foreach (var module in GlobalMenuList)
             {
-                foreach (var menu in start.MenuItems)
+                foreach (var menu in module.MenuItems)
                 {
                     // With no chosen groups the combined mask may be null, and every menu then
                     // starts from 0x00 before the user overrides are applied.
@@ -418,7 +418,7 @@ public partial class EditUserViewModel : GaltezaValidationViewModelBase
 
                 // All on an empty child list returns true, so a menu with no items shows full
                 // control.
-                start.HasFullControl = start.MenuItems.All(vw => vw.CanView && vw.CanChange && vw.CanDelete);
+                module.HasFullControl = module.MenuItems.All(vw => vw.CanView && vw.CanChange && vw.CanDelete);
             }
         }
 
@@ -481,10 +481,10 @@ public partial class EditUserViewModel : GaltezaValidationViewModelBase
             {
                 // IsSelected is set only after the permissions are calculated. It drives the
                 // checkboxes and SelectedGroupCount, not the permission maths.
-                foreach (var ugrp in _chosenGroupsList.Rows)
+                foreach (var membership in _chosenGroupsList.Rows)
                 {
-                    var grp = GroupsList.Rows.FirstOrDefault(lgrp => lgrp.UserGroupId == ugrp.FKUserGroupId);
-                    if (grp != null) grp.IsSelected = true;
+                    var group = GroupsList.Rows.FirstOrDefault(lgrp => lgrp.UserGroupId == membership.FKUserGroupId);
+                    if (group != null) group.IsSelected = true;
                 }
 
                 OnPropertyChanged("TotalGroupCount");
