@@ -62,31 +62,31 @@ public static class SecurityRepository
 
     public static BitArray CreateGroupReportPermissionBitArray(IEnumerable<ReportSections>? reportSectionList)
     {
-        var ba = new BitArray(600);
+        var reportBits = new BitArray(600);
         if (reportSectionList != null)
         {
-            foreach (var rsc in reportSectionList)
+            foreach (var section in reportSectionList)
             {
-                if (rsc.ReportDetails != null)
+                if (section.ReportDetails != null)
                 {
-                    foreach (var mi in rsc.ReportDetails)
+                    foreach (var report in section.ReportDetails)
                     {
-                        var selectedValue = mi.Show;
-                        if (mi.Hide)
+                        var selectedValue = report.Show;
+                        if (report.Hide)
                         {
                             selectedValue = false;
                         }
 
-                        if (mi.ReportId < ba.Length)
+                        if (report.ReportId < reportBits.Length)
                         {
-                            ba[mi.ReportId] = selectedValue;
+                            reportBits[report.ReportId] = selectedValue;
                         }
                     }
                 }
             }
         }
 
-        return ba;
+        return reportBits;
     }
 
     public static async Task<WahooTable<Users>?> GetAllUsersAsync(ISqlInterfaceCalls connection)
