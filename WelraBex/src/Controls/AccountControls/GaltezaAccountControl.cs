@@ -689,7 +689,7 @@ namespace WelraBex.Controls.AccountControls
         /// </summary>
         private GLAccts? ProcessCurrentAccountValues()
         {
-            GLAccts? acct1 = null;
+            GLAccts? matchedAccount = null;
 
             if (BoxMode)
             {
@@ -701,7 +701,7 @@ namespace WelraBex.Controls.AccountControls
                     {
                         PartialAccountValidation(i);
                         if (_glAcctArray[i] is not null)
-                            acct1 = _glAcctArray[i];
+                            matchedAccount = _glAcctArray[i];
                     }
                 }
                 else
@@ -729,7 +729,7 @@ namespace WelraBex.Controls.AccountControls
 
                     if (prefilledStartLevel >= 0)
                     {
-                        acct1 = DoLookupStartingAtLevel(prefilledStartLevel);
+                        matchedAccount = DoLookupStartingAtLevel(prefilledStartLevel);
                     }
                 }
             }
@@ -749,7 +749,7 @@ namespace WelraBex.Controls.AccountControls
                 // An exact scan code match wins over parsing the text as segments.
                 if (Settings.ScanCodeIndex.ContainsKey(ComboAccount.Text))
                 {
-                    acct1 = Settings.ScanCodeIndex[ComboAccount.Text];
+                    matchedAccount = Settings.ScanCodeIndex[ComboAccount.Text];
                 }
                 else
                 {
@@ -794,12 +794,12 @@ namespace WelraBex.Controls.AccountControls
 
                     // For full accounts a level with only one candidate is not auto-filled, so a
                     // partial entry cannot complete itself by accident.
-                    acct1 = DoLookupStartingAtLevel(startingLevel, !AllowPartialAccounts);
+                    matchedAccount = DoLookupStartingAtLevel(startingLevel, !AllowPartialAccounts);
 
                     // The first pass did not reach a full account, and this search mode lets the
                     // typed segments start at StartSearchLevel instead of level 1. The same
                     // segments are retried shifted to that level.
-                    if ((!AllowPartialAccounts && acct1?.AcctLevel != _accountLevelsUsed)
+                    if ((!AllowPartialAccounts && matchedAccount?.AcctLevel != _accountLevelsUsed)
                         && Settings.SearchType == AccountSearchMode.SharedAcct1AutoComplete)
                     {
                         // StartSearchLevel is 1-based. A value of 3 places the first typed segment
@@ -813,7 +813,7 @@ namespace WelraBex.Controls.AccountControls
                             box.Text = _inputText[startingLevel + i];
                         }
 
-                        acct1 = DoLookupStartingAtLevel(startingLevel, !AllowPartialAccounts);
+                        matchedAccount = DoLookupStartingAtLevel(startingLevel, !AllowPartialAccounts);
                     }
 
                     for (var i = 0; i < _inputText.Length; i++)
@@ -823,7 +823,7 @@ namespace WelraBex.Controls.AccountControls
                 }
             }
 
-            return acct1;
+            return matchedAccount;
         }
 
         /// <summary>
@@ -832,11 +832,11 @@ namespace WelraBex.Controls.AccountControls
         /// </summary>
         public void ForceRecordUpdate()
         {
-            var acct1 = ProcessCurrentAccountValues();
+            var matchedAccount = ProcessCurrentAccountValues();
 
             // Reloading by id replaces the typed text with the stored segments of the matched
             // account.
-            if (acct1 != null) LoadDisplayValues(acct1.AutoIncrementID);
+            if (matchedAccount != null) LoadDisplayValues(matchedAccount.AutoIncrementID);
             SetDescriptions();
             SetTitleBarInfo();
             OnExitValidation();
@@ -1824,7 +1824,7 @@ namespace WelraBex.Controls.AccountControls
         {
             Retired = false;
             // For a full account only the last used level counts as the result.
-            var acct1 = _glAcctArray[_accountLevelsUsed - 1];
+            var account = _glAcctArray[_accountLevelsUsed - 1];
             var validAcct = true;
 
             for (var i = 0; i < MaxNumberOfAccountLevels; i++)
@@ -1845,8 +1845,8 @@ namespace WelraBex.Controls.AccountControls
 
             // The account must be at full depth, and it must be present among its parent's
             // children after filtering.
-            if (acct1 == null || acct1.AcctLevel != _accountLevelsUsed ||
-                !Filtered(acct1.Parent?.ChildAccountList, acct1.AcctLevel - 1, Filters).Exists(ex => ex.AccountLevelValue == acct1.AccountLevelValue))
+            if (account == null || account.AcctLevel != _accountLevelsUsed ||
+                !Filtered(account.Parent?.ChildAccountList, account.AcctLevel - 1, Filters).Exists(ex => ex.AccountLevelValue == account.AccountLevelValue))
             {
                 validAcct = false;
             }
@@ -1860,7 +1860,7 @@ namespace WelraBex.Controls.AccountControls
                 for (var i = _accountLevelsUsed - 1; i > 0; i--)
                 {
                     if (_glAcctArray[i] == null) continue;
-                    acct1 = _glAcctArray[i];
+                    account = _glAcctArray[i];
                     ValidInput = true;
                     break;
                 }
@@ -1887,9 +1887,9 @@ namespace WelraBex.Controls.AccountControls
                 break;
             }
 
-            LabelAccountName.Text = string.IsNullOrEmpty(acct1?.AcctName) ? emptyAccountMessage : acct1?.AcctName;
-            LabelAccountType.Text = acct1?.AcctType ?? string.Empty;
-            LabelAccountContent.Text = acct1?.AcctContent ?? string.Empty;
+            LabelAccountName.Text = string.IsNullOrEmpty(account?.AcctName) ? emptyAccountMessage : account?.AcctName;
+            LabelAccountType.Text = account?.AcctType ?? string.Empty;
+            LabelAccountContent.Text = account?.AcctContent ?? string.Empty;
             LabelAccountCode.Text = string.Empty;
         }
 
@@ -2245,14 +2245,14 @@ namespace WelraBex.Controls.AccountControls
 
             LastAccountId = lastAccountid;
             if (DataRecord == null) return;
-            var acct1 = _glAcctArray[_accountLevelsUsed - 1];
+            var account = _glAcctArray[_accountLevelsUsed - 1];
             if (AllowPartialAccounts)
             {
                 for (var i = _accountLevelsUsed - 1; i >= 0; i--)
                 {
                     if (_glAcctArray[i] is not null)
                     {
-                        acct1 = _glAcctArray[i];
+                        account = _glAcctArray[i];
                         break;
                     }
                 }
@@ -2260,28 +2260,28 @@ namespace WelraBex.Controls.AccountControls
 
             // If nothing resolved, a placeholder account carries the raw text, so what the user
             // typed is still saved to the record. Empty levels stay unset.
-            if (acct1 is null)
+            if (account is null)
             {
-                acct1 = new GLAccts
+                account = new GLAccts
                 {
                     AutoIncrementID = 0,
                     Acct1 = _inputText[0]
                 };
 
                 if (!string.IsNullOrEmpty(_inputText[1]))
-                    acct1.Acct2 = _inputText[1];
+                    account.Acct2 = _inputText[1];
                 if (!string.IsNullOrEmpty(_inputText[2]))
-                    acct1.Acct3 = _inputText[2];
+                    account.Acct3 = _inputText[2];
                 if (!string.IsNullOrEmpty(_inputText[3]))
-                    acct1.Acct4 = _inputText[3];
+                    account.Acct4 = _inputText[3];
                 if (!string.IsNullOrEmpty(_inputText[4]))
-                    acct1.Acct5 = _inputText[4];
+                    account.Acct5 = _inputText[4];
                 if (!string.IsNullOrEmpty(_inputText[5]))
-                    acct1.Acct6 = _inputText[5];
+                    account.Acct6 = _inputText[5];
                 if (!string.IsNullOrEmpty(_inputText[6]))
-                    acct1.Acct7 = _inputText[6];
+                    account.Acct7 = _inputText[6];
                 if (!string.IsNullOrEmpty(_inputText[7]))
-                    acct1.Acct8 = _inputText[7];
+                    account.Acct8 = _inputText[7];
             }
 
             var recordType = DataRecord.GetType();
@@ -2301,11 +2301,11 @@ namespace WelraBex.Controls.AccountControls
                     var nullabilityInfo = nullabilityContext.Create(pInfoA1);
                     if (nullabilityInfo.WriteState == NullabilityState.Nullable)
                     {
-                        pInfoA1.SetValue(DataRecord, string.IsNullOrEmpty(acct1.Acct1) ? null! : acct1.Acct1);
+                        pInfoA1.SetValue(DataRecord, string.IsNullOrEmpty(account.Acct1) ? null! : account.Acct1);
                     }
                     else
                     {
-                        pInfoA1.SetValue(DataRecord, acct1.Acct1);
+                        pInfoA1.SetValue(DataRecord, account.Acct1);
                     }
                 }
             }
@@ -2313,63 +2313,63 @@ namespace WelraBex.Controls.AccountControls
             if (!string.IsNullOrEmpty(Acct2Path))
             {
                 if (recordType.GetProperty(Acct2Path) is { } pInfoA2)
-                    pInfoA2.SetValue(DataRecord, acct1.Acct2);
+                    pInfoA2.SetValue(DataRecord, account.Acct2);
             }
 
             if (!string.IsNullOrEmpty(Acct3Path))
             {
                 if (recordType.GetProperty(Acct3Path) is { } pInfoA3)
-                    pInfoA3.SetValue(DataRecord, acct1.Acct3);
+                    pInfoA3.SetValue(DataRecord, account.Acct3);
             }
 
             if (!string.IsNullOrEmpty(Acct4Path))
             {
                 if (recordType.GetProperty(Acct4Path) is { } pInfoA4)
-                    pInfoA4.SetValue(DataRecord, acct1.Acct4);
+                    pInfoA4.SetValue(DataRecord, account.Acct4);
             }
 
             if (!string.IsNullOrEmpty(Acct5Path))
             {
                 if (recordType.GetProperty(Acct5Path) is { } pInfoA5)
-                    pInfoA5.SetValue(DataRecord, acct1.Acct5);
+                    pInfoA5.SetValue(DataRecord, account.Acct5);
             }
 
             if (!string.IsNullOrEmpty(Acct6Path))
             {
                 if (recordType.GetProperty(Acct6Path) is { } pInfoA6)
-                    pInfoA6.SetValue(DataRecord, acct1.Acct6);
+                    pInfoA6.SetValue(DataRecord, account.Acct6);
             }
 
             if (!string.IsNullOrEmpty(Acct7Path))
             {
                 if (recordType.GetProperty(Acct7Path) is { } pInfoA7)
-                    pInfoA7.SetValue(DataRecord, acct1.Acct7);
+                    pInfoA7.SetValue(DataRecord, account.Acct7);
             }
 
             if (!string.IsNullOrEmpty(Acct8Path))
             {
                 if (recordType.GetProperty(Acct8Path) is { } pInfoA8)
-                    pInfoA8.SetValue(DataRecord, acct1.Acct8);
+                    pInfoA8.SetValue(DataRecord, account.Acct8);
             }
 
             // Filters are applied again after the segments are written, so an account outside the
             // filters keeps its segments but does not keep a new id.
             if (ValidInput && Filters is not null)
             {
-                if (Filters.ExcludeRetired && acct1.RetiredAccount == true)
+                if (Filters.ExcludeRetired && account.RetiredAccount == true)
                 {
                     ValidInput = false;
                 }
 
                 if (!string.IsNullOrEmpty(Filters.ValidAccountTypes))
                 {
-                    if (string.IsNullOrEmpty(acct1.AcctType) || !Filters.ValidAccountTypes.Contains(acct1.AcctType))
+                    if (string.IsNullOrEmpty(account.AcctType) || !Filters.ValidAccountTypes.Contains(account.AcctType))
                     {
                         ValidInput = false;
                     }
                 }
 
-                if (Filters.ValidFund != null && !Filters.ValidFund.Contains(acct1.Acct1))
+                if (Filters.ValidFund != null && !Filters.ValidFund.Contains(account.Acct1))
                 {
                     ValidInput = false;
                 }
@@ -2386,13 +2386,13 @@ namespace WelraBex.Controls.AccountControls
                     {
                         pInfoId.SetValue(DataRecord, null!);
                     }
-                    else if (_originalId != acct1.AutoIncrementID)
+                    else if (_originalId != account.AutoIncrementID)
                     {
-                        pInfoId.SetValue(DataRecord, ValidInput ? acct1.AutoIncrementID : 0);
+                        pInfoId.SetValue(DataRecord, ValidInput ? account.AutoIncrementID : 0);
                     }
                     else
                     {
-                        pInfoId.SetValue(DataRecord, acct1.AutoIncrementID);
+                        pInfoId.SetValue(DataRecord, account.AutoIncrementID);
                     }
                 }
             }
