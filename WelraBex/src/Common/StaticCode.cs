@@ -83,10 +83,10 @@ public static class StaticCode
     {
         try
         {
-            var retVal = Convert.ToInt32(
+            var majorVersion = Convert.ToInt32(
                 ((await wahooConnection.ExecuteScalerAsync("SELECT SERVERPROPERTY('productversion') as 'Product Version'"))?.ToString() ?? string.Empty).Substring(0,
                     2));
-            return retVal >= minSqlServerVersion;
+            return majorVersion >= minSqlServerVersion;
 
         }
 
