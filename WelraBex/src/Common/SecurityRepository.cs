@@ -31,8 +31,8 @@ public static class SecurityRepository
 
     public static async Task<bool> CheckIfGroupIsUsedAsync(ISqlInterfaceCalls connection, int groupId)
     {
-        var retval = await connection.ExecuteScalerAsync<int>("select Count(FKUserGroupId) from UserAndGroups where FKUserGroupId = " + groupId);
-        return retval > 0;
+        var membershipCount = await connection.ExecuteScalerAsync<int>("select Count(FKUserGroupId) from UserAndGroups where FKUserGroupId = " + groupId);
+        return membershipCount > 0;
     }
 
     public static byte[] CreateGroupPermissionByteArray(IEnumerable<MenuItem>? menuItemList)
