@@ -102,8 +102,7 @@ public class GlTransJournal : IDisposable
     /// <exception cref="Exception"></exception>
     public async Task<int> Save(int transactionId = 0)
     {
-        int bal = VerifyJournalBalance();
-        switch (bal)
+        switch (VerifyJournalBalance())
         {
             case 0:
                 if (_jrnlnbr <= 0)
