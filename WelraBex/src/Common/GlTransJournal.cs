@@ -157,8 +157,8 @@ public class GlTransJournal : IDisposable
         decimal total = _journalTable.Rows.Sum(trans => trans.Amount.GetValueOrDefault());
         if (total != 0.0m)
             return 1; // Out of Balance, returning failure to validate journal.
-        var g = _journalTable.Rows.GroupBy(gb => gb.Acct1, StringComparer.OrdinalIgnoreCase);
-        foreach (var grouping in g)
+        var fundGroups = _journalTable.Rows.GroupBy(gb => gb.Acct1, StringComparer.OrdinalIgnoreCase);
+        foreach (var grouping in fundGroups)
         {
             total = grouping.Sum(trans => trans.Amount.GetValueOrDefault());
             if (total != 0.0m)
