@@ -1032,7 +1032,7 @@ public static class GaltezaMenuController
             }
 
             // add custom reports
-            var customReport = new MenuItem { DisplayName = "Custom Reports", MenuCategory = 1, MenuIdentifier = 1000, OriginalMenuItemParent = 0, ShowAddFavorites = false, ShowRemoveFavorites = false, ExecuteCommandLine = string.Empty, CanChange = true, CanDelete = true, MenuParentDescription = "Favorites", HelpIndex = 26 };
+            var customReport = new MenuItem { DisplayName = "Custom Reports", MenuCategory = 1, MenuIdentifier = (int)MenuId.CustomReports, OriginalMenuItemParent = 0, ShowAddFavorites = false, ShowRemoveFavorites = false, ExecuteCommandLine = string.Empty, CanChange = true, CanDelete = true, MenuParentDescription = "Favorites", HelpIndex = 26 };
             favoritesMenu?.MenuItems.Add(customReport);
             SortFavoriteMenuItems(ref favoritesMenu);
 

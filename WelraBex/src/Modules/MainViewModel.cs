@@ -284,8 +284,8 @@ public partial class MainViewModel : GaltezaBaseViewModel
 	[RelayCommand]
 	private async Task RemoveFavoritesAsync(MenuItem param)
 	{
-		// Menu identifier 1000 is the favorites category itself.
-		if (param.MenuIdentifier == 1000)
+		// Custom Reports is a fixed entry of Favorites.
+		if (param.MenuIdentifier == (int)MenuId.CustomReports)
 		{
 			return; // cant remove favorites
 		}
