@@ -407,9 +407,9 @@ namespace WelraBex.Modules.Tools
                                     break;
                                 case DataTypeKind.DateParameter:
                                     // This could fail if the database column is changed 
-                                    DateTime? low1 = SafeConverters.SafeConvertStringToDateTime(p.LowValue);
-                                    DateTime? high1 = SafeConverters.SafeConvertStringToDateTime(p.HighValue);
-                                    if (low1 > high1)
+                                    DateTime? lowDate = SafeConverters.SafeConvertStringToDateTime(p.LowValue);
+                                    DateTime? highDate = SafeConverters.SafeConvertStringToDateTime(p.HighValue);
+                                    if (lowDate > highDate)
                                     {
                                         MessageBox.Show(
                                             "The low value of parameter " + p.ParamName + Environment.NewLine +
@@ -422,9 +422,9 @@ namespace WelraBex.Modules.Tools
                                     break;
                                 case DataTypeKind.IntegerParameter:
                                     // This could fail if the database column is changed 
-                                    int low2 = SafeConverters.SafeConvertStringToInt(p.LowValue);
-                                    int high2 = SafeConverters.SafeConvertStringToInt(p.HighValue);
-                                    if (low2 > high2)
+                                    int lowNumber = SafeConverters.SafeConvertStringToInt(p.LowValue);
+                                    int highNumber = SafeConverters.SafeConvertStringToInt(p.HighValue);
+                                    if (lowNumber > highNumber)
                                     {
                                         MessageBox.Show(
                                             "The low value of parameter " + p.ParamName + Environment.NewLine +
