@@ -305,9 +305,9 @@ public partial class GaltezaImagesViewModel : GaltezaBaseViewModel
                     // The table load selects only GraphicID, ImageCategory, Password and
                     // Thumbnail, so the full Graphic bytes are written here separately; rows whose
                     // Graphic is null are skipped inside UpdateImage.
-                    foreach (var gdata in graphicsTable)
+                    foreach (var graphic in graphicsTable)
                     {
-                        UpdateImage(gdata.GraphicID, gdata.Thumbnail, gdata.Graphic);
+                        UpdateImage(graphic.GraphicID, graphic.Thumbnail, graphic.Graphic);
                     }
                 }
                 catch (Exception ex)
