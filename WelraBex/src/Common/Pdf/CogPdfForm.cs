@@ -89,14 +89,14 @@ public abstract class CogPdfForm : ICogEditablePdf
                 c.Add(ref fieldCollection);
 
             // Replace PDF image with the company graphic
-            var graphicresults = new WahooTable<Graphics>() { PortalInterfaceCalls = wahooconnection };
-            if (await graphicresults.PrepareReadAsync("select TOP(1) * from graphics where ImageCategory=2000", "noSql", 0))
+            var graphicsTable = new WahooTable<Graphics>() { PortalInterfaceCalls = wahooconnection };
+            if (await graphicsTable.PrepareReadAsync("select TOP(1) * from graphics where ImageCategory=2000", "noSql", 0))
             {
-                await graphicresults.ReadAllAsync();
+                await graphicsTable.ReadAllAsync();
             }
-            if (graphicresults.Rows.Count > 0)
+            if (graphicsTable.Rows.Count > 0)
             {
-                byte[] imgarray = graphicresults.Rows[0].Graphic;
+                byte[] imgarray = graphicsTable.Rows[0].Graphic;
                 using var imgstream = imgarray == null ? new MemoryStream() : new MemoryStream(imgarray);
                 var img = new PdfBitmap(imgstream);
                 prepdfdoc.Pages[0].ReplaceImage(0, img);
