@@ -67,16 +67,16 @@ namespace WelraBex.Modules.Security
                         return;
                     }
 
-                    var groupExists = _usersList.Rows.FirstOrDefault(usr => usr.UserName == UserName);
+                    var existingUser = _usersList.Rows.FirstOrDefault(usr => usr.UserName == UserName);
 
                     int? doesUserNameExist = null;
-                    if (groupExists == null)
+                    if (existingUser == null)
                     {
                         var escapedUserName = UserName?.Replace("'", "''");
                         doesUserNameExist = await WahooConnection.ExecuteScalerAsync<int?>($"select count(UserId) from Users where UserName='{escapedUserName}'");
                     }
 
-                    if (groupExists != null || doesUserNameExist > 0)
+                    if (existingUser != null || doesUserNameExist > 0)
                     {
                         WpfMessageBox.Show(
                         WpfWindow,
