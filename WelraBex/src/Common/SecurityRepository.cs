@@ -16,17 +16,17 @@ public static class SecurityRepository
 
     public static async Task<WahooTable<UserGroups>> GetGroupsAsync(ISqlInterfaceCalls connection)
     {
-        var userTable = new WahooTable<UserGroups>(connection);
-        await userTable.PrepareWahooQueryAndReadResults("select * from usergroups order by Name").ConfigureAwait(false);
-        return userTable;
+        var groupTable = new WahooTable<UserGroups>(connection);
+        await groupTable.PrepareWahooQueryAndReadResults("select * from usergroups order by Name").ConfigureAwait(false);
+        return groupTable;
     }
 
     public static async Task<WahooTable<UserAndGroups>?> GetGroupsForUserAsync(ISqlInterfaceCalls connection, int? userId)
     {
         if (!userId.HasValue) return null;
-        var userTable = new WahooTable<UserAndGroups>(connection);
-        await userTable.PrepareWahooQueryAndReadResults("SELECT UserAndGroupsId, FKUserId, FKUserGroupId FROM UserAndGroups where UserAndGroups.FKUserId=" + userId).ConfigureAwait(false);
-        return userTable;
+        var membershipTable = new WahooTable<UserAndGroups>(connection);
+        await membershipTable.PrepareWahooQueryAndReadResults("SELECT UserAndGroupsId, FKUserId, FKUserGroupId FROM UserAndGroups where UserAndGroups.FKUserId=" + userId).ConfigureAwait(false);
+        return membershipTable;
     }
 
     public static async Task<bool> CheckIfGroupIsUsedAsync(ISqlInterfaceCalls connection, int groupId)
