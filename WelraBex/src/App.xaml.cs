@@ -788,7 +788,7 @@ public partial class App : Application
         // This is a second named mutex, checked only at exit. If another process already holds it,
         // this instance is not the master, so it sends an EXIT/ChangeProgram message over shared
         // memory instead of doing nothing.
-        var signalrMutex = new Mutex(true, "WelraBex-{4F4AF75C-BC78-4170-AED1-05CD3858D425}", out var signalrMutexCreatedNew);
+        var signalrMutex = new Mutex(true, GaltezaConstants.DocManagerMutexName, out var signalrMutexCreatedNew);
         if (!signalrMutexCreatedNew)
         {
             // This is not the master instance

@@ -222,7 +222,7 @@ public partial class GaltezaBaseViewModel : CogBaseWindowViewModel
         // createdNew being true means no process holds the named mutex, which is taken to mean
         // document management is not running. The mutex is closed straight away so the launched
         // process can create it.
-        Mutex appMutex = new Mutex(true, "WelraBex-{4F4AF75C-BC78-4170-AED1-05CD3858D425}", out bool createdNew);
+        Mutex appMutex = new Mutex(true, GaltezaConstants.DocManagerMutexName, out bool createdNew);
         if (createdNew)
         {
             appMutex.Close();
@@ -240,7 +240,7 @@ public partial class GaltezaBaseViewModel : CogBaseWindowViewModel
                 int tries = 0;
                 while (tries < 6)
                 {
-                    appMutex = new Mutex(true, "WelraBex-{4F4AF75C-BC78-4170-AED1-05CD3858D425}", out createdNew);
+                    appMutex = new Mutex(true, GaltezaConstants.DocManagerMutexName, out createdNew);
                     if (!createdNew) //Checking it exists
                     {
                         break;
