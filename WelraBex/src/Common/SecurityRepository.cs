@@ -16,23 +16,23 @@ public static class SecurityRepository
 
     public static async Task<WahooTable<UserGroups>> GetGroupsAsync(ISqlInterfaceCalls connection)
     {
-        var userTable = new WahooTable<UserGroups>(connection);
-        await userTable.PrepareWahooQueryAndReadResults("select * from usergroups order by Name").ConfigureAwait(false);
-        return userTable;
+        var groupTable = new WahooTable<UserGroups>(connection);
+        await groupTable.PrepareWahooQueryAndReadResults("select * from usergroups order by Name").ConfigureAwait(false);
+        return groupTable;
     }
 
     public static async Task<WahooTable<UserAndGroups>?> GetGroupsForUserAsync(ISqlInterfaceCalls connection, int? userId)
     {
         if (!userId.HasValue) return null;
-        var userTable = new WahooTable<UserAndGroups>(connection);
-        await userTable.PrepareWahooQueryAndReadResults("SELECT UserAndGroupsId, FKUserId, FKUserGroupId FROM UserAndGroups where UserAndGroups.FKUserId=" + userId).ConfigureAwait(false);
-        return userTable;
+        var membershipTable = new WahooTable<UserAndGroups>(connection);
+        await membershipTable.PrepareWahooQueryAndReadResults("SELECT UserAndGroupsId, FKUserId, FKUserGroupId FROM UserAndGroups where UserAndGroups.FKUserId=" + userId).ConfigureAwait(false);
+        return membershipTable;
     }
 
     public static async Task<bool> CheckIfGroupIsUsedAsync(ISqlInterfaceCalls connection, int groupId)
     {
-        var retval = await connection.ExecuteScalerAsync<int>("select Count(FKUserGroupId) from UserAndGroups where FKUserGroupId = " + groupId);
-        return retval > 0;
+        var membershipCount = await connection.ExecuteScalerAsync<int>("select Count(FKUserGroupId) from UserAndGroups where FKUserGroupId = " + groupId);
+        return membershipCount > 0;
     }
 
     public static byte[] CreateGroupPermissionByteArray(IEnumerable<MenuItem>? menuItemList)
@@ -62,31 +62,31 @@ public static class SecurityRepository
 
     public static BitArray CreateGroupReportPermissionBitArray(IEnumerable<ReportSections>? reportSectionList)
     {
-        var ba = new BitArray(600);
+        var reportBits = new BitArray(600);
         if (reportSectionList != null)
         {
-            foreach (var rsc in reportSectionList)
+            foreach (var section in reportSectionList)
             {
-                if (rsc.ReportDetails != null)
+                if (section.ReportDetails != null)
                 {
-                    foreach (var mi in rsc.ReportDetails)
+                    foreach (var report in section.ReportDetails)
                     {
-                        var selectedValue = mi.Show;
-                        if (mi.Hide)
+                        var selectedValue = report.Show;
+                        if (report.Hide)
                         {
                             selectedValue = false;
                         }
 
-                        if (mi.ReportId < ba.Length)
+                        if (report.ReportId < reportBits.Length)
                         {
-                            ba[mi.ReportId] = selectedValue;
+                            reportBits[report.ReportId] = selectedValue;
                         }
                     }
                 }
             }
         }
 
-        return ba;
+        return reportBits;
     }
 
     public static async Task<WahooTable<Users>?> GetAllUsersAsync(ISqlInterfaceCalls connection)

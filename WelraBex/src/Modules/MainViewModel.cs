@@ -284,8 +284,8 @@ public partial class MainViewModel : GaltezaBaseViewModel
 	[RelayCommand]
 	private async Task RemoveFavoritesAsync(MenuItem param)
 	{
-		// Menu identifier 1000 is the favorites category itself.
-		if (param.MenuIdentifier == 1000)
+		// Custom Reports is a fixed entry of Favorites.
+		if (param.MenuIdentifier == (int)MenuId.CustomReports)
 		{
 			return; // cant remove favorites
 		}
@@ -1196,9 +1196,9 @@ public partial class MainViewModel : GaltezaBaseViewModel
 		foreach (var activeLock in activeLocks.Where(wh => wh.JrnlStatus == 1))
 		{
 			string message = $"You currently have {activeLock.Soe} journal {activeLock.JrnlNbr} loaded with an active status.{Environment.NewLine}Do you want to fix the status of this journal now?";
-			var val = WpfMessageBox.Show(WpfWindow, message, "Active journal loaded", MessageBoxButton.YesNo, MessageBoxImage.Warning);
+			var answer = WpfMessageBox.Show(WpfWindow, message, "Active journal loaded", MessageBoxButton.YesNo, MessageBoxImage.Warning);
 
-			if (val == MessageBoxResult.Yes)
+			if (answer == MessageBoxResult.Yes)
 			{
 				jl = new JournalLock(WahooConnection, WpfWindow, (MenuId)activeLock.MenuId);
 				bool success = (await jl.MakeJournalPendingAsync(activeLock.Soe, activeLock.JrnlNbr, null)).Item1;

@@ -117,12 +117,12 @@ public partial class EditUserViewModel : GaltezaValidationViewModelBase
             // The directory login must belong to one user only, so any other user with the same
             // MappedUser blocks the save. Single quotes are doubled so that a name containing an
             // apostrophe still forms a valid SQL string.
-            var c = await WahooConnection.ExecuteScalerAsync<int?>(
+            var sameLoginCount = await WahooConnection.ExecuteScalerAsync<int?>(
                 "select count(userid) from users where mappeduser ='" + SelectedUser.MappedUser.Replace("'", "''") + "' and userid <> " +
                                                         SelectedUser.UserId);
-             if (c > 0)
+             if (sameLoginCount > 0)
              {
-                 var win = WpfMessageBox.Show(WpfWindow,
+                 WpfMessageBox.Show(WpfWindow,
                      "There is already another user that has the same Windows user id. Please change the Windows user id for this user before saving.", "Cannot save Windows user id",
                      MessageBoxButton.OK, MessageBoxImage.Error);
                  // Returning early skips the user and group table updates, so nothing is saved and
@@ -134,7 +134,7 @@ public partial class EditUserViewModel : GaltezaValidationViewModelBase
         // The array is fixed at 256 slots, the same width used when group masks are combined in
         // SetupPermissions. Copying the stored permissions first keeps overrides for menus this
         // loop does not touch.
-        var permissions = new byte[256];
+        var permissions = new byte[SecurityRepository.MenuItemPermissionByteArraySize];
         SelectedUser?.Permissions.CopyTo(permissions, 0);
 
         if (GlobalMenuList is not null)
@@ -292,7 +292,7 @@ public partial class EditUserViewModel : GaltezaValidationViewModelBase
             {
                 var newGroup = _chosenGroupsList.NewRow(true);
                 newGroup.FKUserGroupId = group.UserGroupId;
-                if (SelectedUser != null) newGroup.FKUserId = (int)SelectedUser.UserId;
+                if (SelectedUser != null) newGroup.FKUserId = SelectedUser.UserId;
             }
         }
         else
@@ -337,9 +337,9 @@ public partial class EditUserViewModel : GaltezaValidationViewModelBase
         //
         var userPermissions = new List<byte[]>();
         var reportPermissions = new List<byte[]>();
-        foreach (var grp in _chosenGroupsList.Rows)
+        foreach (var membership in _chosenGroupsList.Rows)
         {
-            var group = GroupsList.Rows.FirstOrDefault(gp => gp.UserGroupId == grp.FKUserGroupId);
+            var group = GroupsList.Rows.FirstOrDefault(gp => gp.UserGroupId == membership.FKUserGroupId);
             if (group != null)
             {
                 if (group.Mask != null) userPermissions.Add(group.Mask);
@@ -350,13 +350,13 @@ public partial class EditUserViewModel : GaltezaValidationViewModelBase
         // Only groups listed in _chosenGroupsList count here. Groups whose row is missing from
         // GroupsList, or whose mask is null, add nothing. Menu masks are combined to 256 bytes and
         // report masks to 75.
-        var combined = SecurityRepository.CombinePermissionBytes(userPermissions, 256);
-        var combinedReportPermissions = SecurityRepository.CombinePermissionBytes(reportPermissions, 75);
+        var combined = SecurityRepository.CombinePermissionBytes(userPermissions, SecurityRepository.MenuItemPermissionByteArraySize);
+        var combinedReportPermissions = SecurityRepository.CombinePermissionBytes(reportPermissions, SecurityRepository.ReportPermissionByteArraySize);
         if (GlobalMenuList is not null)
         {
-            foreach (var start in GlobalMenuList)
+            foreach (var module in GlobalMenuList)
             {
-                foreach (var menu in start.MenuItems)
+                foreach (var menu in module.MenuItems)
                 {
                     // With no chosen groups the combined mask may be null, and every menu then
                     // starts from 0x00 before the user overrides are applied.
@@ -418,7 +418,7 @@ public partial class EditUserViewModel : GaltezaValidationViewModelBase
 
                 // All on an empty child list returns true, so a menu with no items shows full
                 // control.
-                start.HasFullControl = start.MenuItems.All(vw => vw.CanView && vw.CanChange && vw.CanDelete);
+                module.HasFullControl = module.MenuItems.All(vw => vw.CanView && vw.CanChange && vw.CanDelete);
             }
         }
 
@@ -481,10 +481,10 @@ public partial class EditUserViewModel : GaltezaValidationViewModelBase
             {
                 // IsSelected is set only after the permissions are calculated. It drives the
                 // checkboxes and SelectedGroupCount, not the permission maths.
-                foreach (var ugrp in _chosenGroupsList.Rows)
+                foreach (var membership in _chosenGroupsList.Rows)
                 {
-                    var grp = GroupsList.Rows.FirstOrDefault(lgrp => lgrp.UserGroupId == ugrp.FKUserGroupId);
-                    if (grp != null) grp.IsSelected = true;
+                    var group = GroupsList.Rows.FirstOrDefault(lgrp => lgrp.UserGroupId == membership.FKUserGroupId);
+                    if (group != null) group.IsSelected = true;
                 }
 
                 OnPropertyChanged("TotalGroupCount");

@@ -67,12 +67,12 @@ namespace WelraBex.Modules.Security
 		{
 			var assembly = Assembly.GetExecutingAssembly();
 
-			var copyAssem = (AssemblyCopyrightAttribute?)assembly.GetCustomAttributes(typeof(AssemblyCopyrightAttribute), false)[0];
+			var copyrightAttribute = (AssemblyCopyrightAttribute?)assembly.GetCustomAttributes(typeof(AssemblyCopyrightAttribute), false)[0];
 			
 			_appVersion = assembly.GetName().Version;
 
 			// Set copyright and version number pieces in on the form
-			CopyrightVersionText = copyAssem.Copyright
+			CopyrightVersionText = copyrightAttribute.Copyright
 				+ (_appVersion != null
 					?
 					$"{Environment.NewLine}Version {_appVersion.Major}.{_appVersion.Minor} (build {_appVersion.Build})"
@@ -584,21 +584,21 @@ namespace WelraBex.Modules.Security
 
 				using var groupTable = new WahooTable<UserGroups>(WahooConnection);
 				await groupTable.PrepareWahooQueryAndReadResults("SELECT * FROM UserGroups WHERE Name='All Access'");
-				var dflttable = groupTable.Rows.FirstOrDefault();
-				if (dflttable != null)
+				var allAccessGroup = groupTable.Rows.FirstOrDefault();
+				if (allAccessGroup != null)
 				{
-					byte[] mask = new byte[256];
+					byte[] mask = new byte[SecurityRepository.MenuItemPermissionByteArraySize];
 					Array.Fill(mask, (byte)11);
-					if (!dflttable.Mask.SequenceEqual(mask))
+					if (!allAccessGroup.Mask.SequenceEqual(mask))
 					{
-						dflttable.Mask = mask;
+						allAccessGroup.Mask = mask;
 					}
 					
 					byte[] repMask = new byte[600];
 					Array.Fill(repMask, (byte)255);
-					if (!dflttable.ReportMask.SequenceEqual(repMask))
+					if (!allAccessGroup.ReportMask.SequenceEqual(repMask))
 					{
-						dflttable.ReportMask = repMask;
+						allAccessGroup.ReportMask = repMask;
 					}
 					
 					await groupTable.UpdateAsync();
