@@ -164,11 +164,11 @@ public class MetLifeEmployeeDetailRecord
         sb.Append(FirstName.TrimAndPadRight(12));
         sb.Append(string.Empty.TrimAndPadLeft(lenght: 1, padCharacter: ' '));
         // Null dates become 8 spaces instead of a date string.
-        var Birthdate = ((DateOnly?)this.Birthdate)?.ToString("MMddyyyy");
+        var Birthdate = this.Birthdate?.ToString("MMddyyyy");
         sb.Append((Birthdate??String.Empty).TrimAndPadLeft(lenght: 8, padCharacter: ' '));
         sb.Append(this.MaritalStatus.TrimAndPadLeft(lenght: 1, padCharacter: ' '));
         sb.Append(this.Sex.TrimAndPadLeft(lenght: 1, padCharacter: ' '));
-        var EmploymentDate = ((DateOnly?)this.EmploymentDate)?.ToString("MMddyyyy");
+        var EmploymentDate = this.EmploymentDate?.ToString("MMddyyyy");
         sb.Append((EmploymentDate??String.Empty).TrimAndPadLeft(lenght: 8, padCharacter: ' '));
         sb.Append(string.Empty.TrimAndPadLeft(lenght: 18, padCharacter: ' '));
         sb.Append(string.Empty.TrimAndPadLeft(lenght: 1, padCharacter: ' '));
@@ -187,7 +187,7 @@ public class MetLifeEmployeeDetailRecord
         // Salary falls back to 0, which gives "000000000" when no value is present.
         sb.Append((this.SalaryAmount??0).ToString("0").TrimAndPadLeft(lenght: 9, padCharacter: '0'));
         sb.Append(this.SalaryMode.TrimAndPadLeft(lenght: 1, padCharacter: ' '));
-        var SalaryEffDate = ((DateOnly?)this.SalaryEffDate)?.ToString("MMddyyyy");
+        var SalaryEffDate = this.SalaryEffDate?.ToString("MMddyyyy");
         sb.Append((SalaryEffDate??String.Empty).TrimAndPadLeft(lenght: 8, padCharacter: ' '));
         // Hours are sent in tenths, so 40 becomes "400" in 3 characters. A null value produces
         // spaces, and values of 100 or more need 4 digits, which is more than the field holds.
@@ -195,18 +195,18 @@ public class MetLifeEmployeeDetailRecord
         sb.Append(string.Empty.TrimAndPadLeft(lenght: 2, padCharacter: ' '));
         sb.Append(string.Empty.TrimAndPadLeft(lenght: 44, padCharacter: ' '));
         sb.Append((this.StdCoverage ?? string.Empty).TrimAndPadLeft(lenght: 2, padCharacter: ' '));
-        var StdCoverageStartDate = ((DateOnly?)this.StdCoverageStartDate)?.ToString("MMddyyyy");
+        var StdCoverageStartDate = this.StdCoverageStartDate?.ToString("MMddyyyy");
         sb.Append((StdCoverageStartDate??string.Empty).TrimAndPadLeft(lenght: 8, padCharacter: ' '));
-        var StdCoverageStopDate = ((DateOnly?)this.StdCoverageStopDate)?.ToString("MMddyyyy");
+        var StdCoverageStopDate = this.StdCoverageStopDate?.ToString("MMddyyyy");
         sb.Append((StdCoverageStopDate??string.Empty).TrimAndPadLeft(lenght: 8, padCharacter: ' '));
         sb.Append(this.StdReportNumber.ToString().TrimAndPadLeft(lenght: 7, padCharacter: '0'));
         sb.Append(this.StdSubCode.ToString().TrimAndPadLeft(lenght: 4, padCharacter: '0'));
         sb.Append(this.StdSubPoint.TrimAndPadLeft(lenght: 4, padCharacter: '0'));
         sb.Append(string.Empty.TrimAndPadLeft(lenght: 17, padCharacter: ' '));
         sb.Append((this.LtdCoverage ?? string.Empty).TrimAndPadLeft(lenght: 2, padCharacter: ' '));
-        var LtdCoverageStartDate = ((DateOnly?)this.LtdCoverageStartDate)?.ToString("MMddyyyy");
+        var LtdCoverageStartDate = this.LtdCoverageStartDate?.ToString("MMddyyyy");
         sb.Append((LtdCoverageStartDate??string.Empty).TrimAndPadLeft(lenght: 8, padCharacter: ' '));
-        var LtdCoverageStopDate = ((DateOnly?)this.LtdCoverageStopDate)?.ToString("MMddyyyy");
+        var LtdCoverageStopDate = this.LtdCoverageStopDate?.ToString("MMddyyyy");
         sb.Append((LtdCoverageStopDate??string.Empty).TrimAndPadLeft(lenght: 8, padCharacter: ' '));
         sb.Append(this.LtdReportNumber.ToString().TrimAndPadLeft(lenght: 7, padCharacter: '0'));
         sb.Append(this.LtdSubCode.ToString().TrimAndPadLeft(lenght: 4, padCharacter: '0'));
@@ -221,17 +221,17 @@ public class MetLifeEmployeeDetailRecord
         sb.Append(string.Empty.TrimAndPadLeft(lenght: 35, padCharacter: ' '));
         sb.Append(string.Empty.TrimAndPadLeft(lenght: 38, padCharacter: ' '));
         sb.Append(AbsenceManagementCoverage.TrimAndPadLeft(lenght: 2, padCharacter: ' '));
-        var AbsenceManagementCoverageStartDate = ((DateOnly?)this.AbsenceManagementCoverageStartDate)?.ToString("MMddyyyy");
+        var AbsenceManagementCoverageStartDate = this.AbsenceManagementCoverageStartDate?.ToString("MMddyyyy");
         sb.Append((AbsenceManagementCoverageStartDate??string.Empty).TrimAndPadLeft(lenght: 8, padCharacter: ' '));
         // This format string begins with a space, so the date comes out as 9 characters before it
         // is fitted to the 8-character field.
-        var AbsenceManagementCoverageStopDate = ((DateOnly?)this.AbsenceManagementCoverageStopDate)?.ToString(" MMddyyyy");
+        var AbsenceManagementCoverageStopDate = this.AbsenceManagementCoverageStopDate?.ToString(" MMddyyyy");
         sb.Append((AbsenceManagementCoverageStopDate??string.Empty).TrimAndPadLeft(lenght: 8, padCharacter: ' '));
         sb.Append(this.AbsenceManagementReportNumber.ToString().TrimAndPadLeft(lenght: 7, padCharacter: '0'));
         sb.Append(this.AbsenceManagementSubCode.ToString().TrimAndPadLeft(lenght: 4, padCharacter: '0'));
         sb.Append(this.AbsenceManagementSubPoint.TrimAndPadLeft(lenght: 4, padCharacter: '0'));
         sb.Append(string.Empty.TrimAndPadLeft(lenght: 16, padCharacter: ' '));
-        var OriginalHireDate = ((DateOnly?)this.OriginalHireDate)?.ToString("MMddyyyy");
+        var OriginalHireDate = this.OriginalHireDate?.ToString("MMddyyyy");
         sb.Append((OriginalHireDate??string.Empty).TrimAndPadLeft(lenght: 8, padCharacter: ' '));
         sb.Append(string.Empty.TrimAndPadLeft(lenght: 16, padCharacter: ' '));
         sb.Append(RegularOrTemporary.TrimAndPadLeft(lenght: 1, padCharacter: ' '));
