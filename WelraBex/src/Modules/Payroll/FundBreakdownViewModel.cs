@@ -39,7 +39,7 @@ public partial class FundBreakdownViewModel
     {
         if (SelectedPayroll == null)
         {
-            WpfMessageBox.Show((Window)WpfWindow, "Please select a payroll to create a fund breakdown for.", "No Payroll Selected", MessageBoxButton.OK, MessageBoxImage.Exclamation);
+            WpfMessageBox.Show(WpfWindow, "Please select a payroll to create a fund breakdown for.", "No Payroll Selected", MessageBoxButton.OK, MessageBoxImage.Exclamation);
 
             return;
         }
@@ -57,7 +57,7 @@ public partial class FundBreakdownViewModel
             // Only one row is read, just to test whether a breakdown for this payroll exists.
             if (prFundBreakdownTable.Rows.Count > 0)
             {
-                if (WpfMessageBox.Show((Window)WpfWindow, "The fund breakdown for the selected payroll already exists." + Environment.NewLine + "Would you like to recreate the fund breakdown for the selected payroll?",
+                if (WpfMessageBox.Show(WpfWindow, "The fund breakdown for the selected payroll already exists." + Environment.NewLine + "Would you like to recreate the fund breakdown for the selected payroll?",
                         "Payroll Fund Breakdown Already Exists", MessageBoxButton.YesNo, MessageBoxImage.Exclamation) != MessageBoxResult.Yes)
                 {
                     HideBusy();
@@ -77,7 +77,7 @@ public partial class FundBreakdownViewModel
             // Without GL entries there is no gross pay to spread by, so nothing is created.
             if (glTransEmpTable.Rows.Count == 0)
             {
-                WpfMessageBox.Show((Window)WpfWindow, "No payroll entries were found for the selected payroll.", "No Payroll Entries Found", MessageBoxButton.OK, MessageBoxImage.Exclamation);
+                WpfMessageBox.Show(WpfWindow, "No payroll entries were found for the selected payroll.", "No Payroll Entries Found", MessageBoxButton.OK, MessageBoxImage.Exclamation);
                 HideBusy();
                 return;
             }
@@ -121,7 +121,7 @@ public partial class FundBreakdownViewModel
                         // check below reports a mismatch.
                         if (routingStart != 'C' && routingStart != 'S')
                         {
-                            WpfMessageBox.Show((Window)WpfWindow, $"The routing number for employee {employeeNbr} and deduction {employeeDed.DedCode} doesn't start with a C (for checking) or an S (for savings). Skipping this deduction.", "Payroll Fund Breakdown", MessageBoxButton.OK, MessageBoxImage.Exclamation);
+                            WpfMessageBox.Show(WpfWindow, $"The routing number for employee {employeeNbr} and deduction {employeeDed.DedCode} doesn't start with a C (for checking) or an S (for savings). Skipping this deduction.", "Payroll Fund Breakdown", MessageBoxButton.OK, MessageBoxImage.Exclamation);
                             continue;
                         }
                             
@@ -151,14 +151,14 @@ public partial class FundBreakdownViewModel
                 // deduction; it is reported but the rows are still saved.
                 if (totalSpread != totalPay)
                 {
-                    WpfMessageBox.Show((Window)WpfWindow, $"Spread does not equal gross pay for employee {employeeNbr}.", "Payroll Fund Breakdown", MessageBoxButton.OK, MessageBoxImage.Exclamation);
+                    WpfMessageBox.Show(WpfWindow, $"Spread does not equal gross pay for employee {employeeNbr}.", "Payroll Fund Breakdown", MessageBoxButton.OK, MessageBoxImage.Exclamation);
                 }
             }
 
             // All rows for all employees are saved in one update after the loop.
             await prFundBreakdownTable.UpdateAsync();
 
-            WpfMessageBox.Show((Window)WpfWindow, "The selected payroll fund breakdown was successfully created.",
+            WpfMessageBox.Show(WpfWindow, "The selected payroll fund breakdown was successfully created.",
                 "Payroll Fund Breakdown Created", MessageBoxButton.OK, MessageBoxImage.Information);
 
             HideBusy();
@@ -169,7 +169,7 @@ public partial class FundBreakdownViewModel
             HideBusy(true);
             _logger?.LogError(ex, "There was an issue with creating the selected payroll fund breakdown.");
 
-            WpfMessageBox.Show((Window)WpfWindow,
+            WpfMessageBox.Show(WpfWindow,
                 "There was an issue with creating the selected payroll fund breakdown. Please try again.",
                 "Issue Creating Payroll Fund Breakdown", MessageBoxButton.OK, MessageBoxImage.Error, exception: ex);
         }
@@ -255,7 +255,7 @@ public partial class FundBreakdownViewModel
         {
             _logger?.LogError(ex, "Unable to load Fund Breakdown.");
 
-            WpfMessageBox.Show((Window)WpfWindow, "Unable to load Fund Breakdown.", "Load Error",
+            WpfMessageBox.Show(WpfWindow, "Unable to load Fund Breakdown.", "Load Error",
                 MessageBoxButton.OK, MessageBoxImage.Error, exception: ex);
         }
         finally
