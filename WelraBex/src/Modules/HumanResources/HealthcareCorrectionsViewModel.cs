@@ -1220,7 +1220,7 @@ namespace WelraBex.Modules.HumanResources
                                 Item1 = isBusiness ? GenerateNameControlString(record.BusinessName) : GenerateNameControlString(record.LastName ?? record.FirstName),
                                 TINRequestTypeCdSpecified = !string.IsNullOrEmpty(record.Ssn),
                                 TINRequestTypeCd = isBusiness ? TINRequestTypeCodeType.BUSINESS_TIN : TINRequestTypeCodeType.INDIVIDUAL_TIN,
-                                Item2 = string.IsNullOrEmpty(record.Ssn) ? record.Dob : (object)record.Ssn!.FixSsn(),
+                                Item2 = string.IsNullOrEmpty(record.Ssn) ? record.Dob : record.Ssn!.FixSsn(),
                             };
                             if (isBusiness)
                             {
@@ -1289,7 +1289,7 @@ namespace WelraBex.Modules.HumanResources
                                 coveredGrp.TINRequestTypeCd = TINRequestTypeCodeType.INDIVIDUAL_TIN;
                                 // SSN when entered; otherwise the date of birth fills the same
                                 // choice element.
-                                coveredGrp.Item = string.IsNullOrEmpty(covered?.Ssn) ? covered?.Dob : (object)covered.Ssn!.FixSsn();
+                                coveredGrp.Item = string.IsNullOrEmpty(covered?.Ssn) ? covered?.Dob : covered.Ssn!.FixSsn();
                                 if (covered != null)
                                 {
                                     if (covered.IsAnnual)

@@ -68,7 +68,7 @@ public partial class DeductionsViewModel : CogMaintBaseViewModel<DedTypes> {
             CurrentItem.MissionSquareLoanFlag = false;
             CurrentItem.ActiveStatus = "A";
             IsAdding = true;
-            ((WahooRecord) CurrentItem).WahooModified = WahooRecordStatus.IsNewRecord;
+            CurrentItem.WahooModified = WahooRecordStatus.IsNewRecord;
         } catch (Exception ex) {
             _logger?.LogError(ex, "An error occurred while trying to create a new Deduction.");
             WpfMessageBox.WpfMessageBox.Show(WpfWindow, "An error occurred while trying to create a new Deduction. Please try again.", "Unable To Create New Deduction", MessageBoxButton.OK, MessageBoxImage.Error, ex);

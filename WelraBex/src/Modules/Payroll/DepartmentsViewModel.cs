@@ -144,7 +144,7 @@ namespace WelraBex.Modules.Payroll
                 if (param.IsNewRecord())
                 {
                     // The record was never saved to the database, clear our local values.
-                    _departmentsTable.DeleteRow((Departments)param);
+                    _departmentsTable.DeleteRow(param);
                     await OnFirstAsync();
 
                     IsAdding = CurrentItem?.IsNewRecord() ?? false;

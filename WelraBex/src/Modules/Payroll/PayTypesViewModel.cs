@@ -203,7 +203,7 @@ namespace WelraBex.Modules.Payroll
                 {
                     _prTypesTable.DeleteRow(param);
                     await OnFirstAsync();
-                    IsAdding = (CurrentItem as DisplayPrTypes)?.WahooModified.HasFlag(WahooRecordStatus.Added) == true;
+                    IsAdding = CurrentItem?.WahooModified.HasFlag(WahooRecordStatus.Added) == true;
                     return;
                 }
                 // A deleted saved row must not carry unsaved edits, so the user is told instead of

@@ -127,7 +127,7 @@ public class W4FormBuilder : PdfFormBuilderBase
                         Font = new PdfStandardFont(PdfFontFamily.Helvetica, 12),
                         Pen = new PdfPen(Color.Black, .1f)
                     }.PrintText(doc.Pages[0], "EXEMPT",
-                        new RectangleF((float)489, (float)(892 - 300), 89, 17), PdfTextAlignment.Center);
+                        new RectangleF(489, 892 - 300, 89, 17), PdfTextAlignment.Center);
                 }
             }
 
@@ -342,7 +342,7 @@ public class W4FormBuilder : PdfFormBuilderBase
                         Font = new PdfStandardFont(PdfFontFamily.Helvetica, 32),
                         Pen = new PdfPen(Color.Black, .3f)
                     }.PrintText(doc.Pages[0], "EXEMPT Filed IT-2104-E",
-                        new RectangleF((float)110, (float)(1000 - 790), (float)389, (float)87), PdfTextAlignment.Center);
+                        new RectangleF(110, 1000 - 790, 389, 87), PdfTextAlignment.Center);
                 }
             }
 
