@@ -78,14 +78,14 @@ namespace WelraBex.Modules.Payroll
 
         private bool ValidateRecord(PayrollInfo? param)
         {
-            var ret = true;
+            var isValid = true;
             // Reset on every call, so the message shown on save lists only this run's problems,
             // joined by ", ".
             _invalidFields = string.Empty;
             if (param is null)
             {
                 _invalidFields += "Payroll check date is missing";
-                ret = false;
+                isValid = false;
             }
 
             // Null PayDate compares false here, so a missing date is reported only once, by the
@@ -100,7 +100,7 @@ namespace WelraBex.Modules.Payroll
                 {
                     _invalidFields += "Payroll check date must be greater than the min date";
                 }
-                ret = false;
+                isValid = false;
             }
 
             // BeforeFiscalYear, BeforeLastReconciliation and Error all give the same fiscal-year
@@ -120,7 +120,7 @@ namespace WelraBex.Modules.Payroll
                     {
                         _invalidFields += "Payroll check date must be in or after the current fiscal year";
                     }
-                    ret = false;
+                    isValid = false;
                 }
             }
             var lowEarningsEffDate = param?.LowEarningsEffDate;
@@ -136,7 +136,7 @@ namespace WelraBex.Modules.Payroll
                 {
                     _invalidFields += "Pay period start date must not be after end date";
                 }
-                ret = false;
+                isValid = false;
             }
             if (String.IsNullOrEmpty(param?.Description))
             {
@@ -148,7 +148,7 @@ namespace WelraBex.Modules.Payroll
                 {
                     _invalidFields += "Description is missing";
                 }
-                ret = false;
+                isValid = false;
             }
             int? bankAccountId = param?.BankAccountId;
             // Ids below 1 count as no account selected, so 0 or a negative id fails like null.
@@ -162,9 +162,9 @@ namespace WelraBex.Modules.Payroll
                 {
                     _invalidFields += "Bank account is missing";
                 }
-                ret = false;
+                isValid = false;
             }
-            return ret;
+            return isValid;
         }
 
         public override async Task OnAddAsync()
