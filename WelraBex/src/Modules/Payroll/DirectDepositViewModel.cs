@@ -556,9 +556,9 @@ public partial class DirectDepositViewModel : GaltezaBaseViewModel
             // Every deduction must belong to a loaded employee and to one of that employee's
             // deduction codes. One mismatch clears the whole list so that a partial file cannot be
             // built from it.
-            var tempEmp = _prFileTable.Rows.FirstOrDefault(prd => prd.EmpNbr.Equals(deduction.EmpNbr));
+            var employee = _prFileTable.Rows.FirstOrDefault(prd => prd.EmpNbr.Equals(deduction.EmpNbr));
 
-            if (tempEmp == null)
+            if (employee == null)
             {
                 WpfMessageBox.Show(WpfWindow, "Employee number " + deduction.EmpNbr + " does not exist, cannot continue.", "Employee does not exist", MessageBoxButton.OK, MessageBoxImage.Warning);
                 DirectDepositInfoList.Clear();
@@ -566,9 +566,9 @@ public partial class DirectDepositViewModel : GaltezaBaseViewModel
                 return;
             }
 
-            if (tempEmp.PrDedsList?.Rows.FirstOrDefault(fd => fd.DedCode.Equals(deduction.DedCode)) is null)
+            if (employee.PrDedsList?.Rows.FirstOrDefault(fd => fd.DedCode.Equals(deduction.DedCode)) is null)
             {
-                WpfMessageBox.Show(WpfWindow, "Deduction code " + deduction.DedCode + " does not exist for employee number " + tempEmp.EmpNbr + ", cannot continue.", "Deduction code does not exist for employee", MessageBoxButton.OK, MessageBoxImage.Warning);
+                WpfMessageBox.Show(WpfWindow, "Deduction code " + deduction.DedCode + " does not exist for employee number " + employee.EmpNbr + ", cannot continue.", "Deduction code does not exist for employee", MessageBoxButton.OK, MessageBoxImage.Warning);
                 DirectDepositInfoList.Clear();
                 SelectedEmpsForDirectDeposit.Clear();
                 return;
@@ -594,9 +594,9 @@ public partial class DirectDepositViewModel : GaltezaBaseViewModel
                     IsSelected = true,
                     RoutingNumber = tempRoutingNbr,
                     AccountNumber = tempAccountNbr,
-                    EmployeeFirstName = tempEmp.FirstName,
-                    EmployeeLastName = CultureInfo.CurrentCulture.TextInfo.ToTitleCase(tempEmp.LastName ?? string.Empty),
-                    EmployeeNumber = tempEmp.EmpNbr,
+                    EmployeeFirstName = employee.FirstName,
+                    EmployeeLastName = CultureInfo.CurrentCulture.TextInfo.ToTitleCase(employee.LastName ?? string.Empty),
+                    EmployeeNumber = employee.EmpNbr,
                     DeductionAmount = deduction.Amount.GetValueOrDefault(),
                     DeductionCode = deduction.DedCode,
                     TransactionType = "Employee Direct Deposit",
