@@ -176,12 +176,12 @@ public partial class W2FormsViewModel : GaltezaBaseViewModel
                     w2Record.WagesTipsOther = subTotal ?? 0;
                     w2Record.SocSecWages = taxableSubTotal ?? 0;
                     w2Record.MedicareWages = taxableSubTotal ?? 0;
-                    var subTotalTax1 = createdW2Pays.Sum(sm => sm.FICAWH);
-                    var subTotalTax2 = createdW2Pays.Sum(sm => sm.MedWH);
-                    var subTotalTax3Fit = createdW2Pays.Sum(sm => sm.FedWH);
-                    w2Record.FIT = subTotalTax3Fit ?? 0;
-                    w2Record.MedicareWithheld = subTotalTax2 ?? 0;
-                    w2Record.SocSecWithheld = subTotalTax1 ?? 0;
+                    var socSecWithheld = createdW2Pays.Sum(sm => sm.FICAWH);
+                    var medicareWithheld = createdW2Pays.Sum(sm => sm.MedWH);
+                    var fitWithheld = createdW2Pays.Sum(sm => sm.FedWH);
+                    w2Record.FIT = fitWithheld ?? 0;
+                    w2Record.MedicareWithheld = medicareWithheld ?? 0;
+                    w2Record.SocSecWithheld = socSecWithheld ?? 0;
                     // State and local withholding are grouped case-insensitively, so "oh" and "OH"
                     // become one entry carrying the code of the first row.
                     w2Record.States = createdW2Pays.GroupBy(gr => gr.StateCode, StringComparer.InvariantCultureIgnoreCase).Select(sl => new CodeAmount(sl.First().StateCode, sl.Sum(sm => sm.StateWH ?? 0))).ToList();
