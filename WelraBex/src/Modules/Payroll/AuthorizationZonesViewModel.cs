@@ -269,16 +269,16 @@ public partial class AuthorizationZonesViewModel(ILogger<AuthorizationZonesViewM
 
     public CustomPolygon ZoneToPolygon(AuthorizedZones zone)
     {
-        var az = new CustomPolygon();
+        var polygon = new CustomPolygon();
         Startpt = new Point(Convert.ToDouble(zone.AzLeft), Convert.ToDouble(zone.AzTop));
         var endpt = new Point(Convert.ToDouble(zone.AzRight), Convert.ToDouble(zone.AzBottom));
 
-        az.Points = GenerateRectangle(Startpt, endpt);
-        az.Stroke = _unselectedStroke;
-        az.Fill = _unselectedFill;      
-        az.DisplayName = zone.AzName ?? string.Empty;
+        polygon.Points = GenerateRectangle(Startpt, endpt);
+        polygon.Stroke = _unselectedStroke;
+        polygon.Fill = _unselectedFill;      
+        polygon.DisplayName = zone.AzName ?? string.Empty;
 
-        return az;
+        return polygon;
     }
 
        public ObservableCollection<Point> GenerateRectangle(Point startpt, Point endpt)
