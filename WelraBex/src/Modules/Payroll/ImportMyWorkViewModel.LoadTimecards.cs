@@ -162,7 +162,7 @@ public partial class ImportMyWorkViewModel : GaltezaBaseViewModel
             var group = (from timecardItems in EmpTimeCards.Rows
                          group timecardItems by timecardItems.EmpId).ToList();
 
-            foreach (var gv in group)
+            foreach (var employeeItems in group)
             {
                 var emp_TimeCardList = new EmployeeTimeCardList()
                 {
@@ -172,7 +172,7 @@ public partial class ImportMyWorkViewModel : GaltezaBaseViewModel
                 var sumhours = 0M;
                 // Imported items add to the hour total but are left out of the list, so the hour
                 // check still covers the whole day.
-                foreach (var d in gv)
+                foreach (var d in employeeItems)
                 {
                     if (d.ImportedDate != null)
                     {
