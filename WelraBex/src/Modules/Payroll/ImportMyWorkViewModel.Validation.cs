@@ -19,7 +19,7 @@ namespace WelraBex.Modules.Payroll
         /// </summary>
         private async Task ValidateTimecardItem(TimeCardItem tci)
         {
-            var tmpType = (TemplateTypes)tci.EntryType;
+            var templateType = (TemplateTypes)tci.EntryType;
             tci.ErrorList.Clear();
             tci.ExtraRateList.Clear();
 
@@ -61,7 +61,7 @@ namespace WelraBex.Modules.Payroll
 
             // Personal entries skip this check and are validated against PersonalPrTypes in the
             // switch below. A null PrTypes list makes every non-personal pay code fail.
-            if (tmpType != TemplateTypes.Personal)
+            if (templateType != TemplateTypes.Personal)
             {
                 if (tci.PayrollType is null)
                 {
@@ -219,7 +219,7 @@ namespace WelraBex.Modules.Payroll
                 }
             }
 
-            switch (tmpType)
+            switch (templateType)
             {
                 case TemplateTypes.Template:
                     var tp = TcTemplatesTable.Rows.FirstOrDefault(fd => fd.Id == tci.RefData1);
