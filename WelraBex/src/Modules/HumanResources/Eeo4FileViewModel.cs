@@ -146,16 +146,16 @@ public partial class Eeo4FileViewModel : GaltezaBaseViewModel
                 // counts must stay at eight.
                 for (int i = 0; i < 8; i++)
                 {
-                    var tempSection = new EeoJobTypeReportingSection
+                    var jobTypeSection = new EeoJobTypeReportingSection
                     {
                         EeoJobCategory = (EeoJobCategoryEnum)i
                     };
 
                     for (int j = 0; j < 8; j++)
                     {
-                        tempSection.EmploymentDetailBrackets.Add(new Eeo4EmploymentDetail());
+                        jobTypeSection.EmploymentDetailBrackets.Add(new Eeo4EmploymentDetail());
                     }
-                    Eeo4ExportHeader.JobTypeCategoryList.Add(tempSection);
+                    Eeo4ExportHeader.JobTypeCategoryList.Add(jobTypeSection);
                 }
 
                 // Every job category gets one part-time/other entry and one new-hire entry,
