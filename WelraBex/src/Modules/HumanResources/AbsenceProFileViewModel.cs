@@ -280,11 +280,11 @@ public partial class AbsenceProFileViewModel : GaltezaBaseViewModel
 
       // In case the Name is all uppercase, convert name to all lower name to start
       // then format the first character to be uppercase
-      string tempName = name.ToLower();
+      string lowerName = name.ToLower();
       // Only the first letter is capitalised, so "MARY ANN" becomes "Mary ann".
-      char firstChar = char.ToUpper(tempName[0]);
+      char firstChar = char.ToUpper(lowerName[0]);
 
-      return firstChar + tempName[1..];
+      return firstChar + lowerName[1..];
    }
 
    private static string FormatSsn(string? ssn)
