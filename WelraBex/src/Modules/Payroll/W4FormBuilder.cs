@@ -55,7 +55,7 @@ public class W4FormBuilder : PdfFormBuilderBase
         try
         {
             // Get the file locations
-            string tmpW4FileName = string.Empty;
+            string templatePath = string.Empty;
             int formYear = w4Year;
 
             // Looks back up to ten years from the requested year, newest first, and stops at the
@@ -65,16 +65,16 @@ public class W4FormBuilder : PdfFormBuilderBase
             for (int i = 0; i < 10; i++)
             {
                 formYear = w4Year - i;
-                tmpW4FileName = Path.Combine(GaltezaLocalFilePaths.FormsPath, "IRS W4 Form " + formYear + FileExtension);
-                if (File.Exists(tmpW4FileName))
+                templatePath = Path.Combine(GaltezaLocalFilePaths.FormsPath, "IRS W4 Form " + formYear + FileExtension);
+                if (File.Exists(templatePath))
                 {
                     break;
                 }
             }
 
-            // After the loop, tmpW4FileName names the oldest year tried (w4Year - 9). It exists
+            // After the loop, templatePath names the oldest year tried (w4Year - 9). It exists
             // here only if no newer template was found.
-            if (!File.Exists(tmpW4FileName))
+            if (!File.Exists(templatePath))
             {
                 WpfMessageBox.Show(null, $"Unable to locate the correct W4 form.", "Missing W4");
                 // A null return means either no template was found or creation failed. In both
@@ -84,7 +84,7 @@ public class W4FormBuilder : PdfFormBuilderBase
 
             // Get the form based on year
 
-            var pdfdoc = new PdfLoadedDocument(tmpW4FileName) {EnableMemoryOptimization = true};
+            var pdfdoc = new PdfLoadedDocument(templatePath) {EnableMemoryOptimization = true};
             // The field layout is chosen by the year of the template actually found, because field
             // names differ between form revisions. Every int year falls into exactly one of these
             // ranges.
@@ -249,7 +249,7 @@ public class W4FormBuilder : PdfFormBuilderBase
         try
         {
             // Get the file locations
-            string tmpW4FileName = string.Empty;
+            string templatePath = string.Empty;
             int formYear = w4Year;
 
             for (int i = 0; i < 10; i++)
@@ -257,21 +257,21 @@ public class W4FormBuilder : PdfFormBuilderBase
                 formYear = w4Year - i;
                 // State templates are named by the W2 tax ID followed by " W4 Form " and the year,
                 // and they use the same ten-year look-back as the federal form.
-                tmpW4FileName = Path.Combine(GaltezaLocalFilePaths.FormsPath, stateDeduct.DeductionInfo.W2TaxID + " W4 Form " + formYear + FileExtension);
-                if (File.Exists(tmpW4FileName))
+                templatePath = Path.Combine(GaltezaLocalFilePaths.FormsPath, stateDeduct.DeductionInfo.W2TaxID + " W4 Form " + formYear + FileExtension);
+                if (File.Exists(templatePath))
                 {
                     break;
                 }
             }
 
-            if (!File.Exists(tmpW4FileName))
+            if (!File.Exists(templatePath))
             {
                 WpfMessageBox.Show(null, $"Unable to locate the correct W4 form.", "Missing W4");
                 return null;
             }
 
             // Get the form based on year
-            var pdfdoc = new PdfLoadedDocument(tmpW4FileName) {EnableMemoryOptimization = true};
+            var pdfdoc = new PdfLoadedDocument(templatePath) {EnableMemoryOptimization = true};
 
             // Tax IDs not listed here leave the field map empty after the reset above. The
             // template is then flattened with no fields filled.
