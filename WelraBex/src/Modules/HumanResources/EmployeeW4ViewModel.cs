@@ -149,9 +149,9 @@ namespace WelraBex.Modules.HumanResources
 
             // The template view model is loaded with the deduction id before the view call, which
             // reads the loaded data.
-            var w4Temp = new W4TemplateViewModel();
-            await w4Temp.OnLoadedAsync(_prDeductionTable.Rows[0].PrDedsId);
-            await w4Temp.ViewLocalW4InfoAsync(false);
+            var w4Template = new W4TemplateViewModel();
+            await w4Template.OnLoadedAsync(_prDeductionTable.Rows[0].PrDedsId);
+            await w4Template.ViewLocalW4InfoAsync(false);
         }
 
         [RelayCommand]
@@ -185,10 +185,10 @@ namespace WelraBex.Modules.HumanResources
 
                 // Shares this screen's connection so the template reads through the same database
                 // connection.
-                var w4temp = new W4TemplateViewModel { WahooConnection = WahooConnection };
+                var w4Template = new W4TemplateViewModel { WahooConnection = WahooConnection };
 
-                await w4temp.OnLoadedAsync(_prDeductionTable.Rows[0].PrDedsId);
-                await w4temp.ViewFederalW4InfoAsync(false);
+                await w4Template.OnLoadedAsync(_prDeductionTable.Rows[0].PrDedsId);
+                await w4Template.ViewFederalW4InfoAsync(false);
             }
             catch (Exception e)
             {
@@ -226,10 +226,10 @@ namespace WelraBex.Modules.HumanResources
 
             // Loading the id must finish before the view call, since the view reads what loading
             // filled in.
-            var w4temp = new W4TemplateViewModel { WahooConnection = WahooConnection };
+            var w4Template = new W4TemplateViewModel { WahooConnection = WahooConnection };
             
-            await w4temp.OnLoadedAsync(_prDeductionTable.Rows[0].PrDedsId);
-            await w4temp.ViewStateW4InfoAsync(false);
+            await w4Template.OnLoadedAsync(_prDeductionTable.Rows[0].PrDedsId);
+            await w4Template.ViewStateW4InfoAsync(false);
         }
 
         [RelayCommand]
@@ -255,10 +255,10 @@ namespace WelraBex.Modules.HumanResources
                 return;
             }
 
-            var w4temp = new W4TemplateViewModel();
-            w4temp.WahooConnection = WahooConnection;
-            await w4temp.OnLoadedAsync(_prDeductionTable.Rows[0].PrDedsId);
-            await w4temp.ViewFederalW4InfoAsync(false);
+            var w4Template = new W4TemplateViewModel();
+            w4Template.WahooConnection = WahooConnection;
+            await w4Template.OnLoadedAsync(_prDeductionTable.Rows[0].PrDedsId);
+            await w4Template.ViewFederalW4InfoAsync(false);
         }
 
         [RelayCommand]
