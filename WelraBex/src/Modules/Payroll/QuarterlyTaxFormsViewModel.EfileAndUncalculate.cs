@@ -151,7 +151,7 @@ namespace WelraBex.Modules.Payroll
 
                 // If PrYear is null, ToString on the empty nullable gives "", and the quarter code
                 // is then only the month digits.
-                var qrt = SelectedQtrYearToCalculate.PrYear.ToString() ?? "";
+                var taxYearQuarter = SelectedQtrYearToCalculate.PrYear.ToString() ?? "";
 
                 var paidemplist = new WahooTable<EmployeesWithPay>();
                 WahooTableConfiguration(paidemplist);
@@ -169,7 +169,7 @@ namespace WelraBex.Modules.Payroll
                 switch (SelectedQtrYearToCalculate.PrQuarter)
                 {
                     case 1:
-                        qrt = qrt + "03";
+                        taxYearQuarter = taxYearQuarter + "03";
                         firstmonth = 1;
                         secondmonth = 2;
                         thirdmonth = 3;
@@ -183,7 +183,7 @@ namespace WelraBex.Modules.Payroll
                         await paidemplist.PrepareWahooQueryAndReadResults(empquery);
                         break;
                     case 2:
-                        qrt = qrt + "06";
+                        taxYearQuarter = taxYearQuarter + "06";
                         firstmonth = 4;
                         secondmonth = 5;
                         thirdmonth = 6;
@@ -195,7 +195,7 @@ namespace WelraBex.Modules.Payroll
                         await paidemplist.PrepareWahooQueryAndReadResults(empquery);
                         break;
                     case 3:
-                        qrt = qrt + "09";
+                        taxYearQuarter = taxYearQuarter + "09";
                         firstmonth = 7;
                         secondmonth = 8;
                         thirdmonth = 9;
@@ -207,7 +207,7 @@ namespace WelraBex.Modules.Payroll
                         await paidemplist.PrepareWahooQueryAndReadResults(empquery);
                         break;
                     case 4:
-                        qrt = qrt + "12";
+                        taxYearQuarter = taxYearQuarter + "12";
                         firstmonth = 10;
                         secondmonth = 11;
                         thirdmonth = 12;
@@ -220,7 +220,7 @@ namespace WelraBex.Modules.Payroll
                         break;
                     default:
                         //q1
-                        qrt = qrt + "03";
+                        taxYearQuarter = taxYearQuarter + "03";
                         firstmonth = 1;
                         secondmonth = 2;
                         thirdmonth = 3;
@@ -245,7 +245,7 @@ namespace WelraBex.Modules.Payroll
                     State1 = stat,
                     AddressLine1 = AppSettings.OrgAddressLine1,
                     AddressLine2 = AppSettings.OrgAddressLine2,
-                    TaxYearQuarter = qrt,
+                    TaxYearQuarter = taxYearQuarter,
                     ZipCode = (AppSettings.OrgZip ?? "00000").Substring(0, 5),
                     ZipCodeExtension = ((AppSettings.OrgZip ?? "000000000")).Substring(5),
                     EmployerAccountNumber = UiaEmployerNumber,
@@ -271,16 +271,16 @@ namespace WelraBex.Modules.Payroll
                         // EmpNbr is looked up, so pay under another EmpNbr that shares the SSN is
                         // not counted.
                         int empmo1 = 0;
-                        var placehold = paidemplist.Rows.FirstOrDefault(fd => string.Equals(fd.EmpNbr, curremp.EmpNbr, StringComparison.CurrentCulture) && fd.Mon.GetValueOrDefault() == firstmonth);
-                        if (placehold != null)
+                        var paidMonthRow = paidemplist.Rows.FirstOrDefault(fd => string.Equals(fd.EmpNbr, curremp.EmpNbr, StringComparison.CurrentCulture) && fd.Mon.GetValueOrDefault() == firstmonth);
+                        if (paidMonthRow != null)
                             empmo1 = 1;
                         int empmo2 = 0;
-                        placehold = paidemplist.Rows.FirstOrDefault(fd => string.Equals(fd.EmpNbr, curremp.EmpNbr, StringComparison.CurrentCulture) && fd.Mon.GetValueOrDefault() == secondmonth);
-                        if (placehold != null)
+                        paidMonthRow = paidemplist.Rows.FirstOrDefault(fd => string.Equals(fd.EmpNbr, curremp.EmpNbr, StringComparison.CurrentCulture) && fd.Mon.GetValueOrDefault() == secondmonth);
+                        if (paidMonthRow != null)
                             empmo2 = 1;
                         int empmo3 = 0;
-                        placehold = paidemplist.Rows.FirstOrDefault(fd => string.Equals(fd.EmpNbr, curremp.EmpNbr, StringComparison.CurrentCulture) && fd.Mon.GetValueOrDefault() == thirdmonth);
-                        if (placehold != null)
+                        paidMonthRow = paidemplist.Rows.FirstOrDefault(fd => string.Equals(fd.EmpNbr, curremp.EmpNbr, StringComparison.CurrentCulture) && fd.Mon.GetValueOrDefault() == thirdmonth);
+                        if (paidMonthRow != null)
                             empmo3 = 1;
 
                         //WritingData
@@ -288,7 +288,7 @@ namespace WelraBex.Modules.Payroll
                         {
                             EmployerAccountNumber = UiaEmployerNumber,
                             UnitNumber = "000",
-                            TaxYearQuarter = qrt,
+                            TaxYearQuarter = taxYearQuarter,
                             EmploymentMonth1 = empmo1,
                             EmploymentMonth2 = empmo2,
                             EmploymentMonth3 = empmo3,
