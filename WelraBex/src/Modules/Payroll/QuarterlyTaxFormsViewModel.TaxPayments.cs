@@ -89,7 +89,7 @@ namespace WelraBex.Modules.Payroll
 
                         // Exempt deductions, dependent care and allocated tips are taken out of
                         // wages plus dependent care pay for this payroll.
-                        var mytotal = exemptedDeductions + dependentCareDed + rowalloctips;
+                        var excludedAmount = exemptedDeductions + dependentCareDed + rowalloctips;
 
                         // The pay date comes from the first row of the payroll group, so all rows
                         // in one payroll are expected to share a date.
@@ -101,7 +101,7 @@ namespace WelraBex.Modules.Payroll
 
                         if (fica)
                         {
-                            empPayrollEarnings.SocSecEarnings += (rowwages + rowdepCare) - mytotal;
+                            empPayrollEarnings.SocSecEarnings += (rowwages + rowdepCare) - excludedAmount;
                         }
 
                         // Social security tips are recorded even when the FICA flag is off.
@@ -109,7 +109,7 @@ namespace WelraBex.Modules.Payroll
 
                         if (med)
                         {
-                            empPayrollEarnings.MedicareEarnings += ((rowwages + rowdepCare) + rowssTips - mytotal);
+                            empPayrollEarnings.MedicareEarnings += ((rowwages + rowdepCare) + rowssTips - excludedAmount);
                         }
 
                         var federalWhDeds = empDedHist?.Where(wh => { return wh.CalcType == DeductionTypes.Fit; }).Sum(s => { return s.PostCalcAdjustment ?? s.Amount; }) ?? 0;
@@ -290,11 +290,11 @@ namespace WelraBex.Modules.Payroll
                 calcedAmounts.DaAmount = 0;
                 calcedAmounts.Description = "Calculated from pr";
                 // Within a date, each employee's regular and sick pay rows are handled separately.
-                foreach (var sube in grp.GroupBy(gbb => { return gbb.EmpNbr; }))
+                foreach (var employeeRows in grp.GroupBy(gbb => { return gbb.EmpNbr; }))
                 {
 
-                    var notSickPay = sube.Where(wh => { return wh.IsThirdPartySickPay == false; });
-                    var sick = sube.Where(wh => { return wh.IsThirdPartySickPay == true; }).ToList();
+                    var notSickPay = employeeRows.Where(wh => { return wh.IsThirdPartySickPay == false; });
+                    var sick = employeeRows.Where(wh => { return wh.IsThirdPartySickPay == true; }).ToList();
 
                     // Regular rows contribute the full social security, tips, Medicare, additional
                     // Medicare and federal withholding.
