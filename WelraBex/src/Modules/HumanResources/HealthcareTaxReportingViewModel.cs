@@ -212,17 +212,17 @@ public partial class HealthcareTaxReportingViewModel : GaltezaBaseViewModel
 
         // After the delete, the row just above the deleted one is selected. For the first row the
         // index is bumped to 1, so the new first row is selected instead.
-        int intIndex = HealthcarePlanList.Rows.IndexOf(SelectedPlan);
+        int selectedIndex = HealthcarePlanList.Rows.IndexOf(SelectedPlan);
 
-        if (intIndex == 0)
+        if (selectedIndex == 0)
         {
-            intIndex = 1;
+            selectedIndex = 1;
         }
 
         HealthcarePlanList.DeleteRow(SelectedPlan);
 
         // When the deleted plan was the only row, the list is now empty and no plan stays selected.
-        SelectedPlan = HealthcarePlanList.Rows.Count > 0 ? HealthcarePlanList.Rows[intIndex - 1] : null;
+        SelectedPlan = HealthcarePlanList.Rows.Count > 0 ? HealthcarePlanList.Rows[selectedIndex - 1] : null;
     }
 
     [RelayCommand]
