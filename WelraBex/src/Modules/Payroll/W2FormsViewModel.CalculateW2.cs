@@ -196,9 +196,9 @@ public partial class W2FormsViewModel : GaltezaBaseViewModel
             //-- otherwise see if they have Third party sick pay paychecks and just inform the user
             else if (_taxData.ThirdPartyPayTable.Rows.Any())
             {
-                var msgdiag3p = "You have third party sick pay payments and you are not including these payments in your W2s. Remember to file IRS Form 8922 to reconcile your 941s with your W3. " + Environment.NewLine +
+                var sickPayMessage = "You have third party sick pay payments and you are not including these payments in your W2s. Remember to file IRS Form 8922 to reconcile your 941s with your W3. " + Environment.NewLine +
                                 "Failure to file this form with the IRS will result in a notice from the IRS indicating the information in your 941s does not match your W3.";
-                WpfMessageBox.Show(WpfWindow, msgdiag3p, "Required to File 8922", MessageBoxButton.OK, MessageBoxImage.Information);
+                WpfMessageBox.Show(WpfWindow, sickPayMessage, "Required to File 8922", MessageBoxButton.OK, MessageBoxImage.Information);
             }
 
             //-- sometimes cities get away with part time rules where the city workers are enrolled
