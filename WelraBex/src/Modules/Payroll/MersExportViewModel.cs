@@ -1075,7 +1075,7 @@ public partial class MersExportViewModel : GaltezaBaseViewModel
     }
     private MersDefinedContributionRecordNew CreateDefinedContributionMersRecord(MersRecord defContribItem)
     {
-        MersDefinedContributionRecordNew defContributionItem = new()
+        return new MersDefinedContributionRecordNew
         {
             PlanNumber = MersPlanNumber,
             EmployeeSSN = defContribItem.SocialSecurityNumber?.Replace("-", null),
@@ -1116,12 +1116,10 @@ public partial class MersExportViewModel : GaltezaBaseViewModel
             LOAEndDate = null,
             TransferFlag = "N"
         };
-
-        return defContributionItem;
     }
     private Mers457RecordNew CreateMers457Record(MersRecord m457Item)
     {
-        Mers457RecordNew ee = new()
+        return new Mers457RecordNew
         {
             PlanNumber = MersPlanNumber,
             EmployeeSSN = m457Item.SocialSecurityNumber?.Replace("-", null),
@@ -1161,12 +1159,10 @@ public partial class MersExportViewModel : GaltezaBaseViewModel
             LOAEndDate = null,
             TransferFlag = string.Empty
         };
-
-        return ee;
     }
     private MersHcspRecordNew CreateHsaMersRecord(MersRecord hcspItem)
     {
-        MersHcspRecordNew h = new()
+        return new MersHcspRecordNew
         {
             PlanNumber = MersPlanNumber,
             EmployeeSSN = hcspItem.SocialSecurityNumber?.Replace("-", null),
@@ -1201,8 +1197,6 @@ public partial class MersExportViewModel : GaltezaBaseViewModel
             EligibilityCode = string.Empty,
             TransferFlag = string.Empty
         };
-
-        return h;
     }
 
     #endregion
