@@ -504,7 +504,7 @@ public partial class ImportMyWorkViewModel : GaltezaBaseViewModel
                         decimal? extraRateTotal = 0;
                         if (tci.Attachments != null)
                         {
-                            foreach (var tciAttachment in tci.Attachments.Where(wh => wh.RefType == 1))
+                            foreach (var tciAttachment in tci.Attachments.Where(wh => wh.RefType == (int)TciAttachRef.Equipment))
                             {
                                 extraRateTotal += tciAttachment.EquipmentRecord?.ExtraPRRate ?? 0;
                             }
