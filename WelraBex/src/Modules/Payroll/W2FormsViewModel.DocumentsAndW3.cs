@@ -80,18 +80,18 @@ public partial class W2FormsViewModel : GaltezaBaseViewModel
                 var empId = empTable.Rows.FirstOrDefault(fd => fd.EmpNbr.Equals(group.Key, StringComparison.OrdinalIgnoreCase))?.PrFileId;
                 // Matches the employee in either reference slot, because a link may carry the
                 // employee in RefType1/RefInt1 or in RefType2/RefInt2.
-                var fnd = docLinksTable.Rows.FirstOrDefault(fd =>
+                var existingLink = docLinksTable.Rows.FirstOrDefault(fd =>
                     fd.RefType1 == (byte)DocumentAttachReference.Employee && fd.RefInt1 == empId
                     ||
                     fd.RefType2 == (byte)DocumentAttachReference.Employee && fd.RefInt2 == empId);
-                if (fnd != null)
+                if (existingLink != null)
                 {
                     // An existing link for this year is deleted first so the new statement
                     // replaces it rather than sitting beside it.
                     await SendCallIpcToDocumentWindow(new DocumentDataForIpc()
                     {
                         Command = DocumentCommands.DeleteLinkDocument,
-                        RefInt1 = fnd?.DocumentFileId
+                        RefInt1 = existingLink?.DocumentFileId
                     }, true);
                 }
 
@@ -109,7 +109,7 @@ public partial class W2FormsViewModel : GaltezaBaseViewModel
                     RefInt2 = SelectedW2YearToCalculate,
                     CategoryId = 17,
                     EffDate = new DateTime(SelectedW2YearToCalculate, 12, 31).Date,
-                    UserCanDelete = fnd != null
+                    UserCanDelete = existingLink != null
                 };
                 await SendCallIpcToDocumentWindow(newDocToIpc, true);
                 await Task.Delay(3000);
