@@ -67,9 +67,9 @@ public partial class ImportMyWorkViewModel : GaltezaBaseViewModel
             var dirEquipAccts = _glAcctsData.AccountTable.Rows.Where(fd => string.Equals(fd.AcctContent, "DEE", StringComparison.OrdinalIgnoreCase) && fd.RetiredAccount.GetValueOrDefault() == false);
             var collectExpAccts = new List<GLAccts>();
 
-            foreach (var dea in dirEquipAccts)
+            foreach (var equipmentAccount in dirEquipAccts)
             {
-                _glAcctsData.GetLevelChildren(dea, acctLevelUsed, ref collectExpAccts, false);
+                _glAcctsData.GetLevelChildren(equipmentAccount, acctLevelUsed, ref collectExpAccts, false);
             }
 
             DirectEquipmentAccounts.Clear();
@@ -81,9 +81,9 @@ public partial class ImportMyWorkViewModel : GaltezaBaseViewModel
             // inventory accounts would also contain every equipment child.
             collectExpAccts.Clear();
 
-            foreach (var itm in dirInvAccts)
+            foreach (var inventoryAccount in dirInvAccts)
             {
-                _glAcctsData.GetLevelChildren(itm, acctLevelUsed, ref collectExpAccts, false);
+                _glAcctsData.GetLevelChildren(inventoryAccount, acctLevelUsed, ref collectExpAccts, false);
             }
 
             DirectInventoryAccounts.Clear();
