@@ -217,13 +217,13 @@ public partial class HealthCareReportViewModel : GaltezaBaseViewModel
             // The summary row is saved first so that its generated SummaryId exists. The dependent
             // and monthly rows are then given that id before they are saved.
             await _healthcareReportSummaryList.UpdateAsync();
-            foreach (var hrsd in hrsDependTable.Rows)
+            foreach (var dependentRow in hrsDependTable.Rows)
             {
-                hrsd.HealthcareSummaryId = row.SummaryId;
+                dependentRow.HealthcareSummaryId = row.SummaryId;
             }
-            foreach (var hmd in hrsMonthlyDetailTable.Rows)
+            foreach (var monthlyDetailRow in hrsMonthlyDetailTable.Rows)
             {
-                hmd.HRSSummaryId = row.SummaryId;
+                monthlyDetailRow.HRSSummaryId = row.SummaryId;
             }
             await hrsDependTable.UpdateAsync();
             await hrsMonthlyDetailTable.UpdateAsync();
