@@ -796,7 +796,7 @@ public partial class MainViewModel : GaltezaBaseViewModel
 
 							if (i2 == 1 || i2 == 2)
 							{
-								await viewModel.VeiwW4InfoAsync(i2 == 2);
+								await viewModel.ViewW4InfoAsync(i2 == 2);
 							}
 							else if (i2 == 3)
 							{

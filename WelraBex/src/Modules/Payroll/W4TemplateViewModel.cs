@@ -90,7 +90,7 @@ public partial class W4TemplateViewModel : GaltezaBaseViewModel
     /// Reloads both rows from the database first, so the PDF reflects stored values, not unsaved
     /// edits.
     /// </summary>
-    public async Task VeiwW4InfoAsync(bool isNew)
+    public async Task ViewW4InfoAsync(bool isNew)
     {
         if (CurrentEmployee == null || CurrentDeduction == null)
             return;
