@@ -329,7 +329,7 @@ public partial class TemplatesViewModel : GaltezaBaseViewModel
             if(item is null) {return;}
             // Unsaved items are found through their tree children, because their parent value is
             // not a real Id; saved items are found through table rows whose parent is their Id.
-            List<TCTemplates> childItems = item.Id == 0 ? item.Children.ToList() : _templatesTable.Rows.Where(devi => devi.parent == item.Id).ToList();
+            List<TCTemplates> childItems = item.Id == 0 ? item.Children.ToList() : _templatesTable.Rows.Where(row => row.parent == item.Id).ToList();
             
             if(childItems.Count != 0)
             {
@@ -338,7 +338,7 @@ public partial class TemplatesViewModel : GaltezaBaseViewModel
                 {
                     DeleteTemplateItemRecords(t);
                     // Each child's subtree is deleted first, then the child row itself.
-                    TCTemplates record = t.Id == 0 ? t : _templatesTable.Rows.SingleOrDefault(devi => devi.Id == t.Id);
+                    TCTemplates record = t.Id == 0 ? t : _templatesTable.Rows.SingleOrDefault(row => row.Id == t.Id);
                     if (record != null)
                     {
                         _templatesTable.DeleteRow(record);
@@ -349,7 +349,7 @@ public partial class TemplatesViewModel : GaltezaBaseViewModel
             }
             else
             {
-                TCTemplates record = item.Id == 0 ? item : _templatesTable.Rows.SingleOrDefault(devi => devi.Id == item.Id) ;
+                TCTemplates record = item.Id == 0 ? item : _templatesTable.Rows.SingleOrDefault(row => row.Id == item.Id) ;
                 if (record != null)
                 {
                     _templatesTable.DeleteRow(record);
@@ -594,12 +594,12 @@ public partial class TemplatesViewModel : GaltezaBaseViewModel
         
         // Links from the previous build are cleared first, because the build only adds children
         // and would otherwise keep stale nodes.
-        foreach(TCTemplates devi in _templatesTable.Rows)
+        foreach(TCTemplates template in _templatesTable.Rows)
         {
-            devi.ParentNode = null;
-            devi.Children.Clear();
-            devi.IsExpanded = false;
-            devi.IsSelected = false;
+            template.ParentNode = null;
+            template.Children.Clear();
+            template.IsExpanded = false;
+            template.IsSelected = false;
         }
         
         // Only rows of the requested status are walked; ancestors of the other status are attached
