@@ -423,9 +423,9 @@ namespace WelraBex.Modules.Payroll
         /// </summary>
         private async Task UnlockAllJournals()
         {
-            foreach (JournalLock jl in _lockedJournalList)
+            foreach (JournalLock journalLock in _lockedJournalList)
             {
-                await jl.UnlockAsync();
+                await journalLock.UnlockAsync();
             }
         }
     }
