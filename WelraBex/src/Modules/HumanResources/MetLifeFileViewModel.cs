@@ -355,8 +355,8 @@ public partial class MetLifeFileViewModel : GaltezaBaseViewModel
     /// Returns the later of the hire date and the coverage start. If the hire date is null, the
     /// comparison is false and the coverage start is returned.
     /// </summary>
-    private static DateOnly? GetAbsenceManagementStartDate(DateOnly? dateBeganMedLife, DateOnly? empHireDate) =>
-        empHireDate > dateBeganMedLife ? empHireDate : dateBeganMedLife;
+    private static DateOnly? GetAbsenceManagementStartDate(DateOnly? dateBeganMetLife, DateOnly? empHireDate) =>
+        empHireDate > dateBeganMetLife ? empHireDate : dateBeganMetLife;
 
     /// <summary>
     /// A null seasonal flag counts as regular.
