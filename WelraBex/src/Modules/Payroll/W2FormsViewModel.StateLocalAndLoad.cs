@@ -43,7 +43,7 @@ public partial class W2FormsViewModel : GaltezaBaseViewModel
     /// Appends one RS record to the employee's RW record, as state wages when isState is true,
     /// otherwise as local wages. A null, empty or whitespace-only code adds nothing.
     /// </summary>
-    private static void DoStateAndLocal(ref RwRecord rwRec, string code, decimal amount, string? data, decimal amount2, bool isState)
+    private static void DoStateAndLocal(ref RwRecord rwRec, string code, decimal amount, string? data, decimal taxWithheld, bool isState)
     {
         if (string.IsNullOrEmpty(code?.Trim()))
         {
@@ -119,7 +119,7 @@ public partial class W2FormsViewModel : GaltezaBaseViewModel
             // a null value stays null.
             rs.StateEmployerAccountNumber = data != null ? data.FixSsn() : null;
             rs.StateTaxableWages = amount;
-            rs.StateIncomeTaxWithheld = amount2;
+            rs.StateIncomeTaxWithheld = taxWithheld;
         }
         else
         {
@@ -128,7 +128,7 @@ public partial class W2FormsViewModel : GaltezaBaseViewModel
             // numeric state code is still set from the same switch.
             rs.TaxingEntityCode = code;
             rs.LocalTaxableWages = amount;
-            rs.LocalIncomeTaxWithheld = amount2;
+            rs.LocalIncomeTaxWithheld = taxWithheld;
         }
 
         rwRec.EmployeeRsRecords.Add(rs);
