@@ -358,12 +358,12 @@ namespace WelraBex.Modules.Payroll {
 		/// A needs two pages and employee B one. Sheet 1 then holds A page 1 over A page 2, and
 		/// sheet 2 holds B page 1 with the bottom half empty.
 		/// </summary>
-		private static SynchronizedObservableCollection<PdfForm> CreateW2File(int year, SynchronizedObservableCollection<PRW2> calculatedW2DataList, bool aform) {
+		private static SynchronizedObservableCollection<PdfForm> CreateW2File(int year, SynchronizedObservableCollection<PRW2> calculatedW2DataList, bool isCopyA) {
 			bool wasATemplate = false;
 			SynchronizedObservableCollection<PdfForm> pdfForms = new SynchronizedObservableCollection<PdfForm>();
 			string fileName = Path.Combine(GaltezaLocalFilePaths.FormsPath, "IRS W2 Form (A) " + year + FileExtension);
 			// Copy A and Copy 1 use different templates, each with its own generic fallback.
-			if (aform) {
+			if (isCopyA) {
 				if (!File.Exists(fileName)) {
 					fileName = Path.Combine(GaltezaLocalFilePaths.FormsPath, "IRS W2 Form (A) Template.pdf");
 					if (!File.Exists(fileName)) { return pdfForms; }
@@ -413,7 +413,7 @@ namespace WelraBex.Modules.Payroll {
 						doc.Save(outputFileName);
 						doc.Close(true);
 					}
-					PdfForm pdfForm = GetPdfFormFromDocument(string.Empty, aform ? PdfFormType.Fw2CopyA : PdfFormType.Fw2Copy1, new DateTime(year, 12, 31),
+					PdfForm pdfForm = GetPdfFormFromDocument(string.Empty, isCopyA ? PdfFormType.Fw2CopyA : PdfFormType.Fw2Copy1, new DateTime(year, 12, 31),
 						outputFileName);
 					pdfForms.Add(pdfForm);
 
