@@ -244,13 +244,13 @@ $"{IcmarcPlanNumber:D6}{3:D2}{2:D4}{" "}{LoanNumber:D3}{ParticipantSsn:D9}{Missi
 
 	public static class MissionSquareFormats
 	{
-		public static string FromDateTime(DateTime missiondate) => missiondate.ToString("MMddyyyy");
+		public static string FromDateTime(DateTime date) => date.ToString("MMddyyyy");
 
 		/// <summary>
 		/// Multiplying by 100 and casting truncates toward zero, so 12.349 gives 1234. Amounts of
 		/// 21474836.48 or more do not fit an int and throw OverflowException. A negative amount
 		/// gets a leading minus, which makes its D10 field one character wider.
 		/// </summary>
-		public static int FromCurrency(decimal missiondecimal) => (int)(missiondecimal * 100);
+		public static int FromCurrency(decimal amount) => (int)(amount * 100);
 	}
 }
