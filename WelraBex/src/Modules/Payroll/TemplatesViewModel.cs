@@ -499,14 +499,14 @@ public partial class TemplatesViewModel : GaltezaBaseViewModel
         catch{ /*Nothing done unless debugging*/}
     }
 
-    private void NewTemplate(int parent, string name, Enums.TemplateTypes tType, int?accountId)
+    private void NewTemplate(int parent, string name, Enums.TemplateTypes templateType, int?accountId)
     {
         // A tree that has been built but holds no nodes blocks creation; a tree that was never
         // built does not.
         if (TemplateTree?.Count <= 0) { return; }
         TCTemplates newTemplate = _templatesTable.NewRow(true);
         newTemplate.parent = parent;
-        newTemplate.TemplateType = (int) tType;
+        newTemplate.TemplateType = (int) templateType;
         newTemplate.DisplayName = name;
         newTemplate.AccountID = accountId;
         newTemplate.Status = (int)Enums.TreeFilterStatus.Active;
