@@ -673,24 +673,24 @@ public partial class BankCalculationViewModel : GaltezaBaseViewModel
   /// Creates a new history record based on the selected bank calc row.
   /// </summary>
   /// <param name="prb">The selected Enumeration.</param>
-  /// <param name="bnt">The Bank Types record to use for the new row.</param>
+  /// <param name="bankType">The Bank Types record to use for the new row.</param>
   /// <param name="amount">The value for the accrual for the history record.</param>
   /// <param name="zero">True if the row is being created to reset a bank when hours exceed the cap.</param>
   /// <returns>The new Bank History record.</returns>
-  private BankHist AddNewBankHistory(PrBanks prb, BnkTypesForCalc bnt, decimal? amount, bool zero = false)
+  private BankHist AddNewBankHistory(PrBanks prb, BnkTypesForCalc bankType, decimal? amount, bool zero = false)
   {
     // The row is added to BankHistTable and saved later with the whole journal. The return value
     // is not needed by callers.
     BankHist tempBankHist = BankHistTable.NewRow();
     tempBankHist.Amount = amount;
     tempBankHist.EmpNbr = prb.EmpNbr;
-    tempBankHist.BankCode = bnt.BankCode;             
+    tempBankHist.BankCode = bankType.BankCode;             
     // Reset rows are marked PRZ and accruals PRB. Only PRB rows count toward the earned-to-date
     // totals used by case 5.
     tempBankHist.Source = zero ? "PRZ" : "PRB";
-    tempBankHist.LowCalcForDate = bnt.LowAnniversaryDate;
-    tempBankHist.HighCalcForDate = bnt.HighAnniversaryDate;
-    tempBankHist.AdditionalAmount = bnt.AdditionalAmount;
+    tempBankHist.LowCalcForDate = bankType.LowAnniversaryDate;
+    tempBankHist.HighCalcForDate = bankType.HighAnniversaryDate;
+    tempBankHist.AdditionalAmount = bankType.AdditionalAmount;
     tempBankHist.Param1 = prb.Param1;
     tempBankHist.Param2 = prb.Param2;
     tempBankHist.Param3 = prb.Param3;
@@ -699,7 +699,7 @@ public partial class BankCalculationViewModel : GaltezaBaseViewModel
     tempBankHist.SParam1 = prb.SParam1;
     tempBankHist.SParam2 = prb.SParam2;
     tempBankHist.SParam3 = prb.SParam3;
-    tempBankHist.CalcType = bnt.CalcType;
+    tempBankHist.CalcType = bankType.CalcType;
     tempBankHist.PostDate = DateTime.Today;
     tempBankHist.PostBy = Galteza.Data.Common.StaticData.GaltezaUserName;
 
