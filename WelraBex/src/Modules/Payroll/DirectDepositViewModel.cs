@@ -574,26 +574,26 @@ public partial class DirectDepositViewModel : GaltezaBaseViewModel
                 return;
             }
 
-            string? tempAccountNbr = deduction.SParam1;
-            string? tempRoutingNbr = deduction.SParam2;
+            string? accountNbr = deduction.SParam1;
+            string? routingNbr = deduction.SParam2;
 
             // Only deductions that carry both an account and a routing value become direct deposit
             // entries. Other deductions are skipped without a message.
-            if (!string.IsNullOrEmpty(tempAccountNbr) && !string.IsNullOrEmpty(tempRoutingNbr))
+            if (!string.IsNullOrEmpty(accountNbr) && !string.IsNullOrEmpty(routingNbr))
             {
                 // The stored routing value starts with a letter for the account type. "S" means
                 // savings, and anything else is treated as checking. The letter is removed before
                 // the number is used. The empty check above guards Substring.
-                string accountType = tempRoutingNbr.Substring(0, 1);
-                tempRoutingNbr = tempRoutingNbr.Substring(1);
+                string accountType = routingNbr.Substring(0, 1);
+                routingNbr = routingNbr.Substring(1);
 
                 var transactionCode = accountType.Equals("S") ? TransactionCode.SavingsCredit : TransactionCode.CheckingCredit;
 
                 DirectDepositInfo di = new DirectDepositInfo
                 {
                     IsSelected = true,
-                    RoutingNumber = tempRoutingNbr,
-                    AccountNumber = tempAccountNbr,
+                    RoutingNumber = routingNbr,
+                    AccountNumber = accountNbr,
                     EmployeeFirstName = employee.FirstName,
                     EmployeeLastName = CultureInfo.CurrentCulture.TextInfo.ToTitleCase(employee.LastName ?? string.Empty),
                     EmployeeNumber = employee.EmpNbr,
@@ -633,9 +633,9 @@ public partial class DirectDepositViewModel : GaltezaBaseViewModel
             }
 
             // This uses the same leading account-type letter as the employee routing values.
-            string? tempRoutingNbr = bankDeduction.DDRoutingNbr;
-            string accountType = tempRoutingNbr.Substring(0, 1);
-            tempRoutingNbr = tempRoutingNbr.Substring(1);
+            string? routingNbr = bankDeduction.DDRoutingNbr;
+            string accountType = routingNbr.Substring(0, 1);
+            routingNbr = routingNbr.Substring(1);
 
             var transactionCode = accountType.Equals("S") ? TransactionCode.SavingsCredit : TransactionCode.CheckingCredit;
 
@@ -644,7 +644,7 @@ public partial class DirectDepositViewModel : GaltezaBaseViewModel
             di.EmployeeNumber = bankDeduction.BankAddressCode;
             di.DeductionAmount = bankDeduction.DedAmount.GetValueOrDefault();
             di.AccountNumber = bankDeduction.DDAccountNbr;
-            di.RoutingNumber = tempRoutingNbr;
+            di.RoutingNumber = routingNbr;
             di.EmployeeLastName = bankDeduction.Name;
             di.TransactionType = "Deduction Check Direct Deposit";
             di.IsSelected = true;
@@ -706,10 +706,10 @@ public partial class DirectDepositViewModel : GaltezaBaseViewModel
 
                 // The prenote list only gets deductions that have both an account and a routing
                 // value.
-                List<PrDeds> tempBankAccounts = emp.PrDedsList.Rows.Where(dd => !string.IsNullOrEmpty(dd.SParam1) && !string.IsNullOrEmpty(dd.SParam2)).ToList();
-                if (tempBankAccounts.Count != 0)
+                List<PrDeds> bankDeductions = emp.PrDedsList.Rows.Where(dd => !string.IsNullOrEmpty(dd.SParam1) && !string.IsNullOrEmpty(dd.SParam2)).ToList();
+                if (bankDeductions.Count != 0)
                 {
-                    foreach (PrDeds bankDeduction in tempBankAccounts)
+                    foreach (PrDeds bankDeduction in bankDeductions)
                     {
                         var routingNbr = bankDeduction.SParam2;
                         var accountType = routingNbr?.Substring(0, 1);
