@@ -585,14 +585,14 @@ public partial class ImportMyWorkViewModel : GaltezaBaseViewModel
 				//Merge into the existing PR journal and remove its credit records, they are rebuilt below
                 if (SelectedPrJournal != null && SelectedPrJournal.JrnlNbr != 0)
 				{
-                    GlTransJournal prTemp = new ("PR", WahooConnection, StaticData.GaltezaUserId);
-                    await prTemp.LoadAsync(SelectedPrJournal.JrnlNbr, "PR");
+                    GlTransJournal existingPrJournal = new ("PR", WahooConnection, StaticData.GaltezaUserId);
+                    await existingPrJournal.LoadAsync(SelectedPrJournal.JrnlNbr, "PR");
                     foreach (GLTrans glTrans in prJournal._journalTable.Rows)
                     {
-                        prTemp._journalTable.Rows.Add(glTrans);
+                        existingPrJournal._journalTable.Rows.Add(glTrans);
                     }
                 
-                    prJournal = prTemp;
+                    prJournal = existingPrJournal;
                     // The old PCR credits are deleted because the accrued payroll loop below
                     // rebuilds the credits from every line in the merged journal. Keeping them
                     // would count the existing lines twice and fail the balance check.
@@ -605,16 +605,16 @@ public partial class ImportMyWorkViewModel : GaltezaBaseViewModel
 				//Merge into the existing EQU journal and remove its credit records, they are rebuilt below
                 if(SelectedPrJournal != null && SelectedPrJournal.JrnlNbr != 0 )
 				{
-                    GlTransJournal equTemp =new ("EQU", WahooConnection, StaticData.GaltezaUserId);
-                    await equTemp.LoadAsync(SelectedPrJournal.JrnlNbr, "EQU");
+                    GlTransJournal existingEquJournal =new ("EQU", WahooConnection, StaticData.GaltezaUserId);
+                    await existingEquJournal.LoadAsync(SelectedPrJournal.JrnlNbr, "EQU");
                     foreach (GLTrans glTrans in equJournal._journalTable.Rows)
                     {
-                        equTemp._journalTable.Rows.Add(glTrans);
+                        existingEquJournal._journalTable.Rows.Add(glTrans);
                     }
 
                     // The ECR credits are removed for the same reason as the PCR credits: the
                     // rental credits are rebuilt from the full merged journal.
-                    equJournal = equTemp;
+                    equJournal = existingEquJournal;
                     foreach (GLTrans glTrans in equJournal._journalTable.Rows.Where(tt => tt.SOEType == "ECR").ToList())
                     {
                         equJournal.DeleteTransaction(glTrans);
@@ -624,14 +624,14 @@ public partial class ImportMyWorkViewModel : GaltezaBaseViewModel
 				//Merge into the existing INV journal
 				if (SelectedInvJournal != null && SelectedInvJournal.JrnlNbr != 0)
 				{
-                    GlTransJournal invTemp = new ("INV", WahooConnection, StaticData.GaltezaUserId);
-                    await invTemp.LoadAsync(SelectedInvJournal.JrnlNbr, "INV");
+                    GlTransJournal existingInvJournal = new ("INV", WahooConnection, StaticData.GaltezaUserId);
+                    await existingInvJournal.LoadAsync(SelectedInvJournal.JrnlNbr, "INV");
                     foreach (GLTrans glTrans in invJournal._journalTable.Rows)
                     {
-                        invTemp._journalTable.Rows.Add(glTrans);
+                        existingInvJournal._journalTable.Rows.Add(glTrans);
                     }
 
-                    invJournal = invTemp;
+                    invJournal = existingInvJournal;
                 }
 
                 //  INSERT ACCRUED PAYROLL HERE
