@@ -129,14 +129,14 @@ namespace WelraBex.Modules.HumanResources
                                     // is strictly longer.
                                     HealthcareReportSummaryMonthlyDetail longestName = detailMonth.Aggregate((c, d) => c.MonthCode?.Length > d.MonthCode?.Length ? c : d);
 
-                                    EmployeeOfferOfCoverage[] tmp = GetEmployeeOfferOfCoverage(new List<HealthcareReportSummaryMonthlyDetail> { longestName }, emp.Employee);
+                                    EmployeeOfferOfCoverage[] monthOffers = GetEmployeeOfferOfCoverage(new List<HealthcareReportSummaryMonthlyDetail> { longestName }, emp.Employee);
 
-                                    if (tmp != null && tmp.Any())
+                                    if (monthOffers != null && monthOffers.Any())
                                     {
-                                        // The detail is mapped on its own, so tmp holds one filled
+                                        // The detail is mapped on its own, so monthOffers holds one filled
                                         // slot at its month index (0 to 11, or 12 for "yr"); that
                                         // index places it in missingLst.
-                                        missingLst[tmp.IndexOf(an => an?.OfferCode != null)] = tmp.FirstOrDefault(an => an?.OfferCode != null);
+                                        missingLst[monthOffers.IndexOf(an => an?.OfferCode != null)] = monthOffers.FirstOrDefault(an => an?.OfferCode != null);
                                     }
                                 }
                             }
