@@ -24,7 +24,7 @@ namespace WelraBex.Modules.HumanResources
         {
             // The detail array is sized to exactly one element, and the loop below fills only
             // index 0; growing the loop bound without growing this array would throw.
-            var temp = new Form109495CTransmittalUpstreamType
+            var transmittal = new Form109495CTransmittalUpstreamType
             {
                 Form1094CUpstreamDetail = new Form1094CUpstreamDetailType[1]
             };
@@ -37,20 +37,20 @@ namespace WelraBex.Modules.HumanResources
                 // Employees without a plan leave a null slot in the array but do not advance
                 // count.
                 var count = 0;
-                temp.Form1094CUpstreamDetail[i] = new Form1094CUpstreamDetailType
+                transmittal.Form1094CUpstreamDetail[i] = new Form1094CUpstreamDetailType
                     { recordType = "", lineNum = "0", SubmissionId = (i + 1).ToString() };
                 // In test mode the summary record carries the scenario id followed by "-0", for
                 // example "4-0", while employee records use "-1", "-2" and onward. Outside test
                 // mode the id is null.
-                temp.Form1094CUpstreamDetail[i].TestScenarioId = IsTest ? testScenario + "-0" : null;
-                temp.Form1094CUpstreamDetail[i].TaxYr = SelectedReportYear.ToString();
+                transmittal.Form1094CUpstreamDetail[i].TestScenarioId = IsTest ? testScenario + "-0" : null;
+                transmittal.Form1094CUpstreamDetail[i].TaxYr = SelectedReportYear.ToString();
 
                 // Each text field passes through FormatString with the characters it allows and a
                 // maximum length. For example, business names allow "#-()&' " and up to 75
                 // characters, address lines allow "-/ " and 35, cities allow a space and 22, and
                 // the ZIP is cut to 5 digits with a 4-digit extension. The name control text is
                 // derived from the full organisation name, not from the trimmed line.
-                temp.Form1094CUpstreamDetail[i].EmployerInformationGrp = new EmployerInformationGrpType
+                transmittal.Form1094CUpstreamDetail[i].EmployerInformationGrp = new EmployerInformationGrpType
                 {
                     BusinessName = new BusinessNameType
                     {
@@ -91,7 +91,7 @@ namespace WelraBex.Modules.HumanResources
                 // other.
                 if (designatedGovtEntity != null)
                 {
-                    temp.Form1094CUpstreamDetail[i].GovtEntityEmployerInfoGrp = new GovtEntityEmployerInfoGrpType
+                    transmittal.Form1094CUpstreamDetail[i].GovtEntityEmployerInfoGrp = new GovtEntityEmployerInfoGrpType
                     {
                         BusinessName = new BusinessNameType
                         {
@@ -136,7 +136,7 @@ namespace WelraBex.Modules.HumanResources
                 // The authoritative flag controls whether any of the workforce, offer-method and
                 // aggregated-group data below is written. A non-authoritative transmittal carries
                 // only employer identity and the employee records.
-                temp.Form1094CUpstreamDetail[i].AuthoritativeTransmittalInd =
+                transmittal.Form1094CUpstreamDetail[i].AuthoritativeTransmittalInd =
                     employer.IsAuthoritativeTransmit
                         ? DigitBooleanType.Item1
                         : DigitBooleanType.Item0;
@@ -183,23 +183,23 @@ namespace WelraBex.Modules.HumanResources
                 {
                     // The member count is taken as stored on employer, not derived from the number
                     // of employee records built below.
-                    temp.Form1094CUpstreamDetail[i].TotalForm1095CALEMemberCnt = employer.TotalNum1095C.ToString();
-                    temp.Form1094CUpstreamDetail[i].AggregatedGroupMemberCdSpecified = true;
+                    transmittal.Form1094CUpstreamDetail[i].TotalForm1095CALEMemberCnt = employer.TotalNum1095C.ToString();
+                    transmittal.Form1094CUpstreamDetail[i].AggregatedGroupMemberCdSpecified = true;
                     // The aggregated-group code is 1 for a member and 2 for a non-member. It is
                     // always sent with its Specified flag set.
-                    temp.Form1094CUpstreamDetail[i].AggregatedGroupMemberCd = employer.IsAggregatedAleMember
+                    transmittal.Form1094CUpstreamDetail[i].AggregatedGroupMemberCd = employer.IsAggregatedAleMember
                         ? DigitCodeType.Item1
                         : DigitCodeType.Item2;
                     // The qualifying-offer and 98-percent method indicators are marked Specified
                     // only when true, so a false value is left out of the output rather than sent
                     // as 0.
-                    temp.Form1094CUpstreamDetail[i].QualifyingOfferMethodIndSpecified =
+                    transmittal.Form1094CUpstreamDetail[i].QualifyingOfferMethodIndSpecified =
                         employer.IsQualifyingOfferMethod;
-                    temp.Form1094CUpstreamDetail[i].QualifyingOfferMethodInd = employer.IsQualifyingOfferMethod
+                    transmittal.Form1094CUpstreamDetail[i].QualifyingOfferMethodInd = employer.IsQualifyingOfferMethod
                         ? DigitBooleanType.Item1
                         : DigitBooleanType.Item0;
-                    temp.Form1094CUpstreamDetail[i].NinetyEightPctOfferMethodIndSpecified = employer.Is98OfferMethod;
-                    temp.Form1094CUpstreamDetail[i].NinetyEightPctOfferMethodInd = employer.Is98OfferMethod
+                    transmittal.Form1094CUpstreamDetail[i].NinetyEightPctOfferMethodIndSpecified = employer.Is98OfferMethod;
+                    transmittal.Form1094CUpstreamDetail[i].NinetyEightPctOfferMethodInd = employer.Is98OfferMethod
                         ? DigitBooleanType.Item1
                         : DigitBooleanType.Item0;
                     // Monthly groups are needed whenever any of the three yearly shortcuts cannot
@@ -213,7 +213,7 @@ namespace WelraBex.Modules.HumanResources
                         // but no offer code, because the yearly detail below supplies the offer
                         // instead. A month with no offer holds the enum default, but is still
                         // marked Specified when the months differ.
-                        temp.Form1094CUpstreamDetail[i].ALEMemberInformationGrp = new ALEMemberInformationGrpType
+                        transmittal.Form1094CUpstreamDetail[i].ALEMemberInformationGrp = new ALEMemberInformationGrpType
                         {
                             JanALEMonthlyInfoGrp = new ALEMemberMonthlyInfoGrpType
                             {
@@ -353,7 +353,7 @@ namespace WelraBex.Modules.HumanResources
                     {
                         // This empty group must exist before the yearly detail is attached to it
                         // below; without it, the following block would hit a null reference.
-                        temp.Form1094CUpstreamDetail[i].ALEMemberInformationGrp =
+                        transmittal.Form1094CUpstreamDetail[i].ALEMemberInformationGrp =
                             new ALEMemberInformationGrpType();
                     }
 
@@ -361,7 +361,7 @@ namespace WelraBex.Modules.HumanResources
                     // only when every month had an offer and the run is not scenario 4.
                     if (allMonthsMatch && !isTestS4)
                     {
-                        temp.Form1094CUpstreamDetail[i].ALEMemberInformationGrp.YearlyALEMemberDetail =
+                        transmittal.Form1094CUpstreamDetail[i].ALEMemberInformationGrp.YearlyALEMemberDetail =
                             new ALEMemberAnnualInfoGrpType
                             {
                                 MinEssentialCvrOffrCdSpecified = true,
@@ -377,7 +377,7 @@ namespace WelraBex.Modules.HumanResources
                         // writes the counts instead.
                         if (allFteMatch)
                         {
-                            temp.Form1094CUpstreamDetail[i].ALEMemberInformationGrp.YearlyALEMemberDetail
+                            transmittal.Form1094CUpstreamDetail[i].ALEMemberInformationGrp.YearlyALEMemberDetail
                                     .ALEMemberFTECnt =
                                 employer.NumFulltimeEmployees[0].ToString();
                         }
@@ -386,7 +386,7 @@ namespace WelraBex.Modules.HumanResources
                         // above.
                         if (allEmployeesMatch)
                         {
-                            temp.Form1094CUpstreamDetail[i].ALEMemberInformationGrp.YearlyALEMemberDetail
+                            transmittal.Form1094CUpstreamDetail[i].ALEMemberInformationGrp.YearlyALEMemberDetail
                                     .TotalEmployeeCnt =
                                 employer.NumEmployees[0].ToString();
                         }
@@ -396,29 +396,29 @@ namespace WelraBex.Modules.HumanResources
                     // full-time count or a monthly offer forces them to be created above.
                     if (!allFteMatch || !allMonthsMatch || isTestS4)
                     {
-                        temp.Form1094CUpstreamDetail[i].ALEMemberInformationGrp.JanALEMonthlyInfoGrp
+                        transmittal.Form1094CUpstreamDetail[i].ALEMemberInformationGrp.JanALEMonthlyInfoGrp
                             .ALEMemberFTECnt = employer.NumFulltimeEmployees[0].ToString();
-                        temp.Form1094CUpstreamDetail[i].ALEMemberInformationGrp.FebALEMonthlyInfoGrp
+                        transmittal.Form1094CUpstreamDetail[i].ALEMemberInformationGrp.FebALEMonthlyInfoGrp
                             .ALEMemberFTECnt = employer.NumFulltimeEmployees[1].ToString();
-                        temp.Form1094CUpstreamDetail[i].ALEMemberInformationGrp.MarALEMonthlyInfoGrp
+                        transmittal.Form1094CUpstreamDetail[i].ALEMemberInformationGrp.MarALEMonthlyInfoGrp
                             .ALEMemberFTECnt = employer.NumFulltimeEmployees[2].ToString();
-                        temp.Form1094CUpstreamDetail[i].ALEMemberInformationGrp.AprALEMonthlyInfoGrp
+                        transmittal.Form1094CUpstreamDetail[i].ALEMemberInformationGrp.AprALEMonthlyInfoGrp
                             .ALEMemberFTECnt = employer.NumFulltimeEmployees[3].ToString();
-                        temp.Form1094CUpstreamDetail[i].ALEMemberInformationGrp.MayALEMonthlyInfoGrp
+                        transmittal.Form1094CUpstreamDetail[i].ALEMemberInformationGrp.MayALEMonthlyInfoGrp
                             .ALEMemberFTECnt = employer.NumFulltimeEmployees[4].ToString();
-                        temp.Form1094CUpstreamDetail[i].ALEMemberInformationGrp.JunALEMonthlyInfoGrp
+                        transmittal.Form1094CUpstreamDetail[i].ALEMemberInformationGrp.JunALEMonthlyInfoGrp
                             .ALEMemberFTECnt = employer.NumFulltimeEmployees[5].ToString();
-                        temp.Form1094CUpstreamDetail[i].ALEMemberInformationGrp.JulALEMonthlyInfoGrp
+                        transmittal.Form1094CUpstreamDetail[i].ALEMemberInformationGrp.JulALEMonthlyInfoGrp
                             .ALEMemberFTECnt = employer.NumFulltimeEmployees[6].ToString();
-                        temp.Form1094CUpstreamDetail[i].ALEMemberInformationGrp.AugALEMonthlyInfoGrp
+                        transmittal.Form1094CUpstreamDetail[i].ALEMemberInformationGrp.AugALEMonthlyInfoGrp
                             .ALEMemberFTECnt = employer.NumFulltimeEmployees[7].ToString();
-                        temp.Form1094CUpstreamDetail[i].ALEMemberInformationGrp.SeptALEMonthlyInfoGrp
+                        transmittal.Form1094CUpstreamDetail[i].ALEMemberInformationGrp.SeptALEMonthlyInfoGrp
                             .ALEMemberFTECnt = employer.NumFulltimeEmployees[8].ToString();
-                        temp.Form1094CUpstreamDetail[i].ALEMemberInformationGrp.OctALEMonthlyInfoGrp
+                        transmittal.Form1094CUpstreamDetail[i].ALEMemberInformationGrp.OctALEMonthlyInfoGrp
                             .ALEMemberFTECnt = employer.NumFulltimeEmployees[9].ToString();
-                        temp.Form1094CUpstreamDetail[i].ALEMemberInformationGrp.NovALEMonthlyInfoGrp
+                        transmittal.Form1094CUpstreamDetail[i].ALEMemberInformationGrp.NovALEMonthlyInfoGrp
                             .ALEMemberFTECnt = employer.NumFulltimeEmployees[10].ToString();
-                        temp.Form1094CUpstreamDetail[i].ALEMemberInformationGrp.DecALEMonthlyInfoGrp
+                        transmittal.Form1094CUpstreamDetail[i].ALEMemberInformationGrp.DecALEMonthlyInfoGrp
                             .ALEMemberFTECnt = employer.NumFulltimeEmployees[11].ToString();
                     }
 
@@ -426,30 +426,30 @@ namespace WelraBex.Modules.HumanResources
                     // the monthly groups into existence.
                     if (!allEmployeesMatch || !allMonthsMatch || isTestS4)
                     {
-                        temp.Form1094CUpstreamDetail[i].ALEMemberInformationGrp.JanALEMonthlyInfoGrp.TotalEmployeeCnt =
+                        transmittal.Form1094CUpstreamDetail[i].ALEMemberInformationGrp.JanALEMonthlyInfoGrp.TotalEmployeeCnt =
                             employer.NumEmployees[0].ToString();
-                        temp.Form1094CUpstreamDetail[i].ALEMemberInformationGrp.FebALEMonthlyInfoGrp.TotalEmployeeCnt =
+                        transmittal.Form1094CUpstreamDetail[i].ALEMemberInformationGrp.FebALEMonthlyInfoGrp.TotalEmployeeCnt =
                             employer.NumEmployees[1].ToString();
-                        temp.Form1094CUpstreamDetail[i].ALEMemberInformationGrp.MarALEMonthlyInfoGrp.TotalEmployeeCnt =
+                        transmittal.Form1094CUpstreamDetail[i].ALEMemberInformationGrp.MarALEMonthlyInfoGrp.TotalEmployeeCnt =
                             employer.NumEmployees[2].ToString();
-                        temp.Form1094CUpstreamDetail[i].ALEMemberInformationGrp.AprALEMonthlyInfoGrp.TotalEmployeeCnt =
+                        transmittal.Form1094CUpstreamDetail[i].ALEMemberInformationGrp.AprALEMonthlyInfoGrp.TotalEmployeeCnt =
                             employer.NumEmployees[3].ToString();
-                        temp.Form1094CUpstreamDetail[i].ALEMemberInformationGrp.MayALEMonthlyInfoGrp.TotalEmployeeCnt =
+                        transmittal.Form1094CUpstreamDetail[i].ALEMemberInformationGrp.MayALEMonthlyInfoGrp.TotalEmployeeCnt =
                             employer.NumEmployees[4].ToString();
-                        temp.Form1094CUpstreamDetail[i].ALEMemberInformationGrp.JunALEMonthlyInfoGrp.TotalEmployeeCnt =
+                        transmittal.Form1094CUpstreamDetail[i].ALEMemberInformationGrp.JunALEMonthlyInfoGrp.TotalEmployeeCnt =
                             employer.NumEmployees[5].ToString();
-                        temp.Form1094CUpstreamDetail[i].ALEMemberInformationGrp.JulALEMonthlyInfoGrp.TotalEmployeeCnt =
+                        transmittal.Form1094CUpstreamDetail[i].ALEMemberInformationGrp.JulALEMonthlyInfoGrp.TotalEmployeeCnt =
                             employer.NumEmployees[6].ToString();
-                        temp.Form1094CUpstreamDetail[i].ALEMemberInformationGrp.AugALEMonthlyInfoGrp.TotalEmployeeCnt =
+                        transmittal.Form1094CUpstreamDetail[i].ALEMemberInformationGrp.AugALEMonthlyInfoGrp.TotalEmployeeCnt =
                             employer.NumEmployees[7].ToString();
-                        temp.Form1094CUpstreamDetail[i].ALEMemberInformationGrp.SeptALEMonthlyInfoGrp
+                        transmittal.Form1094CUpstreamDetail[i].ALEMemberInformationGrp.SeptALEMonthlyInfoGrp
                             .TotalEmployeeCnt =
                             employer.NumEmployees[8].ToString();
-                        temp.Form1094CUpstreamDetail[i].ALEMemberInformationGrp.OctALEMonthlyInfoGrp.TotalEmployeeCnt =
+                        transmittal.Form1094CUpstreamDetail[i].ALEMemberInformationGrp.OctALEMonthlyInfoGrp.TotalEmployeeCnt =
                             employer.NumEmployees[9].ToString();
-                        temp.Form1094CUpstreamDetail[i].ALEMemberInformationGrp.NovALEMonthlyInfoGrp.TotalEmployeeCnt =
+                        transmittal.Form1094CUpstreamDetail[i].ALEMemberInformationGrp.NovALEMonthlyInfoGrp.TotalEmployeeCnt =
                             employer.NumEmployees[10].ToString();
-                        temp.Form1094CUpstreamDetail[i].ALEMemberInformationGrp.DecALEMonthlyInfoGrp.TotalEmployeeCnt =
+                        transmittal.Form1094CUpstreamDetail[i].ALEMemberInformationGrp.DecALEMonthlyInfoGrp.TotalEmployeeCnt =
                             employer.NumEmployees[11].ToString();
                     }
 
@@ -458,10 +458,10 @@ namespace WelraBex.Modules.HumanResources
                     // An empty list yields an empty array, not a null one.
                     if (employer.IsAggregatedAleMember)
                     {
-                        temp.Form1094CUpstreamDetail[i].OtherALEMembersGrp = new OtherALEMembersType[employer.OtherAleMembersList.Count];
+                        transmittal.Form1094CUpstreamDetail[i].OtherALEMembersGrp = new OtherALEMembersType[employer.OtherAleMembersList.Count];
                         for (int j = 0; j < employer.OtherAleMembersList.Count; j++)
                         {
-                            temp.Form1094CUpstreamDetail[i].OtherALEMembersGrp[j] = new OtherALEMembersType
+                            transmittal.Form1094CUpstreamDetail[i].OtherALEMembersGrp[j] = new OtherALEMembersType
                             {
                                 BusinessName = new BusinessNameType
                                 {
@@ -482,7 +482,7 @@ namespace WelraBex.Modules.HumanResources
                 // stay null, so the array can be longer than count.
                 var maxEmpIndex = employeeList.Count();
 
-                temp.Form1094CUpstreamDetail[i].Form1095CUpstreamDetail =
+                transmittal.Form1094CUpstreamDetail[i].Form1095CUpstreamDetail =
                     new Form1095CUpstreamDetailType[maxEmpIndex];
                 
                 for (var j = 0; j < maxEmpIndex; j++)
@@ -536,18 +536,18 @@ namespace WelraBex.Modules.HumanResources
                         // parts.
                         var zip = currentEmployee.ZipCode?.Split('-');
                         count += 1;
-                        temp.Form1094CUpstreamDetail[i].Form1095CUpstreamDetail[j] =
+                        transmittal.Form1094CUpstreamDetail[i].Form1095CUpstreamDetail[j] =
                             new Form1095CUpstreamDetailType { recordType = "", lineNum = "0" };
                         // RecordId follows count and not j, so record numbers stay continuous when
                         // employees without a plan are skipped.
-                        temp.Form1094CUpstreamDetail[i].Form1095CUpstreamDetail[j].RecordId = count.ToString() ?? "";
-                        temp.Form1094CUpstreamDetail[i].Form1095CUpstreamDetail[j].TestScenarioId =
+                        transmittal.Form1094CUpstreamDetail[i].Form1095CUpstreamDetail[j].RecordId = count.ToString() ?? "";
+                        transmittal.Form1094CUpstreamDetail[i].Form1095CUpstreamDetail[j].TestScenarioId =
                             IsTest ? testScenario + "-" + count.ToString() : null;
-                        temp.Form1094CUpstreamDetail[i].Form1095CUpstreamDetail[j].CorrectedInd =
+                        transmittal.Form1094CUpstreamDetail[i].Form1095CUpstreamDetail[j].CorrectedInd =
                             DigitBooleanType.Item0;
-                        temp.Form1094CUpstreamDetail[i].Form1095CUpstreamDetail[j].TaxYr =
+                        transmittal.Form1094CUpstreamDetail[i].Form1095CUpstreamDetail[j].TaxYr =
                             SelectedReportYear.ToString();
-                        temp.Form1094CUpstreamDetail[i].Form1095CUpstreamDetail[j].EmployeeInfoGrp =
+                        transmittal.Form1094CUpstreamDetail[i].Form1095CUpstreamDetail[j].EmployeeInfoGrp =
                             new EmployeeInformationGrpType
                             {
                                 OtherCompletePersonName = new OtherCompletePersonNameType1
@@ -584,25 +584,25 @@ namespace WelraBex.Modules.HumanResources
                                 }
                             };
 
-                        temp.Form1094CUpstreamDetail[i].Form1095CUpstreamDetail[j].ALEContactPhoneNum =
+                        transmittal.Form1094CUpstreamDetail[i].Form1095CUpstreamDetail[j].ALEContactPhoneNum =
                             employer.ContactPhone.FixPhone();
-                        temp.Form1094CUpstreamDetail[i].Form1095CUpstreamDetail[j].StartMonthNumberCd =
+                        transmittal.Form1094CUpstreamDetail[i].Form1095CUpstreamDetail[j].StartMonthNumberCd =
                             currentEmployee.EmpHealthcarePlan.PlanStartMonth;
-                        temp.Form1094CUpstreamDetail[i].Form1095CUpstreamDetail[j]
+                        transmittal.Form1094CUpstreamDetail[i].Form1095CUpstreamDetail[j]
                             .CoveredIndividualIndSpecified = true;
                         // The covered-individual indicator is 1 only for a self-insured plan that
                         // has at least one remaining dependent. The dependent group is still
                         // written even when the indicator is 0.
-                        temp.Form1094CUpstreamDetail[i].Form1095CUpstreamDetail[j].CoveredIndividualInd =
+                        transmittal.Form1094CUpstreamDetail[i].Form1095CUpstreamDetail[j].CoveredIndividualInd =
                             currentEmployee.EmpHealthcarePlan.SelfInsured is true && maxDependIndex > 0
                                 ? DigitBooleanType.Item1
                                 : DigitBooleanType.Item0;
-                        temp.Form1094CUpstreamDetail[i].Form1095CUpstreamDetail[j].CoveredIndividualGrp =
+                        transmittal.Form1094CUpstreamDetail[i].Form1095CUpstreamDetail[j].CoveredIndividualGrp =
                             new EmployerCoveredIndividualType[maxDependIndex];
                         for (var k = 0; k < maxDependIndex; k++)
                         {
                             dependentList[k].SetCoveredMonths();
-                            temp.Form1094CUpstreamDetail[i].Form1095CUpstreamDetail[j].CoveredIndividualGrp[k] =
+                            transmittal.Form1094CUpstreamDetail[i].Form1095CUpstreamDetail[j].CoveredIndividualGrp[k] =
                                 new EmployerCoveredIndividualType
                                 {
                                     CoveredIndividualName = new OtherCompletePersonNameType1
@@ -618,22 +618,22 @@ namespace WelraBex.Modules.HumanResources
                             // unspecified.
                             if (!string.IsNullOrEmpty(dependentList[k].SSN))
                             {
-                                temp.Form1094CUpstreamDetail[i].Form1095CUpstreamDetail[j]
+                                transmittal.Form1094CUpstreamDetail[i].Form1095CUpstreamDetail[j]
                                     .CoveredIndividualGrp[k].TINRequestTypeCdSpecified = true;
-                                temp.Form1094CUpstreamDetail[i].Form1095CUpstreamDetail[j]
+                                transmittal.Form1094CUpstreamDetail[i].Form1095CUpstreamDetail[j]
                                     .CoveredIndividualGrp[k].TINRequestTypeCd =
                                     TINRequestTypeCodeType.INDIVIDUAL_TIN;
 
-                                temp.Form1094CUpstreamDetail[i].Form1095CUpstreamDetail[j]
+                                transmittal.Form1094CUpstreamDetail[i].Form1095CUpstreamDetail[j]
                                     .CoveredIndividualGrp[k].Item =
                                     dependentList[k].SSN.FixSsn(); //dependent's SSN, if reported
                             }
                             else
                             {
-                                temp.Form1094CUpstreamDetail[i].Form1095CUpstreamDetail[j]
+                                transmittal.Form1094CUpstreamDetail[i].Form1095CUpstreamDetail[j]
                                     .CoveredIndividualGrp[k].TINRequestTypeCdSpecified = false;
 
-                                temp.Form1094CUpstreamDetail[i].Form1095CUpstreamDetail[j]
+                                transmittal.Form1094CUpstreamDetail[i].Form1095CUpstreamDetail[j]
                                     .CoveredIndividualGrp[k].Item = dependentList[k].DOB;
                             }
 
@@ -647,7 +647,7 @@ namespace WelraBex.Modules.HumanResources
                                 dependentList[k].Nov && dependentList[k].Dec)
                             {
                                 // if the Full Year indicator is true for this individual, then none of the month level fields should be present.
-                                temp.Form1094CUpstreamDetail[i].Form1095CUpstreamDetail[j]
+                                transmittal.Form1094CUpstreamDetail[i].Form1095CUpstreamDetail[j]
                                     .CoveredIndividualGrp[k].Item1 = DigitBooleanType.Item1;
                             }
                             else
@@ -655,7 +655,7 @@ namespace WelraBex.Modules.HumanResources
                                 // Every month holds the value 1, and only the Specified flags
                                 // decide which months are emitted. Uncovered months are therefore
                                 // left out rather than sent as 0.
-                                temp.Form1094CUpstreamDetail[i].Form1095CUpstreamDetail[j]
+                                transmittal.Form1094CUpstreamDetail[i].Form1095CUpstreamDetail[j]
                                     .CoveredIndividualGrp[k].Item1 = new MonthIndGrpType
                                     {
                                         JanuaryInd = DigitBooleanType.Item1,
@@ -691,7 +691,7 @@ namespace WelraBex.Modules.HumanResources
                         // for example 95.5 becomes "95.50".
                         if (offerOfCoverage != null && offerOfCoverage[12] != null)
                         {
-                            temp.Form1094CUpstreamDetail[i].Form1095CUpstreamDetail[j]
+                            transmittal.Form1094CUpstreamDetail[i].Form1095CUpstreamDetail[j]
                                 .EmployeeOfferAndCoverageGrp = new EmployeeOfferAndCoverageGrpType
                                 {
                                     Item = offerOfCoverage[12]
@@ -715,7 +715,7 @@ namespace WelraBex.Modules.HumanResources
                             // values (C for the offer code, 1F for the safe-harbor code, and a
                             // null amount) are never emitted. If offerOfCoverage is null, every
                             // month is treated this way.
-                            temp.Form1094CUpstreamDetail[i].Form1095CUpstreamDetail[j]
+                            transmittal.Form1094CUpstreamDetail[i].Form1095CUpstreamDetail[j]
                                 .EmployeeOfferAndCoverageGrp = new EmployeeOfferAndCoverageGrpType
                                 {
                                     Item = new OfferCoverageByMonthType
@@ -981,7 +981,7 @@ namespace WelraBex.Modules.HumanResources
                             if (offerOfCoverage.Any(an => an is { IsOfferHra: true }))
                             {
                                 if (currentEmployee.DateOfBirth != null)
-                                    temp.Form1094CUpstreamDetail[i].Form1095CUpstreamDetail[j].AgeNum =
+                                    transmittal.Form1094CUpstreamDetail[i].Form1095CUpstreamDetail[j].AgeNum =
                                         CalculateAge((DateTime)currentEmployee.DateOfBirth,
                                             SelectedReportYear);
                             }
@@ -991,10 +991,10 @@ namespace WelraBex.Modules.HumanResources
 
                 // The attached count equals the records actually built, so it counts only
                 // employees with a plan.
-                temp.Form1094CUpstreamDetail[i].Form1095CAttachedCnt = count.ToString();
+                transmittal.Form1094CUpstreamDetail[i].Form1095CAttachedCnt = count.ToString();
             }   
 
-            return temp;
+            return transmittal;
         }
     }
 }
