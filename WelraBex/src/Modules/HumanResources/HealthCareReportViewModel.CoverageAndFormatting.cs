@@ -56,7 +56,7 @@ namespace WelraBex.Modules.HumanResources
 
                         if (authorized != null)
                         {
-                            HealthcarePlans hraPlan = HealthCarePlans.Find(lmda => lmda.PlanId == emp.Employee.HealthcarePlanId);
+                            HealthcarePlans hraPlan = HealthCarePlans.Find(plan => plan.PlanId == emp.Employee.HealthcarePlanId);
 
                             monthZero = new EmployeeOfferOfCoverage
                             {
@@ -120,7 +120,7 @@ namespace WelraBex.Modules.HumanResources
 
                             foreach (string month in lstDiff)
                             {
-                                List<HealthcareReportSummaryMonthlyDetail> detailMonth = months.Where(eee => month.Equals(eee.MonthCode)).ToList();
+                                List<HealthcareReportSummaryMonthlyDetail> detailMonth = months.Where(detail => month.Equals(detail.MonthCode)).ToList();
 
                                 if (detailMonth.Count > 1)
                                 {

@@ -188,7 +188,7 @@ namespace WelraBex.Modules.HumanResources
                 // Values are later looked up by month name, not by position. So this sort does not
                 // decide which month a value lands in. A null list stays null, and every month
                 // prints blank.
-                healthCareReportSummary.HealthcareReportSummaryMonthlyDetailList = healthCareReportSummary.HealthcareReportSummaryMonthlyDetailList?.OrderBy(zz => zz.MonthCode).ToObservableCollection();
+                healthCareReportSummary.HealthcareReportSummaryMonthlyDetailList = healthCareReportSummary.HealthcareReportSummaryMonthlyDetailList?.OrderBy(detail => detail.MonthCode).ToObservableCollection();
 
                 for (int i = 1; i <= 12; i++)
                 {
@@ -236,7 +236,7 @@ namespace WelraBex.Modules.HumanResources
 
                     // A month missing from the summary yields null, and that month's four fields
                     // are left empty.
-                    var healthcareReportSummaryMonthlyDetail = healthCareReportSummary.HealthcareReportSummaryMonthlyDetailList?.FirstOrDefault(eee => month.Equals(eee.MonthCode));
+                    var healthcareReportSummaryMonthlyDetail = healthCareReportSummary.HealthcareReportSummaryMonthlyDetailList?.FirstOrDefault(detail => month.Equals(detail.MonthCode));
                     
                     // f1_19 - 30
                     acaPdfFormBuilder.PdfFieldMapping.Add("f1_" + firstMonthlyLineNumber, healthcareReportSummaryMonthlyDetail?.Code ?? string.Empty);
@@ -498,7 +498,7 @@ namespace WelraBex.Modules.HumanResources
                 
                 string OrgZip = AppSettings.OrgZip;
 
-                healthCareReportSummary.HealthcareReportSummaryMonthlyDetailList = healthCareReportSummary.HealthcareReportSummaryMonthlyDetailList?.OrderBy(zz => zz.MonthCode).ToObservableCollection();
+                healthCareReportSummary.HealthcareReportSummaryMonthlyDetailList = healthCareReportSummary.HealthcareReportSummaryMonthlyDetailList?.OrderBy(detail => detail.MonthCode).ToObservableCollection();
 
                 for (int i = 1; i <= 12; i++)
                 {

@@ -115,7 +115,7 @@ public partial class HealthcareTaxReportingViewModel : GaltezaBaseViewModel
             // A code not found in IrsOfferCodes still passes this check, and every month then gets
             // a null OfferCode.
             if (value == null) return;
-            AcaOfferCode? offerCode = IrsOfferCodes?.FirstOrDefault(lmd1=>lmd1.OfferCode == value);
+            AcaOfferCode? offerCode = IrsOfferCodes?.FirstOrDefault(code=>code.OfferCode == value);
 
             if (SelectedEmployee?.EmpIrsHealthInfoList == null) return;
 
@@ -137,7 +137,7 @@ public partial class HealthcareTaxReportingViewModel : GaltezaBaseViewModel
             // The safe-harbor lookup matches on the definition's OfferCode member. An unmatched
             // value sets every month's SafeHarborCode to null.
             if (value == null) return;
-            SafeHarborCodeDefinition? safeHarborCode = IrsSafeHarborCodes?.FirstOrDefault(lmd1=>lmd1.OfferCode == value);
+            SafeHarborCodeDefinition? safeHarborCode = IrsSafeHarborCodes?.FirstOrDefault(code=>code.OfferCode == value);
 
             if (SelectedEmployee?.EmpIrsHealthInfoList == null) return;
 

@@ -148,8 +148,8 @@ public partial class TheStandardExportViewModel : GaltezaBaseViewModel
                     // Pay and hours are totals over this payroll's paid transactions for the
                     // employee. Without rows both are 0.
                     var empTransactions = prTransactions.Rows.Where(prt => prt.EmpNbr == emp.EmpNbr).ToList();
-                    var amt = empTransactions.Sum(qr => qr.Amount);
-                    var hrs = empTransactions.Sum(qq => qq.Qty);
+                    var amt = empTransactions.Sum(trans => trans.Amount);
+                    var hrs = empTransactions.Sum(trans => trans.Qty);
 
                     if (IsExportMoneyPurchase)
                     {
