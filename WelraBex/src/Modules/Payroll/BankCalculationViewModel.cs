@@ -681,29 +681,29 @@ public partial class BankCalculationViewModel : GaltezaBaseViewModel
   {
     // The row is added to BankHistTable and saved later with the whole journal. The return value
     // is not needed by callers.
-    BankHist tempBankHist = BankHistTable.NewRow();
-    tempBankHist.Amount = amount;
-    tempBankHist.EmpNbr = prb.EmpNbr;
-    tempBankHist.BankCode = bankType.BankCode;             
+    BankHist newBankHist = BankHistTable.NewRow();
+    newBankHist.Amount = amount;
+    newBankHist.EmpNbr = prb.EmpNbr;
+    newBankHist.BankCode = bankType.BankCode;             
     // Reset rows are marked PRZ and accruals PRB. Only PRB rows count toward the earned-to-date
     // totals used by case 5.
-    tempBankHist.Source = zero ? "PRZ" : "PRB";
-    tempBankHist.LowCalcForDate = bankType.LowAnniversaryDate;
-    tempBankHist.HighCalcForDate = bankType.HighAnniversaryDate;
-    tempBankHist.AdditionalAmount = bankType.AdditionalAmount;
-    tempBankHist.Param1 = prb.Param1;
-    tempBankHist.Param2 = prb.Param2;
-    tempBankHist.Param3 = prb.Param3;
-    tempBankHist.Param4 = prb.Param4;
-    tempBankHist.Param5 = prb.Param5;
-    tempBankHist.SParam1 = prb.SParam1;
-    tempBankHist.SParam2 = prb.SParam2;
-    tempBankHist.SParam3 = prb.SParam3;
-    tempBankHist.CalcType = bankType.CalcType;
-    tempBankHist.PostDate = DateTime.Today;
-    tempBankHist.PostBy = Galteza.Data.Common.StaticData.GaltezaUserName;
+    newBankHist.Source = zero ? "PRZ" : "PRB";
+    newBankHist.LowCalcForDate = bankType.LowAnniversaryDate;
+    newBankHist.HighCalcForDate = bankType.HighAnniversaryDate;
+    newBankHist.AdditionalAmount = bankType.AdditionalAmount;
+    newBankHist.Param1 = prb.Param1;
+    newBankHist.Param2 = prb.Param2;
+    newBankHist.Param3 = prb.Param3;
+    newBankHist.Param4 = prb.Param4;
+    newBankHist.Param5 = prb.Param5;
+    newBankHist.SParam1 = prb.SParam1;
+    newBankHist.SParam2 = prb.SParam2;
+    newBankHist.SParam3 = prb.SParam3;
+    newBankHist.CalcType = bankType.CalcType;
+    newBankHist.PostDate = DateTime.Today;
+    newBankHist.PostBy = Galteza.Data.Common.StaticData.GaltezaUserName;
 
-    return tempBankHist;
+    return newBankHist;
   }
 
   /// <summary>
