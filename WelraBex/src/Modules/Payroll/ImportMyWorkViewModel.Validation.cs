@@ -314,8 +314,8 @@ namespace WelraBex.Modules.Payroll
                     }
                     break;
                 case TemplateTypes.DirectEquipment:
-                    var equipment1 = EquipmentTable.Rows.FirstOrDefault(fd => fd.EquipmenId == tci.RefData1);
-                    if (equipment1 is null)
+                    var directEquipment = EquipmentTable.Rows.FirstOrDefault(fd => fd.EquipmenId == tci.RefData1);
+                    if (directEquipment is null)
                     {
                         if (tci.DisplayAccount is not null)
                         {
@@ -342,7 +342,7 @@ namespace WelraBex.Modules.Payroll
                     }
                     else
                     {
-                        if (equipment1.DisposalDate.HasValue && equipment1.DisposalDate < tci.EffDate)
+                        if (directEquipment.DisposalDate.HasValue && directEquipment.DisposalDate < tci.EffDate)
                         {
                             var mi = new MessageInfo("Equipment disposed ", tci.TimeCardItemId, MessageInfo.MessageCode.EquipmentDisposed);
                             tci.NewError(mi);
@@ -350,7 +350,7 @@ namespace WelraBex.Modules.Payroll
 
                         if (tci.DisplayAccount is null)
                         {
-                            var mi = new MessageInfo("No direct equipment expense account found for equipment code " + equipment1.Code, tci.TimeCardItemId, MessageInfo.MessageCode.NoDFEFound);
+                            var mi = new MessageInfo("No direct equipment expense account found for equipment code " + directEquipment.Code, tci.TimeCardItemId, MessageInfo.MessageCode.NoDFEFound);
                             tci.NewError(mi);
                         }
                     }
@@ -382,8 +382,8 @@ namespace WelraBex.Modules.Payroll
                     }
                     break;
                 case TemplateTypes.CapitalOutlay:
-                    var equipment2 = EquipmentTable.Rows.FirstOrDefault(fd => fd.EquipmenId == tci.RefData1);
-                    if (equipment2 is null)
+                    var capitalOutlayEquipment = EquipmentTable.Rows.FirstOrDefault(fd => fd.EquipmenId == tci.RefData1);
+                    if (capitalOutlayEquipment is null)
                     {
                         if (tci.DisplayAccount is not null)
                         {
@@ -404,7 +404,7 @@ namespace WelraBex.Modules.Payroll
                     // message shows an empty code.
                     if (tci.DisplayAccount is null)
                     {
-                        var mi = new MessageInfo("No equipment capital outlay expense account found for equipment " + equipment2?.Code + " ", tci.TimeCardItemId, MessageInfo.MessageCode.NoCapitalOutlayAccountFound);
+                        var mi = new MessageInfo("No equipment capital outlay expense account found for equipment " + capitalOutlayEquipment?.Code + " ", tci.TimeCardItemId, MessageInfo.MessageCode.NoCapitalOutlayAccountFound);
                         tci.NewError(mi);
                     }
                     break;
