@@ -316,12 +316,12 @@ public partial class AuthorizationZonesViewModel(ILogger<AuthorizationZonesViewM
             // The first distance runs along the top edge (east–west) but is named height below,
             // and the second runs down the left edge but is named width. The branches only compare
             // the larger of the two, so the swap doesn't change the result.
-            var distance = GetDistance((double)mostLeft, (double)mostTop, (double)mostRight, (double)mostTop);
-            var distance2 = GetDistance((double)mostLeft, (double)mostTop, (double)mostLeft, (double)mostBottom);
+            var eastWestDistance = GetDistance((double)mostLeft, (double)mostTop, (double)mostRight, (double)mostTop);
+            var northSouthDistance = GetDistance((double)mostLeft, (double)mostTop, (double)mostLeft, (double)mostBottom);
             // 1609 converts metres to miles, approximately. For example, 40234 m / 1609 ≈ 25.01
             // mi.
-            var height = distance / 1609;
-            var width = distance2 / 1609;
+            var height = eastWestDistance / 1609;
+            var width = northSouthDistance / 1609;
             width = Math.Round(width, 2);
             height = Math.Round(height, 2);
 
@@ -414,14 +414,14 @@ public partial class AuthorizationZonesViewModel(ILogger<AuthorizationZonesViewM
         newRow.AzRight = authZone.AzRight;
         newRow.AzBottom = authZone.AzBottom;
 
-        var distance = GetDistance((double)newRow.AzLeft, (double)newRow.AzTop, (double)newRow.AzRight, (double)newRow.AzTop);
-        var distance2 = GetDistance((double)newRow.AzLeft, (double)newRow.AzTop, (double)newRow.AzLeft, (double)newRow.AzBottom);
+        var eastWestDistance = GetDistance((double)newRow.AzLeft, (double)newRow.AzTop, (double)newRow.AzRight, (double)newRow.AzTop);
+        var northSouthDistance = GetDistance((double)newRow.AzLeft, (double)newRow.AzTop, (double)newRow.AzLeft, (double)newRow.AzBottom);
 
         // Here width is the east–west extent along the top edge and height the north–south extent
         // down the left edge. Under one mile the value is shown in feet. For example, 0.25 mi ×
         // 5280 = 1320 ft.
-        var width = distance /1609;
-        var height = distance2 / 1609;
+        var width = eastWestDistance /1609;
+        var height = northSouthDistance / 1609;
 
         string widthLabel = string.Empty;
         string heightLabel = string.Empty;
