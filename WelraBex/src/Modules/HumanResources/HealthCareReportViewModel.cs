@@ -274,7 +274,7 @@ public partial class HealthCareReportViewModel : GaltezaBaseViewModel
                         string adminFirstName = adminContactName.Length > 0 ? adminContactName[0] : string.Empty;
                         string adminLastName = adminContactName.Length > 1 ? adminContactName[1] : string.Empty;
 
-                        var employer2 = new AcaOrganization(AppSettings.OrgLegalName, AppSettings.OrgEmployerIdNumber,
+                        var employer1094C = new AcaOrganization(AppSettings.OrgLegalName, AppSettings.OrgEmployerIdNumber,
                             AppSettings.OrgAddressLine1,
                             AppSettings.OrgAddressLine2, AppSettings.OrgCity, stateVal2,
                             AppSettings.OrgZip, adminFirstName, adminLastName, AppSettings.OrgMainPhone);
@@ -299,7 +299,7 @@ public partial class HealthCareReportViewModel : GaltezaBaseViewModel
                         {
                             // Every monthly array has 12 entries, January to December. Null counts
                             // become 0 and null flags become false.
-                            employer2.NumFulltimeEmployees = new[]
+                            employer1094C.NumFulltimeEmployees = new[]
                             {
                                 rowData.FulltimeEmpCountJan ?? 0,
                                 rowData.FulltimeEmpCountFeb ?? 0,
@@ -315,7 +315,7 @@ public partial class HealthCareReportViewModel : GaltezaBaseViewModel
                                 rowData.FulltimeEmpCountDec ?? 0
                             };
 
-                            employer2.NumEmployees = new[]
+                            employer1094C.NumEmployees = new[]
                             {
                                 rowData.EmpCountJan ?? 0,
                                 rowData.EmpCountFeb ?? 0,
@@ -330,9 +330,9 @@ public partial class HealthCareReportViewModel : GaltezaBaseViewModel
                                 rowData.EmpCountNov ?? 0,
                                 rowData.EmpCountDec ?? 0
                             };
-                            employer2.TotalNum1095C = rowData.NumFormsFiled ?? 0;
+                            employer1094C.TotalNum1095C = rowData.NumFormsFiled ?? 0;
 
-                            employer2.IsMonthlyMecOffer = new[]
+                            employer1094C.IsMonthlyMecOffer = new[]
                             {
                                 rowData.MinEssentialCoverageJan ?? false,
                                 rowData.MinEssentialCoverageFeb ?? false,
@@ -348,19 +348,19 @@ public partial class HealthCareReportViewModel : GaltezaBaseViewModel
                                 rowData.MinEssentialCoverageDec ?? false
                             };
 
-                            employer2.IsQualifyingOfferMethod = rowData.IsQualifying ?? false;
-                            employer2.Is98OfferMethod = rowData.IsNinetyEight ?? false;
+                            employer1094C.IsQualifyingOfferMethod = rowData.IsQualifying ?? false;
+                            employer1094C.Is98OfferMethod = rowData.IsNinetyEight ?? false;
                         }
 
-                        employer2.IsAuthoritativeTransmit = IsAuthoritativeTransmit;
+                        employer1094C.IsAuthoritativeTransmit = IsAuthoritativeTransmit;
 
                         // The employer is always reported as not being part of an aggregated ALE
                         // group.
-                        employer2.IsAggregatedAleMember = false;
+                        employer1094C.IsAggregatedAleMember = false;
 
-                        var form2 = Create10945C(_healthcareReportSummaryList.Rows.ToList(), empList, employer2, null,
+                        var transmittal1094C = Create10945C(_healthcareReportSummaryList.Rows.ToList(), empList, employer1094C, null,
                             string.Empty);
-                        GenerateAcaEfile(TccNumber.ToUpper(), null, form2);
+                        GenerateAcaEfile(TccNumber.ToUpper(), null, transmittal1094C);
                         break;
                 }
             }
