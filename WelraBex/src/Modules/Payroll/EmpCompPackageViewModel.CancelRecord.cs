@@ -77,18 +77,18 @@ public partial class EmpCompPackageViewModel : CogMaintBaseViewModel<PrFile>
                 case 0:
                     // Falls back to the first deduction when the held id is null or no longer
                     // present, and leaves the selection null when the list is empty.
-                    SelectedPrDed = CurrentItem?.DedsList?.FirstOrDefault(fd => fd.PrDedsId == _holdPreviousSelectedInt) ?? CurrentItem?.DedsList?.FirstOrDefault();
+                    SelectedPrDed = CurrentItem?.DedsList?.FirstOrDefault(fd => fd.PrDedsId == _holdPreviousSelectedId) ?? CurrentItem?.DedsList?.FirstOrDefault();
                     break;
                 case 1:
-                    SelectedPrBank = CurrentItem?.BanksList?.FirstOrDefault(fd => fd.PrBanksId == _holdPreviousSelectedInt) ?? CurrentItem?.BanksList?.FirstOrDefault();
+                    SelectedPrBank = CurrentItem?.BanksList?.FirstOrDefault(fd => fd.PrBanksId == _holdPreviousSelectedId) ?? CurrentItem?.BanksList?.FirstOrDefault();
                     break;
                 case 2:
-                    SelectedPrBenefit = CurrentItem?.BenefitsList?.FirstOrDefault(fd => fd.PRBenefitsId == _holdPreviousSelectedInt) ?? CurrentItem?.BenefitsList?.FirstOrDefault();
+                    SelectedPrBenefit = CurrentItem?.BenefitsList?.FirstOrDefault(fd => fd.PRBenefitsId == _holdPreviousSelectedId) ?? CurrentItem?.BenefitsList?.FirstOrDefault();
                     break;
             }
 
             // The held id is cleared so that a later cancel cannot reselect a stale id.
-            _holdPreviousSelectedInt = null;
+            _holdPreviousSelectedId = null;
 
             // Totals are recalculated last, after the pending entry has been removed and the
             // record restored.

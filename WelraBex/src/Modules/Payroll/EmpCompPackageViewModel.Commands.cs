@@ -425,7 +425,7 @@ namespace WelraBex.Modules.Payroll
                         if (CurrentItem == null) return;
                         // The previous selection id is kept so the base class can go back to it if
                         // the add is cancelled.
-                        _holdPreviousSelectedInt = SelectedPrDed?.PrDedsId;
+                        _holdPreviousSelectedId = SelectedPrDed?.PrDedsId;
                         var newRow = _prDedsTable.NewRow(true);
                         newRow.EmpNbr = CurrentItem.EmpNbr;
                         // New rows start with status A.
@@ -440,7 +440,7 @@ namespace WelraBex.Modules.Payroll
                         break;
                     case 1:
                         if (CurrentItem == null) return;
-                        _holdPreviousSelectedInt = SelectedPrBank?.PrBanksId;
+                        _holdPreviousSelectedId = SelectedPrBank?.PrBanksId;
                         var newBankRow = _prBanksTable.NewRow(true);
                         newBankRow.EmpNbr = CurrentItem.EmpNbr;
                         newBankRow.Status = "A";
@@ -454,7 +454,7 @@ namespace WelraBex.Modules.Payroll
                         break;
                     case 2:
                         if (CurrentItem == null) return;
-                        _holdPreviousSelectedInt = SelectedPrBenefit?.PRBenefitsId;
+                        _holdPreviousSelectedId = SelectedPrBenefit?.PRBenefitsId;
                         var newBenefitRow = _prBenefitsTable.NewRow(true);
                         newBenefitRow.EmpNbr = CurrentItem.EmpNbr;
                         newBenefitRow.Status = "A";

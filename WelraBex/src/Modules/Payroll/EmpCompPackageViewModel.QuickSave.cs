@@ -229,12 +229,12 @@ namespace WelraBex.Modules.Payroll
                 // The selected row's id is captured before the reload because the reload replaces
                 // the lists and the old row objects. The row is then found again by id. Any other
                 // tab value keeps the previously held id.
-                _holdPreviousSelectedInt = SelectedTab switch
+                _holdPreviousSelectedId = SelectedTab switch
                 {
                     0 => wasAdding ? CurrentItem?.DedsList?.LastOrDefault(fd => fd.IsNewRecord())?.PrDedsId : SelectedPrDed?.PrDedsId, // 0 = Deds
                     1 => wasAdding ? CurrentItem?.BanksList?.LastOrDefault(fd => fd.IsNewRecord())?.PrBanksId : SelectedPrBank?.PrBanksId, // 1 = Banks
                     2 => wasAdding ? CurrentItem?.BenefitsList?.LastOrDefault(fd => fd.IsNewRecord())?.PRBenefitsId : SelectedPrBenefit?.PRBenefitsId,  // 2 = Benefits
-                    _ => _holdPreviousSelectedInt
+                    _ => _holdPreviousSelectedId
                 };
                 
                 // Everything after this point works on the reloaded CurrentItem.
@@ -246,7 +246,7 @@ namespace WelraBex.Modules.Payroll
                         // If the held id is not found, for example because the row was removed,
                         // the first deduction is selected. If that is still null while a filter is
                         // on, the first row with status "A" is selected.
-                        SelectedPrDed = CurrentItem?.DedsList?.FirstOrDefault(fd => fd.PrDedsId == _holdPreviousSelectedInt) ?? CurrentItem?.DedsList?.FirstOrDefault();
+                        SelectedPrDed = CurrentItem?.DedsList?.FirstOrDefault(fd => fd.PrDedsId == _holdPreviousSelectedId) ?? CurrentItem?.DedsList?.FirstOrDefault();
                         if (IsFiltered && (SelectedPrDed == null))
                         {
                             SelectedPrDed = CurrentItem?.DedsList?.FirstOrDefault(fd => string.Equals(fd.Status, "A", StringComparison.OrdinalIgnoreCase));
@@ -256,7 +256,7 @@ namespace WelraBex.Modules.Payroll
                     case 1: // 1 = banks
                         // Same restore rule as for deductions: match by id, then first row, then
                         // the first "A" row when filtered.
-                        SelectedPrBank = CurrentItem?.BanksList?.FirstOrDefault(fd => fd.PrBanksId == _holdPreviousSelectedInt) ?? CurrentItem?.BanksList?.FirstOrDefault();
+                        SelectedPrBank = CurrentItem?.BanksList?.FirstOrDefault(fd => fd.PrBanksId == _holdPreviousSelectedId) ?? CurrentItem?.BanksList?.FirstOrDefault();
                         if (IsFiltered && (SelectedPrBank == null))
                         {
                             SelectedPrBank = CurrentItem?.BanksList?.FirstOrDefault(fd => string.Equals(fd.Status, "A", StringComparison.OrdinalIgnoreCase));
@@ -265,7 +265,7 @@ namespace WelraBex.Modules.Payroll
 
                     case 2: // 2 = benefits
                         // Same restore rule for benefits, matching by PRBenefitsId.
-                        SelectedPrBenefit = CurrentItem?.BenefitsList?.FirstOrDefault(fd => fd.PRBenefitsId == _holdPreviousSelectedInt) ?? CurrentItem?.BenefitsList?.FirstOrDefault();
+                        SelectedPrBenefit = CurrentItem?.BenefitsList?.FirstOrDefault(fd => fd.PRBenefitsId == _holdPreviousSelectedId) ?? CurrentItem?.BenefitsList?.FirstOrDefault();
                         if (IsFiltered && (SelectedPrBenefit == null))
                         {
                             SelectedPrBenefit = CurrentItem?.BenefitsList?.FirstOrDefault(fd => string.Equals(fd.Status, "A", StringComparison.OrdinalIgnoreCase));
@@ -275,7 +275,7 @@ namespace WelraBex.Modules.Payroll
 
                 // The held id is cleared so a later save or reload does not restore a stale
                 // selection.
-                _holdPreviousSelectedInt = null;
+                _holdPreviousSelectedId = null;
 
                 DataGridEndUpdate();
 

@@ -27,9 +27,9 @@ namespace WelraBex.Modules.Payroll
         /// <summary>
         /// Match rows against the id held from the previous selection.
         /// </summary>
-        private bool PrDedBySelectedRecord(PrDeds fd) => fd.PrDedsId == _holdPreviousSelectedInt;
-        private bool PrBankBySelectedRecord(PrBanks fd) => fd.PrBanksId == _holdPreviousSelectedInt;
-        private bool PrBenefitBySelectedRecord(PrBenefits fd) => fd.PRBenefitsId == _holdPreviousSelectedInt;
+        private bool PrDedBySelectedRecord(PrDeds fd) => fd.PrDedsId == _holdPreviousSelectedId;
+        private bool PrBankBySelectedRecord(PrBanks fd) => fd.PrBanksId == _holdPreviousSelectedId;
+        private bool PrBenefitBySelectedRecord(PrBenefits fd) => fd.PRBenefitsId == _holdPreviousSelectedId;
 
         /// <summary>
         /// Doubles each single quote so the value can sit inside a quoted SQL literal. A null input

@@ -17,7 +17,7 @@ namespace WelraBex.Modules.Payroll;
 public partial class EmpCompPackageViewModel : CogMaintBaseViewModel<PrFile>
 {
 	private PrFile _holdPreviousRecord;
-	private int? _holdPreviousSelectedInt;
+	private int? _holdPreviousSelectedId;
 	private readonly ILogger<EmpCompPackageViewModel> _logger;
 	private readonly MaintToolbarButton _empMaintButton;
 
