@@ -181,7 +181,7 @@ namespace WelraBex.Modules.HumanResources
                 int firstMonthlyLineNumber = 19; // first month line number in pdf
                 int sevenCChargeLineNumber = 32;
                 int safeHarborLineNumber = 45;
-                int thirft_lineNumber = 58;
+                int zipCodeLineNumber = 58;
 
                 string OrgZip = AppSettings.OrgZip;
 
@@ -272,14 +272,14 @@ namespace WelraBex.Modules.HumanResources
                         }
                     }
                     
-                    acaPdfFormBuilder.PdfFieldMapping.Add("f1_" + thirft_lineNumber, replaceZip);
+                    acaPdfFormBuilder.PdfFieldMapping.Add("f1_" + zipCodeLineNumber, replaceZip);
                     
                     // All four column counters move together, so field k of each column refers to
                     // the same month.
                     firstMonthlyLineNumber += 1;
                     sevenCChargeLineNumber += 1;
                     safeHarborLineNumber += 1;
-                    thirft_lineNumber += 1;
+                    zipCodeLineNumber += 1;
                 }
 
                 // More than six dependents in the unfiltered list turns on the extra
@@ -494,7 +494,7 @@ namespace WelraBex.Modules.HumanResources
                 int firstMonthlyLineNumber = 18; // first month line number in pdf
                 int sevenCChargeLineNumber = 31;
                 int safeHarborLineNumber = 44;
-                int thirft_lineNumber = 57;
+                int zipCodeLineNumber = 57;
                 
                 string OrgZip = AppSettings.OrgZip;
 
@@ -575,12 +575,12 @@ namespace WelraBex.Modules.HumanResources
                                 break;
                         }
                     }
-                    acaPdfFormBuilder.PdfFieldMapping.Add("f1_" + thirft_lineNumber, replaceZip);
+                    acaPdfFormBuilder.PdfFieldMapping.Add("f1_" + zipCodeLineNumber, replaceZip);
 
                     firstMonthlyLineNumber += 1;
                     sevenCChargeLineNumber += 1;
                     safeHarborLineNumber += 1;
-                    thirft_lineNumber += 1;
+                    zipCodeLineNumber += 1;
                 }
 
                 if (healthCareReportSummary.HealthcareReportSummaryDependentsList?.Count > 6)
