@@ -57,11 +57,11 @@ public partial class QuarterlyTaxFormsViewModel : GaltezaBaseViewModel
                     }
                 }
 
-                var firstTP = pr3pList.FirstOrDefault(fd => fd.Key == group.Key);
-                if (firstTP is not null)
+                var thirdPartyPayGroup = pr3pList.FirstOrDefault(fd => fd.Key == group.Key);
+                if (thirdPartyPayGroup is not null)
                 {
                     da.Description += " and sick pay";
-                    foreach (var tp in firstTP)
+                    foreach (var tp in thirdPartyPayGroup)
                     {
                         var tpAmount = tp.PayAmount ?? decimal.Zero;
                         if (!(tp.FicaExempt ?? false))
@@ -99,7 +99,7 @@ public partial class QuarterlyTaxFormsViewModel : GaltezaBaseViewModel
                     // Removing the matched date group leaves in pr3pList only sick pay dates with
                     // no payroll deductions, which the second loop turns into their own deposit
                     // days.
-                    pr3pList.Remove(firstTP);
+                    pr3pList.Remove(thirdPartyPayGroup);
                 }
 
                 depositsByDay.Add(da);
