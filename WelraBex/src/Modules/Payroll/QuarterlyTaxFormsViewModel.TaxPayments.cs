@@ -33,7 +33,7 @@ namespace WelraBex.Modules.Payroll
 
             foreach (var emp in qtrTaxData.EmployeeTaxableEarnings)
             {
-                var empEarningsAndLiabilites = new List<EmpEarningsAndLiabilityOnDate>();
+                var empEarningsAndLiabilities = new List<EmpEarningsAndLiabilityOnDate>();
 
                 //get ded hist (deductions) and calcedits for each emp, for each payroll
                 var empTaxableEarnings = qtrTaxData.EmployeeTaxableEarnings.FirstOrDefault(fd => { return fd.EmpNbr.Equals(emp.EmpNbr, StringComparison.OrdinalIgnoreCase); });
@@ -115,7 +115,7 @@ namespace WelraBex.Modules.Payroll
                         var federalWhDeds = empDedHist?.Where(wh => { return wh.CalcType == DeductionTypes.Fit; }).Sum(s => { return s.PostCalcAdjustment ?? s.Amount; }) ?? 0;
                         empPayrollEarnings.FedWithholding += federalWhDeds;
 
-                        empEarningsAndLiabilites.Add(empPayrollEarnings);
+                        empEarningsAndLiabilities.Add(empPayrollEarnings);
                     }
                 }
 
@@ -145,7 +145,7 @@ namespace WelraBex.Modules.Payroll
                             payrollLiability.SocSecWithhold += thirdPartyPay.FICAWH ?? 0;
                             payrollLiability.MedicareWithhold += thirdPartyPay.MedWH ?? 0;
                             payrollLiability.FedWithholding += thirdPartyPay.FedWH ?? 0;
-                            empEarningsAndLiabilites.Add(payrollLiability);
+                            empEarningsAndLiabilities.Add(payrollLiability);
                         }
                     }
                 }
@@ -159,9 +159,9 @@ namespace WelraBex.Modules.Payroll
                 // because false orders before true. The wage bases are therefore used up by
                 // regular wages first. Changing this order moves which row gets capped or pushed
                 // into additional Medicare.
-                var empEarningsAndLiabilitesOrderedByDate = empEarningsAndLiabilites.OrderBy(ob => { return ob.PayDate; }).ThenBy(tb => { return tb.IsThirdPartySickPay; });
+                var empEarningsAndLiabilitiesOrderedByDate = empEarningsAndLiabilities.OrderBy(ob => { return ob.PayDate; }).ThenBy(tb => { return tb.IsThirdPartySickPay; });
 
-                foreach (var empPayrollEarnings in empEarningsAndLiabilitesOrderedByDate)
+                foreach (var empPayrollEarnings in empEarningsAndLiabilitiesOrderedByDate)
                 {
 
                     var quarterMedEarnings = empPayrollEarnings.MedicareEarnings;
@@ -229,7 +229,7 @@ namespace WelraBex.Modules.Payroll
                     empPayrollEarnings.AdditionalMedicareTax += Math.Round(Math.Round(empPayrollEarnings.AdditionalMedicareEarnings * _additionalMedRate, 4, MidpointRounding.AwayFromZero), 2, MidpointRounding.AwayFromZero);
                 }
 
-                allEmpEarningsAndLiabilities.AddRange(empEarningsAndLiabilites);
+                allEmpEarningsAndLiabilities.AddRange(empEarningsAndLiabilities);
             }
 
             var allEmpEarningsAndLiablitiesGroupedByEmp = allEmpEarningsAndLiabilities.GroupBy(gb => { return gb.EmpNbr; });
