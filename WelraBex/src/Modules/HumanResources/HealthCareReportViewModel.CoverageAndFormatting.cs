@@ -56,7 +56,7 @@ namespace WelraBex.Modules.HumanResources
 
                         if (authorized != null)
                         {
-                            HealthcarePlans hraPlan = HealthCarePlans.Find(lmda => lmda.PlanId == emp.Employee.HealthcarePlanId);
+                            HealthcarePlans hraPlan = HealthCarePlans.Find(plan => plan.PlanId == emp.Employee.HealthcarePlanId);
 
                             monthZero = new EmployeeOfferOfCoverage
                             {
@@ -120,7 +120,7 @@ namespace WelraBex.Modules.HumanResources
 
                             foreach (string month in lstDiff)
                             {
-                                List<HealthcareReportSummaryMonthlyDetail> detailMonth = months.Where(eee => month.Equals(eee.MonthCode)).ToList();
+                                List<HealthcareReportSummaryMonthlyDetail> detailMonth = months.Where(detail => month.Equals(detail.MonthCode)).ToList();
 
                                 if (detailMonth.Count > 1)
                                 {
@@ -129,14 +129,14 @@ namespace WelraBex.Modules.HumanResources
                                     // is strictly longer.
                                     HealthcareReportSummaryMonthlyDetail longestName = detailMonth.Aggregate((c, d) => c.MonthCode?.Length > d.MonthCode?.Length ? c : d);
 
-                                    EmployeeOfferOfCoverage[] tmp = GetEmployeeOfferOfCoverage(new List<HealthcareReportSummaryMonthlyDetail> { longestName }, emp.Employee);
+                                    EmployeeOfferOfCoverage[] monthOffers = GetEmployeeOfferOfCoverage(new List<HealthcareReportSummaryMonthlyDetail> { longestName }, emp.Employee);
 
-                                    if (tmp != null && tmp.Any())
+                                    if (monthOffers != null && monthOffers.Any())
                                     {
-                                        // The detail is mapped on its own, so tmp holds one filled
+                                        // The detail is mapped on its own, so monthOffers holds one filled
                                         // slot at its month index (0 to 11, or 12 for "yr"); that
                                         // index places it in missingLst.
-                                        missingLst[tmp.IndexOf(an => an?.OfferCode != null)] = tmp.FirstOrDefault(an => an?.OfferCode != null);
+                                        missingLst[monthOffers.IndexOf(an => an?.OfferCode != null)] = monthOffers.FirstOrDefault(an => an?.OfferCode != null);
                                     }
                                 }
                             }

@@ -181,14 +181,14 @@ namespace WelraBex.Modules.HumanResources
                 int firstMonthlyLineNumber = 19; // first month line number in pdf
                 int sevenCChargeLineNumber = 32;
                 int safeHarborLineNumber = 45;
-                int thirft_lineNumber = 58;
+                int zipCodeLineNumber = 58;
 
                 string OrgZip = AppSettings.OrgZip;
 
                 // Values are later looked up by month name, not by position. So this sort does not
                 // decide which month a value lands in. A null list stays null, and every month
                 // prints blank.
-                healthCareReportSummary.HealthcareReportSummaryMonthlyDetailList = healthCareReportSummary.HealthcareReportSummaryMonthlyDetailList?.OrderBy(zz => zz.MonthCode).ToObservableCollection();
+                healthCareReportSummary.HealthcareReportSummaryMonthlyDetailList = healthCareReportSummary.HealthcareReportSummaryMonthlyDetailList?.OrderBy(detail => detail.MonthCode).ToObservableCollection();
 
                 for (int i = 1; i <= 12; i++)
                 {
@@ -236,7 +236,7 @@ namespace WelraBex.Modules.HumanResources
 
                     // A month missing from the summary yields null, and that month's four fields
                     // are left empty.
-                    var healthcareReportSummaryMonthlyDetail = healthCareReportSummary.HealthcareReportSummaryMonthlyDetailList?.FirstOrDefault(eee => month.Equals(eee.MonthCode));
+                    var healthcareReportSummaryMonthlyDetail = healthCareReportSummary.HealthcareReportSummaryMonthlyDetailList?.FirstOrDefault(detail => month.Equals(detail.MonthCode));
                     
                     // f1_19 - 30
                     acaPdfFormBuilder.PdfFieldMapping.Add("f1_" + firstMonthlyLineNumber, healthcareReportSummaryMonthlyDetail?.Code ?? string.Empty);
@@ -272,14 +272,14 @@ namespace WelraBex.Modules.HumanResources
                         }
                     }
                     
-                    acaPdfFormBuilder.PdfFieldMapping.Add("f1_" + thirft_lineNumber, replaceZip);
+                    acaPdfFormBuilder.PdfFieldMapping.Add("f1_" + zipCodeLineNumber, replaceZip);
                     
                     // All four column counters move together, so field k of each column refers to
                     // the same month.
                     firstMonthlyLineNumber += 1;
                     sevenCChargeLineNumber += 1;
                     safeHarborLineNumber += 1;
-                    thirft_lineNumber += 1;
+                    zipCodeLineNumber += 1;
                 }
 
                 // More than six dependents in the unfiltered list turns on the extra
@@ -494,11 +494,11 @@ namespace WelraBex.Modules.HumanResources
                 int firstMonthlyLineNumber = 18; // first month line number in pdf
                 int sevenCChargeLineNumber = 31;
                 int safeHarborLineNumber = 44;
-                int thirft_lineNumber = 57;
+                int zipCodeLineNumber = 57;
                 
                 string OrgZip = AppSettings.OrgZip;
 
-                healthCareReportSummary.HealthcareReportSummaryMonthlyDetailList = healthCareReportSummary.HealthcareReportSummaryMonthlyDetailList?.OrderBy(zz => zz.MonthCode).ToObservableCollection();
+                healthCareReportSummary.HealthcareReportSummaryMonthlyDetailList = healthCareReportSummary.HealthcareReportSummaryMonthlyDetailList?.OrderBy(detail => detail.MonthCode).ToObservableCollection();
 
                 for (int i = 1; i <= 12; i++)
                 {
@@ -575,12 +575,12 @@ namespace WelraBex.Modules.HumanResources
                                 break;
                         }
                     }
-                    acaPdfFormBuilder.PdfFieldMapping.Add("f1_" + thirft_lineNumber, replaceZip);
+                    acaPdfFormBuilder.PdfFieldMapping.Add("f1_" + zipCodeLineNumber, replaceZip);
 
                     firstMonthlyLineNumber += 1;
                     sevenCChargeLineNumber += 1;
                     safeHarborLineNumber += 1;
-                    thirft_lineNumber += 1;
+                    zipCodeLineNumber += 1;
                 }
 
                 if (healthCareReportSummary.HealthcareReportSummaryDependentsList?.Count > 6)

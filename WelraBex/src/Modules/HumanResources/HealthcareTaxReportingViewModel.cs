@@ -115,7 +115,7 @@ public partial class HealthcareTaxReportingViewModel : GaltezaBaseViewModel
             // A code not found in IrsOfferCodes still passes this check, and every month then gets
             // a null OfferCode.
             if (value == null) return;
-            AcaOfferCode? offerCode = IrsOfferCodes?.FirstOrDefault(lmd1=>lmd1.OfferCode == value);
+            AcaOfferCode? offerCode = IrsOfferCodes?.FirstOrDefault(code=>code.OfferCode == value);
 
             if (SelectedEmployee?.EmpIrsHealthInfoList == null) return;
 
@@ -137,7 +137,7 @@ public partial class HealthcareTaxReportingViewModel : GaltezaBaseViewModel
             // The safe-harbor lookup matches on the definition's OfferCode member. An unmatched
             // value sets every month's SafeHarborCode to null.
             if (value == null) return;
-            SafeHarborCodeDefinition? safeHarborCode = IrsSafeHarborCodes?.FirstOrDefault(lmd1=>lmd1.OfferCode == value);
+            SafeHarborCodeDefinition? safeHarborCode = IrsSafeHarborCodes?.FirstOrDefault(code=>code.OfferCode == value);
 
             if (SelectedEmployee?.EmpIrsHealthInfoList == null) return;
 
@@ -212,17 +212,17 @@ public partial class HealthcareTaxReportingViewModel : GaltezaBaseViewModel
 
         // After the delete, the row just above the deleted one is selected. For the first row the
         // index is bumped to 1, so the new first row is selected instead.
-        int intIndex = HealthcarePlanList.Rows.IndexOf(SelectedPlan);
+        int selectedIndex = HealthcarePlanList.Rows.IndexOf(SelectedPlan);
 
-        if (intIndex == 0)
+        if (selectedIndex == 0)
         {
-            intIndex = 1;
+            selectedIndex = 1;
         }
 
         HealthcarePlanList.DeleteRow(SelectedPlan);
 
         // When the deleted plan was the only row, the list is now empty and no plan stays selected.
-        SelectedPlan = HealthcarePlanList.Rows.Count > 0 ? HealthcarePlanList.Rows[intIndex - 1] : null;
+        SelectedPlan = HealthcarePlanList.Rows.Count > 0 ? HealthcarePlanList.Rows[selectedIndex - 1] : null;
     }
 
     [RelayCommand]

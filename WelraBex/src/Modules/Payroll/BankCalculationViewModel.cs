@@ -673,37 +673,37 @@ public partial class BankCalculationViewModel : GaltezaBaseViewModel
   /// Creates a new history record based on the selected bank calc row.
   /// </summary>
   /// <param name="prb">The selected Enumeration.</param>
-  /// <param name="bnt">The Bank Types record to use for the new row.</param>
+  /// <param name="bankType">The Bank Types record to use for the new row.</param>
   /// <param name="amount">The value for the accrual for the history record.</param>
   /// <param name="zero">True if the row is being created to reset a bank when hours exceed the cap.</param>
   /// <returns>The new Bank History record.</returns>
-  private BankHist AddNewBankHistory(PrBanks prb, BnkTypesForCalc bnt, decimal? amount, bool zero = false)
+  private BankHist AddNewBankHistory(PrBanks prb, BnkTypesForCalc bankType, decimal? amount, bool zero = false)
   {
     // The row is added to BankHistTable and saved later with the whole journal. The return value
     // is not needed by callers.
-    BankHist tempBankHist = BankHistTable.NewRow();
-    tempBankHist.Amount = amount;
-    tempBankHist.EmpNbr = prb.EmpNbr;
-    tempBankHist.BankCode = bnt.BankCode;             
+    BankHist newBankHist = BankHistTable.NewRow();
+    newBankHist.Amount = amount;
+    newBankHist.EmpNbr = prb.EmpNbr;
+    newBankHist.BankCode = bankType.BankCode;             
     // Reset rows are marked PRZ and accruals PRB. Only PRB rows count toward the earned-to-date
     // totals used by case 5.
-    tempBankHist.Source = zero ? "PRZ" : "PRB";
-    tempBankHist.LowCalcForDate = bnt.LowAnniversaryDate;
-    tempBankHist.HighCalcForDate = bnt.HighAnniversaryDate;
-    tempBankHist.AdditionalAmount = bnt.AdditionalAmount;
-    tempBankHist.Param1 = prb.Param1;
-    tempBankHist.Param2 = prb.Param2;
-    tempBankHist.Param3 = prb.Param3;
-    tempBankHist.Param4 = prb.Param4;
-    tempBankHist.Param5 = prb.Param5;
-    tempBankHist.SParam1 = prb.SParam1;
-    tempBankHist.SParam2 = prb.SParam2;
-    tempBankHist.SParam3 = prb.SParam3;
-    tempBankHist.CalcType = bnt.CalcType;
-    tempBankHist.PostDate = DateTime.Today;
-    tempBankHist.PostBy = Galteza.Data.Common.StaticData.GaltezaUserName;
+    newBankHist.Source = zero ? "PRZ" : "PRB";
+    newBankHist.LowCalcForDate = bankType.LowAnniversaryDate;
+    newBankHist.HighCalcForDate = bankType.HighAnniversaryDate;
+    newBankHist.AdditionalAmount = bankType.AdditionalAmount;
+    newBankHist.Param1 = prb.Param1;
+    newBankHist.Param2 = prb.Param2;
+    newBankHist.Param3 = prb.Param3;
+    newBankHist.Param4 = prb.Param4;
+    newBankHist.Param5 = prb.Param5;
+    newBankHist.SParam1 = prb.SParam1;
+    newBankHist.SParam2 = prb.SParam2;
+    newBankHist.SParam3 = prb.SParam3;
+    newBankHist.CalcType = bankType.CalcType;
+    newBankHist.PostDate = DateTime.Today;
+    newBankHist.PostBy = Galteza.Data.Common.StaticData.GaltezaUserName;
 
-    return tempBankHist;
+    return newBankHist;
   }
 
   /// <summary>

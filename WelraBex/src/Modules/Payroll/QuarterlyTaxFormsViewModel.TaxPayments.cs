@@ -33,7 +33,7 @@ namespace WelraBex.Modules.Payroll
 
             foreach (var emp in qtrTaxData.EmployeeTaxableEarnings)
             {
-                var empEarningsAndLiabilites = new List<EmpEarningsAndLiabilityOnDate>();
+                var empEarningsAndLiabilities = new List<EmpEarningsAndLiabilityOnDate>();
 
                 //get ded hist (deductions) and calcedits for each emp, for each payroll
                 var empTaxableEarnings = qtrTaxData.EmployeeTaxableEarnings.FirstOrDefault(fd => { return fd.EmpNbr.Equals(emp.EmpNbr, StringComparison.OrdinalIgnoreCase); });
@@ -89,7 +89,7 @@ namespace WelraBex.Modules.Payroll
 
                         // Exempt deductions, dependent care and allocated tips are taken out of
                         // wages plus dependent care pay for this payroll.
-                        var mytotal = exemptedDeductions + dependentCareDed + rowalloctips;
+                        var excludedAmount = exemptedDeductions + dependentCareDed + rowalloctips;
 
                         // The pay date comes from the first row of the payroll group, so all rows
                         // in one payroll are expected to share a date.
@@ -101,7 +101,7 @@ namespace WelraBex.Modules.Payroll
 
                         if (fica)
                         {
-                            empPayrollEarnings.SocSecEarnings += (rowwages + rowdepCare) - mytotal;
+                            empPayrollEarnings.SocSecEarnings += (rowwages + rowdepCare) - excludedAmount;
                         }
 
                         // Social security tips are recorded even when the FICA flag is off.
@@ -109,13 +109,13 @@ namespace WelraBex.Modules.Payroll
 
                         if (med)
                         {
-                            empPayrollEarnings.MedicareEarnings += ((rowwages + rowdepCare) + rowssTips - mytotal);
+                            empPayrollEarnings.MedicareEarnings += ((rowwages + rowdepCare) + rowssTips - excludedAmount);
                         }
 
                         var federalWhDeds = empDedHist?.Where(wh => { return wh.CalcType == DeductionTypes.Fit; }).Sum(s => { return s.PostCalcAdjustment ?? s.Amount; }) ?? 0;
                         empPayrollEarnings.FedWithholding += federalWhDeds;
 
-                        empEarningsAndLiabilites.Add(empPayrollEarnings);
+                        empEarningsAndLiabilities.Add(empPayrollEarnings);
                     }
                 }
 
@@ -145,7 +145,7 @@ namespace WelraBex.Modules.Payroll
                             payrollLiability.SocSecWithhold += thirdPartyPay.FICAWH ?? 0;
                             payrollLiability.MedicareWithhold += thirdPartyPay.MedWH ?? 0;
                             payrollLiability.FedWithholding += thirdPartyPay.FedWH ?? 0;
-                            empEarningsAndLiabilites.Add(payrollLiability);
+                            empEarningsAndLiabilities.Add(payrollLiability);
                         }
                     }
                 }
@@ -159,9 +159,9 @@ namespace WelraBex.Modules.Payroll
                 // because false orders before true. The wage bases are therefore used up by
                 // regular wages first. Changing this order moves which row gets capped or pushed
                 // into additional Medicare.
-                var empEarningsAndLiabilitesOrderedByDate = empEarningsAndLiabilites.OrderBy(ob => { return ob.PayDate; }).ThenBy(tb => { return tb.IsThirdPartySickPay; });
+                var empEarningsAndLiabilitiesOrderedByDate = empEarningsAndLiabilities.OrderBy(ob => { return ob.PayDate; }).ThenBy(tb => { return tb.IsThirdPartySickPay; });
 
-                foreach (var empPayrollEarnings in empEarningsAndLiabilitesOrderedByDate)
+                foreach (var empPayrollEarnings in empEarningsAndLiabilitiesOrderedByDate)
                 {
 
                     var quarterMedEarnings = empPayrollEarnings.MedicareEarnings;
@@ -229,7 +229,7 @@ namespace WelraBex.Modules.Payroll
                     empPayrollEarnings.AdditionalMedicareTax += Math.Round(Math.Round(empPayrollEarnings.AdditionalMedicareEarnings * _additionalMedRate, 4, MidpointRounding.AwayFromZero), 2, MidpointRounding.AwayFromZero);
                 }
 
-                allEmpEarningsAndLiabilities.AddRange(empEarningsAndLiabilites);
+                allEmpEarningsAndLiabilities.AddRange(empEarningsAndLiabilities);
             }
 
             var allEmpEarningsAndLiablitiesGroupedByEmp = allEmpEarningsAndLiabilities.GroupBy(gb => { return gb.EmpNbr; });
@@ -290,11 +290,11 @@ namespace WelraBex.Modules.Payroll
                 calcedAmounts.DaAmount = 0;
                 calcedAmounts.Description = "Calculated from pr";
                 // Within a date, each employee's regular and sick pay rows are handled separately.
-                foreach (var sube in grp.GroupBy(gbb => { return gbb.EmpNbr; }))
+                foreach (var employeeRows in grp.GroupBy(gbb => { return gbb.EmpNbr; }))
                 {
 
-                    var notSickPay = sube.Where(wh => { return wh.IsThirdPartySickPay == false; });
-                    var sick = sube.Where(wh => { return wh.IsThirdPartySickPay == true; }).ToList();
+                    var notSickPay = employeeRows.Where(wh => { return wh.IsThirdPartySickPay == false; });
+                    var sick = employeeRows.Where(wh => { return wh.IsThirdPartySickPay == true; }).ToList();
 
                     // Regular rows contribute the full social security, tips, Medicare, additional
                     // Medicare and federal withholding.
