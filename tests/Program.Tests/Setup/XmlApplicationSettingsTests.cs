@@ -6,7 +6,7 @@ public class XmlApplicationSettingsTests
 {
 	static XmlApplicationSettingsTests() => MessageBoxShim.Install();
 
-	// 012 joins the folder and the file name with a backslash, 005 with Path.Combine.
+	// WpfClientPrep joins the folder and the file name with a backslash, WpfDatabasePrep with Path.Combine.
 	static string ClientPrepPath(string fileName) => Environment.CurrentDirectory + "\\" + fileName;
 
 	[Fact]
