@@ -232,7 +232,7 @@ namespace WelraBex.Modules.Payroll
                 allEmpEarningsAndLiabilities.AddRange(empEarningsAndLiabilities);
             }
 
-            var allEmpEarningsAndLiablitiesGroupedByEmp = allEmpEarningsAndLiabilities.GroupBy(gb => { return gb.EmpNbr; });
+            var allEmpEarningsAndLiabilitiesGroupedByEmp = allEmpEarningsAndLiabilities.GroupBy(gb => { return gb.EmpNbr; });
             //add entry for sick pay
             var thirdPartyPays = tpPayGroups.Where(wh => { return wh.Any(a1 => { return a1.FicaExempt != true; }) && !qtrTaxData.EmployeeTaxableEarnings.Any(e => { return e.EmpNbr == wh.Key; }); }).ToList();
 
