@@ -713,22 +713,22 @@ namespace WelraBex.Modules.Payroll
                         YtdHours = c1.Sum(c => c.Qty),
                     }).ToList();
 
-                    // trainingWages is the year-to-date sum of ExtraCurrency1 times Qty and
+                    // ytdEquipmentWages is the year-to-date sum of ExtraCurrency1 times Qty and
                     // equipmentWages is the same sum for this payroll only; both are subtracted
                     // from the earnings totals and net pay because their rows are already counted
                     // in the groups above.
-                    decimal? trainingWages = earnings.Sum(c => c.ExtraCurrency1 * c.Qty);
+                    decimal? ytdEquipmentWages = earnings.Sum(c => c.ExtraCurrency1 * c.Qty);
                     decimal? equipmentWages = earnings.Where(c => c.Flag4.Equals(selectedPayrollId)).Sum(c => c.ExtraCurrency1 * c.Qty);
 
                     // The extra line appears only when the year-to-date amount exceeds 0.1, so
                     // small rounding leftovers add no row.
-                    if (trainingWages.GetValueOrDefault(0) > 0.1M)
+                    if (ytdEquipmentWages.GetValueOrDefault(0) > 0.1M)
                     {
                         var equipmentWagesRecord = new EarningsRecords
                         {
                             Type = "Incentive Equipment Wages (included above)",
                             CurrentAmount = equipmentWages,
-                            YtdAmount = trainingWages,
+                            YtdAmount = ytdEquipmentWages,
                         };
                         earningRecords.Add(equipmentWagesRecord);
                     }
@@ -783,7 +783,7 @@ namespace WelraBex.Modules.Payroll
                     earningsDataTable.Rows.Add("Total Earnings", (earningRecords.Sum(ee => ee.CurrentHours)).DecimalToStringForPdf("N"),
                         (earningRecords.Sum(ee => ee.CurrentAmount) - equipmentWages).DecimalToStringForPdf(),
                         (earningRecords.Sum(ee => ee.YtdHours)).DecimalToStringForPdf("N"),
-                        (earningRecords.Sum(ee => ee.YtdAmount) - trainingWages).DecimalToStringForPdf());
+                        (earningRecords.Sum(ee => ee.YtdAmount) - ytdEquipmentWages).DecimalToStringForPdf());
 
                     // add the taxes information
                     deductionRecords.Sort((x, y) => string.Compare(x.Type, y.Type, StringComparison.CurrentCulture));
@@ -1022,9 +1022,9 @@ namespace WelraBex.Modules.Payroll
                         StringFormat = leftAlignment
                     };
 
-                    // Year-to-date net pay subtracts trainingWages last, matching the year-to-date
+                    // Year-to-date net pay subtracts ytdEquipmentWages last, matching the year-to-date
                     // earnings total in the grid.
-                    var ytdNetPay = new PdfTextElement("YTD Net Pay " + (yTDNetPay - trainingWages).DecimalToStringForPdf() + " ", titleSubFont);
+                    var ytdNetPay = new PdfTextElement("YTD Net Pay " + (yTDNetPay - ytdEquipmentWages).DecimalToStringForPdf() + " ", titleSubFont);
                     netPayTable.Draw(page, netPayBorder);
                     ytdNetPay.StringFormat = rightAlignment;
                     ytdNetPay.Draw(page, netPayBorder);
