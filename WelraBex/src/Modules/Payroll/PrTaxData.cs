@@ -1,3 +1,5 @@
+using Galteza.Data.Tables;
+
 namespace WelraBex.Modules.Payroll
 {
     using System;
@@ -237,10 +239,10 @@ namespace WelraBex.Modules.Payroll
                         case DeductionTypes.Ss:
                             calcDedTotal.Fica += eachDed.PostCalcAdjustment ?? eachDed.Amount ?? 0;
                             break;
-                        case 3:
+                        case CalcTypes.ctStateTax:
                             calcDedTotal.StateWithhold += eachDed.PostCalcAdjustment ?? eachDed.Amount ?? 0;
                             break;
-                        case 4:
+                        case CalcTypes.ctLocalTax:
                             calcDedTotal.LocalWithhold += eachDed.PostCalcAdjustment ?? eachDed.Amount ?? 0;
                             break;
                         case DeductionTypes.Med:
