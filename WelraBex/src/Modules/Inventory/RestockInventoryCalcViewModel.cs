@@ -163,14 +163,14 @@ namespace WelraBex.Modules.Inventory
 					// The four vendor slots are checked in order, and each call may replace the
 					// current choice. The first vendor that passes the checks is always taken. A
 					// later one replaces it only by the preference and price rule in
-					// GetPreferedReorderSource.
-					GetPreferedReorderSource(inventor.VendorCode1 ?? "", inventor.VendorPartNbr1, inventor.VendorLastPrice1, inventor.VendorMinOrderQty1, inventor.Code1Preference,
+					// GetPreferredReorderSource.
+					GetPreferredReorderSource(inventor.VendorCode1 ?? "", inventor.VendorPartNbr1, inventor.VendorLastPrice1, inventor.VendorMinOrderQty1, inventor.Code1Preference,
 											 ref lowVendorCode, ref lowVendorPartNbr, ref lowVendorLastPrice, ref lowVendorMinOrderQty, ref lowVendorPref);
-					GetPreferedReorderSource(inventor.VendorCode2 ?? "", inventor.VendorPartNbr2, inventor.VendorLastPrice2, inventor.VendorMinOrderQty2, inventor.Code2Preference,
+					GetPreferredReorderSource(inventor.VendorCode2 ?? "", inventor.VendorPartNbr2, inventor.VendorLastPrice2, inventor.VendorMinOrderQty2, inventor.Code2Preference,
 											 ref lowVendorCode, ref lowVendorPartNbr, ref lowVendorLastPrice, ref lowVendorMinOrderQty, ref lowVendorPref);
-					GetPreferedReorderSource(inventor.VendorCode3 ?? "", inventor.VendorPartNbr3, inventor.VendorLastPrice3, inventor.VendorMinOrderQty3, inventor.Code3Preference,
+					GetPreferredReorderSource(inventor.VendorCode3 ?? "", inventor.VendorPartNbr3, inventor.VendorLastPrice3, inventor.VendorMinOrderQty3, inventor.Code3Preference,
 											 ref lowVendorCode, ref lowVendorPartNbr, ref lowVendorLastPrice, ref lowVendorMinOrderQty, ref lowVendorPref);
-					GetPreferedReorderSource(inventor.VendorCode4 ?? "", inventor.VendorPartNbr4, inventor.VendorLastPrice4, inventor.VendorMinOrderQty4, inventor.Code4Preference,
+					GetPreferredReorderSource(inventor.VendorCode4 ?? "", inventor.VendorPartNbr4, inventor.VendorLastPrice4, inventor.VendorMinOrderQty4, inventor.Code4Preference,
 											 ref lowVendorCode, ref lowVendorPartNbr, ref lowVendorLastPrice, ref lowVendorMinOrderQty, ref lowVendorPref);
 
 					// With no usable vendor, the item falls back to its fixed sell price, and the
@@ -715,7 +715,7 @@ namespace WelraBex.Modules.Inventory
 		/// At an equal or no-worse preference, a known last price lower than the current one (or a
 		/// price where the current one has none) wins. Otherwise the current choice stays.
 		/// </summary>
-		private void GetPreferedReorderSource(string vndCode, string vndPartNbr, decimal? vndLastPrice, decimal? vndMinOrderQty, int? vndPreference,
+		private void GetPreferredReorderSource(string vndCode, string vndPartNbr, decimal? vndLastPrice, decimal? vndMinOrderQty, int? vndPreference,
 											  ref string? lowVendorCode, ref string? lowVendorPartNbr, ref decimal? lowVendorLastPrice, ref decimal? lowVendorMinOrderQty, ref int? lowVendorPref)
 		{
 			// Check if the vendor code is valid
