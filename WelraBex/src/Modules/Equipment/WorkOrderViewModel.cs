@@ -1143,39 +1143,39 @@ public partial class WorkOrderViewModel : CogMaintBaseViewModel<WoWSearchFields>
                 Window? workOrderMeterReadingsWindow = GaltezaWindowService.CogLoadWindow<WorkOrderMeterReadingsWindow>(WpfWindow);
                 // If the meter window cannot be created, or the user cancels it, the save is
                 // abandoned before anything is written.
-                if (workOrderMeterReadingsWindow is not WorkOrderMeterReadingsWindow wowmrw) return false;
+                if (workOrderMeterReadingsWindow is not WorkOrderMeterReadingsWindow meterReadingsWindow) return false;
 
-                wowmrw.ShowMainWindowButton = Visibility.Visible;
-                wowmrw.WindowStartupLocation = WindowStartupLocation.CenterScreen;
-                wowmrw.SaveWindowPosition = false;
-                wowmrw.ShowMinimizeButton = false;
+                meterReadingsWindow.ShowMainWindowButton = Visibility.Visible;
+                meterReadingsWindow.WindowStartupLocation = WindowStartupLocation.CenterScreen;
+                meterReadingsWindow.SaveWindowPosition = false;
+                meterReadingsWindow.ShowMinimizeButton = false;
 
-                wowmrw.WoDate = param.WODate;
-                wowmrw.EquNbr = param.EquNbr ?? string.Empty;
-                wowmrw.HasPms = equPmTable.Rows.Count > 0;
-                wowmrw.NeedsHours = equPmTable.Rows.Any(e => e.HoursInterval.GetValueOrDefault() != 0);
-                wowmrw.NeedsMiles = equPmTable.Rows.Any(e => e.MilesInterval.GetValueOrDefault() != 0);
+                meterReadingsWindow.WoDate = param.WODate;
+                meterReadingsWindow.EquNbr = param.EquNbr ?? string.Empty;
+                meterReadingsWindow.HasPms = equPmTable.Rows.Count > 0;
+                meterReadingsWindow.NeedsHours = equPmTable.Rows.Any(e => e.HoursInterval.GetValueOrDefault() != 0);
+                meterReadingsWindow.NeedsMiles = equPmTable.Rows.Any(e => e.MilesInterval.GetValueOrDefault() != 0);
                 // The close date falls back from ActualComplDate to the latest task completion
                 // date and then to now. Max over an empty task list yields null for nullable
                 // DateTime rather than throwing.
-                wowmrw.CloseDate = param.ActualComplDate ?? wols?.Max(m => m.CompletedDate) ?? DateTime.Now;
-                wowmrw.ClosingHours = wols?.Max(m => m.CompletedHours);
-                wowmrw.ClosingMiles = wols?.Max(m => m.CompletedMiles);
+                meterReadingsWindow.CloseDate = param.ActualComplDate ?? wols?.Max(m => m.CompletedDate) ?? DateTime.Now;
+                meterReadingsWindow.ClosingHours = wols?.Max(m => m.CompletedHours);
+                meterReadingsWindow.ClosingMiles = wols?.Max(m => m.CompletedMiles);
                 await equMeterTable.PrepareWahooQueryAndReadResults($"SELECT * FROM {nameof(EquMeter)} WHERE EquId = {param.EquId}");
                 // Meter type 2 is read as hours and type 1 as miles, matching MeterTypes.Hours and
                 // MeterTypes.Miles used when the readings are written back below.
-                wowmrw.CurrentHours = equMeterTable.Rows.FirstOrDefault(rw => rw.MeterType == (int)MeterTypes.Hours)?.Value;
+                meterReadingsWindow.CurrentHours = equMeterTable.Rows.FirstOrDefault(rw => rw.MeterType == (int)MeterTypes.Hours)?.Value;
                 // With no task reading, the closing value defaults to the current meter value, so
                 // the dialog opens with a figure already filled in.
-                wowmrw.ClosingHours ??= wowmrw.CurrentHours == null ? null : wowmrw.CurrentHours;
-                wowmrw.CurrentMiles = equMeterTable.Rows.FirstOrDefault(rw => rw.MeterType == (int)MeterTypes.Miles)?.Value;
-                wowmrw.ClosingMiles ??= wowmrw.CurrentMiles == null ? null : wowmrw.CurrentMiles;
+                meterReadingsWindow.ClosingHours ??= meterReadingsWindow.CurrentHours == null ? null : meterReadingsWindow.CurrentHours;
+                meterReadingsWindow.CurrentMiles = equMeterTable.Rows.FirstOrDefault(rw => rw.MeterType == (int)MeterTypes.Miles)?.Value;
+                meterReadingsWindow.ClosingMiles ??= meterReadingsWindow.CurrentMiles == null ? null : meterReadingsWindow.CurrentMiles;
 
-                if (wowmrw.ShowDialog() != true) return false;
+                if (meterReadingsWindow.ShowDialog() != true) return false;
 
                 if (equ is not null)
                 {
-                    if (wowmrw.NeedsHours || wowmrw.NeedsMiles)
+                    if (meterReadingsWindow.NeedsHours || meterReadingsWindow.NeedsMiles)
                     {
                         // The equipment row is refreshed for HoursChangeDate and MilesChangeDate,
                         // which the drop-down query in OnRefreshAsync never loads. Without the
@@ -1184,34 +1184,34 @@ public partial class WorkOrderViewModel : CogMaintBaseViewModel<WoWSearchFields>
                         await EquipmentTable.RefreshRow(equ, $"SELECT EquipmenId, Code, Name, Make, Model, ModelYear, VINNumber, HoursChangeDate, MilesChangeDate, DisposalDate FROM {nameof(Equipmen)}");
                     }
 
-                    if (wowmrw.ClosingHours is { } closingHours)
+                    if (meterReadingsWindow.ClosingHours is { } closingHours)
                     {
-                        MetersViewModel.CreateOrUpdateMeter(equMeterTable, equ.EquipmenId, MeterTypes.Hours, wowmrw.CloseDate.Date, closingHours, MeterSources.WO);
+                        MetersViewModel.CreateOrUpdateMeter(equMeterTable, equ.EquipmenId, MeterTypes.Hours, meterReadingsWindow.CloseDate.Date, closingHours, MeterSources.WO);
                     }
 
-                    if (wowmrw.ClosingMiles is { } closingMiles)
+                    if (meterReadingsWindow.ClosingMiles is { } closingMiles)
                     {
-                        MetersViewModel.CreateOrUpdateMeter(equMeterTable, equ.EquipmenId, MeterTypes.Miles, wowmrw.CloseDate.Date, closingMiles, MeterSources.WO);
+                        MetersViewModel.CreateOrUpdateMeter(equMeterTable, equ.EquipmenId, MeterTypes.Miles, meterReadingsWindow.CloseDate.Date, closingMiles, MeterSources.WO);
                     }
                 }
 
-                param.ActualComplDate = wowmrw.CloseDate;
-                wols?.ForEach(q =>
+                param.ActualComplDate = meterReadingsWindow.CloseDate;
+                wols?.ForEach(woLine =>
                 {
-                    q.CompletedDate = param.ActualComplDate;
-                    q.CompletedHours = wowmrw.ClosingHours;
-                    q.CompletedMiles = wowmrw.ClosingMiles;
+                    woLine.CompletedDate = param.ActualComplDate;
+                    woLine.CompletedHours = meterReadingsWindow.ClosingHours;
+                    woLine.CompletedMiles = meterReadingsWindow.ClosingMiles;
 
                     // A task updates its PM record only when its completion date is later than the
                     // recorded DoneAtDate, or no DoneAtDate exists. Two tasks sharing one EquPmId
                     // therefore keep the latest date, and the hours and miles stamped with it.
-                    if (q.EquPmId is { } eqPmId && equPms?[eqPmId].FirstOrDefault() is { } equPmRow)
+                    if (woLine.EquPmId is { } eqPmId && equPms?[eqPmId].FirstOrDefault() is { } equPmRow)
                     {
                         bool paDoneAtThisTask = false;
-                        if (equPmRow.DoneAtDate == null || equPmRow.DoneAtDate < q.CompletedDate)
+                        if (equPmRow.DoneAtDate == null || equPmRow.DoneAtDate < woLine.CompletedDate)
                         {
                             paDoneAtThisTask = true;
-                            equPmRow.DoneAtDate = q.CompletedDate;
+                            equPmRow.DoneAtDate = woLine.CompletedDate;
                         }
 
                         // Hours are stamped only when the PM has a non-zero hours interval and the
@@ -1219,16 +1219,16 @@ public partial class WorkOrderViewModel : CogMaintBaseViewModel<WoWSearchFields>
                         // hours meter change is skipped, since the reading would belong to the old
                         // meter.
                         if (equPmRow.HoursInterval.GetValueOrDefault() != 0 && paDoneAtThisTask &&
-                            (q.CompletedDate >= equ?.HoursChangeDate || equ?.HoursChangeDate == null))
+                            (woLine.CompletedDate >= equ?.HoursChangeDate || equ?.HoursChangeDate == null))
                         {
-                            equPmRow.DoneAtHours = q.CompletedHours;
+                            equPmRow.DoneAtHours = woLine.CompletedHours;
                         }
 
                         // This follows the hours rule, keyed to MilesInterval and MilesChangeDate.
                         if (equPmRow.MilesInterval.GetValueOrDefault() != 0 && paDoneAtThisTask &&
-                            (q.CompletedDate >= equ?.MilesChangeDate || equ?.MilesChangeDate == null))
+                            (woLine.CompletedDate >= equ?.MilesChangeDate || equ?.MilesChangeDate == null))
                         {
-                            equPmRow.DoneAtMileage = q.CompletedMiles;
+                            equPmRow.DoneAtMileage = woLine.CompletedMiles;
                         }
                     }
                 });
