@@ -351,79 +351,79 @@ namespace WelraBex.Modules.Payables
                     return;
                 }
 
-                foreach (var t in VendTable.Rows)
+                foreach (var vendor in VendTable.Rows)
                 {
                     var split = Array.Empty<string>();
                     var isBusiness = false;
-                    if (string.IsNullOrEmpty(t.Vnd1099Name) is false && t.IsBusiness1099Name is true)
+                    if (string.IsNullOrEmpty(vendor.Vnd1099Name) is false && vendor.IsBusiness1099Name is true)
                     {
                         isBusiness = true;
                     }
-                    else if (string.IsNullOrEmpty(t.Vnd1099Name) && t.IsBusinessName is true)
+                    else if (string.IsNullOrEmpty(vendor.Vnd1099Name) && vendor.IsBusinessName is true)
                     {
                         isBusiness = true;
                     }
 
                     if (isBusiness is false)
                     {
-                        split = string.IsNullOrEmpty(t.Vnd1099Name) is false ? t.Vnd1099Name.Split(" ") : t.VndName?.Split(" ");
+                        split = string.IsNullOrEmpty(vendor.Vnd1099Name) is false ? vendor.Vnd1099Name.Split(" ") : vendor.VndName?.Split(" ");
                     }
 
                     if (isBusiness)
                     {
-                        t.BuisnessType = "Business";
-                        t.Use1099Name = string.IsNullOrEmpty(t.Vnd1099Name) is false ? t.Vnd1099Name : t.VndName;
+                        vendor.BuisnessType = "Business";
+                        vendor.Use1099Name = string.IsNullOrEmpty(vendor.Vnd1099Name) is false ? vendor.Vnd1099Name : vendor.VndName;
                     }
                     else if (split != null)
                     {
-                        t.BuisnessType = "Individual";
+                        vendor.BuisnessType = "Individual";
                         if (split.Length > 1)
                         {
-                            t.Use1099Name = split[1];
+                            vendor.Use1099Name = split[1];
                         }
 
                         if (split.Length == 1)
                         {
-                            t.Use1099Name = split[0];
+                            vendor.Use1099Name = split[0];
                         }
                     }
 
                     // This TIN is rejected before the type checks run, so TinType stays unset for
                     // it.
-                    if (t.VndFederalIDNbr == "123456789")
+                    if (vendor.VndFederalIDNbr == "123456789")
                     {
-                        t.ErrorMessage = "TIN cannot be 123456789";
-                        t.HasError = true;
+                        vendor.ErrorMessage = "TIN cannot be 123456789";
+                        vendor.HasError = true;
                         continue;
                     }
 
-                    if (t.TaxIdType == (int)Galteza.Data.Enums.TaxIdTypes.Ssn)
+                    if (vendor.TaxIdType == (int)Galteza.Data.Enums.TaxIdTypes.Ssn)
                     {
-                        t.TinType = "SSN";
+                        vendor.TinType = "SSN";
                         // Type 2 is checked as an SSN. Every other type, including values outside
                         // 1..3, is checked as an EIN; only type 1 is labelled "EIN".
-                        if (Validators.IsValidSsn(t.VndFederalIDNbr ?? string.Empty) is false)
+                        if (Validators.IsValidSsn(vendor.VndFederalIDNbr ?? string.Empty) is false)
                         {
-                            t.ErrorMessage = "Invalid SSN";
-                            t.HasError = true;
+                            vendor.ErrorMessage = "Invalid SSN";
+                            vendor.HasError = true;
                         }
                     }
                     else
                     {
-                        t.TinType = t.TaxIdType == (int)Galteza.Data.Enums.TaxIdTypes.Ein ? "EIN" : "Unknown";
-                        if (Validators.IsValidEin(t.VndFederalIDNbr ?? string.Empty) is false)
+                        vendor.TinType = vendor.TaxIdType == (int)Galteza.Data.Enums.TaxIdTypes.Ein ? "EIN" : "Unknown";
+                        if (Validators.IsValidEin(vendor.VndFederalIDNbr ?? string.Empty) is false)
                         {
-                            t.ErrorMessage = "Invalid EIN";
-                            t.HasError = true;
+                            vendor.ErrorMessage = "Invalid EIN";
+                            vendor.HasError = true;
                         }
                     }
 
                     // A blank 1099 name overwrites any earlier TIN error message, although
                     // HasError stays true.
-                    if (string.IsNullOrEmpty(t.Use1099Name))
+                    if (string.IsNullOrEmpty(vendor.Use1099Name))
                     {
-                        t.ErrorMessage = "1099 name is blank";
-                        t.HasError = true;
+                        vendor.ErrorMessage = "1099 name is blank";
+                        vendor.HasError = true;
                     }
                 }
 
