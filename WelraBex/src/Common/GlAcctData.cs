@@ -882,11 +882,11 @@ public class GlAcctData
         }
 
         var returnlist = new List<GLAccts>();
-        foreach (var t in unfilteredList)
+        foreach (var account in unfilteredList)
         {
             if (filters.ExcludeRetired)
             {
-                if (t.RetiredAccount.GetValueOrDefault())
+                if (account.RetiredAccount.GetValueOrDefault())
                 {
                     continue;
                 }
@@ -896,15 +896,15 @@ public class GlAcctData
             {
                 // ValidAccountTypes is tested with string.Contains, so the account type only has
                 // to appear as a substring. A null type is tested as empty, which always matches.
-                if (!filters.ValidAccountTypes.Contains(t.AcctType ?? string.Empty))
+                if (!filters.ValidAccountTypes.Contains(account.AcctType ?? string.Empty))
                 {
                     continue;
                 }
             }
 
-            if (filters.ValidFund == null || filters.ValidFund.Contains(t.Acct1))
+            if (filters.ValidFund == null || filters.ValidFund.Contains(account.Acct1))
             {
-                returnlist.Add(t);
+                returnlist.Add(account);
             }
         }
 
