@@ -205,11 +205,11 @@ public partial class PullDownItemsViewModel : GaltezaBaseViewModel
             $"select * from PickLists where picklistset = '{pickListSet}'");
         // Freshly read rows are marked unmodified and not editing, and a null IsActive becomes
         // false. This way loading alone never counts as a pending change.
-        foreach (var dr in PickListsTable.Rows)
+        foreach (var pickList in PickListsTable.Rows)
         {
-            dr.IsActive ??= false;
-            dr.IsEditing = false;
-            dr.WahooModified = WahooRecordStatus.Unmodified;
+            pickList.IsActive ??= false;
+            pickList.IsEditing = false;
+            pickList.WahooModified = WahooRecordStatus.Unmodified;
         }
         PickListsTable.Rows.SuppressChangeNotifications = false;
         // -1 means no row was requested. The id is cleared after one use, so later loads select
