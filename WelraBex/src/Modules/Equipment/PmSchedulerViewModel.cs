@@ -777,34 +777,34 @@ public partial class PmSchedulerViewModel : GaltezaBaseViewModel
 
 		// Sort by priority.
 		var equTasks = EquTasksList
-			.Select(t =>
+			.Select(equTask =>
 			{
 				// The priority is the largest fraction of an interval already used, and it is only
 				// computed for overdue tasks. For example, miles 16000, done at 10000, with a 5000
 				// interval gives 1.2. Every other task keeps 0.
 				decimal overall = 0;
 
-				if (t.HighlightColor == 4)
+				if (equTask.HighlightColor == 4)
 				{
 					// Scheduled Maintnenance!
 					//  - tasks whose current time has surpassed the interval
-					if (t.MilesInterval > 0)
+					if (equTask.MilesInterval > 0)
 					{
-						overall = Math.Max(overall, ((t.MilesValue ?? 0) - (t.DoneAtMileage ?? 0)) / t.MilesInterval!.Value);
+						overall = Math.Max(overall, ((equTask.MilesValue ?? 0) - (equTask.DoneAtMileage ?? 0)) / equTask.MilesInterval!.Value);
 					}
 
-					if (t.HoursInterval > 0)
+					if (equTask.HoursInterval > 0)
 					{
-						overall = Math.Max(overall, ((t.HoursValue ?? 0) - (t.DoneAtHours ?? 0)) / t.HoursInterval!.Value);
+						overall = Math.Max(overall, ((equTask.HoursValue ?? 0) - (equTask.DoneAtHours ?? 0)) / equTask.HoursInterval!.Value);
 					}
 
-					if (t.UsageInterval > 0)
+					if (equTask.UsageInterval > 0)
 					{
-						overall = Math.Max(overall, (t.LatestUsage ?? 0) / t.UsageInterval!.Value);
+						overall = Math.Max(overall, (equTask.LatestUsage ?? 0) / equTask.UsageInterval!.Value);
 					}
 				}
 
-				return new { task = t, priority = overall };
+				return new { task = equTask, priority = overall };
 			})
 			.GroupBy(x => x.task.EquId)
 			.OrderByDescending(g => g.Max(x => x.task.HighlightColor))
