@@ -105,16 +105,16 @@ public partial class Form1099ViewModel : GaltezaBaseViewModel
 
 						// FormType 0 marks the MISC figures for a vendor; a vendor without such a
 						// row is left out of the file, not reported.
-						var fd = _1099Entries.Rows.FirstOrDefault(fd => fd.VendFileId == vend.VendFileId && fd.FormType == (int)Irs1099Type.Misc);
-						if (fd is null)
+						var miscEntry = _1099Entries.Rows.FirstOrDefault(fd => fd.VendFileId == vend.VendFileId && fd.FormType == (int)Irs1099Type.Misc);
+						if (miscEntry is null)
 						{
 							continue;
 						}
 
 						// A state that fails to parse leaves the enum default, so an unknown state
 						// is written as that default instead of stopping the export.
-						Enum.TryParse(fd.PayerState, out Form1099MISCEFile.StateType payerState);
-						Enum.TryParse(fd.RecipientState, out Form1099MISCEFile.StateType recipientState);
+						Enum.TryParse(miscEntry.PayerState, out Form1099MISCEFile.StateType payerState);
+						Enum.TryParse(miscEntry.RecipientState, out Form1099MISCEFile.StateType recipientState);
 						var nameParts = new string[] { };
 						// The 1099 name and its business flag win whenever a 1099 name is set;
 						// otherwise the ordinary vendor name and its flag decide.
@@ -138,24 +138,24 @@ public partial class Form1099ViewModel : GaltezaBaseViewModel
 							Form = $"1099-{formType}",
 							TaxYear = $"{SelectedYear}",
 							PayerTINRequestTypeCd = Form1099MISCEFile.TINRequestTypeCodeType.EIN,
-							PayerEin = fd.PayerTIN,
+							PayerEin = miscEntry.PayerTIN,
 							PayerType = Form1099MISCEFile.NameType.B,
-							PayerBusinessNameLine1 = fd.PayerName,
+							PayerBusinessNameLine1 = miscEntry.PayerName,
 							PayerBusinessNameLine2 = string.Empty,
 							PayerFirstNmField = string.Empty,
 							PayerMiddleNmField = string.Empty,
 							PayerLastNmField = string.Empty,
 							SuffixNmField = string.Empty,
 							PayerCountry = Form1099MISCEFile.CountryType.US,
-							PayerAddressLine1 = fd.PayerStreetAddr?.RemoveDecimal()?.Replace(",", string.Empty),
-							PayerAddressLine2 = fd.PayerSuiteNo?.RemoveDecimal()?.Replace(",", string.Empty),
-							PayerCity = fd.PayerCity?.RemoveDecimal()?.Replace(",", string.Empty),
+							PayerAddressLine1 = miscEntry.PayerStreetAddr?.RemoveDecimal()?.Replace(",", string.Empty),
+							PayerAddressLine2 = miscEntry.PayerSuiteNo?.RemoveDecimal()?.Replace(",", string.Empty),
+							PayerCity = miscEntry.PayerCity?.RemoveDecimal()?.Replace(",", string.Empty),
 							USStateCd = payerState,
-							ZIPCode = fd.PayerZip,
+							ZIPCode = miscEntry.PayerZip,
 							PhoneTypeCode = Form1099MISCEFile.PhoneType.D,
-							PayerPhone = fd.PayerPhone,
+							PayerPhone = miscEntry.PayerPhone,
 							RecipientTINRequestTypeCd = (Form1099MISCEFile.TINRequestTypeCodeType)vend.TaxIdType,
-							RecipientEin = fd.RecipientTIN,
+							RecipientEin = miscEntry.RecipientTIN,
 							RecipientNameType = isBusinessName ? Form1099MISCEFile.NameType.B : Form1099MISCEFile.NameType.I,
 							RecipientBusinessNameLine1 = isBusinessName
 								? (!string.IsNullOrEmpty(vend.Vnd1099Name)
@@ -174,43 +174,43 @@ public partial class Form1099ViewModel : GaltezaBaseViewModel
 								: nameParts?.Length > 1 ? nameParts[1] : string.Empty,
 							RecipientSuffixNmField = string.Empty,
 							RecipientCountry = Form1099MISCEFile.CountryType.US,
-							RecipientAddressLine1 = fd.RecipientStreetAddr,
-							RecipientAddressLine2 = fd.RecipientAptNo,
-							RecipientCity = fd.RecipientCity,
+							RecipientAddressLine1 = miscEntry.RecipientStreetAddr,
+							RecipientAddressLine2 = miscEntry.RecipientAptNo,
+							RecipientCity = miscEntry.RecipientCity,
 							RecipientUSStateCd = recipientState,
-							RecipientZIPCode = fd.RecipientZip,
+							RecipientZIPCode = miscEntry.RecipientZip,
 							OfficeCode = string.Empty,
-							FormAccountNumber = fd.AccountNumber,
+							FormAccountNumber = miscEntry.AccountNumber,
 							FatcaFilingRequirement = "N",
 							SecondTINNotice = "N",
 							// money boxes
-							Box1 = fd.Rents,
-							Box2 = fd.Royalties,
-							Box3 = fd.OtherIncome,
-							Box4 = fd.FedIncomeTax,
-							Box5 = fd.FishingBoatProceeds,
-							Box6 = fd.MedicalAndHealthCarePayments,
-							Box7 = fd.DirectSalesOverLimit.GetValueOrDefault() ? "Y" : "N",
-							Box8 = fd.PaymentsInLieu,
-							Box9 = fd.CropInsurance,
-							Box10 = fd.AttorneyPayments,
-							Box11 = fd.FishResale,
-							Box12 = fd.Section409Deferrals,
-							Box13a = fd.CashTips,
-							Box13b = fd.Ttoc != null ? (decimal)fd.Ttoc : null,
-							Box14 = fd.OvertimeComp,
-							Box15 = fd.DeferredComp,
+							Box1 = miscEntry.Rents,
+							Box2 = miscEntry.Royalties,
+							Box3 = miscEntry.OtherIncome,
+							Box4 = miscEntry.FedIncomeTax,
+							Box5 = miscEntry.FishingBoatProceeds,
+							Box6 = miscEntry.MedicalAndHealthCarePayments,
+							Box7 = miscEntry.DirectSalesOverLimit.GetValueOrDefault() ? "Y" : "N",
+							Box8 = miscEntry.PaymentsInLieu,
+							Box9 = miscEntry.CropInsurance,
+							Box10 = miscEntry.AttorneyPayments,
+							Box11 = miscEntry.FishResale,
+							Box12 = miscEntry.Section409Deferrals,
+							Box13a = miscEntry.CashTips,
+							Box13b = miscEntry.Ttoc != null ? (decimal)miscEntry.Ttoc : null,
+							Box14 = miscEntry.OvertimeComp,
+							Box15 = miscEntry.DeferredComp,
 							CombinedFederalState = null,
 							State1 = isStateNumber ? payerState : null,
-							StateIncome1 = isStateNumber ? fd.StateIncome : null,
+							StateIncome1 = isStateNumber ? miscEntry.StateIncome : null,
 							StateLocalIncome1 = null,
-							StatePayerNumber1 = isStateNumber ? fd.StateNumber : string.Empty,
-							StateTaxWithheld1 = isStateNumber ? fd.StateTaxWithheld : null,
+							StatePayerNumber1 = isStateNumber ? miscEntry.StateNumber : string.Empty,
+							StateTaxWithheld1 = isStateNumber ? miscEntry.StateTaxWithheld : null,
 							State2 = null,
-							StateIncome2 = isStateNumber ? fd.StateIncome2 : null,
+							StateIncome2 = isStateNumber ? miscEntry.StateIncome2 : null,
 							StateLocalIncome2 = null,
-							StatePayerNumber2 = isStateNumber ? fd.StateNumber2 : string.Empty,
-							StateTaxWithheld2 = isStateNumber ? fd.StateTaxWithheld2 : null
+							StatePayerNumber2 = isStateNumber ? miscEntry.StateNumber2 : string.Empty,
+							StateTaxWithheld2 = isStateNumber ? miscEntry.StateTaxWithheld2 : null
 						};
 						// Each record is written as the line produced by the entry's ToString,
 						// following the header line written for this file.
@@ -230,14 +230,14 @@ public partial class Form1099ViewModel : GaltezaBaseViewModel
 
 						// FormType 1 marks the NEC figures for a vendor; vendors without one are
 						// skipped.
-						var fd = _1099Entries.Rows.FirstOrDefault(fd => fd.VendFileId == vend.VendFileId && fd.FormType == (int)Irs1099Type.Nec);
-						if (fd == null)
+						var necEntry = _1099Entries.Rows.FirstOrDefault(fd => fd.VendFileId == vend.VendFileId && fd.FormType == (int)Irs1099Type.Nec);
+						if (necEntry == null)
 						{
 							continue;
 						}
 
-						Enum.TryParse(fd.PayerState, out Form1099MISCEFile.StateType payerState);
-						Enum.TryParse(fd.RecipientState, out Form1099MISCEFile.StateType recipientState);
+						Enum.TryParse(necEntry.PayerState, out Form1099MISCEFile.StateType payerState);
+						Enum.TryParse(necEntry.RecipientState, out Form1099MISCEFile.StateType recipientState);
 						var nameParts = new string[] { };
 						var isBusinessName = !string.IsNullOrEmpty(vend.Vnd1099Name) &&
 						                     vend.IsBusiness1099Name.GetValueOrDefault(false)
@@ -258,24 +258,24 @@ public partial class Form1099ViewModel : GaltezaBaseViewModel
 							Form = $"1099-{formType}",
 							TaxYear = $"{SelectedYear}",
 							PayerTINType = Form1099MISCEFile.TINRequestTypeCodeType.EIN,
-							PayerEin = fd.PayerTIN,
+							PayerEin = necEntry.PayerTIN,
 							PayerType = Form1099MISCEFile.NameType.B,
-							PayerBusinessNameLine1 = fd.PayerName,
+							PayerBusinessNameLine1 = necEntry.PayerName,
 							PayerBusinessNameLine2 = string.Empty,
 							PayerFirstNmField = string.Empty,
 							PayerMiddleNmField = string.Empty,
 							PayerLastNmField = string.Empty,
 							SuffixNmField = string.Empty,
 							PayerCountry = Form1099MISCEFile.CountryType.US,
-							PayerAddressLine1 = fd.PayerStreetAddr?.RemoveDecimal()?.Replace(",", string.Empty),
-							PayerAddressLine2 = fd.PayerSuiteNo?.RemoveDecimal()?.Replace(",", string.Empty),
-							PayerCity = fd.PayerCity?.RemoveDecimal()?.Replace(",", string.Empty),
+							PayerAddressLine1 = necEntry.PayerStreetAddr?.RemoveDecimal()?.Replace(",", string.Empty),
+							PayerAddressLine2 = necEntry.PayerSuiteNo?.RemoveDecimal()?.Replace(",", string.Empty),
+							PayerCity = necEntry.PayerCity?.RemoveDecimal()?.Replace(",", string.Empty),
 							PayerState = payerState,
-							PayerZIPCode = fd.PayerZip.FixSsn(),
+							PayerZIPCode = necEntry.PayerZip.FixSsn(),
 							PayerPhoneType = Form1099MISCEFile.PhoneType.D,
-							PayerPhone = fd.PayerPhone.FixPhone(),
+							PayerPhone = necEntry.PayerPhone.FixPhone(),
 							RecipientTINRequestTypeCd = (Form1099MISCEFile.TINRequestTypeCodeType)vend.TaxIdType,
-							RecipientTIN = fd.RecipientTIN,
+							RecipientTIN = necEntry.RecipientTIN,
 							RecipientNameType = isBusinessName ? Form1099MISCEFile.NameType.B : Form1099MISCEFile.NameType.I,
 							RecipientBusinessNameLine1 = isBusinessName
 								? (!string.IsNullOrEmpty(vend.Vnd1099Name)
@@ -294,34 +294,34 @@ public partial class Form1099ViewModel : GaltezaBaseViewModel
 								: nameParts?.Length > 1 ? nameParts[1] : string.Empty,
 							RecipientSuffixNameField = string.Empty,
 							RecipientCountry = Form1099MISCEFile.CountryType.US,
-							RecipientAddressLine1 = fd.RecipientStreetAddr,
-							RecipientAddressLine2 = fd.RecipientAptNo,
-							RecipientCity = fd.RecipientCity?.RemoveDecimal()?.Replace(",", string.Empty),
+							RecipientAddressLine1 = necEntry.RecipientStreetAddr,
+							RecipientAddressLine2 = necEntry.RecipientAptNo,
+							RecipientCity = necEntry.RecipientCity?.RemoveDecimal()?.Replace(",", string.Empty),
 							RecipientUSState = recipientState,
-							RecipientZIPCode = fd.RecipientZip.FixSsn(),
+							RecipientZIPCode = necEntry.RecipientZip.FixSsn(),
 							OfficeCode = string.Empty,
-							FormAccountNumber = fd.AccountNumber,
+							FormAccountNumber = necEntry.AccountNumber,
 							SecondTINNotice = "N",
 							// money boxes
-							Box1a = fd.NonEmployeeComp,
-							Box1b = fd.CashTips,
-							Box1cttoc1 = fd.Ttoc != null ? (decimal)fd.Ttoc : null,
-							Box1cttoc2 = fd.Ttoc2 != null ? (decimal)fd.Ttoc2 : null,
-							Box1d = fd.OvertimeComp,
-							Box2 = fd.DirectSalesOverLimit.GetValueOrDefault() ? "Y" : "N",
-							Box3 = fd.ExcessGoldenParachutePayments,
-							Box4 = fd.FedIncomeTax,
+							Box1a = necEntry.NonEmployeeComp,
+							Box1b = necEntry.CashTips,
+							Box1cttoc1 = necEntry.Ttoc != null ? (decimal)necEntry.Ttoc : null,
+							Box1cttoc2 = necEntry.Ttoc2 != null ? (decimal)necEntry.Ttoc2 : null,
+							Box1d = necEntry.OvertimeComp,
+							Box2 = necEntry.DirectSalesOverLimit.GetValueOrDefault() ? "Y" : "N",
+							Box3 = necEntry.ExcessGoldenParachutePayments,
+							Box4 = necEntry.FedIncomeTax,
 							CombinedFederalState = null,
 							State1 = isStateNumber ? payerState : null,
-							StateIncome1 = isStateNumber ? fd.StateIncome : null,
+							StateIncome1 = isStateNumber ? necEntry.StateIncome : null,
 							StateLocalIncome1 = null,
-							StatePayerNumber1 = isStateNumber ? fd.StateNumber : string.Empty,
-							StateTaxWithheld1 = fd.StateTaxWithheld,
+							StatePayerNumber1 = isStateNumber ? necEntry.StateNumber : string.Empty,
+							StateTaxWithheld1 = necEntry.StateTaxWithheld,
 							State2 = null,
-							StateIncome2 = fd.StateIncome2,
+							StateIncome2 = necEntry.StateIncome2,
 							StateLocalIncome2 = null,
-							StatePayerNumber2 = fd.StateNumber2,
-							StateTaxWithheld2 = fd.StateTaxWithheld2
+							StatePayerNumber2 = necEntry.StateNumber2,
+							StateTaxWithheld2 = necEntry.StateTaxWithheld2
 						};
 						await sw.WriteLineAsync(entry.ToString());
 					}
