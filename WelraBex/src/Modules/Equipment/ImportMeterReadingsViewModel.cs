@@ -82,9 +82,9 @@ namespace WelraBex.Modules.Equipment
                 // The stream and parser are disposed when the block ends, including when a parse
                 // error throws into the outer catch.
                 await using Stream openedFile = openFileDialog.OpenFile();
-                using (TextFieldParser ttv = new TextFieldParser(openedFile))
+                using (TextFieldParser csvParser = new TextFieldParser(openedFile))
                 {
-                    ttv.SetDelimiters(",");
+                    csvParser.SetDelimiters(",");
 
                     MeterReadingsToImport.Clear();
                     MeterReadingErrors.Clear();
@@ -96,7 +96,7 @@ namespace WelraBex.Modules.Equipment
                     // key is eqcode & type
                     Dictionary<(string EquCode, MeterTypes Type), MeterReadingFromSource> meterReadings = new Dictionary<(string EquCode, MeterTypes Type), MeterReadingFromSource>();
 
-                    for (; !ttv.EndOfData; lineNbr++)
+                    for (; !csvParser.EndOfData; lineNbr++)
                     {
                         string[] fields;
 
@@ -104,7 +104,7 @@ namespace WelraBex.Modules.Equipment
                         {
                             // A malformed row throws here; it is logged as a row error and reading
                             // goes on with the next record.
-                            fields = ttv.ReadFields();
+                            fields = csvParser.ReadFields();
                         }
                         catch (Exception ex)
                         {
