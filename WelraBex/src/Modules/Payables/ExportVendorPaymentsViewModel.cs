@@ -831,10 +831,9 @@ public partial class ExportVendorPaymentsViewModel : GaltezaBaseViewModel
 
             foreach (var item in groupedAmt)
             {
-                var dr = dt.Rows;
                 // Balance owed per line is invoice minus discount minus payment. The check number
                 // is shown only for the Check type.
-                dr.Add(item.InvoiceNbr, ($"{item.InvoiceDate:d}"), $"{item.InvAmount:C}", $"{item.DscAmount:C}", item.PaymentType,
+                dt.Rows.Add(item.InvoiceNbr, ($"{item.InvoiceDate:d}"), $"{item.InvAmount:C}", $"{item.DscAmount:C}", item.PaymentType,
                     string.Equals(item.PaymentType, "Check", StringComparison.OrdinalIgnoreCase) ? item.CheckNbr : string.Empty, ($"{item.EffDate:d}"), $"{item.Amount:C}",
                     $"{item.InvAmount - item.DscAmount - item.Amount:C}");
             }
