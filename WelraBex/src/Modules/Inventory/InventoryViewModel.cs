@@ -448,7 +448,7 @@ public partial class InventoryViewModel : CogMaintBaseViewModel<Galteza.Data.Tab
                 ShowBusy("Loading Document Management");
                 IsDocAvailable = true;
 
-                _documentDataForIpc.RefType1 = 5;
+                _documentDataForIpc.RefType1 = (byte)DocumentRefTypes.DocumentRefTypeInventor;
                 _documentDataForIpc.RefInt1 = CurrentItem?.InventorId ?? 0;
                 _documentDataForIpc.Soe = "INV";
                 _documentDataForIpc.UserCanEdit = bUserCanEdit;
