@@ -703,66 +703,66 @@ namespace WelraBex.Modules.Equipment
                 var fuelSystemTable = ds.Tables["FuelSystem"] ?? throw new Exception("FuelSystem table not found in FuelSystems XML.");
                 foreach (DataRow row in fuelSystemTable.Rows)
                 {
-                    FuelSystem fs = new FuelSystem { Name = (string)row["Name"], Length = (int)row["Length"], Id = (int)row["ID"] };
+                    FuelSystem fuelSystem = new FuelSystem { Name = (string)row["Name"], Length = (int)row["Length"], Id = (int)row["ID"] };
                     if (row["Delimiter"] is string delim)
                     {
-                        fs.Delimiter = delim;
-                        fs.IgnoreChars = row["IgnoreChars"] as string;
+                        fuelSystem.Delimiter = delim;
+                        fuelSystem.IgnoreChars = row["IgnoreChars"] as string;
                     }
-                    if (row["Skip"] is int skipRow) fs.SkipRowCount = skipRow;
-                    if (row["SkipEnd"] is int skipEndRow) fs.SkipEndRowCount = skipEndRow;
+                    if (row["Skip"] is int skipRow) fuelSystem.SkipRowCount = skipRow;
+                    if (row["SkipEnd"] is int skipEndRow) fuelSystem.SkipEndRowCount = skipEndRow;
                     foreach (var childRecId in row.GetChildRows("FuelSystem_RecordID"))
                     {
-                        fs.RecordIdStart = (int)childRecId["Start"];
-                        fs.RecordIdValue = (string)childRecId["Value"];
+                        fuelSystem.RecordIdStart = (int)childRecId["Start"];
+                        fuelSystem.RecordIdValue = (string)childRecId["Value"];
                     }
                     foreach (var childDate in row.GetChildRows("FuelSystem_EffDate"))
                     {
-                        fs.EffDateFormat = (string)childDate["Format"];
-                        fs.EffDateStart = (int)childDate["Start"];
-                        fs.EffDateIsYearDay = childDate["IsYearDay"] is bool isYearDay && isYearDay;
+                        fuelSystem.EffDateFormat = (string)childDate["Format"];
+                        fuelSystem.EffDateStart = (int)childDate["Start"];
+                        fuelSystem.EffDateIsYearDay = childDate["IsYearDay"] is bool isYearDay && isYearDay;
                     }
                     foreach (var childEquCode in row.GetChildRows("FuelSystem_EquCode"))
                     {
-                        fs.EquCode = DataRowToFixedField(childEquCode);
-                        fs.EquCodeIsFuelSystemCode = (bool)childEquCode["IsFuelSystemCode"];
+                        fuelSystem.EquCode = DataRowToFixedField(childEquCode);
+                        fuelSystem.EquCodeIsFuelSystemCode = (bool)childEquCode["IsFuelSystemCode"];
                     }
-                    foreach (var childSite in row.GetChildRows("FuelSystem_Site")) fs.Site = DataRowToFixedField(childSite);
+                    foreach (var childSite in row.GetChildRows("FuelSystem_Site")) fuelSystem.Site = DataRowToFixedField(childSite);
                     foreach (var childInvCode in row.GetChildRows("FuelSystem_InvCode"))
                     {
-                        fs.InvCode = DataRowToFixedField(childInvCode);
-                        fs.InvCodeType = (int)childInvCode["Type"];
-                        fs.SpecificInvCode = childInvCode["Specific"] as string;
+                        fuelSystem.InvCode = DataRowToFixedField(childInvCode);
+                        fuelSystem.InvCodeType = (int)childInvCode["Type"];
+                        fuelSystem.SpecificInvCode = childInvCode["Specific"] as string;
                     }
                     foreach (var childQty in row.GetChildRows("FuelSystem_Qty"))
                     {
-                        fs.Qty = DataRowToFixedField(childQty);
-                        fs.QtyDecimals = childQty["Decimals"] as int?;
-                        fs.QtyShouldRound = childQty["ShouldRound"] is bool qsr && qsr;
+                        fuelSystem.Qty = DataRowToFixedField(childQty);
+                        fuelSystem.QtyDecimals = childQty["Decimals"] as int?;
+                        fuelSystem.QtyShouldRound = childQty["ShouldRound"] is bool qsr && qsr;
                     }
-                    foreach (var childMileage in row.GetChildRows("FuelSystem_Mileage")) fs.Mileage = DataRowToFixedField(childMileage);
-                    foreach (var childHours in row.GetChildRows("FuelSystem_Hours")) fs.Hours = DataRowToFixedField(childHours);
+                    foreach (var childMileage in row.GetChildRows("FuelSystem_Mileage")) fuelSystem.Mileage = DataRowToFixedField(childMileage);
+                    foreach (var childHours in row.GetChildRows("FuelSystem_Hours")) fuelSystem.Hours = DataRowToFixedField(childHours);
                     foreach (var childPrice in row.GetChildRows("FuelSystem_Price"))
                     {
-                        fs.Price = DataRowToFixedField(childPrice);
-                        fs.PriceShouldRound = childPrice["ShouldRound"] is bool qsr && qsr;
+                        fuelSystem.Price = DataRowToFixedField(childPrice);
+                        fuelSystem.PriceShouldRound = childPrice["ShouldRound"] is bool qsr && qsr;
                     }
-                    foreach (var childDriver in row.GetChildRows("FuelSystem_Driver")) fs.Driver = DataRowToFixedField(childDriver);
-                    foreach (var childMerchant in row.GetChildRows("FuelSystem_Merchant")) fs.Merchant = DataRowToFixedField(childMerchant);
-                    foreach (var childAmount in row.GetChildRows("FuelSystem_Amount")) fs.Amount = DataRowToFixedField(childAmount);
+                    foreach (var childDriver in row.GetChildRows("FuelSystem_Driver")) fuelSystem.Driver = DataRowToFixedField(childDriver);
+                    foreach (var childMerchant in row.GetChildRows("FuelSystem_Merchant")) fuelSystem.Merchant = DataRowToFixedField(childMerchant);
+                    foreach (var childAmount in row.GetChildRows("FuelSystem_Amount")) fuelSystem.Amount = DataRowToFixedField(childAmount);
                     foreach (var childIca in row.GetChildRows("FuelSystem_ICA"))
                     {
-                        fs.TotalsToIca = true;
-                        fs.IcaAcct1 = childIca["Acct1"] as string;
-                        fs.IcaAcct2 = childIca["Acct2"] as string;
-                        fs.IcaAcct3 = childIca["Acct3"] as string;
-                        fs.IcaAcct4 = childIca["Acct4"] as string;
-                        fs.IcaAcct5 = childIca["Acct5"] as string;
-                        fs.IcaAcct6 = childIca["Acct6"] as string;
-                        fs.IcaAcct7 = childIca["Acct7"] as string;
-                        fs.IcaAcct8 = childIca["Acct8"] as string;
+                        fuelSystem.TotalsToIca = true;
+                        fuelSystem.IcaAcct1 = childIca["Acct1"] as string;
+                        fuelSystem.IcaAcct2 = childIca["Acct2"] as string;
+                        fuelSystem.IcaAcct3 = childIca["Acct3"] as string;
+                        fuelSystem.IcaAcct4 = childIca["Acct4"] as string;
+                        fuelSystem.IcaAcct5 = childIca["Acct5"] as string;
+                        fuelSystem.IcaAcct6 = childIca["Acct6"] as string;
+                        fuelSystem.IcaAcct7 = childIca["Acct7"] as string;
+                        fuelSystem.IcaAcct8 = childIca["Acct8"] as string;
                     }
-                    FuelSystems.Add(fs);
+                    FuelSystems.Add(fuelSystem);
                 }
 
                 WahooTableConfiguration(_equCodeTable);
