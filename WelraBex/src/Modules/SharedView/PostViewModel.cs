@@ -154,11 +154,11 @@ namespace WelraBex.Modules.SharedView
                         // Only reached when the target is a real number, which the digit check
                         // above has already confirmed. Any matching row in GLTrans for the
                         // selected source code means the number is taken.
-                        var checkJourn = await WahooConnection!.ExecuteScalerAsync<int?>(
+                        var existingTransactionId = await WahooConnection!.ExecuteScalerAsync<int?>(
                             $"SELECT TOP 1 TransactionId FROM {"GLTrans"} WHERE SOE='{SelectedSoe?.Replace("'", "''")}' " +
                             $"AND JrnlNbr={SelectedJournalNumber}");
 
-                        if (checkJourn != null)
+                        if (existingTransactionId != null)
                         {
                             WpfMessageBox.Show(WpfWindow,
                                 "The duplicate journal number already exists. Enter a valid journal number that is not in use and try again.",
