@@ -133,24 +133,24 @@ public static class CogMsdbHelpers
         await bankinfotable.PrepareWahooQueryAndReadResults("select * from BankHist where jrnlnbr=" + journalNumber
            + " and EmpNbr='" + SqlEscape(empNbr) + "';", 0);
 
-        var bh = bankinfotable.NewRow(true);
-        bh.EmpNbr = empNbr;
-        bh.EffDate = effDate.Date;
-        bh.Amount = amount * -1;
-        bh.PostBy = postBy;
-        bh.Source = "PRP";
-        bh.PostDate = effDate.Date;
-        bh.BankCode = bankCode.BankCode;
-        bh.Param1 = prbank.Param1;
-        bh.Param2 = prbank.Param2;
-        bh.Param3 = prbank.Param3;
-        bh.Param4 = prbank.Param4;
-        bh.Param5 = prbank.Param5;
-        bh.SParam1 = prbank.SParam1;
-        bh.SParam2 = prbank.SParam2;
-        bh.SParam3 = prbank.SParam3;
-        bh.JrnlNbr = journalNumber;
-        bh.JrnlLine = journalLine;
+        var bankHist = bankinfotable.NewRow(true);
+        bankHist.EmpNbr = empNbr;
+        bankHist.EffDate = effDate.Date;
+        bankHist.Amount = amount * -1;
+        bankHist.PostBy = postBy;
+        bankHist.Source = "PRP";
+        bankHist.PostDate = effDate.Date;
+        bankHist.BankCode = bankCode.BankCode;
+        bankHist.Param1 = prbank.Param1;
+        bankHist.Param2 = prbank.Param2;
+        bankHist.Param3 = prbank.Param3;
+        bankHist.Param4 = prbank.Param4;
+        bankHist.Param5 = prbank.Param5;
+        bankHist.SParam1 = prbank.SParam1;
+        bankHist.SParam2 = prbank.SParam2;
+        bankHist.SParam3 = prbank.SParam3;
+        bankHist.JrnlNbr = journalNumber;
+        bankHist.JrnlLine = journalLine;
         await bankinfotable.UpdateAsync(wahootransaction);
 
         return true;
