@@ -66,9 +66,7 @@ public static class GaltezaMenuController
         LicenseController.ApplyLicenses(mn);
         foreach (var menuitem in mn)
         {
-            // Copied into a local so that the lambda captures this item and not the loop variable.
-            var mnItem = menuitem;
-            var childItems = mn.Where(e => e.ParentMenuItem == mnItem.MenuIdentifier)
+            var childItems = mn.Where(e => e.ParentMenuItem == menuitem.MenuIdentifier)
                 .OrderBy(ee => ee.DisplayName);
             // Children are attached to every entry, not only to top-level ones, and are sorted by
             // display name. An entry whose ParentMenuItem is not the identifier of any remaining
