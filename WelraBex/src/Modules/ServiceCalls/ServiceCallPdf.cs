@@ -150,8 +150,8 @@ public class ServiceCallPdf: CogPdfForm
         {
             try
             {
-                using Stream fs1 = new FileStream(filename, FileMode.Open, FileAccess.Read, FileShare.Read);
-                var pdfdoc = new PdfLoadedDocument(fs1);
+                using Stream pdfStream = new FileStream(filename, FileMode.Open, FileAccess.Read, FileShare.Read);
+                var pdfdoc = new PdfLoadedDocument(pdfStream);
                 if (pdfdoc.Form == null)
                 {
                     serviceCall.Description = $"Pdf file {filename} does not have any data.";
@@ -196,7 +196,7 @@ public class ServiceCallPdf: CogPdfForm
                         }
                 pdfdoc.Close(true);
                 pdfdoc.Dispose();
-                fs1.Close();
+                pdfStream.Close();
             }
             catch (Exception ex)
             {
