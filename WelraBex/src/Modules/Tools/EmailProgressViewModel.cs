@@ -147,11 +147,11 @@ public partial class EmailProgressViewModel : GaltezaBaseViewModel
         // GetResourceStream returns null when the resource is missing, and that case is not
         // checked here.
         var resource = System.Windows.Application.GetResourceStream(resourceUri);
-        using (var bytes = new MemoryStream())
+        using (var memoryStream = new MemoryStream())
         {
-            resource.Stream.CopyTo(bytes);
-            var result = bytes.ToArray();
-            bytes.Close();
+            resource.Stream.CopyTo(memoryStream);
+            var result = memoryStream.ToArray();
+            memoryStream.Close();
             return result;
         }
     }
@@ -239,12 +239,12 @@ public partial class EmailProgressViewModel : GaltezaBaseViewModel
             "stp.png");
 
         // then read all the bytes from the image file
-        var bytes = await File.ReadAllBytesAsync(rounderdwnpath);
-        var bytes2 = await File.ReadAllBytesAsync(rounderuppath);
+        var rounderDownBytes = await File.ReadAllBytesAsync(rounderdwnpath);
+        var rounderUpBytes = await File.ReadAllBytesAsync(rounderuppath);
         
         // now create the MIME part for the image
-        var rounderdwn = emailBody.LinkedResources.Add(rounderdwnpath, bytes);
-        var rounderup = emailBody.LinkedResources.Add(rounderuppath, bytes2);
+        var rounderdwn = emailBody.LinkedResources.Add(rounderdwnpath, rounderDownBytes);
+        var rounderup = emailBody.LinkedResources.Add(rounderuppath, rounderUpBytes);
         var stplogo =   emailBody.LinkedResources.Add(stppath, imageToDisplay);
 
         // Each linked image gets a fresh Content-ID so the cid: references substituted into the
@@ -255,19 +255,19 @@ public partial class EmailProgressViewModel : GaltezaBaseViewModel
         
         // The template uses the markers cid:{0}, cid:{1} and cid:{2} for the logo, top corner and
         // bottom corner images.
-        var html2 = htmlstring.Replace("cid:{1}", $"cid:{rounderup.ContentId}");
-        html2 = html2.Replace("cid:{2}", $"cid:{rounderdwn.ContentId}");
-        html2 = html2.Replace("cid:{0}", $"cid:{stplogo.ContentId}");
+        var bodyHtml = htmlstring.Replace("cid:{1}", $"cid:{rounderup.ContentId}");
+        bodyHtml = bodyHtml.Replace("cid:{2}", $"cid:{rounderdwn.ContentId}");
+        bodyHtml = bodyHtml.Replace("cid:{0}", $"cid:{stplogo.ContentId}");
 
         // The placeholders are swapped one after another, so substituted text containing a later
         // marker such as "!cn" would be replaced again.
-        html2 = html2.Replace("!scnbr", serviceCall.ServiceCallId.ToString());
-        html2 = html2.Replace("!desc", serviceCall.Description);
-        html2 = html2.Replace("!phnbr", serviceCall.ServicePhoneNumber);
-        html2 = html2.Replace("!cn", serviceCall.ContactName);
-        html2 = html2.Replace("!addr", Utils.MakeAddressBlock(serviceCall.ServiceAddressLine1, serviceCall.ServiceAddressLine2, serviceCall.ServiceCity, serviceCall.ServiceState, serviceCall.ServiceZipCode));
+        bodyHtml = bodyHtml.Replace("!scnbr", serviceCall.ServiceCallId.ToString());
+        bodyHtml = bodyHtml.Replace("!desc", serviceCall.Description);
+        bodyHtml = bodyHtml.Replace("!phnbr", serviceCall.ServicePhoneNumber);
+        bodyHtml = bodyHtml.Replace("!cn", serviceCall.ContactName);
+        bodyHtml = bodyHtml.Replace("!addr", Utils.MakeAddressBlock(serviceCall.ServiceAddressLine1, serviceCall.ServiceAddressLine2, serviceCall.ServiceCity, serviceCall.ServiceState, serviceCall.ServiceZipCode));
 
-        emailBody.HtmlBody = html2;
+        emailBody.HtmlBody = bodyHtml;
 
         await emailBody.Attachments.AddAsync(filename);
     }
