@@ -985,33 +985,27 @@ public partial class InventoryViewModel : CogMaintBaseViewModel<Galteza.Data.Tab
                 }
                 if (!string.IsNullOrEmpty(Acct2))
                 {
-                    var ac = AppSettings.UsrUseAccountDelimiter ? AppSettings.UsrAccountDelimiterChar + Acct2 : Acct2;
-                    result += ac;
+                    result += AppSettings.UsrUseAccountDelimiter ? AppSettings.UsrAccountDelimiterChar + Acct2 : Acct2;
                 }
                 if (!string.IsNullOrEmpty(Acct3))
                 {
-                    var ac = AppSettings.UsrUseAccountDelimiter ? AppSettings.UsrAccountDelimiterChar + Acct3 : Acct3;
-                    result += ac;
+                    result += AppSettings.UsrUseAccountDelimiter ? AppSettings.UsrAccountDelimiterChar + Acct3 : Acct3;
                 }
                 if (!string.IsNullOrEmpty(Acct4))
                 {
-                    var ac = AppSettings.UsrUseAccountDelimiter ? AppSettings.UsrAccountDelimiterChar + Acct4 : Acct4;
-                    result += ac;
+                    result += AppSettings.UsrUseAccountDelimiter ? AppSettings.UsrAccountDelimiterChar + Acct4 : Acct4;
                 }
                 if (!string.IsNullOrEmpty(Acct5))
                 {
-                    var ac = AppSettings.UsrUseAccountDelimiter ? AppSettings.UsrAccountDelimiterChar + Acct5 : Acct5;
-                    result += ac;
+                    result += AppSettings.UsrUseAccountDelimiter ? AppSettings.UsrAccountDelimiterChar + Acct5 : Acct5;
                 }
                 if (!string.IsNullOrEmpty(Acct6))
                 {
-                    var ac = AppSettings.UsrUseAccountDelimiter ? AppSettings.UsrAccountDelimiterChar + Acct6 : Acct6;
-                    result += ac;
+                    result += AppSettings.UsrUseAccountDelimiter ? AppSettings.UsrAccountDelimiterChar + Acct6 : Acct6;
                 }
                 if (!string.IsNullOrEmpty(Acct7))
                 {
-                    var ac = AppSettings.UsrUseAccountDelimiter ? AppSettings.UsrAccountDelimiterChar + Acct7 : Acct7;
-                    result += ac;
+                    result += AppSettings.UsrUseAccountDelimiter ? AppSettings.UsrAccountDelimiterChar + Acct7 : Acct7;
                 }
                 return result;
             }
