@@ -1076,8 +1076,7 @@ public partial class PurchaseOrdersViewModel : CogMaintBaseViewModel<POHeader>
 			}
 		}
 
-		var exists = await CheckIfDocumentExists("INV", DocumentRefTypes.PurchaseOrder, CurrentItem?.POHeaderId);
-		IsDocAvailable = exists;
+		IsDocAvailable = await CheckIfDocumentExists("INV", DocumentRefTypes.PurchaseOrder, CurrentItem?.POHeaderId);
 		ReserveNextPoNumberCommand.NotifyCanExecuteChanged();
 		await base.OnCurrentItemChangedAsync(oldValue, newValue);
 	}
