@@ -629,8 +629,7 @@ public partial class CogMaintBaseViewModel<T> : GaltezaBaseViewModel where T : c
             return;
         }
 
-        var found = table.Rows.FirstOrDefault(tt => param.Equals(tt.GetType().GetProperty(lookupPropertyName)?.GetValue(tt)?.ToString()));
-        CurrentItem = found;
+        CurrentItem = table.Rows.FirstOrDefault(tt => param.Equals(tt.GetType().GetProperty(lookupPropertyName)?.GetValue(tt)?.ToString()));
         State = CurrentItem == null
             ? "Search"
             : "Modify";
