@@ -403,7 +403,7 @@ public class W4FormBuilder : PdfFormBuilderBase
         PdfFieldMapping.Add("Check Box7", (stateDeduct.SParam1 ?? string.Empty) == "Exempt");
     }
 
-    private void Build2019WiW4Dictionary(PrFile employee, PrDeds fed, bool isNew)
+    private void Build2019WiW4Dictionary(PrFile employee, PrDeds stateDeduct, bool isNew)
     {
         PdfFieldMapping.Clear();
         PdfFieldMapping.Add("name", employee.FirstName + " " + employee.MI + " " +
@@ -434,11 +434,11 @@ public class W4FormBuilder : PdfFormBuilderBase
         PdfFieldMapping.Add("maritalstatus0", employee.StateMaritalStatus == "S" || employee.StateMaritalStatus == "H");
         PdfFieldMapping.Add("maritalstatus1", (employee.StateMaritalStatus == "M"));
         PdfFieldMapping.Add("maritalstatus2", (employee.StateMaritalStatus == "W"));
-        PdfFieldMapping.Add("1d-total", fed.Param1.GetValueOrDefault().ToString("N0"));
-        PdfFieldMapping.Add("2-deduction", fed.Param2.GetValueOrDefault().ToString("C"));
+        PdfFieldMapping.Add("1d-total", stateDeduct.Param1.GetValueOrDefault().ToString("N0"));
+        PdfFieldMapping.Add("2-deduction", stateDeduct.Param2.GetValueOrDefault().ToString("C"));
     }
 
-    private void Build2020WiW4Dictionary(PrFile employee, PrDeds fed, bool isNew)
+    private void Build2020WiW4Dictionary(PrFile employee, PrDeds stateDeduct, bool isNew)
     {
         PdfFieldMapping.Clear();
         PdfFieldMapping.Add("Employees legal name first name middle initial last name", employee.FirstName + " " + employee.MI + " " +
@@ -466,14 +466,14 @@ public class W4FormBuilder : PdfFormBuilderBase
         PdfFieldMapping.Add("Single", employee.StateMaritalStatus == "S" || employee.StateMaritalStatus == "H");
         PdfFieldMapping.Add("Married", (employee.StateMaritalStatus == "M"));
         PdfFieldMapping.Add("MarriedHigher", (employee.StateMaritalStatus == "W"));
-        PdfFieldMapping.Add("undefined", fed.Param1.GetValueOrDefault().ToString("N0"));
-        PdfFieldMapping.Add("undefined_2", fed.Param2.GetValueOrDefault().ToString("C"));
+        PdfFieldMapping.Add("undefined", stateDeduct.Param1.GetValueOrDefault().ToString("N0"));
+        PdfFieldMapping.Add("undefined_2", stateDeduct.Param2.GetValueOrDefault().ToString("C"));
         // The certification field receives the raw SParam1 text, not a true/false value. A null
         // value is passed through unchanged.
-        PdfFieldMapping.Add("I CERTIFY that the number of withholding exemptions claimed on this certificate does not exceed the number to which I am entitled If claiming complete exemption from", fed.SParam1);
+        PdfFieldMapping.Add("I CERTIFY that the number of withholding exemptions claimed on this certificate does not exceed the number to which I am entitled If claiming complete exemption from", stateDeduct.SParam1);
     }
 
-    private void Build2024WiW4Dictionary(PrFile employee, PrDeds fed, bool isNew)
+    private void Build2024WiW4Dictionary(PrFile employee, PrDeds stateDeduct, bool isNew)
     {
         PdfFieldMapping.Clear();
         PdfFieldMapping.Add("legalName", employee.FirstName + " " + employee.MI + " " +
@@ -514,13 +514,13 @@ public class W4FormBuilder : PdfFormBuilderBase
                 break;
         }
 
-        PdfFieldMapping.Add("1d", fed.Param1.GetValueOrDefault().ToString("N0"));
-        PdfFieldMapping.Add("2", fed.Param2.GetValueOrDefault().ToString("C"));
+        PdfFieldMapping.Add("1d", stateDeduct.Param1.GetValueOrDefault().ToString("N0"));
+        PdfFieldMapping.Add("2", stateDeduct.Param2.GetValueOrDefault().ToString("C"));
         // Field "3" receives the raw SParam1 text.
-        PdfFieldMapping.Add("3", fed.SParam1);
+        PdfFieldMapping.Add("3", stateDeduct.SParam1);
     }
 
-    private void Build2020NyW4Dictionary(PrFile employee, PrDeds fed, bool isNew, int year)
+    private void Build2020NyW4Dictionary(PrFile employee, PrDeds stateDeduct, bool isNew, int year)
     {
         PdfFieldMapping.Clear();
         PdfFieldMapping.Add("First name and middle initial", employee.FirstName + " " + employee.MI);
@@ -565,12 +565,12 @@ public class W4FormBuilder : PdfFormBuilderBase
                 break;
         }
 
-        PdfFieldMapping.Add("line 1", fed.Param1.GetValueOrDefault().ToString("N0"));
+        PdfFieldMapping.Add("line 1", stateDeduct.Param1.GetValueOrDefault().ToString("N0"));
         // Param2 goes to line 3. This form has no line 2 entry here.
-        PdfFieldMapping.Add("line 3", fed.Param2.GetValueOrDefault().ToString("N0"));
+        PdfFieldMapping.Add("line 3", stateDeduct.Param2.GetValueOrDefault().ToString("N0"));
     }
 
-    private void Build2019MiW4Dictionary(PrFile employee, PrDeds fed, bool isNew)
+    private void Build2019MiW4Dictionary(PrFile employee, PrDeds stateDeduct, bool isNew)
     {
         PdfFieldMapping.Clear();
         PdfFieldMapping.Add("name_1", employee.FirstName + " " + employee.MI + " " +
@@ -594,12 +594,12 @@ public class W4FormBuilder : PdfFormBuilderBase
 
         // Exemption counts and the additional amount are both formatted with N0. The amount
         // therefore has no currency sign and is rounded to a whole number.
-        PdfFieldMapping.Add("exemptions_1", fed.Param1.GetValueOrDefault().ToString("N0"));
-        PdfFieldMapping.Add("deduct_1", fed.Param2.GetValueOrDefault().ToString("N0"));
-        PdfFieldMapping.Add("exempt_tax_2", (fed.SParam1 ?? string.Empty) == "Exempt");
+        PdfFieldMapping.Add("exemptions_1", stateDeduct.Param1.GetValueOrDefault().ToString("N0"));
+        PdfFieldMapping.Add("deduct_1", stateDeduct.Param2.GetValueOrDefault().ToString("N0"));
+        PdfFieldMapping.Add("exempt_tax_2", (stateDeduct.SParam1 ?? string.Empty) == "Exempt");
     }
 
-    private void Build2020MiW4Dictionary(PrFile employee, PrDeds fed, bool isNew)
+    private void Build2020MiW4Dictionary(PrFile employee, PrDeds stateDeduct, bool isNew)
     {
         PdfFieldMapping.Clear();
         PdfFieldMapping.Add("1 Full Social Security Number", employee.SSN);
@@ -627,19 +627,19 @@ public class W4FormBuilder : PdfFormBuilderBase
         }
 
         PdfFieldMapping.Add("Enter the number of personal and dependent exemptions",
-            fed.Param1.GetValueOrDefault().ToString("N0"));
+            stateDeduct.Param1.GetValueOrDefault().ToString("N0"));
         PdfFieldMapping.Add("Additional amount you want deducted from each pay",
-            fed.Param2.GetValueOrDefault().ToString("N0"));
+            stateDeduct.Param2.GetValueOrDefault().ToString("N0"));
         PdfFieldMapping.Add("Explain Wages are exempt from withholding",
-            (fed.SParam1 ?? string.Empty) == "Exempt");
+            (stateDeduct.SParam1 ?? string.Empty) == "Exempt");
     }
 
-    private void Build2020OhW4Dictionary(PrFile employee, PrDeds fed, bool isNew)
+    private void Build2020OhW4Dictionary(PrFile employee, PrDeds stateDeduct, bool isNew)
     {
         // SParam1 values Exempt1 to Exempt5 map to waiver options 0 to 4, in the index-plus-"true"
         // format. Any other value, including null, selects no waiver.
         string waiverOption = string.Empty;
-        switch (fed.SParam1)
+        switch (stateDeduct.SParam1)
         {
             case "Exempt1":
                 waiverOption = "00true";
@@ -672,10 +672,10 @@ public class W4FormBuilder : PdfFormBuilderBase
             return;
         }
 
-        PdfFieldMapping.Add("School district of residence See The Finder at taxohiogov", fed.SParam2 ?? string.Empty);
-        PdfFieldMapping.Add("School district number", fed.SParam3 ?? string.Empty);
-        PdfFieldMapping.Add("undefined_4", fed.Param1.GetValueOrDefault().ToString("N0"));
-        PdfFieldMapping.Add("undefined_5", fed.Param2.GetValueOrDefault().ToString("N0"));
+        PdfFieldMapping.Add("School district of residence See The Finder at taxohiogov", stateDeduct.SParam2 ?? string.Empty);
+        PdfFieldMapping.Add("School district number", stateDeduct.SParam3 ?? string.Empty);
+        PdfFieldMapping.Add("undefined_4", stateDeduct.Param1.GetValueOrDefault().ToString("N0"));
+        PdfFieldMapping.Add("undefined_5", stateDeduct.Param2.GetValueOrDefault().ToString("N0"));
 
         // The waiver field is added only when one of the five codes matched, so a non-exempt
         // employee leaves the radio group untouched.
@@ -824,7 +824,7 @@ public class W4FormBuilder : PdfFormBuilderBase
         }
     }
 
-    private void BuildLocalW4ADictionary(PrFile employee, PrDeds cityded, bool isNew)
+    private void BuildLocalW4ADictionary(PrFile employee, PrDeds cityDeduct, bool isNew)
     {
         PdfFieldMapping.Clear();
         // A comma is placed between the first name and the middle initial only when there is one.
@@ -839,10 +839,10 @@ public class W4FormBuilder : PdfFormBuilderBase
         PdfFieldMapping.Add("EmployeeID", employee.EmpNbr);
         if (!isNew)
         {
-            PdfFieldMapping.Add("Exemptions", cityded.Param1.GetValueOrDefault().ToString("N0"));
+            PdfFieldMapping.Add("Exemptions", cityDeduct.Param1.GetValueOrDefault().ToString("N0"));
             // Only the exact decimal rates 0.25, 0.40, 0.60, 0.80 and 1.00 check a percentage box.
             // Any other Param2 value, including null, checks none.
-            switch (cityded.Param2)
+            switch (cityDeduct.Param2)
             {
                 case 0.25M:
                     PdfFieldMapping.Add("Percent25", true);
@@ -860,10 +860,10 @@ public class W4FormBuilder : PdfFormBuilderBase
                     PdfFieldMapping.Add("Percent100", true);
                     break;
             }
-            PdfFieldMapping.Add("Additional Amount", cityded.Param3.GetValueOrDefault().ToString("C"));
+            PdfFieldMapping.Add("Additional Amount", cityDeduct.Param3.GetValueOrDefault().ToString("C"));
             // Only the lowercase strings "resident" and "noresident" select a box. Any other value
             // clears both.
-            switch (cityded.SParam2)
+            switch (cityDeduct.SParam2)
             {
                 case "resident":
                     PdfFieldMapping.Add("Resident", true);
@@ -881,7 +881,7 @@ public class W4FormBuilder : PdfFormBuilderBase
 
             // The first city line shows the title from the deduction's setup, not a value taken
             // from the employee.
-            PdfFieldMapping.Add("City1", cityded.DeductionInfo?.PRSParam1Title);
+            PdfFieldMapping.Add("City1", cityDeduct.DeductionInfo?.PRSParam1Title);
         }
         else
         {
