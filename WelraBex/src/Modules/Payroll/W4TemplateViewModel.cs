@@ -32,7 +32,7 @@ public partial class W4TemplateViewModel : GaltezaBaseViewModel
     /// Id of the PrDeds row to edit, taken from the value passed to OnLoadedAsync; every query in
     /// PrepareW4Data keys off it.
     /// </summary>
-    private int _prDeds;
+    private int _prDedsId;
     [ObservableProperty]
     private string _w4Title;
     [ObservableProperty]
@@ -241,9 +241,9 @@ public partial class W4TemplateViewModel : GaltezaBaseViewModel
     /// </summary>
     public async Task<bool> PrepareW4Data()
     {
-        // _prDeds is an int, so concatenating it cannot inject quoted text; 0 simply matches no
+        // _prDedsId is an int, so concatenating it cannot inject quoted text; 0 simply matches no
         // row.
-        var sql = "SELECT * from [PrDeds] where [PrDedsId]=" + _prDeds;
+        var sql = "SELECT * from [PrDeds] where [PrDedsId]=" + _prDedsId;
         // Change notifications are suppressed only while the rows load, so bound controls are not
         // refreshed once per row.
         _prDeductionTableW4.Rows.SuppressChangeNotifications = true;
@@ -290,7 +290,7 @@ public partial class W4TemplateViewModel : GaltezaBaseViewModel
             WahooTableConfiguration(_deductionTypesTable);
             // A null argument becomes 0, which finds no deduction; a non-int argument throws an
             // invalid cast and is reported as a load error.
-            _prDeds = (int)(passed ?? 0);
+            _prDedsId = (int)(passed ?? 0);
             _deductionTypesTable.Rows.SuppressChangeNotifications = true;
             // Deduction types must be loaded before ChangeW4InfoAsync, because PrepareW4Data looks
             // up DeductionInfo in this table.
