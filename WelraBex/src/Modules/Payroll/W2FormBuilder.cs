@@ -330,7 +330,7 @@ namespace WelraBex.Modules.Payroll {
 			graphics.DrawString("Copy Only", fontL, PdfPens.Gray, PdfBrushes.Gray, new PointF(-10f, 427f));
 			graphics.Save();
 		}
-		private static void AddWatermarkw3(PdfPage page) {
+		private static void AddWatermarkW3(PdfPage page) {
 			PdfGraphics graphics = page.Graphics;
 			PdfFont fontL = new PdfStandardFont(PdfFontFamily.Helvetica, 90);
 			graphics.Save();
@@ -801,7 +801,7 @@ namespace WelraBex.Modules.Payroll {
 						if (wasATemplate) {
 							overlayText.Font = new PdfStandardFont(PdfFontFamily.Courier, 20);
 							overlayText.PrintText(page, year.ToString(), new RectangleF(379, 407.5F, 69, 27), PdfTextAlignment.Left);
-							AddWatermarkw3(page);
+							AddWatermarkW3(page);
 						}
 					}
 					string outputFileName = Path.Combine(GaltezaLocalFilePaths.LocalAppDataTempPath,
