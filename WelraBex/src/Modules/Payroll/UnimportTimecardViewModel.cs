@@ -25,7 +25,7 @@ public partial class UnimportTimecardViewModel : GaltezaBaseViewModel
     public WahooTable<OpenTimeCardDates> ImportDates { get; } = new WahooTable<OpenTimeCardDates>();
     private WahooTable<TimeCardItem> _empTimeCards = new WahooTable<TimeCardItem>();
     private WahooTable<Tci_Attachment> _timeCardAttachments = new WahooTable<Tci_Attachment>();
-    private readonly WahooTable<PRTypes> _pRTypesTable = new();
+    private readonly WahooTable<PRTypes> _prTypesTable = new();
     private readonly WahooTable<JobTypes> _jobTypeTable = new WahooTable<JobTypes>();
     private readonly WahooTable<GLAccts> _glAccounts = new WahooTable<GLAccts>();
     private readonly WahooTable<GLAccts> _allGlAccounts = new WahooTable<GLAccts>();
@@ -544,7 +544,7 @@ public partial class UnimportTimecardViewModel : GaltezaBaseViewModel
             WahooTableConfiguration(_glAccounts);
             WahooTableConfiguration(_fundTable);
             WahooTableConfiguration(_bankTypesTable);
-            WahooTableConfiguration(_pRTypesTable);
+            WahooTableConfiguration(_prTypesTable);
             WahooTableConfiguration(_jobTypeTable);
             WahooTableConfiguration(ImportDates);
             WahooTableConfiguration(_empTimeCards);
