@@ -75,23 +75,23 @@ public partial class ImportMyWorkViewModel : GaltezaBaseViewModel
             return;
         }
 
-        foreach (var a in tce.Attachments)
+        foreach (var attachment in tce.Attachments)
         {
-            if (a.RefType != (int)TciAttachRef.Inventory || a.Imported || a.InventoryRecord == null)
+            if (attachment.RefType != (int)TciAttachRef.Inventory || attachment.Imported || attachment.InventoryRecord == null)
             {
                 continue;
             }
 
             // A public-works attachment whose code matches the payroll line's own inventory code
             // is skipped, so it is not posted twice.
-            if (tce.EntryType == (int)TciEntryType.PublicWorks && a.InventoryRecord.Code == pGlt.InvCode)
+            if (tce.EntryType == (int)TciEntryType.PublicWorks && attachment.InventoryRecord.Code == pGlt.InvCode)
             {
                 continue;
             }
 
             // If CreditAcct1 is null, this transaction cannot be processed for credit accounts.
             // This should ideally be caught earlier or handled by business logic validation.
-            if (a.InventoryRecord.CreditAcct1 == null)
+            if (attachment.InventoryRecord.CreditAcct1 == null)
             {
                 continue;
             }
@@ -120,8 +120,8 @@ public partial class ImportMyWorkViewModel : GaltezaBaseViewModel
             // equipment's DFE account. A missing account throws and stops the whole import rather
             // than posting to the job account.
             if (!string.IsNullOrEmpty(equNbr) &&
-                (string.Equals(a.InventoryRecord.Type, "F", StringComparison.OrdinalIgnoreCase) ||
-                    string.Equals(a.InventoryRecord.Type, "O", StringComparison.OrdinalIgnoreCase)))
+                (string.Equals(attachment.InventoryRecord.Type, "F", StringComparison.OrdinalIgnoreCase) ||
+                    string.Equals(attachment.InventoryRecord.Type, "O", StringComparison.OrdinalIgnoreCase)))
             {
                 var dfeAcct = _glAcctsData?.GetAccountFromContent("DFE", equNbr, 6);
                 if (dfeAcct != null)
@@ -135,7 +135,7 @@ public partial class ImportMyWorkViewModel : GaltezaBaseViewModel
             }
             #endregion
 
-            iGlt.ImageID = a.InventoryRecord.InventorId;
+            iGlt.ImageID = attachment.InventoryRecord.InventorId;
 
             // Copy common and specific properties from the original GlTransaction
             iGlt.JrnlNbr = pGlt.JrnlNbr;
@@ -154,11 +154,11 @@ public partial class ImportMyWorkViewModel : GaltezaBaseViewModel
                 iGlt.Qty2 = 0;
             }
 
-            iGlt.InvCode = a.InventoryRecord.Code;
+            iGlt.InvCode = attachment.InventoryRecord.Code;
             iGlt.Units = string.Empty;
-            if (a.InventoryRecord.Units != null)
+            if (attachment.InventoryRecord.Units != null)
             {
-                iGlt.Units = a.InventoryRecord.Units;
+                iGlt.Units = attachment.InventoryRecord.Units;
             }
 
             // WONbr and WOLineNbr for Inventory transactions. This is likely specific to work order material usage or billing.
@@ -167,14 +167,14 @@ public partial class ImportMyWorkViewModel : GaltezaBaseViewModel
                 iGlt.WONbr = tce.WorkOrderLine.WONbr;
                 iGlt.WOLineNbr = tce.WorkOrderLine.WOLineNbr;
             }
-            iGlt.InvenType = a.InventoryRecord.Type;
-            iGlt.TimecardTransId = a.Tci_AttachmentId;
+            iGlt.InvenType = attachment.InventoryRecord.Type;
+            iGlt.TimecardTransId = attachment.Tci_AttachmentId;
             iGlt.EmpNbr = pGlt.EmpNbr;
             iGlt.HrsType = pGlt.HrsType;
             iGlt.EquNbr = pGlt.EquNbr;
             iGlt.SOEType = "CHG";
 
-            iGlt.Qty = a.Value;
+            iGlt.Qty = attachment.Value;
 
             if (tce.JobType != null)
             {
@@ -183,8 +183,8 @@ public partial class ImportMyWorkViewModel : GaltezaBaseViewModel
                 iGlt.JobTypeQty = tce.Hours;
             }
 
-            decimal price = a.InventoryRecord.Price.GetValueOrDefault();
-            decimal fixedSellPrice = a.InventoryRecord.FixedSellPrice.GetValueOrDefault();
+            decimal price = attachment.InventoryRecord.Price.GetValueOrDefault();
+            decimal fixedSellPrice = attachment.InventoryRecord.FixedSellPrice.GetValueOrDefault();
             // A positive fixed sell price always replaces the list price. Zero or null keeps the
             // list price.
             if (fixedSellPrice > 0)
@@ -196,7 +196,7 @@ public partial class ImportMyWorkViewModel : GaltezaBaseViewModel
             // For example, quantity 3 at 2.345 gives 7.035, which rounds to 7.04.
             iGlt.Amount = decimal.Round(iGlt.Qty.GetValueOrDefault() * price, 2, System.MidpointRounding.AwayFromZero);
             iGlt.StateAmount = 0.0M;
-            iGlt.Description = a.InventoryRecord.Description;
+            iGlt.Description = attachment.InventoryRecord.Description;
 
             iGlt.PostDate = DateTime.Now;
             // PostBy is limited to 24 characters, so long user names are cut off.
@@ -214,19 +214,19 @@ public partial class ImportMyWorkViewModel : GaltezaBaseViewModel
             var iGltCr = invJrnl.NewTransaction();
             iGltCr.EffDate = effDate;
 
-            iGltCr.Acct1 = a.InventoryRecord.CreditAcct1;
-            iGltCr.Acct2 = a.InventoryRecord.CreditAcct2;
-            iGltCr.Acct3 = a.InventoryRecord.CreditAcct3;
-            iGltCr.Acct4 = a.InventoryRecord.CreditAcct4;
-            iGltCr.Acct5 = a.InventoryRecord.CreditAcct5;
-            iGltCr.Acct6 = a.InventoryRecord.CreditAcct6;
-            iGltCr.Acct7 = a.InventoryRecord.CreditAcct7;
+            iGltCr.Acct1 = attachment.InventoryRecord.CreditAcct1;
+            iGltCr.Acct2 = attachment.InventoryRecord.CreditAcct2;
+            iGltCr.Acct3 = attachment.InventoryRecord.CreditAcct3;
+            iGltCr.Acct4 = attachment.InventoryRecord.CreditAcct4;
+            iGltCr.Acct5 = attachment.InventoryRecord.CreditAcct5;
+            iGltCr.Acct6 = attachment.InventoryRecord.CreditAcct6;
+            iGltCr.Acct7 = attachment.InventoryRecord.CreditAcct7;
 
             iGltCr.JrnlNbr = pGlt.JrnlNbr;
             iGltCr.SOEControlNbr = pGlt.SOEControlNbr;
             iGltCr.PostDate = iGlt.PostDate;
             iGltCr.PostBy = iGlt.PostBy;
-            iGltCr.InvCode = a.InventoryRecord.Code;
+            iGltCr.InvCode = attachment.InventoryRecord.Code;
 
             //if any are null then invencode 2 should start empty or just be the same as Col2Code 
             iGltCr.InvCode2 = string.Empty;
@@ -234,9 +234,9 @@ public partial class ImportMyWorkViewModel : GaltezaBaseViewModel
             iGltCr.InvenType = iGlt.InvenType;
             iGltCr.InvenType2 = string.Empty;
 
-            if (a.InventoryRecord.Units != null)
+            if (attachment.InventoryRecord.Units != null)
             {
-                iGltCr.Units = a.InventoryRecord.Units;
+                iGltCr.Units = attachment.InventoryRecord.Units;
             }
 
             // WONbr and WOLineNbr for the credit transaction.
@@ -332,9 +332,9 @@ public partial class ImportMyWorkViewModel : GaltezaBaseViewModel
             return;
         }
         // First handle main Equipment Transaction
-        foreach (var a in tce.Attachments)
+        foreach (var attachment in tce.Attachments)
         {
-            if (a.RefType != (int)TciAttachRef.Equipment || a.Imported)
+            if (attachment.RefType != (int)TciAttachRef.Equipment || attachment.Imported)
             {
                 continue;
             }
@@ -351,9 +351,9 @@ public partial class ImportMyWorkViewModel : GaltezaBaseViewModel
             eGlt.Acct6 = pGlt.Acct6;
             eGlt.Acct7 = pGlt.Acct7;
 
-            eGlt.ImageID = a.RefDataId;
+            eGlt.ImageID = attachment.RefDataId;
             eGlt.JrnlNbr = pGlt.JrnlNbr;
-            eGlt.TimecardTransId = a.Tci_AttachmentId;
+            eGlt.TimecardTransId = attachment.Tci_AttachmentId;
             eGlt.SOEControlNbr = pGlt.SOEControlNbr;
             eGlt.EmpNbr = pGlt.EmpNbr;
             eGlt.HrsType = pGlt.HrsType;
@@ -365,30 +365,30 @@ public partial class ImportMyWorkViewModel : GaltezaBaseViewModel
                 eGlt.InvCode = pGlt.InvCode;
             }
             eGlt.SOEType = "EQU";
-            eGlt.EquNbr = a.EquipmentRecord?.Code;
+            eGlt.EquNbr = attachment.EquipmentRecord?.Code;
 
-            eGlt.Qty = a.Value;
-            eGlt.Rate = a.EquipmentRecord?.Rate.GetValueOrDefault();
+            eGlt.Qty = attachment.Value;
+            eGlt.Rate = attachment.EquipmentRecord?.Rate.GetValueOrDefault();
             eGlt.PostDate = DateTime.Now;
             eGlt.PostBy = ("Import " + StaticData.GaltezaUserName).SafeSubstring(0, 24);
 
             // State and FEMA rate logic
-            if (!string.IsNullOrEmpty(glStTrnkAcct3) && a.EquipmentRecord != null)
+            if (!string.IsNullOrEmpty(glStTrnkAcct3) && attachment.EquipmentRecord != null)
             {
                 string trimmedAcct3 = glStTrnkAcct3.Trim();
                 // The state rate applies only when the line's Acct3 equals the trimmed state
                 // account and the equipment has a nonzero state rate. Acct3 itself is not trimmed
                 // before comparing.
                 if (pGlt.Acct3 == trimmedAcct3 &&
-                    a.EquipmentRecord.StateRate.GetValueOrDefault() != 0.0M)
+                    attachment.EquipmentRecord.StateRate.GetValueOrDefault() != 0.0M)
                 {
-                    eGlt.Rate = a.EquipmentRecord.StateRate.GetValueOrDefault();
+                    eGlt.Rate = attachment.EquipmentRecord.StateRate.GetValueOrDefault();
                 }
             }
 
             // This check runs after the state check, so a FEMA match overrides any state rate
             // already chosen.
-            if (glFemaAcct != null && a.EquipmentRecord != null)
+            if (glFemaAcct != null && attachment.EquipmentRecord != null)
             {
                 int? pGltAcct = _glAcctsData?.GetAccountId(pGlt.Acct1, pGlt.Acct2, pGlt.Acct3,
                                                            pGlt.Acct4, pGlt.Acct5, pGlt.Acct6,
@@ -404,9 +404,9 @@ public partial class ImportMyWorkViewModel : GaltezaBaseViewModel
                     {
                         // Only null rates fall through. A FEMA rate of zero is kept and gives a
                         // zero amount.
-                        eGlt.Rate = a.EquipmentRecord.FemaRate
-                            ?? a.EquipmentRecord.StateRate
-                            ?? a.EquipmentRecord.Rate;
+                        eGlt.Rate = attachment.EquipmentRecord.FemaRate
+                            ?? attachment.EquipmentRecord.StateRate
+                            ?? attachment.EquipmentRecord.Rate;
                         break;
                     }
                     glAcct = glAcct.Parent;
@@ -416,10 +416,10 @@ public partial class ImportMyWorkViewModel : GaltezaBaseViewModel
             // Null quantity or rate counts as zero. For example, 2.5 hours at 40.10 gives 100.25.
             eGlt.Amount = decimal.Round((eGlt.Qty ?? 0) * (eGlt.Rate ?? 0.0M), 2, System.MidpointRounding.AwayFromZero);
 
-            eGlt.Description = a.EquipmentRecord?.Name;
-            eGlt.StateCode = a.EquipmentRecord?.StateCode ?? string.Empty;
+            eGlt.Description = attachment.EquipmentRecord?.Name;
+            eGlt.StateCode = attachment.EquipmentRecord?.StateCode ?? string.Empty;
             // PriceEach holds the extra payroll rate and does not affect Amount.
-            eGlt.PriceEach = a.EquipmentRecord?.ExtraPRRate.GetValueOrDefault();
+            eGlt.PriceEach = attachment.EquipmentRecord?.ExtraPRRate.GetValueOrDefault();
 
             if (!string.IsNullOrEmpty(pGlt.JobTypeCode))
             {
