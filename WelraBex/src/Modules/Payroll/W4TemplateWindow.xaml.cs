@@ -60,27 +60,27 @@ public partial class W4TemplateWindow : CogBaseWindow, IDynamicView
         W4DynamicPanel.Children.Clear();
         if (W4ViewModel != null)
         {
-            foreach (var dit in W4ViewModel.DynamicWpfItems)
+            foreach (var dynamicItem in W4ViewModel.DynamicWpfItems)
             {
                 var thickness = new Thickness(5, 5, 5, 0);
-                var headerControl = new HeaderedContentControl { Header = dit.HeaderText, Margin = thickness, TabIndex = 0, IsTabStop = false };
+                var headerControl = new HeaderedContentControl { Header = dynamicItem.HeaderText, Margin = thickness, TabIndex = 0, IsTabStop = false };
 
                 // Bind the value to your ViewModel
-                var binding = new Binding(dit.BindingPath)
+                var binding = new Binding(dynamicItem.BindingPath)
                 {
                     Source = W4ViewModel,
                     Mode = BindingMode.TwoWay,
                     UpdateSourceTrigger = UpdateSourceTrigger.PropertyChanged
                 };
-                switch (dit.WpfType)
+                switch (dynamicItem.WpfType)
                 {
                     case DynamicWpfTypes.Text:
                         // MaxWidth uses the height value; both are 150, so the width is
                         // unaffected.
                         var basicTextControl = new TextBox { MaxWidth = panelItemHeight, Width = panelItemWidth };
-                        if (dit.MaxTextLength != null)
+                        if (dynamicItem.MaxTextLength != null)
                         {
-                            basicTextControl.MaxLength = dit.MaxTextLength.Value;
+                            basicTextControl.MaxLength = dynamicItem.MaxTextLength.Value;
                         }
                         basicTextControl.SetBinding(TextBox.TextProperty, binding);
                         basicTextControl.SetResourceReference(MinHeightProperty, "MinTextBoxHeight");
@@ -94,9 +94,9 @@ public partial class W4TemplateWindow : CogBaseWindow, IDynamicView
                         break;
                     case DynamicWpfTypes.ComboBox:
                         var comboControl = new ComboBox { MaxWidth = panelItemHeight, Width = panelItemWidth };
-                        comboControl.SelectedValuePath = dit.SelectedValuePath;
-                        comboControl.DisplayMemberPath = dit.DisplayMemberPath;
-                        comboControl.ItemsSource = dit.ItemList;
+                        comboControl.SelectedValuePath = dynamicItem.SelectedValuePath;
+                        comboControl.DisplayMemberPath = dynamicItem.DisplayMemberPath;
+                        comboControl.ItemsSource = dynamicItem.ItemList;
                         // The ComboBox's SelectedValuePath is set before the binding, so the bound
                         // value is matched against the Tag of each item.
                         comboControl.SetBinding(Selector.SelectedValueProperty, binding);
@@ -109,9 +109,9 @@ public partial class W4TemplateWindow : CogBaseWindow, IDynamicView
                         currencyControl.SetResourceReference(MinHeightProperty, "MinTextBoxHeight");
                         // When the item gives no digit settings, these default to 2 decimal
                         // places, so 12.5 shows as 12.50.
-                        currencyControl.CurrencyDecimalDigits = dit.NumberCurrencyDecimalDigits ?? 2;
-                        currencyControl.MinimumCurrencyDecimalDigits = dit.MinimumCurrencyDecimalDigits ?? 2;
-                        currencyControl.MaximumCurrencyDecimalDigits = dit.MaximumCurrencyDecimalDigits ?? 2;
+                        currencyControl.CurrencyDecimalDigits = dynamicItem.NumberCurrencyDecimalDigits ?? 2;
+                        currencyControl.MinimumCurrencyDecimalDigits = dynamicItem.MinimumCurrencyDecimalDigits ?? 2;
+                        currencyControl.MaximumCurrencyDecimalDigits = dynamicItem.MaximumCurrencyDecimalDigits ?? 2;
                         currencyControl.GroupSeperatorEnabled = false;
                         headerControl.Content = currencyControl;
                         break;
