@@ -124,18 +124,18 @@ namespace WelraBex.Modules.Payroll
                 if (group.Key != null)
                 {
                     var empEarning = new TaxEmployee() { EmpNbr = group.Key, EarningsByPayroll = [] };
-                    foreach (var prId in group.GroupBy(gb => gb.PrId))
+                    foreach (var payrollGroup in group.GroupBy(gb => gb.PrId))
                     {
                         // A null payroll id is stored as 0, so every earning with no payroll id
                         // lands in a single entry. The pay date comes from the first row, which
                         // assumes all rows of one payroll share a date.
-                        var eachPr = new TaxEmpPayrollEarnings() { EmpNbr = empEarning.EmpNbr, PayDate = prId.FirstOrDefault()?.PayDate, PayrollId = prId.Key ?? 0 };
-                        foreach (var pr in prId)
+                        var eachPr = new TaxEmpPayrollEarnings() { EmpNbr = empEarning.EmpNbr, PayDate = payrollGroup.FirstOrDefault()?.PayDate, PayrollId = payrollGroup.Key ?? 0 };
+                        foreach (var earning in payrollGroup)
                         {
                             // The pay type is matched to PRTypes ignoring case. A pay type with no
                             // match is skipped entirely and adds nothing to any box or to
                             // TotEarnings.
-                            var taxCode = prTypeTable.Rows.FirstOrDefault(fd => string.Equals(fd.PRCode, pr.HrsType, StringComparison.OrdinalIgnoreCase));
+                            var taxCode = prTypeTable.Rows.FirstOrDefault(fd => string.Equals(fd.PRCode, earning.HrsType, StringComparison.OrdinalIgnoreCase));
                             if (taxCode != null)
                             {
                                 // Only W-2 line ids 1 to 4 fill a box. Any other id still counts
@@ -143,29 +143,29 @@ namespace WelraBex.Modules.Payroll
                                 switch (taxCode.W2LineId)
                                 {
                                     case 1:
-                                        eachPr.Wages += pr.TotPr ?? 0;
+                                        eachPr.Wages += earning.TotPr ?? 0;
                                         break;
                                     case 2:
-                                        eachPr.SocSecTips += pr.TotPr ?? 0;
+                                        eachPr.SocSecTips += earning.TotPr ?? 0;
                                         break;
                                     case 3:
-                                        eachPr.AllocTips += pr.TotPr ?? 0;
+                                        eachPr.AllocTips += earning.TotPr ?? 0;
                                         break;
                                     case 4:
-                                        eachPr.DepCare += pr.TotPr ?? 0;
+                                        eachPr.DepCare += earning.TotPr ?? 0;
                                         break;
                                 }
 
                                 // An earning tied to a deduction is also counted as a benefit. The
                                 // same amount can therefore appear in a W-2 box and in Benefits.
-                                if (pr.ReferenceId is not null)
+                                if (earning.ReferenceId is not null)
                                 {
-                                    eachPr.Benefits += pr.TotPr ?? 0;
+                                    eachPr.Benefits += earning.TotPr ?? 0;
                                 }
 
                                  // TotEarnings counts only rows with a known pay type, so it can
                                  // be less than the raw GLTrans sum for the employee.
-                                 empEarning.TotEarnings += pr.TotPr ?? 0;
+                                 empEarning.TotEarnings += earning.TotPr ?? 0;
                             }
                         }
 
