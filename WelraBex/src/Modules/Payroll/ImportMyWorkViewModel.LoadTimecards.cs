@@ -172,27 +172,27 @@ public partial class ImportMyWorkViewModel : GaltezaBaseViewModel
                 var sumhours = 0M;
                 // Imported items add to the hour total but are left out of the list, so the hour
                 // check still covers the whole day.
-                foreach (var d in employeeItems)
+                foreach (var item in employeeItems)
                 {
-                    if (d.ImportedDate != null)
+                    if (item.ImportedDate != null)
                     {
                         hasImportedOrApproved = true;
-                        sumhours += d.Hours ?? 0;
+                        sumhours += item.Hours ?? 0;
                     }
                     else
                     {
                         // An employee counts when any item is imported or approved; one with only
                         // unapproved, unimported items is left out.
-                        if (d.ApprovedDate != null && !hasImportedOrApproved)
+                        if (item.ApprovedDate != null && !hasImportedOrApproved)
                             hasImportedOrApproved = true;
-                        if (d.Employee?.ActiveStatus == "I")
+                        if (item.Employee?.ActiveStatus == "I")
                         {
                             MessageInfo msgInfo = new("Employee is inactive ",
-                                        d.TimeCardItemId, MessageInfo.MessageCode.MessageCode601);
-                            d.NewWarning(msgInfo);
+                                        item.TimeCardItemId, MessageInfo.MessageCode.MessageCode601);
+                            item.NewWarning(msgInfo);
                         }
-                        sumhours += d.Hours ?? 0;
-                        emp_TimeCardList.TimeCardItems.Add(d);
+                        sumhours += item.Hours ?? 0;
+                        emp_TimeCardList.TimeCardItems.Add(item);
                     }
                 }
                 // An employee with only imported items gets no row, because the row needs at least
