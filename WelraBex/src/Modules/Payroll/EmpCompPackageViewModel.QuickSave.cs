@@ -120,7 +120,7 @@ namespace WelraBex.Modules.Payroll
                                 // Calc types 1, 3 and 4 skip the direct-deposit checks. If
                                 // DeductionInfo is null, all three comparisons are true, so the
                                 // checks still apply.
-                                if ((ded.DeductionInfo?.CalcType != 1) && (ded.DeductionInfo?.CalcType != 3) && (ded.DeductionInfo?.CalcType != 4))
+                                if ((ded.DeductionInfo?.CalcType != DedCalcTypes.dedCalcTypeFed) && (ded.DeductionInfo?.CalcType != DedCalcTypes.dedCalcTypeState) && (ded.DeductionInfo?.CalcType != DedCalcTypes.dedCalcTypeMani))
                                 {
                                     // Only the length and the first letter are checked.
                                     // "C123456789" or "s123456789" passes, and the nine characters

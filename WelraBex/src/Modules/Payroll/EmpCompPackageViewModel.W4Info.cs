@@ -104,10 +104,10 @@ public partial class EmpCompPackageViewModel : CogMaintBaseViewModel<PrFile>
             // treated as local.
             switch(SelectedPrDed.DeductionInfo.CalcType)
             {
-                case 1:
+                case DedCalcTypes.dedCalcTypeFed:
                     w4Type = "Federal";
                     break;
-                case 3:
+                case DedCalcTypes.dedCalcTypeState:
                     w4Type = "State";
                     break;
                 default:
@@ -138,10 +138,10 @@ public partial class EmpCompPackageViewModel : CogMaintBaseViewModel<PrFile>
                 // displayed form type matches the form actually opened.
                 switch(SelectedPrDed.DeductionInfo.CalcType)
                 {
-                    case 1: 
+                    case DedCalcTypes.dedCalcTypeFed:
                         await w4VM.ViewFederalW4InfoAsync(newParam);
                         break;
-                    case 3:
+                    case DedCalcTypes.dedCalcTypeState:
                         await w4VM.ViewStateW4InfoAsync(newParam);
                         break;
                     default:
