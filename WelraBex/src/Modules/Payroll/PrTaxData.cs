@@ -330,10 +330,10 @@ namespace WelraBex.Modules.Payroll
                 if (ded != null)
                 {
                     dedCode.W2Box = ded.W2BoxLocation;
-                    dedCode.StateTaxFlag = dedCode.CalcType is 3 or 4;
+                    dedCode.StateTaxFlag = dedCode.CalcType is CalcTypes.ctStateTax or CalcTypes.ctLocalTax;
                     // Local deductions (calc type 4) take their tax id from PRSParam1Title, and
                     // all other types from ShortName2.
-                    dedCode.TaxId = dedCode.CalcType == 4 ? ded.PRSParam1Title : ded.ShortName2;
+                    dedCode.TaxId = dedCode.CalcType == CalcTypes.ctLocalTax ? ded.PRSParam1Title : ded.ShortName2;
                     dedCode.W2TaxId = ded.W2TaxID;
                 }
             }
