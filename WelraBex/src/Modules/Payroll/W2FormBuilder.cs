@@ -822,7 +822,7 @@ namespace WelraBex.Modules.Payroll {
 		/// fill every printed field with long text and large amounts.
 		/// </summary>
 		private static SynchronizedObservableCollection<PRW2> GetIrsApprovedData() {
-			SynchronizedObservableCollection<PRW2> letsTestThis = new SynchronizedObservableCollection<PRW2>();
+			SynchronizedObservableCollection<PRW2> sampleRecords = new SynchronizedObservableCollection<PRW2>();
 			PRW2 check = new PRW2 {
 				Addr1 = string.Empty,
 				Addr2 = string.Empty,
@@ -860,7 +860,7 @@ namespace WelraBex.Modules.Payroll {
 				State3Code = string.Empty,
 				Zip = string.Empty
 			};
-			letsTestThis.Add(check);
+			sampleRecords.Add(check);
 			PRW2 check2 = new PRW2 {
 				Addr1 = string.Empty,
 				Addr2 = string.Empty,
@@ -898,7 +898,7 @@ namespace WelraBex.Modules.Payroll {
 				State3Code = string.Empty,
 				Zip = string.Empty
 			};
-			letsTestThis.Add(check2);
+			sampleRecords.Add(check2);
 			PRW2 check3 = new PRW2();
 			check3.EmpNbr = "001";
 			check3.EmployeerID = "33-3333333";
@@ -970,7 +970,7 @@ namespace WelraBex.Modules.Payroll {
 			check3.RetirementPlan = true;
 			check3.Ttoc = 206;
 			check3.Ttoc2 = 510;
-			letsTestThis.Add(check3);
+			sampleRecords.Add(check3);
 
 			PRW2 check4 = new PRW2();
 			check4.FirstName = "Barney Senior";
@@ -1043,9 +1043,9 @@ namespace WelraBex.Modules.Payroll {
 			check4.RetirementPlan = true;
 			check4.Ttoc = 809;
 			check4.Ttoc2 = 110;
-			letsTestThis.Add(check4);
+			sampleRecords.Add(check4);
 
-			return letsTestThis;
+			return sampleRecords;
 		}
 		/// <summary>
 		/// Returns a sample transmittal record with long text, an eleven-digit wage total and each
