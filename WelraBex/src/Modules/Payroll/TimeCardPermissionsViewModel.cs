@@ -798,14 +798,14 @@ public partial class TimeCardPermissionsViewModel : GaltezaBaseViewModel
     {
         if (this.SelectedEmployee is null)
             return;
-        Tc_Permit? deleteMe = this.SelectedEmployee.EmpRefList.Rows.FirstOrDefault(perm => permission.EmployeeId == perm.EmployeeId && perm.RefTableType == permission.RefTableType);
-        if (deleteMe is null)
+        Tc_Permit? tableLevelRow = this.SelectedEmployee.EmpRefList.Rows.FirstOrDefault(perm => permission.EmployeeId == perm.EmployeeId && perm.RefTableType == permission.RefTableType);
+        if (tableLevelRow is null)
         {
-            deleteMe = this.SelectedEmployee.EmpRefList.NewRow(true);
-            deleteMe.EmployeeId = permission.EmployeeId;
-            deleteMe.RefTableType = permission.RefTableType;
+            tableLevelRow = this.SelectedEmployee.EmpRefList.NewRow(true);
+            tableLevelRow.EmployeeId = permission.EmployeeId;
+            tableLevelRow.RefTableType = permission.RefTableType;
         }
-        deleteMe.RefDataId = permission.RefDataId;
+        tableLevelRow.RefDataId = permission.RefDataId;
     }
 
     private async Task RollbackTransactionAsync(int transactionId)
