@@ -133,7 +133,7 @@ namespace WelraBex.Modules.Payroll
                         ZipCodeExtension = w3Data.EmployerZip?.Substring(5)
                     }
                 };
-                var employerRecordRevords = new ReRecord
+                var employerRecord = new ReRecord
                 {
                     EmployerName = w3Data.EmployersName,
                     City = w3Data.EmployerCity,
@@ -200,7 +200,7 @@ namespace WelraBex.Modules.Payroll
                         DoStateAndLocal(ref empRecord, ee.Local1Name, ee.Local1WagesTips.GetValueOrDefault(), string.Empty, ee.Local1IncomeTax.GetValueOrDefault(), false);
                         DoStateAndLocal(ref empRecord, ee.Local2Name, ee.Local2WagesTips.GetValueOrDefault(), string.Empty, ee.Local2IncomeTax.GetValueOrDefault(), false);
                         DoStateAndLocal(ref empRecord, ee.Local3Name, ee.Local3WagesTips.GetValueOrDefault(), string.Empty, ee.Local3IncomeTaX.GetValueOrDefault(), false);
-                        employerRecordRevords.EmployeeRwRecords.Add(empRecord);
+                        employerRecord.EmployeeRwRecords.Add(empRecord);
                     }
                 }
                 catch (Exception ex)
@@ -217,36 +217,36 @@ namespace WelraBex.Modules.Payroll
                     return;
                 }
                 // The record count follows the employees actually added.
-                employerRecordRevords.TotalRecord.NumberOfRwRecords = employerRecordRevords.EmployeeRwRecords.Count;
+                employerRecord.TotalRecord.NumberOfRwRecords = employerRecord.EmployeeRwRecords.Count;
                 // Box 1 to 10 totals and third-party sick pay tax are taken from the W3
                 // calculation; the Box 12 totals below are summed from the employee records built
                 // here.
-                employerRecordRevords.TotalRecord.WagesTipsAndOtherCompensation = w3Data.WagesTipsOther;
-                employerRecordRevords.TotalRecord.FederalIncomeTaxWithheld = w3Data.FederalIncomeTax;
-                employerRecordRevords.TotalRecord.SocialSecurityWages = w3Data.SocialSecurityWages;
-                employerRecordRevords.TotalRecord.SocialSecurityTaxWithheld = w3Data.SocialSecurityTax;
-                employerRecordRevords.TotalRecord.MedicareWagesAndTips = w3Data.MedicareWages;
-                employerRecordRevords.TotalRecord.MedicareTaxWithheld = w3Data.MedicareTax;
-                employerRecordRevords.TotalRecord.SocialSecurityTips = w3Data.SocialSecurityTips;
-                employerRecordRevords.TotalRecord.DependentCareBenefits = w3Data.DependentCareBenefits;
-                employerRecordRevords.TotalRecord.DeferredCompensationContributionsToSection401K = employerRecordRevords.EmployeeRwRecords.Sum(sm => sm.DeferredCompensationContributionsToSection401K);
-                employerRecordRevords.TotalRecord.DeferredCompensationContributionsToSection403B = employerRecordRevords.EmployeeRwRecords.Sum(sm => sm.DeferredCompensationContributionsToSection403B);
-                employerRecordRevords.TotalRecord.DeferredCompensationContributionsToSection408K = employerRecordRevords.EmployeeRwRecords.Sum(sm => sm.DeferredCompensationContributionsToSection408K);
-                employerRecordRevords.TotalRecord.DeferredCompensationContributionsToSection457B = employerRecordRevords.EmployeeRwRecords.Sum(sm => sm.DeferredCompensationContributionsToSection457B);
-                employerRecordRevords.TotalRecord.DeferredCompensationContributionsToSection501C = employerRecordRevords.EmployeeRwRecords.Sum(sm => sm.DeferredCompensationContributionsToSection501C);
-                employerRecordRevords.TotalRecord.NonqualifiedPlanSection457DistributionsOrContributions = employerRecordRevords.EmployeeRwRecords.Sum(sm => sm.NonqualifiedPlanSection457DistributionsOrContributions);
-                employerRecordRevords.TotalRecord.EmployerContributionsToHealthSavingsAccount = employerRecordRevords.EmployeeRwRecords.Sum(sm => sm.EmployerContributionsToHealthSavingsAccount);
-                employerRecordRevords.TotalRecord.NonqualifiedPlanNotSection457DistributionsOrContributions = employerRecordRevords.EmployeeRwRecords.Sum(sm => sm.NonqualifiedPlanNotSection457DistributionsOrContributions);
-                employerRecordRevords.TotalRecord.NontaxableCombatPay = employerRecordRevords.EmployeeRwRecords.Sum(sm => sm.NontaxableCombatPay);
-                employerRecordRevords.TotalRecord.CostOfEmployerSponsoredHealthCoverage = employerRecordRevords.EmployeeRwRecords.Sum(sm => sm.CostOfEmployerSponsoredHealthCoverage);
-                employerRecordRevords.TotalRecord.EmployerCostOfPremiumsForGroupTermLifeInsuranceOver50000 = employerRecordRevords.EmployeeRwRecords.Sum(sm => sm.EmployerCostOfPremiumsForGroupTermLifeInsuranceOver50000);
-                employerRecordRevords.TotalRecord.IncomeTaxWithheldByPayerOfThirdPartySickPay = w3Data.IncomeTaxWithheldByThirdPartySickPay;
-                employerRecordRevords.TotalRecord.IncomeFromTheExcerciseOfNonstatutoryStockOptions = employerRecordRevords.EmployeeRwRecords.Sum(sm => sm.IncomeFromTheExcerciseOfNonstatutoryStockOptions);
-                employerRecordRevords.TotalRecord.DeferralsUnderASection409ANonqualifiedDeferredCompensationPlan = employerRecordRevords.EmployeeRwRecords.Sum(sm => sm.DeferralsUnderASection409ANonqualifiedDeferredCompensationPlan);
-                employerRecordRevords.TotalRecord.DesignatedRothContributionsToASection401KPlan = employerRecordRevords.EmployeeRwRecords.Sum(sm => sm.DesignatedRothContributionsToASection401KPlan);
-                employerRecordRevords.TotalRecord.DesignatedRothContributionsUnderASection403BSalaryReductionAgreement = employerRecordRevords.EmployeeRwRecords.Sum(sm => sm.DesignatedRothContributionsUnderASection403BSalaryReductionAgreement);
-                employerRecordRevords.TotalRecord.PermittedBenefitsUnderAQualifiedSmallEmployerHealthReimbursementArrangement = employerRecordRevords.EmployeeRwRecords.Sum(sm => sm.PermittedBenefitsUnderAQualifiedSmallEmployerHealthReimbursementArrangement);
-                electronicW2File.EmployerRecords.Add(employerRecordRevords);
+                employerRecord.TotalRecord.WagesTipsAndOtherCompensation = w3Data.WagesTipsOther;
+                employerRecord.TotalRecord.FederalIncomeTaxWithheld = w3Data.FederalIncomeTax;
+                employerRecord.TotalRecord.SocialSecurityWages = w3Data.SocialSecurityWages;
+                employerRecord.TotalRecord.SocialSecurityTaxWithheld = w3Data.SocialSecurityTax;
+                employerRecord.TotalRecord.MedicareWagesAndTips = w3Data.MedicareWages;
+                employerRecord.TotalRecord.MedicareTaxWithheld = w3Data.MedicareTax;
+                employerRecord.TotalRecord.SocialSecurityTips = w3Data.SocialSecurityTips;
+                employerRecord.TotalRecord.DependentCareBenefits = w3Data.DependentCareBenefits;
+                employerRecord.TotalRecord.DeferredCompensationContributionsToSection401K = employerRecord.EmployeeRwRecords.Sum(sm => sm.DeferredCompensationContributionsToSection401K);
+                employerRecord.TotalRecord.DeferredCompensationContributionsToSection403B = employerRecord.EmployeeRwRecords.Sum(sm => sm.DeferredCompensationContributionsToSection403B);
+                employerRecord.TotalRecord.DeferredCompensationContributionsToSection408K = employerRecord.EmployeeRwRecords.Sum(sm => sm.DeferredCompensationContributionsToSection408K);
+                employerRecord.TotalRecord.DeferredCompensationContributionsToSection457B = employerRecord.EmployeeRwRecords.Sum(sm => sm.DeferredCompensationContributionsToSection457B);
+                employerRecord.TotalRecord.DeferredCompensationContributionsToSection501C = employerRecord.EmployeeRwRecords.Sum(sm => sm.DeferredCompensationContributionsToSection501C);
+                employerRecord.TotalRecord.NonqualifiedPlanSection457DistributionsOrContributions = employerRecord.EmployeeRwRecords.Sum(sm => sm.NonqualifiedPlanSection457DistributionsOrContributions);
+                employerRecord.TotalRecord.EmployerContributionsToHealthSavingsAccount = employerRecord.EmployeeRwRecords.Sum(sm => sm.EmployerContributionsToHealthSavingsAccount);
+                employerRecord.TotalRecord.NonqualifiedPlanNotSection457DistributionsOrContributions = employerRecord.EmployeeRwRecords.Sum(sm => sm.NonqualifiedPlanNotSection457DistributionsOrContributions);
+                employerRecord.TotalRecord.NontaxableCombatPay = employerRecord.EmployeeRwRecords.Sum(sm => sm.NontaxableCombatPay);
+                employerRecord.TotalRecord.CostOfEmployerSponsoredHealthCoverage = employerRecord.EmployeeRwRecords.Sum(sm => sm.CostOfEmployerSponsoredHealthCoverage);
+                employerRecord.TotalRecord.EmployerCostOfPremiumsForGroupTermLifeInsuranceOver50000 = employerRecord.EmployeeRwRecords.Sum(sm => sm.EmployerCostOfPremiumsForGroupTermLifeInsuranceOver50000);
+                employerRecord.TotalRecord.IncomeTaxWithheldByPayerOfThirdPartySickPay = w3Data.IncomeTaxWithheldByThirdPartySickPay;
+                employerRecord.TotalRecord.IncomeFromTheExcerciseOfNonstatutoryStockOptions = employerRecord.EmployeeRwRecords.Sum(sm => sm.IncomeFromTheExcerciseOfNonstatutoryStockOptions);
+                employerRecord.TotalRecord.DeferralsUnderASection409ANonqualifiedDeferredCompensationPlan = employerRecord.EmployeeRwRecords.Sum(sm => sm.DeferralsUnderASection409ANonqualifiedDeferredCompensationPlan);
+                employerRecord.TotalRecord.DesignatedRothContributionsToASection401KPlan = employerRecord.EmployeeRwRecords.Sum(sm => sm.DesignatedRothContributionsToASection401KPlan);
+                employerRecord.TotalRecord.DesignatedRothContributionsUnderASection403BSalaryReductionAgreement = employerRecord.EmployeeRwRecords.Sum(sm => sm.DesignatedRothContributionsUnderASection403BSalaryReductionAgreement);
+                employerRecord.TotalRecord.PermittedBenefitsUnderAQualifiedSmallEmployerHealthReimbursementArrangement = employerRecord.EmployeeRwRecords.Sum(sm => sm.PermittedBenefitsUnderAQualifiedSmallEmployerHealthReimbursementArrangement);
+                electronicW2File.EmployerRecords.Add(employerRecord);
                 // The final record count is the sum across all employer records; only one employer
                 // record is added.
                 electronicW2File.FinalRecord.NumberofRwRecords = electronicW2File.EmployerRecords.Sum(rr => rr.TotalRecord.NumberOfRwRecords);
