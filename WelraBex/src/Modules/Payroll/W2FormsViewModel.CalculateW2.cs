@@ -38,8 +38,8 @@ public partial class W2FormsViewModel : GaltezaBaseViewModel
             var ficaMax = SafeConverters.SafeConvertStringToDecimal(_iniFile?.IniReadValue("GLOBAL", "OASDI FICA Max"));
             // If this value is null, the comparison below (TotEarnings < null) is always false, so
             // no election worker is skipped for low wages.
-            var electionworkerfedwagebase = SafeConverters.SafeConvertStringToDecimal(_iniFile?.IniReadValue("GLOBAL", "Election Worker Federal Min"));
-            var electionworkerficawagebase = SafeConverters.SafeConvertStringToDecimal(_iniFile?.IniReadValue("GLOBAL", "Election Worker Fica Min")) ?? 0;
+            var electionWorkerFedWageBase = SafeConverters.SafeConvertStringToDecimal(_iniFile?.IniReadValue("GLOBAL", "Election Worker Federal Min"));
+            var electionWorkerFicaWageBase = SafeConverters.SafeConvertStringToDecimal(_iniFile?.IniReadValue("GLOBAL", "Election Worker Fica Min")) ?? 0;
 
             // The social security cap further down cannot be applied without a maximum, so the run
             // stops here before any existing statements are touched.
@@ -124,12 +124,12 @@ public partial class W2FormsViewModel : GaltezaBaseViewModel
                 if (w2Employee.ElectionWorkerFlag == true)
                 {
                     //-- Is this election worker being paid less that the fed W2 base amount?  Then no w2
-                    if (w2Wage.TotEarnings < electionworkerfedwagebase)
+                    if (w2Wage.TotEarnings < electionWorkerFedWageBase)
                     {
                         continue;
                     }
 
-                    CreateElectionWorkerW2(w2Wage, w2Employee, listedDeductions, electionworkerficawagebase);
+                    CreateElectionWorkerW2(w2Wage, w2Employee, listedDeductions, electionWorkerFicaWageBase);
                 }
                 else
                 {
