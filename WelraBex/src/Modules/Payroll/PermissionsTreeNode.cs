@@ -123,9 +123,9 @@ namespace WelraBex.Modules.Payroll
                 }
                 // Cascading to children and the parent only happens when the category setting row
                 // exists.
-                var writeToAddNone = SelectedEmployee.EmpRefList.Rows.FirstOrDefault(fd => fd.RefTableType == (Permission.RefTableType + 100)); 
+                var categorySettingRow = SelectedEmployee.EmpRefList.Rows.FirstOrDefault(fd => fd.RefTableType == (Permission.RefTableType + 100)); 
                 
-                if (writeToAddNone != null)
+                if (categorySettingRow != null)
                 {
                     
                     if (Children.Any() && TemplateChildChanged == false)
@@ -139,7 +139,7 @@ namespace WelraBex.Modules.Payroll
                     
                     // Under the "all" setting (1), unchecking a grandchild unchecks its parent
                     // without cascading back down.
-                    if (Parent?.Parent != null && writeToAddNone.RefDataId == 1)
+                    if (Parent?.Parent != null && categorySettingRow.RefDataId == 1)
                     {
                         Parent.TemplateChildChanged = true;
                         Parent.PermissionChecked = false;
