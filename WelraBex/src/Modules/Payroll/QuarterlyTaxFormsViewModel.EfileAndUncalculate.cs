@@ -253,33 +253,33 @@ namespace WelraBex.Modules.Payroll
                     TerminatingBusinessIndicator = "N"
                 };
 
-                foreach (var emp in empsWithEarnings)
+                foreach (var ssnGroup in empsWithEarnings)
                 {
-                    if (empTypeToExcludeList == null || !empTypeToExcludeList.Contains(emp.Key, StringComparer.OrdinalIgnoreCase))
+                    if (empTypeToExcludeList == null || !empTypeToExcludeList.Contains(ssnGroup.Key, StringComparer.OrdinalIgnoreCase))
                     {
                         //we can just keep using wages as there are no separted wages, no auto claim given
-                        decimal wages = emp.Sum(s => s.QTDGrossWages - s.QTDBenefitWages) ?? 0m;
+                        decimal wages = ssnGroup.Sum(s => s.QTDGrossWages - s.QTDBenefitWages) ?? 0m;
                         // Rows are grouped by SSN, so one person with several PRTAX rows gets a
                         // single wage line. The name and EmpNbr come from the first row of the
                         // group, and the wages are summed across all of its rows. For example,
                         // rows of (5000 gross, 1000 benefit) and (2000, 0) report 6000.
-                        var curremp = emp.First();
+                        var firstRow = ssnGroup.First();
                         //find file
-                        var employeeRecord = _employees.Rows.FirstOrDefault(fd => string.Equals(fd.EmpNbr, emp.First().EmpNbr, StringComparison.CurrentCulture));
+                        var employeeRecord = _employees.Rows.FirstOrDefault(fd => string.Equals(fd.EmpNbr, ssnGroup.First().EmpNbr, StringComparison.CurrentCulture));
                         // Each month flag is 1 when GLTransPaidPRs holds a paid payroll for this
                         // EmpNbr in that calendar month, and 0 otherwise. Only the first row's
                         // EmpNbr is looked up, so pay under another EmpNbr that shares the SSN is
                         // not counted.
                         int empmo1 = 0;
-                        var paidMonthRow = paidemplist.Rows.FirstOrDefault(fd => string.Equals(fd.EmpNbr, curremp.EmpNbr, StringComparison.CurrentCulture) && fd.Mon.GetValueOrDefault() == firstmonth);
+                        var paidMonthRow = paidemplist.Rows.FirstOrDefault(fd => string.Equals(fd.EmpNbr, firstRow.EmpNbr, StringComparison.CurrentCulture) && fd.Mon.GetValueOrDefault() == firstmonth);
                         if (paidMonthRow != null)
                             empmo1 = 1;
                         int empmo2 = 0;
-                        paidMonthRow = paidemplist.Rows.FirstOrDefault(fd => string.Equals(fd.EmpNbr, curremp.EmpNbr, StringComparison.CurrentCulture) && fd.Mon.GetValueOrDefault() == secondmonth);
+                        paidMonthRow = paidemplist.Rows.FirstOrDefault(fd => string.Equals(fd.EmpNbr, firstRow.EmpNbr, StringComparison.CurrentCulture) && fd.Mon.GetValueOrDefault() == secondmonth);
                         if (paidMonthRow != null)
                             empmo2 = 1;
                         int empmo3 = 0;
-                        paidMonthRow = paidemplist.Rows.FirstOrDefault(fd => string.Equals(fd.EmpNbr, curremp.EmpNbr, StringComparison.CurrentCulture) && fd.Mon.GetValueOrDefault() == thirdmonth);
+                        paidMonthRow = paidemplist.Rows.FirstOrDefault(fd => string.Equals(fd.EmpNbr, firstRow.EmpNbr, StringComparison.CurrentCulture) && fd.Mon.GetValueOrDefault() == thirdmonth);
                         if (paidMonthRow != null)
                             empmo3 = 1;
 
@@ -292,10 +292,10 @@ namespace WelraBex.Modules.Payroll
                             EmploymentMonth1 = empmo1,
                             EmploymentMonth2 = empmo2,
                             EmploymentMonth3 = empmo3,
-                            SocialSecurityNumber = curremp.SSN.FixSsn(),
-                            EmployeeLastName = curremp.LastName,
-                            EmployeeFirstName = curremp.FirstName,
-                            EmployeeMiddleNameOrInitial = curremp.MI,
+                            SocialSecurityNumber = firstRow.SSN.FixSsn(),
+                            EmployeeLastName = firstRow.LastName,
+                            EmployeeFirstName = firstRow.FirstName,
+                            EmployeeMiddleNameOrInitial = firstRow.MI,
                             WagesTipsAndOtherCompensation = wages
                         };
                         // The seasonal flag comes from the matching employee record. If there is
