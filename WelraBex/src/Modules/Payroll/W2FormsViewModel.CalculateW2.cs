@@ -283,26 +283,26 @@ public partial class W2FormsViewModel : GaltezaBaseViewModel
                     firstRecord.RetirementPlan = codeAmts.Max(sm => sm.RetirementPlan ?? false);
                     firstRecord.ThirdParySickPay = codeAmts.Max(sm => sm.ThirdParySickPay ?? false);
                     firstRecord.StatutoryEmp = codeAmts.Max(sm => sm.StatutoryEmp ?? false);
-                    CodeAmount? topFoundRecord = null;
-                    CodeAmount? bottomFoundRecord = null;
+                    CodeAmount? keptTtEntry = null;
+                    CodeAmount? keptQopEntry = null;
                     // The TT entry is taken out of box 12 and the QOP entry out of box 14, so they
                     // are appended after all the other entries. When several records carry one,
                     // the one from the last record is kept.
                     foreach (var record in codeAmts)
                     {
                         //-- we only care that QOT and TTOC are at the bottom of the box 12.
-                        var foundRecordA = record.Box12.FirstOrDefault(fd => string.Equals(fd.Code, "TT", StringComparison.OrdinalIgnoreCase));
-                        if (foundRecordA != null)
+                        var ttEntry = record.Box12.FirstOrDefault(fd => string.Equals(fd.Code, "TT", StringComparison.OrdinalIgnoreCase));
+                        if (ttEntry != null)
                         {
-                            record.Box12.Remove(foundRecordA);
-                            topFoundRecord = foundRecordA;
+                            record.Box12.Remove(ttEntry);
+                            keptTtEntry = ttEntry;
                         }
 
-                        var foundRecordB = record.Box14.FirstOrDefault(fd => string.Equals(fd.Code, "QOP", StringComparison.OrdinalIgnoreCase));
-                        if (foundRecordB != null)
+                        var qopEntry = record.Box14.FirstOrDefault(fd => string.Equals(fd.Code, "QOP", StringComparison.OrdinalIgnoreCase));
+                        if (qopEntry != null)
                         {
-                            record.Box14.Remove(foundRecordB);
-                            bottomFoundRecord = foundRecordB;
+                            record.Box14.Remove(qopEntry);
+                            keptQopEntry = qopEntry;
                         }
 
                         if (record.ThirdParySickPay == true)
@@ -317,14 +317,14 @@ public partial class W2FormsViewModel : GaltezaBaseViewModel
                     }
 
                     // The TT and QOP entries are each put back when found.
-                    if (topFoundRecord != null)
+                    if (keptTtEntry != null)
                     {
-                        firstRecord.Box12.Add(topFoundRecord);
+                        firstRecord.Box12.Add(keptTtEntry);
                     }
 
-                    if (bottomFoundRecord != null)
+                    if (keptQopEntry != null)
                     {
-                        firstRecord.Box14.Add(bottomFoundRecord);
+                        firstRecord.Box14.Add(keptQopEntry);
                     }
 
                     // Ttoc values come from the first record that has one, which is the
