@@ -916,7 +916,7 @@ public partial class TimeCardPermissionsViewModel : GaltezaBaseViewModel
         var insertedPerm = false;
         foreach (PrFile employee in employeeList.Rows)
         {
-            GaltezaMyListItems lv = new(employee.PrFileId)
+            GaltezaMyListItems employeeEntry = new(employee.PrFileId)
             {
                 DisplayName = employee.FullName,
                 EmployeeNumber = employee.EmpNbr
@@ -925,60 +925,60 @@ public partial class TimeCardPermissionsViewModel : GaltezaBaseViewModel
             Tc_Permit? foundEquipPermission = employeePermission.Rows.FirstOrDefault(eqp => employee.PrFileId == eqp.EmployeeId && eqp.RefTableType == (int)ReferenceTableTypes.EquipmentTableLvl);
             if (foundEquipPermission is not null)
             {
-                lv.Equipment = foundEquipPermission;
+                employeeEntry.Equipment = foundEquipPermission;
             }
             else
             {
-                lv.Equipment = AddPermissionToTable(employee.PrFileId, (int)ReferenceTableTypes.EquipmentTableLvl, 0, employeePermission);
+                employeeEntry.Equipment = AddPermissionToTable(employee.PrFileId, (int)ReferenceTableTypes.EquipmentTableLvl, 0, employeePermission);
                 insertedPerm = true;
             }
             Tc_Permit? foundInvenPermission = employeePermission.Rows.FirstOrDefault(invP => employee.PrFileId == invP.EmployeeId && invP.RefTableType == (int)ReferenceTableTypes.InventoryTableLvl);
             if (foundInvenPermission is not null)
             {
-                lv.Inventory = foundInvenPermission;
+                employeeEntry.Inventory = foundInvenPermission;
             }
             else
             {
-                lv.Inventory = AddPermissionToTable(employee.PrFileId, (int)ReferenceTableTypes.InventoryTableLvl, 0, employeePermission);
+                employeeEntry.Inventory = AddPermissionToTable(employee.PrFileId, (int)ReferenceTableTypes.InventoryTableLvl, 0, employeePermission);
                 insertedPerm = true;
             }
             Tc_Permit? foundPayPermission = employeePermission.Rows.FirstOrDefault(payP => employee.PrFileId == payP.EmployeeId && payP.RefTableType == (int)ReferenceTableTypes.PayTypesTableLvl);
             if (foundPayPermission is not null)
             {
-                lv.PayTypes = foundPayPermission;
+                employeeEntry.PayTypes = foundPayPermission;
             }
             else
             {
-                lv.PayTypes = AddPermissionToTable(employee.PrFileId, (int)ReferenceTableTypes.PayTypesTableLvl, 0, employeePermission);
+                employeeEntry.PayTypes = AddPermissionToTable(employee.PrFileId, (int)ReferenceTableTypes.PayTypesTableLvl, 0, employeePermission);
                 insertedPerm = true;
             }
             Tc_Permit? foundTemplatePermission = employeePermission.Rows.FirstOrDefault(templateP => employee.PrFileId == templateP.EmployeeId && templateP.RefTableType == (int)ReferenceTableTypes.TemplatesTableLvl);
             if (foundTemplatePermission is not null)
             {
-                lv.Templates = foundTemplatePermission;
+                employeeEntry.Templates = foundTemplatePermission;
             }
             else
             {
-                lv.Templates = AddPermissionToTable(employee.PrFileId, (int)ReferenceTableTypes.TemplatesTableLvl, 0, employeePermission);
+                employeeEntry.Templates = AddPermissionToTable(employee.PrFileId, (int)ReferenceTableTypes.TemplatesTableLvl, 0, employeePermission);
                 insertedPerm = true;
             }
 
             try
             {
-                this.WahooTableConfiguration(lv.EmpRefList);
-                lv.EmpRefList.UserId = employeePermission.UserId;
-                lv.EmpRefList.SuppressChangeNotificationsForRowsCollection = true;
+                this.WahooTableConfiguration(employeeEntry.EmpRefList);
+                employeeEntry.EmpRefList.UserId = employeePermission.UserId;
+                employeeEntry.EmpRefList.SuppressChangeNotificationsForRowsCollection = true;
                 // RefTableType -1 matches no rows, so this only sets up an empty per-employee
                 // table; the four table level rows are then added to it.
-                await lv.EmpRefList.PrepareReadAsync($"Select * from Tc_Permit where employeeId = {employee.PrFileId} and RefTableType = -1", "Tc_Permit", 0);
-                lv.EmpRefList.SuppressChangeNotificationsForRowsCollection = false;
+                await employeeEntry.EmpRefList.PrepareReadAsync($"Select * from Tc_Permit where employeeId = {employee.PrFileId} and RefTableType = -1", "Tc_Permit", 0);
+                employeeEntry.EmpRefList.SuppressChangeNotificationsForRowsCollection = false;
                 // The same row objects also live in employeePermission, so both tables reference
                 // them.
-                lv.EmpRefList.Rows.Add(lv.Templates);
-                lv.EmpRefList.Rows.Add(lv.Inventory);
-                lv.EmpRefList.Rows.Add(lv.PayTypes);
-                lv.EmpRefList.Rows.Add(lv.Equipment);
-                this.GaltezaEmpList.Add(lv);
+                employeeEntry.EmpRefList.Rows.Add(employeeEntry.Templates);
+                employeeEntry.EmpRefList.Rows.Add(employeeEntry.Inventory);
+                employeeEntry.EmpRefList.Rows.Add(employeeEntry.PayTypes);
+                employeeEntry.EmpRefList.Rows.Add(employeeEntry.Equipment);
+                this.GaltezaEmpList.Add(employeeEntry);
             }
             catch (Exception ex)
             {
