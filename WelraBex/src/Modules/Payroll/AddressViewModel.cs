@@ -79,11 +79,11 @@ public partial class AddressViewModel : CogMaintBaseViewModel<Address>
 
             DataGridBeginUpdate();
 
-            Address? newarow = AddressTable.NewRow(true);
+            Address? newAddress = AddressTable.NewRow(true);
 
             // NewRow may hand back a row that is not new. In that case the add stops, leaving
             // IsAdding and CurrentItem untouched.
-            if (!newarow.IsNewRecord())
+            if (!newAddress.IsNewRecord())
             {
                 return;
             }
@@ -92,12 +92,12 @@ public partial class AddressViewModel : CogMaintBaseViewModel<Address>
 
             IsAdding = true;
 
-            newarow.Category = Category;
+            newAddress.Category = Category;
 
             // Marking the fresh row as updated makes it count as having pending changes.
-            newarow.WahooModified = WahooRecordStatus.Updated;
+            newAddress.WahooModified = WahooRecordStatus.Updated;
 
-            CurrentItem = newarow;
+            CurrentItem = newAddress;
         }
         catch (Exception oErr)
         {
