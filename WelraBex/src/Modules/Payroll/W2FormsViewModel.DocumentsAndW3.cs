@@ -239,24 +239,24 @@ public partial class W2FormsViewModel : GaltezaBaseViewModel
 
         // Distinct state codes are gathered from all three state slots; a code used in more than
         // one slot appears more than once after the merge.
-        List<CodeAmount> stLst = calculatedW2DataList.GroupBy(gr => gr.State1Code).Select(sl =>
+        List<CodeAmount> stateCodes = calculatedW2DataList.GroupBy(gr => gr.State1Code).Select(sl =>
                 new CodeAmount(sl.First().State1Code, 0.0M, 0.0M, sl.First().EmployeerStateID1 ?? string.Empty))
             .ToList();
-        stLst.AddRange(calculatedW2DataList.GroupBy(gr => gr.State2Code).Select(sl =>
+        stateCodes.AddRange(calculatedW2DataList.GroupBy(gr => gr.State2Code).Select(sl =>
             new CodeAmount(sl.First().State2Code, 0.0M, 0.0M, sl.First().EmployeerStateID2 ?? string.Empty)).ToList());
-        stLst.AddRange(calculatedW2DataList.GroupBy(gr => gr.State3Code).Select(sl =>
+        stateCodes.AddRange(calculatedW2DataList.GroupBy(gr => gr.State3Code).Select(sl =>
             new CodeAmount(sl.First().State3Code, 0.0M, 0.0M, sl.First().EmployeerStateID3 ?? string.Empty)).ToList());
 
         //remove empty
-        stLst.RemoveAll(rm => string.IsNullOrEmpty(rm.Code));
+        stateCodes.RemoveAll(rm => string.IsNullOrEmpty(rm.Code));
 
-        if (stLst.Count > 0)
+        if (stateCodes.Count > 0)
         {
             //single state with state code entered.
-            if (stLst.Count == 1)
+            if (stateCodes.Count == 1)
             {
-                w3Rec.StateCode = stLst[0].Code;
-                w3Rec.EmployersStateId = stLst[0].CodeValue;
+                w3Rec.StateCode = stateCodes[0].Code;
+                w3Rec.EmployersStateId = stateCodes[0].CodeValue;
             }
             else
             {
