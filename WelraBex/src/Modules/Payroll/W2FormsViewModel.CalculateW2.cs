@@ -147,9 +147,9 @@ public partial class W2FormsViewModel : GaltezaBaseViewModel
             //-- Create Third Party Sick Pay W2 records if we are including those
             if (CreateThirdPartyPayW2)
             {
-                foreach (var tppEmployee in _taxData.ThirdPartyPayTable.Rows.Select(sl => sl.EmpNbr).Distinct())
+                foreach (var tppEmpNbr in _taxData.ThirdPartyPayTable.Rows.Select(sl => sl.EmpNbr).Distinct())
                 {
-                    var emplookup = Employees.Rows.FirstOrDefault(emp => emp.EmpNbr.Equals(tppEmployee, StringComparison.OrdinalIgnoreCase));
+                    var emplookup = Employees.Rows.FirstOrDefault(emp => emp.EmpNbr.Equals(tppEmpNbr, StringComparison.OrdinalIgnoreCase));
                     if (emplookup == null)
                     {
                         continue;
@@ -165,7 +165,7 @@ public partial class W2FormsViewModel : GaltezaBaseViewModel
                     w2Record.EmpNbr = emplookup.EmpNbr;
                     w2Record.ThirdParySickPay = true;
                     w2Record.Employee = emplookup;
-                    var createdW2Pays = _taxData.ThirdPartyPayTable.Rows.Where(tpp => tpp.EmpNbr.Equals(tppEmployee, StringComparison.OrdinalIgnoreCase)).ToList();
+                    var createdW2Pays = _taxData.ThirdPartyPayTable.Rows.Where(tpp => tpp.EmpNbr.Equals(tppEmpNbr, StringComparison.OrdinalIgnoreCase)).ToList();
                     var subTotal = createdW2Pays.Sum(sm => sm.PayAmount);
                     // Only rows marked FICA exempt are left out; a null flag counts as not exempt,
                     // as in the quarterly calculation, so that pay counts toward social security
