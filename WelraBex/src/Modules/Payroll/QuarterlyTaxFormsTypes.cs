@@ -82,12 +82,12 @@ public partial class QuarterlyTaxFormsViewModel
     /// <summary>
     /// The deduction code of the social security (FICA) withholding deduction type.
     /// </summary>
-    private string? _qtrFicaDeduction =>
+    private string? FicaDedCode =>
         _deductionTypes.Rows.FirstOrDefault(fd => fd.CalcType == DeductionTypes.Ss)?.DedCode;
 
     /// <summary>
     /// The deduction code of the Medicare withholding deduction type.
     /// </summary>
-    private string? _qtrMedDeduction =>
+    private string? MedicareDedCode =>
         _deductionTypes.Rows.FirstOrDefault(fd => fd.CalcType == DeductionTypes.Med)?.DedCode;
 }

@@ -63,7 +63,7 @@ public partial class QuarterlyTaxFormsViewModel : GaltezaBaseViewModel
                 // Without a FICA deduction on the employee the withholding is not checked against
                 // the rate and is not subtracted from the net amount. A nonzero amount only raises
                 // a warning.
-                if (emp.PrDedsList?.Rows.FirstOrDefault(f => f.Deduction.IsEquivalentTo(_qtrFicaDeduction)) is null)
+                if (emp.PrDedsList?.Rows.FirstOrDefault(f => f.Deduction.IsEquivalentTo(FicaDedCode)) is null)
                 {
                     if (trdpay.FICAWH.GetValueOrDefault() != decimal.Zero)
                     {
@@ -82,7 +82,7 @@ public partial class QuarterlyTaxFormsViewModel : GaltezaBaseViewModel
                     }
                 }
 
-                if (emp.PrDedsList?.Rows.FirstOrDefault(f => f.Deduction.IsEquivalentTo(_qtrMedDeduction)) is null)
+                if (emp.PrDedsList?.Rows.FirstOrDefault(f => f.Deduction.IsEquivalentTo(MedicareDedCode)) is null)
                 {
                     if (trdpay.MedWH.GetValueOrDefault() != decimal.Zero)
                     {
