@@ -183,7 +183,7 @@ public partial class EmployeeEventsViewModel : GaltezaBaseViewModel
             this.DisplayEmpEvents.SuppressChangeNotifications = true;
             this.DisplayEmpEvents.Clear();
 
-            foreach (var e in _eventsTable.Rows)
+            foreach (var employee in _eventsTable.Rows)
             {
                 DateTime theDateBegin;
                 DateTime theDateEnd;
@@ -191,26 +191,26 @@ public partial class EmployeeEventsViewModel : GaltezaBaseViewModel
                 // Anniversaries recur yearly, so the chosen range is moved into the hire year and
                 // compared against the hire date itself, ignoring the range's own years. A missing
                 // hire date becomes year 1 through GetValueOrDefault.
-                theDateBegin = DayInYear(e.DateOfHire.GetValueOrDefault().Year, BeginDate.GetValueOrDefault());
-                theDateEnd = DayInYear(e.DateOfHire.GetValueOrDefault().Year, EndingDate.GetValueOrDefault());
+                theDateBegin = DayInYear(employee.DateOfHire.GetValueOrDefault().Year, BeginDate.GetValueOrDefault());
+                theDateEnd = DayInYear(employee.DateOfHire.GetValueOrDefault().Year, EndingDate.GetValueOrDefault());
                 if (AnniversaryDate)
                 {
                     // When projecting reverses the order (range Dec 15 to Jan 15 becomes Dec 15
                     // and Jan 15 of the hire year), the range wraps the new year, so a date
                     // matches if it is on or after the begin or on or before the end.
                     if (theDateBegin <= theDateEnd
-                            ? e.DateOfHire >= theDateBegin && e.DateOfHire <= theDateEnd
-                            : e.DateOfHire >= theDateBegin || e.DateOfHire <= theDateEnd)
+                            ? employee.DateOfHire >= theDateBegin && employee.DateOfHire <= theDateEnd
+                            : employee.DateOfHire >= theDateBegin || employee.DateOfHire <= theDateEnd)
                     {
                         this.DisplayEmpEvents.Add(new DisplayEvents
                         {
                             EventName = "Anniversary Date",
-                            FirstName = e.FirstName,
-                            LastName = e.LastName,
-                            Type = e.Type,
-                            EmpNbr = e.EmpNbr,
-                            EventDate = e.DateOfHire,
-                            ActiveStatus = e.ActiveStatus
+                            FirstName = employee.FirstName,
+                            LastName = employee.LastName,
+                            Type = employee.Type,
+                            EmpNbr = employee.EmpNbr,
+                            EventDate = employee.DateOfHire,
+                            ActiveStatus = employee.ActiveStatus
                         });
                     }
                 }
@@ -220,84 +220,84 @@ public partial class EmployeeEventsViewModel : GaltezaBaseViewModel
                     // Unlike anniversaries and birthdays, this and the remaining event dates are
                     // one-time dates compared against the full begin and end dates. A null date
                     // compares false with lifted operators, so it is never listed.
-                    if (e.LongevityDate >= BeginDate && e.LongevityDate <= EndingDate)
+                    if (employee.LongevityDate >= BeginDate && employee.LongevityDate <= EndingDate)
                         this.DisplayEmpEvents.Add(new DisplayEvents
                         {
                             EventName = "Longevity Date",
-                            FirstName = e.FirstName,
-                            LastName = e.LastName,
-                            Type = e.Type,
-                            EventDate = e.LongevityDate,
-                            EmpNbr = e.EmpNbr,
-                            ActiveStatus = e.ActiveStatus
+                            FirstName = employee.FirstName,
+                            LastName = employee.LastName,
+                            Type = employee.Type,
+                            EventDate = employee.LongevityDate,
+                            EmpNbr = employee.EmpNbr,
+                            ActiveStatus = employee.ActiveStatus
                         });
                 }
 
                 if (NextRaiseDate)
                 {
-                    if (e.EventNextRaiseDate >= BeginDate && e.EventNextRaiseDate <= EndingDate)
+                    if (employee.EventNextRaiseDate >= BeginDate && employee.EventNextRaiseDate <= EndingDate)
                         this.DisplayEmpEvents.Add(new DisplayEvents
                         {
                             EventName = "Next Raise",
-                            FirstName = e.FirstName,
-                            LastName = e.LastName,
-                            Type = e.Type,
-                            EventDate = e.EventNextRaiseDate,
-                            EmpNbr = e.EmpNbr,
-                            ActiveStatus = e.ActiveStatus
+                            FirstName = employee.FirstName,
+                            LastName = employee.LastName,
+                            Type = employee.Type,
+                            EventDate = employee.EventNextRaiseDate,
+                            EmpNbr = employee.EmpNbr,
+                            ActiveStatus = employee.ActiveStatus
                         });
                 }
 
                 if (PhysicalExpDate)
                 {
-                    if (e.PhyExpDate >= BeginDate && e.PhyExpDate <= EndingDate)
+                    if (employee.PhyExpDate >= BeginDate && employee.PhyExpDate <= EndingDate)
                         this.DisplayEmpEvents.Add(new DisplayEvents
                         {
                             EventName = "Physical Expiration",
-                            FirstName = e.FirstName,
-                            LastName = e.LastName,
-                            Type = e.Type,
-                            EventDate = e.PhyExpDate,
-                            EmpNbr = e.EmpNbr,
-                            ActiveStatus = e.ActiveStatus
+                            FirstName = employee.FirstName,
+                            LastName = employee.LastName,
+                            Type = employee.Type,
+                            EventDate = employee.PhyExpDate,
+                            EmpNbr = employee.EmpNbr,
+                            ActiveStatus = employee.ActiveStatus
                         });
                 }
 
                 if (UpcomingPhysicalDate)
                 {
-                    if (e.EventUpcomingPhysicalDate >= BeginDate && e.EventUpcomingPhysicalDate <= EndingDate)
+                    if (employee.EventUpcomingPhysicalDate >= BeginDate && employee.EventUpcomingPhysicalDate <= EndingDate)
                         this.DisplayEmpEvents.Add(new DisplayEvents
                         {
                             EventName = "Upcoming Physical",
-                            FirstName = e.FirstName,
-                            LastName = e.LastName,
-                            Type = e.Type,
-                            EventDate = e.EventUpcomingPhysicalDate,
-                            EmpNbr = e.EmpNbr,
-                            ActiveStatus = e.ActiveStatus
+                            FirstName = employee.FirstName,
+                            LastName = employee.LastName,
+                            Type = employee.Type,
+                            EventDate = employee.EventUpcomingPhysicalDate,
+                            EmpNbr = employee.EmpNbr,
+                            ActiveStatus = employee.ActiveStatus
                         });
                 }
 
                 if (UpcomingRetirementDate)
                 {
-                    if (e.EventUpcomingRetirementDate >= BeginDate && e.EventUpcomingRetirementDate <= EndingDate)
+                    if (employee.EventUpcomingRetirementDate >= BeginDate && employee.EventUpcomingRetirementDate <= EndingDate)
                         this.DisplayEmpEvents.Add(new DisplayEvents
                         {
                             EventName = "Upcoming Retirement",
-                            FirstName = e.FirstName,
-                            LastName = e.LastName,
-                            Type = e.Type,
-                            EventDate = e.EventUpcomingRetirementDate,
-                            EmpNbr = e.EmpNbr,
-                            ActiveStatus = e.ActiveStatus
+                            FirstName = employee.FirstName,
+                            LastName = employee.LastName,
+                            Type = employee.Type,
+                            EventDate = employee.EventUpcomingRetirementDate,
+                            EmpNbr = employee.EmpNbr,
+                            ActiveStatus = employee.ActiveStatus
                         });
                 }
 
                 // Birthdays get the same year projection as anniversaries, recomputed here because
                 // the birth year differs from the hire year. This must stay before the BirthDate
                 // check, which reads these two locals.
-                theDateBegin = DayInYear(e.DateOfBirth.GetValueOrDefault().Year, BeginDate.GetValueOrDefault());
-                theDateEnd = DayInYear(e.DateOfBirth.GetValueOrDefault().Year, EndingDate.GetValueOrDefault());
+                theDateBegin = DayInYear(employee.DateOfBirth.GetValueOrDefault().Year, BeginDate.GetValueOrDefault());
+                theDateEnd = DayInYear(employee.DateOfBirth.GetValueOrDefault().Year, EndingDate.GetValueOrDefault());
 
                 if (BirthDate)
                 {
@@ -305,184 +305,184 @@ public partial class EmployeeEventsViewModel : GaltezaBaseViewModel
                     // 10 with birth Jan 3 1990 gives begin Dec 20 1990 and end Jan 10 1990, so the
                     // OR branch matches Jan 3.
                     if (theDateBegin <= theDateEnd
-                            ? e.DateOfBirth >= theDateBegin && e.DateOfBirth <= theDateEnd
-                            : e.DateOfBirth >= theDateBegin || e.DateOfBirth <= theDateEnd)
+                            ? employee.DateOfBirth >= theDateBegin && employee.DateOfBirth <= theDateEnd
+                            : employee.DateOfBirth >= theDateBegin || employee.DateOfBirth <= theDateEnd)
                     {
                         this.DisplayEmpEvents.Add(new DisplayEvents
                         {
                             EventName = "Birth Date",
-                            FirstName = e.FirstName,
-                            LastName = e.LastName,
-                            Type = e.Type,
-                            EventDate = e.DateOfBirth,
-                            EmpNbr = e.EmpNbr,
-                            ActiveStatus = e.ActiveStatus
+                            FirstName = employee.FirstName,
+                            LastName = employee.LastName,
+                            Type = employee.Type,
+                            EventDate = employee.DateOfBirth,
+                            EmpNbr = employee.EmpNbr,
+                            ActiveStatus = employee.ActiveStatus
                         });
                     }
                 }
 
                 if (PerformanceReviewDate)
                 {
-                    if (e.EventPerformanceReviewDate >= BeginDate && e.EventPerformanceReviewDate <= EndingDate)
+                    if (employee.EventPerformanceReviewDate >= BeginDate && employee.EventPerformanceReviewDate <= EndingDate)
                         this.DisplayEmpEvents.Add(new DisplayEvents
                         {
                             EventName = "Performance Review",
-                            FirstName = e.FirstName,
-                            LastName = e.LastName,
-                            Type = e.Type,
-                            EventDate = e.EventPerformanceReviewDate,
-                            EmpNbr = e.EmpNbr,
-                            ActiveStatus = e.ActiveStatus
+                            FirstName = employee.FirstName,
+                            LastName = employee.LastName,
+                            Type = employee.Type,
+                            EventDate = employee.EventPerformanceReviewDate,
+                            EmpNbr = employee.EmpNbr,
+                            ActiveStatus = employee.ActiveStatus
                         });
                 }
 
                 if (InsuranceRenewalDate)
                 {
-                    if (e.EventInsuranceRenewalDate >= BeginDate && e.EventInsuranceRenewalDate <= EndingDate)
+                    if (employee.EventInsuranceRenewalDate >= BeginDate && employee.EventInsuranceRenewalDate <= EndingDate)
                         this.DisplayEmpEvents.Add(new DisplayEvents
                         {
                             EventName = "Insurance Renewal",
-                            FirstName = e.FirstName,
-                            LastName = e.LastName,
-                            Type = e.Type,
-                            EventDate = e.EventInsuranceRenewalDate,
-                            EmpNbr = e.EmpNbr,
-                            ActiveStatus = e.ActiveStatus
+                            FirstName = employee.FirstName,
+                            LastName = employee.LastName,
+                            Type = employee.Type,
+                            EventDate = employee.EventInsuranceRenewalDate,
+                            EmpNbr = employee.EmpNbr,
+                            ActiveStatus = employee.ActiveStatus
                         });
                 }
 
                 if (ProbationEndingDate)
                 {
-                    if (e.EventProbationEndingDate >= BeginDate && e.EventProbationEndingDate <= EndingDate)
+                    if (employee.EventProbationEndingDate >= BeginDate && employee.EventProbationEndingDate <= EndingDate)
                         this.DisplayEmpEvents.Add(new DisplayEvents
                         {
                             EventName = "Probation Ending",
-                            FirstName = e.FirstName,
-                            LastName = e.LastName,
-                            Type = e.Type,
-                            EventDate = e.EventProbationEndingDate,
-                            EmpNbr = e.EmpNbr,
-                            ActiveStatus = e.ActiveStatus
+                            FirstName = employee.FirstName,
+                            LastName = employee.LastName,
+                            Type = employee.Type,
+                            EventDate = employee.EventProbationEndingDate,
+                            EmpNbr = employee.EmpNbr,
+                            ActiveStatus = employee.ActiveStatus
                         });
                 }
 
                 if (LicenseExpDate)
                 {
-                    if (e.LicExpDate >= BeginDate && e.LicExpDate <= EndingDate)
+                    if (employee.LicExpDate >= BeginDate && employee.LicExpDate <= EndingDate)
                         this.DisplayEmpEvents.Add(new DisplayEvents
                         {
                             EventName = "License Expiration",
-                            FirstName = e.FirstName,
-                            LastName = e.LastName,
-                            Type = e.Type,
-                            EventDate = e.LicExpDate,
-                            EmpNbr = e.EmpNbr,
-                            ActiveStatus = e.ActiveStatus
+                            FirstName = employee.FirstName,
+                            LastName = employee.LastName,
+                            Type = employee.Type,
+                            EventDate = employee.LicExpDate,
+                            EmpNbr = employee.EmpNbr,
+                            ActiveStatus = employee.ActiveStatus
                         });
                 }
 
                 if (LicenseRenewalDate)
                 {
-                    if (e.EventLicenseRenewalDate >= BeginDate && e.EventLicenseRenewalDate <= EndingDate)
+                    if (employee.EventLicenseRenewalDate >= BeginDate && employee.EventLicenseRenewalDate <= EndingDate)
                         this.DisplayEmpEvents.Add(new DisplayEvents
                         {
                             EventName = "License Renewal",
-                            FirstName = e.FirstName,
-                            LastName = e.LastName,
-                            Type = e.Type,
-                            EventDate = e.EventLicenseRenewalDate,
-                            EmpNbr = e.EmpNbr,
-                            ActiveStatus = e.ActiveStatus
+                            FirstName = employee.FirstName,
+                            LastName = employee.LastName,
+                            Type = employee.Type,
+                            EventDate = employee.EventLicenseRenewalDate,
+                            EmpNbr = employee.EmpNbr,
+                            ActiveStatus = employee.ActiveStatus
                         });
                 }
 
                 if (PromotionEligibleDate)
                 {
-                    if (e.EventPromotionEligableDate >= BeginDate && e.EventPromotionEligableDate <= EndingDate)
+                    if (employee.EventPromotionEligableDate >= BeginDate && employee.EventPromotionEligableDate <= EndingDate)
                         this.DisplayEmpEvents.Add(new DisplayEvents
                         {
                             EventName = "Promotion Eligible",
-                            FirstName = e.FirstName,
-                            LastName = e.LastName,
-                            Type = e.Type,
-                            EventDate = e.EventPromotionEligableDate,
-                            EmpNbr = e.EmpNbr,
-                            ActiveStatus = e.ActiveStatus
+                            FirstName = employee.FirstName,
+                            LastName = employee.LastName,
+                            Type = employee.Type,
+                            EventDate = employee.EventPromotionEligableDate,
+                            EmpNbr = employee.EmpNbr,
+                            ActiveStatus = employee.ActiveStatus
                         });
                 }
 
                 if (MiscNoteDate1)
                 {
-                    if (e.EventMiscNoteDate >= BeginDate && e.EventMiscNoteDate <= EndingDate)
+                    if (employee.EventMiscNoteDate >= BeginDate && employee.EventMiscNoteDate <= EndingDate)
                         this.DisplayEmpEvents.Add(new DisplayEvents
                         {
-                            EventName = "M1 - " + (e.EventMiscNote ?? "Missing"),
-                            FirstName = e.FirstName,
-                            LastName = e.LastName,
-                            Type = e.Type,
-                            EventDate = e.EventMiscNoteDate,
-                            EmpNbr = e.EmpNbr,
-                            ActiveStatus = e.ActiveStatus
+                            EventName = "M1 - " + (employee.EventMiscNote ?? "Missing"),
+                            FirstName = employee.FirstName,
+                            LastName = employee.LastName,
+                            Type = employee.Type,
+                            EventDate = employee.EventMiscNoteDate,
+                            EmpNbr = employee.EmpNbr,
+                            ActiveStatus = employee.ActiveStatus
                         });
                 }
 
                 if (MiscNoteDate2)
                 {
-                    if (e.EventMiscNote2Date >= BeginDate && e.EventMiscNote2Date <= EndingDate)
+                    if (employee.EventMiscNote2Date >= BeginDate && employee.EventMiscNote2Date <= EndingDate)
                         this.DisplayEmpEvents.Add(new DisplayEvents
                         {
-                            EventName = "M2 - " + (e.EventMiscNote2?.Trim() ?? "Missing"),
-                            FirstName = e.FirstName,
-                            LastName = e.LastName,
-                            Type = e.Type,
-                            EventDate = e.EventMiscNote2Date,
-                            EmpNbr = e.EmpNbr,
-                            ActiveStatus = e.ActiveStatus
+                            EventName = "M2 - " + (employee.EventMiscNote2?.Trim() ?? "Missing"),
+                            FirstName = employee.FirstName,
+                            LastName = employee.LastName,
+                            Type = employee.Type,
+                            EventDate = employee.EventMiscNote2Date,
+                            EmpNbr = employee.EmpNbr,
+                            ActiveStatus = employee.ActiveStatus
                         });
                 }
 
                 if (MiscNoteDate3)
                 {
-                    if (e.EventMiscNote3Date >= BeginDate && e.EventMiscNote3Date <= EndingDate)
+                    if (employee.EventMiscNote3Date >= BeginDate && employee.EventMiscNote3Date <= EndingDate)
                         this.DisplayEmpEvents.Add(new DisplayEvents
                         {
-                            EventName = "M3 - " + (e.EventMiscNote3?.Trim() ?? "Missing"),
-                            FirstName = e.FirstName,
-                            LastName = e.LastName,
-                            Type = e.Type,
-                            EventDate = e.EventMiscNote3Date,
-                            EmpNbr = e.EmpNbr,
-                            ActiveStatus = e.ActiveStatus
+                            EventName = "M3 - " + (employee.EventMiscNote3?.Trim() ?? "Missing"),
+                            FirstName = employee.FirstName,
+                            LastName = employee.LastName,
+                            Type = employee.Type,
+                            EventDate = employee.EventMiscNote3Date,
+                            EmpNbr = employee.EmpNbr,
+                            ActiveStatus = employee.ActiveStatus
                         });
                 }
 
                 if (MiscNoteDate4)
                 {
-                    if (e.EventMiscNote4Date >= BeginDate && e.EventMiscNote4Date <= EndingDate)
+                    if (employee.EventMiscNote4Date >= BeginDate && employee.EventMiscNote4Date <= EndingDate)
                         this.DisplayEmpEvents.Add(new DisplayEvents
                         {
-                            EventName = "M4 - " + (e.EventMiscNote4?.Trim() ?? "Missing"),
-                            FirstName = e.FirstName,
-                            LastName = e.LastName,
-                            Type = e.Type,
-                            EventDate = e.EventMiscNote4Date,
-                            EmpNbr = e.EmpNbr,
-                            ActiveStatus = e.ActiveStatus
+                            EventName = "M4 - " + (employee.EventMiscNote4?.Trim() ?? "Missing"),
+                            FirstName = employee.FirstName,
+                            LastName = employee.LastName,
+                            Type = employee.Type,
+                            EventDate = employee.EventMiscNote4Date,
+                            EmpNbr = employee.EmpNbr,
+                            ActiveStatus = employee.ActiveStatus
                         });
                 }
 
                 if (MiscNoteDate5)
                 {
-                    if (e.EventMiscNote5Date >= BeginDate && e.EventMiscNote5Date <= EndingDate)
+                    if (employee.EventMiscNote5Date >= BeginDate && employee.EventMiscNote5Date <= EndingDate)
                         this.DisplayEmpEvents.Add(new DisplayEvents
                         {
-                            EventName = "M5 - " + (e.EventMiscNote5?.Trim() ?? "Missing"),
-                            FirstName = e.FirstName,
-                            LastName = e.LastName,
-                            Type = e.Type,
-                            EventDate = e.EventMiscNote5Date,
-                            EmpNbr = e.EmpNbr,
-                            ActiveStatus = e.ActiveStatus
+                            EventName = "M5 - " + (employee.EventMiscNote5?.Trim() ?? "Missing"),
+                            FirstName = employee.FirstName,
+                            LastName = employee.LastName,
+                            Type = employee.Type,
+                            EventDate = employee.EventMiscNote5Date,
+                            EmpNbr = employee.EmpNbr,
+                            ActiveStatus = employee.ActiveStatus
                         });
                 }
             }
