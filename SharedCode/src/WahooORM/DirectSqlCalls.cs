@@ -61,7 +61,7 @@ namespace WahooORM
             }
         }
 
-        private void _sqlCmd_StatementCompleted(object sender, StatementCompletedEventArgs e) => RowCount = e.RecordCount;
+        private void SqlCmd_StatementCompleted(object sender, StatementCompletedEventArgs e) => RowCount = e.RecordCount;
 
         public async Task TransactionAction(TransactionActionEnum action)
         {
@@ -100,7 +100,7 @@ namespace WahooORM
                 await using (SqlCmd = new SqlCommand(sqlString, SqlConnect, Sqltransaction))
                 {
                     SqlCmd.CommandTimeout = SqlCommandTimeout;
-                    SqlCmd.StatementCompleted += _sqlCmd_StatementCompleted;
+                    SqlCmd.StatementCompleted += SqlCmd_StatementCompleted;
                     if (useScaler)
                     {
                         sqlResults.Data = await SqlCmd.ExecuteScalarAsync().ConfigureAwait(false);
@@ -110,7 +110,7 @@ namespace WahooORM
                         sqlResults.Data = await SqlCmd.ExecuteNonQueryAsync().ConfigureAwait(false);
                     }
 
-                    SqlCmd.StatementCompleted -= _sqlCmd_StatementCompleted;
+                    SqlCmd.StatementCompleted -= SqlCmd_StatementCompleted;
                     if (Sqltransaction is null)
                     {
                         CloseConnections();
