@@ -106,11 +106,11 @@ public partial class BnkTypes : WahooRecord
     /// </summary>
     public bool IsHoursBnkType => CalcType == 5;
 
-    public string Defaultparam1 => GetConversionString(1);
-    public string Defaultparam2 => GetConversionString(2);
-    public string Defaultparam3 => GetConversionString(3);
-    public string Defaultparam4 => GetConversionString(4);
-    public string Defaultparam5 => GetConversionString(5);
+    public string Defaultparam1 => DefaultValuePrompt(1);
+    public string Defaultparam2 => DefaultValuePrompt(2);
+    public string Defaultparam3 => DefaultValuePrompt(3);
+    public string Defaultparam4 => DefaultValuePrompt(4);
+    public string Defaultparam5 => DefaultValuePrompt(5);
 
     /// <summary>
     /// WahooIgnore keeps this selection list out of the stored columns; it holds screen state only.
@@ -127,7 +127,7 @@ public partial class BnkTypes : WahooRecord
 
     public virtual void CalcTypeChanged(int? value) { }
 
-    private string GetConversionString(int paramIndex)
+    private string DefaultValuePrompt(int paramIndex)
     {
         string title = paramIndex switch
         {
