@@ -135,9 +135,9 @@ namespace Galteza.Data.Tables
         {
             TCTemplates clone = new TCTemplates();
             clone.IsCloned = true;
-            foreach (TCTemplates ct in this.Children)
+            foreach (TCTemplates child in this.Children)
             {
-                clone.Children.Add((TCTemplates)ct.Clone());
+                clone.Children.Add((TCTemplates)child.Clone());
             }
             return clone;
         }
@@ -167,9 +167,9 @@ namespace Galteza.Data.Tables
 
         public void UpdateChildren()
         {
-            foreach (TCTemplates ct in this.Children)
+            foreach (TCTemplates child in this.Children)
             {
-                ct.Status = this.Status;
+                child.Status = this.Status;
             }
         }
 
@@ -178,13 +178,13 @@ namespace Galteza.Data.Tables
 
             // A parent with Id 0 is skipped, so the spread stops at an unsaved parent or at a node
             // with no parent.
-            TCTemplates prt = ParentNode as TCTemplates;
-            if (prt == null || prt.Id == 0) return;
+            TCTemplates parentTemplate = ParentNode as TCTemplates;
+            if (parentTemplate == null || parentTemplate.Id == 0) return;
             // ChildChanged is set before Status and cleared after it, so the parent's own change
             // handler sees the flag while it runs.
-            prt.ChildChanged = true;
-            prt.Status = (int)TreeFilterStatus.Active;
-            prt.ChildChanged = false;
+            parentTemplate.ChildChanged = true;
+            parentTemplate.Status = (int)TreeFilterStatus.Active;
+            parentTemplate.ChildChanged = false;
         }
     }
 
