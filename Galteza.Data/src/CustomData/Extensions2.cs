@@ -3,7 +3,7 @@ using Galteza.Data.Extensions;
 
 namespace Galteza.Data.CustomData;
 
-public static class Extensions2
+public static class NumberFormatExtensions
 {
     /// <summary>
     /// Formats a nine-digit number as "12-3456789". Input that is not numeric, or not nine digits,

@@ -93,8 +93,8 @@ namespace Galteza.Data.CustomData
             wage_file_record.Append(StateAbbreviation.TrimAndPadRight(2, ' '));
             // The ZIP is split into base and extension before padding, so a full ZIP+4 can be
             // stored in either property.
-            wage_file_record.Append(Extensions2.ZipBase(ZipCode).TrimAndPadRight(5, ' '));
-            wage_file_record.Append(Extensions2.ZipExtension(ZipCodeExtension).TrimAndPadRight(4, ' '));
+            wage_file_record.Append(NumberFormatExtensions.ZipBase(ZipCode).TrimAndPadRight(5, ' '));
+            wage_file_record.Append(NumberFormatExtensions.ZipExtension(ZipCodeExtension).TrimAndPadRight(4, ' '));
             wage_file_record.Append(" ".PadLeft(5));
             wage_file_record.Append(ForeignStateProvince.TrimAndPadRight(23, ' '));
             wage_file_record.Append(ForeignPostalCode.TrimAndPadRight(15, ' '));
@@ -104,8 +104,8 @@ namespace Galteza.Data.CustomData
             wage_file_record.Append(SubmitterDeliveryAddress.TrimAndPadRight(22, ' '));
             wage_file_record.Append(SubmitterCity.TrimAndPadRight(22, ' '));
             wage_file_record.Append(SubmitterStateAbbreviation.TrimAndPadRight(2, ' '));
-            wage_file_record.Append(Extensions2.ZipBase(SubmitterZipCode).TrimAndPadRight(5, ' '));
-            wage_file_record.Append(Extensions2.ZipExtension(SubmitterZipCodeExtension).TrimAndPadRight(4, ' '));
+            wage_file_record.Append(NumberFormatExtensions.ZipBase(SubmitterZipCode).TrimAndPadRight(5, ' '));
+            wage_file_record.Append(NumberFormatExtensions.ZipExtension(SubmitterZipCodeExtension).TrimAndPadRight(4, ' '));
             wage_file_record.Append(" ".PadLeft(5));
             wage_file_record.Append(SubmitterForeignStateProvince.TrimAndPadRight(23, ' '));
             wage_file_record.Append(SubmitterForeignPostalCode.TrimAndPadRight(15, ' '));

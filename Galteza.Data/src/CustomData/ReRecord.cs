@@ -114,8 +114,8 @@ namespace Galteza.Data.CustomData
             builder.Append(DeliveryAddress.TrimAndPadRight(22, ' '));
             builder.Append(City.TrimAndPadRight(22, ' '));
             builder.Append(StateAbbreviation.TrimAndPadRight(2, ' '));
-            builder.Append(Extensions2.ZipBase(ZipCode).TrimAndPadRight(5, ' '));
-            builder.Append(Extensions2.ZipExtension(ZipCodeExtension).TrimAndPadRight(4, ' '));
+            builder.Append(NumberFormatExtensions.ZipBase(ZipCode).TrimAndPadRight(5, ' '));
+            builder.Append(NumberFormatExtensions.ZipExtension(ZipCodeExtension).TrimAndPadRight(4, ' '));
             // Kind of employer is left blank when the jurisdiction code is P. The field is one
             // character wide, so a longer member name is cut.
             builder.Append((TaxJurisdictionCode == TaxJurisdictionCodeEnum.P ? string.Empty : KindOfEmployer.ToString()).TrimAndPadRight(1, ' '));

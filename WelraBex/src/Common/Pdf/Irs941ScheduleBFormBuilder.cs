@@ -49,7 +49,7 @@ namespace WelraBex.Common.Pdf
             var form = pdfdoc.Form;
             // The employer ID must come back as exactly nine characters because each one fills its
             // own box below.
-            var ein = Galteza.Data.CustomData.Extensions2.FixSsn(Galteza.Data.AppSettings.OrgEmployerIdNumber);
+            var ein = Galteza.Data.CustomData.NumberFormatExtensions.FixSsn(Galteza.Data.AppSettings.OrgEmployerIdNumber);
             if (ein == null || ein.Length != 9)
             {
                 return null;

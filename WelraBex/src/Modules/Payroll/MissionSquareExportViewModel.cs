@@ -83,7 +83,7 @@ public partial class MissionSquareExportViewModel() : GaltezaBaseViewModel
                     planRecord.PayrollDate = _selectedPayroll.PayDate;
                     planRecord.IcmarcPlanNumber = plan.Key;
                     planRecord.PlanName = missionPlan?.PlanName;
-                    planRecord.IrsNumber = Convert.ToInt32(Galteza.Data.CustomData.Extensions2.FixSsn(Galteza.Data.AppSettings.OrgEmployerIdNumber));
+                    planRecord.IrsNumber = Convert.ToInt32(Galteza.Data.CustomData.NumberFormatExtensions.FixSsn(Galteza.Data.AppSettings.OrgEmployerIdNumber));
                     // The plan total includes loan repayments as well as contributions, since
                     // every record in the group is summed.
                     planRecord.TotalRemittance = plan.Sum(sm => sm.ContributionAmount);
