@@ -144,14 +144,14 @@ namespace WahooORM
                     {
                         SqlCmd.CommandTimeout = SqlCommandTimeout;
                         await SqlConnect.OpenAsync().ConfigureAwait(false);
-                        SqlDataReader sqlresult = await SqlCmd.ExecuteReaderAsync().ConfigureAwait(false);
-                        if (sqlresult.HasRows)
+                        SqlDataReader reader = await SqlCmd.ExecuteReaderAsync().ConfigureAwait(false);
+                        if (reader.HasRows)
                         {
-                            if (await sqlresult.ReadAsync().ConfigureAwait(false))
+                            if (await reader.ReadAsync().ConfigureAwait(false))
                             {
-                                var fieldCount = sqlresult.FieldCount;
+                                var fieldCount = reader.FieldCount;
                                 var values = new object[fieldCount];
-                                sqlresult.GetValues(values);
+                                reader.GetValues(values);
                                 sqlResults.Data = values;
                                 sqlResults.HasRows = true;
                                 sqlResults.ReadPort = 1;
