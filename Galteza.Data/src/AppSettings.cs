@@ -951,8 +951,7 @@ public static class AppSettings
             // The text must parse as the property type. A bool needs "True" or "False" in any
             // case, and a char needs exactly one character. A double such as 14.667 follows the
             // current culture's decimal separator.
-            var castValue = Convert.ChangeType(settingValue, pInfo.PropertyType);
-            pInfo.SetValue(null, castValue);
+            pInfo.SetValue(null, Convert.ChangeType(settingValue, pInfo.PropertyType));
         }
     }
 }
