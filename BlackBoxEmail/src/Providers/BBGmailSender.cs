@@ -81,13 +81,13 @@ public class BBGmailSender : BlackBoxSender
 		using var memoryStream = new MemoryStream();
 		await message.WriteToAsync(memoryStream, cancellationToken);
 
-		var properMessage = new Message
+		var gmailMessage = new Message
 		{
 			Raw = Base64UrlEncoder.Encode(memoryStream.ToArray())
 		};
 
 		// "me" addresses the mailbox of the authenticated user.
-		await _gmailService.Users.Messages.Send(properMessage, "me").ExecuteAsync(cancellationToken);
+		await _gmailService.Users.Messages.Send(gmailMessage, "me").ExecuteAsync(cancellationToken);
 	}
 
 	protected override void Dispose(bool disposing)
