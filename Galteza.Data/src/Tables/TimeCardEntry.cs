@@ -338,14 +338,14 @@ public partial class TimeCardEntry : WahooRecord
         HasErrors = true;
     }
 
-    public void RemoveError(MessageInfo.MessageCode err, int timeCardEntryId)
+    public void RemoveError(MessageInfo.MessageCode code, int timeCardEntryId)
     {
         // Errors live only on the parent, so without one HasErrors stays as it was.
         if(Parent == null) return;
 
         // ToList copies the matches first so the parent's list can be changed while looping.
         foreach (var error in Parent.ErrorList.Where
-            (ee => ee.MessageNumber == err && ee.TimeCardEntryId == timeCardEntryId).ToList())
+            (ee => ee.MessageNumber == code && ee.TimeCardEntryId == timeCardEntryId).ToList())
             Parent.RemoveError(error);
 
         // HasErrors clears only when no error of any code remains for this entry id.
