@@ -23,8 +23,7 @@ public class CogPortalCall {
 	}
 
 	public void DeSerialize(CsonSerializer ser, ref MemoryStream ms) {
-		var t = (byte)(ser.ReadObject(ref ms) ?? (byte)0);
-		FCall = (FunctionCallsEnum)t;
+		FCall = (FunctionCallsEnum)(byte)(ser.ReadObject(ref ms) ?? (byte)0);
 		Token = (string)ser.ReadObject(ref ms) ?? string.Empty;
 		AdminFlag = (bool)(ser.ReadObject(ref ms) ?? false);
 		TransactionId = (int)(ser.ReadObject(ref ms) ?? 0);
