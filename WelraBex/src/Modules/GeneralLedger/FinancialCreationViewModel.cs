@@ -252,8 +252,8 @@ namespace WelraBex.Modules.GeneralLedger
                             // keep their even trend and an unset amount.
                             case var _ when UseLastActual == true || UseLastActualMinusFB == true:
                                 CreateEmptyBudget();
-                                var ldate = DateTime.UnixEpoch;
-                                var fdate = DateTime.UnixEpoch;
+                                var startDate = DateTime.UnixEpoch;
+                                var endDate = DateTime.UnixEpoch;
 
                                 if (Fsvm != null && Fsvm.SelectedFund != null)
                                 {
@@ -261,8 +261,8 @@ namespace WelraBex.Modules.GeneralLedger
                                     // Only the date part is used in the query. For a start of
                                     // 07/01/2024 it runs 07/01/2023 through 06/30/2024, because
                                     // one second before midnight falls on the previous day.
-                                    ldate = fn.FiscalYear.AddYears(-1);
-                                    fdate = Fsvm.SelectedFund.FiscalYear.AddSeconds(-1);
+                                    startDate = fn.FiscalYear.AddYears(-1);
+                                    endDate = Fsvm.SelectedFund.FiscalYear.AddSeconds(-1);
                                 }
 
                                 var proc = new WahooORM.WahooTable<GltDistributionsListView>(WahooConnection)
@@ -273,7 +273,7 @@ namespace WelraBex.Modules.GeneralLedger
                                 var sqlCommand = $"SELECT SUM([LaborAmount]) as LaborAmount,SUM([EquipmentAmount]) as EquipmentAmount,SUM([MaterialAmount]) as MaterialAmount" +
                                                  $",SUM([VoucherAmount]) as VoucherAmount,SUM([MiscAmount]) as MiscAmount,SUM([ReceiptAmount]) as ReceiptAmount,SUM([FringeAmount]) as FringeAmount" +
                                                  $",[Acct1],[Acct2],[Acct3],[Acct4],[Acct5],[Acct6],[Acct7],SUM([Qty]) as Qty,SUM([Amount]) as Amount, Month(Effdate) as Month, NULL as LevelKey " +
-                                                 $"FROM [GLTDISTRIBUTIONSLISTVIEW] WHERE EFFDATE BETWEEN '{ldate.Date.ToString("yyyyMMdd", CultureInfo.InvariantCulture)}' AND '{fdate.Date.ToString("yyyyMMdd", CultureInfo.InvariantCulture)}' and ACCT1='{Fsvm?.SelectedFund?.Fund?.FundNumber?.Replace("'", "''")}' ";
+                                                 $"FROM [GLTDISTRIBUTIONSLISTVIEW] WHERE EFFDATE BETWEEN '{startDate.Date.ToString("yyyyMMdd", CultureInfo.InvariantCulture)}' AND '{endDate.Date.ToString("yyyyMMdd", CultureInfo.InvariantCulture)}' and ACCT1='{Fsvm?.SelectedFund?.Fund?.FundNumber?.Replace("'", "''")}' ";
                                 // Postings with SOE 'COR' or 'FB' are left out, so the budget is
                                 // built from actuals without the closing entries.
                                 if (UseLastActualMinusFB == true)
