@@ -265,11 +265,11 @@ namespace WelraBex.Modules.GeneralLedger
                                     endDate = Fsvm.SelectedFund.FiscalYear.AddSeconds(-1);
                                 }
 
-                                var proc = new WahooORM.WahooTable<GltDistributionsListView>(WahooConnection)
+                                var monthlyActuals = new WahooORM.WahooTable<GltDistributionsListView>(WahooConnection)
                                 {
                                     UserId = StaticData.GaltezaUserId
                                 };
-                                proc.Rows.SuppressChangeNotifications = true;
+                                monthlyActuals.Rows.SuppressChangeNotifications = true;
                                 var sqlCommand = $"SELECT SUM([LaborAmount]) as LaborAmount,SUM([EquipmentAmount]) as EquipmentAmount,SUM([MaterialAmount]) as MaterialAmount" +
                                                  $",SUM([VoucherAmount]) as VoucherAmount,SUM([MiscAmount]) as MiscAmount,SUM([ReceiptAmount]) as ReceiptAmount,SUM([FringeAmount]) as FringeAmount" +
                                                  $",[Acct1],[Acct2],[Acct3],[Acct4],[Acct5],[Acct6],[Acct7],SUM([Qty]) as Qty,SUM([Amount]) as Amount, Month(Effdate) as Month, NULL as LevelKey " +
@@ -285,22 +285,22 @@ namespace WelraBex.Modules.GeneralLedger
                                 sqlCommand += "GROUP BY ACCT1, ACCT2, ACCT3, ACCT4,ACCT5,ACCT6,ACCT7, Month(EffDate)";
 
 
-                                await proc.PrepareWahooQueryAndReadResults(sqlCommand);
-                                foreach (var sm in proc.Rows)
+                                await monthlyActuals.PrepareWahooQueryAndReadResults(sqlCommand);
+                                foreach (var monthlyActual in monthlyActuals.Rows)
                                 {
-                                    var acctnum = glAcctData?.GetAccountId(sm.Acct1, sm.Acct2, sm.Acct3, sm.Acct4, sm.Acct5,
-                                        sm.Acct6, sm.Acct7, sm.Acct8);
+                                    var acctnum = glAcctData?.GetAccountId(monthlyActual.Acct1, monthlyActual.Acct2, monthlyActual.Acct3, monthlyActual.Acct4, monthlyActual.Acct5,
+                                        monthlyActual.Acct6, monthlyActual.Acct7, monthlyActual.Acct8);
                                     var account = glAcctData?.GetGlAcctsFromId(acctnum);
                                     if (account != null)
                                     {
-                                        sm.GlAcctId = account.AutoIncrementID;
-                                        sm.Description = account.AcctName;
-                                        sm.AcctType = account.AcctType;
+                                        monthlyActual.GlAcctId = account.AutoIncrementID;
+                                        monthlyActual.Description = account.AcctName;
+                                        monthlyActual.AcctType = account.AcctType;
                                         // If the account has no name, the description falls back
                                         // to the name of the account with the same Acct3 and an
                                         // empty Acct4, which is that segment's header account.
                                         if (string.IsNullOrEmpty(account.AcctName))
-                                            sm.Description = glAcctData?.AccountTable.Rows.FirstOrDefault(fd =>
+                                            monthlyActual.Description = glAcctData?.AccountTable.Rows.FirstOrDefault(fd =>
                                                     string.Equals(fd.Acct3, account.Acct3, StringComparison.CurrentCulture) &&
                                                     string.IsNullOrEmpty(fd.Acct4))
                                                 ?.AcctName;
@@ -318,7 +318,7 @@ namespace WelraBex.Modules.GeneralLedger
                                         // the type. Expense rows take "X" postings and revenue
                                         // rows take "R" postings. Postings under deeper segments
                                         // are summed into that four-segment row.
-                                        var sum = proc.Rows.Where(fd => string.Equals(fd.Acct1, row.Account?.Acct1, StringComparison.OrdinalIgnoreCase) &&
+                                        var sum = monthlyActuals.Rows.Where(fd => string.Equals(fd.Acct1, row.Account?.Acct1, StringComparison.OrdinalIgnoreCase) &&
                                                                         string.Equals(fd.Acct2, row.Account?.Acct2, StringComparison.OrdinalIgnoreCase) &&
                                                                         string.Equals(fd.Acct3, row.Account?.Acct3, StringComparison.OrdinalIgnoreCase) &&
                                                                         string.Equals(fd.Acct4, row.Account?.Acct4, StringComparison.OrdinalIgnoreCase) &&
