@@ -1124,15 +1124,15 @@ public partial class AccountsViewModel : CogMaintBaseViewModel<GLAccts>
                 await glAcctData.LoadDataAsync(WahooConnection, true);
             
                 //Update the act51
-                foreach (var it in glAcctData.AccountTable.Rows)
+                foreach (var account in glAcctData.AccountTable.Rows)
                 {
-                    if (it.Act51LineId != null)
+                    if (account.Act51LineId != null)
                     {
-                        it.Act51Description = Act51LineItem.Act51ItemsArray.FirstOrDefault(fd => fd.Act51LineItemId == it.Act51LineId)?.Act51LineDisplay ?? string.Empty;
+                        account.Act51Description = Act51LineItem.Act51ItemsArray.FirstOrDefault(fd => fd.Act51LineItemId == account.Act51LineId)?.Act51LineDisplay ?? string.Empty;
                     }
                     // Setting Act51Description would otherwise mark every row modified, which
                     // would trip the pending-change checks.
-                    it.WahooModified = WahooRecordStatus.Unchanged;
+                    account.WahooModified = WahooRecordStatus.Unchanged;
                 }
                 
                 // Wahoo Refresh
