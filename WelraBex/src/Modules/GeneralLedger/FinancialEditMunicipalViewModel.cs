@@ -758,44 +758,44 @@ public partial class FinancialEditMunicipalViewModel : GaltezaBaseViewModel
             switch (cell.Column.MappingName)
             {
                 case nameof(ccb.LaborAmt):
-                    ConsolM(ccb.T1.ToString(), ccb.T2.ToString(), ccb.T3.ToString(), ccb.T4.ToString(),
+                    MergeIntoMonthBoxes(ccb.T1.ToString(), ccb.T2.ToString(), ccb.T3.ToString(), ccb.T4.ToString(),
                         ccb.T5.ToString(), ccb.T6.ToString(), ccb.T7.ToString(), ccb.T8.ToString(),
                         ccb.T9.ToString(), ccb.T10.ToString(), ccb.T11.ToString(), ccb.T12.ToString());
                     break;
 
                 case nameof(ccb.EquipAmt):
-                    ConsolM(ccb.T13.ToString(), ccb.T14.ToString(), ccb.T15.ToString(), ccb.T16.ToString(),
+                    MergeIntoMonthBoxes(ccb.T13.ToString(), ccb.T14.ToString(), ccb.T15.ToString(), ccb.T16.ToString(),
                         ccb.T17.ToString(), ccb.T18.ToString(), ccb.T19.ToString(), ccb.T20.ToString(),
                         ccb.T21.ToString(), ccb.T22.ToString(), ccb.T23.ToString(), ccb.T24.ToString());
                     break;
 
                 case nameof(ccb.MatAmt):
-                    ConsolM(ccb.T25.ToString(), ccb.T26.ToString(), ccb.T27.ToString(), ccb.T28.ToString(),
+                    MergeIntoMonthBoxes(ccb.T25.ToString(), ccb.T26.ToString(), ccb.T27.ToString(), ccb.T28.ToString(),
                         ccb.T29.ToString(), ccb.T30.ToString(), ccb.T31.ToString(), ccb.T32.ToString(),
                         ccb.T33.ToString(), ccb.T34.ToString(), ccb.T35.ToString(), ccb.T36.ToString());
                     break;
 
                 case nameof(ccb.VchAmt):
-                    ConsolM(ccb.T37.ToString(), ccb.T38.ToString(), ccb.T39.ToString(), ccb.T40.ToString(),
+                    MergeIntoMonthBoxes(ccb.T37.ToString(), ccb.T38.ToString(), ccb.T39.ToString(), ccb.T40.ToString(),
                         ccb.T41.ToString(), ccb.T42.ToString(), ccb.T43.ToString(), ccb.T44.ToString(),
                         ccb.T45.ToString(), ccb.T46.ToString(), ccb.T47.ToString(), ccb.T48.ToString());
                     break;
 
                 case nameof(ccb.MiscAmt):
-                    ConsolM(ccb.T49.ToString(), ccb.T50.ToString(), ccb.T51.ToString(), ccb.T52.ToString(),
+                    MergeIntoMonthBoxes(ccb.T49.ToString(), ccb.T50.ToString(), ccb.T51.ToString(), ccb.T52.ToString(),
                         ccb.T53.ToString(), ccb.T54.ToString(), ccb.T55.ToString(), ccb.T56.ToString(),
                         ccb.T57.ToString(), ccb.T58.ToString(), ccb.T59.ToString(), ccb.T60.ToString());
                     break;
 
                 case nameof(ccb.BudgetAmt):
-                    ConsolM(ccb.T61.ToString(), ccb.T62.ToString(), ccb.T63.ToString(), ccb.T64.ToString(),
+                    MergeIntoMonthBoxes(ccb.T61.ToString(), ccb.T62.ToString(), ccb.T63.ToString(), ccb.T64.ToString(),
                         ccb.T65.ToString(), ccb.T66.ToString(), ccb.T67.ToString(), ccb.T68.ToString(),
                         ccb.T69.ToString(), ccb.T70.ToString(), ccb.T71.ToString(), ccb.T72.ToString());
                     break;
             }
 
             // Consolidate Method
-            void ConsolM(string s1, string s2, string s3, string s4, string s5, string s6, string s7, string s8,
+            void MergeIntoMonthBoxes(string s1, string s2, string s3, string s4, string s5, string s6, string s7, string s8,
                 string s9, string s10, string s11, string s12)
             {
                 if (string.IsNullOrEmpty(M1))

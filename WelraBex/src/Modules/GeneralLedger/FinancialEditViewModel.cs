@@ -732,7 +732,7 @@ public partial class FinancialEditViewModel : GaltezaBaseViewModel
         if (SelectedGridCells == null) return;
         if (SelectedGridCells!.Count == 0) return;
 
-        // Clears the twelve boxes so ConsolM starts again from the first selected row on each new
+        // Clears the twelve boxes so MergeIntoMonthBoxes starts again from the first selected row on each new
         // selection.
         M1 = M2 = M3 = M4 = M5 = M6 = M7 = M8 = M9 = M10 = M11 = M12 = string.Empty;
         foreach (var cell in SelectedGridCells)
@@ -742,28 +742,28 @@ public partial class FinancialEditViewModel : GaltezaBaseViewModel
             switch (cell.Column.MappingName)
             {
                 case "LaborAmt":
-                    ConsolM(row.T1.ToString(), row.T2.ToString(), row.T3.ToString(), row.T4.ToString(),
+                    MergeIntoMonthBoxes(row.T1.ToString(), row.T2.ToString(), row.T3.ToString(), row.T4.ToString(),
                         row.T5.ToString(), row.T6.ToString(), row.T7.ToString(), row.T8.ToString(),
                         row.T9.ToString(), row.T10.ToString(), row.T11.ToString(), row.T12.ToString());
                     break;
                 case "EquipAmt":
-                    ConsolM(row.T13.ToString(), row.T14.ToString(), row.T15.ToString(), row.T16.ToString(), row.T17.ToString(), row.T18.ToString(),
+                    MergeIntoMonthBoxes(row.T13.ToString(), row.T14.ToString(), row.T15.ToString(), row.T16.ToString(), row.T17.ToString(), row.T18.ToString(),
                         row.T19.ToString(), row.T20.ToString(), row.T21.ToString(), row.T22.ToString(), row.T23.ToString(), row.T24.ToString());
                     break;
                 case "MatAmt":
-                    ConsolM(row.T25.ToString(), row.T26.ToString(), row.T27.ToString(), row.T28.ToString(), row.T29.ToString(), row.T30.ToString(),
+                    MergeIntoMonthBoxes(row.T25.ToString(), row.T26.ToString(), row.T27.ToString(), row.T28.ToString(), row.T29.ToString(), row.T30.ToString(),
                         row.T31.ToString(), row.T32.ToString(), row.T33.ToString(), row.T34.ToString(), row.T35.ToString(), row.T36.ToString());
                     break;
                 case "VchAmt":
-                    ConsolM(row.T37.ToString(), row.T38.ToString(), row.T39.ToString(), row.T40.ToString(), row.T41.ToString(), row.T42.ToString(),
+                    MergeIntoMonthBoxes(row.T37.ToString(), row.T38.ToString(), row.T39.ToString(), row.T40.ToString(), row.T41.ToString(), row.T42.ToString(),
                         row.T43.ToString(), row.T44.ToString(), row.T45.ToString(), row.T46.ToString(), row.T47.ToString(), row.T48.ToString());
                     break;
                 case "MiscAmt":
-                    ConsolM(row.T49.ToString(), row.T50.ToString(), row.T51.ToString(), row.T52.ToString(), row.T53.ToString(), row.T54.ToString(),
+                    MergeIntoMonthBoxes(row.T49.ToString(), row.T50.ToString(), row.T51.ToString(), row.T52.ToString(), row.T53.ToString(), row.T54.ToString(),
                         row.T55.ToString(), row.T56.ToString(), row.T57.ToString(), row.T58.ToString(), row.T59.ToString(), row.T60.ToString());
                     break;
                 case "BudgetAmt":
-                    ConsolM(row.T61.ToString(), row.T62.ToString(), row.T63.ToString(), row.T64.ToString(), row.T65.ToString(), row.T66.ToString(),
+                    MergeIntoMonthBoxes(row.T61.ToString(), row.T62.ToString(), row.T63.ToString(), row.T64.ToString(), row.T65.ToString(), row.T66.ToString(),
                         row.T67.ToString(), row.T68.ToString(), row.T69.ToString(), row.T70.ToString(), row.T71.ToString(), row.T72.ToString());
                     break;
             }
@@ -784,7 +784,7 @@ public partial class FinancialEditViewModel : GaltezaBaseViewModel
     /// <param name="s10"></param>
     /// <param name="s11"></param>
     /// <param name="s12"></param>
-    private void ConsolM(string s1, string s2, string s3, string s4, string s5, string s6, string s7, string s8, string s9, string s10, string s11, string s12)
+    private void MergeIntoMonthBoxes(string s1, string s2, string s3, string s4, string s5, string s6, string s7, string s8, string s9, string s10, string s11, string s12)
     {
         // The first row selected sets each month box. Any later row with a different value turns
         // that box into "*", which SetTrendValue reads as "keep each row's own value".
