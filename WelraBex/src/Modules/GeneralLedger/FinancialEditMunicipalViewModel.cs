@@ -751,46 +751,46 @@ public partial class FinancialEditMunicipalViewModel : GaltezaBaseViewModel
         M12 = string.Empty;
         foreach (var cell in SelectedGridCells)
         {
-            if (cell.RowData is not Budget ccb)
+            if (cell.RowData is not Budget row)
                 continue;
             // The column decides which twelve trend fields feed the boxes. These must match the
             // offsets used in ApplyTrend.
             switch (cell.Column.MappingName)
             {
-                case nameof(ccb.LaborAmt):
-                    MergeIntoMonthBoxes(ccb.T1.ToString(), ccb.T2.ToString(), ccb.T3.ToString(), ccb.T4.ToString(),
-                        ccb.T5.ToString(), ccb.T6.ToString(), ccb.T7.ToString(), ccb.T8.ToString(),
-                        ccb.T9.ToString(), ccb.T10.ToString(), ccb.T11.ToString(), ccb.T12.ToString());
+                case nameof(row.LaborAmt):
+                    MergeIntoMonthBoxes(row.T1.ToString(), row.T2.ToString(), row.T3.ToString(), row.T4.ToString(),
+                        row.T5.ToString(), row.T6.ToString(), row.T7.ToString(), row.T8.ToString(),
+                        row.T9.ToString(), row.T10.ToString(), row.T11.ToString(), row.T12.ToString());
                     break;
 
-                case nameof(ccb.EquipAmt):
-                    MergeIntoMonthBoxes(ccb.T13.ToString(), ccb.T14.ToString(), ccb.T15.ToString(), ccb.T16.ToString(),
-                        ccb.T17.ToString(), ccb.T18.ToString(), ccb.T19.ToString(), ccb.T20.ToString(),
-                        ccb.T21.ToString(), ccb.T22.ToString(), ccb.T23.ToString(), ccb.T24.ToString());
+                case nameof(row.EquipAmt):
+                    MergeIntoMonthBoxes(row.T13.ToString(), row.T14.ToString(), row.T15.ToString(), row.T16.ToString(),
+                        row.T17.ToString(), row.T18.ToString(), row.T19.ToString(), row.T20.ToString(),
+                        row.T21.ToString(), row.T22.ToString(), row.T23.ToString(), row.T24.ToString());
                     break;
 
-                case nameof(ccb.MatAmt):
-                    MergeIntoMonthBoxes(ccb.T25.ToString(), ccb.T26.ToString(), ccb.T27.ToString(), ccb.T28.ToString(),
-                        ccb.T29.ToString(), ccb.T30.ToString(), ccb.T31.ToString(), ccb.T32.ToString(),
-                        ccb.T33.ToString(), ccb.T34.ToString(), ccb.T35.ToString(), ccb.T36.ToString());
+                case nameof(row.MatAmt):
+                    MergeIntoMonthBoxes(row.T25.ToString(), row.T26.ToString(), row.T27.ToString(), row.T28.ToString(),
+                        row.T29.ToString(), row.T30.ToString(), row.T31.ToString(), row.T32.ToString(),
+                        row.T33.ToString(), row.T34.ToString(), row.T35.ToString(), row.T36.ToString());
                     break;
 
-                case nameof(ccb.VchAmt):
-                    MergeIntoMonthBoxes(ccb.T37.ToString(), ccb.T38.ToString(), ccb.T39.ToString(), ccb.T40.ToString(),
-                        ccb.T41.ToString(), ccb.T42.ToString(), ccb.T43.ToString(), ccb.T44.ToString(),
-                        ccb.T45.ToString(), ccb.T46.ToString(), ccb.T47.ToString(), ccb.T48.ToString());
+                case nameof(row.VchAmt):
+                    MergeIntoMonthBoxes(row.T37.ToString(), row.T38.ToString(), row.T39.ToString(), row.T40.ToString(),
+                        row.T41.ToString(), row.T42.ToString(), row.T43.ToString(), row.T44.ToString(),
+                        row.T45.ToString(), row.T46.ToString(), row.T47.ToString(), row.T48.ToString());
                     break;
 
-                case nameof(ccb.MiscAmt):
-                    MergeIntoMonthBoxes(ccb.T49.ToString(), ccb.T50.ToString(), ccb.T51.ToString(), ccb.T52.ToString(),
-                        ccb.T53.ToString(), ccb.T54.ToString(), ccb.T55.ToString(), ccb.T56.ToString(),
-                        ccb.T57.ToString(), ccb.T58.ToString(), ccb.T59.ToString(), ccb.T60.ToString());
+                case nameof(row.MiscAmt):
+                    MergeIntoMonthBoxes(row.T49.ToString(), row.T50.ToString(), row.T51.ToString(), row.T52.ToString(),
+                        row.T53.ToString(), row.T54.ToString(), row.T55.ToString(), row.T56.ToString(),
+                        row.T57.ToString(), row.T58.ToString(), row.T59.ToString(), row.T60.ToString());
                     break;
 
-                case nameof(ccb.BudgetAmt):
-                    MergeIntoMonthBoxes(ccb.T61.ToString(), ccb.T62.ToString(), ccb.T63.ToString(), ccb.T64.ToString(),
-                        ccb.T65.ToString(), ccb.T66.ToString(), ccb.T67.ToString(), ccb.T68.ToString(),
-                        ccb.T69.ToString(), ccb.T70.ToString(), ccb.T71.ToString(), ccb.T72.ToString());
+                case nameof(row.BudgetAmt):
+                    MergeIntoMonthBoxes(row.T61.ToString(), row.T62.ToString(), row.T63.ToString(), row.T64.ToString(),
+                        row.T65.ToString(), row.T66.ToString(), row.T67.ToString(), row.T68.ToString(),
+                        row.T69.ToString(), row.T70.ToString(), row.T71.ToString(), row.T72.ToString());
                     break;
             }
 
