@@ -135,8 +135,8 @@ public partial class TheStandardExportViewModel : GaltezaBaseViewModel
                 await prTransactions.PrepareWahooQueryAndReadResults($"SELECT * FROM [GLTransPaidPRs] where prid={prId}");
 
                 var nowdate = DateTime.Now;
-                var dedcodestring = ParseStringArray(DedCodesToUse!);
-                var emptypesstring = ReturnStringArray(EmpTypesToExclude!).ToList();
+                var dedcodestring = ToSqlInList(DedCodesToUse!);
+                var emptypesstring = SplitCommaList(EmpTypesToExclude!).ToList();
                 foreach (var emp in _employeeTable.Rows)
                 {
                     // Eligibility counts days from hire until now, not until the payroll date. A
@@ -376,10 +376,10 @@ public partial class TheStandardExportViewModel : GaltezaBaseViewModel
     /// Turns "A,B" into 'A','B' for an SQL IN list. Embedded quotes are doubled and the trailing
     /// comma is dropped.
     /// </summary>
-    private static string ParseStringArray(string source)
+    private static string ToSqlInList(string source)
     {
         var strb = new StringBuilder();
-        var arrString = ReturnStringArray(source);
+        var arrString = SplitCommaList(source);
         if (arrString == null)
         {
             return string.Empty;
@@ -403,7 +403,7 @@ public partial class TheStandardExportViewModel : GaltezaBaseViewModel
     /// <summary>
     /// Null is treated as empty, so the result always has at least one element.
     /// </summary>
-    private static string[] ReturnStringArray(string source)
+    private static string[] SplitCommaList(string source)
     {
         return (source ?? "").Split(',');
     }
