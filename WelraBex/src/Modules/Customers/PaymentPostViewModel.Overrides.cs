@@ -149,18 +149,18 @@ public partial class PaymentPostViewModel
         {
             foreach (var bnk in bnkRec)
             {
-                Post? fc;
+                Post? arTransaction;
                 // Rows that carry Flag5 are paired by control number and Flag5. Rows without it
                 // fall back to matching on field values, and then receive a new Flag5.
                 if (bnk.Flag5.HasValue)
                 {
-                    fc = arRec.FirstOrDefault(fd =>
+                    arTransaction = arRec.FirstOrDefault(fd =>
                         fd.SOEControlNbr == bnk.SOEControlNbr && fd.Flag5 ==
                         bnk.Flag5); //Handle pairing old bad data (different amounts but on the right lines)
                 }
                 else
                 {
-                    fc = arRec.FirstOrDefault(fd =>
+                    arTransaction = arRec.FirstOrDefault(fd =>
                         fd.SOEControlNbr == bnk.SOEControlNbr &&
                         string.Equals(fd.VoucherNbr, bnk.VoucherNbr, StringComparison.OrdinalIgnoreCase) &&
                         string.Equals(fd.JobTypeCode, bnk.JobTypeCode, StringComparison.OrdinalIgnoreCase) &&
@@ -170,28 +170,28 @@ public partial class PaymentPostViewModel
                     ); //Must be here for CM_20000 - old data missing line number
 
                     bnk.Flag5 = _lineItemControl;
-                    if (fc is not null)
-                        fc.Flag5 = _lineItemControl;
+                    if (arTransaction is not null)
+                        arTransaction.Flag5 = _lineItemControl;
                     _lineItemControl++;
                     // The newly assigned Flag5 is marked as modified so that it is saved and later
                     // loads use the direct pairing.
                     bnk.WahooModified = WahooRecordStatus.Modified;
-                    if (fc is not null)
-                        fc.WahooModified = WahooRecordStatus.Modified;
+                    if (arTransaction is not null)
+                        arTransaction.WahooModified = WahooRecordStatus.Modified;
                 }
 
-                var vm = new PaymentPostReceiptLine
+                var receiptLine = new PaymentPostReceiptLine
                 {
                     InvoiceNbr = bnk.SOEControlNbr,
                     BillCode = bnk.JobTypeCode,
                     Description = bnk.Description,
                     Amount = bnk.Amount,
                     BnkTransaction = bnk,
-                    ArTransaction = fc,
+                    ArTransaction = arTransaction,
                     IsWriteOff = (string.Equals(bnk.Description, "WriteOff", StringComparison.OrdinalIgnoreCase))
                 };
-                if (fc is not null)
-                    arRec.Remove(fc);
+                if (arTransaction is not null)
+                    arRec.Remove(arTransaction);
 
                 // Receipts are grouped by VoucherNbr. The first BNK row of each voucher supplies
                 // the receipt header.
@@ -220,9 +220,9 @@ public partial class PaymentPostViewModel
                 }
 
                 //the sum of the Receipt must equal the total of the cash transaction (exclude write-offs)
-                if (!vm.IsWriteOff && rec.Amount is not null && vm.BnkTransaction!.Amount is not null)
-                    rec.Amount += vm.BnkTransaction.Amount;
-                rec.ReceiptLines.Add(vm);
+                if (!receiptLine.IsWriteOff && rec.Amount is not null && receiptLine.BnkTransaction!.Amount is not null)
+                    rec.Amount += receiptLine.BnkTransaction.Amount;
+                rec.ReceiptLines.Add(receiptLine);
             }
         }
 
