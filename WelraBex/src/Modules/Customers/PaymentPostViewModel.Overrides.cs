@@ -640,13 +640,13 @@ Where DueAmt <> 0 and EffDate <= '{EffDate?.ToString("yyyyMMdd", CultureInfo.Inv
     public override async Task<bool> OnSaveChangesAsync(Post? item, bool showSuccessMessage, bool stayOnRecord,
         bool isLoad = false)
     {
-        foreach (var r in Receipts)
+        foreach (var receipt in Receipts)
         {
             // A receipt whose lines are all deleted is skipped.
-            if (r.ReceiptLines.Count > 0 && r.ReceiptLines.All(all => all.IsDelete))
+            if (receipt.ReceiptLines.Count > 0 && receipt.ReceiptLines.All(all => all.IsDelete))
                 continue;
             // This block runs for a receipt that has no lines marked for deletion.
-            if (r.ReceiptLines.All(all => !all.IsDelete))
+            if (receipt.ReceiptLines.All(all => !all.IsDelete))
             {
                 var receiptForValidation =
                     Receipts.FirstOrDefault(fd => fd.VoucherNbr == CurrentItem?.VoucherNbr && fd.ReceiptLines.Any(line => !line.IsWriteOff));
@@ -660,19 +660,19 @@ Where DueAmt <> 0 and EffDate <= '{EffDate?.ToString("yyyyMMdd", CultureInfo.Inv
 
                 var currentReceipt = CurrentItem as PaymentPostReceipt;
                 var invoice = currentReceipt is not null
-                    ? r.AssociatedInvoices.FirstOrDefault(fd =>
+                    ? receipt.AssociatedInvoices.FirstOrDefault(fd =>
                         (!fd.IsPrepayment || fd.PrepayReceiptNbr == receiptForValidation.VoucherNbr) &&
                         string.Equals(fd.CustomerCode, item?.CustomerCode, StringComparison.OrdinalIgnoreCase))
                     : null;
                 // Only another copy of the receipt being saved (same receipt number) is replaced;
                 // the receipt itself and other receipts of the customer stay.
-                if (invoice is not null && currentReceipt is not null && r != currentReceipt &&
-                    string.Equals(r.VoucherNbr, currentReceipt.VoucherNbr, StringComparison.OrdinalIgnoreCase))
+                if (invoice is not null && currentReceipt is not null && receipt != currentReceipt &&
+                    string.Equals(receipt.VoucherNbr, currentReceipt.VoucherNbr, StringComparison.OrdinalIgnoreCase))
                 {
-                    r.Wahoo_LastModified = DateTime.Now;
-                    r.WahooModified = WahooRecordStatus.Deleted;
+                    receipt.Wahoo_LastModified = DateTime.Now;
+                    receipt.WahooModified = WahooRecordStatus.Deleted;
                     // The delete flag and the AR/BNK rows belong to the receipt's lines.
-                    foreach (var line in r.ReceiptLines)
+                    foreach (var line in receipt.ReceiptLines)
                     {
                         line.IsDelete = true;
                         if (line.ArTransaction is not null)
@@ -687,16 +687,16 @@ Where DueAmt <> 0 and EffDate <= '{EffDate?.ToString("yyyyMMdd", CultureInfo.Inv
                         }
                     }
 
-                    Receipts.Remove(r);
+                    Receipts.Remove(receipt);
                     continue;
                 }
             }
 
             // A receipt with no cash and no live non-prepayment lines is marked voided before it
             // is saved.
-            if (r.Amount == decimal.Zero && r.ReceiptLines.Count(c => c is { IsDelete: false, InvoiceNbr: not -1 }) == 0)
+            if (receipt.Amount == decimal.Zero && receipt.ReceiptLines.Count(c => c is { IsDelete: false, InvoiceNbr: not -1 }) == 0)
             {
-                r.IsVoided = true;
+                receipt.IsVoided = true;
             }
         }
         
