@@ -786,21 +786,21 @@ public partial class AccountsViewModel : CogMaintBaseViewModel<GLAccts>
 
             if (i != levelIndex)
             {
-                var tempAcct = glAcctData?.AccountTable.NewRow(true);
-                if (tempAcct != null)
+                var parentAccount = glAcctData?.AccountTable.NewRow(true);
+                if (parentAccount != null)
                 {
-                    tempAcct.Acct1 = tempAcctLevels[0];
-                    tempAcct.Acct2 = tempAcctLevels[1];
-                    tempAcct.Acct3 = tempAcctLevels[2];
-                    tempAcct.Acct4 = tempAcctLevels[3];
-                    tempAcct.Acct5 = tempAcctLevels[4];
-                    tempAcct.Acct6 = tempAcctLevels[5];
-                    tempAcct.Acct7 = tempAcctLevels[6];
-                    tempAcct.Acct8 = tempAcctLevels[7];
-                    tempAcct.AccountLevel = i + 1;
-                    tempAcct.AcctLevel = i + 1;
+                    parentAccount.Acct1 = tempAcctLevels[0];
+                    parentAccount.Acct2 = tempAcctLevels[1];
+                    parentAccount.Acct3 = tempAcctLevels[2];
+                    parentAccount.Acct4 = tempAcctLevels[3];
+                    parentAccount.Acct5 = tempAcctLevels[4];
+                    parentAccount.Acct6 = tempAcctLevels[5];
+                    parentAccount.Acct7 = tempAcctLevels[6];
+                    parentAccount.Acct8 = tempAcctLevels[7];
+                    parentAccount.AccountLevel = i + 1;
+                    parentAccount.AcctLevel = i + 1;
 
-                    autoparentArray.Add(tempAcct);
+                    autoparentArray.Add(parentAccount);
                 }
             }
             
