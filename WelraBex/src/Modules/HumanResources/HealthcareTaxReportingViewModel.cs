@@ -323,12 +323,12 @@ public partial class HealthcareTaxReportingViewModel : GaltezaBaseViewModel
         {
             if (emp.DependentsList != null)
             {
-                foreach (Depend d in emp.DependentsList.Rows)
+                foreach (Depend dependent in emp.DependentsList.Rows)
                 {
                     // Validation runs one employee at a time. Employees earlier in the list have
                     // already had their dependents and monthly rows written before a later
                     // employee fails a check.
-                    if (string.IsNullOrEmpty(d.LastName))
+                    if (string.IsNullOrEmpty(dependent.LastName))
                     {
                         WpfMessageBox.Show(WpfWindow,
                             $"A covered individual for {emp.FullName} is missing a last name. Please enter a last name and try again.",
@@ -339,7 +339,7 @@ public partial class HealthcareTaxReportingViewModel : GaltezaBaseViewModel
                         return;
                     }
 
-                    if (string.IsNullOrEmpty(d.FirstName))
+                    if (string.IsNullOrEmpty(dependent.FirstName))
                     {
                         WpfMessageBox.Show(WpfWindow,
                             $"A covered individual for {emp.FullName} is missing a first name. Please enter a first name and try again.",
@@ -352,7 +352,7 @@ public partial class HealthcareTaxReportingViewModel : GaltezaBaseViewModel
 
                     // A covered individual needs at least one of SSN or date of birth. Having both
                     // blank is the only case rejected here.
-                    if (string.IsNullOrEmpty(d.SSN) && !d.DOB.HasValue)
+                    if (string.IsNullOrEmpty(dependent.SSN) && !dependent.DOB.HasValue)
                     {
                         WpfMessageBox.Show(WpfWindow,
                             $"A covered individual for {emp.FullName} is missing both an SSN and a date of birth. Please enter one of these items and try again.",
