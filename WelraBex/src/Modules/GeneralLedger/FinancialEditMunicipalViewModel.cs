@@ -695,25 +695,25 @@ public partial class FinancialEditMunicipalViewModel : GaltezaBaseViewModel
         // The twelve monthly percentages are forced to total 100. Sum ignores null months, so a
         // null counts as 0 here.
         var total = arr.Sum();
-        var j1 = 11;
+        var index = 11;
         // Months are zeroed from the last one backwards until the total is 100 or less. For
         // example, 10 in every month totals 120, so months 12 and 11 become 0 and the total drops
         // to 100.
         while (total > 100)
         {
-            arr[j1] = 0;
-            j1 -= 1;
+            arr[index] = 0;
+            index -= 1;
             total = arr.Sum();
         }
 
         // if less than 100, adjust last non zero value
         if (total != 100)
         {
-            if (j1 < 11)
-                j1 += 1;
+            if (index < 11)
+                index += 1;
             // Adding to a null month leaves it null, because lifted decimal addition with null
             // yields null.
-            arr[j1] += 100 - total;
+            arr[index] += 100 - total;
         }
 
         for (var j = 0; j < 12; j++)
