@@ -320,7 +320,7 @@ public partial class PositivePayViewModel : GaltezaBaseViewModel
     private void DoThePositivePay()
     {
         var outLine = string.Empty;
-        foreach (BankRecTransactions t in SelectedTransactions)
+        foreach (BankRecTransactions transaction in SelectedTransactions)
         {
             // A bank account with no positive pay type writes nothing for any check.
             if (BankAccount?.PositivePayType != null)
@@ -345,12 +345,12 @@ public partial class PositivePayViewModel : GaltezaBaseViewModel
                         // characters.
                         outLine += $"{BankAccount.AccountNumber?.Trim().PadRight(80)[..10]}";
                         outLine += $" RA ";
-                        outLine += $"{t.CheckNumber?.PadLeft(10, '0')}";
+                        outLine += $"{transaction.CheckNumber?.PadLeft(10, '0')}";
                         // Amount is written with two decimals and then has its decimal point
                         // removed, so 12.50 becomes "1250" and then "0000001250".
-                        outLine += $"{$"{t.Amount:0.00}".RemoveDecimal()?.PadLeft(10, '0')}";
-                        outLine += $"{t.CheckDate:MMddyy}";
-                        var pt = t.PayTo ?? string.Empty;
+                        outLine += $"{$"{transaction.Amount:0.00}".RemoveDecimal()?.PadLeft(10, '0')}";
+                        outLine += $"{transaction.CheckDate:MMddyy}";
+                        var pt = transaction.PayTo ?? string.Empty;
                         // Commas are stripped from the payee, and the name is padded or cut to
                         // exactly twenty characters.
                         outLine += $"{pt.Replace(",", string.Empty)!.Trim().PadRight(80)[..20]}";
@@ -365,11 +365,11 @@ public partial class PositivePayViewModel : GaltezaBaseViewModel
                         #region Chase
 
                         outLine = $"{BankAccount.AccountNumber},";
-                        outLine += $"{t.CheckNumber},";
-                        outLine += $"{t.Amount:0.00},";
+                        outLine += $"{transaction.CheckNumber},";
+                        outLine += $"{transaction.Amount:0.00},";
                         // The doubled comma leaves an empty field between the date and the payee.
-                        outLine += $"{t.CheckDate:MM/dd/yyyy},,";
-                        var ptTo = t.PayTo ?? string.Empty;
+                        outLine += $"{transaction.CheckDate:MM/dd/yyyy},,";
+                        var ptTo = transaction.PayTo ?? string.Empty;
                         // Payee commas are removed because this layout is comma separated and an
                         // embedded comma would shift later fields.
                         outLine += $"{ptTo.Replace(",", string.Empty)!.Trim()},";
@@ -383,10 +383,10 @@ public partial class PositivePayViewModel : GaltezaBaseViewModel
                         #region PNC
 
                         outLine = $"{BankAccount.AccountNumber},";
-                        outLine += $"{t.CheckNumber},";
-                        outLine += $"{t.Amount:0.00},";
-                        outLine += $"{t.CheckDate:MM/dd/yyyy},";
-                        var pncPTo = t.PayTo ?? string.Empty;
+                        outLine += $"{transaction.CheckNumber},";
+                        outLine += $"{transaction.Amount:0.00},";
+                        outLine += $"{transaction.CheckDate:MM/dd/yyyy},";
+                        var pncPTo = transaction.PayTo ?? string.Empty;
                         outLine += $"{pncPTo.Replace(",", string.Empty)},Check";
                         break;
 
@@ -397,12 +397,12 @@ public partial class PositivePayViewModel : GaltezaBaseViewModel
 
                         // The "d" format follows the current culture's short date pattern, unlike
                         // the fixed patterns used by the other banks.
-                        outLine = $"{t.CheckDate:d},";
-                        outLine += $"{t.CheckNumber},";
-                        var fPTo = t.PayTo ?? string.Empty;
+                        outLine = $"{transaction.CheckDate:d},";
+                        outLine += $"{transaction.CheckNumber},";
+                        var fPTo = transaction.PayTo ?? string.Empty;
                         outLine += $"{fPTo.Replace(",", string.Empty)},";
                         // The amount is written with a leading minus sign in this layout.
-                        outLine += $"-{t.Amount:0.00},";
+                        outLine += $"-{transaction.Amount:0.00},";
                         outLine += $"{BankAccount.AccountNumber}";
                         break;
 
@@ -413,10 +413,10 @@ public partial class PositivePayViewModel : GaltezaBaseViewModel
 
                         outLine = "I,";
                         outLine += $"{BankAccount.AccountNumber},";
-                        outLine += $"{t.CheckNumber},";
-                        outLine += $"{t.CheckDate:MMddyy},";
-                        outLine += $"{t.Amount:0.00},";
-                        var mpt = t.PayTo ?? string.Empty;
+                        outLine += $"{transaction.CheckNumber},";
+                        outLine += $"{transaction.CheckDate:MMddyy},";
+                        outLine += $"{transaction.Amount:0.00},";
+                        var mpt = transaction.PayTo ?? string.Empty;
                         // The payee is cut to at most forty characters and trimmed again so no
                         // trailing space is left after the cut.
                         outLine += $"{mpt.Replace(",", string.Empty)!.Trim().SafeSubstring(0, 40).Trim()}";
