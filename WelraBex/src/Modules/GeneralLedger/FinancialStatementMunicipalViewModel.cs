@@ -409,7 +409,7 @@ namespace WelraBex.Modules.GeneralLedger
                 budgetSheet[$"A{rownum}"].Text = "Expense";
                 budgetSheet[$"A{rownum}"].CellStyle.Font.Bold = true;
                 rownum++;
-                int beginrow2 = rownum;
+                int expenseStartRow = rownum;
                 foreach (var row in orginalbudgetlines)
                 {
                     if (row.IsExpense && row.Account != null)
@@ -455,9 +455,9 @@ namespace WelraBex.Modules.GeneralLedger
                 }
                 rownum++;
                 budgetSheet[$"B{rownum}"].Text = "Expense Total: ";
-                budgetSheet[$"C{rownum}"].Formula = $"=SUM(C{beginrow2}:C{rownum - 1})";
-                budgetSheet[$"D{rownum}"].Formula = $"=SUM(D{beginrow2}:D{rownum - 1})";
-                budgetSheet[$"E{rownum}"].Formula = $"=SUM(E{beginrow2}:E{rownum - 1})";
+                budgetSheet[$"C{rownum}"].Formula = $"=SUM(C{expenseStartRow}:C{rownum - 1})";
+                budgetSheet[$"D{rownum}"].Formula = $"=SUM(D{expenseStartRow}:D{rownum - 1})";
+                budgetSheet[$"E{rownum}"].Formula = $"=SUM(E{expenseStartRow}:E{rownum - 1})";
                 budgetSheet[$"F{rownum}"].Formula = $"=E{rownum}-(C{rownum}+D{rownum})";
                 budgetSheet[$"G{rownum}"].Formula = $"=IF(C{rownum}=0,,(E{rownum}/(C{rownum}+D{rownum}))-1)";
                 budgetSheet[$"G{rownum}"].NumberFormat = "0.00%";
@@ -465,7 +465,7 @@ namespace WelraBex.Modules.GeneralLedger
                 // Rows.Length is the used row count, so the format covers everything written
                 // above.
                 budgetSheet[$"C4:F{budgetSheet.Rows.Length}"].NumberFormat = "_(* #,##0.00_);_(* (#,##0.00);_(* \"-\"??_);_(@_)"; // Analytical Accounting Format
-                budgetSheet[$"I{beginrow2}:I{budgetSheet.Rows.Length}"].NumberFormat = "_(* #,##0.00_);_(* (#,##0.00);_(* \"-\"??_);_(@_)"; // Analytical Accounting Format
+                budgetSheet[$"I{expenseStartRow}:I{budgetSheet.Rows.Length}"].NumberFormat = "_(* #,##0.00_);_(* (#,##0.00);_(* \"-\"??_);_(@_)"; // Analytical Accounting Format
                 budgetSheet["E2:E" + budgetSheet.Rows.Length.ToString()].Borders[ExcelBordersIndex.EdgeRight].LineStyle = ExcelLineStyle.Medium;
                 budgetSheet.UsedRange.AutofitColumns();
                 CreateMonthSpreadsheet(eltDistYtd, orginalbudgetlines, adjustmentlines, pWorkBook);
@@ -1145,7 +1145,7 @@ namespace WelraBex.Modules.GeneralLedger
                 monthsheet[$"A{rownum}"].Text = "Expense";
                 monthsheet[$"A{rownum}"].CellStyle.Font.Bold = true;
                 rownum++;
-                int beginrow2 = rownum;
+                int expenseStartRow = rownum;
                 foreach (var row in budgetrows ?? Enumerable.Empty<FdBudget>())
                 {
                     if (row.IsExpense && row.Account != null)
@@ -1174,16 +1174,16 @@ namespace WelraBex.Modules.GeneralLedger
                     }
                 }
                 monthsheet[$"B{rownum}"].Text = "Expense Total: ";
-                monthsheet[$"C{rownum}"].Formula = $"=SUM(C{beginrow2}:C{rownum - 1})";
-                monthsheet[$"D{rownum}"].Formula = $"=SUM(D{beginrow2}:D{rownum - 1})";
-                monthsheet[$"E{rownum}"].Formula = $"=SUM(E{beginrow2}:E{rownum - 1})";
+                monthsheet[$"C{rownum}"].Formula = $"=SUM(C{expenseStartRow}:C{rownum - 1})";
+                monthsheet[$"D{rownum}"].Formula = $"=SUM(D{expenseStartRow}:D{rownum - 1})";
+                monthsheet[$"E{rownum}"].Formula = $"=SUM(E{expenseStartRow}:E{rownum - 1})";
                 monthsheet[$"F{rownum}"].Formula = $"=E{rownum}-(C{rownum}+D{rownum})";
                 monthsheet[$"G{rownum}"].Formula = $"=IF(C{rownum}=0,,(E{rownum}/(C{rownum}+D{rownum}))-1)";
                 monthsheet[$"G{rownum}"].NumberFormat = "0.00%";
                 monthsheet[$"B{rownum}:G{rownum}"].CellStyle.Font.Bold = true;
                 // Number formats start at the expense section and run to the last used row.
-                monthsheet[$"C{beginrow2}:F{monthsheet.Rows.Length}"].NumberFormat = "_(* #,##0.00_);_(* (#,##0.00);_(* \"-\"??_);_(@_)"; // Analytical Accounting Format
-                monthsheet[$"I{beginrow2}:I{monthsheet.Rows.Length}"].NumberFormat = "_(* #,##0.00_);_(* (#,##0.00);_(* \"-\"??_);_(@_)"; // Analytical Accounting Format
+                monthsheet[$"C{expenseStartRow}:F{monthsheet.Rows.Length}"].NumberFormat = "_(* #,##0.00_);_(* (#,##0.00);_(* \"-\"??_);_(@_)"; // Analytical Accounting Format
+                monthsheet[$"I{expenseStartRow}:I{monthsheet.Rows.Length}"].NumberFormat = "_(* #,##0.00_);_(* (#,##0.00);_(* \"-\"??_);_(@_)"; // Analytical Accounting Format
                 monthsheet["E4:E" + monthsheet.Rows.Length.ToString()].Borders[ExcelBordersIndex.EdgeRight].LineStyle = ExcelLineStyle.Medium;
                 monthsheet.UsedRange.AutofitColumns();
             }
