@@ -795,16 +795,16 @@ namespace WelraBex.Modules.HumanResources
         {
             string destinationFolderName = string.Empty;
 
-            OpenFolderDialog choofer = new OpenFolderDialog
+            OpenFolderDialog folderBrowserDialog = new OpenFolderDialog
             {
                 ClientGuid = FileDialogGuids.HealthcareCorrections,
             };
 
             try
             {
-                if (choofer.ShowDialog() == true)
+                if (folderBrowserDialog.ShowDialog() == true)
                 {
-                    destinationFolderName = choofer.FolderName;
+                    destinationFolderName = folderBrowserDialog.FolderName;
                 }
                 else
                 {
