@@ -1614,18 +1614,18 @@ namespace WelraBex.Modules.HumanResources
                         // Written only for aggregated members: one entry per other member, with
                         // name (Item1) and EIN (Item2).
                         correction1094C.Form1094CUpstreamDetail[i].OtherALEMembersGrp = new OtherALEMembersType[employer.OtherAleMembersList.Count];
-                        for (int emA = 0; emA < employer.OtherAleMembersList.Count; emA++)
+                        for (int memberIndex = 0; memberIndex < employer.OtherAleMembersList.Count; memberIndex++)
                         {
-                            correction1094C.Form1094CUpstreamDetail[i].OtherALEMembersGrp[emA] = new OtherALEMembersType
+                            correction1094C.Form1094CUpstreamDetail[i].OtherALEMembersGrp[memberIndex] = new OtherALEMembersType
                             {
                                 BusinessName = new BusinessNameType
                                 {
-                                    BusinessNameLine1Txt = FormatString(employer.OtherAleMembersList[emA].Item1, "#-()&' ", 75)
+                                    BusinessNameLine1Txt = FormatString(employer.OtherAleMembersList[memberIndex].Item1, "#-()&' ", 75)
                                 },
-                                BusinessNameControlTxt = GenerateNameControlString(employer.OtherAleMembersList[emA].Item1),
+                                BusinessNameControlTxt = GenerateNameControlString(employer.OtherAleMembersList[memberIndex].Item1),
                                 TINRequestTypeCdSpecified = true,
                                 TINRequestTypeCd = TINRequestTypeCodeType.BUSINESS_TIN,
-                                EIN = employer.OtherAleMembersList[emA].Item2.FixSsn()
+                                EIN = employer.OtherAleMembersList[memberIndex].Item2.FixSsn()
                             };
                         }
                     }
