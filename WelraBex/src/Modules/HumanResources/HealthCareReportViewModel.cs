@@ -50,7 +50,7 @@ public partial class HealthCareReportViewModel : GaltezaBaseViewModel
     /// SelectedForm 1-3 are printed PDFs (1095-B, 1095-C, 1094-C) and 4-5 are e-files (1095-B,
     /// 1094-C).
     /// </summary>
-    public bool IsPrintActive => SelectedForm == 1 || SelectedForm == 2 || SelectedForm == 3;
+    public bool IsPrintActive => SelectedForm == ReportingFormType.Report1095B || SelectedForm == 2 || SelectedForm == ReportingFormType.Report1094C;
     public bool Is1094C => SelectedForm == ReportingFormType.Report1094C || SelectedForm == ReportingFormType.Form1094C_FormatEcoveredIndividuals;
     public bool IsEfile => SelectedForm > 3;
 
@@ -174,13 +174,13 @@ public partial class HealthCareReportViewModel : GaltezaBaseViewModel
             var saveFileName = string.Empty;
             switch (SelectedForm)
             {
-                case 1:
+                case ReportingFormType.Report1095B:
                     saveFileName = "1095B.pdf";
                     break;
                 case 2:
                     saveFileName = "1095C.pdf";
                     break;
-                case 3:
+                case ReportingFormType.Report1094C:
                     saveFileName = "1094C.pdf";
                     break;
             }
@@ -491,7 +491,7 @@ public partial class HealthCareReportViewModel : GaltezaBaseViewModel
         // Forms 1 (1095-B print) and 4 (1095-B e-file) need a plan, a coverage origin and at least
         // one dependent covered in some month. An employee with no dependents list always fails
         // here.
-        if (SelectedForm == 1 || SelectedForm == 4)
+        if (SelectedForm == ReportingFormType.Report1095B || SelectedForm == ReportingFormType.Form1095B)
         {
             if (employee.EmpHealthcarePlan == null)
             {
@@ -508,7 +508,7 @@ public partial class HealthCareReportViewModel : GaltezaBaseViewModel
                 return $"there should be at least one covered individual with coverage selected for at least one month.";
             }
         }
-        else if (SelectedForm == 2 || SelectedForm == 5)
+        else if (SelectedForm == 2 || SelectedForm == ReportingFormType.Form1094C_FormatEcoveredIndividuals)
         {
             if (employee.EmpIrsHealthInfoList != null)
             {
