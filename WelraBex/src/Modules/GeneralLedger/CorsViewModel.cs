@@ -697,17 +697,17 @@ public partial class CorsViewModel : GaltezaBaseViewModel
             newEntries.Add(yearSpreadCredit);
             
             // A new journal number is taken only when no existing journal is being overwritten.
-            var fbJournalNbr = existingJournal ?? await CogMsdbHelpers.GetNextJrnlNbrUpdateLocked(WahooConnection, "COR", 0);
+            var corJournalNbr = existingJournal ?? await CogMsdbHelpers.GetNextJrnlNbrUpdateLocked(WahooConnection, "COR", 0);
             
             journalStatus = new JournalLock(WahooConnection, WpfWindow, MenuId.CorsRoadSpread);
             // The journal is locked before any rows are written. If the lock fails, nothing has
             // been started yet, so the method can return without a rollback.
-            var (resultBool, result) = await journalStatus.LockAsync("COR", fbJournalNbr, false);
+            var (resultBool, result) = await journalStatus.LockAsync("COR", corJournalNbr, false);
 
             if (!resultBool)
             {
                 WpfMessageBox.Show(WpfWindow,
-                    $"Journal {fbJournalNbr} is currently in use" + Environment.NewLine +
+                    $"Journal {corJournalNbr} is currently in use" + Environment.NewLine +
                     "Unable to create journal. Canceling calculation.",
                     "Journal in Use", MessageBoxButton.OK, MessageBoxImage.Error, showInTaskbar: false);
                 HideBusy(false);
@@ -731,7 +731,7 @@ public partial class CorsViewModel : GaltezaBaseViewModel
                 // Each new row is marked ADDED and stamped with the journal number, so that
                 // UpdateAsync inserts it.
                 rec.WahooModified = WahooRecordStatus.ADDED;
-                rec.JrnlNbr = fbJournalNbr;
+                rec.JrnlNbr = corJournalNbr;
                 _updateTransTable.Rows.Add(rec);
             }
 
@@ -747,7 +747,7 @@ public partial class CorsViewModel : GaltezaBaseViewModel
             {
                 var newJrnlDscrRec = _journalDescriptionTable.NewRow();
                 newJrnlDscrRec.JrnlDescription = JournalDescriptionString;
-                newJrnlDscrRec.JrnlNbr = fbJournalNbr;
+                newJrnlDscrRec.JrnlNbr = corJournalNbr;
                 newJrnlDscrRec.SOE = "COR";
                 await _journalDescriptionTable.UpdateAsync(transId);
             }
@@ -760,7 +760,7 @@ public partial class CorsViewModel : GaltezaBaseViewModel
             await SetFringeValues();
 
             WpfMessageBox.Show(WpfWindow,
-                $"Created {newEntries.Count} entries on Journal COR: {fbJournalNbr}." +
+                $"Created {newEntries.Count} entries on Journal COR: {corJournalNbr}." +
                 $"{Environment.NewLine}Cost of Roads Spread will close now.",
                 "Cost of Roads Spread Calculated", MessageBoxButton.OK, MessageBoxImage.Information);
             
