@@ -214,7 +214,7 @@ public partial class CorsViewModel : GaltezaBaseViewModel
         }
     }
 
-    private async Task LoadPreviousFringeValues()
+    private async Task LoadPreviousSpreadParameters()
     {
         try
         {
@@ -253,7 +253,7 @@ public partial class CorsViewModel : GaltezaBaseViewModel
             if (credit is not null)
             {
                 // The stored value holds seven segments joined by '+', as written by
-                // SetFringeValues. If a stored value has fewer parts, the indexing throws and is
+                // SaveSpreadParameters. If a stored value has fewer parts, the indexing throws and is
                 // reported by the catch below.
                 var idEntries = credit.Split('+');
                 GLAccts acctCredit = new();
@@ -290,7 +290,7 @@ public partial class CorsViewModel : GaltezaBaseViewModel
         }
     }
 
-    private async Task SetFringeValues()
+    private async Task SaveSpreadParameters()
     {
         try
         {
@@ -757,7 +757,7 @@ public partial class CorsViewModel : GaltezaBaseViewModel
             // The journal is unlocked and the settings are saved only after the commit, so the
             // entered parameters are remembered only when the posting succeeded.
             await journalStatus.UnlockAsync();
-            await SetFringeValues();
+            await SaveSpreadParameters();
 
             WpfMessageBox.Show(WpfWindow,
                 $"Created {newEntries.Count} entries on Journal COR: {corJournalNbr}." +
@@ -828,7 +828,7 @@ public partial class CorsViewModel : GaltezaBaseViewModel
             await _glAcctData.LoadDataAsync(WahooConnection, false);
             AccountControlSet = _glAcctData.AccountCtrlSettings;
 
-            await LoadPreviousFringeValues();
+            await LoadPreviousSpreadParameters();
 
             if (StaticData.SysFiscalYearStartDate is not null)
             {
