@@ -38,8 +38,8 @@ public partial class W2FormsViewModel : GaltezaBaseViewModel
             var ficaMax = SafeConverters.SafeConvertStringToDecimal(_iniFile?.IniReadValue("GLOBAL", "OASDI FICA Max"));
             // If this value is null, the comparison below (TotEarnings < null) is always false, so
             // no election worker is skipped for low wages.
-            var electionworkerfedwagebase = SafeConverters.SafeConvertStringToDecimal(_iniFile?.IniReadValue("GLOBAL", "Election Worker Federal Min"));
-            var electionworkerficawagebase = SafeConverters.SafeConvertStringToDecimal(_iniFile?.IniReadValue("GLOBAL", "Election Worker Fica Min")) ?? 0;
+            var electionWorkerFedWageBase = SafeConverters.SafeConvertStringToDecimal(_iniFile?.IniReadValue("GLOBAL", "Election Worker Federal Min"));
+            var electionWorkerFicaWageBase = SafeConverters.SafeConvertStringToDecimal(_iniFile?.IniReadValue("GLOBAL", "Election Worker Fica Min")) ?? 0;
 
             // The social security cap further down cannot be applied without a maximum, so the run
             // stops here before any existing statements are touched.
@@ -124,12 +124,12 @@ public partial class W2FormsViewModel : GaltezaBaseViewModel
                 if (w2Employee.ElectionWorkerFlag == true)
                 {
                     //-- Is this election worker being paid less that the fed W2 base amount?  Then no w2
-                    if (w2Wage.TotEarnings < electionworkerfedwagebase)
+                    if (w2Wage.TotEarnings < electionWorkerFedWageBase)
                     {
                         continue;
                     }
 
-                    CreateElectionWorkerW2(w2Wage, w2Employee, listedDeductions, electionworkerficawagebase);
+                    CreateElectionWorkerW2(w2Wage, w2Employee, listedDeductions, electionWorkerFicaWageBase);
                 }
                 else
                 {
@@ -147,9 +147,9 @@ public partial class W2FormsViewModel : GaltezaBaseViewModel
             //-- Create Third Party Sick Pay W2 records if we are including those
             if (CreateThirdPartyPayW2)
             {
-                foreach (var tppEmployee in _taxData.ThirdPartyPayTable.Rows.Select(sl => sl.EmpNbr).Distinct())
+                foreach (var tppEmpNbr in _taxData.ThirdPartyPayTable.Rows.Select(sl => sl.EmpNbr).Distinct())
                 {
-                    var emplookup = Employees.Rows.FirstOrDefault(emp => emp.EmpNbr.Equals(tppEmployee, StringComparison.OrdinalIgnoreCase));
+                    var emplookup = Employees.Rows.FirstOrDefault(emp => emp.EmpNbr.Equals(tppEmpNbr, StringComparison.OrdinalIgnoreCase));
                     if (emplookup == null)
                     {
                         continue;
@@ -165,7 +165,7 @@ public partial class W2FormsViewModel : GaltezaBaseViewModel
                     w2Record.EmpNbr = emplookup.EmpNbr;
                     w2Record.ThirdParySickPay = true;
                     w2Record.Employee = emplookup;
-                    var createdW2Pays = _taxData.ThirdPartyPayTable.Rows.Where(tpp => tpp.EmpNbr.Equals(tppEmployee, StringComparison.OrdinalIgnoreCase)).ToList();
+                    var createdW2Pays = _taxData.ThirdPartyPayTable.Rows.Where(tpp => tpp.EmpNbr.Equals(tppEmpNbr, StringComparison.OrdinalIgnoreCase)).ToList();
                     var subTotal = createdW2Pays.Sum(sm => sm.PayAmount);
                     // Only rows marked FICA exempt are left out; a null flag counts as not exempt,
                     // as in the quarterly calculation, so that pay counts toward social security
@@ -283,26 +283,26 @@ public partial class W2FormsViewModel : GaltezaBaseViewModel
                     firstRecord.RetirementPlan = codeAmts.Max(sm => sm.RetirementPlan ?? false);
                     firstRecord.ThirdParySickPay = codeAmts.Max(sm => sm.ThirdParySickPay ?? false);
                     firstRecord.StatutoryEmp = codeAmts.Max(sm => sm.StatutoryEmp ?? false);
-                    CodeAmount? topFoundRecord = null;
-                    CodeAmount? bottomFoundRecord = null;
+                    CodeAmount? keptTtEntry = null;
+                    CodeAmount? keptQopEntry = null;
                     // The TT entry is taken out of box 12 and the QOP entry out of box 14, so they
                     // are appended after all the other entries. When several records carry one,
                     // the one from the last record is kept.
                     foreach (var record in codeAmts)
                     {
                         //-- we only care that QOT and TTOC are at the bottom of the box 12.
-                        var foundRecordA = record.Box12.FirstOrDefault(fd => string.Equals(fd.Code, "TT", StringComparison.OrdinalIgnoreCase));
-                        if (foundRecordA != null)
+                        var ttEntry = record.Box12.FirstOrDefault(fd => string.Equals(fd.Code, "TT", StringComparison.OrdinalIgnoreCase));
+                        if (ttEntry != null)
                         {
-                            record.Box12.Remove(foundRecordA);
-                            topFoundRecord = foundRecordA;
+                            record.Box12.Remove(ttEntry);
+                            keptTtEntry = ttEntry;
                         }
 
-                        var foundRecordB = record.Box14.FirstOrDefault(fd => string.Equals(fd.Code, "QOP", StringComparison.OrdinalIgnoreCase));
-                        if (foundRecordB != null)
+                        var qopEntry = record.Box14.FirstOrDefault(fd => string.Equals(fd.Code, "QOP", StringComparison.OrdinalIgnoreCase));
+                        if (qopEntry != null)
                         {
-                            record.Box14.Remove(foundRecordB);
-                            bottomFoundRecord = foundRecordB;
+                            record.Box14.Remove(qopEntry);
+                            keptQopEntry = qopEntry;
                         }
 
                         if (record.ThirdParySickPay == true)
@@ -317,14 +317,14 @@ public partial class W2FormsViewModel : GaltezaBaseViewModel
                     }
 
                     // The TT and QOP entries are each put back when found.
-                    if (topFoundRecord != null)
+                    if (keptTtEntry != null)
                     {
-                        firstRecord.Box12.Add(topFoundRecord);
+                        firstRecord.Box12.Add(keptTtEntry);
                     }
 
-                    if (bottomFoundRecord != null)
+                    if (keptQopEntry != null)
                     {
-                        firstRecord.Box14.Add(bottomFoundRecord);
+                        firstRecord.Box14.Add(keptQopEntry);
                     }
 
                     // Ttoc values come from the first record that has one, which is the

@@ -149,18 +149,18 @@ public partial class PaymentPostViewModel
         {
             foreach (var bnk in bnkRec)
             {
-                Post? fc;
+                Post? arTransaction;
                 // Rows that carry Flag5 are paired by control number and Flag5. Rows without it
                 // fall back to matching on field values, and then receive a new Flag5.
                 if (bnk.Flag5.HasValue)
                 {
-                    fc = arRec.FirstOrDefault(fd =>
+                    arTransaction = arRec.FirstOrDefault(fd =>
                         fd.SOEControlNbr == bnk.SOEControlNbr && fd.Flag5 ==
                         bnk.Flag5); //Handle pairing old bad data (different amounts but on the right lines)
                 }
                 else
                 {
-                    fc = arRec.FirstOrDefault(fd =>
+                    arTransaction = arRec.FirstOrDefault(fd =>
                         fd.SOEControlNbr == bnk.SOEControlNbr &&
                         string.Equals(fd.VoucherNbr, bnk.VoucherNbr, StringComparison.OrdinalIgnoreCase) &&
                         string.Equals(fd.JobTypeCode, bnk.JobTypeCode, StringComparison.OrdinalIgnoreCase) &&
@@ -170,28 +170,28 @@ public partial class PaymentPostViewModel
                     ); //Must be here for CM_20000 - old data missing line number
 
                     bnk.Flag5 = _lineItemControl;
-                    if (fc is not null)
-                        fc.Flag5 = _lineItemControl;
+                    if (arTransaction is not null)
+                        arTransaction.Flag5 = _lineItemControl;
                     _lineItemControl++;
                     // The newly assigned Flag5 is marked as modified so that it is saved and later
                     // loads use the direct pairing.
                     bnk.WahooModified = WahooRecordStatus.Modified;
-                    if (fc is not null)
-                        fc.WahooModified = WahooRecordStatus.Modified;
+                    if (arTransaction is not null)
+                        arTransaction.WahooModified = WahooRecordStatus.Modified;
                 }
 
-                var vm = new PaymentPostReceiptLine
+                var receiptLine = new PaymentPostReceiptLine
                 {
                     InvoiceNbr = bnk.SOEControlNbr,
                     BillCode = bnk.JobTypeCode,
                     Description = bnk.Description,
                     Amount = bnk.Amount,
                     BnkTransaction = bnk,
-                    ArTransaction = fc,
+                    ArTransaction = arTransaction,
                     IsWriteOff = (string.Equals(bnk.Description, "WriteOff", StringComparison.OrdinalIgnoreCase))
                 };
-                if (fc is not null)
-                    arRec.Remove(fc);
+                if (arTransaction is not null)
+                    arRec.Remove(arTransaction);
 
                 // Receipts are grouped by VoucherNbr. The first BNK row of each voucher supplies
                 // the receipt header.
@@ -220,9 +220,9 @@ public partial class PaymentPostViewModel
                 }
 
                 //the sum of the Receipt must equal the total of the cash transaction (exclude write-offs)
-                if (!vm.IsWriteOff && rec.Amount is not null && vm.BnkTransaction!.Amount is not null)
-                    rec.Amount += vm.BnkTransaction.Amount;
-                rec.ReceiptLines.Add(vm);
+                if (!receiptLine.IsWriteOff && rec.Amount is not null && receiptLine.BnkTransaction!.Amount is not null)
+                    rec.Amount += receiptLine.BnkTransaction.Amount;
+                rec.ReceiptLines.Add(receiptLine);
             }
         }
 
@@ -640,13 +640,13 @@ Where DueAmt <> 0 and EffDate <= '{EffDate?.ToString("yyyyMMdd", CultureInfo.Inv
     public override async Task<bool> OnSaveChangesAsync(Post? item, bool showSuccessMessage, bool stayOnRecord,
         bool isLoad = false)
     {
-        foreach (var r in Receipts)
+        foreach (var receipt in Receipts)
         {
             // A receipt whose lines are all deleted is skipped.
-            if (r.ReceiptLines.Count > 0 && r.ReceiptLines.All(all => all.IsDelete))
+            if (receipt.ReceiptLines.Count > 0 && receipt.ReceiptLines.All(all => all.IsDelete))
                 continue;
             // This block runs for a receipt that has no lines marked for deletion.
-            if (r.ReceiptLines.All(all => !all.IsDelete))
+            if (receipt.ReceiptLines.All(all => !all.IsDelete))
             {
                 var receiptForValidation =
                     Receipts.FirstOrDefault(fd => fd.VoucherNbr == CurrentItem?.VoucherNbr && fd.ReceiptLines.Any(line => !line.IsWriteOff));
@@ -660,19 +660,19 @@ Where DueAmt <> 0 and EffDate <= '{EffDate?.ToString("yyyyMMdd", CultureInfo.Inv
 
                 var currentReceipt = CurrentItem as PaymentPostReceipt;
                 var invoice = currentReceipt is not null
-                    ? r.AssociatedInvoices.FirstOrDefault(fd =>
+                    ? receipt.AssociatedInvoices.FirstOrDefault(fd =>
                         (!fd.IsPrepayment || fd.PrepayReceiptNbr == receiptForValidation.VoucherNbr) &&
                         string.Equals(fd.CustomerCode, item?.CustomerCode, StringComparison.OrdinalIgnoreCase))
                     : null;
                 // Only another copy of the receipt being saved (same receipt number) is replaced;
                 // the receipt itself and other receipts of the customer stay.
-                if (invoice is not null && currentReceipt is not null && r != currentReceipt &&
-                    string.Equals(r.VoucherNbr, currentReceipt.VoucherNbr, StringComparison.OrdinalIgnoreCase))
+                if (invoice is not null && currentReceipt is not null && receipt != currentReceipt &&
+                    string.Equals(receipt.VoucherNbr, currentReceipt.VoucherNbr, StringComparison.OrdinalIgnoreCase))
                 {
-                    r.Wahoo_LastModified = DateTime.Now;
-                    r.WahooModified = WahooRecordStatus.Deleted;
+                    receipt.Wahoo_LastModified = DateTime.Now;
+                    receipt.WahooModified = WahooRecordStatus.Deleted;
                     // The delete flag and the AR/BNK rows belong to the receipt's lines.
-                    foreach (var line in r.ReceiptLines)
+                    foreach (var line in receipt.ReceiptLines)
                     {
                         line.IsDelete = true;
                         if (line.ArTransaction is not null)
@@ -687,16 +687,16 @@ Where DueAmt <> 0 and EffDate <= '{EffDate?.ToString("yyyyMMdd", CultureInfo.Inv
                         }
                     }
 
-                    Receipts.Remove(r);
+                    Receipts.Remove(receipt);
                     continue;
                 }
             }
 
             // A receipt with no cash and no live non-prepayment lines is marked voided before it
             // is saved.
-            if (r.Amount == decimal.Zero && r.ReceiptLines.Count(c => c is { IsDelete: false, InvoiceNbr: not -1 }) == 0)
+            if (receipt.Amount == decimal.Zero && receipt.ReceiptLines.Count(c => c is { IsDelete: false, InvoiceNbr: not -1 }) == 0)
             {
-                r.IsVoided = true;
+                receipt.IsVoided = true;
             }
         }
         
