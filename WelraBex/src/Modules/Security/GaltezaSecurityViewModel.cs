@@ -132,6 +132,7 @@ public partial class GaltezaSecurityViewModel : GaltezaBaseViewModel
     {
         ShowBusy("Refreshing Data");
         UsersList = await SecurityRepository.GetAllUsersAsync(WahooConnection);
+        WahooTableConfiguration(UsersList);
         HideBusy();
     }
 
@@ -141,8 +142,6 @@ public partial class GaltezaSecurityViewModel : GaltezaBaseViewModel
         try
         {
             await base.OnLoadedAsync(null);
-
-            WahooTableConfiguration(UsersList);
 
             RefreshUserSecurityRights(Galteza.Data.Tables.MenuId.Security);
 
