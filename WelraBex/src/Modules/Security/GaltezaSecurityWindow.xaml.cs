@@ -23,10 +23,9 @@ public partial class GaltezaSecurityWindow : CogBaseWindow
     }
 
     /// <summary>
-    /// Chaining to the parameterless constructor leaves GaltezaSecurityViewModel null, so the admin
-    /// flag is never set on this path.
+    /// Chains to the view model constructor with a new view model, so the admin flag can be set on it.
     /// </summary>
-    public GaltezaSecurityWindow(bool admin):this()
+    public GaltezaSecurityWindow(bool admin):this(new GaltezaSecurityViewModel())
     {
         if (admin && GaltezaSecurityViewModel != null)
         {
@@ -41,7 +40,7 @@ public partial class GaltezaSecurityWindow : CogBaseWindow
     /// The count is stored as an int in Tag, so the "admin" and "nousers" string checks on load
     /// never match it.
     /// </summary>
-    public GaltezaSecurityWindow(int userCount):this()
+    public GaltezaSecurityWindow(int userCount):this(new GaltezaSecurityViewModel())
     {
         Tag = userCount;
     }
