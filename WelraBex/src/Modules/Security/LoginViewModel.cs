@@ -554,6 +554,15 @@ namespace WelraBex.Modules.Security
 				if (AppSettings.SysEnableActiveDirectorySingleSignOn == true)
 				{
 					await AuthenticateUserToActiveDirectory();
+
+					// A single sign-on login has set the user and opened the main menu, so this
+					// window closes and loading stops here.
+					if (StaticData.GaltezaUserId != 0)
+					{
+						IsLoadedCompleted = true;
+						WpfWindow.Close();
+						return;
+					}
 				}
 
 				if (await WahooConnection.ExecuteScalerAsync<int>("SELECT COUNT(UserId) from Users") <= 0)
