@@ -241,6 +241,13 @@ public partial class ReportCenterViewModel(ILogger<ReportCenterViewModel>? logge
                 MenuId.CustomReports => ReportSectionId.Custom,
                 _ => null
             };
+            // The main menu fills the shared user report list as it loads; a report center opened
+            // before then fills it here.
+            if (StaticCode.UserReportList.Count == 0)
+            {
+                StaticCode.UserReportList = await GaltezaReportController.GetReportsForUser(WahooConnection);
+            }
+
             // The section is looked up in the shared user report list by numeric id; no match also
             // gives null.
             SelectedReportSection = reportSectionId is null
