@@ -19,6 +19,11 @@ public class ExcelExportQueryTests
     [InlineData("select * from prfile; DELETE FROM PrFile", true)]
     [InlineData("UPDATE GLAccts SET Act51LineId = NULL", true)]
     [InlineData("SELECT name FROM sysobjects", true)]
+    [InlineData("SELECT 1;\tDELETE\tFROM PrFile", true)]
+    [InlineData("SELECT 1;\r\nUPDATE\r\nGLAccts SET Act51LineId = NULL", true)]
+    [InlineData("SELECT * INTO PrFileCopy FROM PrFile", true)]
+    [InlineData("MERGE PrFile AS t USING PrFile AS s ON 1 = 0 WHEN NOT MATCHED THEN DELETE;", true)]
+    [InlineData("xp_cmdshell 'dir'", true)]
     public void ModifyingQueriesAreRefused(string sql, bool refused)
     {
         Assert.Equal(refused, Refused(sql));

@@ -328,12 +328,15 @@ namespace WelraBex.Modules.Tools
 
 		private static bool DetectModifyCommands(string pSqlText)
 		{
-			// Most entries carry a trailing space, so a keyword followed by a tab or newline
-			// instead of a space does not match; "sp_" and the sys table names match anywhere,
+			// An entry's trailing space stands for any character that is not a letter, digit or
+			// underscore (a space, tab, newline, bracket, parenthesis or comment), or the end of the
+			// text; entries without one ("sp_", "xp_", the sys table names) match anywhere,
 			// including inside longer identifiers.
 			string[] cmdArray = ["alter ", "create ", "cursor ", "declare ", "delete ", "truncate ", "drop ",
 						   "exec ", "execute ", "fetch ", "insert ", "kill ", "sys ", "sysobjects", "syscolumns",
-						   "table ", "update ", "sp_"];
+						   "table ", "update ", "sp_", "xp_", "merge ", "into ", "grant ", "revoke ", "deny ",
+						   "backup ", "restore ", "shutdown ", "dbcc ", "reconfigure ", "trigger ", "writetext ",
+						   "updatetext ", "openrowset", "opendatasource", "openquery"];
 
 			// Quotes are doubled before the search; keywords inside string literals still match,
 			// so a literal such as 'drop ' also causes a rejection.
@@ -341,7 +344,7 @@ namespace WelraBex.Modules.Tools
 			// Matching is case-insensitive substring search, so column or table names containing
 			// an entry (for example "update " inside a longer word followed by a space) also
 			// reject the query.
-			return cmdArray.Any(item => checkString.Contains(item, StringComparison.OrdinalIgnoreCase));
+			return cmdArray.Any(item => System.Text.RegularExpressions.Regex.IsMatch(checkString, item.Replace(" ", @"(\W|$)"), System.Text.RegularExpressions.RegexOptions.IgnoreCase));
 		}
 
 		public async Task LoadSqlDataAsync()
