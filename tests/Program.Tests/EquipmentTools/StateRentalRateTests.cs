@@ -44,4 +44,15 @@ public class StateRentalRateTests
                 Directory.Delete(made);
         }
     }
+
+    // The equipment questionnaire file (EquipmentQuestionnaireCalcViewModel) writes each amount in fixed,
+    // zero-filled places; a loss on disposal keeps its minus sign.
+    [Theory]
+    [InlineData(-1234.56, "-001234")]
+    [InlineData(1234.56, "0001234")]
+    public void Questionnaire_file_amounts_keep_their_sign(double amount, string written)
+    {
+        var format = typeof(EquipmentQuestionnaireCalcViewModel).GetMethod("FormatDecimal", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static)!;
+        Assert.Equal(written, format.Invoke(null, [(decimal?)(decimal)amount, 7]));
+    }
 }

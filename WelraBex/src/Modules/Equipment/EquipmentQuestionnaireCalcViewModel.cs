@@ -445,10 +445,11 @@ public partial class EquipmentQuestionnaireCalcViewModel : GaltezaBaseViewModel
     #region Processing
 
     /// <summary>
-    /// Formats a decimal for the fixed width questionnaire file, truncating (not rounding) to a whole number.
+    /// Formats a decimal for the fixed width questionnaire file, truncating (not rounding) to a whole number;
+    /// a negative amount keeps its minus sign in the first of its zero-filled places (-123 in 7 is "-000123").
     /// </summary>
     private static string FormatDecimal(decimal? dec, int length)
-        => Math.Round(dec ?? 0, MidpointRounding.ToZero).ToString("F0").TrimStart('-').PadLeft(length, '0');
+        => Math.Round(dec ?? 0, MidpointRounding.ToZero).ToString(new string('0', length) + ";-" + new string('0', length - 1), System.Globalization.CultureInfo.InvariantCulture);
 
     /// <summary>
     /// For example, "12.34" becomes "001234". Codes longer than 6 characters after the dots are
