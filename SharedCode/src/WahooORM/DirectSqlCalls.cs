@@ -138,13 +138,14 @@ namespace WahooORM
             CogSqlResults sqlResults = new();
             try
             {
-                await using (SqlConnect = new SqlConnection(SqlConnectionString))
+                // Its own connection and command: the shared ones may carry a caller's open transaction.
+                await using (var versionConnect = new SqlConnection(SqlConnectionString))
                 {
-                    await using (SqlCmd = new SqlCommand("SELECT SERVERPROPERTY('productversion'), SERVERPROPERTY('productlevel'), SERVERPROPERTY('edition'), @@VERSION;", SqlConnect))
+                    await using (var versionCmd = new SqlCommand("SELECT SERVERPROPERTY('productversion'), SERVERPROPERTY('productlevel'), SERVERPROPERTY('edition'), @@VERSION;", versionConnect))
                     {
-                        SqlCmd.CommandTimeout = SqlCommandTimeout;
-                        await SqlConnect.OpenAsync().ConfigureAwait(false);
-                        SqlDataReader reader = await SqlCmd.ExecuteReaderAsync().ConfigureAwait(false);
+                        versionCmd.CommandTimeout = SqlCommandTimeout;
+                        await versionConnect.OpenAsync().ConfigureAwait(false);
+                        SqlDataReader reader = await versionCmd.ExecuteReaderAsync().ConfigureAwait(false);
                         if (reader.HasRows)
                         {
                             if (await reader.ReadAsync().ConfigureAwait(false))
@@ -160,13 +161,21 @@ namespace WahooORM
                     }
                 }
 
-                CloseConnections();
+                if (Sqltransaction is null)
+                {
+                    CloseConnections();
+                }
+
                 System.Version? version = Assembly.GetExecutingAssembly().GetName().Version;
                 sqlResults.Message = version?.ToString() ?? string.Empty;
             }
             catch (Exception ex)
             {
-                CloseConnections();
+                if (Sqltransaction is null)
+                {
+                    CloseConnections();
+                }
+
                 sqlResults.Error = true;
                 sqlResults.Message = ex.Message;
                 if (Debugger.IsAttached)
