@@ -410,6 +410,7 @@ namespace WahooORM
             {
                 CloseConnections();
                 sqlDataSet.Error = true;
+                sqlDataSet.Finished = true;
                 sqlDataSet.ErrorMsg = err.Message;
                 if (Debugger.IsAttached)
                 {

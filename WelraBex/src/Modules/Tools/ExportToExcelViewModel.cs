@@ -384,9 +384,11 @@ namespace WelraBex.Modules.Tools
 				do
 				{
 					// Results are pulled in batches until the reader reports Finished; a null
-					// batch ends reading early, keeping the rows already collected.
+					// batch ends reading early, keeping the rows already collected. A failed batch
+					// drops them and leaves its error in Schema, for the window to show.
 					batch = await sqlCall.ReadAsync(Schema.ReadPort, 90000);
 					if (batch == null) { break; }
+					if (batch.Error) { Schema.Error = true; Schema.Message = batch.ErrorMsg; DataRows = []; break; }
 					for (int rowId = 0; rowId < batch.RowCount; rowId++)
 					{
 						object[]? rowValues = batch.Read();
