@@ -31,6 +31,28 @@ public class LiabilityByDayTests
         Assert.All(list, day => Assert.Equal(1000m, day.Amount));
     }
 
+    [Fact]
+    public async Task PaycheckStateAndLocalWithholdingAreTheirOwnDeductions()
+    {
+        var vm = new QuarterlyTaxFormsViewModel();
+        var check = Check(7, new DateTime(2025, 1, 15));
+        check.PrTaxData!.Deductions.Add(new PayrollCheckDeduction { EmpNbr = "100", DedCode = "SIT", CalcType = 3, DedAmt = 40m });
+        check.PrTaxData.Deductions.Add(new PayrollCheckDeduction { EmpNbr = "100", DedCode = "CITY", CalcType = 4, DedAmt = 10m });
+        var taxData = new PrTaxData();
+        taxData.EmployeeTaxableEarnings.Add(new TaxEmployee { EmpNbr = "100", EarningsByPayroll = [check] });
+        var types = (WahooTable<DedTypes>)typeof(QuarterlyTaxFormsViewModel).GetField("_deductionTypes", BindingFlags.Instance | BindingFlags.NonPublic)!.GetValue(vm)!;
+        foreach (var (code, calcType) in new[] { ("FICA", 2), ("FIT", 1), ("MED", 18), ("SIT", 3), ("CITY", 4) })
+            types.Rows.Add(new DedTypes { DedCode = code, CalcType = calcType });
+
+        var method = typeof(QuarterlyTaxFormsViewModel).GetMethod("CreateLiabilityByDay", BindingFlags.Instance | BindingFlags.NonPublic)!;
+        var list = await (Task<SynchronizedObservableCollection<DatedAmount>>)method.Invoke(vm,
+            [taxData, new List<string> { "100" }, new List<PRTAX> { new() { EmpNbr = "100" } }, new DateTime(2025, 1, 1), new DateTime(2025, 1, 1)])!;
+
+        var day = Assert.Single(list);
+        Assert.Equal(40m, day.StateWithhold);
+        Assert.Equal(10m, day.LocalWithhold);
+    }
+
     // One check of 1000 wages: federal 120 (calc type 1), FICA 62 (2) and Medicare 14.50 (18), the FICA first so a
     // deduction of another code comes before the federal one.
     private static TaxEmpPayrollEarnings Check(int payrollId, DateTime payDate) => new()

@@ -254,10 +254,10 @@ public partial class QuarterlyTaxFormsViewModel : GaltezaBaseViewModel
                 var emps125AmexAmount = 0m;
                 var debtsRepayYtd = 0m;
                 var stateWHold = earnPrTaxGroup.PrTaxData?.Deductions.FirstOrDefault(f =>
-                    f.EmpNbr.Equals(currentEmpCalcRecord.EmpNbr, System.StringComparison.OrdinalIgnoreCase));
+                    f.EmpNbr.Equals(currentEmpCalcRecord.EmpNbr, System.StringComparison.OrdinalIgnoreCase) && f.CalcType == CalcTypes.ctStateTax);
                 var localWithhold =
                     earnPrTaxGroup.PrTaxData?.Deductions.FirstOrDefault(f =>
-                        f.EmpNbr.Equals(currentEmpCalcRecord.EmpNbr, System.StringComparison.OrdinalIgnoreCase));
+                        f.EmpNbr.Equals(currentEmpCalcRecord.EmpNbr, System.StringComparison.OrdinalIgnoreCase) && f.CalcType == CalcTypes.ctLocalTax);
                 if (localWithhold != null)
                 {
                     var localDed = _deductionTypes.Rows.FirstOrDefault(fd =>
