@@ -1,4 +1,8 @@
 using System.Globalization;
+using Galteza.Data.Common;
+using Galteza.Data.Tables;
+using Microsoft.Extensions.Logging.Abstractions;
+using Program.Tests.DocumentManager;
 using WelraBex.Modules.Payroll;
 using Xunit;
 
@@ -37,5 +41,27 @@ public class MissionSquareRecordTests
         {
             CultureInfo.CurrentCulture = previous;
         }
+    }
+
+    [Fact]
+    public async Task CalculatingWhenTheSettingsCannotBeSavedShowsTheError()
+    {
+        // One calculated payroll; the plan number is saved through StaticData's SQL Server connection, which this
+        // machine lacks, so the save fails at once.
+        var vm = new MersExportViewModel(NullLogger<MersExportViewModel>.Instance);
+        vm.PayrollListTable.Rows.Add(new PayrollInfo { PayrollID = 7, CalculatedFlag = true, PayDate = new DateTime(2025, 1, 15) });
+        ShownMessages.Capture = [];
+        var saved = StaticData.UserConnectionString;
+        StaticData.UserConnectionString = "Data Source=127.0.0.1,1;Connect Timeout=1";
+        try
+        {
+            await vm.CalculateMersDataCommand.ExecuteAsync(null);
+        }
+        finally
+        {
+            StaticData.UserConnectionString = saved;
+        }
+
+        Assert.StartsWith("There was an issue with calculating the MERS data.", Assert.Single(ShownMessages.Capture));
     }
 }

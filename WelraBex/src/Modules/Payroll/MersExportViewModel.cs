@@ -662,87 +662,87 @@ public partial class MersExportViewModel : GaltezaBaseViewModel
 
         ShowBusy("Calculating MERS data");
 
-        CalculatedMersRecordList = new();
-
-        // The latest pay date among the calculated payrolls becomes the check date for added
-        // employees and part of the export file names. It also closes the year-to-date window that
-        // starts on January 1 of its year.
-        DateTime maxPayDate = PayrollListTable.Rows.Where(wh => wh.CalculatedFlag).Max(mx => mx.PayDate);
-        // The high earnings date is kept but not read again in this method.
-        DateTime? maxEarningsDate = PayrollListTable.Rows.Where(wh => wh.CalculatedFlag).Max(mx => mx.HighEarningsEffDate);
-        MaxPayDate = maxPayDate;
-        MaxEarningsDate = maxEarningsDate;
-
-        string specFormat = SelectedMersFileFormat.ToString();
-        // The plan number is stored under the file format number, so each format remembers its own
-        // plan number for the next load.
-        await Galteza.Data.Controllers.NamedPairController.SetValue(specFormat, "PlanNumber", MersPlanNumber ?? string.Empty, await StaticData.CreateWahooConnection());
-
-        string deductionCodeString;
-
-        // Get all deduction codes that are selected for calculation.
-        deductionCodeString = string.Join(",", DeductionsTable.Rows.Where(d => d.IsSelectedForCalc).Select(t => t.DedCode));
-
-        specFormat = SelectedMersFileFormat.ToString();
-        // The chosen deduction codes are saved as a comma-joined list under the same format key.
-        // LoadPayrollDataAsync splits this list to re-tick the deductions.
-        await Galteza.Data.Controllers.NamedPairController.SetValue(specFormat, "DeductionList", deductionCodeString, await StaticData.CreateWahooConnection());
-
-        // Get deductions selected for calculation, split into exempt or deferred ones and all others.
-        var loanDedCodeString = $"('{string.Join("', '", DeductionsTable.Rows.Where(d => d.IsSelectedForCalc && (d.ExemptFlag.GetValueOrDefault() || d.DeferredCompFlag.GetValueOrDefault())).Select(t => t.DedCode?.Replace("'", "''")))}')";
-        // Deductions are split into two groups. Those flagged exempt or deferred count as pre-tax;
-        // the rest count as post-tax. Single quotes are doubled so a code can sit inside the SQL
-        // literal. If no code is selected the list becomes ('') and matches only an empty code.
-        var postTaxLoanDedCodeString = $"('{string.Join("', '", DeductionsTable.Rows.Where(d => d.IsSelectedForCalc && (!d.ExemptFlag.GetValueOrDefault() && !d.DeferredCompFlag.GetValueOrDefault())).Select(t => t.DedCode?.Replace("'", "''")))}')";
-
-        // This reads earnings for the selected payrolls only (flag4 holds the payroll ID). Rows
-        // marked MERS-exempt are left out, and a null flag counts as not exempt.
-        await _payrollEarningsTable.PrepareWahooQueryAndReadResults($"select * from {nameof(GLTrans)} where SOE='PR' and SOEType='PR' and flag4 in {empIds} and COALESCE(MERSEXEMPT, 0) <> 1");
-        await _deductionHistoryPreTaxTable.PrepareWahooQueryAndReadResults($"select * from {nameof(DedHist)} where PayrollID in {empIds} and DedCode in {loanDedCodeString}");
-        await _deductionHistoryPostTaxTable.PrepareWahooQueryAndReadResults($"select * from {nameof(DedHist)} where PayrollID in {empIds} and DedCode in {postTaxLoanDedCodeString}");
-
-        // January 1 of the latest pay date's year. It is the start of the year-to-date window for
-        // the paid-payroll and periods-worked queries.
-        var date = new DateTime(maxPayDate.Year, 1, 1);
-
-        //grab the paid prs
-        WahooTableConfiguration(_paidPrsTable);
-        // Change notifications are switched off while the rows load and are not switched back on
-        // here.
-        _paidPrsTable.Rows.SuppressChangeNotifications = true;
-        // Year-to-date hours (Qty) and pay (Amount) per employee number come from paid payrolls
-        // that are taxable and not MERS-exempt, and the two dates bound the range inclusively.
-        // Example: a pay date of 2/14 covers 1/1 to 2/14.
-        await _paidPrsTable.PrepareWahooQueryAndReadResults($"select EmpNbr, sum(Qty) as Qty,SUM(Amount) AS Amount from GLTransPaidPRs where EffDate >= '{date.ToString("yyyyMMdd", CultureInfo.InvariantCulture)}' AND EffDate <= '{maxPayDate.ToString("yyyyMMdd", CultureInfo.InvariantCulture)}' " +
-                                                                   "and MersExempt=0 and Taxable=1 group by EmpNbr");
-
-        _periodsWorkedTable.Rows.SuppressChangeNotifications = true;
-        // This counts the distinct deduction dates per employee in the year as that employee's pay
-        // periods worked. The salaried hours estimate uses this count.
-        await _periodsWorkedTable.PrepareWahooQueryAndReadResults($"select Count(Distinct(EffDate)) as NumofPayPeriods,EmpNbr from DedHist where EffDate between '{date:s}' and '{maxPayDate:s}' group by EmpNbr");
-
-        // Employee rows are grouped by SSN, so several employee numbers that share one SSN produce
-        // a single export record. Rows with a null SSN fall into one group, but that group is
-        // dropped later because it has no SSN.
-        var groupedEmployeeList = _employeeTable.Rows.GroupBy(et => et.SSN);
-
-        // Each history row takes its loan flag and contribution source from its deduction type.
-        // The filters below use these values. A row whose code has no matching type gets null, and
-        // every filter then skips it.
-        foreach (var deductionHistoryRow in _deductionHistoryPreTaxTable.Rows)
-        {
-            deductionHistoryRow.MersLoanPaymentFlag = DeductionsTable.Rows.FirstOrDefault(dd => dd.DedCode.Equals(deductionHistoryRow.DedCode))?.MersLoanPaymentFlag;
-            deductionHistoryRow.ContributionSource = DeductionsTable.Rows.FirstOrDefault(dd => dd.DedCode.Equals(deductionHistoryRow.DedCode))?.ContributionSource;
-        }
-
-        foreach (var deductionHistoryRow in _deductionHistoryPostTaxTable.Rows)
-        {
-            deductionHistoryRow.MersLoanPaymentFlag = DeductionsTable.Rows.FirstOrDefault(dd => dd.DedCode.Equals(deductionHistoryRow.DedCode))?.MersLoanPaymentFlag;
-            deductionHistoryRow.ContributionSource = DeductionsTable.Rows.FirstOrDefault(dd => dd.DedCode.Equals(deductionHistoryRow.DedCode))?.ContributionSource;
-        }
-
         try
         {
+            CalculatedMersRecordList = new();
+
+            // The latest pay date among the calculated payrolls becomes the check date for added
+            // employees and part of the export file names. It also closes the year-to-date window that
+            // starts on January 1 of its year.
+            DateTime maxPayDate = PayrollListTable.Rows.Where(wh => wh.CalculatedFlag).Max(mx => mx.PayDate);
+            // The high earnings date is kept but not read again in this method.
+            DateTime? maxEarningsDate = PayrollListTable.Rows.Where(wh => wh.CalculatedFlag).Max(mx => mx.HighEarningsEffDate);
+            MaxPayDate = maxPayDate;
+            MaxEarningsDate = maxEarningsDate;
+
+            string specFormat = SelectedMersFileFormat.ToString();
+            // The plan number is stored under the file format number, so each format remembers its own
+            // plan number for the next load.
+            await Galteza.Data.Controllers.NamedPairController.SetValue(specFormat, "PlanNumber", MersPlanNumber ?? string.Empty, await StaticData.CreateWahooConnection());
+
+            string deductionCodeString;
+
+            // Get all deduction codes that are selected for calculation.
+            deductionCodeString = string.Join(",", DeductionsTable.Rows.Where(d => d.IsSelectedForCalc).Select(t => t.DedCode));
+
+            specFormat = SelectedMersFileFormat.ToString();
+            // The chosen deduction codes are saved as a comma-joined list under the same format key.
+            // LoadPayrollDataAsync splits this list to re-tick the deductions.
+            await Galteza.Data.Controllers.NamedPairController.SetValue(specFormat, "DeductionList", deductionCodeString, await StaticData.CreateWahooConnection());
+
+            // Get deductions selected for calculation, split into exempt or deferred ones and all others.
+            var loanDedCodeString = $"('{string.Join("', '", DeductionsTable.Rows.Where(d => d.IsSelectedForCalc && (d.ExemptFlag.GetValueOrDefault() || d.DeferredCompFlag.GetValueOrDefault())).Select(t => t.DedCode?.Replace("'", "''")))}')";
+            // Deductions are split into two groups. Those flagged exempt or deferred count as pre-tax;
+            // the rest count as post-tax. Single quotes are doubled so a code can sit inside the SQL
+            // literal. If no code is selected the list becomes ('') and matches only an empty code.
+            var postTaxLoanDedCodeString = $"('{string.Join("', '", DeductionsTable.Rows.Where(d => d.IsSelectedForCalc && (!d.ExemptFlag.GetValueOrDefault() && !d.DeferredCompFlag.GetValueOrDefault())).Select(t => t.DedCode?.Replace("'", "''")))}')";
+
+            // This reads earnings for the selected payrolls only (flag4 holds the payroll ID). Rows
+            // marked MERS-exempt are left out, and a null flag counts as not exempt.
+            await _payrollEarningsTable.PrepareWahooQueryAndReadResults($"select * from {nameof(GLTrans)} where SOE='PR' and SOEType='PR' and flag4 in {empIds} and COALESCE(MERSEXEMPT, 0) <> 1");
+            await _deductionHistoryPreTaxTable.PrepareWahooQueryAndReadResults($"select * from {nameof(DedHist)} where PayrollID in {empIds} and DedCode in {loanDedCodeString}");
+            await _deductionHistoryPostTaxTable.PrepareWahooQueryAndReadResults($"select * from {nameof(DedHist)} where PayrollID in {empIds} and DedCode in {postTaxLoanDedCodeString}");
+
+            // January 1 of the latest pay date's year. It is the start of the year-to-date window for
+            // the paid-payroll and periods-worked queries.
+            var date = new DateTime(maxPayDate.Year, 1, 1);
+
+            //grab the paid prs
+            WahooTableConfiguration(_paidPrsTable);
+            // Change notifications are switched off while the rows load and are not switched back on
+            // here.
+            _paidPrsTable.Rows.SuppressChangeNotifications = true;
+            // Year-to-date hours (Qty) and pay (Amount) per employee number come from paid payrolls
+            // that are taxable and not MERS-exempt, and the two dates bound the range inclusively.
+            // Example: a pay date of 2/14 covers 1/1 to 2/14.
+            await _paidPrsTable.PrepareWahooQueryAndReadResults($"select EmpNbr, sum(Qty) as Qty,SUM(Amount) AS Amount from GLTransPaidPRs where EffDate >= '{date.ToString("yyyyMMdd", CultureInfo.InvariantCulture)}' AND EffDate <= '{maxPayDate.ToString("yyyyMMdd", CultureInfo.InvariantCulture)}' " +
+                                                                       "and MersExempt=0 and Taxable=1 group by EmpNbr");
+
+            _periodsWorkedTable.Rows.SuppressChangeNotifications = true;
+            // This counts the distinct deduction dates per employee in the year as that employee's pay
+            // periods worked. The salaried hours estimate uses this count.
+            await _periodsWorkedTable.PrepareWahooQueryAndReadResults($"select Count(Distinct(EffDate)) as NumofPayPeriods,EmpNbr from DedHist where EffDate between '{date:s}' and '{maxPayDate:s}' group by EmpNbr");
+
+            // Employee rows are grouped by SSN, so several employee numbers that share one SSN produce
+            // a single export record. Rows with a null SSN fall into one group, but that group is
+            // dropped later because it has no SSN.
+            var groupedEmployeeList = _employeeTable.Rows.GroupBy(et => et.SSN);
+
+            // Each history row takes its loan flag and contribution source from its deduction type.
+            // The filters below use these values. A row whose code has no matching type gets null, and
+            // every filter then skips it.
+            foreach (var deductionHistoryRow in _deductionHistoryPreTaxTable.Rows)
+            {
+                deductionHistoryRow.MersLoanPaymentFlag = DeductionsTable.Rows.FirstOrDefault(dd => dd.DedCode.Equals(deductionHistoryRow.DedCode))?.MersLoanPaymentFlag;
+                deductionHistoryRow.ContributionSource = DeductionsTable.Rows.FirstOrDefault(dd => dd.DedCode.Equals(deductionHistoryRow.DedCode))?.ContributionSource;
+            }
+
+            foreach (var deductionHistoryRow in _deductionHistoryPostTaxTable.Rows)
+            {
+                deductionHistoryRow.MersLoanPaymentFlag = DeductionsTable.Rows.FirstOrDefault(dd => dd.DedCode.Equals(deductionHistoryRow.DedCode))?.MersLoanPaymentFlag;
+                deductionHistoryRow.ContributionSource = DeductionsTable.Rows.FirstOrDefault(dd => dd.DedCode.Equals(deductionHistoryRow.DedCode))?.ContributionSource;
+            }
+
             // Each loop pass builds one record per SSN group and adds it only if it has an SSN and
             // either has contributions or belongs to an active employee.
             foreach (var ssnGroup in groupedEmployeeList)
