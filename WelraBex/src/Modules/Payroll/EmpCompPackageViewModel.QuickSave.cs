@@ -294,6 +294,7 @@ namespace WelraBex.Modules.Payroll
                 // The busy indicator is hidden before the error box so the message is not covered.
                 // The finally block hides it again. This also covers the early returns, which
                 // already call HideBusy themselves.
+                DataGridEndUpdate();
                 HideBusy(true);
                 _logger?.LogError(ex, "There was an issue with saving the changes made to the Employee.");
                 WpfMessageBox.Show(WpfWindow, "There was an issue with saving the changes made to the Employee. Please try again.", "Save Error", MessageBoxButton.OK, MessageBoxImage.Error, ex: ex);
