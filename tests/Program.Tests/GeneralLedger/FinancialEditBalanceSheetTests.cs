@@ -1,3 +1,4 @@
+using System.Reflection;
 using System.Threading.Tasks;
 using Galteza.Data.Tables;
 using Microsoft.Extensions.Logging.Abstractions;
@@ -28,8 +29,7 @@ public class FinancialEditBalanceSheetTests : IClassFixture<CogPortalFixture>
     public async Task The_account_picked_in_the_assets_control_is_added_to_the_selected_line()
     {
         using var conn = _portal.Connect();
-        await conn.ExecuteNonQueryAsync($"CREATE TABLE GLAccts (AutoIncrementID INTEGER PRIMARY KEY AUTOINCREMENT, {InvoicePostTests.Segments()}, " +
-            "AcctName NVARCHAR(40), AcctType NVARCHAR(1), AcctContent NVARCHAR(3))");
+        await CreateGlAcctsAsync(conn);
         await conn.ExecuteNonQueryAsync("INSERT INTO GLAccts (Acct1, Acct2, Acct3, Acct4, Acct5, Acct6, Acct7, AcctName, AcctType) VALUES " +
             "('101', '001', '00', '0', '0', '0', '0', 'Cash', 'A')");
         var chart = new GlAcctData(NullLogger<GlAcctData>.Instance);
@@ -86,6 +86,37 @@ public class FinancialEditBalanceSheetTests : IClassFixture<CogPortalFixture>
         Assert.Equal(2, ShownMessages.Capture.Count);
         Assert.StartsWith("There are unsaved changes.", ShownMessages.Capture[1]);
     }
+
+    [Fact]
+    public async Task Closing_the_financials_list_right_after_loading_saved_financials_asks_nothing()
+    {
+        using var conn = _portal.Connect();
+        await CreateGlAcctsAsync(conn);
+        await conn.ExecuteNonQueryAsync("CREATE TABLE Funds (FundId INTEGER PRIMARY KEY AUTOINCREMENT, AccountLink INT)");
+        await conn.ExecuteNonQueryAsync("CREATE TABLE Financials (FinancialId INTEGER PRIMARY KEY AUTOINCREMENT, FundId INT, FiscalYear DATETIME, " +
+            "Description NVARCHAR(40), DetailMode BIT, Retired BIT, FringeRate DECIMAL(18,4))");
+        await conn.ExecuteNonQueryAsync("INSERT INTO Funds (AccountLink) VALUES (0)");
+        await conn.ExecuteNonQueryAsync("INSERT INTO Financials (FundId, FiscalYear, Description, DetailMode, Retired) VALUES (1, '2025-01-01', '2025 budget', 0, 0)");
+
+        // What the window's OnLoadedAsync does before its grid load: both tables on the connection.
+        var vm = new FinancialLoadNewViewModel(NullLogger<FinancialLoadNewViewModel>.Instance, new GlAcctData(NullLogger<GlAcctData>.Instance))
+        {
+            WahooConnection = conn,
+            IsLoadedCompleted = true,
+        };
+        vm.WahooTableConfiguration(vm.FundsTable);
+        vm.WahooTableConfiguration(vm.FinancialTable);
+        await (Task)typeof(FinancialLoadNewViewModel).GetMethod("LoadGridDataAsync", BindingFlags.Instance | BindingFlags.NonPublic)!.Invoke(vm, null)!;
+
+        ShownMessages.Capture = [];
+        Assert.True(await vm.OnClosingAsync());
+        Assert.Empty(ShownMessages.Capture);
+        Assert.False(Assert.Single(vm.FinancialTable.Rows).IsNewRecord());
+    }
+
+    private static Task CreateGlAcctsAsync(PortalSqlCalls conn) =>
+        conn.ExecuteNonQueryAsync($"CREATE TABLE IF NOT EXISTS GLAccts (AutoIncrementID INTEGER PRIMARY KEY AUTOINCREMENT, {InvoicePostTests.Segments()}, " +
+            "AcctName NVARCHAR(40), AcctType NVARCHAR(1), AcctContent NVARCHAR(3))");
 }
 
 /// <summary>

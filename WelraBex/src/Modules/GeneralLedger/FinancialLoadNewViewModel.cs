@@ -714,7 +714,7 @@ namespace WelraBex.Modules.GeneralLedger
                         financial.Retired = false;
                     }
 
-                    financial.WahooModified = WahooRecordStatus.IsNew;
+                    financial.WahooModified = WahooRecordStatus.Unchanged;
                     ExistingFinancials.Add(financial);
                 }
 
