@@ -2,6 +2,7 @@ using System.Collections.ObjectModel;
 using System.Security.Cryptography;
 using System.Xml.Linq;
 using Galteza.Data;
+using Galteza.Data.Common;
 using Galteza.Data.Tables;
 using Microsoft.Extensions.Logging.Abstractions;
 using Program.Tests.DocumentManager;
@@ -66,7 +67,7 @@ public class AcaFormsTests : IClassFixture<CogPortalFixture>
     {
         using var conn = _portal.Connect();
         foreach (var table in Tables)
-            await conn.ExecuteNonQueryAsync("CREATE TABLE " + table);
+            await conn.ExecuteNonQueryAsync("CREATE TABLE IF NOT EXISTS " + table);
         // Ann is reported on a 1095-C, Bob only on a 1095-B; both are on the county's self-insured plan, which covers
         // Ann's daughter, whose first name has two words.
         await conn.ExecuteNonQueryAsync("INSERT INTO PrFile VALUES " +
@@ -153,6 +154,56 @@ public class AcaFormsTests : IClassFixture<CogPortalFixture>
         {
             AppContext.SetData(WpfDialogShim.ChosenFolderKey, null);
             Directory.Delete(folder, true);
+        }
+    }
+
+    [Fact]
+    public async Task A_2017_1095C_statement_for_an_employee_with_a_dependent_is_produced()
+    {
+        using var conn = _portal.Connect();
+        foreach (var table in Tables)
+            await conn.ExecuteNonQueryAsync("CREATE TABLE IF NOT EXISTS " + table);
+        await conn.ExecuteNonQueryAsync("INSERT INTO HealthcareReportSummary (EmpNbr, RptYear, SelfInsured) VALUES ('300', 2017, 1)");
+        var summaryId = Convert.ToInt32(await conn.ExecuteScalerAsync("SELECT SummaryId FROM HealthcareReportSummary WHERE EmpNbr = '300'"));
+        await conn.ExecuteParameterizedNonQueryAsync("INSERT INTO HealthcareReportSummaryDepend (HealthcareSummaryId, FullName, SSN, CoveredMonths, RptYear) " +
+            "VALUES (@p0, 'Lee, Mary', '234-56-7890', 'Jan,Feb,', 2017)", [summaryId]);
+
+        // The blank 2017 form from the forms folder (three pages: form, instructions, extra dependents); one the machine has is put back.
+        var madeFolders = new[] { GaltezaLocalFilePaths.FormsPath, GaltezaLocalFilePaths.CommonAppDataPath, GaltezaLocalFilePaths.LocalAppDataTempPath,
+            Path.GetDirectoryName(GaltezaLocalFilePaths.LocalAppDataTempPath)! }.Where(folder => !Directory.Exists(folder)).ToList();
+        var template = Path.Combine(GaltezaLocalFilePaths.FormsPath, "F1095C-2017.pdf");
+        var userForm = File.Exists(template) ? await File.ReadAllBytesAsync(template) : null;
+        string output = null;
+        try
+        {
+            Directory.CreateDirectory(GaltezaLocalFilePaths.FormsPath);
+            Directory.CreateDirectory(GaltezaLocalFilePaths.LocalAppDataTempPath);
+            using (var blank = new PdfSharp.Pdf.PdfDocument())
+            {
+                for (var page = 0; page < 3; page++)
+                    blank.AddPage();
+                var acroForm = new PdfSharp.Pdf.PdfDictionary(blank);
+                acroForm.Elements["/Fields"] = new PdfSharp.Pdf.PdfArray(blank);
+                blank.Internals.AddObject(acroForm);
+                blank.Internals.Catalog.Elements["/AcroForm"] = acroForm.Reference;
+                blank.Save(template);
+            }
+
+            var vm = new HealthCareReportViewModel(NullLogger<HealthCareReportViewModel>.Instance) { WahooConnection = conn };
+            output = await vm.GeneratePdfFile(2017, new PrFile { EmpNbr = "300", FirstName = "Cy", LastName = "Fox" }, conn);
+
+            Assert.True(File.Exists(output));
+        }
+        finally
+        {
+            if (userForm is null)
+                File.Delete(template);
+            else
+                await File.WriteAllBytesAsync(template, userForm);
+            if (output is { Length: > 0 })
+                File.Delete(output);
+            foreach (var folder in madeFolders.Where(folder => Directory.Exists(folder) && !Directory.EnumerateFileSystemEntries(folder).Any()))
+                Directory.Delete(folder);
         }
     }
 }

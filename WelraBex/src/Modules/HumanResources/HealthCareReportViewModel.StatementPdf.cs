@@ -490,7 +490,7 @@ namespace WelraBex.Modules.HumanResources
                 }
 
                 // Columns: codes f1_18-29, amounts 31-42, safe-harbor codes 44-55, zip codes
-                // 57-68.
+                // 57-68 (2020 on).
                 int firstMonthlyLineNumber = 18; // first month line number in pdf
                 int sevenCChargeLineNumber = 31;
                 int safeHarborLineNumber = 44;
@@ -555,7 +555,7 @@ namespace WelraBex.Modules.HumanResources
                     // f1_44 - 55
                     acaPdfFormBuilder.PdfFieldMapping.Add("f1_" + safeHarborLineNumber, healthcareReportSummaryMonthlyDetail?.SHCode ?? string.Empty);
                     
-                    // f1_57 - 68
+                    // f1_57 - 68 (2020 on)
                     var replaceZip = string.Empty;
                     if (!string.IsNullOrEmpty(healthcareReportSummaryMonthlyDetail?.Code))
                     {
@@ -575,7 +575,11 @@ namespace WelraBex.Modules.HumanResources
                                 break;
                         }
                     }
-                    acaPdfFormBuilder.PdfFieldMapping.Add("f1_" + zipCodeLineNumber, replaceZip);
+                    // Forms before 2020 have no zip column: their f1_56 on holds the page-one dependents.
+                    if (reportYear >= 2020)
+                    {
+                        acaPdfFormBuilder.PdfFieldMapping.Add("f1_" + zipCodeLineNumber, replaceZip);
+                    }
 
                     firstMonthlyLineNumber += 1;
                     sevenCChargeLineNumber += 1;
