@@ -50,9 +50,9 @@ public static class NumberFormatExtensions
 
     /// <summary>
     /// Returns the first five characters once dashes are removed. Input shorter than five
-    /// characters makes Substring throw.
+    /// characters, such as an empty foreign ZIP, is padded with spaces to five.
     /// </summary>
-    public static string? ZipBase(this string? original) => original?.NotNull().Replace("-", null).Substring(0, 5);
+    public static string? ZipBase(this string? original) => original?.NotNull().Replace("-", null).PadRight(5)[..5];
 
     /// <summary>
     /// The length test counts the dash, so "12345-6789" yields "6789" and "12345" yields an empty

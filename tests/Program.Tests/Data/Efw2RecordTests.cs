@@ -74,4 +74,20 @@ public class Efw2RecordTests
         // PIN 001234: digit sum with every second digit doubled is 14, so the check digit is 1.
         Assert.Equal("S-001234-1", body.Substring(318, 10));
     }
+
+    [Theory]
+    [InlineData("", "     ")]
+    [InlineData("123", "123  ")]
+    [InlineData("48198-1234", "48198")]
+    public void RaAndReRecords_WriteAShortOrEmptyZip_PaddedToFive(string zip, string expected)
+    {
+        var ra = new RaRecord { ZipCode = zip, SubmitterZipCode = zip }.ToString()[..^Environment.NewLine.Length];
+        var re = new ReRecord { ZipCode = zip }.ToString()[..^Environment.NewLine.Length];
+
+        Assert.Equal(512, ra.Length);
+        Assert.Equal(expected, ra.Substring(162, 5));   // employer ZIP
+        Assert.Equal(expected, ra.Substring(341, 5));   // submitter ZIP
+        Assert.Equal(512, re.Length);
+        Assert.Equal(expected, re.Substring(164, 5));
+    }
 }

@@ -120,8 +120,8 @@ namespace WelraBex.Modules.Payroll
                         SubmitterStateAbbreviation = w3Data.StateCode?.ToUpper(),
                         SubmitterLocationAddress = w3Data.EmployerAddr2,
                         SubmitterDeliveryAddress = w3Data.EmployerAddr1,
-                        SubmitterZipCode = w3Data.EmployerZip?.Substring(0, 5),
-                        SubmitterZipCodeExtension = w3Data.EmployerZip?.Substring(5),
+                        SubmitterZipCode = w3Data.EmployerZip,
+                        SubmitterZipCodeExtension = w3Data.EmployerZip,
                         UserIdentification = SsaUserId,
                         SoftwareVendorCode = 1233,
                         ResubIndicator = false,
@@ -129,8 +129,8 @@ namespace WelraBex.Modules.Payroll
                         LocationAddress = w3Data.EmployerAddr2,
                         DeliveryAddress = w3Data.EmployerAddr1,
                         StateAbbreviation = w3Data.StateCode,
-                        ZipCode = w3Data.EmployerZip?.Substring(0, 5),
-                        ZipCodeExtension = w3Data.EmployerZip?.Substring(5)
+                        ZipCode = w3Data.EmployerZip,
+                        ZipCodeExtension = w3Data.EmployerZip
                     }
                 };
                 var employerRecord = new ReRecord
@@ -143,8 +143,8 @@ namespace WelraBex.Modules.Payroll
                     DeliveryAddress = w3Data.EmployerAddr1,
                     TaxYear = w2EndDate.Year,
                     EmployerAgentIdentificationNumber = Convert.ToInt64(w3Data.EmployerIdentificationNumber.FixSsn()),
-                    ZipCode = w3Data.EmployerZip?.Substring(0, 5),
-                    ZipCodeExtension = w3Data.EmployerZip?.Substring(5),
+                    ZipCode = w3Data.EmployerZip,
+                    ZipCodeExtension = w3Data.EmployerZip,
                     KindOfEmployer = w3Data.KindOfEmployer,
                     EmploymentCode = SelectedEmploymentCode,
                     ThirdPartySickPayIndicator = w3Data.ThirdPartySick,
@@ -168,8 +168,8 @@ namespace WelraBex.Modules.Payroll
                             DeliveryAddress = ee.Addr1,
                             City = ee.City,
                             StateAbbreviation = ee.State.ToUpper(),
-                            ZipCode = ee.Zip.Substring(0, 5),
-                            ZipCodeExtension = ee.Zip.Substring(5),
+                            ZipCode = ee.Zip,
+                            ZipCodeExtension = ee.Zip,
                             WagesTipsAndOtherCompensation = ee.WagesTipsOther,
                             FederalIncomeTaxWithheld = ee.FIT,
                             SocialSecurityWages = ee.SocSecWages,
