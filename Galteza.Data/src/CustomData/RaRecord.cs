@@ -74,9 +74,8 @@ namespace Galteza.Data.CustomData
         {
             var wage_file_record = new StringBuilder(512);
             wage_file_record.Append(RecordIdentifier);
-            // Numbers are written as plain digits, so an identifier with leading zeros loses them
-            // and is padded with spaces instead.
-            wage_file_record.Append(SubmitterEmployerIdentification.ToString().TrimAndPadRight(9, ' '));
+            // Written as nine digits, so an identifier with a leading zero keeps it.
+            wage_file_record.Append(SubmitterEmployerIdentification.ToString("D9").TrimAndPadRight(9, ' '));
             wage_file_record.Append(UserIdentification.TrimAndPadRight(8, ' '));
             // A vendor code of 0 is written as four spaces rather than "0".
             wage_file_record.Append((SoftwareVendorCode == 0 ? string.Empty : SoftwareVendorCode.ToString()).TrimAndPadRight(4, ' '));

@@ -103,12 +103,12 @@ namespace Galteza.Data.CustomData
             builder.Append(TaxYear.ToString().TrimAndPadRight(4, ' '));
             // An agent indicator of 0, meaning no enum member, is written as a blank.
             builder.Append((AgentIndicatorCode == 0 ? string.Empty : ((int)AgentIndicatorCode).ToString()).TrimAndPadRight(1, ' '));
-            builder.Append(EmployerAgentIdentificationNumber.ToString().TrimAndPadRight(9, ' '));
+            builder.Append(EmployerAgentIdentificationNumber.ToString("D9").TrimAndPadRight(9, ' '));
             builder.Append(AgentForEin.TrimAndPadRight(9, ' '));
             builder.Append(TerminatingBusinessIndicator ? "1" : "0");
             builder.Append(EstablishmentNumber.TrimAndPadRight(4, ' '));
-            // An OtherEin of 0 is written as nine blanks instead of digits.
-            builder.Append((OtherEin == 0 ? string.Empty : OtherEin.ToString()).TrimAndPadRight(9, ' '));
+            // An OtherEin of 0 is written as nine blanks instead of digits; any other as nine digits.
+            builder.Append((OtherEin == 0 ? string.Empty : OtherEin.ToString("D9")).TrimAndPadRight(9, ' '));
             builder.Append(EmployerName.TrimAndPadRight(57, ' '));
             builder.Append(LocationAddress.TrimAndPadRight(22, ' '));
             builder.Append(DeliveryAddress.TrimAndPadRight(22, ' '));

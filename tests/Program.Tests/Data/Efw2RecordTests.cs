@@ -90,4 +90,15 @@ public class Efw2RecordTests
         Assert.Equal(512, re.Length);
         Assert.Equal(expected, re.Substring(164, 5));
     }
+
+    [Fact]
+    public void RaAndReRecords_KeepTheLeadingZeroOfAnEin()
+    {
+        var ra = new RaRecord { SubmitterEmployerIdentification = 12345678 }.ToString();
+        var re = new ReRecord { TaxYear = 2024, EmployerAgentIdentificationNumber = 12345678, OtherEin = 98765432 }.ToString();
+
+        Assert.Equal("012345678", ra.Substring(2, 9));
+        Assert.Equal("012345678", re.Substring(7, 9));
+        Assert.Equal("098765432", re.Substring(30, 9));
+    }
 }
