@@ -336,7 +336,8 @@ namespace WahooORM
 
         /// <summary>
         /// Runs SqlCmd as a reader: the results get the column schema and HasRows; a call outside a
-        /// transaction that finds no rows closes its connection.
+        /// transaction that finds no rows closes its connection, one inside a transaction closes
+        /// its reader so the next command can run.
         /// </summary>
         private async Task ReadResultsAsync(CogSqlResults sqlResults, int transactionId)
         {
@@ -368,6 +369,11 @@ namespace WahooORM
                 else if (transactionId == 0)
                 {
                     CloseConnections();
+                }
+                else
+                {
+                    SqlDataReader.Close();
+                    SqlDataReader = null;
                 }
             }
         }
