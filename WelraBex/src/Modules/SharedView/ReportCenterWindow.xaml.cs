@@ -54,8 +54,9 @@ public partial class ReportCenterWindow
 
     private void listView_SelectionChanged(object sender, SelectionChangedEventArgs e)
     {
-        mtTouch.Reset();
+        // The slider goes back first: its change handler zooms out, and Reset must come after it.
         ImageSlider.Value = 0.1;
+        mtTouch.Reset();
         // The view model loads the newly selected report's preview image.
         ReportViewModel?.ReportDetailSelectionChangedCommand.Execute(null);
     }
