@@ -152,7 +152,13 @@ namespace WelraBex.Modules.Tools
                     return;
                 }
 
-                string menuCtrlField = string.Empty;
+                // Pay Invoices keeps its work rows in APPay and payroll calculation in DedCalc.
+                string menuCtrlField = (MenuId)lockRow.MenuId switch
+                {
+                    MenuId.PayInvoices => "AP",
+                    MenuId.PayrollCalculation or MenuId.PayrollCalculations => "PR",
+                    _ => string.Empty
+                };
 
                 if (string.Equals(menuCtrlField, "AP", StringComparison.OrdinalIgnoreCase))
                 {
