@@ -239,6 +239,10 @@ public partial class GaltezaImagesViewModel : GaltezaBaseViewModel
                         if (SelectedImageCategory is not null)
                         {
                             SelectedImageCategory.Password = ImagePassword;
+                            // Unless Find Image read a new file, Graphic still holds the thumbnail
+                            // NewImageWindowLoaded showed; it must not be saved over the full image.
+                            if (ReferenceEquals(SelectedImageCategory.Graphic, SelectedImageCategory.Thumbnail))
+                                SelectedImageCategory.Graphic = null;
                             //update data
                             // save all the images in the available category for the same category but there was no change for the rest
                             if (AvailableImageCategoryTable is not null)
