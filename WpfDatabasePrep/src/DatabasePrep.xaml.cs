@@ -80,28 +80,27 @@ namespace WpfDatabasePrep
                 };
             }
 
-            var additionalParams = tbAdditionalParameters.Text;
-            // The text is checked both empty and after trimming, so text with only spaces adds no
-            // parameters.
-            if (!(string.IsNullOrEmpty(additionalParams)) && !(string.IsNullOrEmpty(additionalParams.Trim())))
-            {
-                var paramCon = new SqlConnectionStringBuilder(additionalParams);
-                if (paramCon.Keys != null)
-                {
-                    foreach (var keyObject in paramCon.Keys)
-                    {
-                        if (keyObject is not string key) continue;
-                        // Only keywords present in the typed text are copied, and they override
-                        // the values set above.
-                        if(paramCon.ShouldSerialize(key))
-                            conString[key] = paramCon[key];
-                    }
-                }
-            }
-
-
             try
             {
+                var additionalParams = tbAdditionalParameters.Text;
+                // The text is checked both empty and after trimming, so text with only spaces adds no
+                // parameters.
+                if (!(string.IsNullOrEmpty(additionalParams)) && !(string.IsNullOrEmpty(additionalParams.Trim())))
+                {
+                    var paramCon = new SqlConnectionStringBuilder(additionalParams);
+                    if (paramCon.Keys != null)
+                    {
+                        foreach (var keyObject in paramCon.Keys)
+                        {
+                            if (keyObject is not string key) continue;
+                            // Only keywords present in the typed text are copied, and they override
+                            // the values set above.
+                            if(paramCon.ShouldSerialize(key))
+                                conString[key] = paramCon[key];
+                        }
+                    }
+                }
+
                 using (var connection = new SqlConnection(conString.ConnectionString)) 
                 {
                     connection.Open();
