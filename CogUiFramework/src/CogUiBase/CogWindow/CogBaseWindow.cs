@@ -626,10 +626,17 @@ public partial class CogBaseWindow : ChromelessWindow
     {
         if (BaseWindowViewModel is null) return;
         // Set to false for the whole load. The view model's default OnClosingAsync reads it, so a
-        // window still loading refuses to close.
+        // window still loading refuses to close. It is set back even when the load throws, so a
+        // failed load does not leave the window unable to close.
         BaseWindowViewModel.IsLoadedCompleted = false;
-        await BaseWindowViewModel.OnLoadedAsync(Tag);
-        BaseWindowViewModel.IsLoadedCompleted = true;
+        try
+        {
+            await BaseWindowViewModel.OnLoadedAsync(Tag);
+        }
+        finally
+        {
+            BaseWindowViewModel.IsLoadedCompleted = true;
+        }
     }
 
     #endregion OnLoading
