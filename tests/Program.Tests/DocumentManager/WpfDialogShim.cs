@@ -47,6 +47,7 @@ static class WpfDialogShim
 				DefineCursors(coreModule);
 				// A view model's shown/hidden property (the bank calculation's anniversary dates).
 				DefineEnum(coreModule, "Visibility", ("Visible", 0), ("Hidden", 1), ("Collapsed", 2));
+				DefineBrushes(coreModule);
 				return Load(context, core);
 			}
 			if (name.Name == "System.Xaml")
@@ -268,6 +269,7 @@ static class WpfDialogShim
 			itemDialog.DefineProperty(name, PropertyAttributes.None, type, null).SetSetMethod(set);
 		}
 		itemDialog.CreateType();
+		DefineFileDialogs(module, itemDialog, itemCtor);
 
 		var folderDialog = module.DefineType("Microsoft.Win32.OpenFolderDialog", TypeAttributes.Public | TypeAttributes.Class | TypeAttributes.Sealed, itemDialog);
 		var ctor = folderDialog.DefineConstructor(MethodAttributes.Public, CallingConventions.Standard, Type.EmptyTypes).GetILGenerator();
@@ -282,6 +284,66 @@ static class WpfDialogShim
 		folder.Emit(OpCodes.Ret);
 		folderDialog.DefineProperty("FolderName", PropertyAttributes.None, typeof(string), null).SetGetMethod(get);
 		folderDialog.CreateType();
+	}
+
+	// The image manager's commands name file dialogs (FileDialog's members over CommonItemDialog, where
+	// the real ones are declared) in branches a test doesn't take: they are there, take what is set and
+	// give nothing.
+	static void DefineFileDialogs(ModuleBuilder module, TypeBuilder itemDialog, ConstructorBuilder itemCtor)
+	{
+		const MethodAttributes property = MethodAttributes.Public | MethodAttributes.SpecialName | MethodAttributes.HideBySig;
+		var fileDialog = module.DefineType("Microsoft.Win32.FileDialog", TypeAttributes.Public | TypeAttributes.Class | TypeAttributes.Abstract, itemDialog);
+		var fileCtor = fileDialog.DefineConstructor(MethodAttributes.Family, CallingConventions.Standard, Type.EmptyTypes);
+		var init = fileCtor.GetILGenerator();
+		init.Emit(OpCodes.Ldarg_0);
+		init.Emit(OpCodes.Call, itemCtor);
+		init.Emit(OpCodes.Ret);
+		foreach (var name in new[] { "DefaultExt", "Filter", "FileName" })
+		{
+			fileDialog.DefineMethod("set_" + name, property, typeof(void), [typeof(string)]).GetILGenerator().Emit(OpCodes.Ret);
+		}
+		var fileName = fileDialog.DefineMethod("get_FileName", property, typeof(string), Type.EmptyTypes).GetILGenerator();
+		fileName.Emit(OpCodes.Ldnull);
+		fileName.Emit(OpCodes.Ret);
+		var fileNames = fileDialog.DefineMethod("get_FileNames", property, typeof(string[]), Type.EmptyTypes).GetILGenerator();
+		fileNames.Emit(OpCodes.Call, typeof(Array).GetMethod(nameof(Array.Empty))!.MakeGenericMethod(typeof(string)));
+		fileNames.Emit(OpCodes.Ret);
+		fileDialog.CreateType();
+		foreach (var name in new[] { "OpenFileDialog", "SaveFileDialog" })
+		{
+			var dialog = module.DefineType("Microsoft.Win32." + name, TypeAttributes.Public | TypeAttributes.Class | TypeAttributes.Sealed, fileDialog);
+			var ctor = dialog.DefineConstructor(MethodAttributes.Public, CallingConventions.Standard, Type.EmptyTypes).GetILGenerator();
+			ctor.Emit(OpCodes.Ldarg_0);
+			ctor.Emit(OpCodes.Call, fileCtor);
+			ctor.Emit(OpCodes.Ret);
+			if (name == "OpenFileDialog")
+			{
+				dialog.DefineMethod("set_Multiselect", property, typeof(void), [typeof(bool)]).GetILGenerator().Emit(OpCodes.Ret);
+			}
+			dialog.CreateType();
+		}
+	}
+
+	// The image manager's commands name a white brush (new SolidColorBrush(Colors.White)) in branches a
+	// test doesn't take.
+	static void DefineBrushes(ModuleBuilder module)
+	{
+		var color = module.DefineType("System.Windows.Media.Color", TypeAttributes.Public | TypeAttributes.Sealed | TypeAttributes.SequentialLayout, typeof(ValueType)).CreateType();
+		var colors = module.DefineType("System.Windows.Media.Colors", TypeAttributes.Public | TypeAttributes.Abstract | TypeAttributes.Sealed);
+		Getter(colors, "White", color, il =>
+		{
+			var white = il.DeclareLocal(color);
+			il.Emit(OpCodes.Ldloca_S, white);
+			il.Emit(OpCodes.Initobj, color);
+			il.Emit(OpCodes.Ldloc, white);
+		});
+		colors.CreateType();
+		var brush = module.DefineType("System.Windows.Media.SolidColorBrush", TypeAttributes.Public | TypeAttributes.Sealed | TypeAttributes.Class);
+		var ctor = brush.DefineConstructor(MethodAttributes.Public, CallingConventions.Standard, [color]).GetILGenerator();
+		ctor.Emit(OpCodes.Ldarg_0);
+		ctor.Emit(OpCodes.Call, typeof(object).GetConstructor(Type.EmptyTypes)!);
+		ctor.Emit(OpCodes.Ret);
+		brush.CreateType();
 	}
 
 	// IntelliReports' report loader holds a wait cursor (CogUiFramework OverrideCursor) while it

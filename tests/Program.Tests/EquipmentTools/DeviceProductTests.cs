@@ -10,7 +10,8 @@ namespace Program.Tests.EquipmentTools;
 
 /// <summary>
 /// Device manager (Tools): deactivating a device's product saves the device, then stores the
-/// product inactive with its device registration (guid and date) cleared.
+/// product inactive with its device registration (guid and date) cleared. Image manager (Tools):
+/// saving an existing image with only a new password keeps its stored full image.
 /// </summary>
 public class DeviceProductTests : IClassFixture<CogPortalFixture>
 {
@@ -47,5 +48,41 @@ public class DeviceProductTests : IClassFixture<CogPortalFixture>
         await stored.PrepareWahooQueryAndReadResults("select * from GALTEZADeviceProduct");
         Assert.True(stored.Rows.Single() is { ProductActive: false, DeviceGuid: null, RegistrationDate: null });
         Assert.Equal(["The changes made to this Device have been saved successfully."], ShownMessages.Capture);
+    }
+
+    [Fact]
+    public async Task Saving_an_existing_image_with_a_new_password_keeps_its_full_image()
+    {
+        using var conn = _portal.Connect();
+        await conn.ExecuteNonQueryAsync("CREATE TABLE Graphics (GraphicID INTEGER PRIMARY KEY AUTOINCREMENT, Graphic VARBINARY(8000), " +
+            "Thumbnail VARBINARY(8000), IsHidden BIT, IsCompressed BIT, ImageCategory SMALLINT, Password NVARCHAR(20))");
+        using (var graphics = new WahooTable<Graphics>(conn))
+        {
+            var image = graphics.NewRow();
+            image.ImageCategory = (short)ImageCategories.Other;
+            image.Password = "old";
+            image.Graphic = [1, 2, 3, 4, 5, 6, 7, 8];
+            image.Thumbnail = [9, 9];
+            await graphics.UpdateAsync();
+        }
+
+        // What OnLoadedAsync does (its base opens the SQL Server connection): the category table;
+        // picking the Other category then reads its thumbnails.
+        var vm = new GaltezaImagesViewModel { WahooConnection = conn, AvailableImageCategoryTable = [] };
+        vm.WahooTableConfiguration(vm.AvailableImageCategoryTable);
+        await (Task)typeof(GaltezaImagesViewModel).GetMethod("GetAvailableThumbnailImagesForCategory", BindingFlags.Instance | BindingFlags.NonPublic)!
+            .Invoke(vm, [(int)ImageCategories.Other])!;
+        // The image picked and the new image window opened on it, its password changed and saved.
+        vm.SelectedImageCategory = vm.AvailableImageCategoryTable.Rows.Single();
+        vm.NewImageWindowLoaded();
+        vm.ImagePassword = "new";
+        ShownMessages.Capture = [];
+        await vm.ButtonPressedCommand.ExecuteAsync("SaveImage");
+
+        using var stored = new WahooTable<Graphics>(conn);
+        await stored.PrepareWahooQueryAndReadResults("select * from Graphics");
+        Assert.Equal("new", stored.Rows.Single().Password);
+        Assert.Equal([1, 2, 3, 4, 5, 6, 7, 8], stored.Rows.Single().Graphic);
+        Assert.Equal([9, 9], stored.Rows.Single().Thumbnail);
     }
 }
