@@ -202,6 +202,21 @@ static class WpfDialogShim
 			noWindow.Emit(OpCodes.Ldnull);
 			noWindow.Emit(OpCodes.Ret);
 			application.DefineProperty("MainWindow", PropertyAttributes.None, window, Type.EmptyTypes).SetGetMethod(getMainWindow);
+			// Nor any open window (Windows is a new, empty list), so no screen counts as open.
+			var windows = module.DefineType("System.Windows.WindowCollection", TypeAttributes.Public | TypeAttributes.Class, typeof(System.Collections.ArrayList));
+			var windowsCtor = windows.DefineDefaultConstructor(MethodAttributes.Public);
+			windows.CreateType();
+			var getWindows = application.DefineMethod("get_Windows", MethodAttributes.Public | MethodAttributes.SpecialName | MethodAttributes.HideBySig, windows, Type.EmptyTypes);
+			var noWindows = getWindows.GetILGenerator();
+			noWindows.Emit(OpCodes.Newobj, windowsCtor);
+			noWindows.Emit(OpCodes.Ret);
+			application.DefineProperty("Windows", PropertyAttributes.None, windows, Type.EmptyTypes).SetGetMethod(getWindows);
+			// A main window's view model is asked of FrameworkElement.DataContext (behind MainWindow?., never reached here).
+			var element = module.DefineType("System.Windows.FrameworkElement", TypeAttributes.Public | TypeAttributes.Class);
+			var dataContext = element.DefineMethod("get_DataContext", MethodAttributes.Public | MethodAttributes.SpecialName | MethodAttributes.HideBySig, typeof(object), Type.EmptyTypes).GetILGenerator();
+			dataContext.Emit(OpCodes.Ldnull);
+			dataContext.Emit(OpCodes.Ret);
+			element.CreateType();
 			application.CreateType();
 
 			var messageBox = module.DefineType("System.Windows.MessageBox", TypeAttributes.Public | TypeAttributes.Abstract | TypeAttributes.Sealed);

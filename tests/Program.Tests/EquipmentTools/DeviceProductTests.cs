@@ -3,6 +3,7 @@ using Galteza.Data.Tables;
 using Program.Tests.DocumentManager;
 using Program.Tests.SharedCode;
 using WahooORM;
+using WelraBex.Common;
 using WelraBex.Modules.Tools;
 using Xunit;
 
@@ -11,7 +12,8 @@ namespace Program.Tests.EquipmentTools;
 /// <summary>
 /// Device manager (Tools): deactivating a device's product saves the device, then stores the
 /// product inactive with its device registration (guid and date) cleared. Image manager (Tools):
-/// saving an existing image with only a new password keeps its stored full image.
+/// saving an existing image with only a new password keeps its stored full image. Clear control
+/// locks (Tools): unlocking Pay Invoices also clears the payments it had staged.
 /// </summary>
 public class DeviceProductTests : IClassFixture<CogPortalFixture>
 {
@@ -84,5 +86,31 @@ public class DeviceProductTests : IClassFixture<CogPortalFixture>
         Assert.Equal("new", stored.Rows.Single().Password);
         Assert.Equal([1, 2, 3, 4, 5, 6, 7, 8], stored.Rows.Single().Graphic);
         Assert.Equal([9, 9], stored.Rows.Single().Thumbnail);
+    }
+
+    [Fact]
+    public async Task Unlocking_pay_invoices_clears_its_staged_payments()
+    {
+        using var conn = _portal.Connect();
+        await conn.ExecuteNonQueryAsync("CREATE TABLE MenuLockMonitor (MonitorId INTEGER PRIMARY KEY AUTOINCREMENT, MachineName NVARCHAR(50), " +
+            "EntryDate DATETIME, MenuId INT, UserId INT)");
+        await conn.ExecuteNonQueryAsync("CREATE TABLE Users (UserId INTEGER PRIMARY KEY AUTOINCREMENT, UserName NVARCHAR(50))");
+        await conn.ExecuteNonQueryAsync("CREATE TABLE APPay (APPayId INTEGER PRIMARY KEY AUTOINCREMENT, SOEControlNbr INT, VendorCode NVARCHAR(10))");
+        await conn.ExecuteNonQueryAsync("INSERT INTO APPay (SOEControlNbr, VendorCode) VALUES (1101, 'ACME'), (1201, 'BOLT')");
+        // This user's own Pay Invoices lock on this machine, which a user who is not an administrator may clear.
+        await conn.ExecuteNonQueryAsync("INSERT INTO MenuLockMonitor (MachineName, EntryDate, MenuId, UserId) VALUES " +
+            $"('{SecurityRepository.GetMachineName()}', '2026-03-02', {(int)MenuId.PayInvoices}, {Galteza.Data.Common.StaticData.GaltezaUserId})");
+
+        // What OnLoadedAsync does (its base opens the SQL Server connection): the lock table, then the menu locks.
+        var vm = new ClearControlLocksViewModel { WahooConnection = conn };
+        vm.WahooTableConfiguration(vm.MenuLockMonitorTable);
+        await (Task)typeof(ClearControlLocksViewModel).GetMethod("LoadMenuLocks", BindingFlags.Instance | BindingFlags.NonPublic)!.Invoke(vm, [])!;
+        vm.SelectedMenuRecord = vm.MenuLockMonitorTable.Rows.Single();
+        ShownMessages.Capture = [];
+
+        await vm.UnlockMenuItemsCommand.ExecuteAsync(null);
+
+        Assert.Equal(0, Convert.ToInt32(await conn.ExecuteScalerAsync("SELECT COUNT(*) FROM APPay")));
+        Assert.Equal(0, Convert.ToInt32(await conn.ExecuteScalerAsync("SELECT COUNT(*) FROM MenuLockMonitor")));
     }
 }
