@@ -53,6 +53,44 @@ public class LiabilityByDayTests
         Assert.Equal(10m, day.LocalWithhold);
     }
 
+    [Fact]
+    public async Task PaycheckFicaTaxIsThatChecksOwnNotTheQuarters()
+    {
+        var list = await TwoChecksOfAQuarter();
+
+        Assert.Equal(2, list.Count);
+        Assert.All(list, day => Assert.Equal(120m + 62m, day.Month1Amt));
+        Assert.All(list, day => Assert.Equal(62m + 14.5m, day.FicaTax));
+    }
+
+    [Fact]
+    public async Task PaycheckSocialSecurityWagesAreThatChecksOwnNotTheQuarters()
+    {
+        var list = await TwoChecksOfAQuarter();
+
+        Assert.Equal(2, list.Count);
+        Assert.All(list, day => Assert.Equal(1000m, day.SSandMed));
+        Assert.Equal(2000m, list.Sum(d => d.SSandMed));
+    }
+
+    // Two checks of the same employee in the quarter, with the quarter to date holding both checks' FICA and
+    // Medicare tax and social-security wages.
+    private static async Task<SynchronizedObservableCollection<DatedAmount>> TwoChecksOfAQuarter()
+    {
+        var vm = new QuarterlyTaxFormsViewModel();
+        var taxData = new PrTaxData();
+        taxData.EmployeeTaxableEarnings.Add(new TaxEmployee
+        {
+            EmpNbr = "100",
+            EarningsByPayroll = [Check(7, new DateTime(2025, 1, 15)), Check(8, new DateTime(2025, 1, 29))],
+        });
+        var calc = new PRTAX { EmpNbr = "100", QTDFicaTax = 124m, QTDMedTax = 29m, QTDFicaWages = 2000m };
+
+        var method = typeof(QuarterlyTaxFormsViewModel).GetMethod("CreateLiabilityByDay", BindingFlags.Instance | BindingFlags.NonPublic)!;
+        return await (Task<SynchronizedObservableCollection<DatedAmount>>)method.Invoke(vm,
+            [taxData, new List<string> { "100" }, new List<PRTAX> { calc }, new DateTime(2025, 1, 1), new DateTime(2025, 1, 1)])!;
+    }
+
     // One check of 1000 wages: federal 120 (calc type 1), FICA 62 (2) and Medicare 14.50 (18), the FICA first so a
     // deduction of another code comes before the federal one.
     private static TaxEmpPayrollEarnings Check(int payrollId, DateTime payDate) => new()

@@ -278,14 +278,16 @@ public partial class QuarterlyTaxFormsViewModel : GaltezaBaseViewModel
                 liabilityRow.LastName = currentEmpCalcRecord.LastName;
                 liabilityRow.FirstName = currentEmpCalcRecord.FirstName;
                 // Month1Amt starts from the employee's federal withholding (calc type 1) on this
-                // payroll. The quarter's FICA tax is then added to it.
+                // payroll. This payroll's FICA tax (calc type 2) is then added to it.
                 liabilityRow.Month1Amt = fedWithhold?.DedAmt ?? 0;
                 liabilityRow.ElectionWorker = true;
-                liabilityRow.FicaTax = currentEmpCalcRecord.QTDFicaTax ?? 0;
+                liabilityRow.FicaTax = earnPrTaxGroup.PrTaxData.Deductions.Where(f =>
+                    f.EmpNbr.Equals(currentEmpCalcRecord.EmpNbr, System.StringComparison.OrdinalIgnoreCase) && f.CalcType == DeductionTypes.Ss).Sum(f => f.DedAmt);
                 liabilityRow.Month1Amt += liabilityRow.FicaTax;
-                // FicaTax ends up as the quarterly FICA tax plus Medicare tax. Month1Amt took only
-                // the FICA part before this line.
-                liabilityRow.FicaTax += currentEmpCalcRecord.QTDMedTax ?? 0;
+                // FicaTax ends up as this payroll's FICA tax plus Medicare tax (calc type 18).
+                // Month1Amt took only the FICA part before this line.
+                liabilityRow.FicaTax += earnPrTaxGroup.PrTaxData.Deductions.Where(f =>
+                    f.EmpNbr.Equals(currentEmpCalcRecord.EmpNbr, System.StringComparison.OrdinalIgnoreCase) && f.CalcType == DeductionTypes.Med).Sum(f => f.DedAmt);
                 liabilityRow.StateWithhold = stateWHold?.DedAmt ?? 0;
                 liabilityRow.LocalWithhold = localWithholdAmt;
 
@@ -333,9 +335,9 @@ public partial class QuarterlyTaxFormsViewModel : GaltezaBaseViewModel
 
                 liabilityRow.Amount = earnPrTaxGroup.TotCurrGrossPay ;
                 
-                // SSandMed carries the quarter's social-security wages from the calculated record,
-                // not this paycheck's own amount.
-                liabilityRow.SSandMed = currentEmpCalcRecord.QTDFicaWages??0;
+                // SSandMed carries this paycheck's social-security wages: its gross pay less its
+                // social security tips, as the quarter's FICA wages leave tips out.
+                liabilityRow.SSandMed = earnPrTaxGroup.TotCurrGrossPay - earnPrTaxGroup.SocSecTips;
                 liabilityRow.EIC = 0;
                 // The day's liability is dated by the check date and holds this check's federal
                 // income tax withheld (calc type 1) plus its FICA and Medicare tax (2 and 18) with
