@@ -43,4 +43,48 @@ public class W2PerEmployeeTests
 		Assert.Equal(300m, Assert.Single(second.States).Amount1);
 		Assert.Equal(50m, Assert.Single(second.Box12).Amount1);
 	}
+
+	[Fact]
+	public async Task WageBoxesKeepTheWagesWhenTheWithholdingTypesHaveNoW2TaxId()
+	{
+		var (vm, taxData) = EmployerWithFederalFicaAndMedicareTypes();
+		taxData.EmployeeTaxableEarnings.Add(new TaxEmployee { EmpNbr = "1", TotEarnings = 10000m, EarningsByPayroll = [] });
+
+		var wageCalc = typeof(W2FormsViewModel).GetMethod("EmployeeWageCalc", BindingFlags.Instance | BindingFlags.NonPublic)!;
+		await (Task)wageCalc.Invoke(vm, [taxData.EmployeeTaxableEarnings[0], taxData.GetCleanDeductionTotals(vm.DeductionTypes), new PrFile { EmpNbr = "1" }, new DateTime(2025, 12, 31)])!;
+
+		var w2 = Assert.Single(vm.W2Records.Rows);
+		Assert.Equal((10000m, 10000m, 10000m), (w2.WagesTipsOther, w2.SocSecWages, w2.MedicareWages));
+	}
+
+	[Fact]
+	public void ElectionWorkerWageBoxesKeepTheWagesWhenTheWithholdingTypesHaveNoW2TaxId()
+	{
+		var (vm, taxData) = EmployerWithFederalFicaAndMedicareTypes();
+		taxData.EmployeeTaxableEarnings.Add(new TaxEmployee { EmpNbr = "1", TotEarnings = 10000m, EarningsByPayroll = [] });
+		foreach (var code in new[] { "FIT", "FICA", "MED" })
+			vm.EmployeeDeds.Rows.Add(new PrDeds { EmpNbr = "1", DedCode = code });
+
+		var electionWorkerW2 = typeof(W2FormsViewModel).GetMethod("CreateElectionWorkerW2", BindingFlags.Instance | BindingFlags.NonPublic)!;
+		electionWorkerW2.Invoke(vm, [taxData.EmployeeTaxableEarnings[0], new PrFile { EmpNbr = "1", ElectionWorkerFlag = true }, taxData.GetCleanDeductionTotals(vm.DeductionTypes), 2000m]);
+
+		var w2 = Assert.Single(vm.W2Records.Rows);
+		Assert.Equal((10000m, 10000m, 10000m), (w2.WagesTipsOther, w2.SocSecWages, w2.MedicareWages));
+	}
+
+	// An employer whose federal, FICA and Medicare withholding types were saved without a W-2 tax ID (the field the
+	// deductions window asks of state, local and box 12/14 types), and one employee's withholding deductions.
+	private static (W2FormsViewModel, PrTaxData) EmployerWithFederalFicaAndMedicareTypes()
+	{
+		var vm = (W2FormsViewModel)RuntimeHelpers.GetUninitializedObject(typeof(W2FormsViewModel));
+		(vm.W2Records, vm.DeductionTypes, vm.EmployeeDeds) = (new(), new(), new());
+		var taxData = new PrTaxData();
+		foreach (var (code, calcType, amount) in new[] { ("FIT", 1, 1200m), ("FICA", 2, 620m), ("MED", 18, 145m) })
+		{
+			vm.DeductionTypes.Rows.Add(new DedTypes { DedCode = code, CalcType = calcType });
+			taxData.DeductionsTable.Rows.Add(new DedHist { EmpNbr = "1", DedCode = code, CalcType = calcType, Amount = amount });
+		}
+		typeof(W2FormsViewModel).GetField("_taxData", BindingFlags.Instance | BindingFlags.NonPublic)!.SetValue(vm, taxData);
+		return (vm, taxData);
+	}
 }

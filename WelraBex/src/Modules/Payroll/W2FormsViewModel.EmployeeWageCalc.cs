@@ -67,17 +67,18 @@ public partial class W2FormsViewModel : GaltezaBaseViewModel {
         w2Rec.Employee = employee;
         var empDeds = EmployeeDeds.Rows.Where(d => string.Equals(d.EmpNbr, w2Wage.EmpNbr, StringComparison.Ordinal)).ToList();
 
-        // A wage box is zeroed when no deduction type with a W-2 tax ID has the matching calc type
-        // (1, 2 or 18), whatever the employee earned.
-        if (DeductionTypes.Rows.Where(w => w.W2TaxID != null && !w.W2TaxID.Equals(string.Empty)).Where(wh => wh.CalcType == 1).ToList().Count == 0) {
+        // A wage box is zeroed when no deduction type has the matching calc type (1 federal, 2 FICA
+        // or 18 Medicare withholding), as for an employer not covered by that tax. The W-2 tax ID
+        // plays no part: these types are not grouped by it.
+        if (DeductionTypes.Rows.Where(wh => wh.CalcType == 1).ToList().Count == 0) {
             w2Rec.WagesTipsOther = 0;
         }
 
-        if (DeductionTypes.Rows.Where(w => w.W2TaxID != null && !w.W2TaxID.Equals(string.Empty)).Where(wh => wh.CalcType == 2).ToList().Count == 0) {
+        if (DeductionTypes.Rows.Where(wh => wh.CalcType == 2).ToList().Count == 0) {
             w2Rec.SocSecWages = 0;
         }
 
-        if (DeductionTypes.Rows.Where(w => w.W2TaxID != null && !w.W2TaxID.Equals(string.Empty)).Where(wh => wh.CalcType == 18).ToList().Count == 0) {
+        if (DeductionTypes.Rows.Where(wh => wh.CalcType == 18).ToList().Count == 0) {
             w2Rec.MedicareWages = 0;
         }
 
