@@ -183,14 +183,13 @@ namespace WelraBex.Modules.Payroll
 
                             sb.Append("214");
 
-                            // Dependent names are padded on the left and not cut to width, unlike
-                            // employee names; a name longer than its field pushes the later fields
-                            // to the right.
-                            sb.Append(dep.LastName.TrimAndPadLeft(13));
+                            // Dependent names are trimmed, left-justified and cut to their field
+                            // widths, as employee names are.
+                            sb.Append((dep.LastName ?? string.Empty).Trim().TrimAndPadRight(13));
 
-                            sb.Append(dep.FirstName.TrimAndPadLeft(10));
+                            sb.Append((dep.FirstName ?? string.Empty).Trim().TrimAndPadRight(10));
 
-                            sb.Append(dep.MI.TrimAndPadLeft(7));
+                            sb.Append((dep.MI ?? string.Empty).Trim().TrimAndPadRight(7));
 
                             sb.Append($"{dep.DOB.GetValueOrDefault().ToString("MM")}{dep.DOB.GetValueOrDefault().ToString("dd")}{dep.DOB.GetValueOrDefault().ToString("yyyy")}");
 
