@@ -185,11 +185,11 @@ namespace WelraBex.Modules.Payroll
 
                             // Dependent names are trimmed, left-justified and cut to their field
                             // widths, as employee names are.
-                            sb.Append((dep.LastName ?? string.Empty).Trim().TrimAndPadRight(13));
+                            sb.Append(dep.LastName?.Trim().TrimAndPadRight(13));
 
-                            sb.Append((dep.FirstName ?? string.Empty).Trim().TrimAndPadRight(10));
+                            sb.Append(dep.FirstName?.Trim().TrimAndPadRight(10));
 
-                            sb.Append((dep.MI ?? string.Empty).Trim().TrimAndPadRight(7));
+                            sb.Append(dep.MI?.Trim().TrimAndPadRight(7));
 
                             sb.Append($"{dep.DOB.GetValueOrDefault().ToString("MM")}{dep.DOB.GetValueOrDefault().ToString("dd")}{dep.DOB.GetValueOrDefault().ToString("yyyy")}");
 
