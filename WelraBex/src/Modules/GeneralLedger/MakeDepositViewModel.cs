@@ -13,6 +13,7 @@ using Galteza.Data.Common;
 using Galteza.Data.Tables;
 using WelraBex.Common;
 using ObjectCopier = Galteza.Data.Common.ObjectCopier;
+using SharedCode;
 using WahooORM;
 
 namespace WelraBex.Modules.GeneralLedger
@@ -223,15 +224,20 @@ namespace WelraBex.Modules.GeneralLedger
                         gLTrans.SOEType = "BNK";
                     }
 
+                    int transId = 0;
                     try
                     {
                         // The journal is saved before the source rows are updated, so their Flag2
-                        // stamps are only written once the deposit journal exists.
-                        await gtj.Save();
-                        await _transToDepositTable.UpdateAsync();
+                        // stamps are only written once the deposit journal exists. Both writes share
+                        // one database transaction, so a failure in either keeps neither.
+                        transId = await WahooConnection.TransactionMaintAsync(0, TransactionActionEnum.Begin);
+                        await gtj.Save(transId);
+                        await _transToDepositTable.UpdateAsync(transId);
+                        await WahooConnection.TransactionMaintAsync(transId, TransactionActionEnum.Commit);
                     }
                     catch (Exception e)
                     {
+                        if (transId != 0) await WahooConnection.TransactionMaintAsync(transId, TransactionActionEnum.Rollback);
                         RefreshUserSecurityRights(MenuId.MakeDeposit);
                         WpfMessageBox.Show(WpfWindow!,
                             " Error saving transactions." + Environment.NewLine + " " + e.Message + ".",
