@@ -1,6 +1,8 @@
 using System;
 using System.Collections.ObjectModel;
 using System.Linq;
+using System.Net;
+using System.Net.Sockets;
 using System.Threading.Tasks;
 using Galteza.Data.Common;
 using Galteza.Data.Tables;
@@ -73,5 +75,27 @@ public class VoidApChecksTests : IClassFixture<CogPortalFixture>
         Assert.All(voids, r => Assert.Equal(new DateTime(2026, 3, 5), r.EffDate));
         Assert.Null(voids.Single(r => r.SOEType == "CA").CheckNbr);
         Assert.StartsWith("#VOID- Original", gl.Rows.Single(r => r.SOEType == "PAY" && r.Amount == 100m).Description);
+    }
+
+    [Fact]
+    public async Task A_journal_that_cannot_be_loaded_shows_the_void_failed_message()
+    {
+        // A connection to a port nothing listens on: reading the check's journal fails.
+        var probe = new TcpListener(IPAddress.Loopback, 0);
+        probe.Start();
+        var port = ((IPEndPoint)probe.LocalEndpoint).Port;
+        probe.Stop();
+        using var conn = new PortalSqlCalls("127.0.0.1", port) { AccessToken = PortalSqlCalls.MakeTokenCode(DateTime.Now, 1, 1) };
+        StaticData.SysFiscalYearStartDate = new DateTime(2026, 1, 1);
+        var vm = new VoidApChecksViewModel { WahooConnection = conn };
+        vm.SelectedPayments = new ObservableCollection<object>
+        {
+            new VoidApChecksViewModel.VapcGlTrans { JrnlNbr = 40, CheckNbr = "1001", VendorCode = "ACME", Amount = 100m,
+                EffDate = new DateTime(2026, 2, 10), VoidDate = new DateTime(2026, 3, 5) },
+        };
+
+        ShownMessages.Capture = [];
+        await vm.VoidChecksCommand.ExecuteAsync(null);
+        Assert.Equal(["An error occurred while attempting to void the selected payments."], ShownMessages.Capture);
     }
 }

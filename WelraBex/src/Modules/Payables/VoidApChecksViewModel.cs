@@ -186,19 +186,19 @@ public partial class VoidApChecksViewModel : GaltezaBaseViewModel
             }
         }
         List<GlTransJournal> jrnlsList = [];
-        // Each journal is loaded once even when several selected checks share it, so all their
-        // reversals are saved together.
-        var uniqueJournals = SelectedPayments!.Cast<VapcGlTrans>().Select(tr => tr.JrnlNbr).Distinct().ToList();
-
-        foreach (var uniqueJournalId in uniqueJournals)
-        {
-            var journal = new GlTransJournal("AP", WahooConnection!, StaticData.GaltezaUserId);
-            await journal.LoadAsync(uniqueJournalId, "AP");
-            jrnlsList.Add(journal);
-        }
-
         try
         {
+            // Each journal is loaded once even when several selected checks share it, so all their
+            // reversals are saved together.
+            var uniqueJournals = SelectedPayments!.Cast<VapcGlTrans>().Select(tr => tr.JrnlNbr).Distinct().ToList();
+
+            foreach (var uniqueJournalId in uniqueJournals)
+            {
+                var journal = new GlTransJournal("AP", WahooConnection!, StaticData.GaltezaUserId);
+                await journal.LoadAsync(uniqueJournalId, "AP");
+                jrnlsList.Add(journal);
+            }
+
             var fundAccountLevel = AppSettings.SysFundAccountLevel.ToString();
             //this assumed there is only 1 level of accounting
             foreach (var payment in SelectedPayments!.Cast<VapcGlTrans>())
