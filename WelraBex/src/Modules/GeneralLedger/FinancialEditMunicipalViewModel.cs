@@ -1022,13 +1022,6 @@ public partial class FinancialEditMunicipalViewModel : GaltezaBaseViewModel
                 AccountControlSet = settings;
                 fdbs = new FinancialData(WahooConnection, SelectedFinancial.FinancialId);
                 await fdbs.LoadFinancialData(glAcctsData);
-                // With no budget rows, loading stops before the filters, headings and balance
-                // sheet lines are set up.
-                if (fdbs.BudgetTable.Rows.Count == 0)
-                {
-                    HideBusy(true);
-                    return;
-                }
 
                 if(FilteredSettings != null)
                 {
