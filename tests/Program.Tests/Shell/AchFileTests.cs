@@ -1,5 +1,8 @@
+using System.Reflection;
 using Galteza.Data.Enums;
+using Galteza.Data.Tables;
 using WelraBex.Common;
+using WelraBex.Modules.Payables;
 using Xunit;
 
 namespace Program.Tests.Shell;
@@ -79,5 +82,33 @@ public class AchFileTests
         Assert.Equal("0111111110", fileControl.Substring(21, 10));
         Assert.Equal("000000015025", fileControl.Substring(31, 12));
         Assert.Equal("000000015025", fileControl.Substring(43, 12));
+    }
+
+    [Fact]
+    public void VendorPrenote_UsesThePrenoteCreditCodes()
+    {
+        // The vendor ACH window in prenote mode with a checking and a savings vendor selected.
+        var vm = new CreateVendorAchFileViewModel
+        {
+            AchEffDate = new DateTime(2030, 1, 15),
+            SelectedVendorsForPrenote =
+            [
+                new VendFile { VndCode = "ACME", VndName = "Acme Supply", VndRoutingNbr = "C021000021", VndAccountNbr = "55501" },
+                new VendFile { VndCode = "BOLT", VndName = "Bolt Works", VndRoutingNbr = "S011000015", VndAccountNbr = "66602" },
+            ],
+        };
+        var bank = new BankAccountInfo
+        {
+            ImmediateDestination = "0123456789", ImmediateOrigin = "1234567890", ImmediateDestinationName = "FIRST BANK",
+            ImmediateOriginName = "CITY", ReferenceCode = "REF", CompanyName = "CITY", CompanyIdentification = "1234567890",
+            OriginatingDfiIdentification = "12345678", RoutingNumberOfAchOperator = "07200001",
+        };
+
+        var (file, total, count) = (Tuple<AchFile, decimal, int>)typeof(CreateVendorAchFileViewModel)
+            .GetMethod("BuildAchFileForVendor", BindingFlags.Instance | BindingFlags.NonPublic)!.Invoke(vm, [bank, (int)PrenoteModeEnum.Prenote])!;
+        var entries = file.Generate().Split(Environment.NewLine).Where(l => l.StartsWith('6')).ToList();
+
+        Assert.Equal((0m, 2), (total, count));
+        Assert.Equal(["623021000021", "633011000015"], entries.Select(e => e[..12]));
     }
 }

@@ -331,9 +331,9 @@ public partial class CreateVendorAchFileViewModel : GaltezaBaseViewModel
                         return null;
                     }
 
-                    // Prenote entries carry a zero amount and use the debit transaction codes,
-                    // unlike normal payments, which use the credit codes.
-                    entry.TransactionCode = string.Equals(vnd.VndRoutingNbr[..1], "S", StringComparison.OrdinalIgnoreCase) ? TransactionCode.SavingsDebitConsumer : TransactionCode.CheckingDebitConsumer;
+                    // Prenote entries carry a zero amount and use the prenote credit transaction
+                    // codes, matching the credit codes that normal payments to the vendor use.
+                    entry.TransactionCode = string.Equals(vnd.VndRoutingNbr[..1], "S", StringComparison.OrdinalIgnoreCase) ? TransactionCode.SavingsPrenoteCredit : TransactionCode.CheckingPrenoteCredit;
                     entry.IndividualName = vnd.VndName ?? string.Empty;
                     entry.IndividualIdentificationNumber = vnd.VndCode;
 
