@@ -630,9 +630,10 @@ namespace WelraBex.Modules.GeneralLedger
             //clean up the record if we added it
             if(Fsvm is not null && Fsvm.SelectedFund is not null)
             {
-                // The financials row of the selected fund is removed and saved. This undoes the
-                // record added above, because SelectedFund holds the new id by then.
-                Fsvm.FinancialTable.DeleteRow(Fsvm.SelectedFund);
+                // The financials row with the selected fund's id is removed and saved. This undoes
+                // the record added above, because SelectedFund holds the new id by then; the
+                // selected fund itself is only a placeholder outside the table.
+                Fsvm.FinancialTable.DeleteRow(Fsvm.FinancialTable.Rows.FirstOrDefault(f => f.FinancialId == Fsvm.SelectedFund.FinancialId)!);
                 await Fsvm.FinancialTable.UpdateAsync();
             }
             HideBusy(true);
