@@ -106,12 +106,12 @@ namespace WelraBex.Modules.HumanResources
                         HealthcareReportSummaryMonthlyDetail[] months = emp.Details.Where(an => an.MonthCode != "yr").ToArray();
                         HealthcareReportSummaryMonthlyDetail year = emp.Details.Where(an => an.MonthCode == "yr").FirstOrDefault();
 
-                        // The "yr" row carries a comma-separated list of month codes, for example
-                        // "Jan,Feb,Mar"; months whose codes are not in that list are the ones
+                        // The "yr" row's MonthCode is always "yr"; its offer code covers the whole
+                        // year, so the months whose offer code differs from it are the ones
                         // handled separately.
-                        string[] lstDiff = months.Select(an => an.MonthCode).Distinct().Except(year.MonthCode.Split(',')).ToArray();
+                        string[] lstDiff = months.Where(an => an.Code != year.Code).Select(an => an.MonthCode).Distinct().ToArray();
 
-                        // Only more than one month code outside the "yr" list triggers the
+                        // Only more than one month differing from the "yr" code triggers the
                         // rebuild; with zero or one difference the plain per-month list is used
                         // below.
                         if (lstDiff.Length > 1)
