@@ -131,6 +131,54 @@ public class AcaFormsTests : IClassFixture<CogPortalFixture>
     }
 
     [Fact]
+    public async Task Save_all_changes_refused_for_a_later_employee_keeps_nothing_and_stays_available()
+    {
+        using var conn = _portal.Connect();
+        foreach (var table in Tables)
+            await conn.ExecuteNonQueryAsync("CREATE TABLE IF NOT EXISTS " + table);
+        await conn.ExecuteNonQueryAsync("INSERT INTO PrFile (PrFileId, EmpNbr, FirstName, LastName, Type) VALUES (70, '700', 'Cy', 'Fox', 'H'), (71, '701', 'Di', 'Orr', 'H')");
+        await conn.ExecuteNonQueryAsync("INSERT INTO Depend VALUES (70, 'Ed', 'Fox', '234-56-7000', '2012-01-01', '700', 'Jan,')");
+        await conn.ExecuteNonQueryAsync("INSERT INTO IrsHealthDetails (HealthDetailsId, EmpNbr, OfferCode, MonthCode) VALUES (71, '701', '1A', 'Jan')");
+        // The database refuses the second employee's monthly row.
+        await conn.ExecuteNonQueryAsync("CREATE TRIGGER RefuseOrr BEFORE UPDATE ON IrsHealthDetails WHEN NEW.EmpNbr = '701' BEGIN SELECT RAISE(ABORT, 'refused'); END");
+        try
+        {
+            // What OnLoadedAsync (whose base opens the SQL Server connection) reads, for these two employees.
+            var vm = new HealthcareTaxReportingViewModel(null) { WahooConnection = conn, IsSaveEnabled = true };
+            vm.WahooTableConfiguration(vm.EmployeeList);
+            await vm.EmployeeList.PrepareWahooQueryAndReadResults("select * from PrFile where EmpNbr in ('700', '701') order by EmpNbr");
+            foreach (var emp in vm.EmployeeList.Rows)
+            {
+                WahooTable<Depend> dependents = [];
+                vm.WahooTableConfiguration(dependents);
+                await dependents.PrepareWahooQueryAndReadResults($"select SequenceNbr, FirstName, LastName, SSN, DOB, EmpNbr, CoveredMonths from Depend where EmpNbr = '{emp.EmpNbr}'");
+                emp.DependentsList = dependents;
+                WahooTable<IrsHealthDetails> details = [];
+                vm.WahooTableConfiguration(details);
+                await details.PrepareWahooQueryAndReadResults($"select * from IrsHealthDetails where EmpNbr = '{emp.EmpNbr}'");
+                emp.EmpIrsHealthInfoList = details;
+            }
+
+            // Fox's dependent is renamed and Orr's January offer changed; Save All writes Fox first.
+            vm.EmployeeList.Rows[0].DependentsList.Rows[0].FirstName = "Eddie";
+            vm.EmployeeList.Rows[1].EmpIrsHealthInfoList.Rows[0].OfferCode = "1E";
+            ShownMessages.Capture = [];
+            await vm.SaveAllChangesCommand.ExecuteAsync(null);
+
+            Assert.Equal(["There was an issue with saving the changes."], ShownMessages.Capture);
+            Assert.True(vm.IsSaveEnabled);
+            Assert.Equal("Ed", Convert.ToString(await conn.ExecuteScalerAsync("SELECT FirstName FROM Depend WHERE SequenceNbr = 70")));
+        }
+        finally
+        {
+            await conn.ExecuteNonQueryAsync("DROP TRIGGER RefuseOrr");
+            await conn.ExecuteNonQueryAsync("DELETE FROM IrsHealthDetails WHERE EmpNbr IN ('700', '701')");
+            await conn.ExecuteNonQueryAsync("DELETE FROM Depend WHERE EmpNbr IN ('700', '701')");
+            await conn.ExecuteNonQueryAsync("DELETE FROM PrFile WHERE EmpNbr IN ('700', '701')");
+        }
+    }
+
+    [Fact]
     public async Task Test_efile_is_sent_under_the_entered_TCC()
     {
         var folder = Directory.CreateTempSubdirectory("aca-test-efile-").FullName;

@@ -316,9 +316,13 @@ public partial class HealthcareTaxReportingViewModel : GaltezaBaseViewModel
     [RelayCommand]
     private async Task SaveAllChangesAsync()
     {
-        // Save is disabled while the loop runs and re-enabled on every validation exit and at the
-        // end. An exception from UpdateAsync leaves it disabled.
+        // Save is disabled while the loop runs and re-enabled on every validation exit, on a
+        // failed write and at the end. Every table is written under one transaction, so a failed
+        // write rolls back the employees already written.
         IsSaveEnabled = false;
+        int transId = await WahooConnection.TransactionMaintAsync(0, SharedCode.TransactionActionEnum.BeginTrans);
+        try
+        {
         foreach (PrFile emp in EmployeeList.Rows)
         {
             if (emp.DependentsList != null)
@@ -327,7 +331,8 @@ public partial class HealthcareTaxReportingViewModel : GaltezaBaseViewModel
                 {
                     // Validation runs one employee at a time. Employees earlier in the list have
                     // already had their dependents and monthly rows written before a later
-                    // employee fails a check.
+                    // employee fails a check; those writes are committed, as their rows now show
+                    // them saved.
                     if (string.IsNullOrEmpty(dependent.LastName))
                     {
                         WpfMessageBox.Show(WpfWindow,
@@ -335,6 +340,7 @@ public partial class HealthcareTaxReportingViewModel : GaltezaBaseViewModel
                             "No Last Name",
                             MessageBoxButton.OK,
                             MessageBoxImage.Warning);
+                        await WahooConnection.TransactionMaintAsync(transId, SharedCode.TransactionActionEnum.CommitTrans);
                         IsSaveEnabled = true;
                         return;
                     }
@@ -346,6 +352,7 @@ public partial class HealthcareTaxReportingViewModel : GaltezaBaseViewModel
                             "No First Name",
                             MessageBoxButton.OK,
                             MessageBoxImage.Warning);
+                        await WahooConnection.TransactionMaintAsync(transId, SharedCode.TransactionActionEnum.CommitTrans);
                         IsSaveEnabled = true;
                         return;
                     }
@@ -359,24 +366,35 @@ public partial class HealthcareTaxReportingViewModel : GaltezaBaseViewModel
                             "Missing Information",
                             MessageBoxButton.OK,
                             MessageBoxImage.Warning);
+                        await WahooConnection.TransactionMaintAsync(transId, SharedCode.TransactionActionEnum.CommitTrans);
                         IsSaveEnabled = true;
                         return;
                     }
                 }
 
-                await emp.DependentsList.UpdateAsync();
+                await emp.DependentsList.UpdateAsync(transId);
             }
 
             if (emp.EmpIrsHealthInfoList != null)
             {
                 
-                await emp.EmpIrsHealthInfoList.UpdateAsync();
+                await emp.EmpIrsHealthInfoList.UpdateAsync(transId);
         }
             
         }
 
         // The employee table is written last, after each employee's child tables.
-        await EmployeeList.UpdateAsync();
+        await EmployeeList.UpdateAsync(transId);
+        await WahooConnection.TransactionMaintAsync(transId, SharedCode.TransactionActionEnum.CommitTrans);
+        }
+        catch (Exception error)
+        {
+            await WahooConnection.TransactionMaintAsync(transId, SharedCode.TransactionActionEnum.RollbackTrans);
+            IsSaveEnabled = true;
+            _logger?.LogError(error, "There was an issue with saving the changes.");
+            WpfMessageBox.Show(WpfWindow, "There was an issue with saving the changes.", "Error", MessageBoxButton.OK, MessageBoxImage.Error, MessageBoxResult.OK, MessageBoxOptions.None, 0, error);
+            return;
+        }
         WpfMessageBox.Show(WpfWindow, "The changes made have been saved successfully.", "Changes saved successfully", MessageBoxButton.OK, MessageBoxImage.Information);
         IsSaveEnabled = true;
     }
