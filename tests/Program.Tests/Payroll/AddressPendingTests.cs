@@ -1,8 +1,11 @@
 using System;
+using System.Linq;
 using System.Reflection;
 using System.Threading.Tasks;
+using Galteza.Data.Tables;
 using Program.Tests.DocumentManager;
 using Program.Tests.SharedCode;
+using WahooORM;
 using WelraBex.Modules.Payroll;
 using Xunit;
 
@@ -10,7 +13,8 @@ namespace Program.Tests.Payroll;
 
 /// <summary>
 /// Deduction addresses: a new address the user adds and leaves untouched counts as pending, so leaving it
-/// (here the refresh) asks about unsaved changes.
+/// (here the refresh) asks about unsaved changes. Departments: a renumbering whose department update fails leaves
+/// the employees and payrolls on the old number.
 /// </summary>
 public class AddressPendingTests : IClassFixture<CogPortalFixture>
 {
@@ -39,5 +43,37 @@ public class AddressPendingTests : IClassFixture<CogPortalFixture>
         await vm.OnRefreshAsync(false);
 
         Assert.Equal(["There are unsaved changes on this record. Would you like to save those changes now?"], ShownMessages.Capture);
+    }
+    [Fact]
+    public async Task A_renumbered_department_whose_update_fails_leaves_its_references_alone()
+    {
+        using var conn = _portal.Connect();
+        await conn.ExecuteNonQueryAsync(
+            "CREATE TABLE Departments (DepartmentsId INTEGER PRIMARY KEY AUTOINCREMENT, DeptNbr SMALLINT, Name NVARCHAR(30), MDFICAEmpNbr NVARCHAR(10), MDMEDEmpNbr NVARCHAR(10))");
+        await conn.ExecuteNonQueryAsync("CREATE TABLE PrFile (PrFileId INTEGER PRIMARY KEY AUTOINCREMENT, EmpNbr NVARCHAR(10), FirstName NVARCHAR(20), LastName NVARCHAR(20), Type NVARCHAR(1), DeptNbr SMALLINT)");
+        await conn.ExecuteNonQueryAsync("CREATE TABLE PayrollInfo (PayrollID INTEGER PRIMARY KEY, DeptNbr NVARCHAR(5))");
+        await conn.ExecuteNonQueryAsync("INSERT INTO Departments (DeptNbr, Name) VALUES (12, 'Streets')");
+        await conn.ExecuteNonQueryAsync("INSERT INTO PrFile (EmpNbr, FirstName, LastName, Type, DeptNbr) VALUES ('100', 'Ann', 'Lee', 'H', 12)");
+        await conn.ExecuteNonQueryAsync("INSERT INTO PayrollInfo VALUES (7, '12')");
+        // The database refuses the department's own update.
+        await conn.ExecuteNonQueryAsync("CREATE TRIGGER RefuseDepartments BEFORE UPDATE ON Departments BEGIN SELECT RAISE(ABORT, 'refused'); END");
+
+        // What OnLoadedAsync does (its base needs a window): both tables on the connection, then the refresh.
+        var vm = new DepartmentsViewModel { WahooConnection = conn, State = "Search" };
+        vm.WahooTableConfiguration((WahooTable<Departments>)typeof(DepartmentsViewModel)
+            .GetField("_departmentsTable", BindingFlags.Instance | BindingFlags.NonPublic)!.GetValue(vm)!);
+        vm.WahooTableConfiguration(vm.PrFileTable);
+        ShownMessages.Capture = [];
+        await vm.OnRefreshAsync(false);
+        var streets = vm.GridItemsSource.Cast<Departments>().Single();
+
+        // Renumbered 12 to 15, and the renumbering of the references confirmed.
+        streets.DeptNbr = 15;
+        ShownMessages.Answer = 6; // Yes
+        Assert.False(await vm.OnSaveChangesAsync(streets, true, true));
+
+        Assert.Equal("There was an issue saving the current Department. Please try again.", ShownMessages.Capture.Last());
+        Assert.Equal(12, Convert.ToInt32(await conn.ExecuteScalerAsync("SELECT DeptNbr FROM PrFile WHERE EmpNbr = '100'")));
+        Assert.Equal("12", Convert.ToString(await conn.ExecuteScalerAsync("SELECT DeptNbr FROM PayrollInfo WHERE PayrollID = 7")));
     }
 }

@@ -303,6 +303,8 @@ namespace WelraBex.Modules.Payroll
 
         public override async Task<bool> OnSaveChangesAsync(Departments param, bool showSuccessMessage, bool stayOnRecord)
         {
+            // Set while the renumbering of the references waits for the department's own update.
+            int transId = 0;
             try
             {
                 ShowBusy("Saving changes to Department");
@@ -366,15 +368,17 @@ namespace WelraBex.Modules.Payroll
                         if (WpfMessageBox.Show(WpfWindow, "Changing the Department Number will also update all of the references to this Department Number which could cause any pending transactions to use the old Department Number.\r\nAre you sure you want to continue?", "Department Number was modified",
                                    MessageBoxButton.YesNo, MessageBoxImage.Exclamation) == MessageBoxResult.Yes)
                         {
-                            // Update other related tables.
+                            // Update other related tables, under the transaction the department's
+                            // own update below joins.
+                            transId = await WahooConnection.TransactionMaintAsync(0, SharedCode.TransactionActionEnum.Start);
                             string cmd = "Update PrFile set DeptNbr=" + param.DeptNbr.ToString() + " where DeptNbr=" + origCode;
                             // PrFile stores the number unquoted and PayrollInfo stores it quoted
                             // as text, so the two statements differ. For example, renumbering 12
                             // to 15 sets PrFile rows from 12 to 15 and PayrollInfo rows from '12'
                             // to '15'.
-                            _ = await PrFileTable.PortalInterfaceCalls!.ExecuteScalerAsync(cmd);
+                            _ = await PrFileTable.PortalInterfaceCalls!.ExecuteScalerAsync(cmd, transId);
                             cmd = "Update PayrollInfo set DeptNbr='" + param.DeptNbr.ToString() + "' where DeptNbr='" + origCode?.ToString() + "'";
-                            _ = await PrFileTable.PortalInterfaceCalls!.ExecuteScalerAsync(cmd);
+                            _ = await PrFileTable.PortalInterfaceCalls!.ExecuteScalerAsync(cmd, transId);
                         }
                         else
                         {
@@ -386,7 +390,12 @@ namespace WelraBex.Modules.Payroll
 
                 DataGridBeginUpdate();
 
-                await _departmentsTable.UpdateAsync(param);
+                await _departmentsTable.UpdateAsync(param, transId);
+                if (transId != 0)
+                {
+                    await WahooConnection.TransactionMaintAsync(transId, SharedCode.TransactionActionEnum.Commit);
+                    transId = 0;
+                }
 
                 if (showSuccessMessage)
                 {
@@ -416,6 +425,10 @@ namespace WelraBex.Modules.Payroll
             }
             catch (Exception ex)
             {
+                if (transId != 0)
+                {
+                    await WahooConnection.TransactionMaintAsync(transId, SharedCode.TransactionActionEnum.RolledBack);
+                }
                 HideBusy(true);
                 _logger?.LogError(ex, "There was an issue saving the current Department.");
                 _ = WpfMessageBox.Show(WpfWindow, "There was an issue saving the current Department. Please try again.", "Save Error",
