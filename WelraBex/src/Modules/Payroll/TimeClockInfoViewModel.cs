@@ -87,11 +87,10 @@ namespace WelraBex.Modules.Payroll
                 
                 foreach (var item in ClockDetailTable.Rows)
                 {
-                    // Stored times are UTC. ClockTime is converted to local time for display, e.g.
-                    // 14:00 UTC shows as 09:00 at UTC−5; PostedTime is only tagged as UTC and
-                    // keeps its clock value.
+                    // Stored times are UTC. Both are converted to local time for display, e.g.
+                    // 14:00 UTC shows as 09:00 at UTC−5.
                     item.ClockTime = DateTime.SpecifyKind(item.ClockTime, DateTimeKind.Utc).ToLocalTime();
-                    item.PostedTime = DateTime.SpecifyKind(item.PostedTime, DateTimeKind.Utc);
+                    item.PostedTime = DateTime.SpecifyKind(item.PostedTime, DateTimeKind.Utc).ToLocalTime();
                     // Resets the status so that the display conversion above is not treated as a
                     // pending edit.
                     item.WahooModified = WahooRecordStatus.Undefined;
