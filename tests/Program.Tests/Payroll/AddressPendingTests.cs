@@ -14,7 +14,8 @@ namespace Program.Tests.Payroll;
 /// <summary>
 /// Deduction addresses: a new address the user adds and leaves untouched counts as pending, so leaving it
 /// (here the refresh) asks about unsaved changes. Departments: a renumbering whose department update fails leaves
-/// the employees and payrolls on the old number.
+/// the employees and payrolls on the old number. Timecard templates: an item added and not saved is asked about on
+/// close.
 /// </summary>
 public class AddressPendingTests : IClassFixture<CogPortalFixture>
 {
@@ -75,5 +76,34 @@ public class AddressPendingTests : IClassFixture<CogPortalFixture>
         Assert.Equal("There was an issue saving the current Department. Please try again.", ShownMessages.Capture.Last());
         Assert.Equal(12, Convert.ToInt32(await conn.ExecuteScalerAsync("SELECT DeptNbr FROM PrFile WHERE EmpNbr = '100'")));
         Assert.Equal("12", Convert.ToString(await conn.ExecuteScalerAsync("SELECT DeptNbr FROM PayrollInfo WHERE PayrollID = 7")));
+    }
+    [Fact]
+    public async Task An_unsaved_new_template_item_is_asked_about_on_close()
+    {
+        using var conn = _portal.Connect();
+        await conn.ExecuteNonQueryAsync("CREATE TABLE TCTemplates (Id INTEGER PRIMARY KEY AUTOINCREMENT, parent INT, DisplayName NVARCHAR(50), " +
+            "AccountID INT, Status INT, JobTypeId INT, TemplateType INT)");
+
+        // What OnLoadedAsync does (its base opens the SQL Server connection): the templates, the two roots, the
+        // active tree and the top templates an empty table lacks.
+        var vm = new TemplatesViewModel { WahooConnection = conn, IsLoadedCompleted = true };
+        T Call<T>(string name) => (T)typeof(TemplatesViewModel).GetMethod(name, BindingFlags.Instance | BindingFlags.NonPublic)!.Invoke(vm, null)!;
+        var templates = (WahooTable<TCTemplates>)typeof(TemplatesViewModel)
+            .GetField("_templatesTable", BindingFlags.Instance | BindingFlags.NonPublic)!.GetValue(vm)!;
+        vm.WahooTableConfiguration(templates);
+        await templates.PrepareWahooQueryAndReadResults("select * from TCTemplates order by DisplayName");
+        Call<object>("AddRootNodes");
+        vm.RebuildTemplateTree(1);
+        Call<object>("CreateDefaultTemplates");
+        ShownMessages.Capture = [];
+        ShownMessages.Answer = 7; // No
+
+        // The top templates the load made again close without a question.
+        Assert.True(await vm.OnClosingAsync());
+        Assert.Empty(ShownMessages.Capture);
+
+        vm.AddTemplateItemCommand.Execute(vm.TemplateTree.Single());
+        Assert.False(await vm.OnClosingAsync());
+        Assert.Equal(["There are unsaved changes on this record. Are you sure you want to close the window?"], ShownMessages.Capture);
     }
 }

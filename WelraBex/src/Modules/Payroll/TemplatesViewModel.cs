@@ -611,7 +611,7 @@ public partial class TemplatesViewModel : GaltezaBaseViewModel
     private void AddRootNodes()
     {
         // Both roots are client side rows with Id 0 and status unmodified, so the pending changes
-        // checks, which skip Id 0, never count them.
+        // checks never count them.
         var builtInTemplates = new TCTemplates { DisplayName = "Active Timecard Templates", Id = 0, parent = -1, Status = (int)Enums.TreeFilterStatus.Active, TemplateType = (int)Enums.TemplateTypes.Items, IsExpanded = true, IsSelected = false, WahooModified = WahooRecordStatus.Unmodified };
         _templatesTable.Rows.Add(builtInTemplates);
         var customTemplates = new TCTemplates { DisplayName = "Inactive Timecard Templates", Id = 0, parent = -1, Status =(int)Enums.TreeFilterStatus.Inactive, TemplateType = (int)Enums.TemplateTypes.Items, IsExpanded = true, IsSelected = false, WahooModified = WahooRecordStatus.Unmodified };
@@ -697,7 +697,9 @@ public partial class TemplatesViewModel : GaltezaBaseViewModel
         bool canClose = await base.OnClosingAsync();
         if (canClose == true)
         {
-            if (_templatesTable.Rows.Any(t => t.HasPendingChanges() == true && t.Id != 0))
+            // Unsaved items count too; only the unsaved top templates CreateDefaultTemplates makes
+            // again on every load are left out.
+            if (_templatesTable.Rows.Any(t => t.HasPendingChanges() == true && (t.Id != 0 || t.TemplateType == (int)Enums.TemplateTypes.Items)))
             {
                 if (WpfMessageBox.Show(WpfWindow, "There are unsaved changes on this record. Are you sure you want to close the window?", "Unsaved Changes", MessageBoxButton.YesNo, MessageBoxImage.Warning) != MessageBoxResult.Yes) { return false; }
             }
