@@ -323,69 +323,69 @@ public partial class HealthcareTaxReportingViewModel : GaltezaBaseViewModel
         int transId = await WahooConnection.TransactionMaintAsync(0, SharedCode.TransactionActionEnum.BeginTrans);
         try
         {
-        foreach (PrFile emp in EmployeeList.Rows)
-        {
-            if (emp.DependentsList != null)
+            foreach (PrFile emp in EmployeeList.Rows)
             {
-                foreach (Depend dependent in emp.DependentsList.Rows)
+                if (emp.DependentsList != null)
                 {
-                    // Validation runs one employee at a time. Employees earlier in the list have
-                    // already had their dependents and monthly rows written before a later
-                    // employee fails a check; those writes are committed, as their rows now show
-                    // them saved.
-                    if (string.IsNullOrEmpty(dependent.LastName))
+                    foreach (Depend dependent in emp.DependentsList.Rows)
                     {
-                        WpfMessageBox.Show(WpfWindow,
-                            $"A covered individual for {emp.FullName} is missing a last name. Please enter a last name and try again.",
-                            "No Last Name",
-                            MessageBoxButton.OK,
-                            MessageBoxImage.Warning);
-                        await WahooConnection.TransactionMaintAsync(transId, SharedCode.TransactionActionEnum.CommitTrans);
-                        IsSaveEnabled = true;
-                        return;
+                        // Validation runs one employee at a time. Employees earlier in the list have
+                        // already had their dependents and monthly rows written before a later
+                        // employee fails a check; those writes are committed, as their rows now show
+                        // them saved.
+                        if (string.IsNullOrEmpty(dependent.LastName))
+                        {
+                            WpfMessageBox.Show(WpfWindow,
+                                $"A covered individual for {emp.FullName} is missing a last name. Please enter a last name and try again.",
+                                "No Last Name",
+                                MessageBoxButton.OK,
+                                MessageBoxImage.Warning);
+                            await WahooConnection.TransactionMaintAsync(transId, SharedCode.TransactionActionEnum.CommitTrans);
+                            IsSaveEnabled = true;
+                            return;
+                        }
+
+                        if (string.IsNullOrEmpty(dependent.FirstName))
+                        {
+                            WpfMessageBox.Show(WpfWindow,
+                                $"A covered individual for {emp.FullName} is missing a first name. Please enter a first name and try again.",
+                                "No First Name",
+                                MessageBoxButton.OK,
+                                MessageBoxImage.Warning);
+                            await WahooConnection.TransactionMaintAsync(transId, SharedCode.TransactionActionEnum.CommitTrans);
+                            IsSaveEnabled = true;
+                            return;
+                        }
+
+                        // A covered individual needs at least one of SSN or date of birth. Having both
+                        // blank is the only case rejected here.
+                        if (string.IsNullOrEmpty(dependent.SSN) && !dependent.DOB.HasValue)
+                        {
+                            WpfMessageBox.Show(WpfWindow,
+                                $"A covered individual for {emp.FullName} is missing both an SSN and a date of birth. Please enter one of these items and try again.",
+                                "Missing Information",
+                                MessageBoxButton.OK,
+                                MessageBoxImage.Warning);
+                            await WahooConnection.TransactionMaintAsync(transId, SharedCode.TransactionActionEnum.CommitTrans);
+                            IsSaveEnabled = true;
+                            return;
+                        }
                     }
 
-                    if (string.IsNullOrEmpty(dependent.FirstName))
-                    {
-                        WpfMessageBox.Show(WpfWindow,
-                            $"A covered individual for {emp.FullName} is missing a first name. Please enter a first name and try again.",
-                            "No First Name",
-                            MessageBoxButton.OK,
-                            MessageBoxImage.Warning);
-                        await WahooConnection.TransactionMaintAsync(transId, SharedCode.TransactionActionEnum.CommitTrans);
-                        IsSaveEnabled = true;
-                        return;
-                    }
-
-                    // A covered individual needs at least one of SSN or date of birth. Having both
-                    // blank is the only case rejected here.
-                    if (string.IsNullOrEmpty(dependent.SSN) && !dependent.DOB.HasValue)
-                    {
-                        WpfMessageBox.Show(WpfWindow,
-                            $"A covered individual for {emp.FullName} is missing both an SSN and a date of birth. Please enter one of these items and try again.",
-                            "Missing Information",
-                            MessageBoxButton.OK,
-                            MessageBoxImage.Warning);
-                        await WahooConnection.TransactionMaintAsync(transId, SharedCode.TransactionActionEnum.CommitTrans);
-                        IsSaveEnabled = true;
-                        return;
-                    }
+                    await emp.DependentsList.UpdateAsync(transId);
                 }
 
-                await emp.DependentsList.UpdateAsync(transId);
+                if (emp.EmpIrsHealthInfoList != null)
+                {
+                    
+                    await emp.EmpIrsHealthInfoList.UpdateAsync(transId);
+            }
+                
             }
 
-            if (emp.EmpIrsHealthInfoList != null)
-            {
-                
-                await emp.EmpIrsHealthInfoList.UpdateAsync(transId);
-        }
-            
-        }
-
-        // The employee table is written last, after each employee's child tables.
-        await EmployeeList.UpdateAsync(transId);
-        await WahooConnection.TransactionMaintAsync(transId, SharedCode.TransactionActionEnum.CommitTrans);
+            // The employee table is written last, after each employee's child tables.
+            await EmployeeList.UpdateAsync(transId);
+            await WahooConnection.TransactionMaintAsync(transId, SharedCode.TransactionActionEnum.CommitTrans);
         }
         catch (Exception error)
         {
