@@ -45,6 +45,7 @@ public class AddressPendingTests : IClassFixture<CogPortalFixture>
 
         Assert.Equal(["There are unsaved changes on this record. Would you like to save those changes now?"], ShownMessages.Capture);
     }
+
     [Fact]
     public async Task A_renumbered_department_whose_update_fails_leaves_its_references_alone()
     {
@@ -77,6 +78,7 @@ public class AddressPendingTests : IClassFixture<CogPortalFixture>
         Assert.Equal(12, Convert.ToInt32(await conn.ExecuteScalerAsync("SELECT DeptNbr FROM PrFile WHERE EmpNbr = '100'")));
         Assert.Equal("12", Convert.ToString(await conn.ExecuteScalerAsync("SELECT DeptNbr FROM PayrollInfo WHERE PayrollID = 7")));
     }
+
     [Fact]
     public async Task An_unsaved_new_template_item_is_asked_about_on_close()
     {
