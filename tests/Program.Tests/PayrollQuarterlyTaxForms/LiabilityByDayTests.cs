@@ -11,19 +11,8 @@ public class LiabilityByDayTests
     [Fact]
     public async Task PaycheckLiabilityIsFederalTaxPlusBothSharesOfFicaAndMedicare()
     {
-        var vm = new QuarterlyTaxFormsViewModel();
-        var taxData = new PrTaxData();
-        taxData.EmployeeTaxableEarnings.Add(new TaxEmployee
-        {
-            EmpNbr = "100",
-            EarningsByPayroll = [Check(7, new DateTime(2025, 1, 15)), Check(8, new DateTime(2025, 1, 29))],
-        });
-        // The quarter to date holds both checks' FICA and Medicare; each day takes only its own check's.
-        var calc = new PRTAX { EmpNbr = "100", QTDFicaTax = 124m, QTDMedTax = 29m, QTDFicaWages = 2000m };
-
-        var method = typeof(QuarterlyTaxFormsViewModel).GetMethod("CreateLiabilityByDay", BindingFlags.Instance | BindingFlags.NonPublic)!;
-        var list = await (Task<SynchronizedObservableCollection<DatedAmount>>)method.Invoke(vm,
-            [taxData, new List<string> { "100" }, new List<PRTAX> { calc }, new DateTime(2025, 1, 1), new DateTime(2025, 1, 1)])!;
+        // Each day takes only its own check's FICA and Medicare.
+        var list = await TwoChecksOfAQuarter();
 
         Assert.Equal([new DateTime(2025, 1, 15), new DateTime(2025, 1, 29)], list.Select(d => d.DaDate));
         Assert.All(list, day => Assert.Equal(120m + (62m + 14.5m) * 2, day.DaAmount));
