@@ -52,7 +52,7 @@ public static class NumberFormatExtensions
     /// Returns the first five characters once dashes are removed. Input shorter than five
     /// characters, such as an empty foreign ZIP, is padded with spaces to five.
     /// </summary>
-    public static string? ZipBase(this string? original) => original?.NotNull().Replace("-", null).PadRight(5)[..5];
+    public static string? ZipBase(this string? original) => original?.NotNull().Replace("-", null).TrimAndPadRight(5);
 
     /// <summary>
     /// The length test counts the dash, so "12345-6789" yields "6789" and "12345" yields an empty

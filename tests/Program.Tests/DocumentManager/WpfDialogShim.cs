@@ -313,7 +313,7 @@ static class WpfDialogShim
 		init.Emit(OpCodes.Ldarg_0);
 		init.Emit(OpCodes.Call, itemCtor);
 		init.Emit(OpCodes.Ret);
-		foreach (var name in new[] { "DefaultExt", "Filter", "FileName" })
+		foreach (var name in new[] { "DefaultExt", "Filter" })
 		{
 			fileDialog.DefineMethod("set_" + name, property, typeof(void), [typeof(string)]).GetILGenerator().Emit(OpCodes.Ret);
 		}

@@ -26,6 +26,21 @@ public class VoidApChecksTests : IClassFixture<CogPortalFixture>
 
     public VoidApChecksTests(CogPortalFixture portal) => _portal = portal;
 
+    // The window with check 1001 of journal 40 selected, to be voided on March 5.
+    private static VoidApChecksViewModel VoidingCheck1001(PortalSqlCalls conn)
+    {
+        StaticData.SysFiscalYearStartDate = new DateTime(2026, 1, 1);
+        return new VoidApChecksViewModel
+        {
+            WahooConnection = conn,
+            SelectedPayments = new ObservableCollection<object>
+            {
+                new VoidApChecksViewModel.VapcGlTrans { JrnlNbr = 40, CheckNbr = "1001", VendorCode = "ACME", Amount = 100m,
+                    EffDate = new DateTime(2026, 2, 10), VoidDate = new DateTime(2026, 3, 5) },
+            },
+        };
+    }
+
     private static GLTrans Row(string type, string acct, decimal amount, string? check) => new()
     {
         SOE = "AP", SOEType = type, JrnlNbr = 40, Acct1 = "101", Acct2 = acct, Amount = amount,
@@ -54,13 +69,7 @@ public class VoidApChecksTests : IClassFixture<CogPortalFixture>
             await journal.UpdateAsync();
         }
 
-        StaticData.SysFiscalYearStartDate = new DateTime(2026, 1, 1);
-        var vm = new VoidApChecksViewModel { WahooConnection = conn };
-        vm.SelectedPayments = new ObservableCollection<object>
-        {
-            new VoidApChecksViewModel.VapcGlTrans { JrnlNbr = 40, CheckNbr = "1001", VendorCode = "ACME", Amount = 100m,
-                EffDate = new DateTime(2026, 2, 10), VoidDate = new DateTime(2026, 3, 5) },
-        };
+        var vm = VoidingCheck1001(conn);
 
         ShownMessages.Capture = [];
         await vm.VoidChecksCommand.ExecuteAsync(null);
@@ -86,13 +95,7 @@ public class VoidApChecksTests : IClassFixture<CogPortalFixture>
         var port = ((IPEndPoint)probe.LocalEndpoint).Port;
         probe.Stop();
         using var conn = new PortalSqlCalls("127.0.0.1", port) { AccessToken = PortalSqlCalls.MakeTokenCode(DateTime.Now, 1, 1) };
-        StaticData.SysFiscalYearStartDate = new DateTime(2026, 1, 1);
-        var vm = new VoidApChecksViewModel { WahooConnection = conn };
-        vm.SelectedPayments = new ObservableCollection<object>
-        {
-            new VoidApChecksViewModel.VapcGlTrans { JrnlNbr = 40, CheckNbr = "1001", VendorCode = "ACME", Amount = 100m,
-                EffDate = new DateTime(2026, 2, 10), VoidDate = new DateTime(2026, 3, 5) },
-        };
+        var vm = VoidingCheck1001(conn);
 
         ShownMessages.Capture = [];
         await vm.VoidChecksCommand.ExecuteAsync(null);

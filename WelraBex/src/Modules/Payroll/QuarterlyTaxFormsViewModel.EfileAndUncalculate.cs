@@ -246,7 +246,7 @@ namespace WelraBex.Modules.Payroll
                     AddressLine1 = AppSettings.OrgAddressLine1,
                     AddressLine2 = AppSettings.OrgAddressLine2,
                     TaxYearQuarter = taxYearQuarter,
-                    ZipCode = (AppSettings.OrgZip ?? "00000").PadRight(5).Substring(0, 5),
+                    ZipCode = (AppSettings.OrgZip ?? "00000").TrimAndPadRight(5),
                     ZipCodeExtension = ((AppSettings.OrgZip ?? "000000000")).PadRight(5).Substring(5),
                     EmployerAccountNumber = UiaEmployerNumber,
                     ApportionmentProgram = "N",
