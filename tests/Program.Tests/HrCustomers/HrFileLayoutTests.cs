@@ -1,3 +1,4 @@
+using Galteza.Data.Enums;
 using WahooORM;
 using WelraBex.Modules.Customers;
 using WelraBex.Modules.HumanResources;
@@ -49,6 +50,22 @@ public class HrFileLayoutTests
         var totals = text.Substring(147 + 2 * 77, 77);
         Assert.StartsWith("03", totals);
         Assert.EndsWith("00012", totals);
+    }
+
+    [Fact]
+    public void Eeo4Export_SummaryLinesAreTheSameOnASecondExport()
+    {
+        var header = new Eeo4Header();
+        header.OtherThanFullTimeList.Add(new Eeo4EmploymentDetail { EeoJobCategory = EeoJobCategoryEnum.Professionals, ColumnA = 2 });
+        header.OtherThanFullTimeList.Add(new Eeo4EmploymentDetail());
+        header.NewHiresList.Add(new Eeo4EmploymentDetail { EeoJobCategory = EeoJobCategoryEnum.Technicians, ColumnB = 1 });
+        header.NewHiresList.Add(new Eeo4EmploymentDetail());
+
+        var first = header.GetFormattedExportFileContents().ToString();
+        var second = header.GetFormattedExportFileContents().ToString();
+
+        Assert.Equal(first, second);
+        Assert.Equal((2, 1), (header.OtherThanFullTimeList[1].ColumnA, header.NewHiresList[1].ColumnB));
     }
 
     [Fact]

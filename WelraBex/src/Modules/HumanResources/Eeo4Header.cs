@@ -127,25 +127,25 @@ public class Eeo4Header
         // Lines are written in collection order, and each one consumes a row number.
         foreach (var otherthanfulltimeline in OtherThanFullTimeList)
         {
-            // A line marked Skipped is overwritten with the column sums of the whole list as they
-            // stand when it is reached. Lines later in the list have not yet had their ColumnO
-            // recomputed at that point.
+            // A line marked Skipped is overwritten with the column sums of the other lines in the
+            // list as they stand when it is reached, so its own earlier counts are not added in
+            // again. Lines later in the list have not yet had their ColumnO recomputed at that point.
             if (otherthanfulltimeline.EeoJobCategory.Equals(EeoJobCategoryEnum.Skipped))
             {
-                otherthanfulltimeline.ColumnA = OtherThanFullTimeList.Sum(colsum => colsum.ColumnA);
-                otherthanfulltimeline.ColumnB = OtherThanFullTimeList.Sum(colsum => colsum.ColumnB);
-                otherthanfulltimeline.ColumnC = OtherThanFullTimeList.Sum(colsum => colsum.ColumnC);
-                otherthanfulltimeline.ColumnD = OtherThanFullTimeList.Sum(colsum => colsum.ColumnD);
-                otherthanfulltimeline.ColumnE = OtherThanFullTimeList.Sum(colsum => colsum.ColumnE);
-                otherthanfulltimeline.ColumnF = OtherThanFullTimeList.Sum(colsum => colsum.ColumnF);
-                otherthanfulltimeline.ColumnG = OtherThanFullTimeList.Sum(colsum => colsum.ColumnG);
-                otherthanfulltimeline.ColumnH = OtherThanFullTimeList.Sum(colsum => colsum.ColumnH);
-                otherthanfulltimeline.ColumnI = OtherThanFullTimeList.Sum(colsum => colsum.ColumnI);
-                otherthanfulltimeline.ColumnJ = OtherThanFullTimeList.Sum(colsum => colsum.ColumnJ);
-                otherthanfulltimeline.ColumnK = OtherThanFullTimeList.Sum(colsum => colsum.ColumnK);
-                otherthanfulltimeline.ColumnL = OtherThanFullTimeList.Sum(colsum => colsum.ColumnL);
-                otherthanfulltimeline.ColumnM = OtherThanFullTimeList.Sum(colsum => colsum.ColumnM);
-                otherthanfulltimeline.ColumnN = OtherThanFullTimeList.Sum(colsum => colsum.ColumnN);
+                otherthanfulltimeline.ColumnA = OtherThanFullTimeList.Sum(colsum => colsum.ColumnA) - otherthanfulltimeline.ColumnA;
+                otherthanfulltimeline.ColumnB = OtherThanFullTimeList.Sum(colsum => colsum.ColumnB) - otherthanfulltimeline.ColumnB;
+                otherthanfulltimeline.ColumnC = OtherThanFullTimeList.Sum(colsum => colsum.ColumnC) - otherthanfulltimeline.ColumnC;
+                otherthanfulltimeline.ColumnD = OtherThanFullTimeList.Sum(colsum => colsum.ColumnD) - otherthanfulltimeline.ColumnD;
+                otherthanfulltimeline.ColumnE = OtherThanFullTimeList.Sum(colsum => colsum.ColumnE) - otherthanfulltimeline.ColumnE;
+                otherthanfulltimeline.ColumnF = OtherThanFullTimeList.Sum(colsum => colsum.ColumnF) - otherthanfulltimeline.ColumnF;
+                otherthanfulltimeline.ColumnG = OtherThanFullTimeList.Sum(colsum => colsum.ColumnG) - otherthanfulltimeline.ColumnG;
+                otherthanfulltimeline.ColumnH = OtherThanFullTimeList.Sum(colsum => colsum.ColumnH) - otherthanfulltimeline.ColumnH;
+                otherthanfulltimeline.ColumnI = OtherThanFullTimeList.Sum(colsum => colsum.ColumnI) - otherthanfulltimeline.ColumnI;
+                otherthanfulltimeline.ColumnJ = OtherThanFullTimeList.Sum(colsum => colsum.ColumnJ) - otherthanfulltimeline.ColumnJ;
+                otherthanfulltimeline.ColumnK = OtherThanFullTimeList.Sum(colsum => colsum.ColumnK) - otherthanfulltimeline.ColumnK;
+                otherthanfulltimeline.ColumnL = OtherThanFullTimeList.Sum(colsum => colsum.ColumnL) - otherthanfulltimeline.ColumnL;
+                otherthanfulltimeline.ColumnM = OtherThanFullTimeList.Sum(colsum => colsum.ColumnM) - otherthanfulltimeline.ColumnM;
+                otherthanfulltimeline.ColumnN = OtherThanFullTimeList.Sum(colsum => colsum.ColumnN) - otherthanfulltimeline.ColumnN;
                 otherthanfulltimeline.ColumnO = OtherThanFullTimeList.Sum(colsum => colsum.ColumnO);
             }
 
@@ -174,24 +174,24 @@ public class Eeo4Header
         // Same layout and numbering as the list above, continuing the shared counter.
         foreach (var newhiresline in NewHiresList)
         {
-            // A Skipped line here is likewise filled with the column sums of the whole list at the
+            // A Skipped line here is likewise filled with the column sums of the other lines at the
             // moment it is reached.
             if (newhiresline.EeoJobCategory.Equals(EeoJobCategoryEnum.Skipped))
             {
-                newhiresline.ColumnA = NewHiresList.Sum(colsum => colsum.ColumnA);
-                newhiresline.ColumnB = NewHiresList.Sum(colsum => colsum.ColumnB);
-                newhiresline.ColumnC = NewHiresList.Sum(colsum => colsum.ColumnC);
-                newhiresline.ColumnD = NewHiresList.Sum(colsum => colsum.ColumnD);
-                newhiresline.ColumnE = NewHiresList.Sum(colsum => colsum.ColumnE);
-                newhiresline.ColumnF = NewHiresList.Sum(colsum => colsum.ColumnF);
-                newhiresline.ColumnG = NewHiresList.Sum(colsum => colsum.ColumnG);
-                newhiresline.ColumnH = NewHiresList.Sum(colsum => colsum.ColumnH);
-                newhiresline.ColumnI = NewHiresList.Sum(colsum => colsum.ColumnI);
-                newhiresline.ColumnJ = NewHiresList.Sum(colsum => colsum.ColumnJ);
-                newhiresline.ColumnK = NewHiresList.Sum(colsum => colsum.ColumnK);
-                newhiresline.ColumnL = NewHiresList.Sum(colsum => colsum.ColumnL);
-                newhiresline.ColumnM = NewHiresList.Sum(colsum => colsum.ColumnM);
-                newhiresline.ColumnN = NewHiresList.Sum(colsum => colsum.ColumnN);
+                newhiresline.ColumnA = NewHiresList.Sum(colsum => colsum.ColumnA) - newhiresline.ColumnA;
+                newhiresline.ColumnB = NewHiresList.Sum(colsum => colsum.ColumnB) - newhiresline.ColumnB;
+                newhiresline.ColumnC = NewHiresList.Sum(colsum => colsum.ColumnC) - newhiresline.ColumnC;
+                newhiresline.ColumnD = NewHiresList.Sum(colsum => colsum.ColumnD) - newhiresline.ColumnD;
+                newhiresline.ColumnE = NewHiresList.Sum(colsum => colsum.ColumnE) - newhiresline.ColumnE;
+                newhiresline.ColumnF = NewHiresList.Sum(colsum => colsum.ColumnF) - newhiresline.ColumnF;
+                newhiresline.ColumnG = NewHiresList.Sum(colsum => colsum.ColumnG) - newhiresline.ColumnG;
+                newhiresline.ColumnH = NewHiresList.Sum(colsum => colsum.ColumnH) - newhiresline.ColumnH;
+                newhiresline.ColumnI = NewHiresList.Sum(colsum => colsum.ColumnI) - newhiresline.ColumnI;
+                newhiresline.ColumnJ = NewHiresList.Sum(colsum => colsum.ColumnJ) - newhiresline.ColumnJ;
+                newhiresline.ColumnK = NewHiresList.Sum(colsum => colsum.ColumnK) - newhiresline.ColumnK;
+                newhiresline.ColumnL = NewHiresList.Sum(colsum => colsum.ColumnL) - newhiresline.ColumnL;
+                newhiresline.ColumnM = NewHiresList.Sum(colsum => colsum.ColumnM) - newhiresline.ColumnM;
+                newhiresline.ColumnN = NewHiresList.Sum(colsum => colsum.ColumnN) - newhiresline.ColumnN;
                 newhiresline.ColumnO = NewHiresList.Sum(colsum => colsum.ColumnO);
             }
 
