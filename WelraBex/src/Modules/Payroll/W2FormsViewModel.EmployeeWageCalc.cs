@@ -122,7 +122,7 @@ public partial class W2FormsViewModel : GaltezaBaseViewModel {
         foreach (var deduct in box12Listed.Where(deduct => string.Equals(deduct.W2TaxId, "ff", StringComparison.OrdinalIgnoreCase) ||
             string.Equals(deduct.W2TaxId, "dd", StringComparison.OrdinalIgnoreCase) ||
             string.Equals(deduct.W2TaxId, "w", StringComparison.OrdinalIgnoreCase))) {
-            deduct.TotAmount += deduct.Param5Total; //sum any matching plan types
+            deduct.TotAmount = (deduct.TotAmount ?? 0) + (deduct.Param5Total ?? 0); //sum any matching plan types
         }
 
         w2Rec.Box12 = box12Listed.GroupBy(gr => gr.W2TaxId).Select(sl => new CodeAmount(sl.First().W2TaxId, sl.Sum(sm => sm.TotAmount ?? 0))).ToList();

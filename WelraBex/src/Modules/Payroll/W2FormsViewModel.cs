@@ -475,7 +475,7 @@ public partial class W2FormsViewModel : GaltezaBaseViewModel
             // listedDeds feeding States was turned into a list before this loop, so state amounts
             // exclude Param5Total while Box12 includes it. The change is made in place on the
             // caller's objects.
-            deduction.TotAmount += deduction.Param5Total;
+            deduction.TotAmount = (deduction.TotAmount ?? 0) + (deduction.Param5Total ?? 0);
         }
 
         w2Rec.Box12 = listedDedsBox12.GroupBy(d => d.W2BoxCode)
