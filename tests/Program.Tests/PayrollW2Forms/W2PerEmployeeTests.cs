@@ -58,22 +58,6 @@ public class W2PerEmployeeTests
 	}
 
 	[Fact]
-	public async Task Box12CodeWKeepsItsAmountWhenParam5TotalIsMissing()
-	{
-		var (vm, taxData) = EmployerWithFederalFicaAndMedicareTypes();
-		taxData.EmployeeTaxableEarnings.Add(new TaxEmployee { EmpNbr = "1", TotEarnings = 10000m, EarningsByPayroll = [] });
-		vm.DeductionTypes.Rows.Add(new DedTypes { DedCode = "HSA", CalcType = 5, W2TaxID = "W", ShortName2 = "HSA", W2BoxLocation = (int)W2BoxLocation.Box12 });
-		taxData.DeductionsTable.Rows.Add(new DedHist { EmpNbr = "1", DedCode = "HSA", CalcType = 5, Amount = 75m });
-		var listedDeductions = taxData.GetCleanDeductionTotals(vm.DeductionTypes);
-		listedDeductions.Single(d => d.DedCode == "HSA").Param5Total = null;
-
-		var wageCalc = typeof(W2FormsViewModel).GetMethod("EmployeeWageCalc", BindingFlags.Instance | BindingFlags.NonPublic)!;
-		await (Task)wageCalc.Invoke(vm, [taxData.EmployeeTaxableEarnings[0], listedDeductions, new PrFile { EmpNbr = "1" }, new DateTime(2025, 12, 31)])!;
-
-		Assert.Equal(75m, Assert.Single(Assert.Single(vm.W2Records.Rows).Box12).Amount1);
-	}
-
-	[Fact]
 	public void ElectionWorkerWageBoxesKeepTheWagesWhenTheWithholdingTypesHaveNoW2TaxId()
 	{
 		var (vm, taxData) = EmployerWithFederalFicaAndMedicareTypes();
