@@ -310,7 +310,7 @@ public partial class ManageLinksViewModel : CogBaseWindowViewModel
     [RelayCommand]
     public async Task DeleteDocumentLinkAsync(DocumentLinkForDisplay selected)
     {
-        if (_fileManager == null)
+        if (_fileManager == null || selected == null)
         {
             return;
         }
