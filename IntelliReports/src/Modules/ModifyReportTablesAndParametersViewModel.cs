@@ -315,13 +315,25 @@ public partial class ModifyReportTablesAndParametersViewModel : CogBaseWindowVie
             }
 
 
-            using WahooTable<SqlTableInfo> sqlColTable = new() { PortalInterfaceCalls = await StaticData.CreateWahooConnection() };
-            // The ] characters are doubled for the bracketed identifier and the ' characters for
-            // the N'...' literal. sp_describe_first_result_set returns column metadata for the
-            // query without reading table rows.
-            await sqlColTable.PrepareWahooQueryAndReadResults($"sp_describe_first_result_set N'SELECT * FROM [{SelectedSqlTable.TableName?.Replace("]", "]]").Replace("'", "''")}]'");
+            try
+            {
+                using WahooTable<SqlTableInfo> sqlColTable = new() { PortalInterfaceCalls = await StaticData.CreateWahooConnection() };
+                // The ] characters are doubled for the bracketed identifier and the ' characters for
+                // the N'...' literal. sp_describe_first_result_set returns column metadata for the
+                // query without reading table rows.
+                await sqlColTable.PrepareWahooQueryAndReadResults($"sp_describe_first_result_set N'SELECT * FROM [{SelectedSqlTable.TableName?.Replace("]", "]]").Replace("'", "''")}]'");
 
-            SqlColumnNameList = [.. sqlColTable.Rows];
+                SqlColumnNameList = [.. sqlColTable.Rows];
+            }
+            catch (Exception exc)
+            {
+                _logger.LogError(exc, "Unable to load the columns of the selected table.");
+                _ = WpfMessageBoxScoped.Show(WpfWindow,
+                    "Unable to load the columns of the selected table.",
+                    "Load Error",
+                    exception: exc);
+                return;
+            }
 
 
             if (SelectedReportTableVar?.SqlSelectStatement is null)
@@ -446,14 +458,26 @@ public partial class ModifyReportTablesAndParametersViewModel : CogBaseWindowVie
             return;
         }
 
-        using WahooTable<SqlTableInfo> sqlcoltable = new() { PortalInterfaceCalls = await StaticData.CreateWahooConnection() };
+        try
+        {
+            using WahooTable<SqlTableInfo> sqlcoltable = new() { PortalInterfaceCalls = await StaticData.CreateWahooConnection() };
 
-        // Same escaping as in the PropertyChanged handler: ] doubled for the identifier, ' doubled
-        // for the string literal.
-        await sqlcoltable.PrepareWahooQueryAndReadResults(
-            $"sp_describe_first_result_set N'SELECT * FROM [{value.TableName?.Replace("]", "]]").Replace("'", "''")}]'");
+            // Same escaping as in the PropertyChanged handler: ] doubled for the identifier, ' doubled
+            // for the string literal.
+            await sqlcoltable.PrepareWahooQueryAndReadResults(
+                $"sp_describe_first_result_set N'SELECT * FROM [{value.TableName?.Replace("]", "]]").Replace("'", "''")}]'");
 
-        SqlColumnNameList = [.. sqlcoltable.Rows];
+            SqlColumnNameList = [.. sqlcoltable.Rows];
+        }
+        catch (Exception exc)
+        {
+            _logger.LogError(exc, "Unable to load the columns of the selected table.");
+            _ = WpfMessageBoxScoped.Show(WpfWindow,
+                "Unable to load the columns of the selected table.",
+                "Load Error",
+                exception: exc);
+            return;
+        }
 
         if (SelectedReportTableVar?.SqlSelectStatement is null)
         {

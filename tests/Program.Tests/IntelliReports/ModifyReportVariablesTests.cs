@@ -1,6 +1,7 @@
 using IntelliReports.Model;
 using IntelliReports.Modules;
 using Microsoft.Extensions.Logging.Abstractions;
+using Program.Tests.DocumentManager;
 using Stimulsoft.Report;
 using Xunit;
 using static IntelliReports.Model.ReportParameterDefinition;
@@ -74,5 +75,43 @@ public class ModifyReportVariablesTests : IDisposable
         vm.AddColumnsToTableCommand.Execute(null);
 
         Assert.Equal("VendorId,Amount", vm.SelectedReportTableVar.SqlSelectStatement);
+    }
+
+    [Fact]
+    public async Task PickingATableWhoseColumnsCannotBeReadShowsTheLoadError()
+    {
+        var (vm, _, _) = Open();
+        vm.SelectedReportTableVar = new ReportTableDefinition { TableName = "AP", SqlSelectStatement = "*" };
+        ShownMessages.Capture = [];
+        // The column loads run as async void handlers; this context keeps what they throw, which would
+        // otherwise end the process. There is no SQL Server here, so each load fails.
+        var handlers = new AsyncVoidCatcher();
+        var saved = SynchronizationContext.Current;
+        SynchronizationContext.SetSynchronizationContext(handlers);
+        vm.SelectedSqlTable = new SqlTableInfo { TableName = "ApInvoice" };
+        SynchronizationContext.SetSynchronizationContext(saved);
+        await handlers.Idle();
+
+        Assert.Empty(handlers.Escaped);
+        Assert.Contains("Unable to load the columns of the selected table.", ShownMessages.Capture);
+    }
+
+    sealed class AsyncVoidCatcher : SynchronizationContext
+    {
+        private int _running;
+        public List<Exception> Escaped { get; } = [];
+        public override void OperationStarted() => Interlocked.Increment(ref _running);
+        public override void OperationCompleted() => Interlocked.Decrement(ref _running);
+
+        public override void Post(SendOrPostCallback d, object? state)
+        {
+            try { d(state); }
+            catch (Exception e) { lock (Escaped) Escaped.Add(e); }
+        }
+
+        public async Task Idle()
+        {
+            while (Volatile.Read(ref _running) > 0) await Task.Delay(10);
+        }
     }
 }
