@@ -1,3 +1,4 @@
+using Galteza.Data.Common;
 using IntelliReports.Model;
 using IntelliReports.Modules;
 using Microsoft.Extensions.Logging.Abstractions;
@@ -84,13 +85,15 @@ public class ModifyReportVariablesTests : IDisposable
         vm.SelectedReportTableVar = new ReportTableDefinition { TableName = "AP", SqlSelectStatement = "*" };
         ShownMessages.Capture = [];
         // The column loads run as async void handlers; this context keeps what they throw, which would
-        // otherwise end the process. There is no SQL Server here, so each load fails.
+        // otherwise end the process. There is no SQL Server here, so each load fails at once.
         var handlers = new AsyncVoidCatcher();
-        var saved = SynchronizationContext.Current;
+        var (savedContext, savedConnection) = (SynchronizationContext.Current, StaticData.UserConnectionString);
+        StaticData.UserConnectionString = "Data Source=127.0.0.1,1;Connect Timeout=1";
         SynchronizationContext.SetSynchronizationContext(handlers);
         vm.SelectedSqlTable = new SqlTableInfo { TableName = "ApInvoice" };
-        SynchronizationContext.SetSynchronizationContext(saved);
+        SynchronizationContext.SetSynchronizationContext(savedContext);
         await handlers.Idle();
+        StaticData.UserConnectionString = savedConnection;
 
         Assert.Empty(handlers.Escaped);
         Assert.Contains("Unable to load the columns of the selected table.", ShownMessages.Capture);
