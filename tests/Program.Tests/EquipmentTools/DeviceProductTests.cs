@@ -12,7 +12,8 @@ namespace Program.Tests.EquipmentTools;
 /// <summary>
 /// Device manager (Tools): deactivating a device's product saves the device, then stores the
 /// product inactive with its device registration (guid and date) cleared. Image manager (Tools):
-/// saving an existing image with only a new password keeps its stored full image. Clear control
+/// saving an existing image with only a new password keeps its stored full image; images picked for a
+/// new image and then taken out, browsed over or cancelled are not saved. Clear control
 /// locks (Tools): unlocking Pay Invoices also clears the payments it had staged.
 /// </summary>
 public class DeviceProductTests : IClassFixture<CogPortalFixture>
@@ -56,6 +57,74 @@ public class DeviceProductTests : IClassFixture<CogPortalFixture>
     public async Task Saving_an_existing_image_with_a_new_password_keeps_its_full_image()
     {
         using var conn = _portal.Connect();
+        var vm = await ImageManagerOnOther(conn);
+        // The image picked and the new image window opened on it, its password changed and saved.
+        vm.SelectedImageCategory = vm.AvailableImageCategoryTable!.Rows.Single();
+        vm.NewImageWindowLoaded();
+        vm.ImagePassword = "new";
+        ShownMessages.Capture = [];
+        await vm.ButtonPressedCommand.ExecuteAsync("SaveImage");
+
+        using var stored = new WahooTable<Graphics>(conn);
+        await stored.PrepareWahooQueryAndReadResults("select * from Graphics");
+        Assert.Equal("new", stored.Rows.Single().Password);
+        Assert.Equal([1, 2, 3, 4, 5, 6, 7, 8], stored.Rows.Single().Graphic);
+        Assert.Equal([9, 9], stored.Rows.Single().Thumbnail);
+    }
+
+    [Fact]
+    public async Task An_image_taken_out_of_the_new_selection_is_not_saved()
+    {
+        using var conn = _portal.Connect();
+        var vm = await ImageManagerOnOther(conn);
+        vm.NewImageWindowLoaded();
+        vm.BitImageSelected = PickImage(vm);
+        ShownMessages.Capture = [];
+        await vm.ButtonPressedCommand.ExecuteAsync("DeleteImageFromSelection");
+        await vm.ButtonPressedCommand.ExecuteAsync("SaveImage");
+
+        Assert.Equal(1, Convert.ToInt32(await conn.ExecuteScalerAsync("SELECT COUNT(*) FROM Graphics")));
+    }
+
+    [Fact]
+    public async Task Images_picked_before_browsing_again_are_not_saved()
+    {
+        using var conn = _portal.Connect();
+        var vm = await ImageManagerOnOther(conn);
+        vm.NewImageWindowLoaded();
+        PickImage(vm);
+        // Browsing again, the file dialog here picks no file.
+        await vm.ButtonPressedCommand.ExecuteAsync("FindImage");
+        ShownMessages.Capture = [];
+        await vm.ButtonPressedCommand.ExecuteAsync("SaveImage");
+
+        Assert.Equal(1, Convert.ToInt32(await conn.ExecuteScalerAsync("SELECT COUNT(*) FROM Graphics")));
+    }
+
+    [Fact]
+    public async Task Images_picked_in_a_cancelled_new_image_window_are_not_saved_by_a_later_delete()
+    {
+        using var conn = _portal.Connect();
+        var vm = await ImageManagerOnOther(conn);
+        var stored = vm.AvailableImageCategoryTable!.Rows.Single();
+        vm.NewImageWindowLoaded();
+        PickImage(vm);
+        // What the window's Closing does when it is cancelled.
+        vm.OnClosing();
+        vm.SelectedImageCategory = stored;
+        await vm.ButtonPressedCommand.ExecuteAsync("DeleteImage");
+
+        Assert.Equal(0, Convert.ToInt32(await conn.ExecuteScalerAsync("SELECT COUNT(*) FROM Graphics")));
+    }
+
+    /// <summary>
+    /// A Graphics table holding one stored Other image, and the image manager with that category's
+    /// images read: what OnLoadedAsync does (its base opens the SQL Server connection), the category
+    /// table, then picking the Other category reads its thumbnails.
+    /// </summary>
+    private static async Task<GaltezaImagesViewModel> ImageManagerOnOther(PortalSqlCalls conn)
+    {
+        await conn.ExecuteNonQueryAsync("DROP TABLE IF EXISTS Graphics");
         await conn.ExecuteNonQueryAsync("CREATE TABLE Graphics (GraphicID INTEGER PRIMARY KEY AUTOINCREMENT, Graphic VARBINARY(8000), " +
             "Thumbnail VARBINARY(8000), IsHidden BIT, IsCompressed BIT, ImageCategory SMALLINT, Password NVARCHAR(20))");
         using (var graphics = new WahooTable<Graphics>(conn))
@@ -68,24 +137,22 @@ public class DeviceProductTests : IClassFixture<CogPortalFixture>
             await graphics.UpdateAsync();
         }
 
-        // What OnLoadedAsync does (its base opens the SQL Server connection): the category table;
-        // picking the Other category then reads its thumbnails.
         var vm = new GaltezaImagesViewModel { WahooConnection = conn, AvailableImageCategoryTable = [] };
         vm.WahooTableConfiguration(vm.AvailableImageCategoryTable);
         await (Task)typeof(GaltezaImagesViewModel).GetMethod("GetAvailableThumbnailImagesForCategory", BindingFlags.Instance | BindingFlags.NonPublic)!
             .Invoke(vm, [(int)ImageCategories.Other])!;
-        // The image picked and the new image window opened on it, its password changed and saved.
-        vm.SelectedImageCategory = vm.AvailableImageCategoryTable.Rows.Single();
-        vm.NewImageWindowLoaded();
-        vm.ImagePassword = "new";
-        ShownMessages.Capture = [];
-        await vm.ButtonPressedCommand.ExecuteAsync("SaveImage");
+        return vm;
+    }
 
-        using var stored = new WahooTable<Graphics>(conn);
-        await stored.PrepareWahooQueryAndReadResults("select * from Graphics");
-        Assert.Equal("new", stored.Rows.Single().Password);
-        Assert.Equal([1, 2, 3, 4, 5, 6, 7, 8], stored.Rows.Single().Graphic);
-        Assert.Equal([9, 9], stored.Rows.Single().Thumbnail);
+    /// <summary>What Find Image does with a picked file (the file dialog here picks none): a new row in the category table and the selection.</summary>
+    private static Graphics PickImage(GaltezaImagesViewModel vm)
+    {
+        var picked = vm.AvailableImageCategoryTable!.NewRow(true);
+        picked.ImageCategory = (short)ImageCategories.Other;
+        picked.Graphic = [7, 7, 7];
+        picked.Thumbnail = [7];
+        vm.SelectedImageList.Add(picked);
+        return picked;
     }
 
     [Fact]

@@ -343,6 +343,10 @@ public partial class GaltezaImagesViewModel : GaltezaBaseViewModel
                         SelectedImageCategory = null;
 
                     ofDialog.ShowDialog();
+                    // Earlier picks leave the category table with the selection, so save inserts only
+                    // the images listed.
+                    foreach (var picked in SelectedImageList)
+                        AvailableImageCategoryTable?.Rows.Remove(picked);
                     SelectedImageList.Clear();
 
                     // With several files, each becomes its own new row, but none of them becomes
@@ -442,9 +446,11 @@ public partial class GaltezaImagesViewModel : GaltezaBaseViewModel
             {
                 if (BitImageSelected is null) return;
                 // The full image bytes are dropped before the row leaves the list so they are not
-                // held in memory.
+                // held in memory; the not yet saved row leaves the category table too, so save does
+                // not insert it.
                 BitImageSelected.Graphic = null;
                 SelectedImageList.Remove(BitImageSelected);
+                AvailableImageCategoryTable?.Rows.Remove(BitImageSelected);
                 MultipleImageCount = SelectedImageList.Count;
 
                 break;
@@ -964,10 +970,13 @@ public partial class GaltezaImagesViewModel : GaltezaBaseViewModel
     public bool OnClosing()
     {
         // Canceled starts as true and only SaveImage sets it to false, so closing the window any
-        // other way undoes image edits.
+        // other way undoes image edits and drops the images picked but not saved.
         if (Canceled)
         {
             ResetImageThumbnail();
+            foreach (var picked in AvailableImageCategoryTable?.Rows.Where(image => image.IsNewRecord()).ToList() ?? [])
+                AvailableImageCategoryTable!.Rows.Remove(picked);
+            SelectedImageList.Clear();
         }
 
         // Any category other than the four named here keeps its selection when the window closes.
