@@ -1,4 +1,6 @@
 using System.Reflection;
+using CogUiFramework.CogUiBase.CogWindow;
+using CommunityToolkit.Mvvm.Messaging;
 using Galteza.Data.Tables;
 using Program.Tests.DocumentManager;
 using Program.Tests.SharedCode;
@@ -13,7 +15,8 @@ namespace Program.Tests.EquipmentTools;
 /// Device manager (Tools): deactivating a device's product saves the device, then stores the
 /// product inactive with its device registration (guid and date) cleared. Image manager (Tools):
 /// saving an existing image with only a new password keeps its stored full image; images picked for a
-/// new image and then taken out, browsed over or cancelled are not saved. Clear control
+/// new image and then taken out, browsed over or cancelled are not saved; a category change hides its
+/// busy indicator, also when it is set back to none or its list fails to load. Clear control
 /// locks (Tools): unlocking Pay Invoices also clears the payments it had staged.
 /// </summary>
 public class DeviceProductTests : IClassFixture<CogPortalFixture>
@@ -117,6 +120,33 @@ public class DeviceProductTests : IClassFixture<CogPortalFixture>
         Assert.Equal(0, Convert.ToInt32(await conn.ExecuteScalerAsync("SELECT COUNT(*) FROM Graphics")));
     }
 
+    [Fact]
+    public async Task Setting_the_category_back_to_none_leaves_no_busy_indicator()
+    {
+        using var conn = _portal.Connect();
+        var vm = await ImageManagerOnOther(conn);
+        var busy = WatchBusy(vm);
+        await HandlerRun.Of(() => vm.SelectedCategory = (int)ImageCategories.Other);
+
+        vm.SelectedCategory = 0;
+
+        Assert.Equal(0, busy());
+    }
+
+    [Fact]
+    public async Task A_failed_item_load_on_a_category_change_is_shown_and_hides_the_busy_indicator()
+    {
+        using var conn = _portal.Connect();
+        var vm = await ImageManagerOnOther(conn);
+        var busy = WatchBusy(vm);
+        ShownMessages.Capture = [];
+        // There is no Equipmen table to read the equipment list from.
+        await HandlerRun.Of(() => vm.SelectedCategory = (int)ImageCategories.Assets);
+
+        Assert.Equal(["There was a problem loading the items for the image category."], ShownMessages.Capture);
+        Assert.Equal(0, busy());
+    }
+
     /// <summary>
     /// A Graphics table holding one stored Other image, and the image manager with that category's
     /// images read: what OnLoadedAsync does (its base opens the SQL Server connection), the category
@@ -153,6 +183,44 @@ public class DeviceProductTests : IClassFixture<CogPortalFixture>
         picked.Thumbnail = [7];
         vm.SelectedImageList.Add(picked);
         return picked;
+    }
+
+    /// <summary>The window's busy indicator: how many busy messages are up (ShowBusy adds one, HideBusy takes one, HideBusy(true) all).</summary>
+    private Func<int> WatchBusy(GaltezaImagesViewModel vm)
+    {
+        var up = 0;
+        vm.WaitToken = Guid.NewGuid().ToString();
+        WeakReferenceMessenger.Default.Register<WaitMessage, string>(this, vm.WaitToken,
+            (_, message) => up = message.AddWait ? up + 1 : message.Message == "1" ? 0 : up - 1);
+        return () => up;
+    }
+
+    /// <summary>
+    /// Runs the async void handler a property change starts, as a window's dispatcher would, and
+    /// ends when it does; an exception it lets out fails the run.
+    /// </summary>
+    private sealed class HandlerRun : SynchronizationContext
+    {
+        private readonly TaskCompletionSource _done = new(TaskCreationOptions.RunContinuationsAsynchronously);
+
+        public static Task Of(Action start)
+        {
+            var run = new HandlerRun();
+            var outer = Current;
+            SetSynchronizationContext(run);
+            try { start(); }
+            finally { SetSynchronizationContext(outer); }
+            return run._done.Task.WaitAsync(TimeSpan.FromSeconds(10));
+        }
+
+        public override void Post(SendOrPostCallback work, object? state) => ThreadPool.QueueUserWorkItem(_ =>
+        {
+            SetSynchronizationContext(this);
+            try { work(state); }
+            catch (Exception ex) { _done.TrySetException(ex); }
+        });
+
+        public override void OperationCompleted() => _done.TrySetResult();
     }
 
     [Fact]

@@ -1024,6 +1024,7 @@ public partial class GaltezaImagesViewModel : GaltezaBaseViewModel
         }
         catch (Exception ex)
         {
+            HideBusy(true);
             _logger?.LogError(ex, "Unable to load Image Manager.");
             WpfMessageBox.Show(WpfWindow, "Unable to load Image Manager.", "Load Error", MessageBoxButton.OK, MessageBoxImage.Error,
                 MessageBoxResult.None, MessageBoxOptions.None, 0, ex);
@@ -1036,137 +1037,147 @@ public partial class GaltezaImagesViewModel : GaltezaBaseViewModel
 
     async partial void OnSelectedCategoryChanged(int value)
     {
-        ShowBusy("Loading Images");
-        // Returning when the value is zero leaves the busy indicator showing and the lists
+        // Returning when the value is zero, before the busy indicator is shown, leaves the lists
         // unchanged.
         if (value == 0)
             return; // so we can clear the selections
 
-        // Clearing first stops rows from the previous category being mixed with the new ones.
-        ImageDetailList?.Clear();
-
-        await GetAvailableThumbnailImagesForCategory(value);
-
-        switch ((ImageCategories)value)
+        ShowBusy("Loading Images");
+        try
         {
-            case ImageCategories.Assets:
-                LeftHeaderText = "Available images for equipment";
-                RightHeaderText = "Equipment List";
-                _equipmentTable = [];
-                WahooTableConfiguration(_equipmentTable);
-                // need the whole id field now doing an update 
-                await _equipmentTable.PrepareWahooQueryAndReadResults("SELECT ImageID, Code, Name, EquipmenId FROM Equipmen WHERE DisposalDate IS NULL ORDER BY Code");
+            // Clearing first stops rows from the previous category being mixed with the new ones.
+            ImageDetailList?.Clear();
 
-                // The rows are added on a worker thread, which needs the collection to be the
-                // synchronized kind.
-                await Task.Factory.StartNew(() =>
-                {
-                    if (ImageDetailList is not null)
-                    {
-                        foreach (var equipment in _equipmentTable.Rows)
-                        {
-                            ImageDetailList.Add(new Graphics
-                            {
-                                Name = equipment.Code + ": " + equipment.Name, GraphicID = equipment.ImageID.GetValueOrDefault(),
-                                Code = equipment.Code
-                            });
-                        }
-                    }
-                });
+            await GetAvailableThumbnailImagesForCategory(value);
 
-                break;
-            case ImageCategories.Inventory:
-                LeftHeaderText = "Available images for inventory";
-                RightHeaderText = "Inventory List";
-
-                var inventoryCollection = new WahooORM.WahooTable<Inventor>();
-                try
-                {
-                    WahooTableConfiguration(inventoryCollection);
+            switch ((ImageCategories)value)
+            {
+                case ImageCategories.Assets:
+                    LeftHeaderText = "Available images for equipment";
+                    RightHeaderText = "Equipment List";
+                    _equipmentTable = [];
+                    WahooTableConfiguration(_equipmentTable);
                     // need the whole id field now doing an update 
-                    await inventoryCollection.PrepareWahooQueryAndReadResults("select Code, Name, ImageID from inventor where Type <> 'I';");
+                    await _equipmentTable.PrepareWahooQueryAndReadResults("SELECT ImageID, Code, Name, EquipmenId FROM Equipmen WHERE DisposalDate IS NULL ORDER BY Code");
+
+                    // The rows are added on a worker thread, which needs the collection to be the
+                    // synchronized kind.
+                    await Task.Factory.StartNew(() =>
+                    {
+                        if (ImageDetailList is not null)
+                        {
+                            foreach (var equipment in _equipmentTable.Rows)
+                            {
+                                ImageDetailList.Add(new Graphics
+                                {
+                                    Name = equipment.Code + ": " + equipment.Name, GraphicID = equipment.ImageID.GetValueOrDefault(),
+                                    Code = equipment.Code
+                                });
+                            }
+                        }
+                    });
+
+                    break;
+                case ImageCategories.Inventory:
+                    LeftHeaderText = "Available images for inventory";
+                    RightHeaderText = "Inventory List";
+
+                    var inventoryCollection = new WahooORM.WahooTable<Inventor>();
+                    try
+                    {
+                        WahooTableConfiguration(inventoryCollection);
+                        // need the whole id field now doing an update 
+                        await inventoryCollection.PrepareWahooQueryAndReadResults("select Code, Name, ImageID from inventor where Type <> 'I';");
+
+                        await Task.Factory.StartNew(() =>
+                        {
+                            if (ImageDetailList is not null)
+                            {
+                                foreach (var inventoryItem in inventoryCollection.Rows)
+                                {
+                                    ImageDetailList.Add(new Graphics
+                                    {
+                                        Name = inventoryItem.Code + ": " + inventoryItem.Name, GraphicID = inventoryItem.ImageID.GetValueOrDefault(),
+                                        Code = inventoryItem.Code
+                                    });
+                                }
+                            }
+                        });
+                    }
+                    finally
+                    {
+                        inventoryCollection?.Dispose();
+                    }
+
+                    break;
+                case ImageCategories.Employees:
+                    LeftHeaderText = "Available images for employees";
+                    RightHeaderText = "Employees List";
+                    _employeeTable = [];
+                    WahooTableConfiguration(_employeeTable);
+                    await _employeeTable.PrepareWahooQueryAndReadResults("SELECT EmpNbr, ImageID, LastName, FirstName, PrFileId FROM PRFile WHERE ActiveStatus='A'");
 
                     await Task.Factory.StartNew(() =>
                     {
                         if (ImageDetailList is not null)
                         {
-                            foreach (var inventoryItem in inventoryCollection.Rows)
+                            foreach (var employee in _employeeTable.Rows)
                             {
                                 ImageDetailList.Add(new Graphics
                                 {
-                                    Name = inventoryItem.Code + ": " + inventoryItem.Name, GraphicID = inventoryItem.ImageID.GetValueOrDefault(),
-                                    Code = inventoryItem.Code
+                                    Name = $"{employee.EmpNbr}: {employee.FirstName} {employee.LastName}", GraphicID = employee.ImageID.GetValueOrDefault(), Code=employee.EmpNbr
                                 });
                             }
                         }
                     });
-                }
-                finally
-                {
-                    inventoryCollection?.Dispose();
-                }
 
-                break;
-            case ImageCategories.Employees:
-                LeftHeaderText = "Available images for employees";
-                RightHeaderText = "Employees List";
-                _employeeTable = [];
-                WahooTableConfiguration(_employeeTable);
-                await _employeeTable.PrepareWahooQueryAndReadResults("SELECT EmpNbr, ImageID, LastName, FirstName, PrFileId FROM PRFile WHERE ActiveStatus='A'");
+                    break;
+                case ImageCategories.Other:
+                    LeftHeaderText = "Available images for other";
+                    RightHeaderText = string.Empty;
+                    break;
+                case ImageCategories.PayrollCheckLogo:
+                    LeftHeaderText = "Available image for the payroll check signature";
+                    RightHeaderText = string.Empty;
+                    break;
+                case ImageCategories.AccountsPayableCheckLogo:
+                    LeftHeaderText = "Available image for the accounts payable check signature";
+                    RightHeaderText = string.Empty;
+                    break;
+                case ImageCategories.SaleCompanyLogo:
+                    LeftHeaderText = "Available image for the customer receipt logo";
+                    RightHeaderText = string.Empty;
+                    break;
+                case ImageCategories.TimeClockExportLogo:
+                    LeftHeaderText = "Available image for the export payroll stub logo";
+                    RightHeaderText = string.Empty;
+                    break;
+            }
 
-                await Task.Factory.StartNew(() =>
-                {
-                    if (ImageDetailList is not null)
-                    {
-                        foreach (var employee in _employeeTable.Rows)
-                        {
-                            ImageDetailList.Add(new Graphics
-                            {
-                                Name = $"{employee.EmpNbr}: {employee.FirstName} {employee.LastName}", GraphicID = employee.ImageID.GetValueOrDefault(), Code=employee.EmpNbr
-                            });
-                        }
-                    }
-                });
+            if (ImageDetailList is not null)
+            {
+                // Copies the loaded category thumbnails onto the detail rows by GraphicID, which has
+                // to wait until both lists are filled.
+                SetThumbnailImage(ImageDetailList);
+            }
 
-                break;
-            case ImageCategories.Other:
-                LeftHeaderText = "Available images for other";
-                RightHeaderText = string.Empty;
-                break;
-            case ImageCategories.PayrollCheckLogo:
-                LeftHeaderText = "Available image for the payroll check signature";
-                RightHeaderText = string.Empty;
-                break;
-            case ImageCategories.AccountsPayableCheckLogo:
-                LeftHeaderText = "Available image for the accounts payable check signature";
-                RightHeaderText = string.Empty;
-                break;
-            case ImageCategories.SaleCompanyLogo:
-                LeftHeaderText = "Available image for the customer receipt logo";
-                RightHeaderText = string.Empty;
-                break;
-            case ImageCategories.TimeClockExportLogo:
-                LeftHeaderText = "Available image for the export payroll stub logo";
-                RightHeaderText = string.Empty;
-                break;
+            var count = AvailableImageCategoryTable?.Rows.Count(ee => ee.IsMissingThumbnail);
+
+            HideBusy();
+            // count is null when the table was never set up; only zero returns here, so the flag is
+            // set only when some thumbnails are missing.
+            if (count == 0) return;
+            HaveThumbnailsToGenerate = true;
+
+            ThumbnailsToGenerateCount = count.GetValueOrDefault();
         }
-
-        if (ImageDetailList is not null)
+        catch (Exception ex)
         {
-            // Copies the loaded category thumbnails onto the detail rows by GraphicID, which has
-            // to wait until both lists are filled.
-            SetThumbnailImage(ImageDetailList);
+            HideBusy(true);
+            _logger?.LogError(ex, "There was a problem loading the items for the image category.");
+            _ = WpfMessageBox.Show(WpfWindow, "There was a problem loading the items for the image category.", "Image Manager Error",
+                MessageBoxButton.OK, MessageBoxImage.Stop, MessageBoxResult.None, MessageBoxOptions.None, 0, ex);
         }
-
-        var count = AvailableImageCategoryTable?.Rows.Count(ee => ee.IsMissingThumbnail);
-
-        HideBusy();
-        // count is null when the table was never set up; only zero returns here, so the flag is
-        // set only when some thumbnails are missing.
-        if (count == 0) return;
-        HaveThumbnailsToGenerate = true;
-
-        ThumbnailsToGenerateCount = count.GetValueOrDefault();
     }
 
     #endregion
