@@ -457,3 +457,33 @@ public static class ShownMessages
 		return typeof(TResult).IsEnum ? (TResult)Enum.ToObject(typeof(TResult), answer.Value) : default;
 	}
 }
+
+/// <summary>
+/// Runs the async void handlers a property change starts, as a window's dispatcher would, until they end; what they
+/// let out, which would end the process, is handed back.
+/// </summary>
+public sealed class AsyncVoidHandlers : SynchronizationContext
+{
+	int running;
+	readonly List<Exception> escaped = [];
+
+	public static async Task<List<Exception>> Run(Action start)
+	{
+		var handlers = new AsyncVoidHandlers();
+		var outer = Current;
+		SetSynchronizationContext(handlers);
+		try { start(); }
+		finally { SetSynchronizationContext(outer); }
+		while (Volatile.Read(ref handlers.running) > 0) await Task.Delay(10);
+		return handlers.escaped;
+	}
+
+	public override void OperationStarted() => Interlocked.Increment(ref running);
+	public override void OperationCompleted() => Interlocked.Decrement(ref running);
+
+	public override void Post(SendOrPostCallback work, object? state)
+	{
+		try { work(state); }
+		catch (Exception ex) { lock (escaped) escaped.Add(ex); }
+	}
+}

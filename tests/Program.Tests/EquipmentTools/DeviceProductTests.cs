@@ -126,7 +126,7 @@ public class DeviceProductTests : IClassFixture<CogPortalFixture>
         using var conn = _portal.Connect();
         var vm = await ImageManagerOnOther(conn);
         var busy = WatchBusy(vm);
-        await HandlerRun.Of(() => vm.SelectedCategory = (int)ImageCategories.Other);
+        Assert.Empty(await AsyncVoidHandlers.Run(() => vm.SelectedCategory = (int)ImageCategories.Other));
 
         vm.SelectedCategory = 0;
 
@@ -141,7 +141,7 @@ public class DeviceProductTests : IClassFixture<CogPortalFixture>
         var busy = WatchBusy(vm);
         ShownMessages.Capture = [];
         // There is no Equipmen table to read the equipment list from.
-        await HandlerRun.Of(() => vm.SelectedCategory = (int)ImageCategories.Assets);
+        Assert.Empty(await AsyncVoidHandlers.Run(() => vm.SelectedCategory = (int)ImageCategories.Assets));
 
         Assert.Equal(["There was a problem loading the items for the image category."], ShownMessages.Capture);
         Assert.Equal(0, busy());
@@ -193,34 +193,6 @@ public class DeviceProductTests : IClassFixture<CogPortalFixture>
         WeakReferenceMessenger.Default.Register<WaitMessage, string>(this, vm.WaitToken,
             (_, message) => up = message.AddWait ? up + 1 : message.Message == "1" ? 0 : up - 1);
         return () => up;
-    }
-
-    /// <summary>
-    /// Runs the async void handler a property change starts, as a window's dispatcher would, and
-    /// ends when it does; an exception it lets out fails the run.
-    /// </summary>
-    private sealed class HandlerRun : SynchronizationContext
-    {
-        private readonly TaskCompletionSource _done = new(TaskCreationOptions.RunContinuationsAsynchronously);
-
-        public static Task Of(Action start)
-        {
-            var run = new HandlerRun();
-            var outer = Current;
-            SetSynchronizationContext(run);
-            try { start(); }
-            finally { SetSynchronizationContext(outer); }
-            return run._done.Task.WaitAsync(TimeSpan.FromSeconds(10));
-        }
-
-        public override void Post(SendOrPostCallback work, object? state) => ThreadPool.QueueUserWorkItem(_ =>
-        {
-            SetSynchronizationContext(this);
-            try { work(state); }
-            catch (Exception ex) { _done.TrySetException(ex); }
-        });
-
-        public override void OperationCompleted() => _done.TrySetResult();
     }
 
     [Fact]

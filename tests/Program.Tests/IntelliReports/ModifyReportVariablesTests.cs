@@ -84,37 +84,13 @@ public class ModifyReportVariablesTests : IDisposable
         var (vm, _, _) = Open();
         vm.SelectedReportTableVar = new ReportTableDefinition { TableName = "AP", SqlSelectStatement = "*" };
         ShownMessages.Capture = [];
-        // The column loads run as async void handlers; this context keeps what they throw, which would
-        // otherwise end the process. There is no SQL Server here, so each load fails at once.
-        var handlers = new AsyncVoidCatcher();
-        var (savedContext, savedConnection) = (SynchronizationContext.Current, StaticData.UserConnectionString);
+        // There is no SQL Server here, so each of the two column loads fails at once.
+        var savedConnection = StaticData.UserConnectionString;
         StaticData.UserConnectionString = "Data Source=127.0.0.1,1;Connect Timeout=1";
-        SynchronizationContext.SetSynchronizationContext(handlers);
-        vm.SelectedSqlTable = new SqlTableInfo { TableName = "ApInvoice" };
-        SynchronizationContext.SetSynchronizationContext(savedContext);
-        await handlers.Idle();
+        var escaped = await AsyncVoidHandlers.Run(() => vm.SelectedSqlTable = new SqlTableInfo { TableName = "ApInvoice" });
         StaticData.UserConnectionString = savedConnection;
 
-        Assert.Empty(handlers.Escaped);
+        Assert.Empty(escaped);
         Assert.Contains("Unable to load the columns of the selected table.", ShownMessages.Capture);
-    }
-
-    sealed class AsyncVoidCatcher : SynchronizationContext
-    {
-        private int _running;
-        public List<Exception> Escaped { get; } = [];
-        public override void OperationStarted() => Interlocked.Increment(ref _running);
-        public override void OperationCompleted() => Interlocked.Decrement(ref _running);
-
-        public override void Post(SendOrPostCallback d, object? state)
-        {
-            try { d(state); }
-            catch (Exception e) { lock (Escaped) Escaped.Add(e); }
-        }
-
-        public async Task Idle()
-        {
-            while (Volatile.Read(ref _running) > 0) await Task.Delay(10);
-        }
     }
 }
