@@ -306,7 +306,6 @@ namespace WahooORM
         public async Task<CogSqlResults> ExecuteReaderAsync(string sqlStatement, int transactionId = 0,
             bool admin = false)
         {
-            sqlStatement = sqlStatement.Replace(Environment.NewLine, " ");
             CogSqlResults sqlResults = new();
             try
             {

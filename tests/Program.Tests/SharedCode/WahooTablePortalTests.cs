@@ -224,4 +224,16 @@ public class WahooTablePortalTests : IClassFixture<CogPortalFixture>
             lock (links) links.ForEach(link => link.Dispose());
         }
     }
+
+    [Fact]
+    public async Task DirectReader_KeepsLineBreaks_SoALineCommentEndsWithItsLine()
+    {
+        // Inside a transaction the reader's command is built on the transaction's connection; here there is none, so the
+        // call fails without a server, after the command text is set.
+        using var direct = new DirectSqlCalls("Data Source=127.0.0.1,1;Connect Timeout=1");
+        var sql = $"SELECT Code -- the vendor's code{Environment.NewLine}FROM TestVendor";
+
+        Assert.True((await direct.ExecuteReaderAsync(sql, 1)).Error);
+        Assert.Equal(sql, direct.SqlCmd!.CommandText);
+    }
 }
