@@ -149,12 +149,14 @@ static class WpfDialogShim
 			showDialog.Emit(OpCodes.Newobj, typeof(NotSupportedException).GetConstructor(Type.EmptyTypes)!);
 			showDialog.Emit(OpCodes.Throw);
 			window.CreateType();
-			module.DefineType("System.Windows.Controls.DataGrid", TypeAttributes.Public | TypeAttributes.Class).CreateType();
-			// A maintenance screen names its search grid's row (Selector.SelectedIndex) but reaches it only through its window, which it hasn't got here.
+			// A maintenance screen names its search grid's row (Selector.SelectedIndex) but reaches it only through its window, which it hasn't got here;
+			// a post screen reads its transaction grid's row (a DataGrid, so a Selector) while it has no grid.
 			var selector = module.DefineType("System.Windows.Controls.Primitives.Selector", TypeAttributes.Public | TypeAttributes.Abstract | TypeAttributes.Class);
-			selector.DefineMethod("get_SelectedIndex", MethodAttributes.Public | MethodAttributes.Abstract | MethodAttributes.Virtual | MethodAttributes.SpecialName, typeof(int), Type.EmptyTypes);
-			selector.DefineMethod("set_SelectedIndex", MethodAttributes.Public | MethodAttributes.Abstract | MethodAttributes.Virtual | MethodAttributes.SpecialName, typeof(void), [typeof(int)]);
-			selector.CreateType();
+			var getIndex = selector.DefineMethod("get_SelectedIndex", MethodAttributes.Public | MethodAttributes.Virtual | MethodAttributes.SpecialName, typeof(int), Type.EmptyTypes).GetILGenerator();
+			getIndex.Emit(OpCodes.Ldc_I4_M1);
+			getIndex.Emit(OpCodes.Ret);
+			selector.DefineMethod("set_SelectedIndex", MethodAttributes.Public | MethodAttributes.Virtual | MethodAttributes.SpecialName, typeof(void), [typeof(int)]).GetILGenerator().Emit(OpCodes.Ret);
+			module.DefineType("System.Windows.Controls.DataGrid", TypeAttributes.Public | TypeAttributes.Class, selector.CreateType()).CreateType();
 			// The report viewer's view model keeps its parameter controls in a list of UserControl.
 			module.DefineType("System.Windows.Controls.UserControl", TypeAttributes.Public | TypeAttributes.Class).CreateType();
 			// A window whose templates attach handlers implements IStyleConnector as well.

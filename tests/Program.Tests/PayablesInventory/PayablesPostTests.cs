@@ -199,3 +199,49 @@ public class PayablesPostReopenTests : IClassFixture<CogPortalFixture>
         Assert.Equal([(1201, -350m, 7m), (1202, -150m, 3m)], post.Rows.Select(r => (r.SOEControlNbr!.Value, r.Amount!.Value, r.DiscAmount!.Value)));
     }
 }
+
+/// <summary>
+/// Deleting an invoice from payables posting when the database refuses the delete: the invoice stays listed with its
+/// distribution and payable rows in the journal, none of them left marked for deletion.
+/// </summary>
+public class PayablesPostDeleteTests : IClassFixture<CogPortalFixture>
+{
+    private readonly CogPortalFixture _portal;
+
+    public PayablesPostDeleteTests(CogPortalFixture portal) => _portal = portal;
+
+    [Fact]
+    public async Task An_invoice_whose_delete_fails_keeps_its_rows_in_the_journal()
+    {
+        using var conn = await new PayablesPostTests(_portal).ConnectAsync();
+        var (vm, chart, _) = await PayablesPostTests.OpenWindowAsync(conn);
+        vm.SelectedJournalNumber = "Next Journal";
+        vm.EffDate = new DateTime(2026, 3, 2);
+        Assert.True(await vm.OnLoadJournalAsync(false, false, "AP"));
+        var invoice = Assert.IsType<PayablesPostInvoice>(vm.CurrentItem);
+        invoice.SelectedVendor = vm.VendorsTable.Rows.Single();
+        invoice.SelectedInvoiceDate = new DateTime(2026, 3, 1);
+        invoice.InvoiceNbr = "A-1";
+        invoice.Amount = 500m;
+        foreach (var (id, amount) in new[] { (3, 350m), (6, 150m) })
+        {
+            var acct = chart.GetGlAcctsFromId(id)!;
+            invoice.Distributions.Add(new PayablesPostDistribution(chart, false, vm.WorkOrderLinesTable, vm.InventoryTable)
+                { AcctId = id, Acct1 = acct.Acct1, Acct2 = acct.Acct2, Amount = amount, Description = "Gravel" });
+        }
+
+        ShownMessages.Capture = [];
+        await vm.OnSaveChangesAsync(invoice, true, true);
+        // The database refuses deletes from Post; the delete is confirmed.
+        await conn.ExecuteNonQueryAsync("CREATE TRIGGER RefusePostDeletes BEFORE DELETE ON Post BEGIN SELECT RAISE(ABORT, 'refused'); END");
+        ShownMessages.Capture = [];
+        ShownMessages.Answer = 6;
+        Assert.False(await vm.OnDeleteAsync(invoice));
+
+        Assert.Equal(["Are you sure you want to delete the selected item?", "An error occurred while trying to delete the invoice. Please try again."], ShownMessages.Capture);
+        Assert.Contains(invoice, vm.Invoices);
+        var table = vm.PostingJournal!.PostJournalTable;
+        Assert.Empty(table.DelRows);
+        Assert.Equal(4, table.Rows.Count(r => !r.WahooModified.HasFlag(WahooRecordStatus.Deleted)));
+    }
+}

@@ -249,6 +249,12 @@ public partial class PayablesPostViewModel : CogPostBaseViewModel
             }
             catch (Exception ex)
             {
+                // Rows whose delete was not written go back into the journal as they were read, so
+                // the invoice that stays listed keeps them and a later save does not delete them.
+                foreach (var row in invoice.Distributions.Select(d => d.DistTrans).OfType<Post>().Concat(invoice.ApTransByFund))
+                    if (PostingJournal.PostJournalTable.DelRows.Remove(row))
+                        PostingJournal.PostJournalTable.Rows.Add(PostingJournal.PostJournalTable.UndoRow(row));
+
                 WpfMessageBox.Show(WpfWindow,
                     "An error occurred while trying to delete the invoice. Please try again.", "Unable to Delete Invoice", MessageBoxButton.OK, MessageBoxImage.Error, ex: ex);
                 SetDataGridIndex(holdIndex);
