@@ -1013,8 +1013,8 @@ namespace WpfDatabasePrep
             foreach (DataRow row in dataTable.Rows)
             {
                 // Column 0 is the server and column 1 the instance, giving for example
-                // "HOST\INST".
-                var serverName = row[0] + @"\" + row[1];
+                // "HOST\INST", or "HOST" alone for a default instance, whose instance is empty.
+                var serverName = string.IsNullOrEmpty(row[1].ToString()) ? row[0].ToString() : row[0] + @"\" + row[1];
                 // Inserting at index 0 puts later rows, and the older entries already in
                 // ServerNames, lower in the list.
                 ServerNames.Insert(0, new ComboItems(serverName, serverName));
