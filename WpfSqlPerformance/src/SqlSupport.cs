@@ -16,14 +16,14 @@ namespace WpfSqlPerformance
         {
             var sqls = new List<SqlNames>();
             // Column 0 of the returned table holds the server name and column 1 the instance name.
-            // A default instance has an empty instance name, so "DB1" becomes "DB1\".
+            // A default instance has an empty instance name, so "DB1" is listed as "DB1" alone.
             var dt = SqlDataSourceEnumerator.Instance.GetDataSources();
             sqls.Clear();
             sqls.AddRange(dt.Rows.Cast<System.Data.DataRow>().Select(row => new SqlNames
             {
                 ServerName = row[0].ToString().ToUpper(),
                 InstanceName = row[1].ToString().ToUpper(),
-                Name = row[0].ToString().ToUpper() + "\\" + row[1].ToString().ToUpper()
+                Name = string.IsNullOrEmpty(row[1].ToString()) ? row[0].ToString().ToUpper() : row[0].ToString().ToUpper() + "\\" + row[1].ToString().ToUpper()
             }));
             // for some servers that do not appear in SqlDataSourceEnumerator
             // we also use SqlInfoEnumerator
@@ -59,7 +59,7 @@ namespace WpfSqlPerformance
                 {
                     ServerName = server,
                     InstanceName = instance,
-                    Name = server + "\\" + instance
+                    Name = instance == "" ? server : server + "\\" + instance
                 };
                 sqls.Add(sqlName);
             }
