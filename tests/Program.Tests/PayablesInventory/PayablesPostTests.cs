@@ -159,25 +159,7 @@ public class PayablesPostReopenTests : IClassFixture<CogPortalFixture>
         var (vm, chart, logger) = await PayablesPostTests.OpenWindowAsync(conn);
 
         // Journal 41: invoice A-1 of 500 with a 10 discount, 350 on fund 101 and 150 on fund 202, committed.
-        vm.SelectedJournalNumber = "Next Journal";
-        vm.EffDate = new DateTime(2026, 3, 2);
-        Assert.True(await vm.OnLoadJournalAsync(false, false, "AP"));
-        var invoice = Assert.IsType<PayablesPostInvoice>(vm.CurrentItem);
-        invoice.SelectedVendor = vm.VendorsTable.Rows.Single();
-        invoice.SelectedInvoiceDate = new DateTime(2026, 3, 1);
-        invoice.InvoiceNbr = "A-1";
-        invoice.Description = "Gravel";
-        invoice.Amount = 500m;
-        invoice.UpdateDiscountAmount();
-        foreach (var (id, amount) in new[] { (3, 350m), (6, 150m) })
-        {
-            var acct = chart.GetGlAcctsFromId(id)!;
-            invoice.Distributions.Add(new PayablesPostDistribution(chart, false, vm.WorkOrderLinesTable, vm.InventoryTable)
-                { AcctId = id, Acct1 = acct.Acct1, Acct2 = acct.Acct2, Amount = amount, Description = "Gravel" });
-        }
-
-        ShownMessages.Capture = [];
-        await vm.OnSaveChangesAsync(invoice, true, true);
+        await SaveInvoiceOverTwoFundsAsync(vm, chart);
         Assert.True(await vm.OnCommitAsync(false, false));
         // Fund 101's share was paid in journal 42, and journal 41 holds a zero row that carries no control number.
         await conn.ExecuteNonQueryAsync("INSERT INTO GLTrans (SOE, SOEType, SOEControlNbr, JrnlNbr, JrnlLine, Acct1, Acct2, Amount, EffDate, VendorCode, InvoiceNbr) " +
@@ -198,6 +180,31 @@ public class PayablesPostReopenTests : IClassFixture<CogPortalFixture>
         await post.PrepareWahooQueryAndReadResults("SELECT * FROM Post WHERE SOE = 'AP' AND JrnlNbr = 41 AND SOEType = 'INV' ORDER BY SOEControlNbr");
         Assert.Equal([(1201, -350m, 7m), (1202, -150m, 3m)], post.Rows.Select(r => (r.SOEControlNbr!.Value, r.Amount!.Value, r.DiscAmount!.Value)));
     }
+
+    /// <summary>A new journal 41 holding invoice A-1 of 500 with a 10 discount, 350 on fund 101 and 150 on fund 202, saved.</summary>
+    internal static async Task<PayablesPostInvoice> SaveInvoiceOverTwoFundsAsync(PayablesPostViewModel vm, GlAcctData chart)
+    {
+        vm.SelectedJournalNumber = "Next Journal";
+        vm.EffDate = new DateTime(2026, 3, 2);
+        Assert.True(await vm.OnLoadJournalAsync(false, false, "AP"));
+        var invoice = Assert.IsType<PayablesPostInvoice>(vm.CurrentItem);
+        invoice.SelectedVendor = vm.VendorsTable.Rows.Single();
+        invoice.SelectedInvoiceDate = new DateTime(2026, 3, 1);
+        invoice.InvoiceNbr = "A-1";
+        invoice.Description = "Gravel";
+        invoice.Amount = 500m;
+        invoice.UpdateDiscountAmount();
+        foreach (var (id, amount) in new[] { (3, 350m), (6, 150m) })
+        {
+            var acct = chart.GetGlAcctsFromId(id)!;
+            invoice.Distributions.Add(new PayablesPostDistribution(chart, false, vm.WorkOrderLinesTable, vm.InventoryTable)
+                { AcctId = id, Acct1 = acct.Acct1, Acct2 = acct.Acct2, Amount = amount, Description = "Gravel" });
+        }
+
+        ShownMessages.Capture = [];
+        await vm.OnSaveChangesAsync(invoice, true, true);
+        return invoice;
+    }
 }
 
 /// <summary>
@@ -215,23 +222,7 @@ public class PayablesPostDeleteTests : IClassFixture<CogPortalFixture>
     {
         using var conn = await new PayablesPostTests(_portal).ConnectAsync();
         var (vm, chart, _) = await PayablesPostTests.OpenWindowAsync(conn);
-        vm.SelectedJournalNumber = "Next Journal";
-        vm.EffDate = new DateTime(2026, 3, 2);
-        Assert.True(await vm.OnLoadJournalAsync(false, false, "AP"));
-        var invoice = Assert.IsType<PayablesPostInvoice>(vm.CurrentItem);
-        invoice.SelectedVendor = vm.VendorsTable.Rows.Single();
-        invoice.SelectedInvoiceDate = new DateTime(2026, 3, 1);
-        invoice.InvoiceNbr = "A-1";
-        invoice.Amount = 500m;
-        foreach (var (id, amount) in new[] { (3, 350m), (6, 150m) })
-        {
-            var acct = chart.GetGlAcctsFromId(id)!;
-            invoice.Distributions.Add(new PayablesPostDistribution(chart, false, vm.WorkOrderLinesTable, vm.InventoryTable)
-                { AcctId = id, Acct1 = acct.Acct1, Acct2 = acct.Acct2, Amount = amount, Description = "Gravel" });
-        }
-
-        ShownMessages.Capture = [];
-        await vm.OnSaveChangesAsync(invoice, true, true);
+        var invoice = await PayablesPostReopenTests.SaveInvoiceOverTwoFundsAsync(vm, chart);
         // The database refuses deletes from Post; the delete is confirmed.
         await conn.ExecuteNonQueryAsync("CREATE TRIGGER RefusePostDeletes BEFORE DELETE ON Post BEGIN SELECT RAISE(ABORT, 'refused'); END");
         ShownMessages.Capture = [];
